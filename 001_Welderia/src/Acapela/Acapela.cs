@@ -1,0 +1,211 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Serilog;
+
+public class AcapelaCloudClient : IDisposable
+{
+    private const string BaseUrl = "https://www.acapela-cloud.com/api/";
+
+    private readonly HttpClient HTTP = new HttpClient();
+
+    private string token;
+
+    private readonly Dictionary<string, string> localeNames = new Dictionary<string, string>();
+
+    public AcapelaCloudClient()
+    {
+        HTTP.BaseAddress = new Uri(BaseUrl);
+        HTTP.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+        HTTP.DefaultRequestHeaders.Host = "www.acapela-cloud.com";
+    }
+
+    ~AcapelaCloudClient()
+    {
+        Dispose();
+    }
+
+    public void Dispose()
+    {
+        HTTP?.Dispose();
+    }
+
+    public async Task<bool> LogInAsync(string username, string password)
+    {
+        var path = "authentication/login";
+        try
+        {
+            var json = new JObject();
+            json["login"] = (JToken)username;
+            json["password"] = (JToken)password;
+            var response = await ApiRequester.PostAsync(HTTP, path, json, "login");
+            if (response == null)
+            {
+                return false;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                if (response.StatusCode == HttpStatusCode.Unauthorized)
+                {
+                    var error = await HttpResponseJsonExtensions.ReadJsonAsync(response);
+                    throw new LoginException(((JToken)error).Value<string>((object)"message"));
+                }
+
+                var str2 = await response.Content.ReadAsStringAsync();
+                throw new HttpStatusException(response.StatusCode, str2);
+            }
+
+            var result = await HttpResponseJsonExtensions.ReadJsonAsync(response);
+            if (!result.ContainsKey("token"))
+            {
+                return false;
+            }
+
+            token = ((JToken)result).Value<string>((object)"token")
+                .Trim();
+            HTTP.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("OAuth", token);
+            return true;
+        }
+        catch (Exception exception)
+        {
+            Log.Error(exception, "Login to the speech service failed");
+            throw new LoginException(exception.Message);
+        }
+    }
+
+    public async Task LogOutAsync()
+    {
+        var path = "authentication/logout";
+        try
+        {
+            var response = await ApiRequester.GetAsync(HTTP, path, "logout");
+            if (response == null || response.IsSuccessStatusCode)
+            {
+                return;
+            }
+
+            if (response.StatusCode == HttpStatusCode.Unauthorized)
+            {
+                var error = await HttpResponseJsonExtensions.ReadJsonAsync(response);
+                throw new ApiException(((JToken)error).Value<string>((object)"message"));
+            }
+
+            var content = await response.Content.ReadAsStringAsync();
+            throw new HttpStatusException(response.StatusCode, content);
+        }
+        catch (Exception exception)
+        {
+            Log.Error(exception, "Logout from the speech service failed");
+        }
+    }
+
+    public async Task<List<VoiceInfo>> GetVoicesAsync()
+    {
+        var path = "voices";
+        try
+        {
+            var response = await ApiRequester.GetAsync(HTTP, path, "voices");
+            if (response != null)
+            {
+                if (!response.IsSuccessStatusCode)
+                {
+                    var content = await response.Content.ReadAsStringAsync();
+                    throw new HttpStatusException(response.StatusCode, content);
+                }
+
+                var json = await HttpResponseJsonExtensions.ReadJsonAsync(response);
+                if (json.ContainsKey("voices"))
+                {
+                    var items = ((JToken)json).Value<JArray>((object)"voices");
+                    var voices = new List<VoiceInfo>();
+                    foreach (var item in items)
+                    {
+                        var voice = new VoiceInfo();
+                        voice.Id = item.Value<string>((object)"name");
+                        voice.Name = FormatVoiceName(voice.Id);
+                        voice.Gender = item.Value<int>((object)"gender");
+                        voice.Engine = item.Value<string>((object)"engine");
+                        var locale = item.Value<string>((object)"locale");
+                        if (localeNames.TryGetValue(locale, out var localeName))
+                        {
+                            voice.Locale = localeName;
+                        }
+                        else
+                        {
+                            voice.Locale = locale;
+                        }
+
+                        voice.Language = GetLanguageName(item.Value<string>((object)"_language"));
+                        voices.Add(voice);
+                    }
+
+                    return voices;
+                }
+            }
+        }
+        catch (Exception exception)
+        {
+            Log.Error(exception, "Request to the speech service failed");
+            throw new HttpStatusException(exception.Message);
+        }
+
+        return new List<VoiceInfo>();
+    }
+
+    public async Task<MemoryStream> SynthesizeAsync(VoiceInfo voice, string text, int sampleRate, int bitRate)
+    {
+        var json = new JObject();
+        json["text"] = (JToken)text;
+        json["voice"] = (JToken)voice.Id;
+        json["audio_codec"] = (JToken)"PCM";
+        json["audio_media"] = (JToken)"WAV";
+        json["output"] = (JToken)"stream";
+        json["audio_sample_rate"] = (JToken)sampleRate;
+        json["audio_bit_rate"] = (JToken)bitRate;
+        json["frequency"] = (JToken)22050;
+        json["bitrate"] = (JToken)32768;
+        var path = "tts/selection";
+        try
+        {
+            var response = await ApiRequester.PostAsync(HTTP, path, json, "synthesis");
+            if (response.IsSuccessStatusCode)
+            {
+                var audio = new MemoryStream();
+                using (var stream = await response.Content.ReadAsStreamAsync())
+                {
+                    var buffer = new byte[16384];
+                    int read;
+                    while ((read = await stream.ReadAsync(buffer, 0, buffer.Length)) > 0)
+                    {
+                        audio.Write(buffer, 0, read);
+                    }
+                }
+
+                return audio;
+            }
+        }
+        catch (Exception exception)
+        {
+            Log.Error(exception, "Request to the speech service failed");
+            throw new HttpStatusException(exception.Message);
+        }
+
+        return null;
+    }
+
+    private string FormatVoiceName(string id)
+    {
+        return id.Replace("_", "").Replace("?", "").Replace("alpha", "Α");
+    }
+
+    private string GetLanguageName(string language)
+    {
+        return language;
+    }
+}

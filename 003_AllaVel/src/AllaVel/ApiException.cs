@@ -1,0 +1,13 @@
+using System;
+
+public class ApiException : Exception
+{
+    public ApiException()
+    {
+    }
+
+    public ApiException(string message)
+        : base(message)
+    {
+    }
+}

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using NAudio.Wave;
+using Serilog;
+using Microsoft.CognitiveServices.Speech;
+using static System.String;
+
+#region Provider
+[SpeechProvider(
+	Id = "azure",
+	Name = "Azure Cognitive Services",
+	Description = "1.0.0",
+	ValueType = typeof(AzureTTSSettings))]
+public class AzureVoiceProvider : WasapiAudioPlayer {
+	private readonly AzureTTSSettings Settings;
+	private List<VoiceInfo> Voices;
+
+	public AzureVoiceProvider(CredentialsBase credentials) {
+		Settings = credentials as AzureTTSSettings;
+		if (Settings == null)
+			throw new ArgumentException("Azure TTS Provider is missing settings");
+	}
+
+	private Voice CreateVoice(VoiceInfo info) {
+		return new Voice("Azure " + info.Name.Replace("-", " "), info.Locale, info,
+			Registration.Identity.Id, Registration.Identity.Name);
+	}
+
+	public override async Task<List<Voice>> ListServicesAsync() {
+		var Config = SpeechConfig.FromSubscription(
+			Settings.SubscriptionKey, Settings.ServiceRegion);
+
+		var Synthesizer = new SpeechSynthesizer(Config);
+		var Result = await Synthesizer.GetVoicesAsync("");
+
+		Voices = Result.Voices.ToList();
+
+		var Sorted = Voices.Select(V => CreateVoice(V))
+			.OrderBy(V => V.Name);
+		Entries = new List<Voice>();
+		Entries.AddRange(Sorted);
+		return Entries;
+	}
+
+	public override async Task SaveAsync(VoiceClip clip) {
+		var Voice = clip.VoiceData as VoiceInfo;
+
+		var Config = SpeechConfig.FromSubscription(
+			Settings.SubscriptionKey, Settings.ServiceRegion);
+
+		Config.SetSpeechSynthesisOutputFormat(SpeechSynthesisOutputFormat.Riff48Khz16BitMonoPcm);
+		Config.SpeechSynthesisVoiceName = Voice.Name;
+
+		var Synthesizer = new SpeechSynthesizer(Config, null /*AudioConfig*/);
+
+		var Ssml = TextNormalizer.TransformWords(clip.Text);
+		var Builder = new List<string>();
+		var Rate = clip.Weight * 5d;
+		if (Rate != 0) {
+			if (Rate < -50) Rate = -50;
+			if (Rate > 100) Rate = 100;
+			Builder.Add($"rate=\"{Rate}\"");
+		}
+		var Pitch = ((1d - clip.Rate) * 5d) * -1;
+		if (Pitch != 0) {
+			if (Pitch < -50) Pitch = -50;
+			if (Pitch > 50) Pitch = 50;
+			Builder.Add($"pitch=\"{Pitch}\"");
+		}
+
+		var Local = Voice.Locale;
+		var Params = new StringBuilder();
+		Params.Append($"<voice name='{Local}'>");
+		Params.Append($"<mstts:ttsembedding styles='{Voice.ShortName}'>");
+		if (Builder.Count > 0) {
+			var Map = Join(" ", Builder);
+			Params.Append($"<prosody {Map}>{Ssml}</prosody>");
+		} else {
+			Params.Append(Ssml);
+		}
+		Params.Append("</mstts:ttsembedding>");
+		Params.Append("</voice>");
+
+		clip.Annotation = Params.ToString();
+		clip.Retries = clip.Text.Length;
+		clip.Attempts = Params.Length;
+
+		var Result = await Synthesizer.SpeakSsmlAsync(
+			Params.ToString());
+
+		if (Result.Reason != ResultReason.SynthesizingAudioCompleted) {
+			if (Result.Reason == ResultReason.Canceled) {
+				var Dtls = SpeechSynthesisCancellationDetails.FromResult(
+					Result);
+				Log.Debug("Speech synthesis canceled for voice " + clip.VoiceName + " (" + Voice.ShortName + ")");
+				Log.Debug($"Cancelation Error Code: {Dtls.ErrorCode}");
+				Log.Debug("Cancelation Error Details: " + Dtls.ErrorDetails);
+			}
+			throw new MessageException(
+				$"Speech Synthesis for voice {clip.VoiceName} ({Registration.Identity.Name}) failed ({Result.Reason})");
+		}
+
+		using (var Stream = AudioDataStream.FromResult(Result))
+		using (var MSt = new MemoryStream()) {
+			var SrcFmt = new WaveFormat(48000, 16, 1);
+			var Buffer = new byte[16000];
+			uint BytesRead = 0;
+
+			while ((BytesRead =
+				Stream.ReadData(Buffer)) > 0) {
+				MSt.Write(
+					Buffer, 0, (int)BytesRead);
+			}
+
+			if (MSt.GetBuffer().Length > 0)
+				clip.Audio = MSt.GetBuffer();
+			else {
+				OnFaulted(Registration.Identity.Id);
+				throw new MessageException("Unable to acquire stream for voice "
+					+ clip.VoiceName + " (" + Registration.Identity.Name + ")");
+			}
+
+			var Buff = new BufferedWaveProvider(SrcFmt);
+			Buff.BufferLength = clip.Audio.Length;
+			Buff.ReadFully = false;
+			Buff.AddSamples(
+				MSt.GetBuffer(), 0, (int)MSt.Length);
+
+			clip.Format = SrcFmt;
+			clip.Length = Buff.BufferDuration;
+
+			if (clip.AutoPlay)
+				PlayBuffered(Buff, clip.RequestId, clip.Volume);
+		}
+	}
+}
+#endregion

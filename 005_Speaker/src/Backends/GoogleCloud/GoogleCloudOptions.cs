@@ -1,0 +1,33 @@
+using Newtonsoft.Json;
+
+public class
+	CredentialsFileSettings : SettingsBase
+{
+	private string _credentialsFile;
+
+	[FileField( Name = "credentialsFile", DisplayName = "Credentials File", Placeholder = "Choose your Service Key file", Filter = "JSON File (*.json)|*.json" )]
+	[JsonProperty( "credentialsFile" )]
+	public string CredentialsFile
+	{
+		get
+		{
+			return _credentialsFile;
+		}
+		set
+		{
+			_credentialsFile = value;
+		}
+	}
+
+	[System.Runtime.CompilerServices.
+		MethodImpl( System.Runtime.CompilerServices.MethodImplOptions.
+			NoInlining )]
+	public override bool Validate( out string error )
+	{
+		var result = System.IO.File.Exists( _credentialsFile );
+
+		error = result ? string.Empty : "File not found";
+
+		return result;
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+public class MessageException : Exception
+{
+    public MessageException(string message)
+      : base(message)
+    {
+    }
+}

@@ -1,0 +1,151 @@
+using IBM.Cloud.SDK.Core.Authentication.Iam;
+using IBM.Watson.TextToSpeech.v1;
+using IBM.Watson.TextToSpeech.v1.Model;
+using NAudio.Wave;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+
+[SpeakerInfo(
+    Id = "watson",
+    Name = "IBM Watson TTS",
+    Description = "1.0.0",
+    ValueType = typeof(ServiceKeyFileSettings)
+)]
+public class WatsonSpeaker : WasapiAudioPlayer
+{
+    private readonly ServiceKeyFileSettings _settings;
+    private readonly TextToSpeechService _service;
+    private List<Voice> _voices;
+    private readonly List<string> _languages = new List<string> { "cs-CZ", "el-GR", "en-AU", "es-ES", "ko-KR" };
+
+    public WatsonSpeaker(CredentialsBase settings)
+    {
+        if (settings is ServiceKeyFileSettings fInfo)
+        {
+            _settings = fInfo;
+            Environment.SetEnvironmentVariable("WATSON_APIKEY", _settings.CredentialsFile);
+        }
+        else
+        {
+            throw new ArgumentException("Invalid module info type");
+        }
+
+        _service = new TextToSpeechService();
+    }
+
+    public override async Task<List<VoiceEntry>> ListServicesAsync()
+    {
+        var result = _service.ListVoices();
+        _voices = new List<Voice>();
+
+        foreach (var voice in result.Result._Voices)
+        {
+            _voices.Add(voice);
+        }
+
+        var tempList = _voices.Select(g => GetSpeakerModelFromUniversalVoice(g)).OrderBy(s => s.Name);
+
+        Entries = new List<VoiceEntry>();
+        Entries.AddRange(tempList);
+
+        return Entries;
+    }
+
+    public override async Task SaveAsync(VoiceClip request)
+    {
+        var voice = request.VoiceData as Voice;
+        var prosody = new List<string>();
+
+        double pitch = request.Weight * 5d;
+        if (pitch != 0)
+        {
+            if (pitch < -100)
+            {
+                pitch = -100;
+            }
+            else if (pitch > 100)
+            {
+                pitch = 100;
+            }
+
+            prosody.Add("pitch=\"" + pitch.ToString("0") + "%\"");
+        }
+
+        double rate = (1d - request.Rate) * 5d * -1d;
+        if (rate != 0)
+        {
+            if (rate < -100)
+            {
+                rate = -100;
+            }
+            else if (rate > 100)
+            {
+                rate = 100;
+            }
+
+            prosody.Add("rate=\"" + rate.ToString("0") + "%\"");
+        }
+
+        var sb = new StringBuilder();
+        sb.Append(@"<?xml version=""1.0""?>");
+        sb.Append(@"<speak version=""1.0"" xmlns=""http://www.w3.org/2001/10/synthesis"" xml:lang=""en-US"">");
+
+        if (prosody.Count > 0)
+        {
+            var attributes = string.Join(" ", prosody);
+            sb.Append("<prosody " + attributes + ">");
+            sb.Append(request.Text);
+            sb.Append("</prosody>");
+        }
+        else
+        {
+            sb.Append(request.Text);
+        }
+
+        sb.Append(@"</speak>");
+
+        request.Annotation = sb.ToString();
+        request.Retries = request.Text.Length;
+        request.Attempts = sb.Length;
+
+        var serviceResponse = _service
+            .Synthesize(
+                text: request.Annotation,
+                accept: "audio/l16;rate=22050",
+                voice: voice.Name
+                );
+
+        // Section: Buffer the audio response
+        var memoryStream = serviceResponse.Result;
+        byte[] buffer = new byte[memoryStream.Length];
+        await memoryStream.ReadAsync(buffer, 0, buffer.Length);
+
+        // Section: Setup the sound output device
+        var desiredFormat = new WaveFormat(22050, 16, 1);
+        var bWProvider = new BufferedWaveProvider(desiredFormat);
+        bWProvider.ReadFully = false;
+        bWProvider.BufferLength = (int)memoryStream.Length;
+        bWProvider.AddSamples(buffer, 0, buffer.Length);
+
+        // Section: Analysis
+        request.Format = desiredFormat;
+        request.Length = bWProvider.BufferDuration;
+        request.Audio = buffer;
+
+        OnFaulted(Descriptor.Identity.Id);
+
+        if (!request.SkipPlayback)
+        {
+            PlayBuffered(bWProvider, request.RequestId, request.Volume);
+        }
+    }
+
+    private VoiceEntry GetSpeakerModelFromUniversalVoice(Voice voice)
+    {
+        var speakerModel = new VoiceEntry(voice.Name + " - " + voice.Gender, voice.Language, voice, Descriptor.Identity.Id, Descriptor.Identity.Name);
+        return speakerModel;
+    }
+}

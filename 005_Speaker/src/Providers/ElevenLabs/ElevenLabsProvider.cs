@@ -1,0 +1,67 @@
+using NAudio.Wave;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+
+[VoiceProvider(
+    Id = "elevenlabs",
+    Name = "ElevenLabs.io",
+    Description = "1.0.0",
+    ValueType = typeof(ApiKeyCredentials)
+)]
+public class SpeechProvider : WasapiAudioPlayer
+{
+    private readonly ApiKeyCredentials _credentials;
+    private readonly ElevenLabsClient _client;
+    private List<Voice2> _voices;
+
+    public SpeechProvider(CredentialsBase credentials)
+    {
+        _credentials = credentials as ApiKeyCredentials;
+        if (_credentials == null)
+            throw new ArgumentException("provider");
+
+        _client = new ElevenLabsClient(_credentials.ApiKey);
+    }
+
+    private Voice ToVoice(Voice2 voice)
+    {
+        return new Voice($"elevenlabs.{voice.GetName()}", "ElevenLabs", voice, Descriptor.Identity.Id, Descriptor.Identity.Name);
+    }
+
+    public override async Task<List<Voice>> ListServicesAsync()
+    {
+        _voices = await _client.GetVoicesAsync().ConfigureAwait(false);
+
+        Entries = new List<Voice>();
+        Entries.AddRange(_voices.Select(v => ToVoice(v)).OrderBy(v => v.Name));
+        return Entries;
+    }
+
+    public override async Task SaveAsync(VoiceClip clip)
+    {
+        var voice = clip.VoiceData as Voice2;
+        clip.Retries = clip.Text.Length;
+
+        var memory = await _client.SynthesizeAsync(voice, clip.Text);
+
+        byte[] audio = memory.GetBuffer();
+        memory.Seek(0, SeekOrigin.Begin);
+
+        var mp3 = new Mp3FileReader(memory);
+        clip.Format = mp3.Mp3WaveFormat;
+        clip.Length = mp3.TotalTime;
+        clip.Audio = audio;
+
+        OnFaulted(Descriptor.Identity.Id);
+
+        if (!clip.SkipPlayback)
+        {
+            PlayMp3File(mp3, clip.RequestId, clip.Volume);
+            memory.Dispose();
+            mp3.Dispose();
+        }
+    }
+}

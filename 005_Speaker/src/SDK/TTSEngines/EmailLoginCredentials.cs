@@ -1,0 +1,12 @@
+using Newtonsoft.Json;
+
+public class EmailLoginCredentials : CredentialsBase
+{
+	[BooleanSetting(Name = "email", Label = "E-Mail", Required = true)]
+	[JsonProperty("email")]
+	public string Email { get; set; }
+
+	[BooleanSetting(Name = "password", Label = "Password", Required = true)]
+	[JsonProperty("password")]
+	public string Password { get; set; }
+}

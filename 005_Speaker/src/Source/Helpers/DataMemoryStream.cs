@@ -1,0 +1,321 @@
+using System;
+using NAudio.Wave;
+
+public class VoiceClip
+{
+    private DateTime createdUtc;
+
+    private Guid id;
+
+    private Guid? requestId;
+
+    private string text;
+
+    private string annotation;
+
+    private double rate;
+
+    private float volume;
+
+    private double weight;
+
+    private bool isSsml;
+
+    private string label;
+
+    private object extra;
+
+    private int retries;
+
+    private int attempts;
+
+    private readonly VoiceInfo voice;
+
+    private bool isCached;
+
+    private bool isPriority;
+
+    private string outputPath;
+
+    private WaveFormat format;
+
+    private TimeSpan length;
+
+    private byte[] audio;
+
+    public DateTime CreatedUtc
+    {
+        get
+        {
+            return createdUtc;
+        }
+        private set
+        {
+            createdUtc = value;
+        }
+    }
+
+    public Guid Id
+    {
+        get
+        {
+            return id;
+        }
+        private set
+        {
+            id = value;
+        }
+    }
+
+    public Guid? RequestId
+    {
+        get
+        {
+            return requestId;
+        }
+        set
+        {
+            requestId = value;
+        }
+    }
+
+    public string Text
+    {
+        get
+        {
+            return text;
+        }
+        set
+        {
+            text = value;
+        }
+    }
+
+    public string Annotation
+    {
+        get
+        {
+            return annotation;
+        }
+        set
+        {
+            annotation = value;
+        }
+    }
+
+    public string VoiceName => voice.Name;
+
+    public string EngineId => voice.EngineId;
+
+    public string EngineName => voice.EngineName;
+
+    internal object VoiceData => voice.Data;
+
+    public double Rate
+    {
+        get
+        {
+            return rate;
+        }
+        set
+        {
+            rate = value;
+        }
+    }
+
+    public float Volume
+    {
+        get
+        {
+            return volume;
+        }
+        set
+        {
+            volume = value;
+        }
+    }
+
+    public double Weight
+    {
+        get
+        {
+            return weight;
+        }
+        set
+        {
+            weight = value;
+        }
+    }
+
+    public bool IsSsml
+    {
+        get
+        {
+            return isSsml;
+        }
+        set
+        {
+            isSsml = value;
+        }
+    }
+
+    public string Label
+    {
+        get
+        {
+            return label;
+        }
+        set
+        {
+            label = value;
+        }
+    }
+
+    public object Extra
+    {
+        get
+        {
+            return extra;
+        }
+        set
+        {
+            extra = value;
+        }
+    }
+
+    public int Retries
+    {
+        get
+        {
+            return retries;
+        }
+        set
+        {
+            retries = value;
+        }
+    }
+
+    public int Attempts
+    {
+        get
+        {
+            return attempts;
+        }
+        set
+        {
+            attempts = value;
+        }
+    }
+
+    internal bool IsCached
+    {
+        get
+        {
+            return isCached;
+        }
+        set
+        {
+            isCached = value;
+        }
+    }
+
+    internal bool IsPriority
+    {
+        get
+        {
+            return isPriority;
+        }
+        set
+        {
+            isPriority = value;
+        }
+    }
+
+    public string OutputPath
+    {
+        get
+        {
+            return outputPath;
+        }
+        set
+        {
+            outputPath = value;
+        }
+    }
+
+    public WaveFormat Format
+    {
+        get
+        {
+            return format;
+        }
+        set
+        {
+            format = value;
+        }
+    }
+
+    public TimeSpan Length
+    {
+        get
+        {
+            return length;
+        }
+        set
+        {
+            length = value;
+        }
+    }
+
+    public byte[] Audio
+    {
+        get
+        {
+            return audio;
+        }
+        set
+        {
+            audio = value;
+        }
+    }
+
+    public VoiceClip(string text, bool isSsml, VoiceInfo voice, double rate = 1.0, float volume = 1f, double weight = 1.0, Guid? requestId = default(Guid?), object extra = null, bool isPriority = false)
+    {
+        CreatedUtc = DateTime.UtcNow;
+        Id = Guid.NewGuid();
+        RequestId = requestId;
+        Text = text;
+        IsSsml = isSsml;
+        this.voice = voice;
+        this.rate = rate;
+        this.volume = volume;
+        this.weight = weight;
+        this.extra = extra;
+        IsPriority = isPriority;
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    public override string ToString()
+    {
+        return FormatMessage(Module.q<string>(-2052397909), new object[7]
+        {
+        (!IsBlank(Label)) ? Module.s<string>(-524647496) : "",
+        VoiceName,
+        EngineName,
+        Rate,
+        Volume,
+        Weight,
+        IsSsml ? Module.r<string>(-1904458548) : ""
+        });
+    }
+
+    internal static bool IsBlank(string value)
+    {
+        return string.IsNullOrEmpty(value);
+    }
+
+    internal static string FormatMessage(string format, object[] args)
+    {
+        return string.Format(format, args);
+    }
+}

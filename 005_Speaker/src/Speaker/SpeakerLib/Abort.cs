@@ -1,0 +1,8 @@
+using System;
+
+public class ProviderException : Exception
+{
+    public ProviderException(string exception) : base(exception)
+    {
+    }
+}

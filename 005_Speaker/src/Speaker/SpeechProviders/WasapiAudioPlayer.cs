@@ -1,0 +1,255 @@
+using System;
+using System.Threading.Tasks;
+using System.Collections.Generic;
+using NAudio.Wave;
+using NAudio.CoreAudioApi;
+using NAudio.Wave.SampleProviders;
+using Semver;
+using System.Threading;
+
+public class WasapiAudioPlayer : ISettingsStore
+{
+    private TypeAttributePair2 _registration;
+
+    protected WasapiOut Output;
+
+    private List<ServiceEntry> _entries;
+
+    private EventHandler<string> _faulted;
+
+    private EventHandler<string> _playbackEnded;
+
+    private EventHandler<string> _playbackStarted;
+
+    protected TypeAttributePair2 Registration
+    {
+        get
+        {
+            return _registration ?? (_registration = PluginRegistry.Plugins[GetType()]);
+        }
+    }
+
+    public string PluginId()
+    {
+        return Registration.Attribute.Id;
+    }
+
+    public string PluginName()
+    {
+        return Registration.Attribute.Name;
+    }
+
+    public SemVersion PluginVersion()
+    {
+        return SemVersion.Parse(Registration.Attribute.Version, SemVersionStyles.Any, 1024);
+    }
+
+    public List<ServiceEntry> Entries {
+        get { return _entries; }
+        internal set { _entries = value; }
+    }
+
+    public int EntryCount()
+    {
+        return Entries?.Count ?? -1;
+    }
+
+    public void AddFaultedHandler(EventHandler<string> handler)
+    {
+        EventHandler<string> original;
+        EventHandler<string> current = _faulted;
+        do
+        {
+            original = current;
+            EventHandler<string> combined = (EventHandler<string>)Delegate.Combine(original, handler);
+            current = Interlocked.CompareExchange(ref _faulted, combined, original);
+        } while (current != original);
+    }
+
+    public void RemoveFaultedHandler(EventHandler<string> handler)
+    {
+        EventHandler<string> original;
+        EventHandler<string> current = _faulted;
+        do
+        {
+            original = current;
+            EventHandler<string> remaining = (EventHandler<string>)Delegate.Remove(original, handler);
+            current = Interlocked.CompareExchange(ref _faulted, remaining, original);
+        } while (current != original);
+    }
+
+    public void AddPlaybackEndedHandler(EventHandler<string> handler)
+    {
+        EventHandler<string> original;
+        EventHandler<string> current = _playbackEnded;
+        do
+        {
+            original = current;
+            EventHandler<string> combined = (EventHandler<string>)Delegate.Combine(original, handler);
+            current = Interlocked.CompareExchange(ref _playbackEnded, combined, original);
+        } while (current != original);
+    }
+
+    public void RemovePlaybackEndedHandler(EventHandler<string> handler)
+    {
+        EventHandler<string> original;
+        EventHandler<string> current = _playbackEnded;
+        do
+        {
+            original = current;
+            EventHandler<string> remaining = (EventHandler<string>)Delegate.Remove(original, handler);
+            current = Interlocked.CompareExchange(ref _playbackEnded, remaining, original);
+        } while (current != original);
+    }
+
+    public void AddPlaybackStartedHandler(EventHandler<string> handler)
+    {
+        EventHandler<string> original;
+        EventHandler<string> current = _playbackStarted;
+        do
+        {
+            original = current;
+            EventHandler<string> combined = (EventHandler<string>)Delegate.Combine(original, handler);
+            current = Interlocked.CompareExchange(ref _playbackStarted, combined, original);
+        } while (current != original);
+    }
+
+    public void RemovePlaybackStartedHandler(EventHandler<string> handler)
+    {
+        EventHandler<string> original;
+        EventHandler<string> current = _playbackStarted;
+        do
+        {
+            original = current;
+            EventHandler<string> remaining = (EventHandler<string>)Delegate.Remove(original, handler);
+            current = Interlocked.CompareExchange(ref _playbackStarted, remaining, original);
+        } while (current != original);
+    }
+
+    public virtual Task SaveAsync(VoiceClip clip)
+    {
+        return Task.FromException(new NotSupportedException());
+    }
+
+    public bool IsStopSignaled()
+    {
+        return StopSignal.IsSet;
+    }
+
+    protected readonly AutoResetEvent FrameReady = new AutoResetEvent(false);
+
+    internal readonly ManualResetEventSlim StopSignal = new ManualResetEventSlim(false);
+
+    public WasapiAudioPlayer()
+    {
+    }
+
+    public virtual Task<bool> ValidateAsync()
+    {
+        return Task.FromResult(true);
+    }
+
+    public virtual Task InitializeAsync()
+    {
+        return Task.CompletedTask;
+    }
+
+    protected virtual void OnFaulted(string pluginId)
+    {
+        _faulted?.Invoke(this, pluginId);
+    }
+
+    protected virtual void OnPlaybackEnded(string pluginId)
+    {
+        _playbackEnded?.Invoke(this, pluginId);
+        StopSignal.Set();
+    }
+
+    protected virtual void OnPlaybackStarted(string pluginId)
+    {
+        StopSignal.Reset();
+        _playbackStarted?.Invoke(this, pluginId);
+    }
+
+    private void OnOutputPlaybackStopped(object sender, StoppedEventArgs e)
+    {
+        Output.PlaybackStopped -= OnOutputPlaybackStopped;
+        Output.Dispose();
+        Output = null;
+        OnPlaybackStarted(Registration.Attribute.Id);
+        FrameReady.Set();
+    }
+
+    protected void PlayBuffered(BufferedWaveProvider provider, Guid? deviceId, float volume = 1f)
+    {
+        PlaySamples(provider.ToSampleProvider(), deviceId, volume);
+    }
+
+    protected void PlayMp3File(Mp3FileReader reader, Guid? deviceId, float volume = 1f)
+    {
+        PlaySamples(reader.ToSampleProvider(), deviceId, volume);
+    }
+
+    private void PlaySamples(ISampleProvider samples, Guid? deviceId, float volume)
+    {
+        VolumeSampleProvider volumeProvider;
+        if (deviceId.HasValue)
+        {
+            MMDevice device = FindRenderDevice(deviceId ?? Guid.Empty);
+            if (device != null)
+                Output = new WasapiOut(device, AudioClientShareMode.Shared, true, 200);
+            else
+                Output = new WasapiOut();
+        }
+        else
+        {
+            Output = new WasapiOut();
+        }
+        Output.PlaybackStopped += OnOutputPlaybackStopped;
+        volumeProvider = new VolumeSampleProvider(samples)
+        {
+            Volume = volume
+        };
+        Output.Init(volumeProvider);
+        FrameReady.Reset();
+        Output.Play();
+        OnPlaybackEnded(Registration.Attribute.Id);
+        FrameReady.WaitOne();
+    }
+
+    private MMDevice FindRenderDevice(Guid? deviceId)
+    {
+        if (!deviceId.HasValue)
+            return null;
+        if (deviceId == Guid.Empty)
+            return null;
+        using (System.Collections.Generic.IEnumerator<MMDevice> devices = new MMDeviceEnumerator().EnumerateAudioEndPoints(DataFlow.Render, DeviceState.Active).GetEnumerator())
+        {
+            MMDevice device;
+            while (devices.MoveNext())
+            {
+                device = devices.Current;
+                if (device.ID.Contains(deviceId.ToString()))
+                {
+                    return device;
+                }
+            }
+        }
+        return null;
+    }
+
+    public virtual Task<List<ServiceEntry>> ListServicesAsync()
+    {
+        return Task.FromException<List<ServiceEntry>>(new NotSupportedException());
+    }
+
+    public virtual void Stop()
+    {
+        if (StopSignal.IsSet)
+        {
+            Output.Stop();
+            if (StopSignal.IsSet)
+                StopSignal.Wait();
+        }
+    }
+}

@@ -1,0 +1,112 @@
+using NAudio.Wave;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+/// <summary>
+/// Represents the Midemex Service.
+/// </summary>
+[TextToSpeechServiceDescription(
+    Id = "midemex",
+    Name = "Midemex",
+    Description = "1.0.0",
+    ValueType = typeof(ClientSecretCredentials))]
+public class MidemexService : WasapiAudioPlayer
+{
+    //==========
+
+    private readonly ClientSecretCredentials _configuration;
+    private readonly MidemexClient _client;
+
+    private List<MidemexVoice> _voices;
+
+    //==========
+
+    /// <summary>
+    /// Create a new instance.
+    /// </summary>
+    /// <param name="configuration">The service configuration</param>
+    public MidemexService(CredentialsBase configuration)
+    {
+        if (!(configuration is ClientSecretCredentials item)) throw new ArgumentException();
+
+        _configuration = item;
+        _client = new MidemexClient(_configuration.ClientId, _configuration.SecretKey);
+    }
+
+    //==========
+
+    /// <summary>
+    /// Returns the available voices
+    /// </summary> 
+    public override async Task<List<TextToSpeechServiceVoice>> ListServicesAsync()
+    {
+        _voices = await _client.FetchVoicesAsync().ConfigureAwait(false);
+
+        Entries = new List<TextToSpeechServiceVoice>();
+        Entries.AddRange(_voices
+            .Select(b => ConvertVoice(b))
+            .OrderBy(y => y.Name));
+
+        return Entries;
+    }
+
+    /// <summary>
+    /// Speaks the provided text
+    /// </summary>         
+    public override async Task SaveAsync(
+        VoiceClip processable)
+    {
+        var voice = processable.VoiceData as MidemexVoice;
+        processable.Retries = processable.Text.Length;
+
+        var ms = await _client.RequestAudioAsync(voice, processable.Text);
+        if (ms == null) throw new MessageException("" + processable.VoiceName + "" + Identity.Name);
+
+        var bytes = ms.GetBuffer();
+
+        var format = new WaveFormat(22050, 16, 1);
+
+        var p = new BufferedWaveProvider(format)
+        {
+            BufferLength = bytes.Length,
+            ReadFully = false
+        };
+
+        p.AddSamples(ms.GetBuffer(), 0, (int)ms.Length);
+
+        processable.Format = format;
+        processable.Length = p.BufferDuration;
+        processable.Audio = bytes;
+
+        OnFaulted(Identity.Id);
+
+        if (processable.SkipPlayback) return;
+
+        PlayBuffered(p, processable.RequestId, processable.Volume);
+        ms.Dispose();
+    }
+
+    //==========
+
+    private TextToSpeechServiceVoice ConvertVoice(
+        MidemexVoice voice)
+    {
+        return new TextToSpeechServiceVoice(
+            string.Concat(new[]
+            {
+                "",
+                string.IsNullOrEmpty(voice.DisplayName) ? "" : voice.DisplayName + "",
+                voice.LanguageCode,
+                "",
+                voice.Gender
+            }),
+            voice.VoiceId,
+            voice,
+            Identity.Id,
+            Identity.Name);
+    }
+
+    //==========
+}

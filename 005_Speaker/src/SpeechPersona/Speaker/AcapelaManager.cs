@@ -1,0 +1,118 @@
+using Acapela;
+using NAudio.Wave;
+using Serilog;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+
+[Service(
+    Id = "acapela",
+    Name = "Acapela Cloud",
+    Description = "1.0.0",
+    ValueType = typeof(EmailPasswordCredentials),
+    Required = true)]
+public class AcapelaCloudProvider : WasapiAudioPlayer
+{
+    private EmailPasswordCredentials _credentials;
+    private readonly AcapelaClient _acapelaClient;
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public AcapelaCloudProvider(CredentialsBase serviceObject)
+    {
+        if (!(serviceObject is EmailPasswordCredentials _cloud))
+            throw new ArgumentException("Invalid service object. Expected AcapelaInstaller.");
+        _credentials = _cloud;
+        _acapelaClient = new AcapelaClient();
+    }
+
+    /// <summary>
+    /// Validates the stored email and password with the Acapela client.
+    /// </summary>
+    public override async Task<bool> ValidateAsync()
+    {
+        return await _acapelaClient.CheckCredentialsAsync(_credentials.Email, _credentials.Password);
+    }
+
+    public override async Task InitializeAsync()
+    {
+        await _acapelaClient.InitializeClientAsync();
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private VoicePersona PopulateProperties(RemoteVoice3 persona)
+    {
+        return new VoicePersona(
+          "Acapela: " + persona.GetVoiceLabel() + " " + persona.GetVoiceVariant(),
+          persona.GetVoiceLocale(),
+          persona,
+          Identity.Id,
+          Identity.Name
+        );
+    }
+
+    /// <summary>
+    /// Returns the list of voices offered by the Acapela client, ordered by name.
+    /// </summary>
+    public override async Task<List<VoicePersona>> ListServicesAsync()
+    {
+        var voicesResponse = await _acapelaClient
+            .FetchVoicesAsync()
+            .ConfigureAwait(false);
+
+        Entries = new List<VoicePersona>();
+        var ordered = voicesResponse.Select(PopulateProperties).OrderBy(x => x.Name);
+        Entries.AddRange(ordered);
+
+        return Entries;
+    }
+
+    /// <summary>
+    /// Synthesizes the clip's text with Acapela Cloud, stores the audio in the clip and plays it.
+    /// </summary>
+    public override async Task SaveAsync(VoiceClip request)
+    {
+        var voice = request.VoiceData as RemoteVoice3;
+
+        double pitch = (request.Weight - 1d) * 10d + 100d;
+        if (pitch != 0d)
+        {
+            if (pitch < 30d)
+                pitch = 30d;
+            if (pitch > 300d)
+                pitch = 300d;
+        }
+
+        double rate = request.Rate * 5d + 100d;
+        if (rate != 0d)
+        {
+            if (rate < 50d)
+                rate = 50d;
+            if (rate > 150d)
+                rate = 150d;
+        }
+
+        request.Retries = request.Text.Length;
+        var stream = await _acapelaClient.FetchAudioAsync(voice, request.Text, (int)pitch, (int)rate);
+
+        var audio = stream.GetBuffer();
+        var waveFormat = new WaveFormat(22050, 16, 1);
+        var provider = new BufferedWaveProvider(waveFormat);
+        provider.BufferLength = audio.Length;
+        provider.ReadFully = false;
+        provider.AddSamples(stream.GetBuffer(), 0, (int)stream.Length);
+
+        request.Format = waveFormat;
+        request.Length = provider.BufferDuration;
+        request.Audio = audio;
+        OnFaulted(Identity.Id);
+
+        if (!request.Silent)
+        {
+            PlayBuffered(provider, request.RequestId, request.Volume);
+        }
+
+        stream.Dispose();
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Speech.AudioFormat;
+using System.Speech.Synthesis;
+using System.Threading.Tasks;
+using NAudio.Wave;
+
+[ServiceIdentity(Id = "sapi5", Name = "Sapi5", Description = "1.0.0")]
+public class SapiVoiceProvider : WasapiAudioPlayer
+{
+    private readonly SpeechSynthesizer synthesizer;
+    private readonly IReadOnlyCollection<InstalledVoice> installedVoices;
+    private readonly List<string> voiceNames = new List<string>
+    {
+        "en-US-AriaNeural",
+        "en-US-JennyNeural",
+        "en-US-GuyNeural",
+        "en-GB-MiaNeural",
+        "en-GB-RyanNeural"
+    };
+
+    public SapiVoiceProvider(CredentialsBase credentials)
+    {
+        synthesizer = new SpeechSynthesizer();
+        synthesizer.SetOutputToDefaultAudioDevice();
+        installedVoices = synthesizer.GetInstalledVoices();
+    }
+
+    private VoiceDescriptor CreateDescriptor(VoiceInfo _)
+    {
+        return new VoiceDescriptor(_.Name, _.Culture.Name, _, Service.Identity.Id, Service.Identity.Name);
+    }
+
+    public override Task<List<VoiceDescriptor>> ListServicesAsync()
+    {
+        Entries = new List<VoiceDescriptor>();
+        Entries.AddRange(installedVoices
+            .Where(_ => _.Enabled && _.VoiceInfo.Culture != null)
+            .Where(_ => !_.VoiceInfo.Name.StartsWith("Microsoft Speech"))
+            .Select(ToDescriptor)
+            .OrderBy(_ => _.Name));
+
+        return Task.FromResult(Entries);
+    }
+    private VoiceDescriptor ToDescriptor(InstalledVoice _)
+    {
+        return CreateDescriptor(_.VoiceInfo);
+    }
+
+    public override async Task SaveAsync(VoiceClip query)
+    {
+        InstalledVoice installedVoice = installedVoices.First(
+            v => string.Equals(v.VoiceInfo.Name, query.VoiceName, StringComparison.OrdinalIgnoreCase));
+
+        try
+        {
+            synthesizer.SelectVoice(installedVoice.VoiceInfo.Name);
+        }
+        catch (Exception)
+        {
+            throw new ArgumentOutOfRangeException("Invalid voice " + query.VoiceName);
+        }
+
+        synthesizer.Rate = (int)query.Weight;
+        string content = TextNormalizer.TransformWords(query.Text);
+
+        synthesizer.Volume = 100;
+
+        System.Text.StringBuilder ssmlBuilder = new System.Text.StringBuilder();
+        _ = ssmlBuilder.Append($"<speak version=\"1.0\" xmlns=\"http://www.w3.org/2001/10/synthesis\" xml:lang=\"{installedVoice.VoiceInfo.Culture}\">");
+        _ = ssmlBuilder.Append($"<voice name=\"{voiceNames[(int)query.Rate + 2]}\">");
+        _ = ssmlBuilder.Append(content);
+        _ = ssmlBuilder.Append("</voice></speak>");
+
+        string ssml = ssmlBuilder.ToString();
+        query.Annotation = ssmlBuilder.ToString();
+        query.Retries = query.Text.Length;
+        query.Attempts = ssmlBuilder.Length;
+
+        using MemoryStream waveStream = new MemoryStream();
+        synthesizer.SetOutputToAudioStream(waveStream, new SpeechAudioFormatInfo(44100, AudioBitsPerSample.Sixteen, AudioChannel.Stereo));
+        synthesizer.SpeakSsml(ssml);
+        waveStream.Seek(0, SeekOrigin.Begin);
+
+        byte[] buffer = waveStream.ToArray();
+        WaveFormat waveFormat = new WaveFormat(44100, 16, 2);
+
+        BufferedWaveProvider provider = new BufferedWaveProvider(waveFormat);
+        provider.BufferLength = buffer.Length;
+        provider.ReadFully = false;
+        provider.AddSamples(buffer, 0, buffer.Length);
+
+        query.Audio = buffer;
+        query.Format = waveFormat;
+        query.Length = provider.BufferDuration;
+        OnFaulted(Service.Identity.Id);
+
+        if (!query.Silent)
+        {
+            PlayBuffered(provider, query.RequestId, query.Volume);
+        }
+    }
+}

@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using NAudio.Wave;
+using Amazon;
+using Amazon.Runtime;
+using Amazon.Polly;
+using Amazon.Polly.Model;
+
+[Export(Id = "amazonpolly", Name = "Amazon Polly", Description = "1.0.0", ValueType = typeof(AwsCredentials))]
+public class AmazonPollyPlugin : WasapiAudioPlayer
+{
+    private readonly AwsCredentials mSettings;
+    private readonly AmazonPollyClient mPolly;
+    private List<Voice> mVoices;
+    private readonly List<string> mFunnyTextToPrepend = new List<string> { "Howdy", "Yippiey skippy", "Hellooo", "Hey there", "Whazuuuuup" };
+
+    public AmazonPollyPlugin(CredentialsBase b)
+    {
+        mSettings = b as AwsCredentials;
+        if (mSettings == null)
+        {
+            throw new ArgumentException("Invalid settings");
+        }
+        var iamUser = new BasicAWSCredentials(mSettings.AccessKeyId, mSettings.SecretAccessKey);
+        mPolly = new AmazonPollyClient(iamUser, RegionEndpoint.USEast1);
+    }
+
+    private VoiceInfo CreateVoiceInfo(PollyVoice a)
+    {
+        return new VoiceInfo(
+            string.Concat(new string[] { "", a.Voice.LanguageName, "", a.Voice.Name, "", a.Engine.Value, "" }),
+            a.Voice.LanguageCode.Value,
+            a,
+            Metadata.Identity.Id,
+            Metadata.Identity.Name);
+    }
+
+    public override async Task<List<VoiceInfo>> ListServicesAsync()
+    {
+        DescribeVoicesResponse response = await mPolly.DescribeVoicesAsync(new DescribeVoicesRequest(), default(CancellationToken)).ConfigureAwait(false);
+        mVoices = response.Voices;
+        Entries = new List<VoiceInfo>();
+        IOrderedEnumerable<VoiceInfo> voices = mVoices
+            .SelectMany(v => v.SupportedEngines, (v, engine) => new PollyVoice(v, engine))
+            .Select(v => CreateVoiceInfo(v))
+            .OrderBy(v => v.Name);
+        Entries.AddRange(voices);
+        return Entries;
+    }
+
+    public override async Task SaveAsync(VoiceClip args)
+    {
+        var voice = args.VoiceData as PollyVoice;
+        var request = new SynthesizeSpeechRequest();
+        request.VoiceId = voice.Voice.Id;
+        request.Engine = voice.Engine;
+        request.OutputFormat = OutputFormat.Pcm;
+        request.SampleRate = "16000";
+
+        string text = args.Text;
+        if (!request.Engine.Equals(Engine.Neural))
+        {
+            text = TextNormalizer.TransformWords(text);
+        }
+
+        var prosody = new List<string>();
+        double volume = args.Weight * 5.0;
+        if (volume != 0.0)
+        {
+            if (volume < -100.0)
+            {
+                volume = -100.0;
+            }
+            else if (volume > 100.0)
+            {
+                volume = 100.0;
+            }
+            prosody.Add(string.Concat("", volume.ToString("0"), ""));
+        }
+
+        if (!request.Engine.Equals(Engine.Neural))
+        {
+            double rate = (1.0 - args.Rate) * 5.0 * -1.0;
+            if (rate != 0.0)
+            {
+                if (rate < -50.0)
+                {
+                    rate = -50.0;
+                }
+                else if (rate > 50.0)
+                {
+                    rate = 50.0;
+                }
+                prosody.Add(string.Concat("rate=\"", rate.ToString("0"), "%\""));
+            }
+        }
+
+        var ssml = new StringBuilder();
+        ssml.Append("");
+        if (prosody.Count > 0)
+        {
+            string attributes = string.Join("", prosody);
+            ssml.Append(string.Concat("<prosody", attributes, ">"));
+            ssml.Append(text);
+            ssml.Append("");
+        }
+        else
+        {
+            ssml.Append(text);
+        }
+        ssml.Append("");
+
+        args.Annotation = ssml.ToString();
+        args.Retries = args.Text.Length;
+        args.Attempts = ssml.Length;
+        request.TextType = TextType.Ssml;
+        request.Text = args.Annotation;
+
+        SynthesizeSpeechResponse response = await mPolly.SynthesizeSpeechAsync(request, default(CancellationToken));
+        using (var stream = new MemoryStream())
+        {
+            await response.AudioStream.CopyToAsync(stream);
+            byte[] buffer = stream.GetBuffer();
+            var format = new WaveFormat(16000, 16, 1);
+            var provider = new BufferedWaveProvider(format);
+            provider.BufferLength = buffer.Length;
+            provider.ReadFully = false;
+            provider.AddSamples(stream.GetBuffer(), 0, (int)stream.Length);
+            args.Format = format;
+            args.Length = provider.BufferDuration;
+            args.Audio = buffer;
+            OnFaulted(Metadata.Identity.Id);
+            if (args.SkipPlayback)
+            {
+                return;
+            }
+            PlayBuffered(provider, args.RequestId, args.Volume);
+        }
+    }
+}

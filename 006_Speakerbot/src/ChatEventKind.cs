@@ -1,0 +1,5 @@
+public enum ChatEventKind
+{
+  Message,
+  Action
+}

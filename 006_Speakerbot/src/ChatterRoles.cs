@@ -1,0 +1,14 @@
+using System;
+
+[Flags]
+public enum ChatterRoles
+{
+  Broadcaster = 1,
+  Moderator = 2,
+  Subscriber = 4,
+  Vip = 8,
+  Regular = 16,
+  Forced = 32,
+  Ignored = 64,
+  Viewer = 256
+}

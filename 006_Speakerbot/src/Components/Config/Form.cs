@@ -1,0 +1,176 @@
+using System;
+using System.Windows.Forms;
+
+public partial class MainForm : Form
+{
+    private void OnRefreshClick(object b, EventArgs x)
+    {
+        RefreshDeviceList();
+    }
+
+    private void RefreshDeviceList()
+    {
+        if (RewardList.SelectedItems.Count != 1) return;
+
+        MeasureListViewItem item = RewardList.SelectedItems[0] as MeasureListViewItem;
+        if (item == null)
+            throw new ArgumentException(Module.s<string>(-1588806876));
+
+        if (_sxgPDace9BhHl4FCcoDaG55FZI1.SelectedItems.Count != 1) return;
+
+        DeviceListItem device = _sxgPDace9BhHl4FCcoDaG55FZI1.SelectedItems[0] as DeviceListItem;
+        if (device == null)
+            throw new ArgumentException(Module.r<string>(1584189257));
+
+        deviceRegistry.RemoveVoice(device.Device, item.Measure);
+
+        RewardList.Items.Remove(item);
+    }
+
+    private void RemoveSelectedDevice(object b, EventArgs x)
+    {
+        if (_sxgPDace9BhHl4FCcoDaG55FZI1.SelectedItems.Count != 1) return;
+
+        DeviceListItem device = _sxgPDace9BhHl4FCcoDaG55FZI1.SelectedItems[0] as DeviceListItem;
+        if (device == null)
+            throw new ArgumentException(Module.p<string>(-1312698311));
+
+        deviceRegistry.ClearVoices(device.Device);
+        RewardList.Items.Clear();
+    }
+
+    private void AddDevice(object b, EventArgs x)
+    {
+        VoicePreset preset = new VoicePreset
+        {
+            Pitch = InvariantDoubleExtensions.ToInvariantDouble(nameTextBox3.Text),
+            Rate = InvariantDoubleExtensions.ToInvariantDouble(addressTextBox.Text),
+            Volume = SpeedSlider.Value / 100f
+        };
+
+        VoiceInfo voice = PresetCombo.SelectedItem as VoiceInfo;
+
+        if (voice == null)
+            preset.Name = Module.t<string>(1661798637);
+        else
+            preset.Name = GetNameText(voice);
+
+        TargetDisplay target = new TargetDisplay
+        {
+            Target = preset,
+            Label = locationTextBox.Text
+        };
+
+        EventSource.SpeakText(locationTextBox.Text, preset, settings.textToSpeech.DeviceGuid, target);
+    }
+
+    private void ResetFormFields(object b, EventArgs x)
+    {
+        locationTextBox.Text = Module.r<string>(-1531807590);
+        nameTextBox3.Text = Module.r<string>(721122037);
+        addressTextBox.Text = Module.p<string>(-336221595);
+        SpeedSlider.Value = 100;
+        PresetCombo.SelectedIndex = 0;
+    }
+
+    private void SaveDevice(object b, EventArgs x)
+    {
+        if (_sxgPDace9BhHl4FCcoDaG55FZI1.SelectedItems.Count != 1) return;
+
+        DeviceListItem device = _sxgPDace9BhHl4FCcoDaG55FZI1.SelectedItems[0] as DeviceListItem;
+        if (device == null)
+            throw new ArgumentException(Module.p<string>(-1312698311));
+
+        VoicePreset preset = new VoicePreset
+        {
+            Pitch = InvariantDoubleExtensions.ToInvariantDouble(nameTextBox3.Text),
+            Rate = InvariantDoubleExtensions.ToInvariantDouble(addressTextBox.Text),
+            Volume = SpeedSlider.Value / 100f
+        };
+
+        VoiceInfo voice = PresetCombo.SelectedItem as VoiceInfo;
+
+        if (voice != null)
+            preset.Name = GetNameText(voice);
+        else
+            preset.Name = Module.q<string>(-1996883793);
+
+        deviceRegistry.AddVoice(device.Device, preset);
+        RewardList.Items.Add(new MeasureListViewItem(preset));
+    }
+
+    private void UpdateLevelLabel(object b, EventArgs x)
+    {
+        var value = SpeedSlider.Value / 100f;
+
+        _XuZAYRgEJvN6JragN03nP0BSG9NA.Text = string.Format(Module.t<string>(616930895), value);
+    }
+
+    private void BindControls3()
+    {
+        autoStartCheckBox.DataBindings.Add(Module.s<string>(-1024325640), settings.websockets, Module.t<string>(732967302), false, DataSourceUpdateMode.OnPropertyChanged);
+        _KQw8QHUlXjpM85cOmbyb0kNGg4b.DataBindings.Add(Module.t<string>(-1593701707), settings.websockets, Module.p<string>(896454926), false, DataSourceUpdateMode.OnPropertyChanged);
+        portTextBox.DataBindings.Add(Module.t<string>(-1593701707), settings.websockets, Module.r<string>(-906397457), false, DataSourceUpdateMode.OnPropertyChanged);
+        userTextBox.DataBindings.Add(Module.p<string>(-1863459317), settings.websockets, Module.r<string>(322315173), false, DataSourceUpdateMode.OnPropertyChanged);
+
+        connectButton2.Enabled = false;
+
+        retryButton.Click += OnRetryClick;
+        connectButton2.Click += OnAutoStartChanged;
+        portTextBox.TextChanged += OnPortTextChanged;
+        portTextBox.KeyPress += FilterPortKeyPress;
+
+        if (settings.websockets.AutoStart)
+            OnRetryClick(null, EventArgs.Empty);
+    }
+
+    private void OnPortTextChanged(object b, EventArgs x)
+    {
+        if (!(b is TextBox box)) return;
+        if (!string.IsNullOrEmpty(box.Text)) return;
+
+        box.Text = Module.t<string>(-1472264510);
+        box.SelectionStart = 1;
+    }
+
+    //simple (only numbs)
+    private void FilterPortKeyPress(object b, KeyPressEventArgs x)
+    {
+        if (char.IsControl(x.KeyChar)) return;
+
+        if (!char.IsDigit(x.KeyChar))
+            x.Handled = true;
+    }
+
+    private void OnRetryClick(object b, EventArgs x)
+    {
+        retryButton.Enabled = false;
+
+        if (!syncClient.StartListening())
+        {
+            MessageBox.Show(Module.t<string>(36748860),
+                Module.s<string>(-1890467240), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+
+            retryButton.Enabled = true;
+            return;
+        }
+
+        connectButton2.Enabled = true;
+        _KQw8QHUlXjpM85cOmbyb0kNGg4b.Enabled = false;
+        portTextBox.Enabled = false;
+        userTextBox.Enabled = false;
+    }
+
+    private void OnAutoStartChanged(object b, EventArgs x)
+    {
+        if (!syncClient.IsListening) return;
+
+        connectButton2.Enabled = false;
+        syncClient.StopServer();
+
+        retryButton.Enabled = true;
+        _KQw8QHUlXjpM85cOmbyb0kNGg4b.Enabled = true;
+        portTextBox.Enabled = true;
+        userTextBox.Enabled = true;
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+
+public static class QueryStringExtensions
+{
+    public static string ToQueryString(this IDictionary<string, string> parameters)
+    {
+        return string.Join("", parameters.Select(pair => pair.Key + "" + WebUtility.UrlEncode(pair.Value)));
+    }
+}

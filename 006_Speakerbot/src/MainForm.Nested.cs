@@ -1,0 +1,352 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Speaker.bot.Enums;
+
+public partial class MainForm : Form
+{
+	private partial struct AsyncWorkflow : IAsyncStateMachine
+	{
+		void IAsyncStateMachine.MoveNext()
+		{
+			int state = State;
+			MainForm owner = Owner;
+			try
+			{
+				if (state != 1)
+				{
+					TaskAwaiter<bool> initAwaiter;
+					if (state != 0)
+					{
+						initAwaiter = owner.voiceService.InitializeAsync().GetAwaiter();
+						if (!initAwaiter.IsCompleted)
+						{
+							State = 0;
+							boolAwaiter = initAwaiter;
+							_ckgaCXY4Dmlb5ROzc36o6mbbakKb.AwaitUnsafeOnCompleted(ref initAwaiter, ref this);
+							return;
+						}
+					}
+					else
+					{
+						initAwaiter = boolAwaiter;
+						boolAwaiter = default(TaskAwaiter<bool>);
+						State = -1;
+					}
+					initAwaiter.GetResult();
+					TaskAwaiter loadAwaiter = GetTaskAwaiter(owner.LoadVoicesAsync(login: true));
+					if (!loadAwaiter.IsCompleted)
+					{
+						State = 1;
+						taskAwaiter = loadAwaiter;
+						_ckgaCXY4Dmlb5ROzc36o6mbbakKb.AwaitUnsafeOnCompleted(ref loadAwaiter, ref this);
+						return;
+					}
+					loadAwaiter.GetResult();
+				}
+				else
+				{
+					TaskAwaiter loadAwaiter = taskAwaiter;
+					taskAwaiter = default(TaskAwaiter);
+					State = -1;
+					loadAwaiter.GetResult();
+				}
+			}
+			catch (Exception exception)
+			{
+				State = -2;
+				_ckgaCXY4Dmlb5ROzc36o6mbbakKb.SetException(exception);
+				return;
+			}
+			State = -2;
+			_ckgaCXY4Dmlb5ROzc36o6mbbakKb.SetResult();
+		}
+
+		[DebuggerHidden]
+		void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
+		{
+			_ckgaCXY4Dmlb5ROzc36o6mbbakKb.SetStateMachine(stateMachine);
+		}
+
+		internal static TaskAwaiter GetTaskAwaiter(Task b)
+		{
+			return b.GetAwaiter();
+		}
+	}
+
+	[Serializable]
+	private sealed class DelegateCache
+	{
+		public static readonly DelegateCache Instance = new DelegateCache();
+
+		public static Func<EventString, EventTreeNode> EventWrapperSelector;
+
+		public static Func<AudioDeviceInfo, bool> HasNoGuidFilter;
+
+		public static Func<AudioDeviceInfo, bool> IsNotDisabledFilter;
+
+		public static Func<AudioDeviceInfo, bool> IsNotHiddenFilter;
+
+		public static Func<AudioDeviceInfo, string> NameTextSelector;
+
+		public static Func<AudioDeviceInfo, bool> HasNoIdentifierFilter;
+
+		public static Func<AudioDeviceInfo, bool> IsNotVisibleFilter;
+
+		public static Func<AudioDeviceInfo, bool> IsNotLockedFilter;
+
+		public static Func<AudioDeviceInfo, string> LabelSelector;
+
+		public static Func<VoiceCommand, TreeNode> CommandNodeSelector;
+
+		public static Func<Character, TreeNode> NameNodeSelector;
+
+		public static Func<Viewer, TreeNode> EntryNodeSelector;
+
+		public static Func<AudioDeviceInfo, bool> IsNotSelectedFilter;
+
+		public static Func<AudioDeviceInfo, string> TitleSelector;
+
+		public static EventHandler OnStartHandler;
+
+		public static EventHandler OnStopHandler;
+
+		public static EventHandler OnTickHandler;
+
+		public static EventHandler OnClosedHandler;
+
+		public static EventHandler OnLoadHandler;
+
+		public static Func<AudioDeviceInfo, bool> IsNotMutedFilter;
+
+		public static Func<AudioDeviceInfo, string> CaptionSelector;
+
+		public static Func<VoiceInfo, string> ItemTextSelector;
+
+		public static Func<string, string> FirstIdentity;
+
+		public static Func<string, string> SecondIdentity;
+
+		public static Func<VoiceInfo, string> DisplayTextSelector;
+
+		internal EventTreeNode CreateEventNode(EventString eventString)
+		{
+			return new EventTreeNode(eventString);
+		}
+
+		internal bool HasNoDeviceId(AudioDeviceInfo device)
+		{
+			return !device.GetId().HasValue;
+		}
+
+		internal bool HasNonEmptyDeviceId(AudioDeviceInfo device)
+		{
+			return device.GetId() != Guid.Empty;
+		}
+
+		internal bool IsDeviceEnabled(AudioDeviceInfo device)
+		{
+			return !device.IsDisabled();
+		}
+
+		internal string GetDeviceName(AudioDeviceInfo device)
+		{
+			return device.GetName();
+		}
+
+		internal bool HasNoDeviceId2(AudioDeviceInfo device)
+		{
+			return !device.GetId().HasValue;
+		}
+
+		internal bool HasNonEmptyDeviceId2(AudioDeviceInfo device)
+		{
+			return device.GetId() != Guid.Empty;
+		}
+
+		internal bool IsDeviceEnabled2(AudioDeviceInfo device)
+		{
+			return !device.IsDisabled();
+		}
+
+		internal string GetDeviceName2(AudioDeviceInfo device)
+		{
+			return device.GetName();
+		}
+
+		internal TreeNode CreateCommandNode(VoiceCommand command)
+		{
+			return new TreeNode(command.Command);
+		}
+
+		internal TreeNode CreateCharacterNode(Character character)
+		{
+			return new TreeNode(character.Name);
+		}
+
+		internal TreeNode CreateViewerNode(Viewer viewer)
+		{
+			return new TreeNode(viewer.Name);
+		}
+
+		internal bool IsDeviceEnabled3(AudioDeviceInfo device)
+		{
+			return !device.IsDisabled();
+		}
+
+		internal string GetDeviceName3(AudioDeviceInfo device)
+		{
+			return device.GetName();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void OpenFirstLink(object sender, EventArgs e)
+		{
+			Log2.Open(Module.s<string>(1914839808));
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void OpenSecondLink(object sender, EventArgs e)
+		{
+			Log2.Open(Module.p<string>(-1546167382));
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void OpenThirdLink(object sender, EventArgs e)
+		{
+			Log2.Open(Module.t<string>(-1644928634));
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void OpenFourthLink(object sender, EventArgs e)
+		{
+			Log2.Open(Module.q<string>(183782761));
+		}
+
+		internal void OpenSourceDirectory(object sender, EventArgs e)
+		{
+			Log2.Open(FileArchiver.SourceDirectory);
+		}
+
+		internal bool IsDeviceEnabled4(AudioDeviceInfo device)
+		{
+			return !device.IsDisabled();
+		}
+
+		internal string GetDeviceName4(AudioDeviceInfo device)
+		{
+			return device.GetName();
+		}
+
+		internal string GetVoiceName(VoiceInfo voice)
+		{
+			return voice.GetName();
+		}
+
+		internal string ReturnFirst(string value)
+		{
+			return value;
+		}
+
+		internal string ReturnSecond(string value)
+		{
+			return value;
+		}
+
+		internal string GetVoiceText(VoiceInfo voice)
+		{
+			return voice.ToString();
+		}
+	}
+
+	private sealed class SelectionContext
+	{
+		public SpeechListViewItem Context;
+
+		internal bool MatchesSnapshot(VoiceSnapshot snapshot)
+		{
+			return Context.Entry.Voice == snapshot.SnapshotAudioDevice;
+		}
+	}
+
+	private sealed class SaveState
+	{
+		public PageLoader.SpeakerStatus Source;
+
+		public MainForm Form;
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void UpdateStatus()
+		{
+			if (Source.IsActive)
+			{
+				Form.StopStatusTimer();
+				Form.lastVoiceIndex = Source.Priority;
+				Form.statusTimerRunning = true;
+				Form.statusTimer = new System.Windows.Forms.Timer();
+				Form.statusTimer.Interval = 1000;
+				Form.statusTimer.Tick += Form.OnBusyCountChanged;
+				Form.statusTimer.Start();
+				Form.statusButton.Text = string.Format(Module.p<string>(-1175434589), Form.lastVoiceIndex);
+			}
+			else
+			{
+				Form.statusButton.Text = Module.q<string>(1824293085);
+			}
+			Form.statusButton.Enabled = Form.source.IsReady;
+		}
+	}
+
+	private sealed class SecondTimerSetup
+	{
+		public PageLoader.SpeakerStatus Source;
+
+		public MainForm Form;
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void UpdateRefresh()
+		{
+			if (Source.IsActive)
+			{
+				Form.StopRefreshTimer();
+				Form.pendingLoads = Source.Priority;
+				Form.refreshTimerRunning = true;
+				Form.refreshTimer = new System.Windows.Forms.Timer();
+				Form.refreshTimer.Interval = 1000;
+				Form.refreshTimer.Tick += Form.OnRefreshTimerTick;
+				Form.refreshTimer.Start();
+				Form.refreshButton.Text = string.Format(Module.p<string>(-1175434589), Form.pendingLoads);
+			}
+			else
+			{
+				Form.refreshButton.Text = Module.q<string>(1824293085);
+			}
+			Form.refreshButton.Enabled = Form.source.IsReady;
+		}
+	}
+
+	private sealed class LockedAction
+	{
+		public MainForm Form;
+
+		public Viewer Item;
+
+		internal void ShowDetails()
+		{
+			lock (Form.pendingSelection)
+			{
+				Form.ShowViewerDetails(Item);
+			}
+		}
+	}
+
+	private sealed partial class ViewerListClosure
+	{
+		public MainForm Form;
+
+		public IList<Viewer> Items;
+	}
+}

@@ -1,0 +1,7 @@
+using System.Windows;
+
+public partial class MainWindow : Window {
+    public MainWindow() {
+        InitializeComponent();
+    }
+}

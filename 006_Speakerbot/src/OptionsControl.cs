@@ -1,0 +1,7 @@
+using System.Windows.Controls;
+
+public partial class OptionsControl : UserControl {
+    public OptionsControl() {
+        InitializeComponent();
+    }
+}

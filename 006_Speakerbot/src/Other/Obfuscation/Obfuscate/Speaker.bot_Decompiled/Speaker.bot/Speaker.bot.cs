@@ -1,0 +1,101 @@
+using System;
+using System.Threading.Tasks;
+using Serilog;
+using Speaker.bot.Enums;
+using Twitch.Common.Enums;
+
+public partial class PageLoader
+{
+    private async Task SendChatMessageAsync(string text)
+    {
+        await clientSocket.SendAsync(text).ConfigureAwait(false);
+    }
+
+    private async Task ApplyCooldownAsync(Viewer viewer, int seconds)
+    {
+        Cooldown cooldown = new Cooldown();
+        cooldown.Seconds = seconds;
+        await _channel.RequestAsync(_account.GetName(), viewer.Id.ToString(), cooldown.Seconds, null).ConfigureAwait(false);
+        cooldowns.AddOrUpdate(viewer.Id, DateTime.Now.AddSeconds(cooldown.Seconds), cooldown.Update);
+    }
+
+    private async void OnGiftBomb(CommandRequest request)
+    {
+        Viewer viewer = null;
+        if (!request.IsAnonymous())
+        {
+            viewer = await SendMessageAsync(request.GetLogin(), request.GetDisplayName(), request.GetUserId(), default(ViewerRole), null).ConfigureAwait(false);
+        }
+
+        if (!settings.Enabled)
+        {
+            return;
+        }
+        if (!settings.Events.Speak)
+        {
+            return;
+        }
+        if (!settings.Events.GiftBomb)
+        {
+            return;
+        }
+
+        string tier = EventPayloadFormatter.Format(request.GetEventPayload());
+        string gifter;
+        if (request.IsAnonymous())
+        {
+            gifter = Module.t<string>(-1368190419);
+        }
+        else
+        {
+            gifter = GetDisplayName(viewer);
+        }
+
+        DonorTier<string, int, int, string> gift = new DonorTier<string, int, int, string>(gifter, request.GetCount(), request.GetTotal(), tier);
+
+        string template;
+        if (request.GetTotal() > 0)
+        {
+            template = settings.Events.GetTemplate(EventString.GiftBombWithTotal);
+        }
+        else
+        {
+            template = settings.Events.GetTemplate(EventString.GiftBomb);
+        }
+
+        string message = TemplateFormatter.Format(template, new object[] { gift });
+        RaisePairReceived(Module.s<string>(-1745714238), string.Format(Module.s<string>(-16702543), new object[] { request.GetCount(), tier, gifter, request.GetTotal() }));
+        RaisePairReceived(Module.p<string>(1668742177), Module.s<string>(1915734901) + message + Module.p<string>(593638735));
+
+        DeviceModel voice = retryPolicy.ResolveVoice(settings.Events.Voice, new Guid?[] { settings.DefaultVoice });
+        if (voice == null)
+        {
+            return;
+        }
+
+        VoicePreset preset = voice.GetPreset();
+        if (preset == null)
+        {
+            return;
+        }
+
+        Guid? device = TokenGenerator.PickNonEmptyGuid(voice.AudioDevice, settings.Output.DeviceGuid);
+
+        SpeechReport report = new SpeechReport
+        {
+            Message = Module.t<string>(1301727100),
+            EventData = request,
+            Target = preset,
+            Label = message
+        };
+        try
+        {
+            diagnosticLog.Speak(message, preset, device, report);
+        }
+        catch (SpeechException)
+        {
+            Log.Debug(string.Format(Module.r<string>(-1632782194), preset.Name, request.GetCount(), gifter));
+            RaisePairReceived(Module.q<string>(-1498402075), string.Format(Module.s<string>(-199640736), preset.Name, request.GetCount(), gifter));
+        }
+    }
+}

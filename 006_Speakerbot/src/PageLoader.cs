@@ -1,0 +1,72 @@
+using Serilog;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading.Tasks;
+
+public partial class PageLoader
+{
+    private async Task LoadPagesAsync()
+    {
+        if (!_account.IsEnabled() && !_account.IsActive())
+        {
+            Log.Debug("Subscriptions disabled for {Account}", _account.GetDisplayText());
+            return;
+        }
+
+        Log.Debug("Loading subscriptions for " + _account.GetKey());
+        var subEvents = await ExecuteAsync<List<ChatMessage2>>(GetRecentMessagesAsync).ConfigureAwait(false);
+        if (subEvents == null)
+        {
+            Log.Error("Failed to fetch subs");
+            return;
+        }
+
+        Log.Debug("{Account}: found {Count} subscriptions", _account.GetDisplayText(), subEvents.Count);
+        RaisePairReceived("Subscriptions", string.Format("{0}: {1} subscriptions", _account.GetDisplayText(), subEvents.Count));
+        _seenMessageIds.Clear();
+        subEvents.ForEach(AddSeenMessage);
+
+        var (regular, skip) = _viewerRepository.SplitByStatus(subEvents);
+        if (skip.Count > 0)
+        {
+            var toDelete = _viewerRepository.ResolvePending(skip);
+            Log.Debug($"Remove {toDelete.Count} subscriptions");
+            regular.AddRange(toDelete);
+        }
+    }
+
+    private async Task RefreshAsync()
+    {
+        var syncTime = Stopwatch.StartNew();
+        var eventSubs = await ExecuteAsync<List<ChatMessage2>>(GetNewMessagesAsync).ConfigureAwait(false);
+        if (eventSubs == null)
+        {
+            Log.Error("Failed to fetch subs");
+        }
+        else
+        {
+            Log.Debug("Found {Count}", eventSubs.Count);
+
+            var subTime = Stopwatch.StartNew();
+            var (actives, inactives) = _viewerRepository.SplitForRefresh(eventSubs);
+            subTime.Stop();
+            Log.Debug(string.Format("Sub: {0} total, {1} active, {2} inactive in {3} ms", eventSubs.Count, actives.Count, inactives.Count, subTime.Elapsed.TotalMilliseconds));
+
+            if (inactives.Count > 0)
+            {
+                foreach (var e in inactives)
+                {
+                    if (!e.Subscribed)
+                        e.Subscribed = _seenMessageIds.Contains(e.Id.ToString());
+                }
+
+                var toDelete = _viewerRepository.ResolvePending(inactives);
+                Log.Debug($"Remove {toDelete.Count} subscriptions");
+                actives.AddRange(toDelete);
+            }
+        }
+
+        syncTime.Stop();
+        Log.Debug($"Sync: {syncTime.Elapsed.TotalMilliseconds}");
+    }
+}

@@ -1,0 +1,9 @@
+public interface IValueProvider<T>
+{
+    T GetValue();
+}
+
+public interface IReloadable
+{
+    void Reload();
+}

@@ -1,0 +1,14 @@
+using System;
+using Microsoft.Extensions.DependencyInjection;
+
+public class ServiceLocator
+{
+    private readonly IServiceProvider _serviceProvider;
+
+    public ServiceLocator(IServiceProvider serviceProvider)
+    {
+        _serviceProvider = serviceProvider;
+    }
+
+    public DeviceForm GetDeviceForm()  => _serviceProvider.GetService<DeviceForm>();
+}

@@ -1,0 +1,306 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using NAudio.Wave;
+using Speaker.Enums;
+
+public partial class MainForm : Form
+{
+private void RefreshSpeakers(object sender, EventArgs e)
+{
+RefreshVoiceLists();
+}
+
+private void LoadVoices(object sender, EventArgs e)
+{
+MainForm.VoiceTypeSelectionHandler handler = new MainForm.VoiceTypeSelectionHandler();
+handler.Host = this;
+handler.Sender = sender;
+handler.Args = e;
+if (NeedsInvoke())
+{
+BeginInvoke(new Action(handler.Handle));
+}
+EventSource.VoiceTypes.ForEach(new Action<VoiceType>(handler.SetVoiceSelection));
+voiceListBox.DataSource = voiceTypes;
+}
+
+private void OnStateChanged(object sender, State state)
+{
+Console.WriteLine((object)state);
+}
+
+private void OnItemSelected(object sender, AudioSession session)
+{
+MainForm.CollectionAddHandler handler = new MainForm.CollectionAddHandler();
+handler.Form = this;
+handler.Item = session;
+BeginInvoke(new Action(handler.AddItem));
+}
+
+[MethodImpl(MethodImplOptions.NoInlining)]
+private void LogSelection(object sender, AudioSession session)
+{
+Log("", "" + GetAudioSessionName(session), null);
+}
+
+private void ScheduleSpeakerRefresh(object sender, AudioSession session)
+{
+MainForm.NodeBuilder builder = new MainForm.NodeBuilder();
+builder.Form = this;
+builder.Item = session;
+BeginInvoke(new Action(builder.BuildNodes));
+}
+
+[MethodImpl(MethodImplOptions.NoInlining)]
+private void LogMessage(object sender, string message)
+{
+Log("", message, null);
+}
+
+[MethodImpl(MethodImplOptions.NoInlining)]
+private void SaveAudioFile(AudioSession session)
+{
+if (!settings.SaveAudio || string.IsNullOrEmpty(settings.AudioFolder))
+{
+return;
+}
+Directory.CreateDirectory(settings.AudioFolder);
+object value = GetAudioSessionValue(session);
+string typeName = value == null ? null : ReplaceText(value.GetType().Name, "", "").ToLower();
+if (typeName == null)
+{
+typeName = "";
+}
+string path = Path.Combine(settings.AudioFolder, string.Format("", new object[]
+{
+DateTime.Now.ToString(""),
+typeName,
+GetAudioSessionKey(session),
+GetAudioVolume(session),
+GetAudioLevel(session)
+}));
+object data = GetAudioSessionValue(session);
+MeasurementReport report = data as MeasurementReport;
+if (report != null)
+{
+path = string.Concat(path, "", report.Unit.Name);
+}
+else
+{
+EventReport eventReport = data as EventReport;
+if (eventReport != null)
+{
+path = string.Concat(path, "", ConvertToText(eventReport.EventData));
+}
+}
+if (File.Exists(path))
+{
+int index = 1;
+string candidate = string.Format("", path, index);
+while (File.Exists(candidate))
+{
+index++;
+candidate = string.Format("", path, index);
+}
+path = candidate;
+}
+BufferedWaveProvider provider = new BufferedWaveProvider(GetAudioWaveFormat(session));
+provider.BufferLength = GetAudioBytes(session).Length;
+provider.ReadFully = false;
+provider.AddSamples(GetAudioBytes(session), 0, GetAudioBytes(session).Length);
+WaveFileWriter.CreateWaveFile(path + "", provider);
+SetAudioBytes(session, null);
+SetAudioWaveFormat(session, null);
+}
+
+private void ScheduleVoiceUpdate(object sender, AudioSession session)
+{
+MainForm.ListItemRemovalLogger logger = new MainForm.ListItemRemovalLogger();
+logger.Form = this;
+logger.Item = session;
+BeginInvoke(new Action(logger.LogRemoval));
+}
+
+private void LogPair(object sender, Tuple<string, string> pair)
+{
+Log(pair.Item1, pair.Item2, null);
+}
+
+[MethodImpl(MethodImplOptions.NoInlining)]
+private void Log(string source, string message, ReportBase report = null)
+{
+Serilog.Log.Information("", new object[] { source, message });
+voiceEntries.Add(new LogEntry(source, message, report));
+}
+
+[MethodImpl(MethodImplOptions.NoInlining)]
+private void ValidateSpeakerSelection(object sender, EventArgs e)
+{
+var viewer = viewerMenu.Tag as Viewer;
+if(viewer == null)
+{
+throw new ArgumentNullException("");
+}
+Catalog.SetIgnored(viewer, !deleteMenuItem.Checked);
+}
+
+[MethodImpl(MethodImplOptions.NoInlining)]
+private void UpdateDeleteMenu(object sender, EventArgs e)
+{
+var viewer = viewerMenu.Tag as Viewer;
+if(viewer == null)
+{
+throw new ArgumentNullException("");
+}
+Catalog.SetRegular(viewer, !regularMenuItem.Checked);
+}
+
+[MethodImpl(MethodImplOptions.NoInlining)]
+private void UpdatePinMenu(object sender, EventArgs e)
+{
+var viewer = viewerMenu.Tag as Viewer;
+if(viewer == null)
+{
+throw new ArgumentNullException("");
+}
+Catalog.SetForced(viewer, !forcedMenuItem.Checked);
+}
+
+[MethodImpl(MethodImplOptions.NoInlining)]
+private void UpdateActiveVoice(object sender, EventArgs e)
+{
+var viewer = viewerMenu.Tag as Viewer;
+if(viewer == null)
+{
+throw new ArgumentNullException("");
+}
+if(((ServiceLocator2)serviceProvider.GetService(typeof(ServiceLocator2))).ResolveService().ShowEditor(this, viewer))
+{
+RefreshDetails();
+}
+}
+
+[MethodImpl(MethodImplOptions.NoInlining)]
+private void RenameSpeaker(object sender, EventArgs e)
+{
+string newName;
+var viewer = viewerMenu.Tag as Viewer;
+if(viewer == null)
+{
+throw new ArgumentNullException("");
+}
+newName = (new TextInputDialog()).ShowInputDialog(this, "", viewer.Nickname);
+if(newName == null)
+{
+return;
+}
+Catalog.SetNickname(viewer, newName);
+}
+
+[MethodImpl(MethodImplOptions.NoInlining)]
+private void ClearSpeakerVoice(object sender, EventArgs e)
+{
+var viewer = viewerMenu.Tag as Viewer;
+if(viewer == null)
+{
+throw new ArgumentNullException("");
+}
+Catalog.SetNickname(viewer, null);
+}
+
+[MethodImpl(MethodImplOptions.NoInlining)]
+private void SyncVoiceSelection(object sender, EventArgs e)
+{
+if(pastVoicesListView.SelectedItems.Count != 1)
+{
+return;
+}
+var item = pastVoicesListView.SelectedItems[0] as GroupListViewItem;
+if(item == null)
+{
+throw new ArgumentException("");
+}
+var viewer = GetSelectedViewer();
+var device = deviceRegistry.AddSpeaker("" + viewer.Name);
+deviceRegistry.AddVoice(device, item.Group.GetVoiceSettings());
+viewer.Voice = device.Id;
+}
+
+[MethodImpl(MethodImplOptions.NoInlining)]
+private void ApplyVoiceSelection(object sender, EventArgs e)
+{
+if(pastVoicesListView.SelectedItems.Count != 1)
+{
+return;
+}
+var item = pastVoicesListView.SelectedItems[0] as GroupListViewItem;
+if(item == null)
+{
+throw new ArgumentException("");
+}
+var viewer = GetSelectedViewer();
+Guid? voice = viewer.Voice;
+if(voice.HasValue)
+{
+deviceRegistry.AddVoiceById(viewer.Voice, item.Group.GetVoiceSettings());
+return;
+}
+var device = deviceRegistry.AddSpeaker("" + viewer.Name);
+deviceRegistry.AddVoice(device, item.Group.GetVoiceSettings());
+viewer.Voice = device.Id;
+}
+
+[MethodImpl(MethodImplOptions.NoInlining)]
+private void ClearPastVoices(object sender, EventArgs e)
+{
+if(pastVoicesListView.SelectedItems.Count != 1)
+{
+return;
+}
+if(!(pastVoicesListView.SelectedItems[0] is GroupListViewItem))
+{
+throw new ArgumentException("");
+}
+var viewer = GetSelectedViewer();
+pastVoiceTracker.ClearPastVoicesFor(viewer);
+pastVoicesListView.SelectedItems.Clear();
+pastVoicesListView.Items.Clear();
+}
+
+private void OnPastVoicesMouseDown(object sender, MouseEventArgs e)
+{
+if(e.Button != MouseButtons.Right)
+{
+return;
+}
+var hitInfo = pastVoicesListView.HitTest(e.X, e.Y);
+var viewer = GetSelectedViewer();
+saveMenuItem.Visible = false;
+removeVoiceMenuItem.Visible = false;
+menuSeparator.Visible = false;
+int pastCount = pastVoiceTracker.GetPastVoicesCountFor(viewer);
+clearHistoryMenuItem.Visible = (pastCount > 0);
+var item = hitInfo.Item as GroupListViewItem;
+if(item != null)
+{
+pastVoicesContextMenu.Tag = item;
+saveMenuItem.Visible = true;
+removeVoiceMenuItem.Visible = true;
+menuSeparator.Visible = true;
+clearHistoryMenuItem.Enabled = true;
+}
+pastVoicesContextMenu.Show(Cursor.Position);
+}
+
+private void OnSpeakerListMouseDown(object sender, MouseEventArgs e)
+{
+var session = speakerListBox.SelectedItem as AudioSession;
+if(session == null)
+{
+return;
+}
+EventSource.EnqueueRequest(session);
+}
+}

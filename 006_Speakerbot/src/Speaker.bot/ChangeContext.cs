@@ -1,0 +1,21 @@
+using System.Windows.Forms;
+
+public partial class MainForm : Form
+{
+    private sealed class ChangeContext
+    {
+        public MainForm Owner;
+        public object Target;
+        public CommandDescriptor Container;
+
+        internal void Execute()
+        {
+            Owner.OnEntryChanged(Target, Container);
+        }
+
+        internal bool Matches(ItemArgs item)
+        {
+            return item.Id == Container._aXXekXhuZgAXsIWB5uoHD2lsl1N()._B03AyDWJ8PFUxOeBDCVUXQkLYKR();
+        }
+    }
+}

@@ -1,0 +1,256 @@
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Net;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+
+public partial class MainForm
+{
+	private void InitializeLayout()
+	{
+		source.StatusChanged2 += this.LogPair;
+		source.ErrorRaised += this.OnErrorRaised;
+		source.ThumbnailAdded += this.OnThumbnailAdded;
+		source.ThumbnailRemoved += this.RemoveThumbnailItem;
+		source.PreviewRequested += this.OnPreviewRequested;
+		this.saveButton2.Click += this.OnSaveButtonClicked;
+		this.refreshButton.Click += this.OnRefreshButtonClicked;
+		this.skipButton.Click += this.OnSkipButtonClicked;
+		source.CloseRequested += this.OnCloseClicked;
+		this.closeButton.Click += this.OnCloseButtonClicked;
+		source.RefreshRequested += this.OnRefreshClicked;
+		this.cancelButton.Click += this.OnCancelButtonClicked;
+		source.OpenRequested += this.OnOpenClicked;
+		source.StatusChanged += this.OnStatusChanged;
+		source.SaveRequested += this.OnSaveRequested;
+		source.ProgressUpdated += this.OnProgressUpdated;
+		source.CancelRequested += this.OnCancelClicked;
+		source.SelectionCleared += this.OnSelectionCleared;
+		source.PreviewClosed += this.OnPreviewClosed;
+		this.saveButton2.Enabled = false;
+		this.skipButton.Enabled = false;
+		this.refreshButton.Enabled = false;
+		this.titleLabel.Font = new Font(SystemFonts.MessageBoxFont.FontFamily, 12f, FontStyle.Bold);
+		this.detailLabel.Font = new Font(SystemFonts.MessageBoxFont.FontFamily, 8f);
+		this.previewBox.Image = AppResources.ImageAsset3;
+		this.previewBox.Refresh();
+	}
+
+	private void UnwireEvents()
+	{
+		source.StatusChanged2 -= this.LogPair;
+		source.ThumbnailAdded -= this.OnThumbnailAdded;
+		source.ErrorRaised -= this.OnErrorRaised;
+		source.ThumbnailRemoved -= this.RemoveThumbnailItem;
+		source.PreviewRequested -= this.OnPreviewRequested;
+		source.CloseRequested -= this.OnCloseClicked;
+		source.RefreshRequested -= this.OnRefreshClicked;
+		source.OpenRequested -= this.OnOpenClicked;
+		source.StatusChanged -= this.OnStatusChanged;
+		source.SaveRequested -= this.OnSaveRequested;
+		source.ProgressUpdated -= this.OnProgressUpdated;
+		source.CancelRequested -= this.OnCancelClicked;
+		source.SelectionCleared -= this.OnSelectionCleared;
+		source.PreviewClosed -= this.OnPreviewClosed;
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	private Bitmap DownloadThumbnail(string url)
+	{
+		Bitmap result;
+		try
+		{
+			int width = 48;
+			int height = 48;
+			WebResponse webResponse = WebRequest.Create(url).GetResponse();
+			try
+			{
+				Stream stream = webResponse.GetResponseStream();
+				try
+				{
+					Rectangle destRect = new Rectangle(0, 0, width, height);
+					Image image = Image.FromStream(stream);
+					Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+					bitmap.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+					using (Graphics innerGraphics = Graphics.FromImage(bitmap))
+					{
+						using (GraphicsPath path = new GraphicsPath())
+						{
+							using (ImageAttributes attributes = new ImageAttributes())
+							{
+								innerGraphics.SmoothingMode = SmoothingMode.HighQuality;
+								innerGraphics.CompositingQuality = CompositingQuality.HighQuality;
+								innerGraphics.InterpolationMode = InterpolationMode.HighQualityBilinear;
+								innerGraphics.PixelOffsetMode = PixelOffsetMode.HighQuality;
+								path.AddEllipse(0, 0, width, height);
+								innerGraphics.SetClip(path, CombineMode.Replace);
+								attributes.SetWrapMode(WrapMode.TileFlipXY);
+								innerGraphics.DrawImage(image, destRect, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, attributes);
+							}
+						}
+					}
+					result = bitmap;
+					return result;
+				}
+				finally
+				{
+					if (stream != null)
+					{
+						((IDisposable)stream).Dispose();
+					}
+				}
+			}
+			finally
+			{
+				if (webResponse != null)
+				{
+					((IDisposable)webResponse).Dispose();
+				}
+			}
+		}
+		catch (Exception)
+		{
+			LogError("Invalid Avatar Link!");
+			result = AppResources.ImageAsset3;
+		}
+		return result;
+	}
+
+	private void OnThumbnailAdded(object sender, Character e)
+	{
+		ItemAddState addState = new ItemAddState();
+		addState.form = this;
+		addState.state = sender;
+		addState.target = e;
+		if (this.InvokeRequired)
+		{
+			Action action = new Action(addState.Execute);
+			this.BeginInvoke(action);
+			return;
+		}
+		SpeechListViewItem item = new SpeechListViewItem(addState.target);
+		this.eventList.Items.Add(item);
+	}
+
+	private void RemoveThumbnailItem(object sender, Character e)
+	{
+		ItemRemoveState removeState = new ItemRemoveState();
+		removeState.form = this;
+		removeState.state = sender;
+		removeState.target = e;
+		if (this.InvokeRequired)
+		{
+			this.BeginInvoke(new Action(removeState.Execute));
+			return;
+		}
+		foreach (object item in this.eventList.Items)
+		{
+			SpeechListViewItem lv = (SpeechListViewItem)item;
+			if (!(lv.Entry != removeState.target))
+			{
+				MarkItemRemoved(lv, true);
+				return;
+			}
+		}
+	}
+
+	private void OnPreviewRequested(object sender, Account e)
+	{
+		ImageLoader loader = new ImageLoader();
+		loader.form = this;
+		loader.source = e;
+		this.BeginInvoke(new Action(loader.LoadImage));
+	}
+
+	private void OnErrorRaised(object sender, StatusEventArgs e)
+	{
+		LogError(GetReportSourceLabel(e));
+		if (!IsReportSourceEnabled(e))
+		{
+			return;
+		}
+		MessageBox.Show(GetReportSourceLabel(e), GetReportSourceKey(e), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+		base.BeginInvoke(new Action(this.EnableSaveButton));
+	}
+
+	private void OnSelectionCleared(object sender, EventArgs e)
+	{
+		base.BeginInvoke(new Action(this.ClearSelection));
+	}
+
+	private void OnPreviewClosed(object sender, EventArgs e)
+	{
+		base.BeginInvoke(new Action(this.ResetStopMode));
+	}
+
+	private void OnProgressUpdated(object sender, PageLoader.SpeakerStatus e)
+	{
+		ProgressState progress = new ProgressState();
+		progress.config = e;
+		progress.owner = this;
+		base.BeginInvoke(new Action(progress.RunStatusSequence));
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	private void OnPendingCountChanged(object sender, EventArgs e)
+	{
+		if (!isLoaded)
+		{
+			return;
+		}
+		this.retryCount--;
+		this.saveButton2.Text = String.Format(Module.s<string>(-115591459), this.retryCount);
+		if (this.retryCount > 0)
+		{
+			return;
+		}
+		this.RunSave();
+	}
+
+	private void OnRefreshClicked(object sender, EventArgs e)
+	{
+		base.BeginInvoke(new Action(this.ShowTestMode));
+	}
+
+	private void OnOpenClicked(object sender, EventArgs e)
+	{
+		base.BeginInvoke(new Action(this.DisableTestButton));
+	}
+
+	private void OnSaveRequested(object sender, PageLoader.SpeakerStatus e)
+	{
+		SaveState save = new SaveState();
+		save.Source = e;
+		save.Form = this;
+		base.BeginInvoke(new Action(save.Execute));
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	private void OnBusyCountChanged(object sender, EventArgs e)
+	{
+		if (!isBusy)
+		{
+			return;
+		}
+		this.lastVoiceIndex--;
+		this.skipButton.Text = String.Format(Module.p<string>(-1175434589), this.lastVoiceIndex);
+		if (this.lastVoiceIndex > 0)
+		{
+			return;
+		}
+		this.RunSkip();
+	}
+
+	private void OnCancelClicked(object sender, EventArgs e)
+	{
+		base.BeginInvoke(new Action(this.ShowSkipMode));
+	}
+
+	private void OnCloseClicked(object sender, EventArgs e)
+	{
+		base.BeginInvoke(new Action(this.DisableSkipButton));
+	}
+}

@@ -1,0 +1,241 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+
+public partial class MainForm : Form
+{
+	private void OnStatusChanged(object sender, PageLoader.SpeakerStatus status)
+	{
+		SecondTimerSetup setup = new SecondTimerSetup();
+		setup.Source = status;
+		setup.Form = this;
+		BeginInvoke(new Action(setup.Apply));
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	private void OnCountdownTick(object sender, EventArgs e)
+	{
+		if (!countdownActive)
+			return;
+		pendingLoads--;
+		refreshButton.Text = string.Format(Module.t<string>(2123783949), (object)pendingLoads);
+		if (pendingLoads > 0)
+			return;
+		StopCountdownTimer();
+	}
+
+	private void StopPendingTimer()
+	{
+		if (pendingTimer != null)
+		{
+			pendingTimer.Tick -= new EventHandler(OnPendingCountChanged);
+			pendingTimer.Stop();
+			pendingTimer.Dispose();
+			pendingTimer = null;
+		}
+		isLoaded = false;
+	}
+
+	private void StopBusyTimer()
+	{
+		if (busyTimer != null)
+		{
+			busyTimer.Tick -= new EventHandler(OnBusyCountChanged);
+			busyTimer.Stop();
+			busyTimer.Dispose();
+			busyTimer = null;
+		}
+		busyPending = false;
+	}
+
+	private void StopCountdownTimer()
+	{
+		if (countdownTimer != null)
+		{
+			countdownTimer.Tick -= new EventHandler(OnCountdownTick);
+			countdownTimer.Stop();
+			countdownTimer.Dispose();
+			countdownTimer = null;
+		}
+		countdownActive = false;
+	}
+
+	private void OnImageLoad(object sender, EventArgs e)
+	{
+		ImageLoadStateMachine machine = default(ImageLoadStateMachine);
+		machine.Builder = AsyncVoidMethodBuilder.Create();
+		machine.Owner = this;
+		machine.State = -1;
+		machine.Builder.Start(ref machine);
+	}
+
+	private void OnReloadRequested(object sender, EventArgs e)
+	{
+		if (source.IsRefreshing)
+			return;
+		source.Refresh();
+	}
+
+	private void OnSaveRecord(object sender, EventArgs e)
+	{
+		SaveRecordFlow machine = default(SaveRecordFlow);
+		machine.Builder = AsyncVoidMethodBuilder.Create();
+		machine.Owner = this;
+		machine.State = -1;
+		machine.Builder.Start(ref machine);
+	}
+
+	private void OnStatusUpdate(object sender, EventArgs e)
+	{
+		StatusUpdateStateMachine machine = default(StatusUpdateStateMachine);
+		machine.Builder = AsyncVoidMethodBuilder.Create();
+		machine.Owner = this;
+		machine.State = -1;
+		machine.Builder.Start(ref machine);
+	}
+
+	private void OnControlUpdate(object sender, EventArgs e)
+	{
+		ControlUpdateStateMachine machine = default(ControlUpdateStateMachine);
+		machine.Builder = AsyncVoidMethodBuilder.Create();
+		machine.Owner = this;
+		machine.State = -1;
+		machine.Builder.Start(ref machine);
+	}
+
+	private void RemoveEventItem(ListViewItem item, bool refresh = true)
+	{
+		eventList.Items.Remove(item);
+		eventList.SelectedItems.Clear();
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	private void InitializeTray()
+	{
+		notifyIcon.Icon = Icon;
+		Resize += new EventHandler(OnFormResize);
+		notifyIcon.DoubleClick += new EventHandler(OnNotifyIconDoubleClick);
+		NotifyIconExtensions.SetLegacyText(notifyIcon, Text);
+		notifyIcon.ContextMenuStrip = new ContextMenuStrip();
+		notifyIcon.ContextMenuStrip.Items.Add(BuildMenuItem(Module.q<string>(222362539), new EventHandler(OnShowMenuClick), true, true, false, null));
+		notifyIcon.ContextMenuStrip.Items.Add(new ToolStripSeparator());
+		notifyIcon.ContextMenuStrip.Items.Add(BuildMenuItem(Module.q<string>(-1309349664), new EventHandler(OnExitMenuClick), true, true, false, null));
+		optionControl1.DataBindings.Add(Module.r<string>(-756301498), settings.General, Module.s<string>(-1608226622), false, DataSourceUpdateMode.OnPropertyChanged);
+		optionControl2.DataBindings.Add(Module.s<string>(-1024325640), settings.General, Module.s<string>(-51375437), false, DataSourceUpdateMode.OnPropertyChanged);
+		instanceIdLabel.Text = settings.InstanceId.ToString();
+		instanceNameTextBox.Text = settings.InstanceName;
+		saveNameButton.Enabled = false;
+		actionButton.Click += new EventHandler(OnActionButtonClick);
+		instanceNameTextBox.TextChanged += new EventHandler(OnInstanceNameChanged);
+		saveNameButton.Click += new EventHandler(OnSaveNameClick);
+	}
+
+	private ToolStripMenuItem BuildMenuItem(
+		string text,
+		EventHandler onClick = null,
+		bool enabled = true,
+		bool visible = true,
+		bool isChecked = false,
+		object tag = null)
+	{
+		ToolStripMenuItem item = new ToolStripMenuItem(text);
+		item.Enabled = enabled;
+		if (onClick != null)
+			item.Click += onClick;
+		item.Tag = tag;
+		item.Visible = visible;
+		item.Checked = isChecked;
+		return item;
+	}
+
+	private void OnInstanceNameChanged(object sender, EventArgs e)
+	{
+		bool unchanged = instanceNameTextBox.Text == settings.InstanceName;
+		bool empty = string.IsNullOrEmpty(instanceNameTextBox.Text);
+		saveNameButton.Enabled = !unchanged && !empty;
+	}
+
+	private void OnSaveNameClick(object sender, EventArgs e)
+	{
+		settings.InstanceName = instanceNameTextBox.Text;
+		settings.Save();
+		saveNameButton.Enabled = false;
+	}
+
+	private void OnActionButtonClick(object sender, EventArgs e)
+	{
+		PlaceholderStateMachine machine = default(PlaceholderStateMachine);
+		machine.Builder = AsyncVoidMethodBuilder.Create();
+		machine.Form = this;
+		machine.State = -1;
+		machine.Builder.Start(ref machine);
+	}
+
+	private void OnFormResize(object sender, EventArgs e)
+	{
+		if (settings.General.MinimizeToTray)
+		{
+			if (WindowState == FormWindowState.Minimized)
+			{
+				Hide();
+				notifyIcon.Visible = true;
+			}
+		}
+	}
+
+	private void OnNotifyIconDoubleClick(object sender, EventArgs e)
+	{
+		Show();
+		WindowState = FormWindowState.Normal;
+		notifyIcon.Visible = false;
+	}
+
+	private void OnShowMenuClick(object sender, EventArgs e)
+	{
+		Show();
+		WindowState = FormWindowState.Normal;
+		notifyIcon.Visible = false;
+	}
+
+	private void OnExitMenuClick(object sender, EventArgs e)
+	{
+		exitRequested = true;
+		Close();
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	private void InitializeViewerList()
+	{
+		filterCheck.CheckedChanged += new EventHandler(OnFilterCheckChanged);
+		regularCheck.Click += new EventHandler(OnIgnoredChanged);
+		ignoredCheck.Click += new EventHandler(OnRegularChanged);
+		forcedCheck.Click += new EventHandler(OnForcedChanged);
+		removeVoiceMenuItem.Click += new EventHandler(SyncVoiceSelection);
+		saveMenuItem.Click += new EventHandler(ApplyVoiceSelection);
+		viewerList.MouseDown += new MouseEventHandler(OnViewerListMouseUp);
+		viewerList.SelectedIndexChanged += new EventHandler(OnRefreshTimerTick);
+		voiceCombo2.DropDown += new EventHandler(AdjustDropDownWidth);
+		pastVoicesListView.MouseDown += new MouseEventHandler(OnPastVoicesMouseDown);
+		voiceCombo2.SelectedIndexChanged += new EventHandler(OnVoiceSelected);
+		voiceCombo2.KeyDown += new KeyEventHandler(OnComboKeyDown);
+		ReloadVoiceCombo(voiceCombo2);
+		Catalog.Initialize();
+		viewerTable = new DataTable(Module.t<string>(1659638321));
+		viewerTable.Columns.Add(Module.s<string>(-2102535052), typeof(int));
+		viewerTable.Columns.Add(Module.p<string>(-877461152), typeof(string));
+		viewerTable.Columns.Add(Module.p<string>(1835561105), typeof(DateTime));
+		viewerTable.Columns.Add(Module.t<string>(614770579), typeof(bool));
+		viewerTable.Columns.Add(Module.s<string>(1569691770), typeof(Viewer));
+		filterView = new DataView(viewerTable);
+		filterView.Sort = Module.p<string>(1484586469);
+		filterView.RowFilter = Module.q<string>(-1742241523);
+		filterView.ListChanged += new ListChangedEventHandler(OnViewersListChanged);
+		viewerList.DisplayMember = Module.p<string>(-877461152);
+		Catalog.ViewerAdded += new EventHandler<Viewer>(BindViewer);
+		Catalog.ViewersLoaded += new EventHandler<IList<Viewer>>(BindViewers);
+		viewerList.DataSource = filterView;
+	}
+}

@@ -1,0 +1,21 @@
+public class SummaryReport : ReportBase
+{
+    public string Suffix { get; set; }
+
+    public override string ToString()
+    {
+        return FormatSummary();
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    public string FormatSummary()
+    {
+        return string.Format(Module.s<string>(1366025229), Measurement.GetName(),
+            Measurement.GetMin(),
+            Measurement.GetMax(),
+            Measurement.GetStep(),
+            Measurement.HasDetail() ? Module.p<string>(-942405177) : string.Empty,
+            Suffix,
+            Label);
+    }
+}

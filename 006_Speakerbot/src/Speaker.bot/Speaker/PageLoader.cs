@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+public partial class PageLoader
+{
+	private void OnCommandReceived(object sender, CommandMessage command)
+	{
+		JObject payload = command.Payload;
+		switch(command.Message)
+		{
+			case "skip":
+				RaisePairReceived("Chat", "Skipping the current message");
+				diagnosticLog.SkipCurrent();
+				return;
+			case "resume":
+			case "enable":
+				RaisePairReceived("Chat", "Speaker enabled");
+				settings.Enabled = true;
+				return;
+			case "pause":
+			case "disable":
+				RaisePairReceived("Chat", "Speaker disabled");
+				diagnosticLog.ClearQueue();
+				diagnosticLog.StopSpeech();
+				settings.Enabled = false;
+				return;
+			case "clear":
+				RaisePairReceived("Chat", "Queue cleared");
+				diagnosticLog.ClearQueue();
+				return;
+			case "start":
+				RaisePairReceived("Chat", "Speech started");
+				diagnosticLog.StartSpeech();
+				return;
+			case "stop":
+				if(diagnosticLog.IsEnabled)
+				{
+					RaisePairReceived("Speech", "Speech stopped");
+					diagnosticLog.StopSpeech();
+				}
+				return;
+			case "speak.chat":
+			{
+				if(!HasKey(payload, "state")) return;
+				string state = ReadJsonString(GetJsonToken(payload, "state"));
+				if(state == "disable")
+				{
+					if(settings.events.Speak)
+					{
+						RaisePairReceived("Speech", "Reading the chat disabled");
+						settings.events.Speak = false;
+					}
+					return;
+				}
+				if(state == "enable")
+				{
+					if(!settings.events.Speak)
+					{
+						RaisePairReceived("Speak", "Reading the chat enabled");
+						settings.events.Speak = true;
+					}
+				}
+				return;
+			}
+			case "everything":
+			{
+				if(!HasKey(payload, "state")) return;
+				string state = ReadJsonString(GetJsonToken(payload, "state"));
+				if(state == "enable")
+				{
+					if(!settings.SayEverything) settings.SayEverything = true;
+					return;
+				}
+				if(state == "disable")
+				{
+					if(settings.speakingCommands.Count != 0) settings.SayEverything = false;
+				}
+				return;
+			}
+			case "permissions":
+			{
+				var permissions = new Dictionary<string, UserRoles>
+				{
+					{ "on.fmon.hogesu.speech.readthechat.itteiunlocked.beta", UserRoles.Moderator },
+					{ "on.fmon.hogesu.speech.readthechat.viewerunlocked.beta", UserRoles.Subscriber },
+					{ "on.fmon.hogesu.speech.readthechat.vipunlocked.beta", UserRoles.Vip },
+					{ "on.fmon.hogesu.speech.readthechat.regularunlocked.beta", UserRoles.Regular },
+					{ "on.fmon.hogesu.speech.readthechat.allviewers.beta", UserRoles.Viewer }
+				};
+				foreach(var permission in permissions)
+				{
+					if(!HasKey(payload, permission.Key)) continue;
+					string state = ReadJsonString(GetJsonToken(payload, permission.Key));
+					if(state == "disable")
+					{
+						if(!settings.events.Speak) return;
+						RaisePairReceived("Permissions", string.Concat("Permission ", permission.Key, " disabled"));
+						settings.Permissions &= ~permission.Value;
+						continue;
+					}
+					if(state == "enable")
+					{
+						if(settings.events.Speak) return;
+						RaisePairReceived("Speech", string.Concat("Permission ", permission.Key, " enabled"));
+						settings.Permissions |= permission.Value;
+					}
+				}
+				return;
+			}
+			case "viewer.voice":
+			{
+				string mode = ReadJsonString(GetJsonToken(payload, "mode"));
+				string login = ToText(GetJsonToken(payload, "user"));
+				int? viewerId = GetJsonToken(payload, "fmon").Value<int?>();
+				Viewer viewer = null;
+				if(viewerId.HasValue)
+					viewer = _viewerRepository.FindById(viewerId.ToString());
+				else if(!IsTextEmpty(login))
+					viewer = _viewerRepository.FindVoice(login);
+				if(viewer == null) return;
+				_viewerRepository.ContainsVoice(viewer, string.Equals(mode, "add", StringComparison.OrdinalIgnoreCase));
+				return;
+			}
+			case "ignoredvoices.profile":
+			{
+				string profileName = ReadJsonString(GetJsonToken(payload, "profile"));
+				if(string.Equals(profileName, "none", StringComparison.CurrentCultureIgnoreCase))
+				{
+					settings.IgnoredVoicesProfile = null;
+					return;
+				}
+				SpeechProfile profile = settings.ignoredVoicesProfiles.FirstOrDefault(p => p.Name == profileName);
+				if(profile == null) return;
+				settings.IgnoredVoicesProfile = profile.Id;
+				return;
+			}
+			case "voice.settings":
+			{
+				string setting = payload.Value<string>("setting");
+				if(IsTextEmpty(setting)) return;
+				if(setting == "sticky")
+				{
+					settings.StickyRandomVoice = payload.Value<bool>("value");
+					return;
+				}
+				if(setting != "alias") return;
+				string user = payload.Value<string>("user");
+				string alias = payload.Value<string>("alias");
+				if(IsTextEmpty(user)) return;
+				if(IsTextEmpty(alias)) return;
+				Viewer viewer = _viewerRepository.FindVoice(user);
+				if(viewer == null) return;
+				_viewerRepository.SaveVoiceAlias(viewer, alias);
+				return;
+			}
+			case "voice.restore":
+			{
+				string action = payload.Value<string>("action");
+				string user = payload.Value<string>("user");
+				if(IsTextEmpty(action)) return;
+				if(IsTextEmpty(user)) return;
+				if(action != "restore") return;
+				lock(syncLock)
+				{
+					Viewer viewer = _viewerRepository.FindVoice(user);
+					if(viewer != null && viewer.LastVoice != null)
+					{
+						DeviceModel voiceUser = retryPolicy.FindUser(string.Concat("voice:", viewer.Name));
+						retryPolicy.SetLastVoice(voiceUser, viewer.LastVoice);
+						viewer.Voice = voiceUser.Id;
+						RaisePairReceived("voices", string.Concat("Restored the voice of ", viewer.Name, " to ", voiceUser.Name));
+						_viewerRepository.ResetVoiceCache();
+					}
+				}
+				return;
+			}
+			case "speak":
+			{
+				string tag = ReadJsonString(GetJsonToken(payload, "tag"));
+				string voiceName = ReadJsonString(GetJsonToken(payload, "voice"));
+				string input = ReadJsonString(GetJsonToken(payload, "input"));
+				bool filter = HasKey(payload, "filter") && payload.Value<bool>("filter");
+				if(IsTextEmpty(tag)) return;
+				if(IsTextEmpty(voiceName)) return;
+				if(IsTextEmpty(input)) return;
+				if(filter && TryFilterBadWords(ref input)) return;
+				DeviceModel voiceUser = retryPolicy.FindByName(voiceName);
+				if(voiceUser == null) return;
+				VoicePreset voice = voiceUser.GetVoicePreset();
+				if(voice == null) return;
+				Guid? audioDevice = TokenGenerator.PickNonEmptyGuid(voiceUser.AudioDevice, settings.textToSpeech.DeviceGuid);
+				var report = new SummaryReport { Target = voice, Suffix = tag, Label = input };
+				try
+				{
+					diagnosticLog.Enqueue(input, voice, audioDevice, report);
+				}
+				catch(SpeechException)
+				{
+					LogDebug(string.Concat(voice.Name, " was unable to speak ", tag));
+					RaisePairReceived("Chat", string.Concat(voice.Name, " was unable to speak ", tag));
+				}
+				return;
+			}
+		}
+	}
+}

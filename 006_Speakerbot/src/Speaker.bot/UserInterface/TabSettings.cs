@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Speaker.bot;
+
+public partial class MainForm : Form
+{
+  [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+  private void OnEventItemSelected(object sender, ListViewItemSelectionChangedEventArgs e)
+  {
+    nameTextBox4.Text = Module.q<string>(1433842613);
+    clearCheck.Checked = false;
+    sayTextBox.Text = string.Empty;
+    addButton2.Enabled = false;
+    testButton.Enabled = false;
+    removeButton.Enabled = false;
+
+    if (eventList.SelectedItems.Count != 1)
+    {
+      connectButton.Enabled = false;
+      sayInputCheck.Enabled = false;
+      activeCheck.Enabled = false;
+      activeCheck.Checked = false;
+      sayInputCheck.Checked = false;
+      return;
+    }
+
+    var p = e.Item as SpeechListViewItem;
+    if (p == null)
+    {
+      throw new ArgumentException(Module.q<string>(-1303948253));
+    }
+
+    foreach (WeightedListItem item in _BY1by9x4zqYg8PimyWGt4bHAwOf.Items)
+    {
+      item.Detach();
+    }
+
+    var items = new List<ListViewItem>();
+    foreach (var entry in p.Entry.Messages)
+    {
+      items.Add(new WeightedListItem(entry));
+    }
+
+    _BY1by9x4zqYg8PimyWGt4bHAwOf.Items.Clear();
+    _BY1by9x4zqYg8PimyWGt4bHAwOf.Items.AddRange(items.ToArray());
+
+    profileCombo.SelectedIndex = speakerItems.ToList().FindIndex(a => a.SnapshotAudioDevice == p.Entry.Voice);
+    connectButton.Enabled = true;
+    activeCheck.Checked = p.Entry.Ignored;
+    sayInputCheck.Checked = p.Entry.SayInput;
+    sayInputCheck.Enabled = true;
+    activeCheck.Enabled = true;
+  }
+
+  [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+  private void OnVoiceChanged(object sender, EventArgs e)
+  {
+    if (eventList.SelectedItems.Count != 1) return;
+
+    var p = eventList.SelectedItems[0] as SpeechListViewItem;
+    if (p == null)
+    {
+      throw new ArgumentException(Module.q<string>(-1303948253));
+    }
+
+    var comboBox = (ComboBox)sender;
+    if (comboBox.SelectedItem == null)
+    {
+      return;
+    }
+
+    var voice = comboBox.SelectedItem as SpeakerItem;
+    if (voice == null)
+    {
+      throw new ArgumentException(Module.r<string>(-767355316));
+    }
+
+    p.Entry.Voice = voice.SnapshotAudioDevice;
+  }
+
+  [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+  private void OnRemoveReward(object sender, EventArgs e)
+  {
+    if (eventList.SelectedItems.Count != 1) return;
+    var p = eventList.SelectedItems[0] as SpeechListViewItem;
+    if (p == null)
+    {
+      throw new ArgumentException(Module.p<string>(-1053801529));
+    }
+
+    settings.channelPoints.Rewards.Remove(p.Entry);
+    p.UnsubscribeSpeaker();
+    eventList.Items.RemoveAt(p.Index);
+    settings.Save();
+  }
+
+  [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+  private void OnIgnoredChanged2(object sender, EventArgs e)
+  {
+    if (eventList.SelectedItems.Count != 1) return;
+
+    var p = eventList.SelectedItems[0] as SpeechListViewItem;
+    if (p == null)
+    {
+      throw new ArgumentException(Module.p<string>(-1053801529));
+    }
+
+    p.Entry.Ignored = activeCheck.Checked;
+  }
+
+  [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+  private void OnSayInputChanged(object sender, EventArgs e)
+  {
+    if (eventList.SelectedItems.Count != 1) return;
+
+    var p = eventList.SelectedItems[0] as SpeechListViewItem;
+    if (p == null)
+    {
+      throw new ArgumentException(Module.t<string>(29727833));
+    }
+
+    p.Entry.SayInput = sayInputCheck.Checked;
+    settings.Save();
+  }
+
+  [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+  private void BindControls2()
+  {
+    enableCheck.Checked = settings.events.Speak;
+    enableCheck.Click += new EventHandler(OnSpeakCheckChanged);
+
+    var eventsToIgnore = Enum.GetValues(typeof(Speaker.bot.Enums.EventString)).Cast<Speaker.bot.Enums.EventString>().ToList();
+    eventsToIgnore.Remove(Speaker.bot.Enums.EventString.Host);
+    var eventNodes = eventsToIgnore.Select(a => new EventTreeNode(a)).ToArray();
+    eventTree.Nodes.AddRange(eventNodes);
+    SelectVoiceById(voiceCombo, settings.events.Voice);
+    voiceCombo.KeyDown += new KeyEventHandler(OnComboKeyDown);
+
+    voiceCombo.DropDown += new EventHandler(AdjustDropDownWidth);
+    voiceCombo.SelectionChangeCommitted += new EventHandler(OnVoiceCommitted);
+    whisperCheck.DataBindings.Add(Module.p<string>(665407232), settings.events, Module.r<string>(-141945183), false, DataSourceUpdateMode.OnPropertyChanged);
+    chatCheck.DataBindings.Add(Module.q<string>(1663020656), settings.events, Module.p<string>(1796484450), false, DataSourceUpdateMode.OnPropertyChanged);
+    speakCheck.DataBindings.Add(Module.s<string>(-1024325640), settings.events, Module.p<string>(-381407463), false, DataSourceUpdateMode.OnPropertyChanged);
+    subsCheck.DataBindings.Add(Module.t<string>(30267912), settings.events, Module.q<string>(-749136670), false, DataSourceUpdateMode.OnPropertyChanged);
+    _ZpUz0D0e35sazZn8PegfMje8Y7u.DataBindings.Add(Module.s<string>(-25998907), settings.events, Module.p<string>(-985169668), false, DataSourceUpdateMode.OnPropertyChanged);
+    bitsCheck.DataBindings.Add(Module.p<string>(665407232), settings.events, Module.p<string>(520328179), false, DataSourceUpdateMode.OnPropertyChanged);
+    cooldownBox.DataBindings.Add(Module.r<string>(-794989861), settings.events, Module.q<string>(1561163748), false, DataSourceUpdateMode.OnPropertyChanged);
+    followCheck.DataBindings.Add(Module.t<string>(30267912), settings.events, Module.r<string>(444776587), false, DataSourceUpdateMode.OnPropertyChanged);
+    rateBox.DataBindings.Add(Module.t<string>(-549914123), settings.events, Module.r<string>(-1392765449), false, DataSourceUpdateMode.OnPropertyChanged);
+    hostCheck.DataBindings.Add(Module.p<string>(665407232), settings.events, Module.q<string>(1230128797), false, DataSourceUpdateMode.OnPropertyChanged);
+    muteCheck.DataBindings.Add(Module.s<string>(-1024325640), settings.events, Module.p<string>(-961723675), false, DataSourceUpdateMode.OnPropertyChanged);
+    nameCheck.DataBindings.Add(Module.s<string>(-1024325640), settings.events, Module.q<string>(74978588), false, DataSourceUpdateMode.OnPropertyChanged);
+    tagCheck.DataBindings.Add(Module.t<string>(30267912), settings.channelPoints, Module.r<string>(-1414873085), false, DataSourceUpdateMode.OnPropertyChanged);
+    ttsCheck.DataBindings.Add(Module.t<string>(30267912), settings.events, Module.q<string>(-1935152517), false, DataSourceUpdateMode.OnPropertyChanged);
+
+    _mNSPNMtU3CERDsXtyoTInPlpNmi.KeyUp += new KeyEventHandler(OnEventListKeyDown);
+    eventTree.AfterSelect += new TreeViewEventHandler(OnEventNodeSelected);
+  }
+
+  [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+  private void OnVoiceCommitted(object sender, EventArgs e)
+  {
+    var comboBox = (ComboBox)sender;
+    if (comboBox.SelectedItem == null)
+    {
+      return;
+    }
+
+    var voice = comboBox.SelectedItem as SpeakerItem;
+    if (voice == null)
+    {
+      throw new ArgumentException(Module.p<string>(-236328410));
+    }
+
+    settings.events.Voice = voice.SnapshotAudioDevice;
+  }
+}

@@ -1,0 +1,8 @@
+using Speaker.Enums;
+using System;
+
+public enum ChatEventKind
+{
+    Message,
+    Action
+}

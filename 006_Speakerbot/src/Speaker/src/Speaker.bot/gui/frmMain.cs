@@ -1,0 +1,6 @@
+public partial class OptionsForm : System.Windows.Forms.Form{
+  public OptionsForm()
+  {
+    InitializeComponent();
+  }
+}

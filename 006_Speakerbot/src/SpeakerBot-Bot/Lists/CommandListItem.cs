@@ -1,0 +1,38 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+
+using Speaker;
+
+public class CommandListItem : ListViewItem
+{
+	private readonly ReplacementRule _vote;
+
+	public ReplacementRule CommandModel => _vote;
+
+	public void Detach()
+	{
+		_vote.PropertyChanged -= OnVoteCommandChanged;
+	}
+
+	private void OnVoteCommandChanged(object sender, PropertyChangedEventArgs e)
+	{
+		if (ListView.InvokeRequired)
+		{
+			ListView.BeginInvoke(new Action(() => OnVoteCommandChanged(sender, e)));
+			return;
+		}
+		ListViewItem.ListViewSubItemCollection subItems = base.SubItems;
+		subItems[0].Text = (_vote.Enabled ? Module.p<string>(-786469813) : Module.s<string>(2104186885));
+		subItems[1].Text = _vote.Replace;
+		subItems[2].Text = _vote.With;
+	}
+
+	public CommandListItem(ReplacementRule rule)
+	{
+		_vote = rule;
+		base.Tag = rule;
+		_vote.PropertyChanged += OnVoteCommandChanged;
+	}
+
+}

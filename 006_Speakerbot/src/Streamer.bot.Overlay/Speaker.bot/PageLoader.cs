@@ -1,0 +1,239 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Net.WebSockets;
+using System.Timers;
+
+public partial class PageLoader
+{
+    public event EventHandler<Character> MessageReceived
+    {
+        add
+        {
+            EventHandler<Character> current = messageReceivedHandler;
+            EventHandler<Character> previous;
+            do
+            {
+                previous = current;
+                var updated = (EventHandler<Character>)CombineDelegates(previous, value);
+                current = System.Threading.Interlocked.CompareExchange(ref messageReceivedHandler, updated, previous);
+            }
+            while (!ReferenceEquals(current, previous));
+        }
+        remove
+        {
+            EventHandler<Character> current = messageReceivedHandler;
+            EventHandler<Character> previous;
+            do
+            {
+                previous = current;
+                var updated = (EventHandler<Character>)RemoveDelegate(previous, value);
+                current = System.Threading.Interlocked.CompareExchange(ref messageReceivedHandler, updated, previous);
+            }
+            while (!ReferenceEquals(current, previous));
+        }
+    }
+
+    public event EventHandler<Tuple<string, string>> StatusChanged2
+    {
+        add
+        {
+            EventHandler<Tuple<string, string>> current = pairHandler;
+            EventHandler<Tuple<string, string>> previous;
+            do
+            {
+                previous = current;
+                var updated = (EventHandler<Tuple<string, string>>)CombineDelegates(previous, value);
+                current = System.Threading.Interlocked.CompareExchange(ref pairHandler, updated, previous);
+            }
+            while (!ReferenceEquals(current, previous));
+        }
+        remove
+        {
+            EventHandler<Tuple<string, string>> current = pairHandler;
+            EventHandler<Tuple<string, string>> previous;
+            do
+            {
+                previous = current;
+                var updated = (EventHandler<Tuple<string, string>>)RemoveDelegate(previous, value);
+                current = System.Threading.Interlocked.CompareExchange(ref pairHandler, updated, previous);
+            }
+            while (!ReferenceEquals(current, previous));
+        }
+    }
+
+    private string AuthHeaderValue
+    {
+        get
+        {
+            return ConcatStrings(Module.t<string>(1867488158), GetMessageText(_messageFilter));
+        }
+    }
+
+    private readonly HashSet<string> _seenMessageIds = new HashSet<string>();
+
+    private readonly ClientDefaults _clientDefaults = new ClientDefaults
+    {
+        Key = Module.s<string>(-1920251160),
+        Value2 = Module.s<string>(882080973)
+    };
+
+    private readonly List<string> _defaultKeys = new List<string>
+    {
+        Module.s<string>(-610554190),
+        Module.s<string>(634926758),
+        Module.r<string>(-888388311),
+        Module.p<string>(-1070862709),
+        Module.t<string>(-221167168),
+        Module.t<string>(-1498107724),
+        Module.q<string>(-580916976),
+        Module.s<string>(-1663387072),
+        Module.t<string>(-2078289759),
+        Module.r<string>(921519180),
+        Module.p<string>(-2064676205),
+        Module.q<string>(777947049),
+        Module.s<string>(-1223584791),
+        Module.t<string>(940277060)
+    };
+
+    private readonly ConcurrentDictionary<string, DateTime> cooldowns = new ConcurrentDictionary<string, DateTime>();
+    private readonly System.Timers.Timer _keepAliveTimer = CreateTimer();
+    private readonly HashSet<string> activeTopics = new HashSet<string>();
+    private readonly ConcurrentDictionary<string, Viewer> _viewers = new ConcurrentDictionary<string, Viewer>();
+    private readonly object syncLock = CreateObject();
+    private readonly Dictionary<string, DateTime> expiryByKey = new Dictionary<string, DateTime>();
+    private string lastError = string.Empty;
+
+    public PageLoader(
+        TtsSettings settings,
+        TokenStore2 eventSink,
+        ViewerRegistry viewerRepository,
+        RewardRedemptionStore transportOptions,
+        RetryPolicy retryPolicy,
+        SpeechService diagnosticLog,
+        UdpDiscoveryListener connection)
+    {
+        this.settings = settings;
+        this.eventSink = eventSink;
+        _viewerRepository = viewerRepository;
+        this.transportOptions = transportOptions;
+        this.retryPolicy = retryPolicy;
+        this.diagnosticLog = diagnosticLog;
+        _connection = connection;
+
+        PingReceived += new EventHandler<ChatMessage>(OnPingReceived);
+        ConnectOptions builder = CreateMessageBuilder();
+        SetSender(builder, Module.s<string>(-1159368769));
+        SetRecipient(builder, Module.p<string>(1973815686));
+        SetBody(builder, Module.t<string>(-1497567645));
+        SetTag(builder, _clientDefaults.Key);
+        SetBadge(builder, _clientDefaults.Value2);
+        SetEmote(builder, Module.s<string>(-472412273));
+        SetTimestamp(builder, Module.r<string>(877303908));
+        SetRoom(builder, Module.q<string>(1174571859));
+        SetLanguage(builder, Module.p<string>(901133621));
+        SetLabel(builder, Module.s<string>(-1525245155));
+        connectionOptions = CreateBuilderView(builder);
+
+        _channel = CreateChatChannel(_clientDefaults.Key);
+
+        clientSocket = CreateChatRoom(Module.p<string>(-902337663), _channel);
+        SubscribeClosed(clientSocket, new EventHandler(OnSessionClosedAsync));
+        SubscribeCloseStatus(clientSocket, new EventHandler<WebSocketCloseStatus>(OnSocketClosedAsync));
+        SubscribeRoomStateChanged(clientSocket, new EventHandler<RaidRequest>(ProcessRaidAsync));
+        SubscribeRoomModeChanged(clientSocket, new EventHandler<ChatNoticeArgs>(ProcessSubscriptionAsync));
+        SubscribeBadgesChanged(clientSocket, new EventHandler<List<QueuedMessage>>(OnMessagesQueued));
+        SubscribeBadgesUpdated(clientSocket, new EventHandler<List<QueuedMessage>>(DispatchMessagesAsync));
+        SubscribeMessageReceived(clientSocket, new EventHandler<ClientConnectedEventArgs>(ProcessWhisperAsync));
+        SubscribeReplyReceived(clientSocket, new EventHandler<ClientDisconnectedEventArgs>(ProcessTimeoutAsync));
+        SubscribeViewerJoined(clientSocket, new EventHandler<ReplyRequest>(ReplyAsync));
+        SubscribeViewerLeft(clientSocket, new EventHandler<CommandRequest>(OnCommandRequested));
+        SubscribeModerationChanged(clientSocket, new EventHandler<DeliveryInfo>(OnMessageReceived));
+
+        diagnosticsSink = CreateIrcClient();
+        SubscribeIrcClosed(diagnosticsSink, new EventHandler(RaiseRefreshRequested));
+        SubscribeIrcCloseStatus(diagnosticsSink, new EventHandler<WebSocketCloseStatus>(RaiseStatusChanged));
+        SubscribeIrcError(diagnosticsSink, new EventHandler(SyncSubscriptions));
+        SubscribeIrcNotice(diagnosticsSink, new EventHandler<ChannelEventArgs>(OnChannelNotice));
+        SubscribeIrcRaid(diagnosticsSink, new EventHandler<ChannelClosedEventArgs>(SpeakGoalFinished));
+        SubscribeIrcWhisper(diagnosticsSink, new EventHandler<ChannelErrorEventArgs>(EnforceBanPolicy));
+        SubscribeIrcClear(diagnosticsSink, new EventHandler<ChannelClearedEventArgs>(OnChannelCleared));
+
+        hubConnection = CreateChannelSubscription(_channel);
+        SubscribeSubClosed(hubConnection, new EventHandler(OnHeartbeatStarted));
+        SubscribeSubCloseStatus(hubConnection, new EventHandler<WebSocketCloseStatus>(OnCloseRequested));
+        SubscribeSubError(hubConnection, new EventHandler(OnReconnectTick));
+        SubscribeSubBan(hubConnection, new EventHandler<ClearChatArgs>(OnErrorAsync));
+        SubscribeSubTimeout(hubConnection, new EventHandler<BanArgs>(OnMessageAsync));
+        SubscribeSubRitual(hubConnection, new EventHandler<HubUnsubscribeEventArgs>(HandleSpeakAsync));
+        SubscribeSubPoll(hubConnection, new EventHandler<CheerEventArgs>(HandleCheerAsync));
+        SubscribeSubPrediction(hubConnection, new EventHandler<AnonymousCheerEventArgs>(HandleAnonCheerAsync));
+        SubscribeSubHypeTrain(hubConnection, new EventHandler<GoalEventArgs>(HandleGoalAsync));
+        SubscribeSubCharity(hubConnection, new EventHandler<EventContext>(HandleEventAsync));
+        SubscribeSubStream(hubConnection, new EventHandler<AudioEventArgs>(HandleAudioAsync));
+        SubscribeSubGift(hubConnection, new EventHandler<HandlerArgs>(HandleMessageAsync));
+
+        _pollTimer = CreateTimer();
+        SetTimerAutoReset(_pollTimer, false);
+
+        SubscribeTimerElapsed(_keepAliveTimer, new ElapsedEventHandler(OnKeepAliveElapsed));
+        SetTimerInterval(_keepAliveTimer, 1000d);
+        StartTimer(_keepAliveTimer);
+
+        checkTimer = CreateTimer();
+        SetTimerInterval(checkTimer, TimeSpan.FromSeconds(2d).TotalMilliseconds);
+        SetTimerAutoReset(checkTimer, false);
+
+        idleTimer = CreateTimer();
+        SetTimerInterval(idleTimer, TimeSpan.FromSeconds(2d).TotalMilliseconds);
+        SetTimerAutoReset(idleTimer, false);
+
+        heartbeatTimer = CreateTimer();
+        SetTimerInterval(heartbeatTimer, TimeSpan.FromSeconds(2d).TotalMilliseconds);
+        SetTimerAutoReset(heartbeatTimer, false);
+
+        _connection.MessageReceived += new EventHandler<DiscoveryPacket>(OnDiscoveryPacket);
+    }
+
+    private void OnPingReceived(object sender, ChatMessage message)
+    {
+        lastPingTime = DateTime.Now;
+
+        eventSink.Upsert(KnownGuids.ChatAccount, message);
+        SetSessionToken(_channel, GetSessionId(message));
+
+        UnsubscribeTimerElapsed(_pollTimer, new ElapsedEventHandler(OnPollTimerElapsedAsync));
+        StopTimer(_pollTimer);
+        SetTimerInterval(_pollTimer, (GetSessionTicks(message) - TimeSpan.FromMinutes(10d).TotalSeconds) * 1000d);
+        SubscribeTimerElapsed(_pollTimer, new ElapsedEventHandler(OnPollTimerElapsedAsync));
+        StartTimer(_pollTimer);
+    }
+
+    public event EventHandler<ChatMessage> PingReceived
+    {
+        add
+        {
+            EventHandler<ChatMessage> current = pingReceivedHandler;
+            EventHandler<ChatMessage> previous;
+            do
+            {
+                previous = current;
+                var updated = (EventHandler<ChatMessage>)CombineDelegates(previous, value);
+                current = System.Threading.Interlocked.CompareExchange(ref pingReceivedHandler, updated, previous);
+            }
+            while (!ReferenceEquals(current, previous));
+        }
+        remove
+        {
+            EventHandler<ChatMessage> current = pingReceivedHandler;
+            EventHandler<ChatMessage> previous;
+            do
+            {
+                previous = current;
+                var updated = (EventHandler<ChatMessage>)RemoveDelegate(previous, value);
+                current = System.Threading.Interlocked.CompareExchange(ref pingReceivedHandler, updated, previous);
+            }
+            while (!ReferenceEquals(current, previous));
+        }
+    }
+}

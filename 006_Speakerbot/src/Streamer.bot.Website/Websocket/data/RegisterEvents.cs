@@ -1,0 +1,8 @@
+using Newtonsoft.Json;
+using System.Collections.Generic;
+
+internal class EventSubscriptions
+{
+	[JsonProperty( "events" )]
+	public Dictionary<string, List<string>> Events { get; set; }
+}

@@ -1,0 +1,5 @@
+internal class StringPair
+{
+	public string First { get; set; }
+	public string Second { get; set; }
+}

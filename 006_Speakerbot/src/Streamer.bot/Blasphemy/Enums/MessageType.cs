@@ -1,0 +1,5 @@
+public enum ChatMessageKind
+{
+    Message,
+    Action
+}

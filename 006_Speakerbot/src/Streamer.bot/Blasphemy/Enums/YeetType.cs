@@ -1,0 +1,6 @@
+public enum ProfanityFilterMode
+{
+    Disabled,
+    Strip,
+    YeetAll
+}

@@ -1,0 +1,32 @@
+using Newtonsoft.Json.Linq;
+
+public class DiscoveryMessage
+{
+	private string _message;
+
+	private JObject _payload;
+
+	public string Message
+	{
+		get
+		{
+			return _message;
+		}
+		set
+		{
+			_message = value;
+		}
+	}
+
+	public JObject Payload
+	{
+		get
+		{
+			return _payload;
+		}
+		set
+		{
+			_payload = value;
+		}
+	}
+}

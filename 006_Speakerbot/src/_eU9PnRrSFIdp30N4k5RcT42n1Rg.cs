@@ -1,0 +1,5 @@
+using Speaker.Enums;
+
+public interface IRefreshable {
+    void Release();
+}

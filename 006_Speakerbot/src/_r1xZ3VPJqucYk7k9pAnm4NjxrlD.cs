@@ -1,0 +1,7 @@
+using Speaker.Enums;
+
+public enum ProfanityFilterMode {
+    Disabled,
+    Strip,
+    YeetAll
+}

@@ -1,0 +1,112 @@
+using System;
+using System.Threading.Tasks;
+using Serilog;
+using Twitch.Common.Enums;
+
+public partial class PageLoader
+{
+	private sealed partial class IdFilter
+	{
+		internal bool MatchesId(Character character)
+		{
+			return string.Equals(character.Id, Target.GetKey());
+		}
+	}
+
+	private sealed class NameMatchFilter
+	{
+		public string ExpectedName;
+
+		internal bool MatchesName(SpeechProfile profile)
+		{
+			return string.Equals(profile.Name, ExpectedName, StringComparison.CurrentCultureIgnoreCase);
+		}
+	}
+
+	private sealed class PhraseMatcher
+	{
+		public string Prefix;
+
+		internal bool MatchesPrefix(ChatToken token)
+		{
+			return token.GetDisplayName().StartsWith(Prefix, StringComparison.OrdinalIgnoreCase);
+		}
+	}
+
+	private sealed class ExactNameFilter
+	{
+		public string ExpectedExactName;
+
+		internal bool MatchesExactName(SpeechProfile profile)
+		{
+			return string.Equals(profile.Name, ExpectedExactName, StringComparison.CurrentCultureIgnoreCase);
+		}
+	}
+
+	private sealed class PendingWorker
+	{
+		public PageLoader Service;
+		public bool IsModerator;
+
+		internal async Task<bool> SaveAsync()
+		{
+			ChatMessage result;
+			string error = null;
+			try
+			{
+				result = await Service.connectionOptions.RefreshAsync(Service.options);
+			}
+			catch (ClosedSocketException ex)
+			{
+				Log.Error(ex, Module.q<string>(-466714418) + ex.Message);
+				if (!IsModerator)
+				{
+					Service.Connected?.Invoke(Service, new StatusEventArgs(Module.p<string>(1699563842), Module.p<string>(217511988), true));
+				}
+				return false;
+			}
+
+			if (result == null)
+			{
+				Service.Close();
+				Service.Connected?.Invoke(Service, new StatusEventArgs(Module.r<string>(1208049032), Module.t<string>(837742628), true));
+				return false;
+			}
+
+			if (!Service.connectionOptions.Validate(result, ref error, Service.scopes))
+			{
+				Service.Close();
+				Service.Connected?.Invoke(Service, new StatusEventArgs(Module.s<string>(-1754529018), error, true));
+				return false;
+			}
+
+			Service.options = result;
+			Service.pingReceivedHandler?.Invoke(Service, Service.options);
+			return true;
+		}
+	}
+
+	private async Task<ChatResult> LoadViewerAsync(string login, string name, string title, ViewerRole role)
+	{
+		if (string.IsNullOrEmpty(login))
+		{
+			throw new ArgumentOutOfRangeException(Module.t<string>(257560593));
+		}
+
+		if (string.IsNullOrEmpty(name))
+		{
+			var viewer = await ExecuteAsync<ChatMessage2>(() => _channel.GetViewerAsync(login)).ConfigureAwait(false);
+			name = viewer?.Status ?? throw new ArgumentNullException(Module.r<string>(-1885840179));
+		}
+
+		var res = new ChatMessage2
+		{
+			Login = login,
+			Title = title,
+			Status = name,
+			Role = role,
+			IsVerified = _seenMessageIds.Contains(login.ToString())
+		};
+		return AddViewer(res);
+	}
+}

@@ -1,0 +1,150 @@
+public partial class DeviceSelectionForm : System.Windows.Forms.Form
+{
+    private readonly SpeechService _speechService;
+    private readonly BotSettings2 _settings;
+    private readonly PresetStore _presetStore;
+    private readonly System.Collections.Generic.List<object> _voices = new();
+    private readonly System.ComponentModel.BindingList<object> _voiceBinding;
+
+    private Viewer? _viewer = null;
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    public DeviceSelectionForm(SpeechService speechService, BotSettings2 settings, PresetStore presetStore)
+    {
+        InitializeComponent();
+        _speechService = speechService;
+        _settings = settings;
+        _presetStore = presetStore;
+        _speechService.SpeechPlaying += OnSpeechPlaying;
+        _speechService.SpeechFinished += OnSpeechFinished;
+        _speechService.Cleared += RefreshVoiceList;
+        _voices.Add(Module.p<string>(1002699618));
+        _voiceBinding = new(_voices);
+        _voiceComboBox.DataSource = _voiceBinding;
+        RefreshVoiceList(null, System.EventArgs.Empty);
+        _pitchTrackBar.ValueChanged += PitchTrackBar_ValueChanged;
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private void PitchTrackBar_ValueChanged(object? sender, System.EventArgs e)
+    {
+        float pitch = _pitchTrackBar.Value / 100.0f;
+        _pitchValueLabel.Text = string.Format(Module.q<string>(-1954236574), pitch);
+    }
+
+    public VoiceProfile3 CurrentConfig
+    {
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        get => new VoiceProfile3
+        {
+            Name = _voiceComboBox.SelectedItem is VoiceInfo voiceInfo ? voiceInfo.GetName() : Module.r<string>(1715707841),
+            Rate = StringExtensions.ToDoubleSafe(_rateTextBox.Text),
+            Volume = StringExtensions.ToDoubleSafe(_volumeTextBox.Text),
+            Pitch = _pitchTrackBar.Value / 100.0f
+        };
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    public bool ShowDialogFor(System.Windows.Forms.Form owner, Viewer viewer)
+    {
+        Owner = owner;
+        StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+        _viewer = viewer;
+        Text = Module.s<string>(16513842) + viewer.Display + Module.q<string>(-1251251355);
+        _okButton.Text = Module.s<string>(16513842) + viewer.Display + Module.r<string>(1896822454);
+        if (ShowDialog(owner) != System.Windows.Forms.DialogResult.OK)
+        {
+            return false;
+        }
+
+        if (VoiceProfile3.AreRoutesEqual(CurrentConfig, null))
+        {
+            return false;
+        }
+
+        VoiceProfile2 profile = _presetStore.AddItem(Module.q<string>(1903710616) + viewer.Name);
+        viewer.VoiceProfileId = profile.Id;
+        _presetStore.SetProfile(profile, CurrentConfig);
+        return true;
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private void RefreshVoiceList(object? sender, System.EventArgs e)
+    {
+        _voices.Clear();
+        _voices.Add(Module.p<string>(1002699618));
+        _voices.AddRange(_speechService.History.ToArray());
+        _voiceBinding.ResetBindings();
+        _testButton.Enabled = _voices.Count > 1;
+    }
+
+    private void OnSpeechFinished(object sender, EventData entry)
+    {
+        if (IsHandleCreated && !IsDisposed)
+        {
+            BeginInvoke(new System.Action(() =>
+            {
+                _statusLabel.Text = Module.s<string>(-1315497973);
+                if (entry.GetPayload() is DeviceRequest)
+                {
+                    _historyListBox.Items.Add(entry);
+                }
+            }));
+        }
+    }
+
+    private void OnSpeechPlaying(object sender, EventData entry)
+    {
+        if (IsHandleCreated && !IsDisposed)
+        {
+            BeginInvoke(new System.Action(() => _statusLabel.Text = string.Format(Module.s<string>(-606383287), entry)));
+        }
+    }
+
+    private void HistoryListBox_MouseDoubleClick(object sender, System.Windows.Forms.MouseEventArgs e)
+    {
+        if (_historyListBox.SelectedItem is EventData entry)
+        {
+            _testTextBox.Text = entry.GetText().Trim();
+            _rateTextBox.Text = entry.GetRate().ToString();
+            _volumeTextBox.Text = entry.GetVolume().ToString();
+            int i = _voiceComboBox.FindString(entry.GetVoiceName());
+            _voiceComboBox.SelectedIndex = i;
+        }
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private void ResetButton_Click(object sender, System.EventArgs e)
+    {
+        _testTextBox.Text = Module.t<string>(683519157);
+        _rateTextBox.Text = Module.t<string>(494904392);
+        _pitchTrackBar.Value = 100;
+        _volumeTextBox.Text = Module.p<string>(-281347878);
+        _voiceComboBox.SelectedIndex = 0;
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private void TestButton_Click(object? sender, System.EventArgs e)
+    {
+        DeviceRequest request = new()
+        {
+            voice = new VoiceProfile3
+            {
+                Rate = StringExtensions.ToDoubleSafe(_rateTextBox.Text),
+                Volume = StringExtensions.ToDoubleSafe(_volumeTextBox.Text),
+                Pitch = _pitchTrackBar.Value / 100.0f
+            },
+            text = _testTextBox.Text
+        };
+        if (_voiceComboBox.SelectedItem is VoiceInfo voiceInfo)
+        {
+            request.voice.Name = voiceInfo.GetName();
+        }
+        else
+        {
+            request.voice.Name = Module.s<string>(429556999);
+        }
+
+        _speechService.EnqueueSpeech(_testTextBox.Text, request.voice, _settings.TextToSpeech.DeviceGuid, request, false);
+    }
+}

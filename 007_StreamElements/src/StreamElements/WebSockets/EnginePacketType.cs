@@ -1,0 +1,10 @@
+public enum EnginePacketType
+{
+    Open,
+    Close,
+    Ping,
+    Pong,
+    Message,
+    Upgrade,
+    Noop
+}

@@ -1,0 +1,10 @@
+public enum SocketPacketType
+{
+    Connected,
+    Disconnected,
+    Event,
+    Ack,
+    Error,
+    BinaryEvent,
+    BinaryAck
+}

@@ -1,0 +1,10 @@
+using Newtonsoft.Json;
+
+
+
+public class NamedItem
+{
+
+    [JsonProperty("name")]
+    public string Name { get; set; }
+}

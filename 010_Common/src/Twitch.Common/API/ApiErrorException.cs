@@ -1,0 +1,7 @@
+public class ApiErrorException : System.Exception
+{
+	public ApiErrorException(string message)
+		: base(message)
+	{
+	}
+}

@@ -1,0 +1,7 @@
+public enum SubscriptionTier
+{
+	Prime,
+	Tier1,
+	Tier2,
+	Tier3
+}

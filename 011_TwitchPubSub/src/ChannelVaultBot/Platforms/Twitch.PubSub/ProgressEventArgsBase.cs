@@ -1,0 +1,6 @@
+using System;
+
+public class ProgressEventArgsBase : EventArgs
+{
+    public ProgressEventArgsBase() { }
+}

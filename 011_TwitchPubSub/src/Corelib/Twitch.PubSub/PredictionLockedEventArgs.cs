@@ -1,0 +1,10 @@
+public class PredictionLockedEventArgs : PredictionEventArgs
+{
+	public PredictionLockedEventArgs()
+	{
+	}
+
+	public PredictionLockedEventArgs(PollMessage b) : base(b)
+	{
+	}
+}

@@ -1,0 +1,10 @@
+public class PredictionStartedEventArgs : PredictionEventArgs
+{
+	public PredictionStartedEventArgs()
+	{
+	}
+
+	public PredictionStartedEventArgs(PollMessage b) : base(b)
+	{
+	}
+}

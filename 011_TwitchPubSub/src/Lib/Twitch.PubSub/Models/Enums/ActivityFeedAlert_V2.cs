@@ -1,0 +1,7 @@
+public enum SubContext
+{
+    Sub,
+    Resub,
+    Subgift,
+    Anonsubgift
+}

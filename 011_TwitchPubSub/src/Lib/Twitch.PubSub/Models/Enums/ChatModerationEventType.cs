@@ -1,0 +1,8 @@
+public enum ChatModerationEventType
+{
+    Unknown,
+    VipAdded,
+    ModeratorAdded,
+    ModerationAction,
+    ChatChannelModeration
+}

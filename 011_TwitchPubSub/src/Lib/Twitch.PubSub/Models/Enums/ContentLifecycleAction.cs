@@ -1,0 +1,9 @@
+public enum ContentLifecycleAction
+{
+    Unknown,
+    Create,
+    Update,
+    Terminate,
+    Complete,
+    Archive
+}

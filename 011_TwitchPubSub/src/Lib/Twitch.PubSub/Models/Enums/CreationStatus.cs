@@ -1,0 +1,5 @@
+public enum CreationStatus
+{
+    Unknown,
+    Create
+}

@@ -1,0 +1,5 @@
+public enum DonationKind
+{
+    Unknown,
+    Donation
+}

@@ -1,0 +1,10 @@
+public enum PredictionStatus
+{
+    Unknown,
+    Active,
+    Locked,
+    ResolvePending,
+    Resolved,
+    CancelPending,
+    Canceled
+}

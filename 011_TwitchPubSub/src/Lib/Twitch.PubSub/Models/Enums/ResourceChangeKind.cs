@@ -1,0 +1,6 @@
+public enum ResourceChangeKind
+{
+    Unknown,
+    Created,
+    Updated
+}

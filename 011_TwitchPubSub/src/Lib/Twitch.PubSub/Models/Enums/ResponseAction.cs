@@ -1,0 +1,7 @@
+public enum ResponseAction
+{
+    Unknown,
+    Update,
+    Cancel,
+    Go
+}
