@@ -16,7 +16,7 @@ public static class TierParser
     {
         string normalized = Normalize(value);
 
-        if (AreEqual(normalized, ""))
+        if (AreEqual(normalized, "prime"))
             return SubscriptionTier.Prime;
         
         if (AreEqual(normalized, "2000"))

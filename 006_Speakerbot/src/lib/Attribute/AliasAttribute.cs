@@ -31,10 +31,10 @@ public static class TemplateFormatter
 		var returnCache = DateTime.Now;
 		var map = new Dictionary<string, FormattedValue>
 		{
-			{ "Now", new FormattedValue(returnCache, "Now") },
-			{ "Today", new FormattedValue(returnCache, "Today") },
-			{ "Time", new FormattedValue(returnCache, "Time") },
-			{ "Newline", new FormattedValue(Environment.NewLine, null) },
+			{ "now", new FormattedValue(returnCache, "G") },
+			{ "today", new FormattedValue(returnCache, "d") },
+			{ "time", new FormattedValue(returnCache, "t") },
+			{ "newline", new FormattedValue(Environment.NewLine, null) },
 		};
 
 		foreach (var value in setting)
