@@ -24,7 +24,7 @@ internal static class CollectionExtensions
     public static T PickRandom<T>(this IEnumerable<T> list)
     {
         int max = list.Count<T>() - 1;
-        if (max <= 0)
+        if (max < 0)
             throw new ArgumentException(nameof(list));
         int num = CollectionExtensions.random.Next(max + 1);
         if (num == 0)

@@ -7,18 +7,18 @@ using System.Speech.Synthesis;
 using System.Threading.Tasks;
 using NAudio.Wave;
 
-[ServiceIdentity(Id = "sapi5", Name = "Sapi5", Description = "1.0.0")]
+[Service(Id = "sapi5", Name = "Sapi5", Description = "1.0.0")]
 public class SapiVoiceProvider : WasapiAudioPlayer
 {
     private readonly SpeechSynthesizer synthesizer;
     private readonly IReadOnlyCollection<InstalledVoice> installedVoices;
     private readonly List<string> voiceNames = new List<string>
     {
-        "en-US-AriaNeural",
-        "en-US-JennyNeural",
-        "en-US-GuyNeural",
-        "en-GB-MiaNeural",
-        "en-GB-RyanNeural"
+        "Microsoft Zira",
+        "Microsoft David",
+        "Microsoft Hazel",
+        "Microsoft Mark",
+        "Microsoft Heera"
     };
 
     public SapiVoiceProvider(CredentialsBase credentials)
@@ -28,14 +28,14 @@ public class SapiVoiceProvider : WasapiAudioPlayer
         installedVoices = synthesizer.GetInstalledVoices();
     }
 
-    private VoiceDescriptor CreateDescriptor(VoiceInfo _)
+    private VoiceInfo CreateDescriptor(System.Speech.Synthesis.VoiceInfo _)
     {
-        return new VoiceDescriptor(_.Name, _.Culture.Name, _, Service.Identity.Id, Service.Identity.Name);
+        return new VoiceInfo(_.Name, _.Culture.Name, _, Registration.Attribute.Id, Registration.Attribute.Name);
     }
 
-    public override Task<List<VoiceDescriptor>> ListServicesAsync()
+    public override Task<List<VoiceInfo>> ListServicesAsync()
     {
-        Entries = new List<VoiceDescriptor>();
+        Entries = new List<VoiceInfo>();
         Entries.AddRange(installedVoices
             .Where(_ => _.Enabled && _.VoiceInfo.Culture != null)
             .Where(_ => !_.VoiceInfo.Name.StartsWith("Microsoft Speech"))
@@ -44,7 +44,7 @@ public class SapiVoiceProvider : WasapiAudioPlayer
 
         return Task.FromResult(Entries);
     }
-    private VoiceDescriptor ToDescriptor(InstalledVoice _)
+    private VoiceInfo ToDescriptor(InstalledVoice _)
     {
         return CreateDescriptor(_.VoiceInfo);
     }
@@ -95,9 +95,9 @@ public class SapiVoiceProvider : WasapiAudioPlayer
         query.Audio = buffer;
         query.Format = waveFormat;
         query.Length = provider.BufferDuration;
-        OnFaulted(Service.Identity.Id);
+        OnFaulted(Registration.Attribute.Id);
 
-        if (!query.Silent)
+        if (!query.SkipPlayback)
         {
             PlayBuffered(provider, query.RequestId, query.Volume);
         }

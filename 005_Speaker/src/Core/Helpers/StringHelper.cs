@@ -13,8 +13,8 @@ public static class TextNormalizer
         for (int index = 0; index < strArray.Length; ++index)
         {
             if (strArray[index].Length > 0 && strArray[index][0] == '*')
-                strArray[index] = "<sub alias=\"" + strArray[index].Substring(1) + "\">";
+                strArray[index] = "<sub alias=\"" + strArray[index].Substring(1) + "\"></sub>";
         }
-        return string.Join(string.Empty, strArray);
+        return string.Join(" ", strArray);
     }
 }

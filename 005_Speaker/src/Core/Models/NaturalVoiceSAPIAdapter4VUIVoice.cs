@@ -1,9 +1,9 @@
-public class VoiceSettings
+public class VoiceDescriptor
 {
     private double _width = 1d;
     private double _height = 1d;
     private double _pitch = 1d;
-    private readonly Voice _voice;
+    private readonly VoiceInfo _voice;
 
     public string Name
     {
@@ -49,7 +49,7 @@ public class VoiceSettings
         }
     }
 
-    public VoiceSettings(Voice voice, double width = 1d, double height = 1d, double pitch = 1d)
+    public VoiceDescriptor(VoiceInfo voice, double width = 1d, double height = 1d, double pitch = 1d)
     {
         this.Width = width;
         this.Height = height;

@@ -33,7 +33,9 @@ public class VoiceClip
 
     private bool isCached;
 
-    private bool isPriority;
+    private bool skipPlayback;
+
+    private string exceptionText;
 
     private string outputPath;
 
@@ -219,15 +221,27 @@ public class VoiceClip
         }
     }
 
-    internal bool IsPriority
+    internal bool SkipPlayback
     {
         get
         {
-            return isPriority;
+            return skipPlayback;
         }
         set
         {
-            isPriority = value;
+            skipPlayback = value;
+        }
+    }
+
+    public string ExceptionText
+    {
+        get
+        {
+            return exceptionText;
+        }
+        set
+        {
+            exceptionText = value;
         }
     }
 
@@ -279,7 +293,7 @@ public class VoiceClip
         }
     }
 
-    public VoiceClip(string text, bool isSsml, VoiceInfo voice, double rate = 1.0, float volume = 1f, double weight = 1.0, Guid? requestId = default(Guid?), object extra = null, bool isPriority = false)
+    public VoiceClip(string text, bool isSsml, VoiceInfo voice, double rate = 1.0, float volume = 1f, double weight = 1.0, Guid? requestId = default(Guid?), object extra = null, bool skipPlayback = false)
     {
         CreatedUtc = DateTime.UtcNow;
         Id = Guid.NewGuid();
@@ -291,7 +305,7 @@ public class VoiceClip
         this.volume = volume;
         this.weight = weight;
         this.extra = extra;
-        IsPriority = isPriority;
+        SkipPlayback = skipPlayback;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -299,7 +313,7 @@ public class VoiceClip
     {
         return FormatMessage(Module.q<string>(-2052397909), new object[7]
         {
-        (!IsBlank(Label)) ? Module.s<string>(-524647496) : "",
+        (!IsBlank(Label)) ? "tagged; " : "",
         VoiceName,
         EngineName,
         Rate,

@@ -5,7 +5,12 @@ public interface ISettingsStore
 {
 	Task<bool> ValidateAsync();
 	Task InitializeAsync();
-	Task<List<Voice>> ListServicesAsync();
-	void ClearPastItems();
+	Task<List<VoiceInfo>> ListServicesAsync();
+	void Stop();
+	bool IsStopSignaled();
+	int EntryCount();
+	void RemoveFaultedHandler(System.EventHandler<string> handler);
+	void RemovePlaybackEndedHandler(System.EventHandler<string> handler);
+	void RemovePlaybackStartedHandler(System.EventHandler<string> handler);
 	Task SaveAsync(VoiceClip ctx);
 }

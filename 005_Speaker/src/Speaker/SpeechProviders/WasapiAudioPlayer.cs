@@ -13,7 +13,7 @@ public class WasapiAudioPlayer : ISettingsStore
 
     protected WasapiOut Output;
 
-    private List<ServiceEntry> _entries;
+    private List<VoiceInfo> _entries;
 
     private EventHandler<string> _faulted;
 
@@ -25,7 +25,7 @@ public class WasapiAudioPlayer : ISettingsStore
     {
         get
         {
-            return _registration ?? (_registration = PluginRegistry.Plugins[GetType()]);
+            return _registration ?? (_registration = PluginRegistry.PluginsByType[GetType()]);
         }
     }
 
@@ -41,10 +41,10 @@ public class WasapiAudioPlayer : ISettingsStore
 
     public SemVersion PluginVersion()
     {
-        return SemVersion.Parse(Registration.Attribute.Version, SemVersionStyles.Any, 1024);
+        return SemVersion.Parse(Registration.Attribute.Description, SemVersionStyles.Any, 1024);
     }
 
-    public List<ServiceEntry> Entries {
+    public List<VoiceInfo> Entries {
         get { return _entries; }
         internal set { _entries = value; }
     }
@@ -238,9 +238,9 @@ public class WasapiAudioPlayer : ISettingsStore
         return null;
     }
 
-    public virtual Task<List<ServiceEntry>> ListServicesAsync()
+    public virtual Task<List<VoiceInfo>> ListServicesAsync()
     {
-        return Task.FromException<List<ServiceEntry>>(new NotSupportedException());
+        return Task.FromException<List<VoiceInfo>>(new NotSupportedException());
     }
 
     public virtual void Stop()

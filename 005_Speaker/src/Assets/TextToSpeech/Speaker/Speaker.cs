@@ -12,12 +12,12 @@ using Newtonsoft.Json.Linq;
 /// <summary>
 /// Manages the TTS synthesizers and the queue of speech requests.
 /// </summary>
-public class SpeechQueueManager
+public class SpeechEngine
 {
     private const string RandomVoiceName = "random";
 
     private readonly Random _random;
-    private readonly List<Voice> _voices;
+    private readonly List<VoiceInfo> _voices;
     private readonly ConcurrentQueue<VoiceClip> _queueItems;
     private readonly Thread _thread;
     private readonly CancellationTokenSource _shutdownToken;
@@ -26,15 +26,15 @@ public class SpeechQueueManager
     private readonly ManualResetEventSlim _pauseEvent;
     private readonly ManualResetEventSlim _resetEvent;
     private readonly ConcurrentDictionary<string, ISettingsStore> _synthesizers = new ConcurrentDictionary<string, ISettingsStore>();
-    private readonly ConcurrentDictionary<string, List<Voice>> _synthesizerVoices = new ConcurrentDictionary<string, List<Voice>>();
+    private readonly ConcurrentDictionary<string, List<VoiceInfo>> _synthesizerVoices = new ConcurrentDictionary<string, List<VoiceInfo>>();
 
     /// <summary>
-    /// Initializes a new instance of the <see cref="SpeechQueueManager" /> class.
+    /// Initializes a new instance of the <see cref="SpeechEngine" /> class.
     /// </summary>
-    public SpeechQueueManager()
+    public SpeechEngine()
     {
         _random = new Random(DateTime.Now.Millisecond);
-        _voices = new List<Voice>();
+        _voices = new List<VoiceInfo>();
         _queueItems = new ConcurrentQueue<VoiceClip>();
         _pauseEvent = new ManualResetEventSlim(false);
         _resetEvent = new ManualResetEventSlim(false);
@@ -74,7 +74,7 @@ public class SpeechQueueManager
     /// <value>The synthesizers.</value>
     public List<string> Synthesizers => _synthesizers.Keys.ToList();
 
-    private bool AnySpeaking => _synthesizers.Values.Any(s => s.IsSpeaking);
+    private bool AnySpeaking => _synthesizers.Values.Any(s => s.IsStopSignaled());
 
     #region Public Methods
 
@@ -95,9 +95,9 @@ public class SpeechQueueManager
         if (_synthesizers.ContainsKey(name)) throw new DetailedException(plugin.Attribute.Name);
 
         CredentialsBase credentials = null;
-        if (plugin.Attribute.CredentialsType != null)
+        if (plugin.Attribute.ValueType != null)
         {
-            credentials = CredentialsBase.ConvertFromJson(plugin.Attribute.CredentialsType, fields);
+            credentials = CredentialsBase.ConvertFromJson(plugin.Attribute.ValueType, fields);
         }
 
         var synthesizer = (WasapiAudioPlayer)Activator.CreateInstance(plugin.Type, new object[] { credentials });
@@ -105,9 +105,8 @@ public class SpeechQueueManager
         synthesizer.AddPlaybackStartedHandler(HandleSpeechFinished);
         synthesizer.AddFaultedHandler(HandleSpeechSkipped);
 
-        if (plugin.Attribute.RequiresSetup)
+        if (plugin.Attribute.Required && !await synthesizer.ValidateAsync())
         {
-            await synthesizer.ValidateAsync();
             Log.Error("Unable to load synthesizer: " + name);
             return false;
         }
@@ -147,10 +146,10 @@ public class SpeechQueueManager
 
         if (_synthesizers.TryGetValue(name, out var synthesizer))
         {
-            synthesizer.PlaybackEnded -= HandleSpeechStarted;
-            synthesizer.PlaybackStarted -= HandleSpeechFinished;
-            synthesizer.Faulted -= HandleSpeechSkipped;
-            if (plugin.Attribute.RequiresSetup)
+            synthesizer.RemovePlaybackEndedHandler(HandleSpeechStarted);
+            synthesizer.RemovePlaybackStartedHandler(HandleSpeechFinished);
+            synthesizer.RemoveFaultedHandler(HandleSpeechSkipped);
+            if (plugin.Attribute.Required)
             {
                 await synthesizer.InitializeAsync();
             }
@@ -186,7 +185,7 @@ public class SpeechQueueManager
     {
         if (_synthesizers.TryGetValue(name, out var synthesizer))
         {
-            return synthesizer.CharacterLimit;
+            return synthesizer.EntryCount();
         }
 
         return -1;
@@ -205,7 +204,7 @@ public class SpeechQueueManager
     /// Gets the voices.
     /// </summary>
     /// <returns>List&lt;Voice&gt;.</returns>
-    public List<Voice> GetVoices()
+    public List<VoiceInfo> GetVoices()
     {
         return _voices.ToList();
     }
@@ -249,7 +248,7 @@ public class SpeechQueueManager
     {
         if (string.IsNullOrEmpty(synthesizer)) return false;
 
-        foreach (var voice in _voices.Where(v => string.Equals(v.Synthesizer, synthesizer, StringComparison.OrdinalIgnoreCase)))
+        foreach (var voice in _voices.Where(v => string.Equals(v.Locale, synthesizer, StringComparison.OrdinalIgnoreCase)))
         {
             voice.ExcludeFromRandom = true;
         }
@@ -275,7 +274,7 @@ public class SpeechQueueManager
 
         foreach (var synthesizer in synthesizers)
         {
-            foreach (var voice in _voices.Where(v => string.Equals(v.Synthesizer, synthesizer, StringComparison.OrdinalIgnoreCase)))
+            foreach (var voice in _voices.Where(v => string.Equals(v.Locale, synthesizer, StringComparison.OrdinalIgnoreCase)))
             {
                 voice.ExcludeFromRandom = true;
             }
@@ -286,7 +285,7 @@ public class SpeechQueueManager
     /// Gets the voices that take part in the random selection.
     /// </summary>
     /// <returns>List&lt;Voice&gt;.</returns>
-    public List<Voice> GetIncludedVoices()
+    public List<VoiceInfo> GetIncludedVoices()
     {
         return _voices.Where(v => !v.ExcludeFromRandom).ToList();
     }
@@ -404,7 +403,7 @@ public class SpeechQueueManager
     {
         foreach (var pair in _synthesizers)
         {
-            if (pair.Value.IsSpeaking)
+            if (pair.Value.IsStopSignaled())
             {
                 pair.Value.Stop();
             }
@@ -466,14 +465,14 @@ public class SpeechQueueManager
     /// </summary>
     /// <param name="name">The synthesizer name.</param>
     /// <returns>List&lt;Voice&gt;.</returns>
-    public List<Voice> GetSynthesizerVoices(string name)
+    public List<VoiceInfo> GetSynthesizerVoices(string name)
     {
         if (_synthesizerVoices.TryGetValue(name, out var voices))
         {
             return voices;
         }
 
-        return new List<Voice>();
+        return new List<VoiceInfo>();
     }
 
     #endregion
@@ -588,7 +587,7 @@ public class SpeechQueueManager
         }
     }
 
-    private Voice SelectVoice(string name, bool random)
+    private VoiceInfo SelectVoice(string name, bool random)
     {
         if (random)
         {
@@ -598,7 +597,7 @@ public class SpeechQueueManager
         return _voices.FirstOrDefault(v => string.Equals(name, v.Name, StringComparison.OrdinalIgnoreCase)) ?? throw new SuffixedException(name);
     }
 
-    private Voice PickRandomVoice()
+    private VoiceInfo PickRandomVoice()
     {
         return CollectionExtensions.PickRandom(_voices.Where(v => !v.ExcludeFromRandom));
     }

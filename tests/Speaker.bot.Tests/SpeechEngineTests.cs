@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using NAudio.CoreAudioApi;
+using NAudio.Wave;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+public class SpeechEngineTests
+{
+    private const string Voice = "eSpeak English (America)";
+
+    private static SpeechEngine StartEngine()
+    {
+        var engine = new SpeechEngine();
+        Assert.True(engine.AddSynthesizerAsync("sapi5", new JObject()).Result);
+        return engine;
+    }
+
+    private static bool WaitFor(Func<bool> condition)
+    {
+        for (var i = 0; i < 300 && !condition(); i++) Thread.Sleep(100);
+        return condition();
+    }
+
+    [Fact]
+    public void QueuedTextIsSpokenByTheWindowsVoicesOntoTheChosenDevice()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), "speakerbot-audio-" + Guid.NewGuid());
+        Environment.SetEnvironmentVariable("SPEAKERBOT_AUDIO_OUT", folder);
+        var device = new MMDeviceEnumerator().EnumerateAudioEndPoints(DataFlow.Render, DeviceState.Active)[1];
+        var events = new ConcurrentQueue<string>();
+        var engine = StartEngine();
+        engine.RequestQueued += (s, clip) => events.Enqueue("queued");
+        engine.SpeechStarted += (s, clip) => events.Enqueue("speaking");
+        engine.SpeechFinished += (s, clip) => events.Enqueue("finished");
+        engine.SpeechFailed += (s, clip) => events.Enqueue("failed: " + clip.ExceptionText);
+
+        var id = engine.AddToQueue("Hello from the speaker bot.", Voice, cacheUri: Guid.Parse(device.ID.Split('.')[4].Trim('{', '}')));
+
+        Assert.NotEqual(Guid.Empty, id);
+        Assert.True(WaitFor(() => events.Count >= 3));
+        Assert.Equal(new[] { "queued", "speaking", "finished" }, events.ToArray());
+        using (var wave = new WaveFileReader(WasapiOut.FileOf(device)))
+        {
+            Assert.InRange(wave.TotalTime.TotalSeconds, 0.8, 5);
+            var samples = wave.ToSampleProvider();
+            var buffer = new float[wave.WaveFormat.SampleRate * wave.WaveFormat.Channels];
+            var peak = 0f;
+            int read;
+            while ((read = samples.Read(buffer, 0, buffer.Length)) > 0)
+                peak = Math.Max(peak, buffer.Take(read).Max(Math.Abs));
+            Assert.True(peak > 0.1f);
+        }
+
+        engine.ShutdownAsync().Wait();
+        Directory.Delete(folder, true);
+    }
+}
