@@ -10,7 +10,7 @@ using Serilog;
 
 public class AcapelaCloudClient : IDisposable
 {
-    private const string BaseUrl = "https://www.acapela-cloud.com/api/";
+    public static string BaseUrl { get; set; } = "https://www.acapela-cloud.com/api/";
 
     private readonly HttpClient HTTP = new HttpClient();
 
@@ -22,7 +22,7 @@ public class AcapelaCloudClient : IDisposable
     {
         HTTP.BaseAddress = new Uri(BaseUrl);
         HTTP.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-        HTTP.DefaultRequestHeaders.Host = "www.acapela-cloud.com";
+        HTTP.DefaultRequestHeaders.Host = HTTP.BaseAddress.Authority;
     }
 
     ~AcapelaCloudClient()
@@ -43,7 +43,7 @@ public class AcapelaCloudClient : IDisposable
             var json = new JObject();
             json["login"] = (JToken)username;
             json["password"] = (JToken)password;
-            var response = await ApiRequester.PostAsync(HTTP, path, json, "login");
+            var response = await HttpClientExtensions.PostJsonAsync(HTTP, path, json, null, "login");
             if (response == null)
             {
                 return false;
@@ -53,15 +53,15 @@ public class AcapelaCloudClient : IDisposable
             {
                 if (response.StatusCode == HttpStatusCode.Unauthorized)
                 {
-                    var error = await HttpResponseJsonExtensions.ReadJsonAsync(response);
-                    throw new LoginException(((JToken)error).Value<string>((object)"message"));
+                    var error = (JObject)await JsonResponseExtensions.ReadJsonAsync(response);
+                    throw new ApiStateException(((JToken)error).Value<string>((object)"message"));
                 }
 
                 var str2 = await response.Content.ReadAsStringAsync();
                 throw new HttpStatusException(response.StatusCode, str2);
             }
 
-            var result = await HttpResponseJsonExtensions.ReadJsonAsync(response);
+            var result = (JObject)await JsonResponseExtensions.ReadJsonAsync(response);
             if (!result.ContainsKey("token"))
             {
                 return false;
@@ -75,7 +75,7 @@ public class AcapelaCloudClient : IDisposable
         catch (Exception exception)
         {
             Log.Error(exception, "Login to the speech service failed");
-            throw new LoginException(exception.Message);
+            throw new ApiStateException(exception.Message);
         }
     }
 
@@ -84,7 +84,7 @@ public class AcapelaCloudClient : IDisposable
         var path = "authentication/logout";
         try
         {
-            var response = await ApiRequester.GetAsync(HTTP, path, "logout");
+            var response = await HttpClientExtensions.SendWithHeadersAsync(HTTP, path, null, "logout");
             if (response == null || response.IsSuccessStatusCode)
             {
                 return;
@@ -92,7 +92,7 @@ public class AcapelaCloudClient : IDisposable
 
             if (response.StatusCode == HttpStatusCode.Unauthorized)
             {
-                var error = await HttpResponseJsonExtensions.ReadJsonAsync(response);
+                var error = (JObject)await JsonResponseExtensions.ReadJsonAsync(response);
                 throw new ApiException(((JToken)error).Value<string>((object)"message"));
             }
 
@@ -105,12 +105,12 @@ public class AcapelaCloudClient : IDisposable
         }
     }
 
-    public async Task<List<VoiceInfo>> GetVoicesAsync()
+    public async Task<List<AcapelaVoice>> GetVoicesAsync()
     {
         var path = "voices";
         try
         {
-            var response = await ApiRequester.GetAsync(HTTP, path, "voices");
+            var response = await HttpClientExtensions.SendWithHeadersAsync(HTTP, path, null, "voices");
             if (response != null)
             {
                 if (!response.IsSuccessStatusCode)
@@ -119,14 +119,14 @@ public class AcapelaCloudClient : IDisposable
                     throw new HttpStatusException(response.StatusCode, content);
                 }
 
-                var json = await HttpResponseJsonExtensions.ReadJsonAsync(response);
+                var json = (JObject)await JsonResponseExtensions.ReadJsonAsync(response);
                 if (json.ContainsKey("voices"))
                 {
                     var items = ((JToken)json).Value<JArray>((object)"voices");
-                    var voices = new List<VoiceInfo>();
+                    var voices = new List<AcapelaVoice>();
                     foreach (var item in items)
                     {
-                        var voice = new VoiceInfo();
+                        var voice = new AcapelaVoice();
                         voice.Id = item.Value<string>((object)"name");
                         voice.Name = FormatVoiceName(voice.Id);
                         voice.Gender = item.Value<int>((object)"gender");
@@ -155,10 +155,10 @@ public class AcapelaCloudClient : IDisposable
             throw new HttpStatusException(exception.Message);
         }
 
-        return new List<VoiceInfo>();
+        return new List<AcapelaVoice>();
     }
 
-    public async Task<MemoryStream> SynthesizeAsync(VoiceInfo voice, string text, int sampleRate, int bitRate)
+    public async Task<MemoryStream> SynthesizeAsync(AcapelaVoice voice, string text, int sampleRate, int bitRate)
     {
         var json = new JObject();
         json["text"] = (JToken)text;
@@ -173,7 +173,7 @@ public class AcapelaCloudClient : IDisposable
         var path = "tts/selection";
         try
         {
-            var response = await ApiRequester.PostAsync(HTTP, path, json, "synthesis");
+            var response = await HttpClientExtensions.PostJsonAsync(HTTP, path, json, null, "synthesis");
             if (response.IsSuccessStatusCode)
             {
                 var audio = new MemoryStream();

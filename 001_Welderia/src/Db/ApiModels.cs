@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 
-public class VoiceInfo
+public class AcapelaVoice
 {
     [JsonProperty("name")]
     public string Name { get; set; }

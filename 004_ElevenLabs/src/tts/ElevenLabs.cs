@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 public partial class ElevenLabsClient
 {
     private readonly string _apiKey;
-    private const string BaseUrl = "https://api.elevenlabs.io/v1/";
+    public static string BaseUrl { get; set; } = "https://api.elevenlabs.io/v1/";
     private readonly HttpClient _client;
     private VoiceSettings _defaultSettings;
     private List<ModelInfo> _models;
@@ -58,7 +58,7 @@ public partial class ElevenLabsClient
                 body["voice_settings"] = voiceSettings;
 
             var stopWatch = Stopwatch.StartNew();
-            string models = "https://api.elevenlabs.io/v1/text-to-speech/" + request.VoiceId + "?output_format=mp3_44100_192";
+            string models = "text-to-speech/" + request.VoiceId + "?output_format=mp3_44100_192";
 
             var response = await HttpClientExtensions.PostJsonAsync(_client, models, body, null, "audio/mpeg");
 
@@ -189,7 +189,7 @@ public partial class ElevenLabsClient
     {
         try
         {
-            var response = await HttpClientExtensions.SendWithHeadersAsync(_client, "user", null, "application/json").ConfigureAwait(false);
+            var response = await HttpClientExtensions.SendWithHeadersAsync(_client, "voices/settings/default", null, "application/json").ConfigureAwait(false);
 
             if (response != null && response.IsSuccessStatusCode)
             {
@@ -203,5 +203,18 @@ public partial class ElevenLabsClient
         }
 
         return null;
+    }
+
+    /// <summary>
+    /// Get the models that can speak text
+    /// </summary>
+    public async Task<List<ModelInfo>> GetCustomVoicesAsync()
+    {
+        var response = await HttpClientExtensions.SendWithHeadersAsync(_client, "models", null, "application/json").ConfigureAwait(false);
+        if (response == null || !response.IsSuccessStatusCode)
+            throw new HttpStatusException(response?.StatusCode ?? 0, "Unable to load models");
+
+        var resultJson = await JsonResponseExtensions.ReadJsonAsync(response).ConfigureAwait(false);
+        return _models = resultJson.ToObject<List<ModelInfo>>().Where(model => model.CanDoTextToSpeech).ToList();
     }
 }

@@ -1,19 +1,19 @@
 using Newtonsoft.Json;
 
 public class VoiceSettings {
-    private long _stability;
-    private long _similarityBoost;
+    private double _stability;
+    private double _similarityBoost;
     private double _style;
     private bool _useSpeakerBoost;
 
     [JsonProperty("stability")]
-    public long Stability {
+    public double Stability {
         get { return _stability; }
         set { _stability = value; }
     }
 
     [JsonProperty("similarity_boost")]
-    public long SimilarityBoost {
+    public double SimilarityBoost {
         get { return _similarityBoost; }
         set { _similarityBoost = value; }
     }

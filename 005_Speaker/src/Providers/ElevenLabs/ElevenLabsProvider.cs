@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 
-[VoiceProvider(
+[Service(
     Id = "elevenlabs",
     Name = "ElevenLabs.io",
     Description = "1.0.0",
@@ -15,7 +15,7 @@ public class SpeechProvider : WasapiAudioPlayer
 {
     private readonly ApiKeyCredentials _credentials;
     private readonly ElevenLabsClient _client;
-    private List<Voice2> _voices;
+    private List<VoiceSummary> _voices;
 
     public SpeechProvider(CredentialsBase credentials)
     {
@@ -26,23 +26,23 @@ public class SpeechProvider : WasapiAudioPlayer
         _client = new ElevenLabsClient(_credentials.ApiKey);
     }
 
-    private Voice ToVoice(Voice2 voice)
+    private VoiceInfo ToVoice(VoiceSummary voice)
     {
-        return new Voice($"elevenlabs.{voice.GetName()}", "ElevenLabs", voice, Descriptor.Identity.Id, Descriptor.Identity.Name);
+        return new VoiceInfo($"elevenlabs.{voice.Name}", "ElevenLabs", voice, Registration.Attribute.Id, Registration.Attribute.Name);
     }
 
-    public override async Task<List<Voice>> ListServicesAsync()
+    public override async Task<List<VoiceInfo>> ListServicesAsync()
     {
         _voices = await _client.GetVoicesAsync().ConfigureAwait(false);
 
-        Entries = new List<Voice>();
+        Entries = new List<VoiceInfo>();
         Entries.AddRange(_voices.Select(v => ToVoice(v)).OrderBy(v => v.Name));
         return Entries;
     }
 
     public override async Task SaveAsync(VoiceClip clip)
     {
-        var voice = clip.VoiceData as Voice2;
+        var voice = clip.VoiceData as VoiceSummary;
         clip.Retries = clip.Text.Length;
 
         var memory = await _client.SynthesizeAsync(voice, clip.Text);
@@ -55,7 +55,7 @@ public class SpeechProvider : WasapiAudioPlayer
         clip.Length = mp3.TotalTime;
         clip.Audio = audio;
 
-        OnFaulted(Descriptor.Identity.Id);
+        OnFaulted(Registration.Attribute.Id);
 
         if (!clip.SkipPlayback)
         {

@@ -1,4 +1,3 @@
-using Acapela;
 using NAudio.Wave;
 using Serilog;
 using System;
@@ -16,7 +15,7 @@ using System.Threading.Tasks;
 public class AcapelaCloudProvider : WasapiAudioPlayer
 {
     private EmailPasswordCredentials _credentials;
-    private readonly AcapelaClient _acapelaClient;
+    private readonly AcapelaCloudClient _acapelaClient;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public AcapelaCloudProvider(CredentialsBase serviceObject)
@@ -24,7 +23,7 @@ public class AcapelaCloudProvider : WasapiAudioPlayer
         if (!(serviceObject is EmailPasswordCredentials _cloud))
             throw new ArgumentException("Invalid service object. Expected AcapelaInstaller.");
         _credentials = _cloud;
-        _acapelaClient = new AcapelaClient();
+        _acapelaClient = new AcapelaCloudClient();
     }
 
     /// <summary>
@@ -32,36 +31,36 @@ public class AcapelaCloudProvider : WasapiAudioPlayer
     /// </summary>
     public override async Task<bool> ValidateAsync()
     {
-        return await _acapelaClient.CheckCredentialsAsync(_credentials.Email, _credentials.Password);
+        return await _acapelaClient.LogInAsync(_credentials.Email, _credentials.Password);
     }
 
     public override async Task InitializeAsync()
     {
-        await _acapelaClient.InitializeClientAsync();
+        await _acapelaClient.LogOutAsync();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private VoicePersona PopulateProperties(RemoteVoice3 persona)
+    private VoiceInfo PopulateProperties(AcapelaVoice persona)
     {
-        return new VoicePersona(
-          "Acapela: " + persona.GetVoiceLabel() + " " + persona.GetVoiceVariant(),
-          persona.GetVoiceLocale(),
+        return new VoiceInfo(
+          "Acapela: " + persona.Name + " " + persona.Language,
+          persona.Locale,
           persona,
-          Identity.Id,
-          Identity.Name
+          Registration.Attribute.Id,
+          Registration.Attribute.Name
         );
     }
 
     /// <summary>
     /// Returns the list of voices offered by the Acapela client, ordered by name.
     /// </summary>
-    public override async Task<List<VoicePersona>> ListServicesAsync()
+    public override async Task<List<VoiceInfo>> ListServicesAsync()
     {
         var voicesResponse = await _acapelaClient
-            .FetchVoicesAsync()
+            .GetVoicesAsync()
             .ConfigureAwait(false);
 
-        Entries = new List<VoicePersona>();
+        Entries = new List<VoiceInfo>();
         var ordered = voicesResponse.Select(PopulateProperties).OrderBy(x => x.Name);
         Entries.AddRange(ordered);
 
@@ -73,7 +72,7 @@ public class AcapelaCloudProvider : WasapiAudioPlayer
     /// </summary>
     public override async Task SaveAsync(VoiceClip request)
     {
-        var voice = request.VoiceData as RemoteVoice3;
+        var voice = request.VoiceData as AcapelaVoice;
 
         double pitch = (request.Weight - 1d) * 10d + 100d;
         if (pitch != 0d)
@@ -94,7 +93,7 @@ public class AcapelaCloudProvider : WasapiAudioPlayer
         }
 
         request.Retries = request.Text.Length;
-        var stream = await _acapelaClient.FetchAudioAsync(voice, request.Text, (int)pitch, (int)rate);
+        var stream = await _acapelaClient.SynthesizeAsync(voice, request.Text, (int)pitch, (int)rate);
 
         var audio = stream.GetBuffer();
         var waveFormat = new WaveFormat(22050, 16, 1);
@@ -106,9 +105,9 @@ public class AcapelaCloudProvider : WasapiAudioPlayer
         request.Format = waveFormat;
         request.Length = provider.BufferDuration;
         request.Audio = audio;
-        OnFaulted(Identity.Id);
+        OnFaulted(Registration.Attribute.Id);
 
-        if (!request.Silent)
+        if (!request.SkipPlayback)
         {
             PlayBuffered(provider, request.RequestId, request.Volume);
         }

@@ -8,8 +8,8 @@ public class VoiceSummary
     private string _name;
     private string _category;
     private string _description;
-    private long _stability;
-    private long _similarityBoost;
+    private double _stability;
+    private double _similarityBoost;
     private double _style;
     private bool _useSpeakerBoost;
     private List<string> _labels = new List<string>();
@@ -57,14 +57,14 @@ public class VoiceSummary
     }
 
     [JsonProperty("stability")]
-    public long Stability
+    public double Stability
     {
         get => _stability;
         set => _stability = value;
     }
 
     [JsonProperty("similarity_boost")]
-    public long SimilarityBoost
+    public double SimilarityBoost
     {
         get => _similarityBoost;
         set => _similarityBoost = value;
