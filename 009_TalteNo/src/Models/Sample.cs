@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 
 
 
-public class NamedItem
+public class TalteNoVoice
 {
 
     [JsonProperty("name")]

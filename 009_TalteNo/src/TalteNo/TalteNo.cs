@@ -14,9 +14,9 @@ public class VoiceClient
     private readonly string _apiKey;
     private readonly string _userId;
     private readonly HttpClient _httpClient;
-    private const string DefaultBaseUrl = "https://wutface.tts.monster/";
-    private const string GetUltraPremiumVoicesEndpoint = "https://us-central1-talteno.cloudfunctions.net/getUltraPremiumVoices";
-    private const string TextToSpeechEndpoint = "https://us-central1-talteno.cloudfunctions.net/generateTTS";
+    public static string DefaultBaseUrl { get; set; } = "https://wutface.tts.monster/";
+    public static string GetUltraPremiumVoicesEndpoint { get; set; } = "https://us-central1-talteno.cloudfunctions.net/getUltraPremiumVoices";
+    public static string TextToSpeechEndpoint { get; set; } = "https://us-central1-talteno.cloudfunctions.net/generateTTS";
 
     // Constructor
     public VoiceClient(string apiKey, string userId)
@@ -37,7 +37,7 @@ public class VoiceClient
         _httpClient?.Dispose();
     }
 
-    public async Task<MemoryStream> TextToSpeech(NamedItem voice, string message)
+    public async Task<MemoryStream> TextToSpeech(TalteNoVoice voice, string message)
     {
         try
         {
@@ -57,7 +57,7 @@ public class VoiceClient
             request["data"] = payload;
             var stopwatch = Stopwatch.StartNew();
 
-            var response = await RequestSender.PostAsync(_httpClient, TextToSpeechEndpoint, request, null, "application/json");
+            var response = await HttpClientExtensions.PostJsonAsync(_httpClient, TextToSpeechEndpoint, request, null, "application/json");
             stopwatch.Stop();
             Log.Debug($"[TTS] Server response. - {stopwatch.Elapsed.TotalMilliseconds}ms");
             Console.WriteLine($"[TTS] Server response. - {stopwatch.Elapsed.TotalMilliseconds}ms");
@@ -70,7 +70,7 @@ public class VoiceClient
 
             if (response.IsSuccessStatusCode)
             {
-                var jsonResponse = (JObject)await HttpResponseJsonExtensions.ReadAsJsonAsync(response);
+                var jsonResponse = (JObject)await JsonResponseExtensions.ReadJsonAsync(response);
                 int status = jsonResponse.Value<int>("status");
 
                 if (status != 200)
@@ -82,7 +82,7 @@ public class VoiceClient
                 if (jsonResponse.TryGetValue("data", out var data))
                 {
                     var url = data.Value<string>("filePath");
-                    var fileResponse = await RequestSender.GetAsync(_httpClient, url, null, "application/json");
+                    var fileResponse = await HttpClientExtensions.SendWithHeadersAsync(_httpClient, url, null, "application/json");
 
                     if (fileResponse != null && fileResponse.IsSuccessStatusCode)
                     {
@@ -116,10 +116,10 @@ public class VoiceClient
     {
         try
         {
-            var response = await RequestSender.GetAsync(_httpClient, GetUltraPremiumVoicesEndpoint, null, "application/json").ConfigureAwait(false);
+            var response = await HttpClientExtensions.SendWithHeadersAsync(_httpClient, GetUltraPremiumVoicesEndpoint, null, "application/json").ConfigureAwait(false);
             if (response != null && response.IsSuccessStatusCode)
             {
-                var jsonResponse = (JObject)await HttpResponseJsonExtensions.ReadAsJsonAsync(response).ConfigureAwait(false);
+                var jsonResponse = (JObject)await JsonResponseExtensions.ReadJsonAsync(response).ConfigureAwait(false);
                 if (jsonResponse.TryGetValue("voices", out var voicesToken) && voicesToken.Type == JTokenType.Array)
                 {
                     return voicesToken.ToObject<List<string>>();
@@ -135,7 +135,7 @@ public class VoiceClient
         return new List<string>();
     }
 
-    public async Task<List<NamedItem>> GetVoicesAsync()
+    public async Task<List<TalteNoVoice>> GetVoicesAsync()
     {
         var payload = new JObject { { "api_key", _apiKey }, { "user_id", _userId } };
 
@@ -143,17 +143,17 @@ public class VoiceClient
         {
             var ultraPremiumVoices = await GetTalteNoVoices().ConfigureAwait(false);
 
-            var response = await RequestSender.PostAsync(_httpClient, DefaultBaseUrl + "tts/voices", payload, null, "application/json").ConfigureAwait(false);
+            var response = await HttpClientExtensions.PostJsonAsync(_httpClient, DefaultBaseUrl + "tts/voices", payload, null, "application/json").ConfigureAwait(false);
 
             if (response != null)
             {
                 if (!response.IsSuccessStatusCode)
                     throw new HttpStatusException(response.StatusCode, await response.Content.ReadAsStringAsync());
 
-                var jsonResponse = (JObject)await HttpResponseJsonExtensions.ReadAsJsonAsync(response);
+                var jsonResponse = (JObject)await JsonResponseExtensions.ReadJsonAsync(response);
                 if (jsonResponse.TryGetValue("data", out var dataToken) && ((JObject)dataToken).TryGetValue("voices", out var voicesToken))
                 {
-                    var voices = new List<NamedItem>();
+                    var voices = new List<TalteNoVoice>();
 
                     foreach (var voice in (JArray)voicesToken)
                     {
@@ -162,7 +162,7 @@ public class VoiceClient
                         if (ultraPremiumVoices.Any(x => String.Equals(x, name, StringComparison.OrdinalIgnoreCase)))
                             continue;
 
-                        var voiceObject = new NamedItem();
+                        var voiceObject = new TalteNoVoice();
 
                         voiceObject.Name = name;
 
@@ -181,6 +181,6 @@ public class VoiceClient
             throw new HttpStatusException(e.Message);
         }
 
-        return new List<NamedItem>();
+        return new List<TalteNoVoice>();
     }
 }

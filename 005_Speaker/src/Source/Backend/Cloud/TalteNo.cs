@@ -11,59 +11,55 @@ namespace Speaker
     /// <summary>
     /// Voice provider backed by the TalteNo service.
     /// </summary>
-    [TtsCloud(Id = "talteno", Name = "TalteNo", Description = "1.0.0", ValueType = typeof(TalteNoSettings))]
+    [Service(Id = "talteno", Name = "TalteNo", Description = "1.0.0", ValueType = typeof(UserApiKeyCredentials))]
     public class TalteNoVoiceProvider : WasapiAudioPlayer
     {
-        private readonly TalteNoSettings s;
-        private readonly TalteNoClient tmClient;
-        private List<RemoteVoice> voices;
+        private readonly UserApiKeyCredentials s;
+        private readonly VoiceClient tmClient;
+        private List<TalteNoVoice> voices;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public TalteNoVoiceProvider(CredentialsBase b)
         {
-            if (!(b is TalteNoSettings cs))
+            if (!(b is UserApiKeyCredentials cs))
             {
                 throw new ArgumentException("Incorrect class type");
             }
             s = cs;
-            tmClient = new TalteNoClient(s.UserId, s.ApiKey);
+            tmClient = new VoiceClient(s.ApiKey, s.UserId);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private TtsCloudVoice ConvertVoiceToCloud(RemoteVoice b)
+        private VoiceInfo ConvertVoiceToCloud(TalteNoVoice b)
         {
-            return new TtsCloudVoice("TalteNo" + b.GetApiName(), "Unknown", b, TextToSpeech.Identity.Id, TextToSpeech.Identity.Name);
+            return new VoiceInfo("TalteNo" + b.Name, "Unknown", b, Registration.Attribute.Id, Registration.Attribute.Name);
         }
 
-        public override async Task<List<TtsCloudVoice>> ListServicesAsync()
+        public override async Task<List<VoiceInfo>> ListServicesAsync()
         {
-            voices = await tmClient.GetVoices().ConfigureAwait(continueOnCapturedContext: false);
-            Entries = new List<TtsCloudVoice>();
-            Entries.AddRange(voices.Select(ConvertVoiceToCloud).OrderBy((TtsCloudVoice a) => a.Name));
+            voices = await tmClient.GetVoicesAsync().ConfigureAwait(continueOnCapturedContext: false);
+            Entries = new List<VoiceInfo>();
+            Entries.AddRange(voices.Select(ConvertVoiceToCloud).OrderBy((VoiceInfo a) => a.Name));
             return Entries;
         }
 
         public override async Task SaveAsync(VoiceClip req)
         {
-            RemoteVoice voice = req.VoiceData as RemoteVoice;
-            req.Retries = req.text.Length;
-            MemoryStream stream = await tmClient.TtsFromText(voice, req.text);
+            TalteNoVoice voice = req.VoiceData as TalteNoVoice;
+            req.Retries = req.Text.Length;
+            MemoryStream stream = await tmClient.TextToSpeech(voice, req.Text);
             byte[] buffer = stream.GetBuffer();
-            WaveFormat waveFormat = new WaveFormat(32000, 16, 1);
-            BufferedWaveProvider bufferedWaveProvider = new BufferedWaveProvider(waveFormat)
-                {
-                    BufferLength = buffer.Length
-                };
-            bufferedWaveProvider.ReadFully = false;
-            bufferedWaveProvider.AddSamples(stream.GetBuffer(), 0, (int)stream.Length);
-            req.Length = bufferedWaveProvider.BufferDuration;
-            req.Format = waveFormat;
+            stream.Seek(0, SeekOrigin.Begin);
+            Mp3FileReader mp3 = new Mp3FileReader(stream);
+            req.Length = mp3.TotalTime;
+            req.Format = mp3.Mp3WaveFormat;
             req.Audio = buffer;
-            OnFaulted(TextToSpeech.Identity.Id);
-            if (!req.SaveOnly)
+            OnFaulted(Registration.Attribute.Id);
+            if (!req.SkipPlayback)
             {
-                PlayBuffered(bufferedWaveProvider, req.RequestId, req.Volume);
+                PlayMp3File(mp3, req.RequestId, req.Volume);
                 stream.Dispose();
+                mp3.Dispose();
             }
         }
     }

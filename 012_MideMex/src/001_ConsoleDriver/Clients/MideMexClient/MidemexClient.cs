@@ -13,7 +13,7 @@ public class MidemexClient : IDisposable
 {
 	private readonly string _apiKey;
 	private readonly string _apiSecret;
-	private const string BaseUrl = "https://api.midemex.ai/";
+	public static string BaseUrl { get; set; } = "https://api.midemex.ai/";
 	private readonly HttpClient _httpClient;
 
 	public MidemexClient(string apiKey, string apiSecret)
@@ -22,7 +22,7 @@ public class MidemexClient : IDisposable
 		_apiSecret = apiSecret;
 		this._httpClient = new HttpClient();
 		this._httpClient.Timeout = TimeSpan.FromMinutes(2.0);
-		this._httpClient.BaseAddress = new Uri(Module.s<string>(-174291203));
+		this._httpClient.BaseAddress = new Uri(BaseUrl);
 	}
 
 	~MidemexClient()
@@ -30,7 +30,7 @@ public class MidemexClient : IDisposable
 		Dispose();
 	}
 
-	public async Task<MemoryStream> SynthesizeSpeechAsync(_sRYFHoCkweXYW6H4y60h0poDGwR voice, string text)
+	public async Task<MemoryStream> SynthesizeSpeechAsync(VoiceModel voice, string text)
 	{
 		MemoryStream result;
 		try
@@ -46,7 +46,7 @@ public class MidemexClient : IDisposable
 			credentials = Convert.ToBase64String(Encoding.UTF8.GetBytes(credentials));
 			dictionary[Module.q<string>(-1137012879)] = Module.p<string>(-578833316) + credentials;
 			Stopwatch sw = Stopwatch.StartNew();
-			HttpResponseMessage httpResponseMessage = await HttpClientExtensions.PostJsonWithHeadersAsync(_httpClient, path, jObject, dictionary, Module.r<string>(-1888033363));
+			HttpResponseMessage httpResponseMessage = await HttpClientExtensions.PostJsonAsync(_httpClient, path, jObject, dictionary, Module.r<string>(-1888033363));
 			sw.Stop();
 			Log.Debug(string.Format(Module.p<string>(-1121001522), sw.Elapsed.TotalMilliseconds));
 			Console.WriteLine(string.Format(Module.o<string>(498786253), sw.Elapsed.TotalMilliseconds));
@@ -77,50 +77,50 @@ public class MidemexClient : IDisposable
 		catch (Exception ex)
 		{
 			Log.Error(ex, Module.p<string>(-640942449));
-			throw new _LvCqq85cREfMabtqI8C9EcdeIEi(ex.Message);
+			throw new MideMexException(ex.Message);
 		}
 		return result;
 	}
 
-	public async Task<List<_sRYFHoCkweXYW6H4y60h0poDGwR>> ListVoicesAsync()
+	public async Task<List<VoiceModel>> ListVoicesAsync()
 	{
-		List<_sRYFHoCkweXYW6H4y60h0poDGwR> list = (await FetchVoicesAsync().ConfigureAwait(false)).ToList();
+		List<VoiceModel> list = (await FetchVoicesAsync().ConfigureAwait(false)).ToList();
 		return list;
 	}
 
-	private async Task<List<_sRYFHoCkweXYW6H4y60h0poDGwR>> FetchVoicesAsync()
+	private async Task<List<VoiceModel>> FetchVoicesAsync()
 	{
-		List<_sRYFHoCkweXYW6H4y60h0poDGwR> result;
+		List<VoiceModel> result;
 		try
 		{
 			string jobstatuspath = Module.q<string>(474529072);
-			HttpResponseMessage httpResponseMessage = await HttpClientExtensions.GetWithHeadersAsync(_httpClient, jobstatuspath, null, Module.s<string>(1853300947));
+			HttpResponseMessage httpResponseMessage = await HttpClientExtensions.SendWithHeadersAsync(_httpClient, jobstatuspath, null, Module.s<string>(1853300947));
 			if (httpResponseMessage == null)
 			{
-				result = new List<_sRYFHoCkweXYW6H4y60h0poDGwR>();
+				result = new List<VoiceModel>();
 			}
 			else if (!httpResponseMessage.IsSuccessStatusCode)
 			{
 				string body = await httpResponseMessage.Content.ReadAsStringAsync();
-				throw new _LvCqq85cREfMabtqI8C9EcdeIEi(httpResponseMessage.StatusCode, body);
+				throw new MideMexException(httpResponseMessage.StatusCode, body);
 			}
 			else
 			{
-				JArray value = (await HttpResponseExtensions.ReadJsonAsync(httpResponseMessage)).Value<JArray>();
-				List<_sRYFHoCkweXYW6H4y60h0poDGwR> list = new List<_sRYFHoCkweXYW6H4y60h0poDGwR>();
+				JArray value = (await JsonResponseExtensions.ReadJsonAsync(httpResponseMessage)).Value<JArray>();
+				List<VoiceModel> list = new List<VoiceModel>();
 				using (IEnumerator<JToken> enumerator = value.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
 						JToken jToken = enumerator.Current;
-						_sRYFHoCkweXYW6H4y60h0poDGwR voice = new _sRYFHoCkweXYW6H4y60h0poDGwR();
+						VoiceModel voice = new VoiceModel();
 						voice.ModelId = jToken.Value<string>(Module.o<string>(1777805879));
 						voice.DisplayName = jToken.Value<string>(Module.p<string>(-2038741316));
 						voice.VoiceModelUuid = jToken.Value<string>(Module.s<string>(-1096150383));
 						voice.Name = jToken.Value<string>(Module.s<string>(-524647496));
 						voice.Category = jToken.Value<string>(Module.r<string>(-797669425));
 						voice.Language = jToken.Value<string>(Module.q<string>(-730247532));
-						voice._PpBBYsIHR2Oh35eH1mpLaxzCUNH = jToken.Value<bool>(Module.s<string>(-1778226567));
+						voice.Controls = jToken.Value<bool>(Module.s<string>(-1778226567));
 						voice.IsPrivate = jToken.Value<bool>(Module.p<string>(2047251010));
 						voice.IsActive = jToken.Value<bool>(Module.s<string>(820868470));
 						voice.IsPrimary = jToken.Value<bool>(Module.r<string>(639461402));
@@ -131,23 +131,23 @@ public class MidemexClient : IDisposable
 						string item = voice.Language.ToLowerInvariant();
 						if (string.Equals(item, Module.q<string>(318030708)))
 						{
-							voice._PD6e7oCelvOCgKwMIs2Sb1Dedyob = Module.q<string>(748401209);
+							voice.Locale = Module.q<string>(748401209);
 						}
 						else if (string.Equals(item, Module.q<string>(1561931903)))
 						{
-							voice._PD6e7oCelvOCgKwMIs2Sb1Dedyob = Module.s<string>(581085474);
+							voice.Locale = Module.s<string>(581085474);
 						}
 						else if (string.Equals(item, Module.r<string>(-2036647744)))
 						{
-							voice._PD6e7oCelvOCgKwMIs2Sb1Dedyob = Module.p<string>(-98774243);
+							voice.Locale = Module.p<string>(-98774243);
 						}
 						else if (string.Equals(item, Module.r<string>(-1574116844)))
 						{
-							voice._PD6e7oCelvOCgKwMIs2Sb1Dedyob = Module.o<string>(-891918353);
+							voice.Locale = Module.o<string>(-891918353);
 						}
 						else
 						{
-							voice._PD6e7oCelvOCgKwMIs2Sb1Dedyob = Module.s<string>(-1206723680);
+							voice.Locale = Module.s<string>(-1206723680);
 						}
 						list.Add(voice);
 					}
@@ -158,7 +158,7 @@ public class MidemexClient : IDisposable
 		catch (Exception ex)
 		{
 			Log.Error(ex, Module.o<string>(-185397552));
-			throw new _LvCqq85cREfMabtqI8C9EcdeIEi(ex.Message);
+			throw new MideMexException(ex.Message);
 		}
 		return result;
 	}

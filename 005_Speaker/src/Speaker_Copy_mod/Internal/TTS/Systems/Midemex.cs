@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 /// <summary>
 /// Represents the Midemex Service.
 /// </summary>
-[TextToSpeechServiceDescription(
+[Service(
     Id = "midemex",
     Name = "Midemex",
     Description = "1.0.0",
@@ -19,7 +19,7 @@ public class MidemexService : WasapiAudioPlayer
     private readonly ClientSecretCredentials _configuration;
     private readonly MidemexClient _client;
 
-    private List<MidemexVoice> _voices;
+    private List<VoiceModel> _voices;
 
     //==========
 
@@ -40,11 +40,11 @@ public class MidemexService : WasapiAudioPlayer
     /// <summary>
     /// Returns the available voices
     /// </summary> 
-    public override async Task<List<TextToSpeechServiceVoice>> ListServicesAsync()
+    public override async Task<List<VoiceInfo>> ListServicesAsync()
     {
-        _voices = await _client.FetchVoicesAsync().ConfigureAwait(false);
+        _voices = await _client.ListVoicesAsync().ConfigureAwait(false);
 
-        Entries = new List<TextToSpeechServiceVoice>();
+        Entries = new List<VoiceInfo>();
         Entries.AddRange(_voices
             .Select(b => ConvertVoice(b))
             .OrderBy(y => y.Name));
@@ -58,11 +58,11 @@ public class MidemexService : WasapiAudioPlayer
     public override async Task SaveAsync(
         VoiceClip processable)
     {
-        var voice = processable.VoiceData as MidemexVoice;
+        var voice = processable.VoiceData as VoiceModel;
         processable.Retries = processable.Text.Length;
 
-        var ms = await _client.RequestAudioAsync(voice, processable.Text);
-        if (ms == null) throw new MessageException("" + processable.VoiceName + "" + Identity.Name);
+        var ms = await _client.SynthesizeSpeechAsync(voice, processable.Text);
+        if (ms == null) throw new MessageException("" + processable.VoiceName + Environment.NewLine + "Do you use https://api.midemex.ai/speak? Probably, the API was permanently switched." + Registration.Attribute.Name);
 
         var bytes = ms.GetBuffer();
 
@@ -80,7 +80,7 @@ public class MidemexService : WasapiAudioPlayer
         processable.Length = p.BufferDuration;
         processable.Audio = bytes;
 
-        OnFaulted(Identity.Id);
+        OnFaulted(Registration.Attribute.Id);
 
         if (processable.SkipPlayback) return;
 
@@ -90,22 +90,22 @@ public class MidemexService : WasapiAudioPlayer
 
     //==========
 
-    private TextToSpeechServiceVoice ConvertVoice(
-        MidemexVoice voice)
+    private VoiceInfo ConvertVoice(
+        VoiceModel voice)
     {
-        return new TextToSpeechServiceVoice(
+        return new VoiceInfo(
             string.Concat(new[]
             {
-                "",
-                string.IsNullOrEmpty(voice.DisplayName) ? "" : voice.DisplayName + "",
-                voice.LanguageCode,
-                "",
-                voice.Gender
+                "[Midemex] ",
+                string.IsNullOrEmpty(voice.DisplayName) ? "" : voice.DisplayName + " ",
+                voice.Name,
+                " ",
+                voice.Locale
             }),
-            voice.VoiceId,
+            voice.VoiceModelUuid,
             voice,
-            Identity.Id,
-            Identity.Name);
+            Registration.Attribute.Id,
+            Registration.Attribute.Name);
     }
 
     //==========
