@@ -13,7 +13,7 @@ using Serilog;
 
 public class SpeechApiClient : IDisposable
 {
-	private const string BaseUrl = "https://api.cerevoice.com/v2/";
+	public static string BaseUrl { get; set; } = "https://api.cerevoice.com/v2/";
 
 	private readonly HttpClient _httpClient;
 
@@ -31,9 +31,9 @@ public class SpeechApiClient : IDisposable
 	public SpeechApiClient()
 	{
 		_httpClient = new HttpClient();
-		_httpClient.BaseAddress = new Uri("https://api.cerevoice.com/v2/");
+		_httpClient.BaseAddress = new Uri(BaseUrl);
 		_httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-		_httpClient.DefaultRequestHeaders.Host = "api.cerevoice.com";
+		_httpClient.DefaultRequestHeaders.Host = _httpClient.BaseAddress.Authority;
 		_refreshTimer = new Timer();
 		_refreshTimer.AutoReset = false;
 	}
@@ -70,14 +70,14 @@ public class SpeechApiClient : IDisposable
 			{
 				{ Module.r<string>(-1098439077), Module.q<string>(735186621) + _credentials }
 			};
-			HttpResponseMessage response = await HttpClientExtensions.SendRequestAsync(_httpClient, url, headers, Module.q<string>(1094890436));
+			HttpResponseMessage response = await HttpClientExtensions.SendWithHeadersAsync(_httpClient, url, headers, Module.q<string>(1094890436));
 			if (response == null)
 			{
 				return false;
 			}
 			if (response.IsSuccessStatusCode)
 			{
-				JObject json = await HttpResponseExtensions.ReadJsonAsync(response);
+				JObject json = (JObject)await JsonResponseExtensions.ReadJsonAsync(response);
 				if (!json.ContainsKey(Module.p<string>(-501131378)))
 				{
 					return false;
@@ -89,7 +89,7 @@ public class SpeechApiClient : IDisposable
 			}
 			if (response.StatusCode == HttpStatusCode.Unauthorized)
 			{
-				JObject error = await HttpResponseExtensions.ReadJsonAsync(response);
+				JObject error = (JObject)await JsonResponseExtensions.ReadJsonAsync(response);
 				throw new ApiStateException(error.Value<string>(Module.q<string>(-1982227634)));
 			}
 			string body = await response.Content.ReadAsStringAsync();
@@ -135,7 +135,7 @@ public class SpeechApiClient : IDisposable
 		{
 			_refreshTimer.Elapsed -= OnRefreshTimerElapsed;
 			_refreshTimer.Stop();
-			HttpResponseMessage response = await HttpClientExtensions.SendRequestAsync(_httpClient, url, null, Module.q<string>(-1930235626));
+			HttpResponseMessage response = await HttpClientExtensions.SendWithHeadersAsync(_httpClient, url, null, Module.q<string>(-1930235626));
 			if (response == null)
 			{
 				return;
@@ -146,7 +146,7 @@ public class SpeechApiClient : IDisposable
 			}
 			if (response.StatusCode == HttpStatusCode.Unauthorized)
 			{
-				JObject error = await HttpResponseExtensions.ReadJsonAsync(response);
+				JObject error = (JObject)await JsonResponseExtensions.ReadJsonAsync(response);
 				throw new ApiException(error.Value<string>(Module.q<string>(-1982227634)));
 			}
 			string body = await response.Content.ReadAsStringAsync();
@@ -158,12 +158,12 @@ public class SpeechApiClient : IDisposable
 		}
 	}
 
-	public async Task<List<VoiceInfo>> GetVoicesAsync()
+	public async Task<List<AllaVelVoice>> GetVoicesAsync()
 	{
 		string url = Module.p<string>(-1536137095);
 		try
 		{
-			HttpResponseMessage response = await HttpClientExtensions.SendRequestAsync(_httpClient, url, null, Module.q<string>(1684318046));
+			HttpResponseMessage response = await HttpClientExtensions.SendWithHeadersAsync(_httpClient, url, null, Module.q<string>(1684318046));
 			if (response != null)
 			{
 				if (!response.IsSuccessStatusCode)
@@ -171,14 +171,14 @@ public class SpeechApiClient : IDisposable
 					string body = await response.Content.ReadAsStringAsync();
 					throw new HttpStatusException(response.StatusCode, body);
 				}
-				JObject json = await HttpResponseExtensions.ReadJsonAsync(response);
+				JObject json = (JObject)await JsonResponseExtensions.ReadJsonAsync(response);
 				if (json.ContainsKey(Module.q<string>(1376606239)))
 				{
 					JArray voiceArray = json.Value<JArray>(Module.p<string>(-1536137095));
-					List<VoiceInfo> voices = new List<VoiceInfo>();
+					List<AllaVelVoice> voices = new List<AllaVelVoice>();
 					foreach (JToken token in voiceArray)
 					{
-						VoiceInfo voice = new VoiceInfo();
+						AllaVelVoice voice = new AllaVelVoice();
 						voice.Name = token.Value<string>(Module.s<string>(-946040493));
 						voice.IsCustom = token.Value<string>(Module.o<string>(-1741253625)) != Module.r<string>(-129787750) ? 1 : 0;
 						voice.Language = token.Value<string>(Module.q<string>(813174633));
@@ -209,10 +209,10 @@ public class SpeechApiClient : IDisposable
 			Log.Error(ex, Module.o<string>(1343526538));
 			throw new HttpStatusException(ex.Message);
 		}
-		return new List<VoiceInfo>();
+		return new List<AllaVelVoice>();
 	}
 
-	public async Task<MemoryStream> SynthesizeAsync(VoiceInfo voice, string text)
+	public async Task<MemoryStream> SynthesizeAsync(AllaVelVoice voice, string text)
 	{
 		Dictionary<string, string> parameters = new Dictionary<string, string>();
 		parameters.Add(Module.r<string>(1224058078), voice.Id);
@@ -220,7 +220,7 @@ public class SpeechApiClient : IDisposable
 		parameters.Add(Module.q<string>(-712386400), Module.o<string>(-1478617149));
 		parameters.Add(Module.q<string>(-1609525817), voice.SampleRate.ToString());
 		parameters.Add(Module.r<string>(-1389583), voice.AudioFormat);
-		string url = Module.q<string>(1185876450) + FormBodyBuilder.Build(parameters);
+		string url = Module.q<string>(1185876450) + parameters.ToQueryString();
 		try
 		{
 			HttpResponseMessage response = await HttpClientExtensions.PostStringAsync(_httpClient, url, text, Module.p<string>(1781308643), Module.o<string>(-700465461));

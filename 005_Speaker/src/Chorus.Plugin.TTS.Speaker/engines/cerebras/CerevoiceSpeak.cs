@@ -8,41 +8,41 @@ using NAudio.Wave;
 /// <summary>
 /// AllaVel voices served by the AllaVel web services, played through the WASAPI output.
 /// </summary>
-[TTSEngine(Id = "cerevoice", Name = "AllaVel Web Services", Description = "1.0.0",
-           ValueType = typeof(EmailLoginCredentials),
+[Service(Id = "cerevoice", Name = "AllaVel Web Services", Description = "1.0.0",
+           ValueType = typeof(EmailPasswordCredentials),
            Required = true)]
 public class AllaVelVoiceProvider : WasapiAudioPlayer
 {
-    private readonly EmailLoginCredentials _settings;
-    private readonly AllaVelClient _client;
+    private readonly EmailPasswordCredentials _settings;
+    private readonly SpeechApiClient _client;
 
     public AllaVelVoiceProvider(CredentialsBase settings)
     {
-        _settings = settings as EmailLoginCredentials
+        _settings = settings as EmailPasswordCredentials
             ?? throw new ArgumentException(nameof(settings));
         _client = CreateClient();
     }
 
     public override async Task<bool> ValidateAsync()
     {
-        return await _client.ValidateAsync(_settings.Email, _settings.Password);
+        return await _client.LoginAsync(_settings.Email, _settings.Password);
     }
 
     public override async Task InitializeAsync()
     {
-        await _client.ConnectAsync();
+        await _client.LogoutAsync();
     }
 
-    private TTSVoice CreateVoice(RemoteVoice2 voice)
+    private VoiceInfo CreateVoice(AllaVelVoice voice)
     {
-        var displayName = "" + voice.GetDisplayName() + "" + voice.GetLocale() + "" + voice.GetGender();
-        return new TTSVoice(displayName, voice.GetSummary(), voice, Info.Identity.Id, Info.Identity.Name);
+        var displayName = "AllaVel " + voice.DisplayName + " - " + voice.Language + " - " + voice.Gender;
+        return new VoiceInfo(displayName, voice.Accent, voice, Registration.Attribute.Id, Registration.Attribute.Name);
     }
 
-    public override async Task<List<TTSVoice>> ListServicesAsync()
+    public override async Task<List<VoiceInfo>> ListServicesAsync()
     {
-        var voices = await _client.GetVoiceListAsync().ConfigureAwait(false);
-        Entries = new List<TTSVoice>();
+        var voices = await _client.GetVoicesAsync().ConfigureAwait(false);
+        Entries = new List<VoiceInfo>();
         Entries.AddRange(voices
             .Select(CreateVoice)
             .OrderBy(v => v.Name));
@@ -51,7 +51,7 @@ public class AllaVelVoiceProvider : WasapiAudioPlayer
 
     public override async Task SaveAsync(VoiceClip clip)
     {
-        var voice = clip.VoiceData as RemoteVoice2;
+        var voice = clip.VoiceData as AllaVelVoice;
         var text = TextNormalizer.TransformWords(clip.Text);
 
         double pitch = 100d + clip.Weight * 5d;
@@ -62,7 +62,7 @@ public class AllaVelVoiceProvider : WasapiAudioPlayer
 
         var xw = new List<string>();
         if (pitch != 100d)
-            xw.Add("" + pitch.ToString("") + "");
+            xw.Add("rate=\"" + pitch.ToString("0") + "%\"");
 
         double rate = (1d - clip.Rate) * 5d * -1d;
         if (rate != 0d)
@@ -71,31 +71,31 @@ public class AllaVelVoiceProvider : WasapiAudioPlayer
                 rate = -100d;
             else if (rate > 100d)
                 rate = 100d;
-            xw.Add("" + rate.ToString("") + "");
+            xw.Add("volume=\"" + rate.ToString("0") + "%\"");
         }
 
         var builder = new StringBuilder();
-        builder.Append("");
+        builder.Append("<speak>");
         if (xw.Count > 0)
         {
-            var attributes = string.Join("", xw);
-            builder.Append("" + attributes + "");
+            var attributes = string.Join(" ", xw);
+            builder.Append("<prosody " + attributes + ">");
             builder.Append(text);
-            builder.Append("");
+            builder.Append("</prosody>");
         }
         else
         {
             builder.Append(text);
         }
-        builder.Append("");
+        builder.Append("</speak>");
 
         clip.Annotation = builder.ToString();
         clip.Retries = clip.Text.Length;
         clip.Attempts = builder.Length;
 
-        var ms = await _client.SendRequestAsync(voice, clip.Annotation);
+        var ms = await _client.SynthesizeAsync(voice, clip.Annotation);
         var audioBytes = ms.GetBuffer();
-        var format = new WaveFormat(voice.GetSampleRate(), 16, 1);
+        var format = new WaveFormat(voice.SampleRate, 16, 1);
         var bwp = new BufferedWaveProvider(format);
         bwp.BufferLength = audioBytes.Length;
         bwp.ReadFully = false;
@@ -104,16 +104,16 @@ public class AllaVelVoiceProvider : WasapiAudioPlayer
         clip.Format = format;
         clip.Length = bwp.BufferDuration;
         clip.Audio = audioBytes;
-        OnFaulted(Info.Identity.Id);
-        if (clip.NoPlayback)
+        OnFaulted(Registration.Attribute.Id);
+        if (clip.SkipPlayback)
             return;
 
         PlayBuffered(bwp, clip.RequestId, clip.Volume);
         ms.Dispose();
     }
 
-    internal static AllaVelClient CreateClient()
+    internal static SpeechApiClient CreateClient()
     {
-        return new AllaVelClient();
+        return new SpeechApiClient();
     }
 }
