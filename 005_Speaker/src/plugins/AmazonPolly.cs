@@ -11,12 +11,12 @@ using Amazon.Runtime;
 using Amazon.Polly;
 using Amazon.Polly.Model;
 
-[Export(Id = "amazonpolly", Name = "Amazon Polly", Description = "1.0.0", ValueType = typeof(AwsCredentials))]
+[Service(Id = "amazonpolly", Name = "Amazon Polly", Description = "1.0.0", ValueType = typeof(AwsCredentials))]
 public class AmazonPollyPlugin : WasapiAudioPlayer
 {
     private readonly AwsCredentials mSettings;
     private readonly AmazonPollyClient mPolly;
-    private List<Voice> mVoices;
+    private List<Amazon.Polly.Model.Voice> mVoices;
     private readonly List<string> mFunnyTextToPrepend = new List<string> { "Howdy", "Yippiey skippy", "Hellooo", "Hey there", "Whazuuuuup" };
 
     public AmazonPollyPlugin(CredentialsBase b)
@@ -30,14 +30,14 @@ public class AmazonPollyPlugin : WasapiAudioPlayer
         mPolly = new AmazonPollyClient(iamUser, RegionEndpoint.USEast1);
     }
 
-    private VoiceInfo CreateVoiceInfo(PollyVoice a)
+    private VoiceInfo CreateVoiceInfo(AmazonVoiceBinding a)
     {
         return new VoiceInfo(
-            string.Concat(new string[] { "", a.Voice.LanguageName, "", a.Voice.Name, "", a.Engine.Value, "" }),
+            string.Concat(new string[] { "", a.Voice.LanguageName, " / ", a.Voice.Name, " (", a.Engine.Value, ")" }),
             a.Voice.LanguageCode.Value,
             a,
-            Metadata.Identity.Id,
-            Metadata.Identity.Name);
+            Registration.Attribute.Id,
+            Registration.Attribute.Name);
     }
 
     public override async Task<List<VoiceInfo>> ListServicesAsync()
@@ -46,7 +46,7 @@ public class AmazonPollyPlugin : WasapiAudioPlayer
         mVoices = response.Voices;
         Entries = new List<VoiceInfo>();
         IOrderedEnumerable<VoiceInfo> voices = mVoices
-            .SelectMany(v => v.SupportedEngines, (v, engine) => new PollyVoice(v, engine))
+            .SelectMany(v => v.SupportedEngines, (v, engine) => new AmazonVoiceBinding(v, engine))
             .Select(v => CreateVoiceInfo(v))
             .OrderBy(v => v.Name);
         Entries.AddRange(voices);
@@ -55,7 +55,7 @@ public class AmazonPollyPlugin : WasapiAudioPlayer
 
     public override async Task SaveAsync(VoiceClip args)
     {
-        var voice = args.VoiceData as PollyVoice;
+        var voice = args.VoiceData as AmazonVoiceBinding;
         var request = new SynthesizeSpeechRequest();
         request.VoiceId = voice.Voice.Id;
         request.Engine = voice.Engine;
@@ -80,7 +80,7 @@ public class AmazonPollyPlugin : WasapiAudioPlayer
             {
                 volume = 100.0;
             }
-            prosody.Add(string.Concat("", volume.ToString("0"), ""));
+            prosody.Add(string.Concat("rate=\"", volume.ToString("0"), "%\""));
         }
 
         if (!request.Engine.Equals(Engine.Neural))
@@ -96,24 +96,24 @@ public class AmazonPollyPlugin : WasapiAudioPlayer
                 {
                     rate = 50.0;
                 }
-                prosody.Add(string.Concat("rate=\"", rate.ToString("0"), "%\""));
+                prosody.Add(string.Concat("pitch=\"", rate.ToString("0"), "%\""));
             }
         }
 
         var ssml = new StringBuilder();
-        ssml.Append("");
+        ssml.Append("<speak>");
         if (prosody.Count > 0)
         {
-            string attributes = string.Join("", prosody);
-            ssml.Append(string.Concat("<prosody", attributes, ">"));
+            string attributes = string.Join(" ", prosody);
+            ssml.Append(string.Concat("<prosody ", attributes, ">"));
             ssml.Append(text);
-            ssml.Append("");
+            ssml.Append("</prosody>");
         }
         else
         {
             ssml.Append(text);
         }
-        ssml.Append("");
+        ssml.Append("</speak>");
 
         args.Annotation = ssml.ToString();
         args.Retries = args.Text.Length;
@@ -134,7 +134,7 @@ public class AmazonPollyPlugin : WasapiAudioPlayer
             args.Format = format;
             args.Length = provider.BufferDuration;
             args.Audio = buffer;
-            OnFaulted(Metadata.Identity.Id);
+            OnFaulted(Registration.Attribute.Id);
             if (args.SkipPlayback)
             {
                 return;

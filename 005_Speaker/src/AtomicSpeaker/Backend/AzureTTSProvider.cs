@@ -10,27 +10,27 @@ using Microsoft.CognitiveServices.Speech;
 using static System.String;
 
 #region Provider
-[SpeechProvider(
+[Service(
 	Id = "azure",
 	Name = "Azure Cognitive Services",
 	Description = "1.0.0",
-	ValueType = typeof(AzureTTSSettings))]
+	ValueType = typeof(SubscriptionKeyCredentials))]
 public class AzureVoiceProvider : WasapiAudioPlayer {
-	private readonly AzureTTSSettings Settings;
-	private List<VoiceInfo> Voices;
+	private readonly SubscriptionKeyCredentials Settings;
+	private List<Microsoft.CognitiveServices.Speech.VoiceInfo> Voices;
 
 	public AzureVoiceProvider(CredentialsBase credentials) {
-		Settings = credentials as AzureTTSSettings;
+		Settings = credentials as SubscriptionKeyCredentials;
 		if (Settings == null)
 			throw new ArgumentException("Azure TTS Provider is missing settings");
 	}
 
-	private Voice CreateVoice(VoiceInfo info) {
-		return new Voice("Azure " + info.Name.Replace("-", " "), info.Locale, info,
-			Registration.Identity.Id, Registration.Identity.Name);
+	private VoiceInfo CreateVoice(Microsoft.CognitiveServices.Speech.VoiceInfo info) {
+		return new VoiceInfo("Azure " + info.Name.Replace("-", " "), info.Locale, info,
+			Registration.Attribute.Id, Registration.Attribute.Name);
 	}
 
-	public override async Task<List<Voice>> ListServicesAsync() {
+	public override async Task<List<VoiceInfo>> ListServicesAsync() {
 		var Config = SpeechConfig.FromSubscription(
 			Settings.SubscriptionKey, Settings.ServiceRegion);
 
@@ -41,13 +41,13 @@ public class AzureVoiceProvider : WasapiAudioPlayer {
 
 		var Sorted = Voices.Select(V => CreateVoice(V))
 			.OrderBy(V => V.Name);
-		Entries = new List<Voice>();
+		Entries = new List<VoiceInfo>();
 		Entries.AddRange(Sorted);
 		return Entries;
 	}
 
 	public override async Task SaveAsync(VoiceClip clip) {
-		var Voice = clip.VoiceData as VoiceInfo;
+		var Voice = clip.VoiceData as Microsoft.CognitiveServices.Speech.VoiceInfo;
 
 		var Config = SpeechConfig.FromSubscription(
 			Settings.SubscriptionKey, Settings.ServiceRegion);
@@ -63,27 +63,27 @@ public class AzureVoiceProvider : WasapiAudioPlayer {
 		if (Rate != 0) {
 			if (Rate < -50) Rate = -50;
 			if (Rate > 100) Rate = 100;
-			Builder.Add($"rate=\"{Rate}\"");
+			Builder.Add("rate=\"" + Rate.ToString("0") + "%\"");
 		}
 		var Pitch = ((1d - clip.Rate) * 5d) * -1;
 		if (Pitch != 0) {
 			if (Pitch < -50) Pitch = -50;
 			if (Pitch > 50) Pitch = 50;
-			Builder.Add($"pitch=\"{Pitch}\"");
+			Builder.Add("pitch=\"" + Pitch.ToString("0") + "%\"");
 		}
 
 		var Local = Voice.Locale;
 		var Params = new StringBuilder();
-		Params.Append($"<voice name='{Local}'>");
-		Params.Append($"<mstts:ttsembedding styles='{Voice.ShortName}'>");
+		Params.Append($"<speak version='1.0' xmlns='http://www.w3.org/2001/10/synthesis' xml:lang='{Local}'>");
+		Params.Append($"<voice name='{Voice.ShortName}'>");
 		if (Builder.Count > 0) {
 			var Map = Join(" ", Builder);
 			Params.Append($"<prosody {Map}>{Ssml}</prosody>");
 		} else {
 			Params.Append(Ssml);
 		}
-		Params.Append("</mstts:ttsembedding>");
 		Params.Append("</voice>");
+		Params.Append("</speak>");
 
 		clip.Annotation = Params.ToString();
 		clip.Retries = clip.Text.Length;
@@ -101,7 +101,7 @@ public class AzureVoiceProvider : WasapiAudioPlayer {
 				Log.Debug("Cancelation Error Details: " + Dtls.ErrorDetails);
 			}
 			throw new MessageException(
-				$"Speech Synthesis for voice {clip.VoiceName} ({Registration.Identity.Name}) failed ({Result.Reason})");
+				$"Speech Synthesis for voice {clip.VoiceName} ({Registration.Attribute.Name}) failed ({Result.Reason})");
 		}
 
 		using (var Stream = AudioDataStream.FromResult(Result))
@@ -119,9 +119,9 @@ public class AzureVoiceProvider : WasapiAudioPlayer {
 			if (MSt.GetBuffer().Length > 0)
 				clip.Audio = MSt.GetBuffer();
 			else {
-				OnFaulted(Registration.Identity.Id);
+				OnFaulted(Registration.Attribute.Id);
 				throw new MessageException("Unable to acquire stream for voice "
-					+ clip.VoiceName + " (" + Registration.Identity.Name + ")");
+					+ clip.VoiceName + " (" + Registration.Attribute.Name + ")");
 			}
 
 			var Buff = new BufferedWaveProvider(SrcFmt);
@@ -133,7 +133,7 @@ public class AzureVoiceProvider : WasapiAudioPlayer {
 			clip.Format = SrcFmt;
 			clip.Length = Buff.BufferDuration;
 
-			if (clip.AutoPlay)
+			if (!clip.SkipPlayback)
 				PlayBuffered(Buff, clip.RequestId, clip.Volume);
 		}
 	}
