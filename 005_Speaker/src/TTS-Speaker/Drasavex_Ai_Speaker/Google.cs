@@ -9,19 +9,19 @@ using System.Threading.Tasks;
 using Google.Protobuf.Collections;
 using Google.Protobuf;
 
-[DrasavexTTS(Id = "google", Name = "Google Cloud TTS", Description = "1.0.0", ValueType = typeof(GoogleTTSSettings))]
+[Service(Id = "google", Name = "Google Cloud TTS", Description = "1.0.0", ValueType = typeof(KeyFileCredentials))]
 public class GoogleSpeaker : WasapiAudioPlayer
 {
 
-    private readonly GoogleTTSSettings _settings;
+    private readonly KeyFileCredentials _settings;
     private readonly TextToSpeechClient _client;
-    private List<Voice> _voices;
+    private List<Google.Cloud.TextToSpeech.V1.Voice> _voices;
     private readonly List<string> _supportedVoices = new List<string>() { "en-us", "en-au", "en-gb", "en-ca" , "es-us" };
 
     public GoogleSpeaker(CredentialsBase s)
     {
 
-        if (s is GoogleTTSSettings vs)
+        if (s is KeyFileCredentials vs)
         {
             _settings = vs;
         }
@@ -38,7 +38,7 @@ public class GoogleSpeaker : WasapiAudioPlayer
     }
 
 
-    public override async Task<List<DrasavexVoice>> ListServicesAsync()
+    public override async Task<List<VoiceInfo>> ListServicesAsync()
     {
         ListVoicesRequest request = new();
         var response = await _client.ListVoicesAsync(request).ConfigureAwait(false);
@@ -47,7 +47,7 @@ public class GoogleSpeaker : WasapiAudioPlayer
         {
             _voices.Add(v);
         }
-        Entries = new List<DrasavexVoice>();
+        Entries = new List<VoiceInfo>();
 
         Entries.AddRange(_voices.Select(_convertToDrasavexVoice).OrderBy(x => x.Name));
         return Entries;
@@ -55,7 +55,7 @@ public class GoogleSpeaker : WasapiAudioPlayer
 
     public override async Task SaveAsync(VoiceClip req)
     {
-        var voice = req.VoiceData as Voice;
+        var voice = req.VoiceData as Google.Cloud.TextToSpeech.V1.Voice;
         var text = TextNormalizer.TransformWords(req.Text);
         req.Retries = text.Length;
 
@@ -140,15 +140,15 @@ public class GoogleSpeaker : WasapiAudioPlayer
         req.Format = ww;
         req.Length = bf.BufferDuration;
         req.Audio = bytes;
-        OnFaulted(Metadata.Identity.Id);
-        if (!req.SaveOnly)
+        OnFaulted(Registration.Attribute.Id);
+        if (!req.SkipPlayback)
         {
             PlayBuffered(bf, req.RequestId, req.Volume);
         }
     }
 
-    private DrasavexVoice _convertToDrasavexVoice(Voice v)
+    private VoiceInfo _convertToDrasavexVoice(Google.Cloud.TextToSpeech.V1.Voice v)
     {
-        return new DrasavexVoice($"{v.Name}_{v.SsmlGender}",v.LanguageCodes[0],v, Metadata.Identity.Id,Metadata.Identity.Name);
+        return new VoiceInfo($"{v.Name}_{v.SsmlGender}",v.LanguageCodes[0],v, Registration.Attribute.Id,Registration.Attribute.Name);
     }
 }

@@ -8,25 +8,25 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 
-[SpeakerInfo(
+[Service(
     Id = "watson",
     Name = "IBM Watson TTS",
     Description = "1.0.0",
-    ValueType = typeof(ServiceKeyFileSettings)
+    ValueType = typeof(KeyFileCredentials)
 )]
 public class WatsonSpeaker : WasapiAudioPlayer
 {
-    private readonly ServiceKeyFileSettings _settings;
+    private readonly KeyFileCredentials _settings;
     private readonly TextToSpeechService _service;
-    private List<Voice> _voices;
+    private List<IBM.Watson.TextToSpeech.v1.Model.Voice> _voices;
     private readonly List<string> _languages = new List<string> { "cs-CZ", "el-GR", "en-AU", "es-ES", "ko-KR" };
 
     public WatsonSpeaker(CredentialsBase settings)
     {
-        if (settings is ServiceKeyFileSettings fInfo)
+        if (settings is KeyFileCredentials fInfo)
         {
             _settings = fInfo;
-            Environment.SetEnvironmentVariable("WATSON_APIKEY", _settings.CredentialsFile);
+            Environment.SetEnvironmentVariable("IBM_CREDENTIALS_FILE", _settings.CredentialsFile);
         }
         else
         {
@@ -36,10 +36,10 @@ public class WatsonSpeaker : WasapiAudioPlayer
         _service = new TextToSpeechService();
     }
 
-    public override async Task<List<VoiceEntry>> ListServicesAsync()
+    public override async Task<List<VoiceInfo>> ListServicesAsync()
     {
         var result = _service.ListVoices();
-        _voices = new List<Voice>();
+        _voices = new List<IBM.Watson.TextToSpeech.v1.Model.Voice>();
 
         foreach (var voice in result.Result._Voices)
         {
@@ -48,7 +48,7 @@ public class WatsonSpeaker : WasapiAudioPlayer
 
         var tempList = _voices.Select(g => GetSpeakerModelFromUniversalVoice(g)).OrderBy(s => s.Name);
 
-        Entries = new List<VoiceEntry>();
+        Entries = new List<VoiceInfo>();
         Entries.AddRange(tempList);
 
         return Entries;
@@ -56,7 +56,7 @@ public class WatsonSpeaker : WasapiAudioPlayer
 
     public override async Task SaveAsync(VoiceClip request)
     {
-        var voice = request.VoiceData as Voice;
+        var voice = request.VoiceData as IBM.Watson.TextToSpeech.v1.Model.Voice;
         var prosody = new List<string>();
 
         double pitch = request.Weight * 5d;
@@ -135,7 +135,7 @@ public class WatsonSpeaker : WasapiAudioPlayer
         request.Length = bWProvider.BufferDuration;
         request.Audio = buffer;
 
-        OnFaulted(Descriptor.Identity.Id);
+        OnFaulted(Registration.Attribute.Id);
 
         if (!request.SkipPlayback)
         {
@@ -143,9 +143,9 @@ public class WatsonSpeaker : WasapiAudioPlayer
         }
     }
 
-    private VoiceEntry GetSpeakerModelFromUniversalVoice(Voice voice)
+    private VoiceInfo GetSpeakerModelFromUniversalVoice(IBM.Watson.TextToSpeech.v1.Model.Voice voice)
     {
-        var speakerModel = new VoiceEntry(voice.Name + " - " + voice.Gender, voice.Language, voice, Descriptor.Identity.Id, Descriptor.Identity.Name);
+        var speakerModel = new VoiceInfo(voice.Name + " - " + voice.Gender, voice.Language, voice, Registration.Attribute.Id, Registration.Attribute.Name);
         return speakerModel;
     }
 }
