@@ -58,4 +58,46 @@ public class SpeechEngineTests
         engine.ShutdownAsync().Wait();
         Directory.Delete(folder, true);
     }
+
+    [Fact]
+    public void CancellingAndSkippingDropWhatIsWaitingButNotWhatIsSpeaking()
+    {
+        Environment.SetEnvironmentVariable("SPEAKERBOT_AUDIO_OUT", Path.Combine(Path.GetTempPath(), "speakerbot-audio-" + Guid.NewGuid()));
+        var engine = StartEngine();
+        var started = 0;
+        var finished = 0;
+        engine.SpeechStarted += (s, clip) => Interlocked.Increment(ref started);
+        engine.SpeechFinished += (s, clip) => Interlocked.Increment(ref finished);
+        engine.AddToQueue("One, two, three, four, five.", Voice);
+        engine.AddToQueue("Second line.", Voice);
+        engine.AddToQueue("Third line.", Voice);
+        Assert.True(WaitFor(() => started == 1));
+
+        var cancelled = engine.CancelWhere(clip => clip?.Text == "Second line.");
+        Assert.Equal(1, cancelled.Level);
+        Assert.False(cancelled.IsEnabled);
+        engine.Skip();
+
+        Assert.Empty(engine.QueueItems());
+        Assert.True(WaitFor(() => finished == 1));
+        Thread.Sleep(500);
+        Assert.Equal(1, started);
+        engine.ShutdownAsync().Wait();
+    }
+
+    [Fact]
+    public void RandomPicksOnlyAmongTheEnabledVoicesAlsoWhenOneIsLeft()
+    {
+        var engine = StartEngine();
+        var names = engine.GetVoices().Select(v => v.Name).ToList();
+        var enabled = new[] { Voice, "eSpeak German" };
+
+        engine.SetExclusions(names.Where(n => n != Voice).ToList());
+        Assert.Equal(Voice, engine.GetRandomVoice().Name);
+
+        engine.SetExclusions(names.Except(enabled).ToList());
+        var picked = Enumerable.Range(0, 40).Select(i => engine.GetRandomVoice().Name).Distinct().ToList();
+        Assert.Equal(enabled.OrderBy(n => n), picked.OrderBy(n => n));
+        engine.ShutdownAsync().Wait();
+    }
 }
