@@ -288,7 +288,7 @@ public class TtsSettings : INotifyPropertyChanged
     }
 
     [JsonProperty("events")]
-    public BotSettings events = new();
+    public AlertSettings events = new();
 
     [JsonProperty("channelPoints")]
     public SpeechSettings channelPoints = new();
@@ -328,7 +328,7 @@ public class TtsSettings : INotifyPropertyChanged
     }
     
     [JsonProperty("textToSpeech")]
-    public TtsProviderSettings textToSpeech = new();
+    public VoiceEngineSettings textToSpeech = new();
 
     [JsonProperty("replacements")]
     public ObservableCollection<Replacement> replacements = new();
@@ -337,10 +337,10 @@ public class TtsSettings : INotifyPropertyChanged
     public ReconnectSettings streamlabs = new();
     
     [JsonProperty("streamElements")]
-    public ConnectionOptions2 StreamElements = new();
+    public ReconnectSettings StreamElements = new();
     
     [JsonProperty("websockets")]
-    public WebSocketSettings websockets = new();
+    public ServerSettings websockets = new();
 
     private void SetField<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
     {
@@ -464,7 +464,7 @@ public class TtsSettings : INotifyPropertyChanged
     private static bool MigrateSettings(ref JObject settingsJson)
     {
         var changed = false;
-        SpeakerRepository repository = null;
+        SpeakerPersistence repository = null;
 
         Guid? AddVoice(string speakerName, VoicePreset preset)
         {
@@ -514,7 +514,7 @@ public class TtsSettings : INotifyPropertyChanged
 
         if (version.Value<int>() == 2)
         {
-            repository = new SpeakerRepository();
+            repository = new SpeakerPersistence();
             repository.Load();
 
             var defaultVoicePreset = settingsJson["defaultVoice"].ToObject<VoicePreset>();
@@ -565,7 +565,7 @@ public class TtsSettings : INotifyPropertyChanged
                 var accessToken = auth.Value<string>("accessToken");
                 var refreshToken = auth.Value<string>("refreshToken");
                 var expiresAt = auth.Value<long>("expiresAt");
-                tokenStore.AddToken(account.Key, accessToken, refreshToken, expiresAt);
+                tokenStore.SaveToken(account.Key, accessToken, refreshToken, expiresAt);
             }
 
             if (settingsJson.TryGetValue("streamlabs", out var streamlabsToken) && streamlabsToken.Type == JTokenType.Object)
@@ -717,11 +717,11 @@ public class TtsSettings : INotifyPropertyChanged
     };
     
     [JsonIgnore]
-    private static string DataFile => FileArchiver.CombineWithOutput(Const.FilenameBotSettings);
+    private static string DataFile => FileArchiver.CombineWithOutput("settings.json");
     [JsonIgnore]
-    private static string WorkingFile => FileArchiver.CombineWithOutput(Const.FilenameBotSettingsWorking);
+    private static string WorkingFile => FileArchiver.CombineWithOutput("settings.working.json");
     [JsonIgnore]
-    private static string BackupFile => FileArchiver.CombineWithOutput(Const.FilenameBotSettingsBackup);
+    private static string BackupFile => FileArchiver.CombineWithOutput("settings.backup.json");
 
     private static object _instanceLock = new object();
 }

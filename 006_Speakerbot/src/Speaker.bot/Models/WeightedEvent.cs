@@ -17,7 +17,7 @@ public class WeightedEvent : INotifyPropertyChanged
     {
         get => _weight;
         [MethodImpl(MethodImplOptions.NoInlining)]
-        set => _4za7uv1VZLZaniS4iknGTg5nFwG._MeWEI7KCFi9TBmueDRiyQynCWRx(this, ref _weight, value, PropertyChanged, "Weight");
+        set => ChangeNotifier.SetProperty(this, ref _weight, value, PropertyChanged, "Weight");
     }
 
 
@@ -28,7 +28,7 @@ public class WeightedEvent : INotifyPropertyChanged
     {
         get => _string;
         [MethodImpl(MethodImplOptions.NoInlining)]
-        set => _4za7uv1VZLZaniS4iknGTg5nFwG._MeWEI7KCFi9TBmueDRiyQynCWRx(this, ref _string, value, PropertyChanged, "String");
+        set => ChangeNotifier.SetProperty(this, ref _string, value, PropertyChanged, "String");
     }
 
     private bool _enabled = true;
@@ -38,7 +38,7 @@ public class WeightedEvent : INotifyPropertyChanged
     {
         get => _enabled;
         [MethodImpl(MethodImplOptions.NoInlining)]
-        set => _4za7uv1VZLZaniS4iknGTg5nFwG._MeWEI7KCFi9TBmueDRiyQynCWRx(this, ref _enabled, value, PropertyChanged, "Enabled");
+        set => ChangeNotifier.SetProperty(this, ref _enabled, value, PropertyChanged, "Enabled");
     }
 
     public WeightedEvent()

@@ -296,12 +296,12 @@ public class SpeakerPersistence
         lock (SyncRoot)
         {
             var speaker = _speakers.FirstOrDefault(x => x.Id == speakerId);
-            if (speaker != null) return speaker.SelectVoice();
+            if (speaker != null) return speaker.GetRandomVoice();
             for (int i = 0; i < others.Length; i++)
             {
                 var otherId = others[i];
                 var other = _speakers.FirstOrDefault(x => x.Id == otherId);
-                if (other != null) return other.SelectVoice();
+                if (other != null) return other.GetRandomVoice();
             }
             return null;
         }

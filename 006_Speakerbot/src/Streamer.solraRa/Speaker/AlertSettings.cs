@@ -258,6 +258,11 @@ public partial class AlertSettings : INotifyPropertyChanged
         set => SetField(ref _voice, value);
     }
 
+    private void SetField<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+    {
+        ChangeNotifier.SetProperty(this, ref field, value, PropertyChanged, propertyName);
+    }
+
     private class WeightedString
     {
         public WeightedString(float weight, string text)

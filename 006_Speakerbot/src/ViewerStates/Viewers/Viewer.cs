@@ -182,6 +182,11 @@ public class Viewer : INotifyPropertyChanged
 
     internal void OnPropertyChanged([CallerMemberName] string propertyName = null) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
+    /// <summary>
+    /// Tells the listeners that the named properties were set by the viewer list (they have no change check of their own).
+    /// </summary>
+    public void RecordUpdate(string propertyName) => OnPropertyChanged(propertyName);
+
     #endregion Event Handling
 
 

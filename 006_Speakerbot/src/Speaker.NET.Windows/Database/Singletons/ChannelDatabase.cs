@@ -17,6 +17,7 @@ public partial class ChannelDatabase : IDisposable
     private const string VipTable = "vips";
     private const string ModTable        = "moderators";
     private const string BannedUsersTable = "bannedUsers";
+    private const string SubscriptionTable = "banHistory";
 
     public ChannelDatabase()
     {
@@ -25,9 +26,9 @@ public partial class ChannelDatabase : IDisposable
 
     #region Rewards
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddRedemption(ExportedViewer redemption)
+    public void AddRedemption(RedemptionRecord redemption)
     {
-        var collection = _DBConnection.GetCollection<ExportedViewer>(RewardRedemptionTable, BsonAutoId.ObjectId);
+        var collection = _DBConnection.GetCollection<RedemptionRecord>(RewardRedemptionTable, BsonAutoId.ObjectId);
 
         try
         {
@@ -35,7 +36,7 @@ public partial class ChannelDatabase : IDisposable
         }
         catch (IndexOutOfRangeException)
         {
-            Log.Error(string.Format("Problem inserting reward redemption {0} {1} {2} {3} {4}", redemption.Id, redemption.UserName, redemption.Twitch_Id, redemption.Name, redemption.Viewers));
+            Log.Error(string.Format("Problem inserting reward redemption {0} {1} {2} {3} {4}", redemption.UserId, redemption.RedemptionId, redemption.RewardId, redemption.Name, redemption.Cost));
         }
     }
 
@@ -45,25 +46,25 @@ public partial class ChannelDatabase : IDisposable
         {
             return;
         }
-        var RewardRedemption = new ExportedViewer{
-            Id = reward.Id,
-            UserName = name,
-            Twitch_Id = twitch_id,
+        var RewardRedemption = new RedemptionRecord{
+            UserId = reward.Id,
+            RedemptionId = name,
+            RewardId = twitch_id,
             Name = display,
-            Viewers = viewers
+            Cost = viewers
         };
         AddRedemption(RewardRedemption);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddRedemptions(List<ExportedViewer> redemptions)
+    public void AddRedemptions(List<RedemptionRecord> redemptions)
     {
         if (redemptions.Count is 0)
         {
             return;
         }
 
-        _DBConnection.GetCollection<ExportedViewer>(RewardRedemptionTable, BsonAutoId.ObjectId)
+        _DBConnection.GetCollection<RedemptionRecord>(RewardRedemptionTable, BsonAutoId.ObjectId)
                      .InsertBulk(redemptions, 5000);
     }
 
@@ -83,7 +84,7 @@ public partial class ChannelDatabase : IDisposable
     public List<string> GetTopRewardNames(int count)
     {
         return _DBConnection
-               .GetCollection<ExportedViewer>(RewardRedemptionTable, BsonAutoId.ObjectId)
+               .GetCollection<RedemptionRecord>(RewardRedemptionTable, BsonAutoId.ObjectId)
                .Query()
                .GroupBy("Name")
                .Select("@key.Name")
@@ -109,11 +110,11 @@ public partial class ChannelDatabase : IDisposable
             return;
         }
 
-        var collection = _DBConnection.GetCollection<KeyValueEntry>(SubscriberTable, BsonAutoId.ObjectId);
+        var collection = _DBConnection.GetCollection<UserTier>(SubscriberTable, BsonAutoId.ObjectId);
 
-        var newO = new KeyValueEntry();
-        newO.Twitch_Id = id;
-        newO.Channel  = channel;
+        var newO = new UserTier();
+        newO.UserId = id;
+        newO.Tier  = channel;
         collection.Upsert(newO);
     }
 
@@ -125,10 +126,10 @@ public partial class ChannelDatabase : IDisposable
             return;
         }
 
-        var collection = _DBConnection.GetCollection<KeyValueEntry>(SubscriberTable, BsonAutoId.ObjectId);
-        var newO                  = new KeyValueEntry();
-        newO.Twitch_Id = id;
-        newO.Channel  = "deletedKey";
+        var collection = _DBConnection.GetCollection<UserTier>(SubscriberTable, BsonAutoId.ObjectId);
+        var newO                  = new UserTier();
+        newO.UserId = id;
+        newO.Tier  = "deletedKey";
     }
 
     public bool HasStoredValue(Viewer human)
@@ -144,7 +145,7 @@ public partial class ChannelDatabase : IDisposable
             return false;
         }
 
-        var collection = _DBConnection.GetCollection<KeyValueEntry>(SubscriberTable, BsonAutoId.ObjectId);
+        var collection = _DBConnection.GetCollection<UserTier>(SubscriberTable, BsonAutoId.ObjectId);
         return collection.FindById(id) is not null;
     }
     #endregion
@@ -162,7 +163,7 @@ public partial class ChannelDatabase : IDisposable
             return;
         }
 
-        var collection = _DBConnection.GetCollection<KeyValueEntry>(SubscriberTable, BsonAutoId.ObjectId);
+        var collection = _DBConnection.GetCollection<UserTier>(SubscriberTable, BsonAutoId.ObjectId);
 
 
         collection.Delete(id);
@@ -183,11 +184,11 @@ public partial class ChannelDatabase : IDisposable
             return false;
         }
 
-        var collection = _DBConnection.GetCollection<KeyValueEntry>(SubscriberTable, BsonAutoId.ObjectId);
+        var collection = _DBConnection.GetCollection<UserTier>(SubscriberTable, BsonAutoId.ObjectId);
         var result     = collection.FindById(id);
         if (result is not null)
         {
-            value = result.Channel;
+            value = result.Tier;
             return true;
         }
 
@@ -207,14 +208,14 @@ public partial class ChannelDatabase : IDisposable
             return;
         }
 
-        var collection = _DBConnection.GetCollection<UserFlag>(SubscriberTable, BsonAutoId.ObjectId);
+        var collection = _DBConnection.GetCollection<KeyRecord>(SubscriberTable, BsonAutoId.ObjectId);
 
         var @new = collection.FindById(id);
 
         if (@new is null)
         {
-            @new         = new UserFlag();
-            @new.Twitch_Id = id;
+            @new         = new KeyRecord();
+            @new.Key = id;
             try
             {
                 collection.Insert(@new);
@@ -238,7 +239,7 @@ public partial class ChannelDatabase : IDisposable
             return false;
         }
 
-        var collection = _DBConnection.GetCollection<UserFlag>(SubscriberTable, BsonAutoId.ObjectId);
+        var collection = _DBConnection.GetCollection<KeyRecord>(SubscriberTable, BsonAutoId.ObjectId);
         return collection.FindById(id) is not null;
     }
 
@@ -255,7 +256,7 @@ public partial class ChannelDatabase : IDisposable
             return;
         }
 
-        var collection = _DBConnection.GetCollection<UserFlag>(SubscriberTable, BsonAutoId.ObjectId);
+        var collection = _DBConnection.GetCollection<KeyRecord>(SubscriberTable, BsonAutoId.ObjectId);
 
         collection.Delete(id);
     }
@@ -273,14 +274,14 @@ public partial class ChannelDatabase : IDisposable
             return;
         }
 
-        var collection = _DBConnection.GetCollection<UserFlag>(VipTable, BsonAutoId.ObjectId);
+        var collection = _DBConnection.GetCollection<KeyRecord>(VipTable, BsonAutoId.ObjectId);
 
         var newO = collection.FindById(id);
 
         if (newO is null)
         {
-            newO = new UserFlag();
-            newO.Twitch_Id = id;
+            newO = new KeyRecord();
+            newO.Key = id;
             try
             {
                 collection.Insert(newO);
@@ -304,7 +305,7 @@ public partial class ChannelDatabase : IDisposable
             return false;
         }
 
-        var collection = _DBConnection.GetCollection<UserFlag>(VipTable, BsonAutoId.ObjectId);
+        var collection = _DBConnection.GetCollection<KeyRecord>(VipTable, BsonAutoId.ObjectId);
         return collection.FindById(id) is not null;
     }
 
@@ -321,15 +322,15 @@ public partial class ChannelDatabase : IDisposable
             return;
         }
 
-        var collection = _DBConnection.GetCollection<UserFlag>(VipTable, BsonAutoId.ObjectId);
+        var collection = _DBConnection.GetCollection<KeyRecord>(VipTable, BsonAutoId.ObjectId);
 
         collection.Delete(id);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddSubscriptionRecord(SubscriptionRecord record)
+    public void AddBanRecord(BanRecord record)
     {
-        var collection = _DBConnection.GetCollection<SubscriptionRecord>(SubscriptionTable, BsonAutoId.ObjectId);
+        var collection = _DBConnection.GetCollection<BanRecord>(SubscriptionTable, BsonAutoId.ObjectId);
         try
         {
             collection.Insert(record);
@@ -352,23 +353,35 @@ public partial class ChannelDatabase : IDisposable
             return;
         }
 
-        SubscriptionRecord record = new()
+        BanRecord record = new()
         {
             UserId = viewer.Id,
-            UserName = viewer.Name,
-            UserDisplay = viewer.Display,
-            Timestamp = timestamp,
-            Detail = name,
-            RelatedUserId = next.Id
+            UserLogin = viewer.Name,
+            UserName = viewer.Display,
+            CreatedAt = timestamp,
+            Reason = name,
+            ModeratorId = next.Id
         };
-        AddSubscriptionRecord(record);
+        AddBanRecord(record);
     }
 
     #region Setup
 
-    private static string BasePath => ArchiveTasks.ResolveInputPath("data.db");
+    private static string BasePath => FileArchiver.CombineWithOutput("data.db");
+
+    private void Load()
+    {
+        _DBConnection = LiteDbHelper.CreateConnection(BasePath);
+    }
 
     #endregion
+
+    private long GetChannelPointsUsed(string userId)
+    {
+        return _DBConnection.GetCollection<RedemptionRecord>(RewardRedemptionTable, BsonAutoId.ObjectId)
+                            .Find(x => x.UserId == userId)
+                            .Sum(x => (long)x.Cost);
+    }
 
     public void Dispose()
     {

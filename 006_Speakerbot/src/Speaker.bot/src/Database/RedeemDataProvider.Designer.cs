@@ -69,6 +69,11 @@ public partial class RewardRedemptionStore : IDisposable
         get => FileArchiver.CombineWithOutput("PointRedeem.db");
     }
 
+    private void Load()
+    {
+        db = LiteDbHelper.CreateConnection(DBFilePath);
+    }
+
     public void Dispose()
     {
         db.Dispose();

@@ -19,7 +19,7 @@ public class UsageTracker
     /// <param name="session">Audio session that was spoken for the client.</param>
     public void RecordUsage(string userId, AudioSession session)
     {
-        InsertUsage(userId, session.GetVoiceType(), session.GetCharacterCount(), session.GetSsmlCharacterCount());
+        InsertUsage(userId, session.VoiceType, session.CharacterCount, session.SsmlCharacterCount);
     }
 
     /// <summary>
@@ -48,6 +48,11 @@ public class UsageTracker
     static string DBFilePath
     {
         get => FileArchiver.CombineWithOutput("TTSUsage.db");
+    }
+
+    public void Load()
+    {
+        db = LiteDbHelper.CreateConnection(DBFilePath);
     }
 
     public void CloseDatabase()

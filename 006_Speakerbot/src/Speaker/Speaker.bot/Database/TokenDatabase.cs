@@ -1,5 +1,6 @@
 using LiteDB;
 using System;
+using Speaker.bot.Models;
 
 public static class KnownGuids
 {
@@ -40,6 +41,11 @@ public partial class TokenStore2 : IDisposable
 		return store;
 	}
 
+	private void InternalLoad()
+	{
+		_db = LiteDbHelper.CreateConnection(databasePath);
+	}
+
 	public void Dispose()
 	{
 		_db?.Dispose();
@@ -55,7 +61,7 @@ public partial class TokenStore2 : IDisposable
 		return !string.IsNullOrEmpty(table.RefreshToken);
 	}
 
-	public bool TryGetToken(Guid id, out ChatMessage auth)
+	public bool TryGetToken(Guid id, out OAuthTokens auth)
 	{
 		auth = null;
 
@@ -68,18 +74,18 @@ public partial class TokenStore2 : IDisposable
 			return false;
 		}
 
-		var model = new ChatMessage();
+		var model = new OAuthTokens();
 
-		model.SetAccessToken(table.AccessToken);
-		model.SetRefreshToken(table.RefreshToken);
-		model.SetExpiration(table.ExpiresIn);
+		model.AccessToken = table.AccessToken;
+		model.RefreshToken = table.RefreshToken;
+		model.ExpiresIn = table.ExpiresIn;
 
 		auth = model;
 
 		return true;
 	}
 
-	public void Upsert(Guid id, ChatMessage auth)
+	public void Upsert(Guid id, OAuthTokens auth)
 	{
 		if (_db is null) return;
 
@@ -93,16 +99,16 @@ public partial class TokenStore2 : IDisposable
 			table.Insert(new TokenDocument
 			{
 				Id = id,
-				AccessToken = auth.GetAccessToken(),
-				RefreshToken = auth.GetRefreshToken(),
-				ExpiresIn = auth.GetExpiration(),
+				AccessToken = auth.AccessToken,
+				RefreshToken = auth.RefreshToken,
+				ExpiresIn = auth.ExpiresIn,
 			});
 		}
 		else
 		{
-			model.AccessToken = auth.GetAccessToken();
-			model.RefreshToken = auth.GetRefreshToken();
-			model.ExpiresIn = auth.GetExpiration();
+			model.AccessToken = auth.AccessToken;
+			model.RefreshToken = auth.RefreshToken;
+			model.ExpiresIn = auth.ExpiresIn;
 
 			table.Update(model);
 		}
@@ -112,11 +118,11 @@ public partial class TokenStore2 : IDisposable
 	#region RefreshToken
 	public void SaveToken(Guid id, string accessToken, string refreshToken, long expiresIn)
 	{
-		var model = new ChatMessage();
+		var model = new OAuthTokens();
 
-		model.SetAccessToken(accessToken);
-		model.SetRefreshToken(refreshToken);
-		model.SetExpiration(expiresIn);
+		model.AccessToken = accessToken;
+		model.RefreshToken = refreshToken;
+		model.ExpiresIn = expiresIn;
 
 		Upsert(id, model);
 	}
@@ -124,9 +130,9 @@ public partial class TokenStore2 : IDisposable
 
 	public void UpdateAccessToken(Guid id, string accessToken)
 	{
-		var model = new ChatMessage();
+		var model = new OAuthTokens();
 
-		model.SetAccessToken(accessToken);
+		model.AccessToken = accessToken;
 
 		Upsert(id, model);
 	}

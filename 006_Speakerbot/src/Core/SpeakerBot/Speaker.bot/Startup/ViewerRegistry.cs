@@ -21,7 +21,7 @@ public class ViewerRegistry
 {
     private int _version;
     private readonly TtsSettings _settings;
-    private readonly DeviceStore _deviceStore;
+    private readonly SpeakerPersistence _deviceStore;
 
     private static readonly object _lock;
 
@@ -43,7 +43,7 @@ public class ViewerRegistry
     private readonly DelegateEqualityComparer<Viewer> _viewerComparer =
         new DelegateEqualityComparer<Viewer>(ViewersEqual, viewer => viewer.Name == null ? 0 : viewer.Name.GetHashCode());
 
-    public ViewerRegistry(TtsSettings settings, DeviceStore deviceStore)
+    public ViewerRegistry(TtsSettings settings, SpeakerPersistence deviceStore)
     {
         _settings = settings;
         _deviceStore = deviceStore;
@@ -54,19 +54,19 @@ public class ViewerRegistry
     {
         lock (_lock)
         {
-            if (_viewers.TryGetValue(message.GetUserId(), out var existing))
+            if (_viewers.TryGetValue(message.Id, out var existing))
             {
-                existing.Name = message.GetUserName();
+                existing.Name = message.Name;
 
-                if (message.GetRole() > default(ViewerRole))
+                if (message.Role > default(ViewerRole))
                 {
-                    existing.Role = message.GetRole();
+                    existing.Role = message.Role;
                 }
 
-                existing.Display = message.GetDisplayName();
+                existing.Display = message.Display;
                 existing.LastActive = DateTime.Now;
                 existing.Present = true;
-                existing.Subscribed = message.IsSubscriber();
+                existing.Subscribed = message.Subscribed;
                 existing.Type = Module.s<string>(1979710131);
                 existing.RecordUpdate(Module.t<string>(1092418182));
 
@@ -171,7 +171,7 @@ public class ViewerRegistry
     {
         var watch = Stopwatch.StartNew();
 
-        var incoming = messages.Where(message => !string.IsNullOrEmpty(message.GetUserName()))
+        var incoming = messages.Where(message => !string.IsNullOrEmpty(message.Name))
             .Select(message => ViewerExtensions.ToViewer(message)).ToList();
         var all = _viewers.Select(pair => pair.Value).ToList();
         var existing = all.Intersect(incoming, _viewerComparer).ToList();
@@ -207,7 +207,7 @@ public class ViewerRegistry
     {
         var watch = Stopwatch.StartNew();
 
-        var incoming = messages.Where(message => !string.IsNullOrEmpty(message.GetUserName()))
+        var incoming = messages.Where(message => !string.IsNullOrEmpty(message.Name))
             .Select(message => ViewerExtensions.ToViewer(message)).ToList();
         var existing = _viewers.Select(pair => pair.Value).ToList().Intersect(incoming, _viewerComparer).ToList();
         var added = incoming.Except(existing, _viewerComparer).ToList();
@@ -374,12 +374,12 @@ public class ViewerRegistry
         lock (_lock)
         {
             var known = _viewers.Values
-                .Where(viewer => messages.Any(message => string.Equals(viewer.Id, message.GetUserId())))
+                .Where(viewer => messages.Any(message => string.Equals(viewer.Id, message.Id)))
                 .ToList();
             var unknown = messages
-                .Where(message => _viewers.Values.All(viewer => !string.Equals(message.GetUserId(), viewer.Id)));
+                .Where(message => _viewers.Values.All(viewer => !string.Equals(message.Id, viewer.Id)));
             var missing = _viewers.Values
-                .Where(viewer => messages.All(message => !string.Equals(viewer.Id, message.GetUserId())))
+                .Where(viewer => messages.All(message => !string.Equals(viewer.Id, message.Id)))
                 .ToList();
 
             foreach (var viewer in known)
@@ -389,13 +389,13 @@ public class ViewerRegistry
                     continue;
                 }
 
-                var message = messages.First(item => item.GetUserId() == viewer.Id);
-                var userId = message.GetUserId();
+                var message = messages.First(item => item.Id == viewer.Id);
+                var userId = message.Id;
 
                 existing.Display = viewer.Display;
                 existing.Subscribed = viewer.Subscribed;
                 existing.TimedOut = timedOutViewers.ContainsKey(userId) && !timedOutViewers[userId].IsActive();
-                existing.Role = message.GetRole();
+                existing.Role = message.Role;
                 existing.LastActive = DateTime.Now;
                 existing.Present = true;
             }
@@ -848,7 +848,7 @@ public class ViewerRegistry
                     }
 
                     var voiceHistory = new VoiceHistory();
-                    voiceHistory.AddEntries(voiceEntries);
+                    voiceHistory.InsertBulk(voiceEntries);
                     voiceHistory.Dispose();
 
                     var redemptionStore = new RewardRedemptionStore();

@@ -45,6 +45,11 @@ public partial class VoiceHistory : IDisposable
 		Load();
 	}
 
+	private void Load()
+	{
+		db = LiteDbHelper.CreateConnection(databasePath);
+	}
+
 	public void InsertEntry(VoiceEntry model)
 	{
 		db.GetCollection<VoiceEntry>(PastVoicesCollection).Insert(model);
