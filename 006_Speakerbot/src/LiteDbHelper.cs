@@ -9,6 +9,7 @@ public static class LiteDbHelper
         var connectionString = new ConnectionString();
         connectionString.Filename = filename;
         connectionString.Connection = ConnectionType.Shared;
+        connectionString.Collation = new Collation(CultureInfo.CurrentCulture.LCID, CompareOptions.None);
 
         var liteDb = new LiteDatabase(connectionString);
         if (liteDb.Collation.SortOptions != CompareOptions.None)

@@ -12,6 +12,6 @@ public class MeasureListViewItem : System.Windows.Forms.ListViewItem
 		((System.Windows.Forms.ListViewItem)this).Text = preset.Name;
 		((System.Windows.Forms.ListViewItem)this).SubItems.Add(preset.Pitch.ToString());
 		((System.Windows.Forms.ListViewItem)this).SubItems.Add(preset.Rate.ToString());
-		((System.Windows.Forms.ListViewItem)this).SubItems.Add(string.Format(ResourceStrings.Get(1921521509), preset.Volume));
+		((System.Windows.Forms.ListViewItem)this).SubItems.Add(string.Format(Module.s<string>(1921521509), preset.Volume));
 	}
 }

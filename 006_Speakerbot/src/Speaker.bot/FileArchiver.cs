@@ -61,7 +61,7 @@ internal static class FileArchiver
         {
             EnsureDirectory(OutputDirectory);
 
-            var extensions = new[] { ".exe", ".config", ".dll" };
+            var extensions = new[] { ".json", ".db" };
             var programFiles = EnumerateFilePaths(BaseDirectory)
                 .Where(file => extensions.Any(ToLowerInvariantText(file).EndsWith))
                 .ToList();
@@ -85,13 +85,14 @@ internal static class FileArchiver
 
         var fileNames = new[]
         {
-            "ArchiveFile1.dll",
-            "ArchiveFile2.dll",
-            "ArchiveFile3.dll",
-            "ArchiveFile4.dll",
-            "ArchiveFile5.dll",
-            "ArchiveFile6.exe",
-            "ArchiveFile7.config"
+            "settings.json",
+            "viewers.json",
+            "aliases.json",
+            "speaker.db",
+            "stats.db",
+            "PointRedeem.db",
+            "TTSUsage.db",
+            "data.db"
         };
 
         if (!DirectoryExists(ArchiveDirectory))

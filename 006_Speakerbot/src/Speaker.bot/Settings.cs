@@ -18,7 +18,7 @@ public class TtsSettings : INotifyPropertyChanged
     public event PropertyChangedEventHandler PropertyChanged;
 
     [JsonProperty("version")]
-    public int? SettingsVersion = 5;
+    public int? SettingsVersion = 6;
     
     [JsonProperty("instanceId")]
     public Guid InstanceId { get; set; }
@@ -536,7 +536,7 @@ public class TtsSettings : INotifyPropertyChanged
             foreach (var command in settingsJson["customCommands"]["commands"])
             {
                 var commandPreset = command["voice"].ToObject<VoicePreset>();
-                command["voice"] = AddVoice(string.Format("Command: {0}", command["name"]), commandPreset);
+                command["voice"] = AddVoice(string.Format("Command: {0}", command["command"]), commandPreset);
             }
 
             repository.Save();

@@ -6,9 +6,9 @@ using Speaker;
 
 public class CommandListItem : ListViewItem
 {
-	private readonly ReplacementRule _vote;
+	private readonly Replacement _vote;
 
-	public ReplacementRule CommandModel => _vote;
+	public Replacement CommandModel => _vote;
 
 	public void Detach()
 	{
@@ -28,7 +28,7 @@ public class CommandListItem : ListViewItem
 		subItems[2].Text = _vote.With;
 	}
 
-	public CommandListItem(ReplacementRule rule)
+	public CommandListItem(Replacement rule)
 	{
 		_vote = rule;
 		base.Tag = rule;

@@ -5,16 +5,16 @@ namespace Speaker.bot.Services.Events.Models
     [Serializable]
     public enum EventSource
     {
-        [EventSourceAttribute("None")]
+        [EventSourceName("None")]
         None = 0x0,
 
-        [EventSourceAttribute("Application")]
+        [EventSourceName("Application")]
         Application = 9000,
 
-        [EventSourceAttribute("TextToSpeech")]
+        [EventSourceName("TextToSpeech")]
         TextToSpeech = 23000,
 
-        [EventSourceAttribute("Invalid")]
+        [EventSourceName("Invalid")]
         Invalid = 0x7FFFFFFF
     }
 }

@@ -5,20 +5,20 @@ public class ReferenceListItem : System.Windows.Forms.ListViewItem
 
     #region Private Fields
 
-    private readonly VoiceRepository.PastVoice _itemValue;
+    private readonly VoiceHistory.VoiceEntry _itemValue;
 
     #endregion
 
     #region Public Properties
 
-    public VoiceRepository.PastVoice Reference => this._itemValue;
+    public VoiceHistory.VoiceEntry Reference => this._itemValue;
 
     #endregion
 
     #region Public Constructors
 
     public ReferenceListItem(
-        VoiceRepository.PastVoice item) :
+        VoiceHistory.VoiceEntry item) :
         base()
     {
         this._itemValue = item;

@@ -4,30 +4,30 @@ using System.Collections.Generic;
 using System.Linq;
 using Speaker.bot.Services.Events.Models;
 
-internal static class EventLookupTables
+internal static class EventDescriptorRegistry
 {
-    internal static Dictionary<string, List<string>> TypeNamesBySourceName;
+    internal static Dictionary<string, List<string>> AvailableEvents;
 
     internal static Dictionary<EventSource, List<EventType>> TypesBySource;
 
-    internal static Dictionary<EventType, EventMetadata> EntriesByType;
+    internal static Dictionary<EventType, EventDescriptor> EventMappings;
 
-    internal static Dictionary<Tuple<string, string>, EventType> TypesByNameKey;
+    internal static Dictionary<Tuple<string, string>, EventType> EventMap;
 
-    static EventLookupTables()
+    static EventDescriptorRegistry()
     {
-        var allMetadata = Enum.GetValues(typeof(EventType)).Cast<EventType>().Select(_ => new EventMetadata(_)).ToList();
+        var allMetadata = Enum.GetValues(typeof(EventType)).Cast<EventType>().Select(_ => new EventDescriptor(_)).ToList();
 
         TypesBySource = allMetadata
-            .GroupBy(_ => _.SourceKind, (source, entries) => new SourceTypePair<EventSource, List<EventType>>(source, entries.Select(entry => entry.Kind).ToList()))
-            .ToDictionary(_ => _.Source, _ => _.Types);
+            .GroupBy(_ => _.Origin)
+            .ToDictionary(_ => _.Key, _ => _.Select(entry => entry.EventKind).ToList());
 
-        TypeNamesBySourceName = allMetadata
-            .GroupBy(_ => _.SourceKind, (source, entries) => new SourceTypePair<EventSource, List<string>>(source, entries.Select(entry => entry.Type).ToList()))
-            .ToDictionary(_ => _.Source == EventSource.Custom ? "_" : _.Source.ToString(), _ => _.Types);
+        AvailableEvents = allMetadata
+            .GroupBy(_ => _.Origin)
+            .ToDictionary(_ => _.Key.ToString(), _ => _.Select(entry => entry.TypeName).ToList());
 
-        EntriesByType = allMetadata.ToDictionary(_ => _.Kind, _ => _);
+        EventMappings = allMetadata.ToDictionary(_ => _.EventKind, _ => _);
 
-        TypesByNameKey = allMetadata.ToDictionary(_ => Tuple.Create((_.SourceKind == EventSource.Custom ? "_" : _.Source.ToLowerInvariant()), _.Type.ToLowerInvariant()), _ => _.Kind);
+        EventMap = allMetadata.ToDictionary(_ => Tuple.Create(_.SourceName.ToLowerInvariant(), _.TypeName.ToLowerInvariant()), _ => _.EventKind);
     }
 }
