@@ -208,7 +208,7 @@ public partial class ChannelDatabase : IDisposable
             return;
         }
 
-        var collection = _DBConnection.GetCollection<KeyRecord>(SubscriberTable, BsonAutoId.ObjectId);
+        var collection = _DBConnection.GetCollection<KeyRecord>(ModTable, BsonAutoId.ObjectId);
 
         var @new = collection.FindById(id);
 
@@ -239,7 +239,7 @@ public partial class ChannelDatabase : IDisposable
             return false;
         }
 
-        var collection = _DBConnection.GetCollection<KeyRecord>(SubscriberTable, BsonAutoId.ObjectId);
+        var collection = _DBConnection.GetCollection<KeyRecord>(ModTable, BsonAutoId.ObjectId);
         return collection.FindById(id) is not null;
     }
 
@@ -256,7 +256,7 @@ public partial class ChannelDatabase : IDisposable
             return;
         }
 
-        var collection = _DBConnection.GetCollection<KeyRecord>(SubscriberTable, BsonAutoId.ObjectId);
+        var collection = _DBConnection.GetCollection<KeyRecord>(ModTable, BsonAutoId.ObjectId);
 
         collection.Delete(id);
     }
