@@ -39,7 +39,7 @@ public partial class MainForm : Form
 
         public MainForm Owner;
 
-        private MainForm2 listener;
+        private UpdateForm listener;
 
         private TaskAwaiter<bool> boolAwaiter;
 
@@ -52,7 +52,7 @@ public partial class MainForm : Form
                 TaskAwaiter<bool> resultAwaiter;
                 if (num != 0)
                 {
-                    listener = new MainForm2(owner.settings, owner.updateClient, owner.currentVersion);
+                    listener = new UpdateForm(owner.settings, owner.updateClient, owner.currentVersion);
                     listener.ReleaseSelected += owner.AddStatusLabel;
                     resultAwaiter = listener.LoadAsync(null).GetAwaiter();
                     if (!resultAwaiter.IsCompleted)

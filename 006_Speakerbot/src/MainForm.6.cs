@@ -5,65 +5,65 @@ public partial class MainForm : Form
 {
     private void acapelaPasswordTextBox_TextChanged(object sender, EventArgs e)
     {
-        settings.Speech.AcapelaPassword = GetControlText((TextBox)sender);
+        settings.textToSpeech.AcapelaPassword = GetControlText((TextBox)sender);
     }
 
     private void allaVelUsernameTextBox_TextChanged(object sender, EventArgs e)
     {
-        settings.Speech.AllaVelUsername = GetControlText((TextBox)sender);
+        settings.textToSpeech.AllaVelUsername = GetControlText((TextBox)sender);
     }
 
     private void allaVelPasswordTextBox_TextChanged(object sender, EventArgs e)
     {
-        settings.Speech.AllaVelPassword = GetControlText((TextBox)sender);
+        settings.textToSpeech.AllaVelPassword = GetControlText((TextBox)sender);
     }
 
     private void mideMexClientTextBox_TextChanged(object sender, EventArgs e)
     {
-        settings.Speech.MideMexClient = GetControlText((TextBox)sender);
+        settings.textToSpeech.MideMexClient = GetControlText((TextBox)sender);
     }
 
     private void mideMexSecretTextBox_TextChanged(object sender, EventArgs e)
     {
-        settings.Speech.MideMexSecret = GetControlText((TextBox)sender);
+        settings.textToSpeech.MideMexSecret = GetControlText((TextBox)sender);
     }
 
     private void talteNoUserIdTextBox_TextChanged(object sender, EventArgs e)
     {
-        settings.Speech.TalteNoUserId = GetControlText((TextBox)sender);
+        settings.textToSpeech.TalteNoUserId = GetControlText((TextBox)sender);
     }
 
     private void talteNoApiKeyTextBox_TextChanged(object sender, EventArgs e)
     {
-        settings.Speech.TalteNoApiKey = GetControlText((TextBox)sender);
+        settings.textToSpeech.TalteNoApiKey = GetControlText((TextBox)sender);
     }
 
     private void numericTextBox_KeyPress(object sender, KeyPressEventArgs e)
     {
-        if (!char.IsControl(GetKeyChar(e)) && !char.IsDigit(GetKeyChar(e)))
+        if (!char.IsControl(GetKeyPressChar(e)) && !char.IsDigit(GetKeyPressChar(e)))
             SetKeyPressHandled(e, true);
     }
 
     private void mideMexMinimumQualityTextBox_TextChanged(object sender, EventArgs e)
     {
-        settings.Speech.MideMexMinimumQuality = ParseInt(GetControlText((TextBox)sender));
+        settings.textToSpeech.MideMexMinimumQuality = ParseInteger(GetControlText((TextBox)sender));
     }
 
     private void addWordButton_Click(object sender, EventArgs e)
     {
-        string word = GetControlText(wordTextBox);
-        if (IsNullOrEmptyText(word))
+        string word = GetControlText(filterTextBox);
+        if (IsTextEmpty(word))
             return;
 
-        if (!settings.Words.Contains(word))
+        if (!settings.badWords.Contains(word))
         {
             AddListBoxItem(GetListBoxItems(wordListBox), word);
-            settings.Words.Add(word);
+            settings.badWords.Add(word);
             settings.Save();
         }
 
-        SetText(wordTextBox, string.Empty);
-        SetEnabled(addWordButton, false);
+        SetText(filterTextBox, string.Empty);
+        SetEnabled(applyFilterButton, false);
     }
 
     private void removeWordButton_Click(object sender, EventArgs e)
@@ -71,14 +71,14 @@ public partial class MainForm : Form
         if (GetSelectedIndex(wordListBox) < 0)
             return;
 
-        string word = GetSelectedListBoxItem(wordListBox) as string;
-        if (IsNullOrEmptyText(word))
+        string word = GetListBoxSelectedItem(wordListBox) as string;
+        if (IsTextEmpty(word))
             return;
 
         RemoveListBoxItem(GetListBoxItems(wordListBox), word);
-        settings.Words.Remove(word);
+        settings.badWords.Remove(word);
         settings.Save();
-        SetSelectedListBoxItem(wordListBox, null);
+        SetListBoxSelectedItem(wordListBox, null);
     }
 
     private void wordListBox_MouseDoubleClick(object sender, MouseEventArgs e)
@@ -88,54 +88,54 @@ public partial class MainForm : Form
 
     private void wordListBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        SetEnabled(removeWordButton, GetSelectedListBoxItem((ListBox)sender) != null);
+        SetEnabled(upButton, GetListBoxSelectedItem((ListBox)sender) != null);
     }
 
     private void wordTextBox_TextChanged(object sender, EventArgs e)
     {
-        SetEnabled(addWordButton, !IsNullOrEmptyText(GetControlText(wordTextBox)) && !settings.Words.Contains(GetControlText(wordTextBox)));
+        SetEnabled(applyFilterButton, !IsTextEmpty(GetControlText(filterTextBox)) && !settings.badWords.Contains(GetControlText(filterTextBox)));
     }
 
     private void applyButton_Click(object sender, EventArgs e)
     {
         settings.Save();
-        Catalog.Reload();
-        deviceRegistry.Apply();
+        Catalog.SaveState();
+        deviceRegistry.Save();
     }
 
     private void revealButton1_Click(object sender, EventArgs e)
     {
-        SetPasswordChar(keyTextBox1, GetPasswordChar(keyTextBox1) == 0 ? '●' : '\0');
-        SetPasswordChar(secretTextBox1, GetPasswordChar(secretTextBox1) == 0 ? '●' : '\0');
-        SetText(revealButton1, IsSameTextWithComparison(GetControlText(revealButton1), Module.t<string>(-1701636929), StringComparison.OrdinalIgnoreCase) ? Module.p<string>(-150359769) : Module.s<string>(1618241135));
+        SetPasswordChar(awsAccessKeyTextBox, GetPasswordChar(awsAccessKeyTextBox) == 0 ? '●' : '\0');
+        SetPasswordChar(awsSecretKeyTextBox, GetPasswordChar(awsSecretKeyTextBox) == 0 ? '●' : '\0');
+        SetText(revealButton1, StringsEqualWithComparison(GetControlText(revealButton1), Module.t<string>(-1701636929), StringComparison.OrdinalIgnoreCase) ? Module.p<string>(-150359769) : Module.s<string>(1618241135));
     }
 
     private void revealButton2_Click(object sender, EventArgs e)
     {
-        SetPasswordChar(keyTextBox2, GetPasswordChar(keyTextBox2) == 0 ? '●' : '\0');
-        SetPasswordChar(secretTextBox2, GetPasswordChar(secretTextBox2) == 0 ? '●' : '\0');
-        SetText(revealButton2, IsSameTextWithComparison(GetControlText(revealButton2), Module.q<string>(-215930731), StringComparison.OrdinalIgnoreCase) ? Module.p<string>(-150359769) : Module.p<string>(904270257));
+        SetPasswordChar(acapelaUsernameTextBox, GetPasswordChar(acapelaUsernameTextBox) == 0 ? '●' : '\0');
+        SetPasswordChar(acapelaPasswordTextBox, GetPasswordChar(acapelaPasswordTextBox) == 0 ? '●' : '\0');
+        SetText(revealButton2, StringsEqualWithComparison(GetControlText(revealButton2), Module.q<string>(-215930731), StringComparison.OrdinalIgnoreCase) ? Module.p<string>(-150359769) : Module.p<string>(904270257));
     }
 
     private void revealButton3_Click(object sender, EventArgs e)
     {
-        SetPasswordChar(keyTextBox3, GetPasswordChar(keyTextBox3) == 0 ? '●' : '\0');
-        SetPasswordChar(secretTextBox3, GetPasswordChar(secretTextBox3) == 0 ? '●' : '\0');
-        SetText(revealButton3, IsSameTextWithComparison(GetControlText(revealButton3), Module.q<string>(-215930731), StringComparison.OrdinalIgnoreCase) ? Module.p<string>(-150359769) : Module.p<string>(904270257));
+        SetPasswordChar(allaVelUsernameTextBox, GetPasswordChar(allaVelUsernameTextBox) == 0 ? '●' : '\0');
+        SetPasswordChar(allaVelPasswordTextBox, GetPasswordChar(allaVelPasswordTextBox) == 0 ? '●' : '\0');
+        SetText(revealButton3, StringsEqualWithComparison(GetControlText(revealButton3), Module.q<string>(-215930731), StringComparison.OrdinalIgnoreCase) ? Module.p<string>(-150359769) : Module.p<string>(904270257));
     }
 
     private void revealButton4_Click(object sender, EventArgs e)
     {
-        SetPasswordChar(keyTextBox4, GetPasswordChar(keyTextBox4) == 0 ? '●' : '\0');
-        SetPasswordChar(secretTextBox4, GetPasswordChar(secretTextBox4) == 0 ? '●' : '\0');
-        SetText(revealButton4, IsSameTextWithComparison(GetControlText(revealButton4), Module.r<string>(-452321503), StringComparison.OrdinalIgnoreCase) ? Module.q<string>(1341245699) : Module.s<string>(1618241135));
+        SetPasswordChar(mideMexClientTextBox, GetPasswordChar(mideMexClientTextBox) == 0 ? '●' : '\0');
+        SetPasswordChar(mideMexSecretTextBox, GetPasswordChar(mideMexSecretTextBox) == 0 ? '●' : '\0');
+        SetText(revealButton4, StringsEqualWithComparison(GetControlText(revealButton4), Module.r<string>(-452321503), StringComparison.OrdinalIgnoreCase) ? Module.q<string>(1341245699) : Module.s<string>(1618241135));
     }
 
     private void revealButton5_Click(object sender, EventArgs e)
     {
-        SetPasswordChar(keyTextBox5, GetPasswordChar(keyTextBox5) == 0 ? '●' : '\0');
-        SetPasswordChar(secretTextBox5, GetPasswordChar(secretTextBox5) == 0 ? '●' : '\0');
-        SetText(revealButton5, IsSameTextWithComparison(GetControlText(revealButton5), Module.q<string>(-215930731), StringComparison.OrdinalIgnoreCase) ? Module.s<string>(-2053985687) : Module.p<string>(904270257));
+        SetPasswordChar(talteNoUserIdTextBox, GetPasswordChar(talteNoUserIdTextBox) == 0 ? '●' : '\0');
+        SetPasswordChar(talteNoApiKeyTextBox, GetPasswordChar(talteNoApiKeyTextBox) == 0 ? '●' : '\0');
+        SetText(revealButton5, StringsEqualWithComparison(GetControlText(revealButton5), Module.q<string>(-215930731), StringComparison.OrdinalIgnoreCase) ? Module.s<string>(-2053985687) : Module.p<string>(904270257));
     }
 
     private void sendTestButton_Click(object sender, EventArgs e)
@@ -163,40 +163,40 @@ public partial class MainForm : Form
     {
         if (refreshTimer2 == null)
         {
-            refreshTimer2 = CreateTimerControl();
-            SetFormTimerInterval(refreshTimer2, 500);
-            BindTimerTick(refreshTimer2, new EventHandler(refreshTimer2_Tick));
+            refreshTimer2 = CreateFormsTimer();
+            SetFormsTimerInterval(refreshTimer2, 500);
+            AddFormsTimerTick(refreshTimer2, new EventHandler(refreshTimer2_Tick));
         }
 
         StopTimer(refreshTimer2);
-        SetTimerTag(refreshTimer2, GetControlText(sender as TextBox));
-        StartTimer(refreshTimer2);
+        SetFormsTimerTag(refreshTimer2, GetControlText(sender as TextBox));
+        StartFormsTimer(refreshTimer2);
     }
 
     private void refreshTimer2_Tick(object sender, EventArgs e)
     {
-        WriteConsoleText(Module.t<string>(1897652004));
+        WriteConsoleLine(Module.t<string>(1897652004));
         Timer timer = sender as Timer;
         if (timer == null)
             return;
 
-        Viewer viewer = CreateTestViewer();
+        Viewer viewer = _CurrentViewer();
         if (viewer != null)
-            Catalog.Preview(viewer, ConvertToText(GetTimerTag(timer)));
+            Catalog.SetNickname(viewer, ObjectToString(GetFormsTimerTag(timer)));
 
         StopTimer(timer);
     }
 
     private void deviceComboBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        AudioDeviceInfo device = GetSelectedItem(deviceComboBox) as AudioDeviceInfo;
+        NamedItem device = GetSelectedItem(outputDeviceComboBox) as NamedItem;
         if (device != null)
-            settings.Speech.DeviceGuid = GetRecordItemId(device);
+            settings.textToSpeech.DeviceGuid = GetProfileId(device);
     }
 
     private void clearButton_Click(object sender, EventArgs e)
     {
-        ClearRecordSet(Provider);
+        RefreshProfiles(Provider);
     }
 
     private void addWeightedButton_Click(object sender, EventArgs e)
@@ -210,9 +210,9 @@ public partial class MainForm : Form
 
         float weight;
         float.TryParse(GetControlText(nameTextBox4), out weight);
-        WeightedEntry entry = new WeightedEntry(weight, GetControlText(sayTextBox), IsChecked(enabledCheckBox));
-        item.Entry.Add(entry);
-        AddListViewItem(GetItems(weightedListView), new WeightedListItem(entry));
+        WeightedEntry entry = new WeightedEntry(weight, GetControlText(sayTextBox), IsChecked(rewardMessageEnabledCheck));
+        item.Entry.AddMessage(entry);
+        AddListViewItem(GetItems(weightedListView), new ListWeights(entry));
 
         SetText(nameTextBox4, Module.q<string>(1433842613));
         SetText(sayTextBox, string.Empty);
@@ -232,12 +232,12 @@ public partial class MainForm : Form
         if (GetSelectedCount(GetSelectedItems(weightedListView)) != 1)
             return;
 
-        WeightedListItem weighted = GetSelectedItemAt(GetSelectedItems(weightedListView), 0) as WeightedListItem;
+        ListWeights weighted = GetSelectedItemAt(GetSelectedItems(weightedListView), 0) as ListWeights;
         if (weighted == null)
             throw CreateArgumentException(Module.r<string>(-320545103));
 
         RemoveItemAt(GetItems(weightedListView), GetIndex(weighted));
-        item.Entry.Remove(weighted.Weighted);
+        item.Entry.RemoveMessage(weighted.WeightModel);
         settings.Save();
     }
 
@@ -253,24 +253,24 @@ public partial class MainForm : Form
         if (GetSelectedCount(GetSelectedItems(weightedListView)) != 1)
             return;
 
-        WeightedListItem weighted = GetSelectedItemAt(GetSelectedItems(weightedListView), 0) as WeightedListItem;
+        ListWeights weighted = GetSelectedItemAt(GetSelectedItems(weightedListView), 0) as ListWeights;
         if (weighted == null)
             throw CreateArgumentException(Module.p<string>(501285281));
 
         float weight;
         float.TryParse(GetControlText(nameTextBox4), out weight);
-        weighted.Weighted.Weight = weight;
-        weighted.Weighted.Enabled = IsChecked(enabledCheckBox);
-        weighted.Weighted.String = GetControlText(sayTextBox);
+        weighted.WeightModel.Weight = weight;
+        weighted.WeightModel.Enabled = IsChecked(rewardMessageEnabledCheck);
+        weighted.WeightModel.String = GetControlText(sayTextBox);
 
-        item.Entry.Recalculate();
+        item.Entry.ResetWeightCache();
         settings.Save();
     }
 
     private void weightedInput_TextChanged(object sender, EventArgs e)
     {
         float weight;
-        SetEnabled(addButton2, !IsNullOrEmptyText(GetControlText(sayTextBox)) && (!IsNullOrEmptyText(GetControlText(nameTextBox4)) || !float.TryParse(GetControlText(nameTextBox4), out weight)));
+        SetEnabled(addButton2, !IsTextEmpty(GetControlText(sayTextBox)) && (!IsTextEmpty(GetControlText(nameTextBox4)) || !float.TryParse(GetControlText(nameTextBox4), out weight)));
         SetEnabled(testButton, GetSelectedCount(GetSelectedItems(weightedListView)) == 1 && IsControlEnabled(addButton2));
     }
 
@@ -283,15 +283,15 @@ public partial class MainForm : Form
             return;
         }
 
-        WeightedListItem weighted = GetSelectedItemAt(GetSelectedItems(weightedListView), 0) as WeightedListItem;
+        ListWeights weighted = GetSelectedItemAt(GetSelectedItems(weightedListView), 0) as ListWeights;
         if (weighted == null)
             throw CreateArgumentException(Module.p<string>(501285281));
 
         TextBox weightTextBox = nameTextBox4;
-        float weight = weighted.Weighted.Weight;
+        float weight = weighted.WeightModel.Weight;
         SetText(weightTextBox, weight.ToString(Module.p<string>(828497)));
-        SetChecked(enabledCheckBox, weighted.Weighted.Enabled);
-        SetText(sayTextBox, weighted.Weighted.String);
+        SetChecked(rewardMessageEnabledCheck, weighted.WeightModel.Enabled);
+        SetText(sayTextBox, weighted.WeightModel.String);
         SetEnabled(testButton, true);
         SetEnabled(removeButton, true);
     }

@@ -84,21 +84,21 @@ public partial class MainForm : Form
 
 		public static Func<EventString, EventTreeNode> EventWrapperSelector;
 
-		public static Func<AudioDeviceInfo, bool> HasNoGuidFilter;
+		public static Func<NamedItem, bool> HasNoGuidFilter;
 
-		public static Func<AudioDeviceInfo, bool> IsNotDisabledFilter;
+		public static Func<NamedItem, bool> IsNotDisabledFilter;
 
-		public static Func<AudioDeviceInfo, bool> IsNotHiddenFilter;
+		public static Func<NamedItem, bool> IsNotHiddenFilter;
 
-		public static Func<AudioDeviceInfo, string> NameTextSelector;
+		public static Func<NamedItem, string> NameTextSelector;
 
-		public static Func<AudioDeviceInfo, bool> HasNoIdentifierFilter;
+		public static Func<NamedItem, bool> HasNoIdentifierFilter;
 
-		public static Func<AudioDeviceInfo, bool> IsNotVisibleFilter;
+		public static Func<NamedItem, bool> IsNotVisibleFilter;
 
-		public static Func<AudioDeviceInfo, bool> IsNotLockedFilter;
+		public static Func<NamedItem, bool> IsNotLockedFilter;
 
-		public static Func<AudioDeviceInfo, string> LabelSelector;
+		public static Func<NamedItem, string> LabelSelector;
 
 		public static Func<VoiceCommand, TreeNode> CommandNodeSelector;
 
@@ -106,9 +106,9 @@ public partial class MainForm : Form
 
 		public static Func<Viewer, TreeNode> EntryNodeSelector;
 
-		public static Func<AudioDeviceInfo, bool> IsNotSelectedFilter;
+		public static Func<NamedItem, bool> IsNotSelectedFilter;
 
-		public static Func<AudioDeviceInfo, string> TitleSelector;
+		public static Func<NamedItem, string> TitleSelector;
 
 		public static EventHandler OnStartHandler;
 
@@ -120,9 +120,9 @@ public partial class MainForm : Form
 
 		public static EventHandler OnLoadHandler;
 
-		public static Func<AudioDeviceInfo, bool> IsNotMutedFilter;
+		public static Func<NamedItem, bool> IsNotMutedFilter;
 
-		public static Func<AudioDeviceInfo, string> CaptionSelector;
+		public static Func<NamedItem, string> CaptionSelector;
 
 		public static Func<VoiceInfo, string> ItemTextSelector;
 
@@ -137,44 +137,44 @@ public partial class MainForm : Form
 			return new EventTreeNode(eventString);
 		}
 
-		internal bool HasNoDeviceId(AudioDeviceInfo device)
+		internal bool HasNoDeviceId(NamedItem device)
 		{
-			return !device.GetId().HasValue;
+			return !device.Id.HasValue;
 		}
 
-		internal bool HasNonEmptyDeviceId(AudioDeviceInfo device)
+		internal bool HasNonEmptyDeviceId(NamedItem device)
 		{
-			return device.GetId() != Guid.Empty;
+			return device.Id != Guid.Empty;
 		}
 
-		internal bool IsDeviceEnabled(AudioDeviceInfo device)
+		internal bool IsDeviceEnabled(NamedItem device)
 		{
-			return !device.IsDisabled();
+			return device.SuppressSuffix;
 		}
 
-		internal string GetDeviceName(AudioDeviceInfo device)
+		internal string GetDeviceName(NamedItem device)
 		{
-			return device.GetName();
+			return device.Name;
 		}
 
-		internal bool HasNoDeviceId2(AudioDeviceInfo device)
+		internal bool HasNoDeviceId2(NamedItem device)
 		{
-			return !device.GetId().HasValue;
+			return !device.Id.HasValue;
 		}
 
-		internal bool HasNonEmptyDeviceId2(AudioDeviceInfo device)
+		internal bool HasNonEmptyDeviceId2(NamedItem device)
 		{
-			return device.GetId() != Guid.Empty;
+			return device.Id != Guid.Empty;
 		}
 
-		internal bool IsDeviceEnabled2(AudioDeviceInfo device)
+		internal bool IsDeviceEnabled2(NamedItem device)
 		{
-			return !device.IsDisabled();
+			return device.SuppressSuffix;
 		}
 
-		internal string GetDeviceName2(AudioDeviceInfo device)
+		internal string GetDeviceName2(NamedItem device)
 		{
-			return device.GetName();
+			return device.Name;
 		}
 
 		internal TreeNode CreateCommandNode(VoiceCommand command)
@@ -192,14 +192,14 @@ public partial class MainForm : Form
 			return new TreeNode(viewer.Name);
 		}
 
-		internal bool IsDeviceEnabled3(AudioDeviceInfo device)
+		internal bool IsDeviceEnabled3(NamedItem device)
 		{
-			return !device.IsDisabled();
+			return device.SuppressSuffix;
 		}
 
-		internal string GetDeviceName3(AudioDeviceInfo device)
+		internal string GetDeviceName3(NamedItem device)
 		{
-			return device.GetName();
+			return device.Name;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -231,14 +231,14 @@ public partial class MainForm : Form
 			Log2.Open(FileArchiver.SourceDirectory);
 		}
 
-		internal bool IsDeviceEnabled4(AudioDeviceInfo device)
+		internal bool IsDeviceEnabled4(NamedItem device)
 		{
-			return !device.IsDisabled();
+			return device.SuppressSuffix;
 		}
 
-		internal string GetDeviceName4(AudioDeviceInfo device)
+		internal string GetDeviceName4(NamedItem device)
 		{
-			return device.GetName();
+			return device.Name;
 		}
 
 		internal string GetVoiceName(VoiceInfo voice)
@@ -266,7 +266,7 @@ public partial class MainForm : Form
 	{
 		public SpeechListViewItem Context;
 
-		internal bool MatchesSnapshot(VoiceSnapshot snapshot)
+		internal bool MatchesSnapshot(SelectedSpeakerSettings snapshot)
 		{
 			return Context.Entry.Voice == snapshot.SnapshotAudioDevice;
 		}

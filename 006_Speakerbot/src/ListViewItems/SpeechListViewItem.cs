@@ -4,22 +4,22 @@ public class SpeechListViewItem : System.Windows.Forms.ListViewItem
 
 	private DeviceModel _speaker;
 
-	private readonly SpeakerService _speakerService;
+	private readonly SpeakerPersistence _speakerService;
 
 	public Character Entry => _entry;
 
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	public SpeechListViewItem(Character entry)
 	{
-		_speakerService = (SpeakerService)Bootstrap.Services.GetService(typeof(SpeakerService));
+		_speakerService = (SpeakerPersistence)Program.Services.GetService(typeof(SpeakerPersistence));
 		_entry = entry;
 		((System.Windows.Forms.ListViewItem)this).Tag = entry;
 		entry.PropertyChanged += OnEntryChanged;
 		((System.Windows.Forms.ListViewItem)this).Text = entry.Name;
 		((System.Windows.Forms.ListViewItem)this).SubItems.Add(entry.Cost.ToString());
-		((System.Windows.Forms.ListViewItem)this).SubItems.Add(entry.Ignored ? ResourceStrings.Get(-60835666) : ResourceStrings.Get(-886222184));
-		((System.Windows.Forms.ListViewItem)this).SubItems.Add(entry.SayInput ? ResourceStrings.Get(1498925964) : ResourceStrings.Get(-1618012096));
-		_speaker = _speakerService.FindSpeaker(_entry.Voice);
+		((System.Windows.Forms.ListViewItem)this).SubItems.Add(entry.Ignored ? Module.s<string>(-60835666) : Module.s<string>(-886222184));
+		((System.Windows.Forms.ListViewItem)this).SubItems.Add(entry.SayInput ? Module.s<string>(1498925964) : Module.s<string>(-1618012096));
+		_speaker = _speakerService.FindSpeakerInIds(_entry.Voice);
 		if (_speaker != null)
 		{
 			_speaker.PropertyChanged += OnSpeakerChanged;
@@ -54,9 +54,9 @@ public class SpeechListViewItem : System.Windows.Forms.ListViewItem
 		{
 			((System.Windows.Forms.ListViewItem)this).SubItems[0].Text = _entry.Name;
 			((System.Windows.Forms.ListViewItem)this).SubItems[1].Text = _entry.Cost.ToString();
-			((System.Windows.Forms.ListViewItem)this).SubItems[2].Text = _entry.Ignored ? ResourceStrings.Get(1498925964) : ResourceStrings.Get(-444591256);
-			((System.Windows.Forms.ListViewItem)this).SubItems[3].Text = _entry.SayInput ? ResourceStrings.Get(178149218) : ResourceStrings.Get(270213334);
-			DeviceModel speaker = _speakerService.FindSpeaker(_entry.Voice);
+			((System.Windows.Forms.ListViewItem)this).SubItems[2].Text = _entry.Ignored ? Module.s<string>(1498925964) : Module.s<string>(-444591256);
+			((System.Windows.Forms.ListViewItem)this).SubItems[3].Text = _entry.SayInput ? Module.s<string>(178149218) : Module.s<string>(270213334);
+			DeviceModel speaker = _speakerService.FindSpeakerInIds(_entry.Voice);
 			if (speaker == null)
 			{
 				if (_speaker != null)

@@ -5,28 +5,28 @@ using System.Windows.Forms;
 
 public partial class MainForm : Form
 {
-    private void OnEventTreeAfterSelect(object sender, TreeViewEventArgs e)
+    private void OnEventNodeSelected(object sender, TreeViewEventArgs e)
     {
         if (e.Node is not EventTreeNode node)
         {
             return;
         }
 
-        foreach (ToneListViewItem item in _mNSPNMtU3CERDsXtyoTInPlpNmi.Items)
+        foreach (ScoredListItem item in eventStringsListView.Items)
         {
-            item.UnsubscribeTone();
+            item.Unsubscribe();
         }
 
-        _mNSPNMtU3CERDsXtyoTInPlpNmi.Items.Clear();
+        eventStringsListView.Items.Clear();
 
         var derp = new List<ListViewItem>();
 
         foreach (var t1 in settings.events.EventStrings.Where(t => t.Type == node.Event))
         {
-            derp.Add(new ToneListViewItem(t1));
+            derp.Add(new ScoredListItem(t1));
         }
 
-        _mNSPNMtU3CERDsXtyoTInPlpNmi.Items.AddRange([.. derp]);
+        eventStringsListView.Items.AddRange([.. derp]);
         weightTextBox.Text = Module.p<string>(828497);
         clearCheck.Checked = false;
         nameTextBox5.Text = string.Empty;
@@ -38,7 +38,7 @@ public partial class MainForm : Form
     private void OnInputChanged(object sender, EventArgs e)
     {
         addButton3.Enabled = nameTextBox5.Text != string.Empty && (weightTextBox.Text != string.Empty || !float.TryParse(weightTextBox.Text, out _));
-        saveButton3.Enabled = _mNSPNMtU3CERDsXtyoTInPlpNmi.SelectedItems.Count == 1 && addButton3.Enabled;
+        saveButton3.Enabled = eventStringsListView.SelectedItems.Count == 1 && addButton3.Enabled;
     }
 
     private void OnSaveClicked(object sender, EventArgs e)
@@ -50,30 +50,30 @@ public partial class MainForm : Form
 
         var eventType = node.Event;
         float.TryParse(weightTextBox.Text, out var _patternWeightToken);
-        var eventString = new WeightedPhrase(eventType, _patternWeightToken, nameTextBox5.Text, clearCheck.Checked);
-        settings.events.AddEventString(eventString);
-        _mNSPNMtU3CERDsXtyoTInPlpNmi.Items.Add(new ToneListViewItem(eventString));
+        var eventString = new WeightedEvent(eventType, _patternWeightToken, nameTextBox5.Text, clearCheck.Checked);
+        settings.events.AddEvent(eventString);
+        eventStringsListView.Items.Add(new ScoredListItem(eventString));
         weightTextBox.Text = Module.p<string>(828497);
         nameTextBox5.Text = string.Empty;
-        _mNSPNMtU3CERDsXtyoTInPlpNmi.SelectedIndices.Clear();
+        eventStringsListView.SelectedIndices.Clear();
         settings.Save();
     }
 
     private void OnDeleteClicked(object? sender, EventArgs e)
     {
-        if (_mNSPNMtU3CERDsXtyoTInPlpNmi.SelectedItems.Count != 1)
+        if (eventStringsListView.SelectedItems.Count != 1)
         {
             return;
         }
 
-        var selected = _mNSPNMtU3CERDsXtyoTInPlpNmi.SelectedItems[0] as ToneListViewItem;
+        var selected = eventStringsListView.SelectedItems[0] as ScoredListItem;
         if (selected == null)
         {
             throw new ArgumentException(Module.q<string>(1606690791));
         }
 
-        _mNSPNMtU3CERDsXtyoTInPlpNmi.Items.RemoveAt(selected.Index);
-        settings.events.RemoveEventString(selected.Tone);
+        eventStringsListView.Items.RemoveAt(selected.Index);
+        settings.events.RemoveEvent(selected.ItemValue);
         settings.Save();
     }
 
@@ -84,72 +84,72 @@ public partial class MainForm : Form
             return;
         }
 
-        if (_mNSPNMtU3CERDsXtyoTInPlpNmi.SelectedItems.Count != 1)
+        if (eventStringsListView.SelectedItems.Count != 1)
         {
             return;
         }
 
-        ToneListViewItem? selected = _mNSPNMtU3CERDsXtyoTInPlpNmi.SelectedItems[0] as ToneListViewItem;
+        ScoredListItem? selected = eventStringsListView.SelectedItems[0] as ScoredListItem;
         if (selected == null)
         {
             throw new ArgumentException(Module.p<string>(1972824827));
         }
 
         var index = selected.Index;
-        _mNSPNMtU3CERDsXtyoTInPlpNmi.Items.RemoveAt(index);
-        settings.events.RemoveEventString(selected.Tone);
+        eventStringsListView.Items.RemoveAt(index);
+        settings.events.RemoveEvent(selected.ItemValue);
         settings.Save();
 
-        if (index >= _mNSPNMtU3CERDsXtyoTInPlpNmi.Items.Count)
+        if (index >= eventStringsListView.Items.Count)
         {
             index--;
         }
 
         if (index >= 0)
         {
-            _mNSPNMtU3CERDsXtyoTInPlpNmi.Items[index].Selected = true;
+            eventStringsListView.Items[index].Selected = true;
         }
     }
 
     private void ApplyInputToEvent(object sender, EventArgs e)
     {
-        if (_mNSPNMtU3CERDsXtyoTInPlpNmi.SelectedItems.Count != 1)
+        if (eventStringsListView.SelectedItems.Count != 1)
         {
             return;
         }
 
-        var selected = _mNSPNMtU3CERDsXtyoTInPlpNmi.SelectedItems[0] as ToneListViewItem;
+        var selected = eventStringsListView.SelectedItems[0] as ScoredListItem;
         if (selected == null)
         {
             throw new ArgumentException(Module.r<string>(-2034756309));
         }
 
         float.TryParse(weightTextBox.Text, out var _patternWeightToken);
-        selected.Tone.Weight = _patternWeightToken;
-        selected.Tone.Enabled = clearCheck.Checked;
-        selected.Tone.String = nameTextBox5.Text;
-        settings.events.RefreshEventType(selected.Tone.Type);
+        selected.ItemValue.Weight = _patternWeightToken;
+        selected.ItemValue.Enabled = clearCheck.Checked;
+        selected.ItemValue.String = nameTextBox5.Text;
+        settings.events.TypeChanged(selected.ItemValue.Type);
         settings.Save();
     }
 
     private void OnEventListSelectionChanged(object sender, EventArgs e)
     {
-        if (_mNSPNMtU3CERDsXtyoTInPlpNmi.SelectedItems.Count != 1)
+        if (eventStringsListView.SelectedItems.Count != 1)
         {
             saveButton3.Enabled = false;
             deleteButton.Enabled = false;
             return;
         }
 
-        var selected = _mNSPNMtU3CERDsXtyoTInPlpNmi.SelectedItems[0] as ToneListViewItem;
+        var selected = eventStringsListView.SelectedItems[0] as ScoredListItem;
         if (selected == null)
         {
             throw new ArgumentException(Module.s<string>(2034870581));
         }
 
-        weightTextBox.Text = selected.Tone.Weight.ToString(Module.r<string>(-1957379583));
-        clearCheck.Checked = selected.Tone.Enabled;
-        nameTextBox5.Text = selected.Tone.String;
+        weightTextBox.Text = selected.ItemValue.Weight.ToString(Module.r<string>(-1957379583));
+        clearCheck.Checked = selected.ItemValue.Enabled;
+        nameTextBox5.Text = selected.ItemValue.String;
         saveButton3.Enabled = true;
         deleteButton.Enabled = true;
     }

@@ -94,13 +94,13 @@ public partial class MainForm : Form
             nicknameBox.TextChanged -= OnNicknameChange;
             nicknameBox.Text = viewer.Nickname ?? string.Empty;
             nicknameBox.TextChanged += OnNicknameChange;
-            var index = ((IEnumerable<VoiceItem>)speakerItems).ToList()
+            var index = ((IEnumerable<SelectedSpeakerSettings>)speakerItems).ToList()
                 .FindIndex(item => Equals(item.SnapshotAudioDevice, viewer.Voice));
             voiceCombo2.SelectedIndex = index;
 
             var items = new List<ListViewItem>();
             foreach (var entry in pastVoiceTracker.GetPastVoicesFor(viewer))
-                items.Add(new GroupListViewItem(entry));
+                items.Add(new ReferenceListItem(entry));
 
             pastVoicesListView.SelectedItems.Clear();
             pastVoicesListView.Items.Clear();
@@ -148,7 +148,7 @@ public partial class MainForm : Form
     {
         var viewer = _CurrentViewer();
         if (viewer == null) return;
-        var item = ((ComboBox)sender).SelectedItem as VoiceItem;
+        var item = ((ComboBox)sender).SelectedItem as SelectedSpeakerSettings;
         if (item == null)
             throw new ArgumentException("Unexpected voice selection!");
         viewer.Voice = item.SnapshotAudioDevice;

@@ -17,14 +17,13 @@ public partial class MainForm : Form
       TtsSettings    settings,
       TokenStore2            tokenStore,
                           ViewerRegistry   catalog,
-        DeviceRegistry     deviceRegistry,
-                FormController   formController,
+        SpeakerPersistence     deviceRegistry,
      VoiceHistory       pastVoiceTracker,
             UsageTracker     usageTracker,
              SpeechService    eventSource,
                               PageLoader   source,
           BotWebSocketClient       webSocketClient,
-         ConnectionPool   provider,
+         DeviceNotifier   provider,
           SocketBridge       socketBridge,
       ServiceLocator            controllerFactory,
            SyncClient   syncClient
@@ -34,20 +33,20 @@ public partial class MainForm : Form
         lastVoiceIndex = 5;
         pendingLoads = 5;
         dropDownWidth = 5;
-        selectedVoice = CreateLockObject();
-        selectedSpeaker = CreateLockObject();
+        selectedVoice = CreateObject();
+        selectedSpeaker = CreateObject();
         statusItems = new List<object>();
-        filteredVoices = new List<AudioDeviceInfo>();
+        filteredVoices = new List<NamedItem>();
         voiceEntries = new ObservableCollection<LogEntry>();
-        pendingSelection = CreateLockObject();
-        speakerItems = new BindingList<Snapshot>();
+        pendingSelection = CreateObject();
+        speakerItems = new BindingList<SelectedSpeakerSettings>();
         voiceTypes = new BindingList<VoiceType>();
-        sortedVoices = new List<AudioDeviceInfo>();
+        sortedVoices = new List<NamedItem>();
         channels = new BindingList<AudioSession>();
         presets = new BindingList<ReportBase>();
-        refreshTimer = CreateElapsedTimer();
-        loadLock = CreateLockObject();
-        profiles = new BindingList<Profile>();
+        refreshTimer = CreateTimersTimer();
+        loadLock = CreateObject();
+        profiles = new BindingList<AudioDeviceLocalViewModel>();
         InitializeComponent();
         {
             this.serviceProvider = serviceProvider;
@@ -55,7 +54,6 @@ public partial class MainForm : Form
             this.tokenStore = tokenStore;
             Catalog = catalog;
             this.deviceRegistry = deviceRegistry;
-            this.formController = formController;
             this.pastVoiceTracker = pastVoiceTracker;
             this.usageTracker = usageTracker;
             EventSource = eventSource;
@@ -66,7 +64,7 @@ public partial class MainForm : Form
             this.controllerFactory = controllerFactory;
             this.syncClient = syncClient;
         }
-        Text = string.Format(Module.s<string>(911864893), Bootstrap.AssemblyName, this.settings.InstanceName, Bootstrap.CurrentVersion);
+        Text = string.Format(Module.s<string>(911864893), Program.AssemblyNameText, this.settings.InstanceName, Program.CurrentVersion);
         Icon = Icon.ExtractAssociatedIcon(Application.ExecutablePath);
         logLevelComboBox.Items.Add(LogEventLevel.Information);
         logLevelComboBox.Items.Add(LogEventLevel.Debug);
@@ -78,7 +76,7 @@ public partial class MainForm : Form
         this.settings.PropertyChanged += OnSettingChanged;
         sessionListBox.DataSource = channels;
         speakerListBox.DataSource = presets;
-        Log.Information(Module.s<string>(-1826251218));
+        Serilog.Log.Information(Module.s<string>(-1826251218));
         EventSource.Completed += ScheduleVoiceUpdate;
         EventSource.Queued += ScheduleSpeakerRefresh;
         EventSource.Finished += LogSelection;
@@ -86,17 +84,17 @@ public partial class MainForm : Form
         EventSource.StateChanged += OnStateChanged;
         EventSource.ErrorOccurred += LogMessage;
         EventSource.Release();
-        InitializeBindings();
+        BindSettings();
         InitializeLayout();
         SubscribeToConnectionEvents();
         SubscribeToEvents();
         SubscribeToViewEvents();
         BindControls3();
-        Log.Information(Module.t<string>(-1703797245));
-        speakerItems.Add(new Snapshot { SnapshotName = Module.t<string>(153865425), SnapshotAudioDevice = null });
+        Serilog.Log.Information(Module.t<string>(-1703797245));
+        speakerItems.Add(new SelectedSpeakerSettings { SnapshotName = Module.t<string>(153865425), SnapshotAudioDevice = null });
         foreach (var dat in this.deviceRegistry.Speakers)
         {
-            speakerItems.Add(new Snapshot(dat));
+            speakerItems.Add(new SelectedSpeakerSettings(dat));
             deviceListView.Items.Add(new DeviceListItem(dat));
         }
         this.deviceRegistry.SpeakerAdded += OnDeviceItemChecked;
@@ -105,7 +103,7 @@ public partial class MainForm : Form
         List<ListViewItem> itms = new List<ListViewItem>();
         foreach (var c in this.settings.customCommands.Commands)
         {
-            itms.Add(new VoiceCommandListViewItem(c));
+            itms.Add(new VoiceItemView(c));
         }
         entryList.Items.AddRange(itms.ToArray());
         moderatorCheckBox.Tag = UserRoles.Moderator;
@@ -166,9 +164,9 @@ public partial class MainForm : Form
             {VoiceType.FEMALE7, female7Button},
             {VoiceType.MALE2, male2Button},
         };
-        voiceList = new BindingList<AudioDeviceInfo>(sortedVoices);
-        sortedVoices.AddRange(GetRecordItems(Provider).OrderBy(v => v.Age == VoiceAge.NotSet).ThenBy(v => v.Name));
-        BindRecordSetChanged(Provider, RefreshSortedVoices);
+        voiceList = new BindingList<NamedItem>(sortedVoices);
+        sortedVoices.AddRange(GetProfileRecords(Provider).OrderBy(v => !v.SuppressSuffix).ThenBy(v => v.Name));
+        SubscribeProfilesChanged(Provider, RefreshSortedVoices);
         ConfigureDeviceCombo(outputDeviceComboBox);
         OnShowAllDevicesChanged(null, EventArgs.Empty);
         var ndx = sortedVoices.FindIndex(IsSameDevice);
@@ -189,7 +187,7 @@ public partial class MainForm : Form
         profileCombo.KeyDown += OnComboKeyDown;
         profileCombo.DropDown += AdjustDropDownWidth;
         profileCombo.SelectedIndexChanged += OnVoiceChanged;
-        BindControls();
+        InitializeTray();
         InitializeForm();
         PopulateProfiles();
         InitializeControls();

@@ -12,14 +12,14 @@ public partial class MainForm : Form
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void PopulateProfiles()
 	{
-		profiles.Add(new _efeTFmN8u1V1URponVUsSf0HdCH
+		profiles.Add(new AudioDeviceLocalViewModel
 		{
 			DisplayName = Module.q<string>(-1895026885),
 			Id = default(Guid?)
 		});
 		foreach (SpeechProfile item in settings.ignoredVoicesProfiles)
 		{
-			profiles.Add(new _efeTFmN8u1V1URponVUsSf0HdCH(item));
+			profiles.Add(new AudioDeviceLocalViewModel(item));
 		}
 		int num = profiles.ToList().FindIndex(IsIgnoredVoice);
 		profileComboBox.BindingContext = new BindingContext();
@@ -30,7 +30,7 @@ public partial class MainForm : Form
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void OnProfileSelected(object sender, EventArgs e)
 	{
-		_efeTFmN8u1V1URponVUsSf0HdCH item = profileComboBox.SelectedItem as _efeTFmN8u1V1URponVUsSf0HdCH;
+		AudioDeviceLocalViewModel item = profileComboBox.SelectedItem as AudioDeviceLocalViewModel;
 		if (item == null)
 		{
 			throw new ArgumentException(Module.t<string>(1201433562));
@@ -61,7 +61,7 @@ public partial class MainForm : Form
 			speechProfile.Id = Guid.NewGuid();
 			speechProfile.Name = text;
 			settings.ignoredVoicesProfiles.Add(speechProfile);
-			_efeTFmN8u1V1URponVUsSf0HdCH item = new _efeTFmN8u1V1URponVUsSf0HdCH(speechProfile);
+			AudioDeviceLocalViewModel item = new AudioDeviceLocalViewModel(speechProfile);
 			profiles.Add(item);
 			addProfileButton.Enabled = false;
 			profileComboBox.SelectedItem = item;
@@ -71,7 +71,7 @@ public partial class MainForm : Form
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void OnDeleteProfileClick(object sender, EventArgs e)
 	{
-		_efeTFmN8u1V1URponVUsSf0HdCH item = profileComboBox.SelectedItem as _efeTFmN8u1V1URponVUsSf0HdCH;
+		AudioDeviceLocalViewModel item = profileComboBox.SelectedItem as AudioDeviceLocalViewModel;
 		if (item == null)
 		{
 			throw new ArgumentException(Module.t<string>(1201433562));
@@ -185,10 +185,10 @@ public partial class MainForm : Form
 			}));
 			return;
 		}
-		speakerItems.Add(new _Bb3ZWCbafEClIS8L46vr08zjc7y(e));
+		speakerItems.Add(new SelectedSpeakerSettings(e));
 		DeviceListItem deviceListItem = new DeviceListItem(e);
-		_sxgPDace9BhHl4FCcoDaG55FZI1.SelectedItems.Clear();
-		_sxgPDace9BhHl4FCcoDaG55FZI1.Items.Add(deviceListItem);
+		deviceListView.SelectedItems.Clear();
+		deviceListView.Items.Add(deviceListItem);
 		deviceListItem.Selected = true;
 		deviceListItem.EnsureVisible();
 	}

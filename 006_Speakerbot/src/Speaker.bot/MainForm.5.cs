@@ -11,7 +11,7 @@ public partial class MainForm : Form
     {
         grayBackground = Color.FromArgb(232, 232, 232);
         DateTime now = DateTime.UtcNow;
-        _2oIs1Y8PHmlPRl37Q7OsgunAi5P = CreateRandom(now.Millisecond);
+        random = CreateRandom(now.Millisecond);
     }
 
     private void OnSpeakCheckChanged(object value, EventArgs eventArgs)
@@ -21,7 +21,7 @@ public partial class MainForm : Form
 
     private void OnEnabledCheckChanged(object value, EventArgs eventArgs)
     {
-        settings.Enabled = IsChecked(_B1EUGlMEtai89kyhXf9axeFYpqe);
+        settings.Enabled = IsChecked(activeCheckBox);
     }
 
     private void OnStickyCheckChanged(object value, EventArgs eventArgs)
@@ -184,14 +184,14 @@ public partial class MainForm : Form
     {
         LogEventLevel level = (LogEventLevel)GetSelectedItem(logLevelComboBox);
         Serilog.Log.Information<LogEventLevel>(Module.p<string>(1066961690), level);
-        SetLoggerMinimumLevel(Bootstrap.ConsoleLevelSwitch, level);
-        SetLoggerMinimumLevel(Bootstrap.FileLevelSwitch, level == LogEventLevel.Verbose ? LogEventLevel.Debug : level);
+        SetLoggerMinimumLevel(Program.ConsoleLevelSwitch, level);
+        SetLoggerMinimumLevel(Program.FileLevelSwitch, level == LogEventLevel.Verbose ? LogEventLevel.Debug : level);
         settings.LogLevel = level;
     }
 
-    private bool IsSameDevice(AudioDeviceInfo device)
+    private bool IsSameDevice(NamedItem device)
     {
-        Guid? id = GetRecordItemId(device);
+        Guid? id = GetProfileId(device);
         Guid? deviceGuid = settings.textToSpeech.DeviceGuid;
         return id == deviceGuid;
     }
@@ -217,7 +217,7 @@ public partial class MainForm : Form
         OnWordsLoadedAsync(pauseButton, EventArgs.Empty);
     }
 
-    private bool IsIgnoredVoice(_efeTFmN8u1V1URponVUsSf0HdCH voice)
+    private bool IsIgnoredVoice(AudioDeviceLocalViewModel voice)
     {
         Guid? profileId = settings.IgnoredVoicesProfile;
         Guid? voiceId = voice.Id;

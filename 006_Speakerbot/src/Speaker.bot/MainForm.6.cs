@@ -93,7 +93,7 @@ public partial class MainForm : Form
     {
         public Viewer Member;
 
-        internal bool HasSameVoice(VoiceSnapshot snapshot)
+        internal bool HasSameVoice(SelectedSpeakerSettings snapshot)
         {
             return Member.Voice == snapshot.SnapshotAudioDevice;
         }
@@ -140,7 +140,7 @@ public partial class MainForm : Form
             return viewer.Voice == DefaultVoice;
         }
 
-        internal bool MatchesAudioDevice(AudioDeviceInfo device)
+        internal bool MatchesAudioDevice(NamedItem device)
         {
             return device.GetSelectedVoice() == Audio.Device.AudioDevice;
         }
@@ -152,7 +152,7 @@ public partial class MainForm : Form
 
         public bool IsMuted;
 
-        public MainForm2 OptionsDialog;
+        public UpdateForm OptionsDialog;
 
         internal void ShowMessage(string message)
         {

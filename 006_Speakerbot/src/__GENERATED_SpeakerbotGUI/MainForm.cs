@@ -28,17 +28,17 @@ public partial class MainForm : Form
 
     private readonly List<object> statusItems = new List<object>();
 
-    private readonly List<AudioDeviceInfo> filteredVoices = new List<AudioDeviceInfo>();
+    private readonly List<NamedItem> filteredVoices = new List<NamedItem>();
 
     private readonly ObservableCollection<LogEntry> voiceEntries = new ObservableCollection<LogEntry>();
 
     private readonly object pendingSelection = new object();
 
-    private readonly BindingList<SpeakerItem> speakerItems = new BindingList<SpeakerItem>();
+    private readonly BindingList<SelectedSpeakerSettings> speakerItems = new BindingList<SelectedSpeakerSettings>();
 
     private readonly BindingList<VoiceType> voiceTypes = new BindingList<VoiceType>();
 
-    private readonly List<AudioDeviceInfo> sortedVoices = new List<AudioDeviceInfo>();
+    private readonly List<NamedItem> sortedVoices = new List<NamedItem>();
 
     private readonly BindingList<AudioSession> channels = new BindingList<AudioSession>();
 
@@ -48,7 +48,7 @@ public partial class MainForm : Form
 
     private readonly object loadLock = new object();
 
-    private readonly BindingList<ProfileItem> profiles = new BindingList<ProfileItem>();
+    private readonly BindingList<AudioDeviceLocalViewModel> profiles = new BindingList<AudioDeviceLocalViewModel>();
 
     protected override void OnLoad(EventArgs e)
     {
@@ -62,9 +62,9 @@ public partial class MainForm : Form
             while (MoveNext(enumerator))
             {
                 node = CreateTreeNode(enumerator.Current.FormattedMessage);
-                SetNodeBackColor(node, (GetTreeNodeCount(GetNodes(logTreeView)) % 2 == 1) ? grayBackground : GetNodeBackColor(node));
+                SetTreeNodeBackColor(node, (GetTreeNodeCount(GetNodes(logTreeView)) % 2 == 1) ? grayBackground : GetTreeNodeBackColor(node));
                 AddTreeNode(GetNodes(logTreeView), node);
-                EnsureNodeVisible(node);
+                EnsureTreeNodeVisible(node);
             }
         }
         finally
@@ -75,25 +75,25 @@ public partial class MainForm : Form
             }
         }
         voiceEntries.CollectionChanged += OnVoicesChanged;
-        BeginInvokeDelegate(this, new Action(InitializeView));
-        RunTaskAsync(new Func<Task>(RunSpeakLoopAsync));
-        if (AppSettings.StartupOptions.AutoConnect)
+        BeginInvokeDelegate(this, new Action(ShowAllViewers));
+        RunAsyncFunc(new Func<Task>(RunSpeakLoopAsync));
+        if (settings.streamlabs.AutoConnect)
         {
             BeginInvokeDelegate(this, new Action(OnSaveClicked));
         }
-        if (settings.Connection.AutoConnect)
+        if (settings.StreamElements.AutoConnect)
         {
             BeginInvokeDelegate(this, new Action(OnPauseClicked));
         }
-        RunTaskAsync(new Func<Task>(RunResetAsync));
+        RunAsyncFunc(new Func<Task>(RunResetAsync));
     }
 
     private void AddStatusLabel(object sender, string text)
     {
         RemoveToolStripItem(GetToolStripItems(statusStrip), statusLabel);
-        if (!IsNullOrEmptyText(text))
+        if (!IsTextEmpty(text))
         {
-            statusLabel = CreateToolStripLabel(ConcatTwoStrings(Module.p<string>(1263060224), text));
+            statusLabel = CreateToolStripLabel(ConcatenateStrings(Module.p<string>(1263060224), text));
             SetToolStripItemAlignment(statusLabel, ToolStripItemAlignment.Right);
             SetToolStripItemPadding(statusLabel, new Padding(0, 0, 10, 0));
             AddToolStripItem(GetToolStripItems(statusStrip), statusLabel);
@@ -102,48 +102,48 @@ public partial class MainForm : Form
 
     private void OnVoicesChanged(object sender, NotifyCollectionChangedEventArgs e)
     {
-        CollectionTreeSync sync = new CollectionTreeSync();
+        VoiceListChangedHandler sync = new VoiceListChangedHandler();
         sync.ChangeArgs = e;
         sync.Owner = this;
-        BeginInvokeDelegate(this, new Action(sync.AddNewNodes));
+        BeginInvokeDelegate(this, new Action(sync.HandleCollectionChanged));
     }
 
     private void OnSettingChanged(object sender, PropertyChangedEventArgs e)
     {
-        PropertyChangedForwarder forwarder = new PropertyChangedForwarder();
-        forwarder.Host = this;
+        PropertyChangedNotifier forwarder = new PropertyChangedNotifier();
+        forwarder.Owner = this;
         forwarder.Sender = sender;
-        forwarder.Args = e;
+        forwarder.ChangedArgs = e;
         if (NeedsInvoke())
         {
-            BeginInvokeDelegate(this, new Action(forwarder.Forward));
+            BeginInvokeDelegate(this, new Action(forwarder.NotifyPropertyChanged));
             return;
         }
-        string propertyName = GetChangedPropertyName(forwarder.Args);
-        if (IsSameText(propertyName, Module.r<string>(-347310232)))
+        string propertyName = GetPropertyName(forwarder.ChangedArgs);
+        if (StringsEqual(propertyName, Module.r<string>(-347310232)))
         {
             SetChecked(activeCheckBox, settings.Enabled);
         }
-        else if (IsSameText(propertyName, Module.t<string>(-2051366387)))
+        else if (StringsEqual(propertyName, Module.t<string>(-2051366387)))
         {
             SetChecked(stickyCheckBox, settings.StickyRandomVoice);
         }
-        else if (IsSameText(propertyName, Module.p<string>(-1893014523)))
+        else if (StringsEqual(propertyName, Module.p<string>(-1893014523)))
         {
-            int index = profiles.ToList().FindIndex(forwarder.MatchesIgnoredProfile);
+            int index = profiles.ToList().FindIndex(forwarder.IsIgnoredProfileMatch);
             SetSelectedIndex(profileComboBox, index);
         }
-        else if (IsSameText(propertyName, Module.q<string>(38711539)))
+        else if (StringsEqual(propertyName, Module.q<string>(38711539)))
         {
-            SetChecked(enableCheck, settings.Speech.Speak);
+            SetChecked(enableCheck, settings.events.Speak);
         }
-        else if (IsSameText(propertyName, Module.s<string>(-1322232915)))
+        else if (StringsEqual(propertyName, Module.s<string>(-1322232915)))
         {
-            SetChecked(moderatorCheckBox, HasEnumFlag(settings.Permissions, UserRoles.Moderator));
-            SetChecked(subscriberCheckBox, HasEnumFlag(settings.Permissions, UserRoles.Subscriber));
-            SetChecked(vipCheckBox, HasEnumFlag(settings.Permissions, UserRoles.Vip));
-            SetChecked(regularCheckBox, HasEnumFlag(settings.Permissions, UserRoles.Regular));
-            SetChecked(viewerCheckBox, HasEnumFlag(settings.Permissions, UserRoles.Viewer));
+            SetChecked(permModeratorCheckBox, HasEnumFlag(settings.Permissions, UserRoles.Moderator));
+            SetChecked(permSubscriberCheckBox, HasEnumFlag(settings.Permissions, UserRoles.Subscriber));
+            SetChecked(permVipCheckBox, HasEnumFlag(settings.Permissions, UserRoles.Vip));
+            SetChecked(permRegularCheckBox, HasEnumFlag(settings.Permissions, UserRoles.Regular));
+            SetChecked(permViewerCheckBox, HasEnumFlag(settings.Permissions, UserRoles.Viewer));
         }
     }
 
@@ -158,9 +158,9 @@ public partial class MainForm : Form
 
     private void SelectVoiceById(ComboBox comboBox, Guid? voiceId)
     {
-        VoiceIdMatcher matcher = new VoiceIdMatcher();
-        matcher.VoiceId = voiceId;
-        int index = speakerItems.ToList().FindIndex(matcher.MatchesVoiceId);
+        IgnoredVoiceFilter matcher = new IgnoredVoiceFilter();
+        matcher.ProfileId = voiceId;
+        int index = speakerItems.ToList().FindIndex(matcher.IsIgnoredVoice);
         SetControlBindingContext(comboBox, CreateBindingContext());
         SetComboBoxDataSource(comboBox, speakerItems);
         SetSelectedIndex(comboBox, index);
@@ -210,29 +210,29 @@ public partial class MainForm : Form
     private void RefreshSortedVoices(object sender, EventArgs e)
     {
         filteredVoices.Clear();
-        sortedVoices.AddRange(((IEnumerable<AudioDeviceInfo>)GetRecordItems(Provider))
-            .OrderBy(DelegateCache.IsNotMutedFilter ?? (DelegateCache.IsNotMutedFilter = new Func<AudioDeviceInfo, bool>(DelegateCache.Instance.IsNotMuted)))
-            .ThenBy(DelegateCache.CaptionSelector ?? (DelegateCache.CaptionSelector = new Func<AudioDeviceInfo, string>(DelegateCache.Instance.GetCaption))));
+        sortedVoices.AddRange(((IEnumerable<NamedItem>)GetProfileRecords(Provider))
+            .OrderBy(DelegateCache.IsNotDisabledFilter ?? (DelegateCache.IsNotDisabledFilter = new Func<NamedItem, bool>(DelegateCache.Instance.IsDeviceEnabled)))
+            .ThenBy(DelegateCache.NameTextSelector ?? (DelegateCache.NameTextSelector = new Func<NamedItem, string>(DelegateCache.Instance.GetDeviceName))));
     }
 
     private void OnFormClosing(object sender, FormClosingEventArgs e)
     {
         bool dontAskAgain = false;
-        if (settings.General.CloseConfirmation && GetCloseReason(e) == CloseReason.UserClosing)
+        if (settings.windowSettings.CloseConfirmation && GetCloseReason(e) == CloseReason.UserClosing)
         {
-            MessageBoxForm messageBox = new MessageBoxForm();
-            if (messageBox.ShowMessageWithCheckBox(this, ConcatTwoStrings(Module.q<string>(1544959515), GetControlText(this)), ConcatTwoStrings(Module.t<string>(1895491688), GetControlText(this)), Module.t<string>(-425776531), MessageBoxIcon.Exclamation, out dontAskAgain) == DialogResult.Cancel)
+            MessageDialog messageBox = new MessageDialog();
+            if (messageBox.ShowMessageWithCheckBox(this, ConcatenateStrings(Module.q<string>(1544959515), GetControlText(this)), ConcatenateStrings(Module.t<string>(1895491688), GetControlText(this)), Module.t<string>(-425776531), MessageBoxIcon.Exclamation, out dontAskAgain) == DialogResult.Cancel)
             {
-                SetCancelFlag(e, true);
+                SetCancel(e, true);
                 return;
             }
-            settings.General.CloseConfirmation = !dontAskAgain;
+            settings.windowSettings.CloseConfirmation = !dontAskAgain;
         }
         LogInformation(Module.s<string>(921574766));
         if (IsTimerEnabled(refreshTimer))
         {
             StopElapsedTimer(refreshTimer);
-            UnbindTimerElapsed(refreshTimer, new ElapsedEventHandler(OnRefreshTimerElapsed));
+            RemoveTimerElapsed(refreshTimer, new ElapsedEventHandler(OnRefreshTimerElapsed));
         }
         voiceEntries.CollectionChanged -= OnVoicesChanged;
         UnwireEvents();

@@ -16,9 +16,9 @@ public partial class MainForm : Form
         if (item == null)
             throw new ArgumentException(Module.s<string>(-1588806876));
 
-        if (_sxgPDace9BhHl4FCcoDaG55FZI1.SelectedItems.Count != 1) return;
+        if (deviceListView.SelectedItems.Count != 1) return;
 
-        DeviceListItem device = _sxgPDace9BhHl4FCcoDaG55FZI1.SelectedItems[0] as DeviceListItem;
+        DeviceListItem device = deviceListView.SelectedItems[0] as DeviceListItem;
         if (device == null)
             throw new ArgumentException(Module.r<string>(1584189257));
 
@@ -29,9 +29,9 @@ public partial class MainForm : Form
 
     private void RemoveSelectedDevice(object b, EventArgs x)
     {
-        if (_sxgPDace9BhHl4FCcoDaG55FZI1.SelectedItems.Count != 1) return;
+        if (deviceListView.SelectedItems.Count != 1) return;
 
-        DeviceListItem device = _sxgPDace9BhHl4FCcoDaG55FZI1.SelectedItems[0] as DeviceListItem;
+        DeviceListItem device = deviceListView.SelectedItems[0] as DeviceListItem;
         if (device == null)
             throw new ArgumentException(Module.p<string>(-1312698311));
 
@@ -75,9 +75,9 @@ public partial class MainForm : Form
 
     private void SaveDevice(object b, EventArgs x)
     {
-        if (_sxgPDace9BhHl4FCcoDaG55FZI1.SelectedItems.Count != 1) return;
+        if (deviceListView.SelectedItems.Count != 1) return;
 
-        DeviceListItem device = _sxgPDace9BhHl4FCcoDaG55FZI1.SelectedItems[0] as DeviceListItem;
+        DeviceListItem device = deviceListView.SelectedItems[0] as DeviceListItem;
         if (device == null)
             throw new ArgumentException(Module.p<string>(-1312698311));
 
@@ -103,20 +103,20 @@ public partial class MainForm : Form
     {
         var value = SpeedSlider.Value / 100f;
 
-        _XuZAYRgEJvN6JragN03nP0BSG9NA.Text = string.Format(Module.t<string>(616930895), value);
+        speedLabel.Text = string.Format(Module.t<string>(616930895), value);
     }
 
     private void BindControls3()
     {
         autoStartCheckBox.DataBindings.Add(Module.s<string>(-1024325640), settings.websockets, Module.t<string>(732967302), false, DataSourceUpdateMode.OnPropertyChanged);
-        _KQw8QHUlXjpM85cOmbyb0kNGg4b.DataBindings.Add(Module.t<string>(-1593701707), settings.websockets, Module.p<string>(896454926), false, DataSourceUpdateMode.OnPropertyChanged);
+        serverAddressTextBox.DataBindings.Add(Module.t<string>(-1593701707), settings.websockets, Module.p<string>(896454926), false, DataSourceUpdateMode.OnPropertyChanged);
         portTextBox.DataBindings.Add(Module.t<string>(-1593701707), settings.websockets, Module.r<string>(-906397457), false, DataSourceUpdateMode.OnPropertyChanged);
-        userTextBox.DataBindings.Add(Module.p<string>(-1863459317), settings.websockets, Module.r<string>(322315173), false, DataSourceUpdateMode.OnPropertyChanged);
+        serverEndpointTextBox.DataBindings.Add(Module.p<string>(-1863459317), settings.websockets, Module.r<string>(322315173), false, DataSourceUpdateMode.OnPropertyChanged);
 
-        connectButton2.Enabled = false;
+        stopServerButton.Enabled = false;
 
-        retryButton.Click += OnRetryClick;
-        connectButton2.Click += OnAutoStartChanged;
+        startServerButton.Click += OnRetryClick;
+        stopServerButton.Click += OnAutoStartChanged;
         portTextBox.TextChanged += OnPortTextChanged;
         portTextBox.KeyPress += FilterPortKeyPress;
 
@@ -144,33 +144,33 @@ public partial class MainForm : Form
 
     private void OnRetryClick(object b, EventArgs x)
     {
-        retryButton.Enabled = false;
+        startServerButton.Enabled = false;
 
         if (!syncClient.StartListening())
         {
             MessageBox.Show(Module.t<string>(36748860),
                 Module.s<string>(-1890467240), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 
-            retryButton.Enabled = true;
+            startServerButton.Enabled = true;
             return;
         }
 
-        connectButton2.Enabled = true;
-        _KQw8QHUlXjpM85cOmbyb0kNGg4b.Enabled = false;
+        stopServerButton.Enabled = true;
+        serverAddressTextBox.Enabled = false;
         portTextBox.Enabled = false;
-        userTextBox.Enabled = false;
+        serverEndpointTextBox.Enabled = false;
     }
 
     private void OnAutoStartChanged(object b, EventArgs x)
     {
         if (!syncClient.IsListening) return;
 
-        connectButton2.Enabled = false;
+        stopServerButton.Enabled = false;
         syncClient.StopServer();
 
-        retryButton.Enabled = true;
-        _KQw8QHUlXjpM85cOmbyb0kNGg4b.Enabled = true;
+        startServerButton.Enabled = true;
+        serverAddressTextBox.Enabled = true;
         portTextBox.Enabled = true;
-        userTextBox.Enabled = true;
+        serverEndpointTextBox.Enabled = true;
     }
 }

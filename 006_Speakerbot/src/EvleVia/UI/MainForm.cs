@@ -19,9 +19,9 @@ public partial class MainForm : Form
     private sealed class EventTypeFilter
     {
         public EventString eventKind;
-        public Func<WeightedPhrase, bool> matchesEventKindPredicate;
+        public Func<WeightedEvent, bool> matchesEventKindPredicate;
 
-        internal bool MatchesEventKind(WeightedPhrase phrase)
+        internal bool MatchesEventKind(WeightedEvent phrase)
         {
             return phrase.Type == eventKind;
         }

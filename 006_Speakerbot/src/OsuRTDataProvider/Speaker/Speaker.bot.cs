@@ -6,15 +6,15 @@ public partial class MainForm : Form
 {
 	private void DeviceList_SelectedIndexChanged(object sender, EventArgs e)
 	{
-		DeviceUsageContext context = new DeviceUsageContext();
-		if (DeviceList.SelectedItems.Count != 1)
+		DefaultsContext context = new DefaultsContext();
+		if (deviceListView.SelectedItems.Count != 1)
 		{
 			RewardList.Items.Clear();
 			ResetButton.Enabled = false;
 			return;
 		}
 
-		context.Audio = DeviceList.SelectedItems[0] as DeviceListItem;
+		context.Audio = deviceListView.SelectedItems[0] as DeviceListItem;
 		if (context.Audio == null)
 		{
 			throw CreateArgumentException(Module.t<string>(-80367705));
@@ -42,13 +42,13 @@ public partial class MainForm : Form
 		{
 			UsageTree.Nodes.Add(Module.q<string>(-1991482382));
 		}
-		if (settings.Events.Voice == context.DefaultVoice)
+		if (settings.events.Voice == context.DefaultVoice)
 		{
 			UsageTree.Nodes.Add(Module.t<string>(-1821453889));
 		}
 
 		TreeNode commandsNode = new TreeNode(Module.p<string>(643667357));
-		commandsNode.Nodes.AddRange(settings.Commands.Items
+		commandsNode.Nodes.AddRange(settings.customCommands.Commands
 			.Where(context.IsDefaultVoice)
 			.Select(DelegateCache.Instance.CreateCommandNode)
 			.ToArray());
@@ -58,9 +58,9 @@ public partial class MainForm : Form
 		}
 
 		TreeNode rewardsNode = new TreeNode(Module.r<string>(-280987324));
-		rewardsNode.Nodes.AddRange(settings.ChannelPoints.Rewards
+		rewardsNode.Nodes.AddRange(settings.channelPoints.Rewards
 			.Where(context.IsDefaultStatus)
-			.Select(DelegateCache.Instance.CreateRewardNode)
+			.Select(DelegateCache.Instance.CreateCharacterNode)
 			.ToArray());
 		if (rewardsNode.Nodes.Count > 0)
 		{
@@ -68,7 +68,7 @@ public partial class MainForm : Form
 		}
 
 		TreeNode viewersNode = new TreeNode(Module.p<string>(-2061539569));
-		viewersNode.Nodes.AddRange(Catalog.GetViewers()
+		viewersNode.Nodes.AddRange(Catalog.GetAllViewers()
 			.Where(context.IsDefaultMember)
 			.Select(DelegateCache.Instance.CreateViewerNode)
 			.ToArray());
@@ -90,50 +90,50 @@ public partial class MainForm : Form
 
 	private void VoiceCombo_SelectionChangeCommitted(object sender, EventArgs e)
 	{
-		if (DeviceList.SelectedItems.Count != 1)
+		if (deviceListView.SelectedItems.Count != 1)
 		{
 			return;
 		}
 
-		DeviceListItem item = DeviceList.SelectedItems[0] as DeviceListItem;
+		DeviceListItem item = deviceListView.SelectedItems[0] as DeviceListItem;
 		if (item == null)
 		{
 			throw CreateArgumentException(Module.t<string>(-80367705));
 		}
 
-		AudioDeviceInfo audioDevice = VoiceCombo.SelectedItem as AudioDeviceInfo;
+		NamedItem audioDevice = VoiceCombo.SelectedItem as NamedItem;
 		if (audioDevice != null)
 		{
-			deviceRegistry.SetOutputDevice(item.Device, GetRecordItemId(audioDevice));
+			deviceRegistry.SetSpeakerAudioDevice(item.Device, GetProfileId(audioDevice));
 		}
 	}
 
 	private void DeleteDeviceButton_Click(object sender, EventArgs e)
 	{
-		if (DeviceList.SelectedItems.Count != 1)
+		if (deviceListView.SelectedItems.Count != 1)
 		{
 			return;
 		}
 
-		DeviceListItem item = DeviceList.SelectedItems[0] as DeviceListItem;
+		DeviceListItem item = deviceListView.SelectedItems[0] as DeviceListItem;
 		if (item == null)
 		{
 			throw CreateArgumentException(Module.q<string>(395210717));
 		}
 
-		deviceRegistry.Delete(item.Device);
-		DeviceList.SelectedItems.Clear();
-		DeviceList.Items.Remove(item);
+		deviceRegistry.RemoveSpeaker(item.Device);
+		deviceListView.SelectedItems.Clear();
+		deviceListView.Items.Remove(item);
 	}
 
 	private void DuplicateDeviceButton_Click(object sender, EventArgs e)
 	{
-		if (DeviceList.SelectedItems.Count != 1)
+		if (deviceListView.SelectedItems.Count != 1)
 		{
 			return;
 		}
 
-		DeviceListItem item = DeviceList.SelectedItems[0] as DeviceListItem;
+		DeviceListItem item = deviceListView.SelectedItems[0] as DeviceListItem;
 		if (item == null)
 		{
 			throw CreateArgumentException(Module.r<string>(1584189257));
@@ -141,12 +141,12 @@ public partial class MainForm : Form
 
 		string name = item.Device.Name + Module.p<string>(-1610671748);
 		int counter = 1;
-		while (deviceRegistry.Exists(name))
+		while (deviceRegistry.ContainsSpeakerName(name))
 		{
 			name = string.Format(Module.q<string>(720844257), item.Device.Name, ++counter);
 		}
 
-		DeviceModel copy = deviceRegistry.Create(name);
+		DeviceModel copy = deviceRegistry.AddSpeaker(name);
 		foreach (VoicePreset voice in item.Device.Voices)
 		{
 			deviceRegistry.AddVoice(copy, voice);
@@ -155,10 +155,10 @@ public partial class MainForm : Form
 
 	private void SearchBox_TextChanged(object sender, EventArgs e)
 	{
-		bool exists = deviceRegistry.Exists(SearchBox.Text);
-		if (DeviceList.SelectedItems.Count == 1)
+		bool exists = deviceRegistry.ContainsSpeakerName(SearchBox.Text);
+		if (deviceListView.SelectedItems.Count == 1)
 		{
-			DeviceListItem item = DeviceList.SelectedItems[0] as DeviceListItem;
+			DeviceListItem item = deviceListView.SelectedItems[0] as DeviceListItem;
 			if (item == null)
 			{
 				throw CreateArgumentException(Module.p<string>(-1312698311));
@@ -172,30 +172,30 @@ public partial class MainForm : Form
 
 	private void ApplyButton_Click(object sender, EventArgs e)
 	{
-		deviceRegistry.Create(SearchBox.Text);
+		deviceRegistry.AddSpeaker(SearchBox.Text);
 	}
 
 	private void SaveButton_Click(object sender, EventArgs e)
 	{
-		if (DeviceList.SelectedItems.Count != 1)
+		if (deviceListView.SelectedItems.Count != 1)
 		{
 			return;
 		}
 
-		DeviceListItem item = DeviceList.SelectedItems[0] as DeviceListItem;
+		DeviceListItem item = deviceListView.SelectedItems[0] as DeviceListItem;
 		if (item == null)
 		{
 			throw CreateArgumentException(Module.r<string>(1584189257));
 		}
 
-		deviceRegistry.Rename(item.Device, SearchBox.Text);
+		deviceRegistry.RenameSpeaker(item.Device, SearchBox.Text);
 		SaveButton.Enabled = false;
 		ApplyButton.Enabled = false;
 	}
 
 	private void RewardList_MouseUp(object sender, MouseEventArgs e)
 	{
-		if (e.Button != MouseButtons.Right || DeviceList.SelectedItems.Count != 1)
+		if (e.Button != MouseButtons.Right || deviceListView.SelectedItems.Count != 1)
 		{
 			return;
 		}

@@ -14,12 +14,12 @@ public partial class MainForm : Form
         if (entryList.SelectedItems.Count != 1)
         {
             addButton4.Enabled = !string.IsNullOrEmpty(commandTextBox.Text);
-            _g7CaCbUPEE2nM22keydRIOBYjNhb.Enabled = false;
+            removeCommandButton.Enabled = false;
 
             return;
         }
 
-        var command = entryList.SelectedItems[0] as VoiceCommandItem;
+        var command = entryList.SelectedItems[0] as VoiceItemView;
 
         if (command == null)
             throw new ArgumentException("Selected entry is not a voice command.");
@@ -28,7 +28,7 @@ public partial class MainForm : Form
         voiceComboBox.SelectedIndex = speakerItems.ToList().FindIndex(x => Equals(x.SnapshotAudioDevice, command.Voice.Voice));
 
         addButton4.Enabled = !string.IsNullOrEmpty(commandTextBox.Text);
-        _g7CaCbUPEE2nM22keydRIOBYjNhb.Enabled = true;
+        removeCommandButton.Enabled = true;
     }
 
     private void VoiceComboBox_SelectedIndexChanged(object sender, EventArgs e)
@@ -36,7 +36,7 @@ public partial class MainForm : Form
         if (entryList.SelectedItems.Count != 1)
             return;
 
-        var command = entryList.SelectedItems[0] as VoiceCommandItem;
+        var command = entryList.SelectedItems[0] as VoiceItemView;
 
         if (command == null)
             throw new ArgumentException("Selected item is not a voice command.");
@@ -46,7 +46,7 @@ public partial class MainForm : Form
         if (comboBox.SelectedItem == null)
             return;
 
-        var voice = comboBox.SelectedItem as SpeakerItem;
+        var voice = comboBox.SelectedItem as SelectedSpeakerSettings;
 
         if (voice == null)
             throw new ArgumentException("Selected voice is not valid.");
@@ -59,19 +59,19 @@ public partial class MainForm : Form
         if (entryList.SelectedItems.Count != 1)
             return;
 
-        var command = entryList.SelectedItems[0] as VoiceCommandItem;
+        var command = entryList.SelectedItems[0] as VoiceItemView;
 
         if (command == null)
             throw new ArgumentException("Selected item is not a voice command.");
 
-        command.Detach();
+        command.DetachVoice();
         entryList.Items.RemoveAt(command.Index);
         settings.customCommands.Commands.Remove(command.Voice);
 
         settings.Save();
 
         addButton4.Enabled = !string.IsNullOrEmpty(commandTextBox.Text);
-        _g7CaCbUPEE2nM22keydRIOBYjNhb.Enabled = false;
+        removeCommandButton.Enabled = false;
     }
 
     private void AddCommandButton_Click(object sender, EventArgs e)
@@ -81,7 +81,7 @@ public partial class MainForm : Form
             Command = commandTextBox.Text
         };
 
-        entryList.Items.Add(new VoiceCommandItem(command));
+        entryList.Items.Add(new VoiceItemView(command));
         settings.customCommands.Commands.Add(command);
 
         settings.Save();
@@ -130,7 +130,7 @@ public partial class MainForm : Form
     {
         var voice = (VoiceType)voiceListBox.SelectedItem;
 
-        settings.textToSpeech.EnabledVoices.Remove(voice);
+        settings.textToSpeech.Engines.Remove(voice);
 
         EventSource.PreviewVoiceAsync(voice);
 
@@ -162,12 +162,12 @@ public partial class MainForm : Form
     {
         jsonFileDialog.Title = "Select Watson Credentials File";
         jsonFileDialog.Filter = "Watson Credentials File (*.json)|*.json";
-        jsonFileDialog.FileName = _BBVPLE9laFggnC2xMxEzXzHSwaP.Text;
+        jsonFileDialog.FileName = watsonServiceFileTextBox.Text;
 
         if (jsonFileDialog.ShowDialog() != DialogResult.OK)
             return;
 
-        _BBVPLE9laFggnC2xMxEzXzHSwaP.Text = jsonFileDialog.FileName;
+        watsonServiceFileTextBox.Text = jsonFileDialog.FileName;
         settings.textToSpeech.WatsonServiceFile = jsonFileDialog.FileName;
     }
 

@@ -32,7 +32,7 @@ public partial class MainForm : Form
       throw new ArgumentException(Module.q<string>(-1303948253));
     }
 
-    foreach (WeightedListItem item in _BY1by9x4zqYg8PimyWGt4bHAwOf.Items)
+    foreach (ListWeights item in weightedListView.Items)
     {
       item.Detach();
     }
@@ -40,11 +40,11 @@ public partial class MainForm : Form
     var items = new List<ListViewItem>();
     foreach (var entry in p.Entry.Messages)
     {
-      items.Add(new WeightedListItem(entry));
+      items.Add(new ListWeights(entry));
     }
 
-    _BY1by9x4zqYg8PimyWGt4bHAwOf.Items.Clear();
-    _BY1by9x4zqYg8PimyWGt4bHAwOf.Items.AddRange(items.ToArray());
+    weightedListView.Items.Clear();
+    weightedListView.Items.AddRange(items.ToArray());
 
     profileCombo.SelectedIndex = speakerItems.ToList().FindIndex(a => a.SnapshotAudioDevice == p.Entry.Voice);
     connectButton.Enabled = true;
@@ -71,7 +71,7 @@ public partial class MainForm : Form
       return;
     }
 
-    var voice = comboBox.SelectedItem as SpeakerItem;
+    var voice = comboBox.SelectedItem as SelectedSpeakerSettings;
     if (voice == null)
     {
       throw new ArgumentException(Module.r<string>(-767355316));
@@ -144,7 +144,7 @@ public partial class MainForm : Form
     chatCheck.DataBindings.Add(Module.q<string>(1663020656), settings.events, Module.p<string>(1796484450), false, DataSourceUpdateMode.OnPropertyChanged);
     speakCheck.DataBindings.Add(Module.s<string>(-1024325640), settings.events, Module.p<string>(-381407463), false, DataSourceUpdateMode.OnPropertyChanged);
     subsCheck.DataBindings.Add(Module.t<string>(30267912), settings.events, Module.q<string>(-749136670), false, DataSourceUpdateMode.OnPropertyChanged);
-    _ZpUz0D0e35sazZn8PegfMje8Y7u.DataBindings.Add(Module.s<string>(-25998907), settings.events, Module.p<string>(-985169668), false, DataSourceUpdateMode.OnPropertyChanged);
+    raidMinRaidersBox.DataBindings.Add(Module.s<string>(-25998907), settings.events, Module.p<string>(-985169668), false, DataSourceUpdateMode.OnPropertyChanged);
     bitsCheck.DataBindings.Add(Module.p<string>(665407232), settings.events, Module.p<string>(520328179), false, DataSourceUpdateMode.OnPropertyChanged);
     cooldownBox.DataBindings.Add(Module.r<string>(-794989861), settings.events, Module.q<string>(1561163748), false, DataSourceUpdateMode.OnPropertyChanged);
     followCheck.DataBindings.Add(Module.t<string>(30267912), settings.events, Module.r<string>(444776587), false, DataSourceUpdateMode.OnPropertyChanged);
@@ -155,7 +155,7 @@ public partial class MainForm : Form
     tagCheck.DataBindings.Add(Module.t<string>(30267912), settings.channelPoints, Module.r<string>(-1414873085), false, DataSourceUpdateMode.OnPropertyChanged);
     ttsCheck.DataBindings.Add(Module.t<string>(30267912), settings.events, Module.q<string>(-1935152517), false, DataSourceUpdateMode.OnPropertyChanged);
 
-    _mNSPNMtU3CERDsXtyoTInPlpNmi.KeyUp += new KeyEventHandler(OnEventListKeyDown);
+    eventStringsListView.KeyUp += new KeyEventHandler(OnEventListKeyDown);
     eventTree.AfterSelect += new TreeViewEventHandler(OnEventNodeSelected);
   }
 
@@ -168,7 +168,7 @@ public partial class MainForm : Form
       return;
     }
 
-    var voice = comboBox.SelectedItem as SpeakerItem;
+    var voice = comboBox.SelectedItem as SelectedSpeakerSettings;
     if (voice == null)
     {
       throw new ArgumentException(Module.p<string>(-236328410));

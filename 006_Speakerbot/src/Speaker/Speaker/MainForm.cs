@@ -137,10 +137,6 @@ public partial class MainForm : Form
         return new Regex(pattern);
     }
 
-    internal static string GetExceptionMessage(Exception ex)
-    {
-        return ex.Message;
-    }
 
     internal static string ReplaceByRegex(string input, string pattern, string replacement)
     {
@@ -212,9 +208,9 @@ public partial class MainForm : Form
         return args.GetSecondaryText();
     }
 
-    internal static string GetAlternateText(AlternateTextSource source)
+    internal static string GetAlternateText(Speaker.bot.Models.OAuthTokens source)
     {
-        return source.GetAlternateText();
+        return source.AccessToken;
     }
 
     internal static char GetPasswordChar(TextBox textBox)
@@ -232,10 +228,6 @@ public partial class MainForm : Form
         return string.Equals(first, second, comparison);
     }
 
-    internal static void SetTextBoxReadOnly(TextBoxBase textBox, bool readOnly)
-    {
-        textBox.ReadOnly = readOnly;
-    }
 
     internal static Font CreateFontBySize(FontFamily family, float size)
     {
@@ -607,34 +599,34 @@ public partial class MainForm : Form
         comboBox.DataSource = dataSource;
     }
 
-    internal static DeviceInfo CreateProfileRecord()
+    internal static NamedItem CreateProfileRecord()
     {
-        return new DeviceInfo();
+        return new NamedItem();
     }
 
-    internal static void SetProfileName(DeviceInfo device, string name)
+    internal static void SetProfileName(NamedItem device, string name)
     {
-        device.SetName(name);
+        device.Name = name;
     }
 
-    internal static void SetProfileId(DeviceInfo device, Guid? id)
+    internal static void SetProfileId(NamedItem device, Guid? id)
     {
-        device.SetId(id);
+        device.Id = id;
     }
 
-    internal static void SetProfileActive(DeviceInfo device, bool active)
+    internal static void SetProfileActive(NamedItem device, bool active)
     {
-        device.SetActive(active);
+        device.SuppressSuffix = active;
     }
 
-    internal static ICollection<DeviceInfo> GetProfileRecords(ItemSorter sorter)
+    internal static ICollection<NamedItem> GetProfileRecords(DeviceNotifier sorter)
     {
-        return sorter.GetRecords();
+        return sorter.RenderDevices;
     }
 
-    internal static void SubscribeProfilesChanged(ItemSorter sorter, EventHandler handler)
+    internal static void SubscribeProfilesChanged(DeviceNotifier sorter, EventHandler handler)
     {
-        sorter.SubscribeChanged(handler);
+        sorter.DevicesChanged += handler;
     }
 
     internal static void AddListViewSelectedIndexChanged(ListView listView, EventHandler handler)
@@ -697,9 +689,9 @@ public partial class MainForm : Form
         treeView.ExpandAll();
     }
 
-    internal static Guid? GetProfileId(DeviceInfo device)
+    internal static Guid? GetProfileId(NamedItem device)
     {
-        return device.GetId();
+        return device.Id;
     }
 
     internal static string ConcatenateStrings(string first, string second)
@@ -792,9 +784,9 @@ public partial class MainForm : Form
         comboBox.SelectedItem = item;
     }
 
-    internal static void ReloadProfiles(ItemSorter sorter)
+    internal static void ReloadProfiles(DeviceNotifier sorter)
     {
-        sorter.Reload();
+        sorter.RefreshDevices();
     }
 
     internal static void SetTimerAutoReset(System.Timers.Timer timer, bool autoReset)
@@ -962,32 +954,32 @@ public partial class MainForm : Form
         listBox.ClearSelected();
     }
 
-    internal static object GetReportItemData(DataEventArgs args)
+    internal static object GetReportItemData(AudioSession args)
     {
         return args.GetData();
     }
 
-    internal static string GetReportItemTitle(DataEventArgs args)
+    internal static string GetReportItemTitle(AudioSession args)
     {
         return args.GetTitle();
     }
 
-    internal static double GetReportItemWidth(DataEventArgs args)
+    internal static double GetReportItemWidth(AudioSession args)
     {
         return args.GetWidth();
     }
 
-    internal static double GetReportItemHeight(DataEventArgs args)
+    internal static double GetReportItemHeight(AudioSession args)
     {
         return args.GetHeight();
     }
 
-    internal static float GetReportItemScale(DataEventArgs args)
+    internal static float GetReportItemScale(AudioSession args)
     {
         return args.GetScale();
     }
 
-    internal static bool IsReportItemVisible(DataEventArgs args)
+    internal static bool IsReportItemVisible(AudioSession args)
     {
         return args.IsVisible();
     }
@@ -997,7 +989,7 @@ public partial class MainForm : Form
         return string.Format(format, args);
     }
 
-    internal static string GetReportItemText(DataEventArgs args)
+    internal static string GetReportItemText(AudioSession args)
     {
         return args.GetText();
     }
@@ -1052,9 +1044,9 @@ public partial class MainForm : Form
         return timer.Tag;
     }
 
-    internal static void RefreshProfiles(ItemSorter sorter)
+    internal static void RefreshProfiles(DeviceNotifier sorter)
     {
-        sorter.Refresh();
+        sorter.RefreshRenderDevices();
     }
 
     internal static string TrimString(string text)
@@ -1102,130 +1094,38 @@ public partial class MainForm : Form
         return new ToolStripMenuItem();
     }
 
-    internal static ToolStripButton CreateToolStripButton()
-    {
-        return new ToolStripButton();
-    }
 
     internal static ContextMenuStrip CreateContextMenuStrip(IContainer container)
     {
         return new ContextMenuStrip(container);
     }
 
-    internal static TabControl CreateTabControl()
-    {
-        return new TabControl();
-    }
 
-    internal static TabPage CreateTabPage()
-    {
-        return new TabPage();
-    }
 
-    internal static TreeView CreateTreeView()
-    {
-        return new TreeView();
-    }
 
     internal static SplitContainer CreateSplitContainer()
     {
         return new SplitContainer();
     }
 
-    internal static Panel CreatePanel()
-    {
-        return new Panel();
-    }
 
-    internal static ListBox CreateListBox()
-    {
-        return new ListBox();
-    }
 
-    internal static TableLayoutPanel CreateTableLayoutPanel()
-    {
-        return new TableLayoutPanel();
-    }
 
-    internal static Label CreateLabel()
-    {
-        return new Label();
-    }
 
-    internal static GroupBox CreateGroupBox()
-    {
-        return new GroupBox();
-    }
 
-    internal static ListView CreateListView()
-    {
-        return new ListView();
-    }
 
-    internal static ColumnHeader CreateColumnHeader()
-    {
-        return new ColumnHeader();
-    }
 
-    internal static ComboBox CreateComboBox()
-    {
-        return new ComboBox();
-    }
 
-    internal static CheckBox CreateCheckBox()
-    {
-        return new CheckBox();
-    }
 
-    internal static TextBox CreateTextBox()
-    {
-        return new TextBox();
-    }
 
-    internal static NumericUpDown CreateNumericUpDown()
-    {
-        return new NumericUpDown();
-    }
 
-    internal static Button CreateButton()
-    {
-        return new Button();
-    }
 
-    internal static TrackBar CreateTrackBar()
-    {
-        return new TrackBar();
-    }
 
-    internal static PictureBox CreatePictureBox()
-    {
-        return new PictureBox();
-    }
 
-    internal static OpenFileDialog CreateOpenFileDialog()
-    {
-        return new OpenFileDialog();
-    }
 
-    internal static FolderBrowserDialog CreateFolderBrowserDialog()
-    {
-        return new FolderBrowserDialog();
-    }
 
-    internal static ToolTip CreateToolTip(IContainer container)
-    {
-        return new ToolTip(container);
-    }
 
-    internal static NotifyIcon CreateNotifyIcon(IContainer container)
-    {
-        return new NotifyIcon(container);
-    }
 
-    internal static void SuspendControlLayout(Control control)
-    {
-        control.SuspendLayout();
-    }
 
     internal static void BeginInitialize(ISupportInitialize component)
     {
@@ -1247,40 +1147,16 @@ public partial class MainForm : Form
         control.SuspendLayout();
     }
 
-    internal static void SetToolStripImageScalingSize(ToolStrip toolStrip, Size size)
-    {
-        toolStrip.ImageScalingSize = size;
-    }
 
     internal static void AddToolStripItemRange(ToolStripItemCollection items, ToolStripItem[] range)
     {
         items.AddRange(range);
     }
 
-    internal static void SetControlLocation(Control control, Point location)
-    {
-        control.Location = location;
-    }
 
-    internal static void SetControlName(Control control, string name)
-    {
-        control.Name = name;
-    }
 
-    internal static void SetControlSize(Control control, Size size)
-    {
-        control.Size = size;
-    }
 
-    internal static void SetControlTabIndex(Control control, int tabIndex)
-    {
-        control.TabIndex = tabIndex;
-    }
 
-    internal static void SetDropDownButtonAutoToolTip(ToolStripDropDownButton button, bool autoToolTip)
-    {
-        button.AutoToolTip = autoToolTip;
-    }
 
     internal static void SetToolStripItemDisplayStyle(ToolStripItem item, ToolStripItemDisplayStyle style)
     {

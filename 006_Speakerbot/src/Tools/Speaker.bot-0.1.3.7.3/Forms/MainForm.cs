@@ -13,72 +13,72 @@ public partial class MainForm : Form
         ComboItems = new BindingList<object>(statusItems);
         SetComboBoxDataSource(PresetCombo, ComboItems);
 
-        AudioDeviceInfo filter = CreateRecordItem();
-        SetRecordItemName(filter, "No deaf peoples");
-        SetRecordItemId(filter, null);
-        SetRecordItemFlag(filter, true);
+        NamedItem filter = CreateProfileRecord();
+        SetProfileName(filter, "No deaf peoples");
+        SetProfileId(filter, null);
+        SetProfileActive(filter, true);
         filteredVoices.Add(filter);
 
-        filteredVoices.AddRange(GetRecordItems(Provider)
-            .OrderBy(x => x.IsPaused)
-            .ThenBy(x => x.IsUserInputRequired)
-            .ThenBy(x => x.IsBackgroundAppDisabled)
-            .ThenBy(x => x.NormalizedName));
+        filteredVoices.AddRange(GetProfileRecords(Provider)
+            .OrderBy(x => !x.Id.HasValue)
+            .ThenBy(x => x.Id != Guid.Empty)
+            .ThenBy(x => !x.SuppressSuffix)
+            .ThenBy(x => x.Name));
 
-        Voices = new BindingList<AudioDeviceInfo>(filteredVoices);
+        Voices = new BindingList<NamedItem>(filteredVoices);
         SetComboBoxDataSource(VoiceCombo, Voices);
 
         AddDropDownHandler(VoiceCombo, new EventHandler(AdjustDropDownWidth));
-        AddSelectionChangedHandler(VoiceCombo, new EventHandler(OnVoiceSelected));
+        AddSelectionChangedHandler(VoiceCombo, new EventHandler(VoiceCombo_SelectionChangeCommitted));
 
-        BindRecordSetChanged(Provider, new EventHandler(RefreshVoices));
+        SubscribeProfilesChanged(Provider, new EventHandler(RefreshVoices));
 
         ReloadPresets(null, EventArgs.Empty);
         EventSource.VoicesUpdated += new EventHandler(ReloadPresets);
 
-        BindMouseDown(_sxgPDace9BhHl4FCcoDaG55FZI1, new MouseEventHandler(VoiceListMouseDown));
-        BindListViewSelectionChanged(_sxgPDace9BhHl4FCcoDaG55FZI1, new EventHandler(VoiceListSelectionChanged));
+        BindMouseDown(deviceListView, new MouseEventHandler(VoiceListMouseDown));
+        AddListViewSelectedIndexChanged(deviceListView, new EventHandler(DeviceList_SelectedIndexChanged));
 
-        BindTextChanged(SearchBox, new EventHandler(OnSearchTextChanged));
+        AddControlTextChanged(SearchBox, new EventHandler(SearchBox_TextChanged));
 
-        AddClickHandler(SaveButton, new EventHandler(OnSaveClick));
+        AddClickHandler(SaveButton, new EventHandler(SaveButton_Click));
         SetEnabled(SaveButton, false);
-        AddClickHandler(ApplyButton, new EventHandler(OnApplyClick));
+        AddClickHandler(ApplyButton, new EventHandler(ApplyButton_Click));
         SetEnabled(ApplyButton, false);
 
-        BindToolStripItemClick(FilterMenuItem, new EventHandler(OnFilterMenuItemClick));
-        BindToolStripItemClick(AddMenuItem, new EventHandler(OnAddMenuItemClick));
+        AddToolStripItemClick(deleteDeviceMenuItem, new EventHandler(DeleteDeviceButton_Click));
+        AddToolStripItemClick(duplicateDeviceMenuItem, new EventHandler(DuplicateDeviceButton_Click));
 
-        BindMouseDown(RewardList, new MouseEventHandler(RewardListMouseDown));
-        BindMouseDoubleClick(RewardList, new MouseEventHandler(RewardListDoubleClick));
-        AddKeyUpHandler(RewardList, new KeyEventHandler(RewardListKeyUp));
+        BindMouseDown(RewardList, new MouseEventHandler(RewardList_MouseUp));
+        AddControlMouseDoubleClick(RewardList, new MouseEventHandler(RewardList_SelectedIndexChanged));
+        AddKeyUpHandler(RewardList, new KeyEventHandler(DeviceList_KeyDown));
 
-        BindToolStripItemClick(SortMenuItem, new EventHandler(OnRefreshClick));
-        BindToolStripItemClick(DeleteMenuItem, new EventHandler(RemoveSelectedDevice));
+        AddToolStripItemClick(SortMenuItem, new EventHandler(OnRefreshClick));
+        AddToolStripItemClick(DeleteMenuItem, new EventHandler(RemoveSelectedDevice));
 
         AddClickHandler(RemoveButton, new EventHandler(AddDevice));
         AddClickHandler(ResetButton, new EventHandler(SaveDevice));
         AddClickHandler(AddButton, new EventHandler(ResetFormFields));
 
         SetEnabled(ResetButton, false);
-        BindTrackBarValueChanged(SpeedSlider, new EventHandler(UpdateLevelLabel));
+        AddTrackBarValueChanged(SpeedSlider, new EventHandler(UpdateLevelLabel));
     }
 
     private void RefreshVoices(object? sender, EventArgs e)
     {
         filteredVoices.Clear();
 
-        AudioDeviceInfo filter = CreateRecordItem();
-        SetRecordItemName(filter, "No deaf peoples");
-        SetRecordItemId(filter, null);
-        SetRecordItemFlag(filter, true);
+        NamedItem filter = CreateProfileRecord();
+        SetProfileName(filter, "No deaf peoples");
+        SetProfileId(filter, null);
+        SetProfileActive(filter, true);
         filteredVoices.Add(filter);
 
-        filteredVoices.AddRange(GetRecordItems(Provider)
-            .OrderBy(x => x.IsPaused)
-            .ThenBy(x => x.IsUserInputRequired)
-            .ThenBy(x => x.IsBackgroundAppDisabled)
-            .ThenBy(x => x.NormalizedName));
+        filteredVoices.AddRange(GetProfileRecords(Provider)
+            .OrderBy(x => !x.Id.HasValue)
+            .ThenBy(x => x.Id != Guid.Empty)
+            .ThenBy(x => !x.SuppressSuffix)
+            .ThenBy(x => x.Name));
     }
 
     private void ReloadPresets(object? sender, EventArgs e)
@@ -99,20 +99,20 @@ public partial class MainForm : Form
             return;
         }
 
-        DeviceListItem selectedListViewItem = GetHitTestItem(HitTestListView(_sxgPDace9BhHl4FCcoDaG55FZI1, GetMouseX(e), GetMouseY(e))) as DeviceListItem;
+        DeviceListItem selectedListViewItem = GetHitTestItem(HitTestListView(deviceListView, GetMouseX(e), GetMouseY(e))) as DeviceListItem;
 
         if (selectedListViewItem == null)
         {
             return;
         }
 
-        SetControlTag(_b7YDoFdVoro65dpplrSiYb7WOol, selectedListViewItem);
+        SetControlTag(deviceListMenu, selectedListViewItem);
         bool isInUse = MatchesVoice(selectedListViewItem.Device);
 
-        SetToolStripItemEnabled(FilterMenuItem, !isInUse);
+        SetToolStripItemEnabled(deleteDeviceMenuItem, !isInUse);
 
-        SetToolStripItemVisible(AddMenuItem, true);
-        ShowDropDownAt(_b7YDoFdVoro65dpplrSiYb7WOol, GetCursorPosition());
+        SetToolStripItemVisible(duplicateDeviceMenuItem, true);
+        ShowDropDownAt(deviceListMenu, GetCursorPosition());
     }
 
     private bool MatchesVoice(DeviceModel device)
@@ -144,7 +144,7 @@ public partial class MainForm : Form
             return true;
         }
 
-        if (Catalog.GetViewers().Any(x => x.Voice == device.Id))
+        if (Catalog.GetAllViewers().Any(x => x.Voice == device.Id))
         {
             return true;
         }

@@ -5,84 +5,84 @@ partial class MainForm
 {
 	private void BindSettings()
 	{
-		enabledCheckBox.Checked = settings.Enabled;
-		enabledCheckBox.Click += OnEnabledClick;
-		stickyVoiceCheckBox.Checked = settings.StickyRandomVoice;
-		stickyVoiceCheckBox.Click += OnStickyVoiceClick;
+		activeCheckBox.Checked = settings.Enabled;
+		activeCheckBox.Click += OnEnabledCheckChanged;
+		stickyCheckBox.Checked = settings.StickyRandomVoice;
+		stickyCheckBox.Click += OnStickyCheckChanged;
 
-		RestoreComboSelection(_DefaultVoice, settings.DefaultVoice);
-		_DefaultVoice.KeyDown += OnComboKeyDown;
-		_DefaultVoice.DropDown += UpdateComboWidth;
-		_DefaultVoice.SelectedIndexChanged += DefaultVoice_SelectedIndexChanged;
+		SelectVoiceById(defaultVoiceCombo, settings.DefaultVoice);
+		defaultVoiceCombo.KeyDown += OnComboKeyDown;
+		defaultVoiceCombo.DropDown += AdjustDropDownWidth;
+		defaultVoiceCombo.SelectedIndexChanged += DefaultVoice_SelectedIndexChanged;
 
-		RestoreComboSelection(_HighlightVoice, settings.HighlightVoice);
-		_HighlightVoice.KeyDown += OnComboKeyDown;
-		_HighlightVoice.DropDown += UpdateComboWidth;
-		_HighlightVoice.SelectedIndexChanged += HighlightVoice_SelectedIndexChanged;
+		SelectVoiceById(highlightVoiceCombo, settings.HighlightVoice);
+		highlightVoiceCombo.KeyDown += OnComboKeyDown;
+		highlightVoiceCombo.DropDown += AdjustDropDownWidth;
+		highlightVoiceCombo.SelectedIndexChanged += HighlightVoice_SelectedIndexChanged;
 
-		extraOption1.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		extraOption2.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		checkOption1.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		extraOption3.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		textOption1.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		numericOption1.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		checkOption2.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		checkOption3.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		numericOption2.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		listOption1.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		extraOption4.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		_UrlFilter.SelectedIndex = (int)settings.UrlFilter;
+		whisperCommandsCheckBox.DataBindings.Add("Checked", settings, "WhisperCommands", false, DataSourceUpdateMode.OnPropertyChanged);
+		sayEverythingCheckBox.DataBindings.Add("Checked", settings, "SayEverything", false, DataSourceUpdateMode.OnPropertyChanged);
+		sayUserNameCheckBox.DataBindings.Add("Checked", settings, "SayUserName", false, DataSourceUpdateMode.OnPropertyChanged);
+		userSaidPostfixTextBox.DataBindings.Add("Text", settings, "UserSaidPostfix", false, DataSourceUpdateMode.OnPropertyChanged);
+		silenceCommandOutputCheckBox.DataBindings.Add("Checked", settings, "SilenceCommandOutput", false, DataSourceUpdateMode.OnPropertyChanged);
+		lastSpokeGraceNumeric.DataBindings.Add("Value", settings, "LastSpokeGraceSeconds", false, DataSourceUpdateMode.OnPropertyChanged);
+		sayUsernameLastDifferentCheckBox.DataBindings.Add("Checked", settings, "SayUsernameLastDifferent", false, DataSourceUpdateMode.OnPropertyChanged);
+		swapNameWithNicknameCheckBox.DataBindings.Add("Checked", settings, "SwapNameWithNickname", false, DataSourceUpdateMode.OnPropertyChanged);
+		allowForcedCheckBox.DataBindings.Add("Checked", settings, "AllowForced", false, DataSourceUpdateMode.OnPropertyChanged);
+		saveAudioCheckBox.DataBindings.Add("Checked", settings, "SaveAudio", false, DataSourceUpdateMode.OnPropertyChanged);
+		audioFolderTextBox.DataBindings.Add("Text", settings, "AudioFolder", false, DataSourceUpdateMode.OnPropertyChanged);
+		urlFilterCombo.SelectedIndex = (int)settings.UrlFilter;
 
-		_Filters.Items.Clear();
-		foreach (string command in settings.SpeakingCommands)
+		speakingCommandsListBox.Items.Clear();
+		foreach (string command in settings.speakingCommands)
 		{
-			_Filters.Items.Add(command);
+			speakingCommandsListBox.Items.Add(command);
 		}
 
-		urlListBox.Items.Clear();
+		prefixListBox.Items.Clear();
 		foreach (string prefix in settings.IgnorePrefixes)
 		{
-			urlListBox.Items.Add(prefix);
+			prefixListBox.Items.Add(prefix);
 		}
 
-		moderatorCheckBox.Tag = UserRoles.Moderator;
-		subscriberCheckBox.Tag = UserRoles.Subscriber;
-		vipCheckBox.Tag = UserRoles.Vip;
-		regularCheckBox.Tag = UserRoles.Regular;
-		viewerCheckBox.Tag = UserRoles.Viewer;
+		permModeratorCheckBox.Tag = UserRoles.Moderator;
+		permSubscriberCheckBox.Tag = UserRoles.Subscriber;
+		permVipCheckBox.Tag = UserRoles.Vip;
+		permRegularCheckBox.Tag = UserRoles.Regular;
+		permViewerCheckBox.Tag = UserRoles.Viewer;
 
-		moderatorCheckBox.Checked = settings.Permissions.HasFlag(UserRoles.Moderator);
-		subscriberCheckBox.Checked = settings.Permissions.HasFlag(UserRoles.Subscriber);
-		viewerCheckBox.Checked = settings.Permissions.HasFlag(UserRoles.Viewer);
-		vipCheckBox.Checked = settings.Permissions.HasFlag(UserRoles.Vip);
-		regularCheckBox.Checked = settings.Permissions.HasFlag(UserRoles.Regular);
+		permModeratorCheckBox.Checked = settings.Permissions.HasFlag(UserRoles.Moderator);
+		permSubscriberCheckBox.Checked = settings.Permissions.HasFlag(UserRoles.Subscriber);
+		permViewerCheckBox.Checked = settings.Permissions.HasFlag(UserRoles.Viewer);
+		permVipCheckBox.Checked = settings.Permissions.HasFlag(UserRoles.Vip);
+		permRegularCheckBox.Checked = settings.Permissions.HasFlag(UserRoles.Regular);
 
-		checkOption4.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		textOption2.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		textOption3.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		choiceOption1.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		numericOption3.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		checkOption5.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
+		ignoreExclamationCheckBox.DataBindings.Add("Checked", settings, "IgnoreExclamation", false, DataSourceUpdateMode.OnPropertyChanged);
+		ignoreTwitchEmotesCheckBox.DataBindings.Add("Checked", settings, "IgnoreTwitchEmotes", false, DataSourceUpdateMode.OnPropertyChanged);
+		ignoreBttvEmotesCheckBox.DataBindings.Add("Checked", settings, "IgnoreBttvEmotes", false, DataSourceUpdateMode.OnPropertyChanged);
+		ignoreFfzEmotesCheckBox.DataBindings.Add("Checked", settings, "IgnoreFfzEmotes", false, DataSourceUpdateMode.OnPropertyChanged);
+		ignore7TvEmotesCheckBox.DataBindings.Add("Checked", settings, "Ignore7TvEmotes", false, DataSourceUpdateMode.OnPropertyChanged);
+		ignoreCheerEmotesCheckBox.DataBindings.Add("Checked", settings, "IgnoreCheerEmotes", false, DataSourceUpdateMode.OnPropertyChanged);
 
-		ignoredVoicesListBox.Items.Clear();
-		foreach (string emote in settings.AllowedEmotes)
+		allowedEmotesListBox.Items.Clear();
+		foreach (string emote in settings.allowedEmotes)
 		{
-			ignoredVoicesListBox.Items.Add(emote);
+			allowedEmotesListBox.Items.Add(emote);
 		}
 
-		ignoreButton.Click += AddIgnoredVoice;
-		removeIgnoredButton.Click += RemoveIgnoredVoice;
-		ignoredVoiceTextBox.TextChanged += UpdateIgnoreButtonState;
-		ignoredVoicesListBox.SelectedIndexChanged += UpdateRemoveIgnoredButtonState;
-		ignoredVoicesListBox.MouseDoubleClick += OnIgnoredVoiceMouseDoubleClick;
+		addEmoteButton.Click += AddIgnoredVoice;
+		removeEmoteButton.Click += RemoveIgnoredVoice;
+		allowedEmoteTextBox.TextChanged += UpdateIgnoreButtonState;
+		allowedEmotesListBox.SelectedIndexChanged += UpdateRemoveIgnoredButtonState;
+		allowedEmotesListBox.MouseDoubleClick += OnIgnoredVoiceMouseDoubleClick;
 
-		choiceOption2.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		checkOption6.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		textOption4.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		listOption2.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		checkOption7.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		numericOption4.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
-		choiceOption3.DataBindings.Add("", settings, "", false, DataSourceUpdateMode.OnPropertyChanged);
+		highlightVoiceOverrideCheckBox.DataBindings.Add("Checked", settings, "HighlightVoiceOverride", false, DataSourceUpdateMode.OnPropertyChanged);
+		allowFirstEmoteCheckBox.DataBindings.Add("Checked", settings, "AllowFirstEmote", false, DataSourceUpdateMode.OnPropertyChanged);
+		notAllowedTextBox.DataBindings.Add("Text", settings, "NotAllowedText", false, DataSourceUpdateMode.OnPropertyChanged);
+		maxWordsNumeric.DataBindings.Add("Value", settings, "MaxWords", false, DataSourceUpdateMode.OnPropertyChanged);
+		stopOnMessageDeletedCheckBox.DataBindings.Add("Checked", settings, "StopAndSkipOnMessageDeleted", false, DataSourceUpdateMode.OnPropertyChanged);
+		stopOnTimeoutCheckBox.DataBindings.Add("Checked", settings, "StopAndSkipOnTimeout", false, DataSourceUpdateMode.OnPropertyChanged);
+		stopOnBanCheckBox.DataBindings.Add("Checked", settings, "StopAndSkipOnBan", false, DataSourceUpdateMode.OnPropertyChanged);
 	}
 
 	private void HighlightVoice_SelectedIndexChanged(object sender, EventArgs e)
@@ -92,13 +92,13 @@ partial class MainForm
 			return;
 		}
 
-		var voice = ((ComboBox)sender).SelectedItem as ProfileSnapshot;
+		var voice = ((ComboBox)sender).SelectedItem as SelectedSpeakerSettings;
 		if (voice == null)
 		{
 			throw new ArgumentException("sender");
 		}
 
-		settings.HighlightVoice = voice.Id;
+		settings.HighlightVoice = voice.SnapshotAudioDevice;
 	}
 
 	private void DefaultVoice_SelectedIndexChanged(object sender, EventArgs e)
@@ -108,13 +108,13 @@ partial class MainForm
 			return;
 		}
 
-		var voice = ((ComboBox)sender).SelectedItem as ProfileSnapshot;
+		var voice = ((ComboBox)sender).SelectedItem as SelectedSpeakerSettings;
 		if (voice == null)
 		{
 			throw new ArgumentException("sender");
 		}
 
-		settings.DefaultVoice = voice.Id;
+		settings.DefaultVoice = voice.SnapshotAudioDevice;
 	}
 
 	private void PermissionCheckChanged(object sender, EventArgs e)
@@ -135,12 +135,12 @@ partial class MainForm
 
 	private void AudioFolderButton_Click(object sender, EventArgs e)
 	{
-		FolderBrowserDialog1.ShowNewFolderButton = true;
-		FolderBrowserDialog1.SelectedPath = settings.AudioFolder;
-		FolderBrowserDialog1.Description = "Select the folder that contains the downloaded voices";
-		if (FolderBrowserDialog1.ShowDialog(this) == DialogResult.OK)
+		folderBrowserDialog.ShowNewFolderButton = true;
+		folderBrowserDialog.SelectedPath = settings.AudioFolder;
+		folderBrowserDialog.Description = "Select the folder that contains the downloaded voices";
+		if (folderBrowserDialog.ShowDialog(this) == DialogResult.OK)
 		{
-			settings.AudioFolder = FolderBrowserDialog1.SelectedPath;
+			settings.AudioFolder = folderBrowserDialog.SelectedPath;
 		}
 
 		settings.Save();
@@ -148,63 +148,63 @@ partial class MainForm
 
 	private void Filters_SelectedIndexChanged(object sender, EventArgs e)
 	{
-		_RemoveFilter.Enabled = ((ListBox)sender).SelectedItem != null;
+		removeSpeakingCommandButton.Enabled = ((ListBox)sender).SelectedItem != null;
 	}
 
 	private void Filter_TextChanged(object sender, EventArgs e)
 	{
-		_AddFilter.Enabled = !string.IsNullOrWhiteSpace(_Filter.Text);
+		addSpeakingCommandButton.Enabled = !string.IsNullOrWhiteSpace(speakingCommandTextBox.Text);
 	}
 
 	private void AddFilter_Click(object sender, EventArgs e)
 	{
-		string itemToBeAdded = _Filter.Text;
+		string itemToBeAdded = speakingCommandTextBox.Text;
 		if (string.IsNullOrWhiteSpace(itemToBeAdded))
 		{
 			return;
 		}
 
-		_Filters.Items.Add(itemToBeAdded);
-		settings.SpeakingCommands.Add(itemToBeAdded);
+		speakingCommandsListBox.Items.Add(itemToBeAdded);
+		settings.speakingCommands.Add(itemToBeAdded);
 		settings.Save();
-		_Filter.Text = string.Empty;
-		_AddFilter.Enabled = false;
+		speakingCommandTextBox.Text = string.Empty;
+		addSpeakingCommandButton.Enabled = false;
 	}
 
 	private void RemoveFilter_Click(object sender, EventArgs e)
 	{
-		if (_Filters.SelectedIndex >= 0)
+		if (speakingCommandsListBox.SelectedIndex >= 0)
 		{
-			string itemToBeRemoved = _Filters.SelectedItem as string;
-			_Filters.Items.Remove(itemToBeRemoved);
-			settings.SpeakingCommands.Remove(itemToBeRemoved);
+			string itemToBeRemoved = speakingCommandsListBox.SelectedItem as string;
+			speakingCommandsListBox.Items.Remove(itemToBeRemoved);
+			settings.speakingCommands.Remove(itemToBeRemoved);
 			settings.Save();
-			_Filters.SelectedItem = null;
+			speakingCommandsListBox.SelectedItem = null;
 		}
 	}
 
 	private void UrlList_SelectedIndexChanged(object sender, EventArgs e)
 	{
-		removeUrlButton.Enabled = ((ListBox)sender).SelectedItem != null;
+		removePrefixButton.Enabled = ((ListBox)sender).SelectedItem != null;
 	}
 
 	private void UrlText_TextChanged(object sender, EventArgs e)
 	{
-		addUrlButton.Enabled = !string.IsNullOrWhiteSpace(urlTextBox.Text);
+		addPrefixButton.Enabled = !string.IsNullOrWhiteSpace(prefixTextBox.Text);
 	}
 
 	private void AddUrl_Click(object sender, EventArgs e)
 	{
-		string itemToBeAdded = urlTextBox.Text;
+		string itemToBeAdded = prefixTextBox.Text;
 		if (string.IsNullOrWhiteSpace(itemToBeAdded))
 		{
 			return;
 		}
 
-		urlListBox.Items.Add(itemToBeAdded);
+		prefixListBox.Items.Add(itemToBeAdded);
 		settings.IgnorePrefixes.Add(itemToBeAdded);
 		settings.Save();
-		urlTextBox.Text = string.Empty;
-		addUrlButton.Enabled = false;
+		prefixTextBox.Text = string.Empty;
+		addPrefixButton.Enabled = false;
 	}
 }

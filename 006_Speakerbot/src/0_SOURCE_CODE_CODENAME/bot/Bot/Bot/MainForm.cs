@@ -12,7 +12,7 @@ public partial class MainForm : Form
 {
   private sealed class VoiceMatchFilter
   {
-    public VoiceProfile2 Entry;
+    public DeviceModel Entry;
     internal bool IsVoiceMatch(VoiceCommand command)
     {
       bool result;
@@ -28,7 +28,7 @@ public partial class MainForm : Form
       return result;
     }
 
-    internal bool IsSelectedVoice(Choice choice)
+    internal bool IsSelectedVoice(Character choice)
     {
       bool result;
       if (choice.Voice.HasValue)
@@ -77,7 +77,7 @@ public partial class MainForm : Form
       return result;
     }
 
-    internal bool MatchesVoiceItem(Choice choice)
+    internal bool MatchesVoiceItem(Character choice)
     {
       bool result;
       if (choice.Voice.HasValue)
@@ -106,10 +106,10 @@ public partial class MainForm : Form
       return false;
     }
 
-    internal bool MatchesAudioDevice(AudioDevice device)
+    internal bool MatchesAudioDevice(NamedItem device)
     {
       bool result;
-      if (GetSelectedVoice(device) == Configuration.Profile.AudioDevice)
+      if (GetSelectedVoice(device) == Configuration.Profile.NamedItem)
       {
         result = true;
       }
@@ -121,7 +121,7 @@ public partial class MainForm : Form
       return result;
     }
 
-    internal static Guid? GetSelectedVoice(AudioDevice device)
+    internal static Guid? GetSelectedVoice(NamedItem device)
     {
       return device.GetVoiceId();
     }
@@ -281,9 +281,9 @@ public partial class MainForm : Form
 
       foreach (LogEntry item in GetNewItems(ChangeArgs))
       {
-        TreeNode treeNode = CreateTreeNode(item.Message);
-        treeNode.BackColor = ((GetTreeNodes(Owner.userTreeView).Count) % 2 == 1) ? MainForm.defaultBackColor : GetBackColor(treeNode);
-        GetTreeNodes(Owner.userTreeView).Add(treeNode);
+        TreeNode treeNode = CreateTreeNode(item.FormattedMessage);
+        treeNode.BackColor = ((GetTreeNodes(Owner.logTreeView).Count) % 2 == 1) ? MainForm.grayBackground : GetBackColor(treeNode);
+        GetTreeNodes(Owner.logTreeView).Add(treeNode);
         EnsureVisible(treeNode);
       }
     }
@@ -364,7 +364,7 @@ public partial class MainForm : Form
       this.Owner.OnSettingChanged(this.Sender, this.ChangedArgs);
     }
 
-    internal bool IsIgnoredProfileMatch(ItemViewModel item)
+    internal bool IsIgnoredProfileMatch(AudioDeviceLocalViewModel item)
     {
       Guid? ignoredProfile = this.Owner.settings.IgnoredVoicesProfile;
       Guid? id = item.Id;
@@ -375,10 +375,10 @@ public partial class MainForm : Form
   private sealed class IgnoredVoiceFilter
   {
     public Guid? ProfileId;
-    internal bool IsIgnoredVoice(ProfileSnapshot snapshot)
+    internal bool IsIgnoredVoice(SelectedSpeakerSettings snapshot)
     {
       Guid? profileId = this.ProfileId;
-      Guid? id = snapshot.Id;
+      Guid? id = snapshot.SnapshotAudioDevice;
       return profileId == id;
     }
   }
@@ -390,7 +390,7 @@ public partial class MainForm : Form
     public EventArgs Args;
     internal void RaiseEvent()
     {
-      this.Owner.RunOnUiThread(this.Sender, this.Args);
+      this.Owner.RefreshSpeakers(this.Sender, this.Args);
     }
   }
 
@@ -398,10 +398,10 @@ public partial class MainForm : Form
   {
     public MainForm Owner;
     public object Sender;
-    public PageEventArgs Args;
+    public AudioSession Args;
     internal void RaisePageAdded()
     {
-      this.Owner.OnPageAdded(this.Sender, this.Args);
+      this.Owner.ScheduleSpeakerRefresh(this.Sender, this.Args);
     }
   }
 }

@@ -43,7 +43,7 @@ public partial class MainForm : Form
             while (replacementEnumerator.MoveNext())
             {
                 var replacement = replacementEnumerator.Current;
-                items.Add(new ReplacementListItem(replacement));
+                items.Add(new CommandListItem(replacement));
             }
         }
         finally
@@ -102,7 +102,7 @@ public partial class MainForm : Form
             return;
         }
         var obj = entryListView.SelectedItems[0];
-        if (!(obj is ReplacementListItem item))
+        if (!(obj is CommandListItem item))
         {
             throw new ArgumentException(Module.q<string>(-1136501486));
         }
@@ -128,7 +128,7 @@ public partial class MainForm : Form
         isKeyHeld = true;
         if (x.Control)
         {
-            var item = entryListView.SelectedItems[0] as ReplacementListItem;
+            var item = entryListView.SelectedItems[0] as CommandListItem;
             if (item == null)
             {
                 return;
@@ -185,7 +185,7 @@ public partial class MainForm : Form
         }
         replacement = new Replacement(replaceTextBox.Text, replacementTextBox.Text, enabledCheckBox.Checked);
         settings.replacements.Add(replacement);
-        entryListView.Items.Add(new ReplacementListItem(replacement));
+        entryListView.Items.Add(new CommandListItem(replacement));
         replaceTextBox.Text = string.Empty;
         replacementTextBox.Text = string.Empty;
         entryListView.SelectedItems.Clear();
@@ -202,7 +202,7 @@ public partial class MainForm : Form
             return;
         }
         var obj = entryListView.SelectedItems[0];
-        if (!(obj is ReplacementListItem item))
+        if (!(obj is CommandListItem item))
         {
             throw new ArgumentException(Module.s<string>(-619609762));
         }
@@ -222,7 +222,7 @@ public partial class MainForm : Form
             return;
         }
         var obj = entryListView.SelectedItems[0];
-        if (!(obj is ReplacementListItem item))
+        if (!(obj is CommandListItem item))
         {
             throw new ArgumentException(Module.s<string>(-619609762));
         }

@@ -217,7 +217,7 @@ if(pastVoicesListView.SelectedItems.Count != 1)
 {
 return;
 }
-var item = pastVoicesListView.SelectedItems[0] as GroupListViewItem;
+var item = pastVoicesListView.SelectedItems[0] as ReferenceListItem;
 if(item == null)
 {
 throw new ArgumentException("");
@@ -235,7 +235,7 @@ if(pastVoicesListView.SelectedItems.Count != 1)
 {
 return;
 }
-var item = pastVoicesListView.SelectedItems[0] as GroupListViewItem;
+var item = pastVoicesListView.SelectedItems[0] as ReferenceListItem;
 if(item == null)
 {
 throw new ArgumentException("");
@@ -259,7 +259,7 @@ if(pastVoicesListView.SelectedItems.Count != 1)
 {
 return;
 }
-if(!(pastVoicesListView.SelectedItems[0] is GroupListViewItem))
+if(!(pastVoicesListView.SelectedItems[0] is ReferenceListItem))
 {
 throw new ArgumentException("");
 }
@@ -282,7 +282,7 @@ removeVoiceMenuItem.Visible = false;
 menuSeparator.Visible = false;
 int pastCount = pastVoiceTracker.GetPastVoicesCountFor(viewer);
 clearHistoryMenuItem.Visible = (pastCount > 0);
-var item = hitInfo.Item as GroupListViewItem;
+var item = hitInfo.Item as ReferenceListItem;
 if(item != null)
 {
 pastVoicesContextMenu.Tag = item;
