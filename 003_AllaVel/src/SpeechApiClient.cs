@@ -13,7 +13,7 @@ using Serilog;
 
 public class SpeechApiClient : IDisposable
 {
-	public static string BaseUrl { get; set; } = "https://api.cerevoice.com/v2/";
+	public static string BaseUrl { get; set; } = Environment.GetEnvironmentVariable("ALLAVEL_TTS_ENDPOINT") ?? "https://api.cerevoice.com/v2/";
 
 	private readonly HttpClient _httpClient;
 

@@ -10,7 +10,7 @@ using Serilog;
 
 public class AcapelaCloudClient : IDisposable
 {
-    public static string BaseUrl { get; set; } = "https://www.acapela-cloud.com/api/";
+    public static string BaseUrl { get; set; } = Environment.GetEnvironmentVariable("ACAPELA_TTS_ENDPOINT") ?? "https://www.acapela-cloud.com/api/";
 
     private readonly HttpClient HTTP = new HttpClient();
 

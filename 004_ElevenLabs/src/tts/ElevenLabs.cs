@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 public partial class ElevenLabsClient
 {
     private readonly string _apiKey;
-    public static string BaseUrl { get; set; } = "https://api.elevenlabs.io/v1/";
+    public static string BaseUrl { get; set; } = Environment.GetEnvironmentVariable("ELEVENLABS_TTS_ENDPOINT") ?? "https://api.elevenlabs.io/v1/";
     private readonly HttpClient _client;
     private VoiceSettings _defaultSettings;
     private List<ModelInfo> _models;

@@ -14,9 +14,9 @@ public class VoiceClient
     private readonly string _apiKey;
     private readonly string _userId;
     private readonly HttpClient _httpClient;
-    public static string DefaultBaseUrl { get; set; } = "https://wutface.tts.monster/";
-    public static string GetUltraPremiumVoicesEndpoint { get; set; } = "https://us-central1-talteno.cloudfunctions.net/getUltraPremiumVoices";
-    public static string TextToSpeechEndpoint { get; set; } = "https://us-central1-talteno.cloudfunctions.net/generateTTS";
+    public static string DefaultBaseUrl { get; set; } = Environment.GetEnvironmentVariable("TALTENO_TTS_ENDPOINT") ?? "https://wutface.tts.monster/";
+    public static string GetUltraPremiumVoicesEndpoint { get; set; } = (Environment.GetEnvironmentVariable("TALTENO_TTS_ENDPOINT") ?? "https://us-central1-talteno.cloudfunctions.net/") + "getUltraPremiumVoices";
+    public static string TextToSpeechEndpoint { get; set; } = (Environment.GetEnvironmentVariable("TALTENO_TTS_ENDPOINT") ?? "https://us-central1-talteno.cloudfunctions.net/") + "generateTTS";
 
     // Constructor
     public VoiceClient(string apiKey, string userId)

@@ -13,7 +13,7 @@ public class MidemexClient : IDisposable
 {
 	private readonly string _apiKey;
 	private readonly string _apiSecret;
-	public static string BaseUrl { get; set; } = "https://api.midemex.ai/";
+	public static string BaseUrl { get; set; } = Environment.GetEnvironmentVariable("MIDEMEX_TTS_ENDPOINT") ?? "https://api.midemex.ai/";
 	private readonly HttpClient _httpClient;
 
 	public MidemexClient(string apiKey, string apiSecret)
