@@ -26,6 +26,8 @@ public class VoiceEngineSettings : INotifyPropertyChanged {
 
   [JsonIgnore] public bool IsTalteNoConfigured => !string.IsNullOrEmpty(TalteNoUserId) && !string.IsNullOrEmpty(TalteNoApiKey);
 
+  [JsonIgnore] public bool IsElevenLabsConfigured => !string.IsNullOrEmpty(ElevenLabsApiKey);
+
   [JsonProperty("awsAccessKeyId")]
   public string AwsAccessKeyId
   {
@@ -146,6 +148,14 @@ public class VoiceEngineSettings : INotifyPropertyChanged {
     set => ChangeNotifier.SetField(this, ref _talteNoApiKey, value, PropertyChanged, nameof(TalteNoApiKey));
   }
 
+  [JsonProperty("elevenLabsApiKey")]
+  public string ElevenLabsApiKey
+  {
+    get => _elevenLabsApiKey;
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    set => ChangeNotifier.SetField(this, ref _elevenLabsApiKey, value, PropertyChanged, nameof(ElevenLabsApiKey));
+  }
+
   [JsonProperty("deviceGuid")]
   public Guid? DeviceGuid
   {
@@ -168,6 +178,7 @@ public class VoiceEngineSettings : INotifyPropertyChanged {
   private string                            _mideMexSecret;
   private string                            _talteNoUserId;
   private string                            _talteNoApiKey;
+  private string                            _elevenLabsApiKey;
   private Guid?                             _deviceGuid;
   private                            int    _mideMexMinimumQuality = 85;
 

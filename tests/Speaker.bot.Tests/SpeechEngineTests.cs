@@ -8,6 +8,7 @@ using NAudio.Wave;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
+[Collection("Speech output")]
 public class SpeechEngineTests
 {
     private const string Voice = "eSpeak English (America)";

@@ -1,3 +1,4 @@
+using Newtonsoft.Json.Linq;
 using Serilog;
 using Speaker.Enums;
 using System;
@@ -13,18 +14,35 @@ public class SpeechService : IRefreshable
 {
     #region Fields
 
-    private readonly AppSettings _settings;
+    private readonly TtsSettings _settings;
 
-    private readonly ViewerStore _viewerStore;
+    private readonly ViewerRegistry _viewerStore;
 
-    private readonly VoiceStore _voiceStore;
+    private readonly VoiceHistory _voiceStore;
 
     private readonly SpeechEngine _engine;
 
     /// <summary>
+    /// The queue's id of each engine.
+    /// </summary>
+    private static readonly Dictionary<VoiceType, string> EngineIds = new Dictionary<VoiceType, string>
+    {
+        { VoiceType.Windows, "sapi5" },
+        { VoiceType.Amazon, "amazonpolly" },
+        { VoiceType.Google, "google" },
+        { VoiceType.IBM_Watson, "watson" },
+        { VoiceType.Azure, "azure" },
+        { VoiceType.Acapela, "acapela" },
+        { VoiceType.AllaVel, "cerevoice" },
+        { VoiceType.MideMex, "midemex" },
+        { VoiceType.TalteNo, "talteno" },
+        { VoiceType.ElevenLabs, "elevenlabs" }
+    };
+
+    /// <summary>
     /// The list of voices currently loaded.
     /// </summary>
-    public readonly List<CatalogEntry> Voices = new List<CatalogEntry>();
+    public readonly List<VoiceInfo> Voices = new List<VoiceInfo>();
 
     #endregion
 
@@ -46,24 +64,34 @@ public class SpeechService : IRefreshable
     public event EventHandler<State> StateChanged;
 
     /// <summary>
+    /// Called when a message has been queued.
+    /// </summary>
+    public event EventHandler<VoiceClip> SpeechQueued;
+
+    /// <summary>
     /// Called when a message has started.
     /// </summary>
-    public event EventHandler<MeasurementItem> SpeechStarted;
+    public event EventHandler<VoiceClip> SpeechStarted;
 
     /// <summary>
     /// Called when a message has finished.
     /// </summary>
-    public event EventHandler<MeasurementItem> SpeechFinished;
+    public event EventHandler<VoiceClip> SpeechFinished;
 
     /// <summary>
     /// Called when a message has been cancelled.
     /// </summary>
-    public event EventHandler<MeasurementItem> SpeechCancelled;
+    public event EventHandler<VoiceClip> SpeechCancelled;
 
     /// <summary>
     /// Called when a message has been rendered.
     /// </summary>
-    public event EventHandler<MeasurementItem> SpeechRendered;
+    public event EventHandler<VoiceClip> SpeechRendered;
+
+    /// <summary>
+    /// Called when a message could not be spoken.
+    /// </summary>
+    public event EventHandler<VoiceClip> SpeechFailed;
 
     /// <summary>
     /// Called when an error has occurred while connecting a voice provider.
@@ -77,7 +105,7 @@ public class SpeechService : IRefreshable
     /// <summary>
     /// Gets the current state of the engine.
     /// </summary>
-    public string EngineState => _engine.State.ToString();
+    public string EngineState => _engine.GetState().ToString();
 
     /// <summary>
     /// Gets the count of voices currently loaded.
@@ -87,17 +115,22 @@ public class SpeechService : IRefreshable
     /// <summary>
     /// Gets a value indicating whether the engine is speaking or not.
     /// </summary>
-    public bool IsSpeaking => _engine.IsSpeaking;
+    public bool IsSpeaking => _engine.IsIdle;
+
+    /// <summary>
+    /// Gets a value indicating whether speaking is paused or not.
+    /// </summary>
+    public bool IsPaused => _engine.IsPaused;
 
     /// <summary>
     /// Gets a value indicating how many messages are currently queued.
     /// </summary>
-    public int QueuedCount => _engine.Queue.Count;
+    public int QueuedCount => _engine.QueueItems().Count;
 
     /// <summary>
     /// Gets the voice types supported by the engine.
     /// </summary>
-    public List<VoiceType> SupportedVoiceTypes => _engine.SupportedVoiceTypes;
+    public List<VoiceType> SupportedVoiceTypes => EngineIds.Where(pair => _engine.Synthesizers.Contains(pair.Value)).Select(pair => pair.Key).ToList();
 
     #endregion
 
@@ -106,16 +139,18 @@ public class SpeechService : IRefreshable
     /// <summary>
     /// Constructor.
     /// </summary>
-    public SpeechService(AppSettings settings, ViewerStore viewerStore, VoiceStore voiceStore)
+    public SpeechService(TtsSettings settings, ViewerRegistry viewerStore, VoiceHistory voiceStore, SpeechEngine engine)
     {
         _settings = settings;
         _viewerStore = viewerStore;
         _voiceStore = voiceStore;
-        _engine = new SpeechEngine();
-        _engine.SpeechRendered += OnEngineSpeechRendered;
+        _engine = engine;
+        _engine.SpeechSkipped += OnEngineSpeechRendered;
         _engine.SpeechCancelled += OnEngineSpeechCancelled;
         _engine.SpeechFinished += OnEngineSpeechFinished;
         _engine.SpeechStarted += OnEngineSpeechStarted;
+        _engine.SpeechFailed += OnEngineSpeechFailed;
+        _engine.RequestQueued += OnEngineSpeechQueued;
         _engine.StateChanged += OnEngineStateChanged;
     }
 
@@ -126,9 +161,9 @@ public class SpeechService : IRefreshable
     /// <summary>
     /// Connects every configured voice provider, then reloads the voices.
     /// </summary>
-    public async void Refresh()
+    public async void Release()
     {
-        List<VoiceType> enabled = _settings.textToSpeech.EnabledVoiceTypes;
+        HashSet<VoiceType> enabled = _settings.textToSpeech.Engines;
 
         if (enabled.Contains(VoiceType.Windows))
         {
@@ -146,7 +181,7 @@ public class SpeechService : IRefreshable
             {
                 await ConnectGoogleAsync();
             }
-            catch (OperationException ex)
+            catch (VoiceFailureException ex)
             {
                 ErrorOccurred?.Invoke(this, ex.Message);
             }
@@ -182,31 +217,36 @@ public class SpeechService : IRefreshable
             await ConnectTalteNoAsync();
         }
 
+        if (enabled.Contains(VoiceType.ElevenLabs))
+        {
+            await ConnectElevenLabsAsync();
+        }
+
         ReloadVoices();
         Started?.Invoke(this, EventArgs.Empty);
     }
 
     private void ReloadVoices()
     {
-        VoiceProfile profile = _settings.ignoredVoicesProfiles.FirstOrDefault(IsIgnoredVoicesProfile);
+        SpeechProfile profile = _settings.ignoredVoicesProfiles.FirstOrDefault(IsIgnoredVoicesProfile);
         if (profile != null)
         {
-            _engine.SetVoiceProfile(profile.IgnoredVoices.ToList(), profile.IgnoredLanguages.ToList());
+            _engine.SetExclusions(profile.Voices.ToList(), profile.Locales.ToList());
         }
         else
         {
-            _engine.ClearVoiceProfile();
+            _engine.IncludeAllVoices();
         }
 
         Voices.Clear();
-        Voices.AddRange(_engine.Voices);
+        Voices.AddRange(_engine.GetVoices());
         VoicesLoaded?.Invoke(this, EventArgs.Empty);
     }
 
     /// <summary>
     /// Connects the AWS voices.
     /// </summary>
-    public async Task<bool> ConnectAwsAsync()
+    public async Task<bool> ConnectAwsAsync(bool supressMessage = false)
     {
         if (!_settings.textToSpeech.IsAwsConfigured)
         {
@@ -215,9 +255,9 @@ public class SpeechService : IRefreshable
 
         try
         {
-            if (!await _engine.ConnectAwsAsync(_settings.textToSpeech.AwsAccessKeyId, _settings.textToSpeech.AwsSecretAccessKey))
+            if (!await _engine.AddSynthesizerAsync(EngineIds[VoiceType.Amazon], new JObject { ["accessKeyId"] = _settings.textToSpeech.AwsAccessKeyId, ["secretAccessKey"] = _settings.textToSpeech.AwsSecretAccessKey }))
             {
-                throw new OperationException(VoiceType.Amazon, string.Format("Unable to connect to {0}.", VoiceType.Amazon));
+                throw new VoiceFailureException(VoiceType.Amazon, string.Format("Unable to connect to {0}.", VoiceType.Amazon));
             }
 
             ReloadVoices();
@@ -226,6 +266,10 @@ public class SpeechService : IRefreshable
         catch (ProviderException ex)
         {
             ErrorOccurred?.Invoke(this, ex.ToString());
+        }
+        catch (VoiceFailureException ex) when (!supressMessage)
+        {
+            ErrorOccurred?.Invoke(this, ex.Message);
         }
 
         return false;
@@ -234,7 +278,7 @@ public class SpeechService : IRefreshable
     /// <summary>
     /// Connects the Azure voices.
     /// </summary>
-    public async Task<bool> ConnectAzureAsync()
+    public async Task<bool> ConnectAzureAsync(bool supressMessage = false)
     {
         if (!_settings.textToSpeech.IsAzureConfigured)
         {
@@ -243,9 +287,9 @@ public class SpeechService : IRefreshable
 
         try
         {
-            if (!await _engine.ConnectAzureAsync(_settings.textToSpeech.AzureSubscriptionKey, _settings.textToSpeech.AzureServiceRegion))
+            if (!await _engine.AddSynthesizerAsync(EngineIds[VoiceType.Azure], new JObject { ["subscriptionKey"] = _settings.textToSpeech.AzureSubscriptionKey, ["serviceRegion"] = _settings.textToSpeech.AzureServiceRegion }))
             {
-                throw new OperationException(VoiceType.Azure, string.Format("Unable to connect to {0}.", VoiceType.Azure));
+                throw new VoiceFailureException(VoiceType.Azure, string.Format("Unable to connect to {0}.", VoiceType.Azure));
             }
 
             ReloadVoices();
@@ -254,6 +298,10 @@ public class SpeechService : IRefreshable
         catch (ProviderException ex)
         {
             ErrorOccurred?.Invoke(this, ex.ToString());
+        }
+        catch (VoiceFailureException ex) when (!supressMessage)
+        {
+            ErrorOccurred?.Invoke(this, ex.Message);
         }
 
         return false;
@@ -262,7 +310,7 @@ public class SpeechService : IRefreshable
     /// <summary>
     /// Connects the Acapela voices.
     /// </summary>
-    public async Task<bool> ConnectAcapelaAsync()
+    public async Task<bool> ConnectAcapelaAsync(bool supressMessage = false)
     {
         if (!_settings.textToSpeech.IsAcapelaConfigured)
         {
@@ -271,9 +319,9 @@ public class SpeechService : IRefreshable
 
         try
         {
-            if (!await _engine.ConnectAcapelaAsync(_settings.textToSpeech.AcapelaUsername, _settings.textToSpeech.AcapelaPassword))
+            if (!await _engine.AddSynthesizerAsync(EngineIds[VoiceType.Acapela], new JObject { ["email"] = _settings.textToSpeech.AcapelaUsername, ["password"] = _settings.textToSpeech.AcapelaPassword }))
             {
-                throw new OperationException(VoiceType.Acapela, string.Format("Unable to connect to {0}.", VoiceType.Acapela));
+                throw new VoiceFailureException(VoiceType.Acapela, string.Format("Unable to connect to {0}.", VoiceType.Acapela));
             }
 
             ReloadVoices();
@@ -282,6 +330,10 @@ public class SpeechService : IRefreshable
         catch (ProviderException ex)
         {
             ErrorOccurred?.Invoke(this, ex.ToString());
+        }
+        catch (VoiceFailureException ex) when (!supressMessage)
+        {
+            ErrorOccurred?.Invoke(this, ex.Message);
         }
 
         return false;
@@ -290,7 +342,7 @@ public class SpeechService : IRefreshable
     /// <summary>
     /// Connects the AllaVel voices.
     /// </summary>
-    public async Task<bool> ConnectAllaVelAsync()
+    public async Task<bool> ConnectAllaVelAsync(bool supressMessage = false)
     {
         if (!_settings.textToSpeech.IsAllaVelConfigured)
         {
@@ -299,9 +351,9 @@ public class SpeechService : IRefreshable
 
         try
         {
-            if (!await _engine.ConnectAllaVelAsync(_settings.textToSpeech.AllaVelUsername, _settings.textToSpeech.AllaVelPassword))
+            if (!await _engine.AddSynthesizerAsync(EngineIds[VoiceType.AllaVel], new JObject { ["email"] = _settings.textToSpeech.AllaVelUsername, ["password"] = _settings.textToSpeech.AllaVelPassword }))
             {
-                throw new OperationException(VoiceType.AllaVel, string.Format("Unable to connect to {0}.", VoiceType.AllaVel));
+                throw new VoiceFailureException(VoiceType.AllaVel, string.Format("Unable to connect to {0}.", VoiceType.AllaVel));
             }
 
             ReloadVoices();
@@ -310,6 +362,10 @@ public class SpeechService : IRefreshable
         catch (ProviderException ex)
         {
             ErrorOccurred?.Invoke(this, ex.ToString());
+        }
+        catch (VoiceFailureException ex) when (!supressMessage)
+        {
+            ErrorOccurred?.Invoke(this, ex.Message);
         }
 
         return false;
@@ -318,7 +374,7 @@ public class SpeechService : IRefreshable
     /// <summary>
     /// Connects the MideMex voices.
     /// </summary>
-    public async Task<bool> ConnectMideMexAsync()
+    public async Task<bool> ConnectMideMexAsync(bool supressMessage = false)
     {
         if (!_settings.textToSpeech.IsMideMexConfigured)
         {
@@ -327,9 +383,9 @@ public class SpeechService : IRefreshable
 
         try
         {
-            if (!await _engine.ConnectMideMexAsync(_settings.textToSpeech.MideMexClient, _settings.textToSpeech.MideMexSecret, _settings.textToSpeech.MideMexMinimumQuality))
+            if (!await _engine.AddSynthesizerAsync(EngineIds[VoiceType.MideMex], new JObject { ["clientId"] = _settings.textToSpeech.MideMexClient, ["secretKey"] = _settings.textToSpeech.MideMexSecret }))
             {
-                throw new OperationException(VoiceType.MideMex, string.Format("Unable to connect to {0}.", VoiceType.MideMex));
+                throw new VoiceFailureException(VoiceType.MideMex, string.Format("Unable to connect to {0}.", VoiceType.MideMex));
             }
 
             ReloadVoices();
@@ -338,6 +394,10 @@ public class SpeechService : IRefreshable
         catch (ProviderException ex)
         {
             ErrorOccurred?.Invoke(this, ex.ToString());
+        }
+        catch (VoiceFailureException ex) when (!supressMessage)
+        {
+            ErrorOccurred?.Invoke(this, ex.Message);
         }
 
         return false;
@@ -346,7 +406,7 @@ public class SpeechService : IRefreshable
     /// <summary>
     /// Connects the TalteNo voices.
     /// </summary>
-    public async Task<bool> ConnectTalteNoAsync()
+    public async Task<bool> ConnectTalteNoAsync(bool supressMessage = false)
     {
         if (!_settings.textToSpeech.IsTalteNoConfigured)
         {
@@ -355,9 +415,9 @@ public class SpeechService : IRefreshable
 
         try
         {
-            if (!await _engine.ConnectTalteNoAsync(_settings.textToSpeech.TalteNoUserId, _settings.textToSpeech.TalteNoApiKey))
+            if (!await _engine.AddSynthesizerAsync(EngineIds[VoiceType.TalteNo], new JObject { ["userId"] = _settings.textToSpeech.TalteNoUserId, ["apiKey"] = _settings.textToSpeech.TalteNoApiKey }))
             {
-                throw new OperationException(VoiceType.TalteNo, string.Format("Unable to connect to {0}.", VoiceType.TalteNo));
+                throw new VoiceFailureException(VoiceType.TalteNo, string.Format("Unable to connect to {0}.", VoiceType.TalteNo));
             }
 
             ReloadVoices();
@@ -366,6 +426,10 @@ public class SpeechService : IRefreshable
         catch (ProviderException ex)
         {
             ErrorOccurred?.Invoke(this, ex.ToString());
+        }
+        catch (VoiceFailureException ex) when (!supressMessage)
+        {
+            ErrorOccurred?.Invoke(this, ex.Message);
         }
 
         return false;
@@ -374,7 +438,7 @@ public class SpeechService : IRefreshable
     /// <summary>
     /// Connects the Google voices.
     /// </summary>
-    public async Task<bool> ConnectGoogleAsync()
+    public async Task<bool> ConnectGoogleAsync(bool supressMessage = false)
     {
         if (!_settings.textToSpeech.IsGoogleConfigured)
         {
@@ -383,9 +447,9 @@ public class SpeechService : IRefreshable
 
         try
         {
-            if (!await _engine.ConnectGoogleAsync(_settings.textToSpeech.GoogleJsonConfig))
+            if (!await _engine.AddSynthesizerAsync(EngineIds[VoiceType.Google], new JObject { ["credentialsFile"] = _settings.textToSpeech.GoogleJsonConfig }))
             {
-                throw new OperationException(VoiceType.Google, string.Format("Unable to connect to {0}.", VoiceType.Google));
+                throw new VoiceFailureException(VoiceType.Google, string.Format("Unable to connect to {0}.", VoiceType.Google));
             }
 
             ReloadVoices();
@@ -394,6 +458,10 @@ public class SpeechService : IRefreshable
         catch (ProviderException ex)
         {
             ErrorOccurred?.Invoke(this, ex.ToString());
+        }
+        catch (VoiceFailureException ex) when (!supressMessage)
+        {
+            ErrorOccurred?.Invoke(this, ex.Message);
         }
 
         return false;
@@ -402,7 +470,7 @@ public class SpeechService : IRefreshable
     /// <summary>
     /// Connects the IBM Watson voices.
     /// </summary>
-    public async Task<bool> ConnectWatsonAsync()
+    public async Task<bool> ConnectWatsonAsync(bool supressMessage = false)
     {
         if (!_settings.textToSpeech.IsWatsonConfigured)
         {
@@ -411,9 +479,9 @@ public class SpeechService : IRefreshable
 
         try
         {
-            if (!await _engine.ConnectWatsonAsync(_settings.textToSpeech.WatsonServiceFile))
+            if (!await _engine.AddSynthesizerAsync(EngineIds[VoiceType.IBM_Watson], new JObject { ["credentialsFile"] = _settings.textToSpeech.WatsonServiceFile }))
             {
-                throw new OperationException(VoiceType.IBM_Watson, string.Format("Unable to connect to {0}.", VoiceType.IBM_Watson));
+                throw new VoiceFailureException(VoiceType.IBM_Watson, string.Format("Unable to connect to {0}.", VoiceType.IBM_Watson));
             }
 
             ReloadVoices();
@@ -422,6 +490,42 @@ public class SpeechService : IRefreshable
         catch (ProviderException ex)
         {
             ErrorOccurred?.Invoke(this, ex.ToString());
+        }
+        catch (VoiceFailureException ex) when (!supressMessage)
+        {
+            ErrorOccurred?.Invoke(this, ex.Message);
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// Connects the ElevenLabs voices.
+    /// </summary>
+    public async Task<bool> ConnectElevenLabsAsync(bool supressMessage = false)
+    {
+        if (!_settings.textToSpeech.IsElevenLabsConfigured)
+        {
+            return false;
+        }
+
+        try
+        {
+            if (!await _engine.AddSynthesizerAsync(EngineIds[VoiceType.ElevenLabs], new JObject { ["apiKey"] = _settings.textToSpeech.ElevenLabsApiKey }))
+            {
+                throw new VoiceFailureException(VoiceType.ElevenLabs, string.Format("Unable to connect to {0}.", VoiceType.ElevenLabs));
+            }
+
+            ReloadVoices();
+            return true;
+        }
+        catch (ProviderException ex)
+        {
+            ErrorOccurred?.Invoke(this, ex.ToString());
+        }
+        catch (VoiceFailureException ex) when (!supressMessage)
+        {
+            ErrorOccurred?.Invoke(this, ex.Message);
         }
 
         return false;
@@ -434,7 +538,7 @@ public class SpeechService : IRefreshable
     {
         try
         {
-            await _engine.ConnectAsync(VoiceType.Windows);
+            await _engine.AddSynthesizerAsync(EngineIds[VoiceType.Windows], new JObject());
             ReloadVoices();
             return true;
         }
@@ -447,21 +551,21 @@ public class SpeechService : IRefreshable
     }
 
     /// <summary>
-    /// Loads the voices of a given type.
+    /// Unloads the voices of a given type (its engine logs out).
     /// </summary>
-    /// <param name="voiceType">Type of voice to load.</param>
+    /// <param name="voiceType">Type of voice to unload.</param>
     public async Task LoadVoiceAsync(VoiceType voiceType)
     {
-        await _engine.LoadVoiceAsync(voiceType);
+        await _engine.RemoveSynthesizerAsync(EngineIds[voiceType]);
         ReloadVoices();
     }
 
     /// <summary>
-    /// Initializes the engine.
+    /// Shuts the engine down: every engine is unloaded and the queue stops.
     /// </summary>
     public async void InitializeAsync()
     {
-        await _engine.InitializeAsync();
+        await _engine.ShutdownAsync();
     }
 
     /// <summary>
@@ -481,19 +585,19 @@ public class SpeechService : IRefreshable
     }
 
     /// <summary>
-    /// Stop speaking.
+    /// Clears the messages waiting to be spoken.
     /// </summary>
     public void Stop()
     {
-        _engine.Stop();
+        _engine.Skip();
     }
 
     /// <summary>
-    /// Reset the engine.
+    /// Stops the message being spoken.
     /// </summary>
     public void Reset()
     {
-        _engine.Reset();
+        _engine.Stop();
     }
 
     private void OnEngineStateChanged(object sender, State state)
@@ -501,49 +605,72 @@ public class SpeechService : IRefreshable
         StateChanged?.Invoke(this, state);
     }
 
-    private void OnEngineSpeechStarted(object sender, MeasurementItem item)
+    private void OnEngineSpeechQueued(object sender, VoiceClip item)
+    {
+        SpeechQueued?.Invoke(this, item);
+    }
+
+    private void OnEngineSpeechStarted(object sender, VoiceClip item)
     {
         SpeechStarted?.Invoke(this, item);
     }
 
-    private void OnEngineSpeechFinished(object sender, MeasurementItem item)
+    private void OnEngineSpeechFinished(object sender, VoiceClip item)
     {
-        SpeechContext context = item.Payload as SpeechContext;
+        ReportBase context = item.Extra as ReportBase;
         if (context != null)
         {
-            context.Item = item;
-            _viewerStore.ClearLastVoice(context.Viewer);
-            item.Payload = context;
+            context.Measurement = item;
         }
 
         SpeechFinished?.Invoke(this, item);
     }
 
-    private void OnEngineSpeechCancelled(object sender, MeasurementItem item)
+    private void OnEngineSpeechFailed(object sender, VoiceClip item)
+    {
+        ReportBase report = item.Extra as ReportBase;
+        if (report != null)
+        {
+            report.Measurement = item;
+        }
+
+        MeasurementReport context = report as MeasurementReport;
+        if (context != null)
+        {
+            _viewerStore.ClearLastVoice(context.Unit);
+        }
+
+        SpeechFailed?.Invoke(this, item);
+    }
+
+    private void OnEngineSpeechCancelled(object sender, VoiceClip item)
     {
         SpeechCancelled?.Invoke(this, item);
     }
 
-    private void OnEngineSpeechRendered(object sender, MeasurementItem item)
+    private void OnEngineSpeechRendered(object sender, VoiceClip item)
     {
-        SpeechContext context = item.Payload as SpeechContext;
-        if (context != null)
+        item.VoiceType = EngineIds.FirstOrDefault(pair => pair.Value == item.EngineId).Key;
+        item.CharacterCount = item.Text.Length;
+        item.SsmlCharacterCount = item.Annotation?.Length ?? 0;
+        ReportBase report = item.Extra as ReportBase;
+        if (report != null)
         {
-            context.Item = item;
-            if (item.RememberVoice)
-            {
-                PlaybackSettings settings = new PlaybackSettings
-                {
-                    Name = item.VoiceName,
-                    Pitch = item.Pitch,
-                    Volume = item.Volume,
-                    Rate = item.Rate
-                };
-                _voiceStore.SaveVoiceRecord(context.Viewer, settings);
-                _viewerStore.SetLastVoiceDevice(context.Viewer, settings, item.Device);
-            }
+            report.Measurement = item;
+        }
 
-            item.Payload = context;
+        MeasurementReport context = report as MeasurementReport;
+        if (context != null && item.IsSsml)
+        {
+            VoicePreset settings = new VoicePreset
+            {
+                Name = item.VoiceName,
+                Pitch = item.Rate,
+                Volume = item.Volume,
+                Rate = item.Weight
+            };
+            _voiceStore.RecordVoice(context.Unit, settings);
+            _viewerStore.SetLastVoiceDevice(context.Unit, settings, item.RequestId);
         }
 
         SpeechRendered?.Invoke(this, item);
@@ -556,15 +683,16 @@ public class SpeechService : IRefreshable
     /// <param name="settings">Voice settings.</param>
     /// <param name="device">Output device.</param>
     /// <param name="state">State passed to the engine.</param>
+    /// <returns>The id of the queued message.</returns>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public void SpeakText(string text, PlaybackSettings settings, Guid? device, object state = null)
+    public Guid SpeakText(string text, VoicePreset settings, Guid? device, object state = null)
     {
         if (settings == null)
         {
-            return;
+            return Guid.Empty;
         }
 
-        foreach (FilterRule rule in _settings.replacements)
+        foreach (Replacement rule in _settings.replacements)
         {
             if (!rule.Enabled)
             {
@@ -582,31 +710,32 @@ public class SpeechService : IRefreshable
         }
 
         float volume = settings.Volume != 1f ? settings.Volume : _settings.Volume;
-        _engine.Speak(text, settings.Name, settings.Pitch, volume, settings.Rate, device, state);
+        return _engine.AddToQueue(text, settings.Name, settings.Pitch, volume, settings.Rate, device, state);
     }
 
     /// <summary>
     /// Speak a request.
     /// </summary>
     /// <param name="item">The request to speak.</param>
-    public void SpeakRequest(MeasurementItem item)
+    /// <returns>The id of the queued message.</returns>
+    public Guid SpeakRequest(VoiceClip item)
     {
-        _engine.Speak(item);
+        return _engine.EnqueueItem(item);
     }
 
     /// <summary>
     /// Applies a voice profile, or clears it when none is given.
     /// </summary>
     /// <param name="profile">The profile to apply.</param>
-    public void ApplyVoiceProfile(VoiceProfile profile)
+    public void ApplyVoiceProfile(SpeechProfile profile)
     {
         if (profile == null)
         {
-            _engine.ClearVoiceProfile();
+            _engine.IncludeAllVoices();
             return;
         }
 
-        _engine.SetVoiceProfile(profile.IgnoredVoices.ToList(), profile.IgnoredLanguages.ToList());
+        _engine.SetExclusions(profile.Voices.ToList(), profile.Locales.ToList());
     }
 
     /// <summary>
@@ -614,33 +743,33 @@ public class SpeechService : IRefreshable
     /// </summary>
     public bool HasSpeechMatching(string pattern, string replacement)
     {
-        return _engine.Any(item =>
+        return _engine.QueueItems().Any(item =>
         {
-            SpeechContext context = item?.Payload as SpeechContext;
+            MeasurementReport context = item?.Extra as MeasurementReport;
             if (context == null)
             {
                 return false;
             }
 
-            return string.Equals(context.Message.UserName, pattern, StringComparison.OrdinalIgnoreCase)
-                && string.Equals(context.Message.Platform, replacement, StringComparison.OrdinalIgnoreCase);
+            return string.Equals(context.Unit.Name, pattern, StringComparison.OrdinalIgnoreCase)
+                && string.Equals(context.Scale?.Id, replacement, StringComparison.OrdinalIgnoreCase);
         });
     }
 
     /// <summary>
     /// Finds a message held by the engine.
     /// </summary>
-    public BanSkipState FindVoice(string voiceName, string languageCode = null)
+    public ToggleState FindVoice(string voiceName, string languageCode = null)
     {
-        return _engine.Find(item =>
+        return _engine.CancelWhere(item =>
         {
-            SpeechContext context = item?.Payload as SpeechContext;
+            MeasurementReport context = item?.Extra as MeasurementReport;
             if (context == null)
             {
                 return false;
             }
 
-            if (context.Message.MessageId != voiceName)
+            if (context.Unit.Id != voiceName)
             {
                 return false;
             }
@@ -650,11 +779,11 @@ public class SpeechService : IRefreshable
                 return true;
             }
 
-            return string.Equals(context.Message.Platform, languageCode, StringComparison.OrdinalIgnoreCase);
+            return string.Equals(context.Scale?.Id, languageCode, StringComparison.OrdinalIgnoreCase);
         });
     }
 
-    private bool IsIgnoredVoicesProfile(VoiceProfile profile)
+    private bool IsIgnoredVoicesProfile(SpeechProfile profile)
     {
         return profile.Id == _settings.IgnoredVoicesProfile;
     }

@@ -1,7 +1,7 @@
 using System;
 using NAudio.Wave;
 
-public class VoiceClip
+public class VoiceClip : AudioSession
 {
     private DateTime createdUtc;
 

@@ -10,11 +10,11 @@ public class CompactReport : ReportBase
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public string FormatCompact()
     {
-        return string.Format(Module.q<string>(1931548378), Measurement.GetName(),
-            Measurement.GetMin(),
-            Measurement.GetMax(),
-            Measurement.GetStep(),
-            Measurement.HasDetail() ? Module.r<string>(736522935) : string.Empty,
+        return string.Format(Module.q<string>(1931548378), Measurement.VoiceName,
+            Measurement.Rate,
+            Measurement.Volume,
+            Measurement.Weight,
+            Measurement.IsSsml ? Module.r<string>(736522935) : string.Empty,
             Caption,
             Label);
     }

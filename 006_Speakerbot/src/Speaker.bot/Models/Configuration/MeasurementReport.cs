@@ -12,11 +12,11 @@ public class MeasurementReport : ReportBase
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public string FormatMeasurement()
     {
-        return string.Format(Module.r<string>(111112802), Measurement.GetName(),
-            Measurement.GetMin(),
-            Measurement.GetMax(),
-            Measurement.GetStep(),
-            Measurement.HasDetail() ? Module.r<string>(736522935) : string.Empty,
+        return string.Format(Module.r<string>(111112802), Measurement.VoiceName,
+            Measurement.Rate,
+            Measurement.Volume,
+            Measurement.Weight,
+            Measurement.IsSsml ? Module.r<string>(736522935) : string.Empty,
             Unit.Display,
             Label);
     }

@@ -4,5 +4,5 @@ public class ReportBase
 
     public string Label { get; set; }
 
-    public AudioSession Measurement { get; set; }
+    public VoiceClip Measurement { get; set; }
 }

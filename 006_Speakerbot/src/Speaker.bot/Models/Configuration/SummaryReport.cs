@@ -10,11 +10,11 @@ public class SummaryReport : ReportBase
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public string FormatSummary()
     {
-        return string.Format(Module.s<string>(1366025229), Measurement.GetName(),
-            Measurement.GetMin(),
-            Measurement.GetMax(),
-            Measurement.GetStep(),
-            Measurement.HasDetail() ? Module.p<string>(-942405177) : string.Empty,
+        return string.Format(Module.s<string>(1366025229), Measurement.VoiceName,
+            Measurement.Rate,
+            Measurement.Volume,
+            Measurement.Weight,
+            Measurement.IsSsml ? Module.p<string>(-942405177) : string.Empty,
             Suffix,
             Label);
     }
