@@ -741,7 +741,7 @@ public class SpeechService : IRefreshable
     /// <summary>
     /// Gets whether the engine holds a message matching the given values.
     /// </summary>
-    public bool HasSpeechMatching(string pattern, string replacement)
+    public bool HasSpeechMatching(string userName, string messageId)
     {
         return _engine.QueueItems().Any(item =>
         {
@@ -751,15 +751,16 @@ public class SpeechService : IRefreshable
                 return false;
             }
 
-            return string.Equals(context.Unit.Name, pattern, StringComparison.OrdinalIgnoreCase)
-                && string.Equals(context.Scale?.Id, replacement, StringComparison.OrdinalIgnoreCase);
+            return string.Equals(context.Unit.Name, userName, StringComparison.OrdinalIgnoreCase)
+                && string.Equals(context.Scale?.Id, messageId, StringComparison.OrdinalIgnoreCase);
         });
     }
 
     /// <summary>
-    /// Finds a message held by the engine.
+    /// Drops the messages of a viewer (only the given chat message when one is named): those waiting are cancelled, the
+    /// one being spoken is stopped.
     /// </summary>
-    public ToggleState FindVoice(string voiceName, string languageCode = null)
+    public ToggleState FindVoice(string userId, string messageId = null)
     {
         return _engine.CancelWhere(item =>
         {
@@ -769,17 +770,17 @@ public class SpeechService : IRefreshable
                 return false;
             }
 
-            if (context.Unit.Id != voiceName)
+            if (context.Unit.Id != userId)
             {
                 return false;
             }
 
-            if (string.IsNullOrEmpty(languageCode))
+            if (string.IsNullOrEmpty(messageId))
             {
                 return true;
             }
 
-            return string.Equals(context.Scale?.Id, languageCode, StringComparison.OrdinalIgnoreCase);
+            return string.Equals(context.Scale?.Id, messageId, StringComparison.OrdinalIgnoreCase);
         });
     }
 
