@@ -30,6 +30,7 @@ public partial class MainForm : Form
         }
     }
 
+#if DIALOGS
     [StructLayout(LayoutKind.Auto)]
     private struct ShowDialogStateMachine : IAsyncStateMachine
     {
@@ -98,6 +99,7 @@ public partial class MainForm : Form
             return f.ShowDialog();
         }
     }
+#endif
 
     [StructLayout(LayoutKind.Auto)]
     private struct AwaitTaskStateMachine : IAsyncStateMachine
@@ -158,6 +160,7 @@ public partial class MainForm : Form
         }
     }
 
+#if DIALOGS
     [StructLayout(LayoutKind.Auto)]
     private partial struct AsyncWorkflow : IAsyncStateMachine
     {
@@ -171,6 +174,7 @@ public partial class MainForm : Form
 
         private TaskAwaiter taskAwaiter;
     }
+#endif
 
     internal static ToolStripMenuItem CreateMenuItem()
     {

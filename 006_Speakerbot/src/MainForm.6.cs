@@ -144,7 +144,7 @@ public partial class MainForm : Form
         for (int i = 0; i < lines.Length; i++)
         {
             string line = lines[i];
-            int mode = GetSelectedIndex(testSourceComboBox);
+            int mode = GetSelectedIndex(modeComboBox);
             if (mode == 0)
                 source.SimulateMessage(line, true);
             else if (mode == 1)
@@ -155,8 +155,8 @@ public partial class MainForm : Form
     private void disconnectButton_Click(object sender, EventArgs e)
     {
         settings.Enabled = false;
-        EventSource.StopAll();
-        EventSource.Clear();
+        EventSource.Stop();
+        EventSource.Reset();
     }
 
     private void previewTextBox_TextChanged(object sender, EventArgs e)

@@ -8,6 +8,7 @@ using Speaker.bot.Enums;
 
 public partial class MainForm : Form
 {
+#if DIALOGS
 	private partial struct AsyncWorkflow : IAsyncStateMachine
 	{
 		void IAsyncStateMachine.MoveNext()
@@ -26,7 +27,7 @@ public partial class MainForm : Form
 						{
 							State = 0;
 							boolAwaiter = initAwaiter;
-							_ckgaCXY4Dmlb5ROzc36o6mbbakKb.AwaitUnsafeOnCompleted(ref initAwaiter, ref this);
+							Builder.AwaitUnsafeOnCompleted(ref initAwaiter, ref this);
 							return;
 						}
 					}
@@ -42,7 +43,7 @@ public partial class MainForm : Form
 					{
 						State = 1;
 						taskAwaiter = loadAwaiter;
-						_ckgaCXY4Dmlb5ROzc36o6mbbakKb.AwaitUnsafeOnCompleted(ref loadAwaiter, ref this);
+						Builder.AwaitUnsafeOnCompleted(ref loadAwaiter, ref this);
 						return;
 					}
 					loadAwaiter.GetResult();
@@ -58,17 +59,17 @@ public partial class MainForm : Form
 			catch (Exception exception)
 			{
 				State = -2;
-				_ckgaCXY4Dmlb5ROzc36o6mbbakKb.SetException(exception);
+				Builder.SetException(exception);
 				return;
 			}
 			State = -2;
-			_ckgaCXY4Dmlb5ROzc36o6mbbakKb.SetResult();
+			Builder.SetResult();
 		}
 
 		[DebuggerHidden]
 		void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
 		{
-			_ckgaCXY4Dmlb5ROzc36o6mbbakKb.SetStateMachine(stateMachine);
+			Builder.SetStateMachine(stateMachine);
 		}
 
 		internal static TaskAwaiter GetTaskAwaiter(Task b)
@@ -76,6 +77,7 @@ public partial class MainForm : Form
 			return b.GetAwaiter();
 		}
 	}
+#endif
 
 	[Serializable]
 	private sealed class DelegateCache
@@ -205,30 +207,30 @@ public partial class MainForm : Form
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void OpenFirstLink(object sender, EventArgs e)
 		{
-			Log2.Open(Module.s<string>(1914839808));
+			StartProcess(Module.s<string>(1914839808), null);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void OpenSecondLink(object sender, EventArgs e)
 		{
-			Log2.Open(Module.p<string>(-1546167382));
+			StartProcess(Module.p<string>(-1546167382), null);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void OpenThirdLink(object sender, EventArgs e)
 		{
-			Log2.Open(Module.t<string>(-1644928634));
+			StartProcess(Module.t<string>(-1644928634), null);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void OpenFourthLink(object sender, EventArgs e)
 		{
-			Log2.Open(Module.q<string>(183782761));
+			StartProcess(Module.q<string>(183782761), null);
 		}
 
 		internal void OpenSourceDirectory(object sender, EventArgs e)
 		{
-			Log2.Open(FileArchiver.SourceDirectory);
+			StartProcess(FileArchiver.SourceDirectory, null);
 		}
 
 		internal bool IsDeviceEnabled4(NamedItem device)
@@ -243,7 +245,7 @@ public partial class MainForm : Form
 
 		internal string GetVoiceName(VoiceInfo voice)
 		{
-			return voice.GetName();
+			return voice.Name;
 		}
 
 		internal string ReturnFirst(string value)
@@ -283,20 +285,20 @@ public partial class MainForm : Form
 		{
 			if (Source.IsActive)
 			{
-				Form.StopStatusTimer();
+				Form.StopBusyTimer();
 				Form.lastVoiceIndex = Source.Priority;
-				Form.statusTimerRunning = true;
-				Form.statusTimer = new System.Windows.Forms.Timer();
-				Form.statusTimer.Interval = 1000;
-				Form.statusTimer.Tick += Form.OnBusyCountChanged;
-				Form.statusTimer.Start();
-				Form.statusButton.Text = string.Format(Module.p<string>(-1175434589), Form.lastVoiceIndex);
+				Form.busyPending = true;
+				Form.busyTimer = new System.Windows.Forms.Timer();
+				Form.busyTimer.Interval = 1000;
+				Form.busyTimer.Tick += Form.OnBusyCountChanged;
+				Form.busyTimer.Start();
+				Form.skipButton.Text = string.Format(Module.p<string>(-1175434589), Form.lastVoiceIndex);
 			}
 			else
 			{
-				Form.statusButton.Text = Module.q<string>(1824293085);
+				Form.skipButton.Text = Module.q<string>(1824293085);
 			}
-			Form.statusButton.Enabled = Form.source.IsReady;
+			Form.skipButton.Enabled = Form.source.IsReady;
 		}
 	}
 
@@ -311,13 +313,13 @@ public partial class MainForm : Form
 		{
 			if (Source.IsActive)
 			{
-				Form.StopRefreshTimer();
+				Form.StopCountdownTimer();
 				Form.pendingLoads = Source.Priority;
-				Form.refreshTimerRunning = true;
-				Form.refreshTimer = new System.Windows.Forms.Timer();
-				Form.refreshTimer.Interval = 1000;
-				Form.refreshTimer.Tick += Form.OnRefreshTimerTick;
-				Form.refreshTimer.Start();
+				Form.countdownActive = true;
+				Form.countdownTimer = new System.Windows.Forms.Timer();
+				Form.countdownTimer.Interval = 1000;
+				Form.countdownTimer.Tick += Form.OnCountdownTick;
+				Form.countdownTimer.Start();
 				Form.refreshButton.Text = string.Format(Module.p<string>(-1175434589), Form.pendingLoads);
 			}
 			else

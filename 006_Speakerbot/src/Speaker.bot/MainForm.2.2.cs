@@ -59,7 +59,7 @@ public partial class MainForm : Form
             }
             catch (IndexOutOfRangeException)
             {
-                Log.Error("Tried to access invalid viewer.");
+                Serilog.Log.Error("Tried to access invalid viewer.");
                 return null;
             }
         }
@@ -91,9 +91,9 @@ public partial class MainForm : Form
             regularCheck.Checked = viewer.Regular;
             forcedCheck.Checked = viewer.Forced;
             subscribedCheck.Checked = viewer.Subscribed;
-            nicknameBox.TextChanged -= OnNicknameChange;
+            nicknameBox.TextChanged -= previewTextBox_TextChanged;
             nicknameBox.Text = viewer.Nickname ?? string.Empty;
-            nicknameBox.TextChanged += OnNicknameChange;
+            nicknameBox.TextChanged += previewTextBox_TextChanged;
             var index = ((IEnumerable<SelectedSpeakerSettings>)speakerItems).ToList()
                 .FindIndex(item => Equals(item.SnapshotAudioDevice, viewer.Voice));
             voiceCombo2.SelectedIndex = index;
@@ -113,7 +113,7 @@ public partial class MainForm : Form
             }
             catch (ArgumentOutOfRangeException exception)
             {
-                Log.Error(exception, "Could not scroll to the last voice used.");
+                Serilog.Log.Error(exception, "Could not scroll to the last voice used.");
             }
         }
     }

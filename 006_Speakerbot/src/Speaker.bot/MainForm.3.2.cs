@@ -22,11 +22,11 @@ public partial class MainForm : Form
             UsageTracker     usageTracker,
              SpeechService    eventSource,
                               PageLoader   source,
-          BotWebSocketClient       webSocketClient,
+          EventBridge       webSocketClient,
          DeviceNotifier   provider,
-          SocketBridge       socketBridge,
-      ServiceLocator            controllerFactory,
-           SyncClient   syncClient
+          DonationSpeechClient       socketBridge,
+           BotWebSocketHost   syncClient,
+           StreamerBotClient   streamerBotClient
     )
     {
         retryCount = 5;
@@ -61,8 +61,8 @@ public partial class MainForm : Form
             this.webSocketClient = webSocketClient;
             Provider = provider;
             this.socketBridge = socketBridge;
-            this.controllerFactory = controllerFactory;
             this.syncClient = syncClient;
+            this.streamerBotClient = streamerBotClient;
         }
         Text = string.Format(Module.s<string>(911864893), Program.AssemblyNameText, this.settings.InstanceName, Program.CurrentVersion);
         Icon = Icon.ExtractAssociatedIcon(Application.ExecutablePath);
@@ -77,10 +77,10 @@ public partial class MainForm : Form
         sessionListBox.DataSource = channels;
         speakerListBox.DataSource = presets;
         Serilog.Log.Information(Module.s<string>(-1826251218));
-        EventSource.Completed += ScheduleVoiceUpdate;
-        EventSource.Queued += ScheduleSpeakerRefresh;
-        EventSource.Finished += LogSelection;
-        EventSource.Speaking += OnItemSelected;
+        EventSource.SpeechRendered += ScheduleVoiceUpdate;
+        EventSource.SpeechQueued += ScheduleSpeakerRefresh;
+        EventSource.SpeechFailed += LogSelection;
+        EventSource.SpeechStarted += OnItemSelected;
         EventSource.StateChanged += OnStateChanged;
         EventSource.ErrorOccurred += LogMessage;
         EventSource.Release();
@@ -98,7 +98,6 @@ public partial class MainForm : Form
             deviceListView.Items.Add(new DeviceListItem(dat));
         }
         this.deviceRegistry.SpeakerAdded += OnDeviceItemChecked;
-        UpdateDeviceSelection();
         BindControls2();
         List<ListViewItem> itms = new List<ListViewItem>();
         foreach (var c in this.settings.customCommands.Commands)
@@ -119,7 +118,7 @@ public partial class MainForm : Form
         ReloadVoiceCombo(voiceComboBox);
         voiceComboBox.KeyDown += OnComboKeyDown;
         voiceComboBox.DropDown += AdjustDropDownWidth;
-        voiceComboBox.SelectedIndexChanged += OnVoiceComboSelectionChanged;
+        voiceComboBox.SelectedIndexChanged += VoiceComboBox_SelectedIndexChanged;
         awsAccessKeyTextBox.Text = this.settings.textToSpeech.AwsAccessKeyId;
         awsSecretKeyTextBox.Text = this.settings.textToSpeech.AwsSecretAccessKey;
         googleJsonTextBox.Text = this.settings.textToSpeech.GoogleJsonConfig;
@@ -135,49 +134,51 @@ public partial class MainForm : Form
         mideMexQualityTextBox.Text = this.settings.textToSpeech.MideMexMinimumQuality.ToString();
         talteNoApiKeyTextBox.Text = this.settings.textToSpeech.TalteNoApiKey;
         talteNoUserIdTextBox.Text = this.settings.textToSpeech.TalteNoUserId;
-        acapelaLoginButton.Click += OnAcapelaLoginClick;
-        acapelaUsernameTextBox.TextChanged += OnAcapelaUsernameChanged;
-        acapelaPasswordTextBox.TextChanged += OnAcapelaPasswordChanged;
-        allaVelLoginButton.Click += OnAllaVelLoginClick;
-        allaVelUsernameTextBox.TextChanged += OnAllaVelUsernameChanged;
-        allaVelPasswordTextBox.TextChanged += OnAllaVelPasswordChanged;
-        mideMexLoginButton.Click += OnMideMexLoginClick;
-        mideMexClientTextBox.TextChanged += OnMideMexClientChanged;
-        mideMexSecretTextBox.TextChanged += OnMideMexSecretChanged;
-        mideMexQualityTextBox.KeyPress += OnMideMexQualityKeyPress;
-        mideMexQualityTextBox.TextChanged += OnMideMexQualityChanged;
-        talteNoLoginButton.Click += OnTalteNoLoginClick;
-        talteNoUserIdTextBox.TextChanged += OnTalteNoUserIdChanged;
-        talteNoApiKeyTextBox.TextChanged += OnTalteNoApiKeyChanged;
-        EventSource.VoicesUpdated += RefreshSpeakers;
-        EventSource.VoicesReloaded += LoadVoices;
+        elevenLabsApiKeyTextBox.Text = this.settings.textToSpeech.ElevenLabsApiKey;
+        acapelaLoginButton.Click += delegate { AcapelaLogin(); };
+        acapelaUsernameTextBox.TextChanged += AcapelaUsernameTextBox_TextChanged;
+        acapelaPasswordTextBox.TextChanged += acapelaPasswordTextBox_TextChanged;
+        allaVelLoginButton.Click += delegate { AllaVelLogin(); };
+        allaVelUsernameTextBox.TextChanged += allaVelUsernameTextBox_TextChanged;
+        allaVelPasswordTextBox.TextChanged += allaVelPasswordTextBox_TextChanged;
+        mideMexLoginButton.Click += delegate { AddMideMexVoice(); };
+        mideMexClientTextBox.TextChanged += mideMexClientTextBox_TextChanged;
+        mideMexSecretTextBox.TextChanged += mideMexSecretTextBox_TextChanged;
+        mideMexQualityTextBox.KeyPress += numericTextBox_KeyPress;
+        mideMexQualityTextBox.TextChanged += mideMexMinimumQualityTextBox_TextChanged;
+        talteNoLoginButton.Click += delegate { AddTalteNoVoice(); };
+        talteNoUserIdTextBox.TextChanged += talteNoUserIdTextBox_TextChanged;
+        talteNoApiKeyTextBox.TextChanged += talteNoApiKeyTextBox_TextChanged;
+        EventSource.VoicesLoaded += RefreshSpeakers;
+        EventSource.Started += LoadVoices;
         RefreshSpeakers(null, EventArgs.Empty);
         voiceButtons = new Dictionary<VoiceType, Button>()
         {
-            {VoiceType.MALE1, male1Button},
-            {VoiceType.FEMALE1, female1Button},
-            {VoiceType.FEMALE2, female2Button},
-            {VoiceType.FEMALE3, female3Button},
-            {VoiceType.FEMALE4, female4Button},
-            {VoiceType.FEMALE5, female5Button},
-            {VoiceType.FEMALE6, female6Button},
-            {VoiceType.FEMALE7, female7Button},
-            {VoiceType.MALE2, male2Button},
+            {VoiceType.Windows, addSapiButton},
+            {VoiceType.Amazon, awsLoginButton},
+            {VoiceType.Google, addGoogleButton},
+            {VoiceType.IBM_Watson, addWatsonButton},
+            {VoiceType.Azure, addAzureButton},
+            {VoiceType.Acapela, acapelaLoginButton},
+            {VoiceType.AllaVel, allaVelLoginButton},
+            {VoiceType.MideMex, mideMexLoginButton},
+            {VoiceType.TalteNo, talteNoLoginButton},
+            {VoiceType.ElevenLabs, elevenLabsConnectButton},
         };
         voiceList = new BindingList<NamedItem>(sortedVoices);
         sortedVoices.AddRange(GetProfileRecords(Provider).OrderBy(v => !v.SuppressSuffix).ThenBy(v => v.Name));
         SubscribeProfilesChanged(Provider, RefreshSortedVoices);
-        ConfigureDeviceCombo(outputDeviceComboBox);
-        OnShowAllDevicesChanged(null, EventArgs.Empty);
+        SetComboBoxDataSource(outputDeviceComboBox, voiceList);
+        RefreshSortedVoices(null, EventArgs.Empty);
         var ndx = sortedVoices.FindIndex(IsSameDevice);
         if (ndx < 0)
         {
             ndx = 0;
         }
         outputDeviceComboBox.SelectedIndex = ndx;
-        outputDeviceComboBox.SelectedIndexChanged += OnOutputDeviceChanged;
+        outputDeviceComboBox.SelectedIndexChanged += deviceComboBox_SelectedIndexChanged;
         outputDeviceComboBox.DropDown += AdjustDropDownWidth;
-        showAllDevicesCheckBox.Click += OnShowAllDevicesChanged;
+        showAllDevicesCheckBox.Click += RefreshSortedVoices;
         foreach (var reward in this.settings.channelPoints.Rewards)
         {
             var model = new SpeechListViewItem(reward);
@@ -188,23 +189,24 @@ public partial class MainForm : Form
         profileCombo.DropDown += AdjustDropDownWidth;
         profileCombo.SelectedIndexChanged += OnVoiceChanged;
         InitializeTray();
+        InitializeViewerList();
         InitializeForm();
         PopulateProfiles();
         InitializeControls();
         volumeTrackBar.Value = (int)(this.settings.Volume * 100f);
-        openMenuItem.Click += OnOpenClick;
-        exitMenuItem.Click += OnExitClick;
-        trayOpenMenuItem.Click += OnOpenClick;
-        trayExitMenuItem.Click += OnExitClick;
+        openMenuItem.Click += OnShowMenuClick;
+        exitMenuItem.Click += OnExitMenuClick;
+        trayOpenMenuItem.Click += OnShowMenuClick;
+        trayExitMenuItem.Click += OnExitMenuClick;
+#if DIALOGS
         optionsMenuItem.Click += OnOptionsClick;
+#endif
         startMenuItem.Click += OnStartClickedAsync;
-        helpMenuItem1.Click += OnHelpMenuItem1Click;
-        helpMenuItem2.Click += OnHelpMenuItem2Click;
-        helpMenuItem3.Click += OnHelpMenuItem3Click;
-        helpMenuItem4.Click += OnHelpMenuItem4Click;
-        helpMenuItem5.Click += OnHelpMenuItem5Click;
+        helpMenuItem5.Click += DelegateCache.Instance.OpenSourceDirectory;
         refreshTimer.AutoReset = false;
         refreshTimer.Interval = System.TimeSpan.FromHours(12).TotalMilliseconds;
+#if DIALOGS
         refreshTimer.Elapsed += OnRefreshTimerElapsed;
+#endif
     }
 }

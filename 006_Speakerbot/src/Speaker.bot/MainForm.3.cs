@@ -11,10 +11,10 @@ public partial class MainForm : Form
         
         if (!(thing is System.Windows.Forms.Timer timer)) return;
         
-        var viewer = this._Kf2ka63zoDAMcO3wJZ6kwiWh2XC();
+        var viewer = this._CurrentViewer();
         if (viewer != null)
         {
-            this.voiceCatalog.SetDisplayName(viewer, timer.Tag.ToString());
+            this.Catalog.SetNickname(viewer, timer.Tag.ToString());
         }
 
         timer.Stop();
@@ -22,77 +22,77 @@ public partial class MainForm : Form
 
     private void OnPreviewTextChanged(object sender, EventArgs e)
     {
-        if (this.previewTimer == null)
+        if (this.refreshTimer2 == null)
         {
-            this.previewTimer = new System.Windows.Forms.Timer { Interval = 500 };
-            this.previewTimer.Tick += OnPreviewTimerTick;
+            this.refreshTimer2 = new System.Windows.Forms.Timer { Interval = 500 };
+            this.refreshTimer2.Tick += OnPreviewTimerTick;
         }
-        this.previewTimer.Stop();
-        this.previewTimer.Tag = (sender as TextBox).Text;
-        this.previewTimer.Start();
+        this.refreshTimer2.Stop();
+        this.refreshTimer2.Tag = (sender as TextBox).Text;
+        this.refreshTimer2.Start();
     }
 
     private void OnAudioDeviceSelectionChanged(object sender, EventArgs e)
     {
-        if (!(this.audioDeviceComboBox.SelectedItem is AudioDevice mmDevice))
+        if (!(this.outputDeviceComboBox.SelectedItem is NamedItem mmDevice))
         {
             return;
         }
 
-        this.settings.TextToSpeech.DeviceGuid = mmDevice.DeviceGuid;
+        this.settings.textToSpeech.DeviceGuid = mmDevice.Id;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void OnSaveVoiceOptionClick(object sender, EventArgs e)
     {
-        if (this.itemList.SelectedItems.Count != 1)
+        if (this.eventList.SelectedItems.Count != 1)
         {
             return;
         }
         
-        var voice = this.itemList.SelectedItems[0] as VoiceListItem;
+        var voice = this.eventList.SelectedItems[0] as SpeechListViewItem;
         
         if (voice == null)
         {
             throw new InvalidOperationException(Module.s<string>(-1173755483));
         }
-        float.TryParse(this.idTextBox.Text, out var weight);
-        var option = new WeightRecord(weight, this.nameTextBox2.Text, this.enabledCheckBox3.Checked);
+        float.TryParse(this.nameTextBox4.Text, out var weight);
+        var option = new WeightedEntry(weight, this.sayTextBox.Text, this.rewardMessageEnabledCheck.Checked);
 
-        voice.Model._Xe9OUc3bWWHe23RaXoCjE15y2KL(option);
+        voice.Entry.AddMessage(option);
 
-        this.messageListView.Items.Add(new WeightedTextListItem(option));
-        this.idTextBox.Text = Module.q<string>(-1457101266);
-        this.nameTextBox2.Text = string.Empty;
-        this.messageListView.SelectedItems.Clear();
+        this.weightedListView.Items.Add(new ListWeights(option));
+        this.nameTextBox4.Text = Module.q<string>(-1457101266);
+        this.sayTextBox.Text = string.Empty;
+        this.weightedListView.SelectedItems.Clear();
         this.settings.Save();
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void OnRemoveVoiceOptionClick(object sender, EventArgs e)
     {
-        if (this.itemList.SelectedItems.Count != 1)
+        if (this.eventList.SelectedItems.Count != 1)
         {
             return;
         }
 
-        var voice = (this.itemList.SelectedItems[0] as VoiceListItem) ?? throw new InvalidOperationException(Module.p<string>(836143647));
+        var voice = (this.eventList.SelectedItems[0] as SpeechListViewItem) ?? throw new InvalidOperationException(Module.p<string>(836143647));
 
-        if (this.messageListView.SelectedItems.Count != 1)
+        if (this.weightedListView.SelectedItems.Count != 1)
         {
             return;
         }
 
-        var option = this.messageListView.SelectedItems[0] as WeightedTextListItem;
+        var option = this.weightedListView.SelectedItems[0] as ListWeights;
         
         if (option == null)
         {
             throw new InvalidOperationException(Module.s<string>(-1355112352));
         }
 
-        this.messageListView.Items.RemoveAt(option.Index);
+        this.weightedListView.Items.RemoveAt(option.Index);
         
-        voice.Model._XW6V6YClOfSPBEoTWm0SIz2B6KK(option.Source);
+        voice.Entry.RemoveMessage(option.WeightModel);
      
         this.settings.Save();
     }
@@ -100,122 +100,121 @@ public partial class MainForm : Form
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void OnUpdateVoiceOptionClick(object sender, EventArgs e)
     {
-        if (this.itemList.SelectedItems.Count != 1)
+        if (this.eventList.SelectedItems.Count != 1)
         {
             return;
         }
 
-        var voice = (this.itemList.SelectedItems[0] as VoiceListItem) ?? throw new InvalidOperationException(Module.s<string>(-1173755483));
+        var voice = (this.eventList.SelectedItems[0] as SpeechListViewItem) ?? throw new InvalidOperationException(Module.s<string>(-1173755483));
         
-        if (this.messageListView.SelectedItems.Count != 1)
+        if (this.weightedListView.SelectedItems.Count != 1)
         {
             return;
         }
 
-        var option = (this.messageListView.SelectedItems[0] as WeightedTextListItem) ?? throw new InvalidOperationException(Module.q<string>(-625687911));
+        var option = (this.weightedListView.SelectedItems[0] as ListWeights) ?? throw new InvalidOperationException(Module.q<string>(-625687911));
 
-        float.TryParse(this.idTextBox.Text, out var weight);
-        option.Source.Weight = weight;
-        option.Source.Enabled = this.enabledCheckBox3.Checked;
-        option.Source.String = this.nameTextBox2.Text;
+        float.TryParse(this.nameTextBox4.Text, out var weight);
+        option.WeightModel.Weight = weight;
+        option.WeightModel.Enabled = this.rewardMessageEnabledCheck.Checked;
+        option.WeightModel.String = this.sayTextBox.Text;
 
-        voice.Model._uQjoOtpEakGgQzU4OmWCJeucyi4();
+        voice.Entry.ResetWeightCache();
 
         this.settings.Save();
     }
 
     private void UpdateSaveVoiceOptionButtonState(object sender, EventArgs e)
     {
-        this.addButton2.Enabled = !string.IsNullOrWhiteSpace(this.nameTextBox2.Text) && (!string.IsNullOrWhiteSpace(this.idTextBox.Text) && float.TryParse(this.idTextBox.Text, out _));
-        this.deleteButton.Enabled = this.messageListView.SelectedItems.Count == 1 && this.addButton2.Enabled;
+        this.addButton2.Enabled = !string.IsNullOrWhiteSpace(this.sayTextBox.Text) && (!string.IsNullOrWhiteSpace(this.nameTextBox4.Text) && float.TryParse(this.nameTextBox4.Text, out _));
+        this.testButton.Enabled = this.weightedListView.SelectedItems.Count == 1 && this.addButton2.Enabled;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void LoadVoiceOptionIntoFields(object sender, EventArgs e)
     {
-        if (this.messageListView.SelectedItems.Count != 1)
+        if (this.weightedListView.SelectedItems.Count != 1)
         {
-            this.deleteButton.Enabled = false;
-            this.clearButton.Enabled = false;
+            this.testButton.Enabled = false;
+            this.removeButton.Enabled = false;
             
             return;
         }
         
-        var option = (this.messageListView.SelectedItems[0] as WeightedTextListItem) ?? throw new InvalidOperationException(Module.t<string>(224211128));
+        var option = (this.weightedListView.SelectedItems[0] as ListWeights) ?? throw new InvalidOperationException(Module.t<string>(224211128));
         
-        this.idTextBox.Text = option.Source.Weight.ToString(Module.s<string>(400797331));
-        this.enabledCheckBox3.Checked = option.Source.Enabled;
-        this.nameTextBox2.Text = option.Source.String;
+        this.nameTextBox4.Text = option.WeightModel.Weight.ToString(Module.s<string>(400797331));
+        this.rewardMessageEnabledCheck.Checked = option.WeightModel.Enabled;
+        this.sayTextBox.Text = option.WeightModel.String;
 
-        this.deleteButton.Enabled = true;
-        this.clearButton.Enabled = true;
+        this.testButton.Enabled = true;
+        this.removeButton.Enabled = true;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void OnDeviceSelectionChanged(object sender, EventArgs e)
     {
-        var selection = new DeviceSelection();
-        selection.Owner = (this.channelComboBox.SelectedItem as ItemViewModel) ?? throw new InvalidOperationException(Module.s<string>(1435408015));
+        var selection = (this.profileComboBox.SelectedItem as AudioDeviceLocalViewModel) ?? throw new InvalidOperationException(Module.s<string>(1435408015));
 
-        this.settings.IgnoredVoicesProfile = selection.Owner.Id;
+        this.settings.IgnoredVoicesProfile = selection.Id;
 
-        this.deviceNameTextBox.Text = !selection.Owner.Id.HasValue ? string.Empty : selection.Owner.Name;
+        this.nameTextBox2.Text = !selection.Id.HasValue ? string.Empty : selection.DisplayName;
         
-        this.selectedVoice = this.settings.IgnoredVoicesProfiles.FirstOrDefault(selection.Matches);
+        this.selectedProfile = this.settings.ignoredVoicesProfiles.FirstOrDefault(profile => profile.Id == selection.Id);
 
-        this.availableVoicesListBox.Enabled = selection.Owner.Id.HasValue;
-        this._0unsun1pfEUf0KXSc7armY9hYg.Enabled = selection.Owner.Id.HasValue;
-        this.ignoredList.Enabled = selection.Owner.Id.HasValue;
-        this.availableList.Enabled = selection.Owner.Id.HasValue;
+        this.availableVoicesBox.Enabled = selection.Id.HasValue;
+        this.includedVoicesBox.Enabled = selection.Id.HasValue;
+        this.ignoredVoicesBox.Enabled = selection.Id.HasValue;
+        this.candidateVoicesBox.Enabled = selection.Id.HasValue;
         
-        this.appEvents.ApplyVoiceProfile(this.selectedVoice);
+        this.EventSource.ApplyVoiceProfile(this.selectedProfile);
 
-        this.forgetDeviceButton.Enabled = selection.Owner.Id.HasValue;
-        this.RefreshLists2();
+        this.deleteProfileButton.Enabled = selection.Id.HasValue;
+        this.RefreshVoiceLists();
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void AddIgnoredVoice(object sender, EventArgs eventArgs)
     {
-        var ignoredVoice = this.ignoredVoiceTextBox.Text;
+        var ignoredVoice = this.allowedEmoteTextBox.Text;
 
         if (string.IsNullOrWhiteSpace(ignoredVoice))
         {
             return;
         }
         
-        if (!this.settings.AllowedEmotes.Contains(ignoredVoice))
+        if (!this.settings.allowedEmotes.Contains(ignoredVoice))
         {
-            this.ignoredVoicesListBox.Items.Add(ignoredVoice);
-            this.settings.AllowedEmotes.Add(ignoredVoice);
+            this.allowedEmotesListBox.Items.Add(ignoredVoice);
+            this.settings.allowedEmotes.Add(ignoredVoice);
             this.settings.Save();
         }
         
-        this.ignoredVoiceTextBox.Text = string.Empty;
-        this.ignoreButton.Enabled = false;
+        this.allowedEmoteTextBox.Text = string.Empty;
+        this.addEmoteButton.Enabled = false;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void RemoveIgnoredVoice(object sender, EventArgs eventArgs)
     {
-        var selected = this.ignoredVoicesListBox.SelectedIndex;
+        var selected = this.allowedEmotesListBox.SelectedIndex;
 
         if (selected < 0)
         {
             return;
         }
 
-        var ignoredVoice = this.ignoredVoicesListBox.SelectedItem as string;
+        var ignoredVoice = this.allowedEmotesListBox.SelectedItem as string;
 
         if (string.IsNullOrWhiteSpace(ignoredVoice))
         {
             return;
         }
 
-        this.ignoredVoicesListBox.Items.Remove(ignoredVoice);
-        this.settings.AllowedEmotes.Remove(ignoredVoice);
+        this.allowedEmotesListBox.Items.Remove(ignoredVoice);
+        this.settings.allowedEmotes.Remove(ignoredVoice);
         this.settings.Save();
-        this.ignoredVoicesListBox.SelectedItem = null;
+        this.allowedEmotesListBox.SelectedItem = null;
     }
 
     private void OnIgnoredVoiceMouseDoubleClick(object sender, MouseEventArgs e)
@@ -225,7 +224,7 @@ public partial class MainForm : Form
 
     private void UpdateRemoveIgnoredButtonState(object sender, EventArgs e)
     {
-        this.removeIgnoredButton.Enabled = ((ListBox)sender).SelectedItem != null;
+        this.removeEmoteButton.Enabled = ((ListBox)sender).SelectedItem != null;
     }
     
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -233,49 +232,49 @@ public partial class MainForm : Form
     {
         int index;
 
-        this.presetItems.Add(new ItemViewModel { Name = Module.p<string>(-700288659), Id = null });
+        this.profiles.Add(new AudioDeviceLocalViewModel { DisplayName = Module.p<string>(-700288659), Id = null });
 
-        foreach (var data in this.settings.IgnoredVoicesProfiles)
+        foreach (var data in this.settings.ignoredVoicesProfiles)
         {
-            var profile = new ItemViewModel(data);
-            this.presetItems.Add(profile);                
+            var profile = new AudioDeviceLocalViewModel(data);
+            this.profiles.Add(profile);                
         }
 
-        index = this.presetItems.ToList().FindIndex(this._NrSfnFBTxZXJmDh9q15LERPWaq);
+        index = this.profiles.ToList().FindIndex(this.IsIgnoredVoice);
         
-        this.channelComboBox.BindingContext = new BindingContext();
-        this.channelComboBox.DataSource = this.presetItems;
-        this.channelComboBox.SelectedIndex = index;
+        this.profileComboBox.BindingContext = new BindingContext();
+        this.profileComboBox.DataSource = this.profiles;
+        this.profileComboBox.SelectedIndex = index;
     }
 
     private void UpdateClearButtonState(object sender, EventArgs e)
     {
-        this.addButton3.Enabled = !string.IsNullOrWhiteSpace(this.deviceNameTextBox.Text);
+        this.addProfileButton.Enabled = !string.IsNullOrWhiteSpace(this.nameTextBox2.Text);
     }
 
     private void OnRefreshSpeechEngineClick(object sender, EventArgs e)
     {
-        this.pages.Refresh();
+        this.EventSource.Release();
     }
     
     private void UpdateIgnoreButtonState(object sender, EventArgs e)
     {
-        this.ignoreButton.Enabled = 
-            !string.IsNullOrWhiteSpace(this.ignoredVoiceTextBox.Text) && 
-            !this.settings.AllowedEmotes.Contains(this.ignoredVoiceTextBox.Text);
+        this.addEmoteButton.Enabled = 
+            !string.IsNullOrWhiteSpace(this.allowedEmoteTextBox.Text) && 
+            !this.settings.allowedEmotes.Contains(this.allowedEmoteTextBox.Text);
     }
 
     private void ReloadVoices(object sender, EventArgs e)
     {
         this.settings.Save();
-        this.voiceCatalog.SaveCache();
-        this.speechService.Save();
+        this.Catalog.SaveState();
+        this.deviceRegistry.Save();
     }
 
     private void RefreshAfterVoiceChange(object sender, EventArgs e)
     {
         this.settings.Enabled = false;
-        this.appEvents._Qz87kOfCbceV0L7ASSTX5UZdh4E();
-        this.appEvents._LuScNy1jsOqEFt8prvaFLCqeURIA();
+        this.EventSource.Stop();
+        this.EventSource.Reset();
     }
 }

@@ -44,7 +44,7 @@ public partial class MainForm : Form
 		candidateVoicesBox.Enabled = item.Id.HasValue;
 		ignoredVoicesBox.Enabled = item.Id.HasValue;
 		RefreshVoiceLists();
-		EventSource.ApplyProfile(selectedProfile);
+		EventSource.ApplyVoiceProfile(selectedProfile);
 	}
 
 	private void OnNameChanged(object sender, EventArgs e)
@@ -93,7 +93,7 @@ public partial class MainForm : Form
 		settings.Save();
 		ignoredVoicesBox.Items.Add(text);
 		availableVoicesBox.Items.Remove(text);
-		EventSource.ApplyProfile(selectedProfile);
+		EventSource.ApplyVoiceProfile(selectedProfile);
 	}
 
 	private void OnIgnoredVoiceMouseDown(object sender, MouseEventArgs e)
@@ -107,7 +107,7 @@ public partial class MainForm : Form
 		ignoredVoicesBox.Items.Remove(text);
 		selectedProfile.Locales.Remove(text);
 		settings.Save();
-		EventSource.ApplyProfile(selectedProfile);
+		EventSource.ApplyVoiceProfile(selectedProfile);
 	}
 
 	private void OnCandidateVoiceMouseDown(object sender, MouseEventArgs e)
@@ -121,7 +121,7 @@ public partial class MainForm : Form
 		candidateVoicesBox.Items.Remove(text);
 		selectedProfile.Voices.Add(text);
 		settings.Save();
-		EventSource.ApplyProfile(selectedProfile);
+		EventSource.ApplyVoiceProfile(selectedProfile);
 	}
 
 	private void OnIncludedVoiceMouseDown(object sender, MouseEventArgs e)
@@ -135,7 +135,7 @@ public partial class MainForm : Form
 		candidateVoicesBox.Items.Add(text);
 		settings.Save();
 		selectedProfile.Voices.Remove(text);
-		EventSource.ApplyProfile(selectedProfile);
+		EventSource.ApplyVoiceProfile(selectedProfile);
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
@@ -151,16 +151,16 @@ public partial class MainForm : Form
 		SpeechProfile speechProfile = settings.ignoredVoicesProfiles.FirstOrDefault((SpeechProfile profile) => profile.Id == profileId);
 		if (speechProfile == null)
 		{
-			throw new ArgumentNullException(Module.s<string>(1712241077));
+			speechProfile = new SpeechProfile();
 		}
 		List<string> list = speechProfile.Voices.ToList();
 		List<string> list2 = speechProfile.Locales.ToList();
-		IEnumerable<string> enumerable = EventSource.Voices.Select((VoiceInfo voice) => voice.VoiceName).Except(list2);
+		IEnumerable<string> enumerable = EventSource.Voices.Select((VoiceInfo voice) => voice.Name).Except(list2);
 		availableVoicesBox.Items.Clear();
 		availableVoicesBox.Items.AddRange(enumerable.OrderBy((string name) => name).Cast<object>().ToArray());
 		ignoredVoicesBox.Items.Clear();
 		ignoredVoicesBox.Items.AddRange(list2.OrderBy((string name) => name).Cast<object>().ToArray());
-		IEnumerable<string> source = EventSource.Voices.Select((VoiceInfo voice) => voice.VoiceName).Except(list);
+		IEnumerable<string> source = EventSource.Voices.Select((VoiceInfo voice) => voice.Name).Except(list);
 		candidateVoicesBox.Items.Clear();
 		candidateVoicesBox.Items.AddRange(source.Cast<object>().ToArray());
 		includedVoicesBox.Items.Clear();

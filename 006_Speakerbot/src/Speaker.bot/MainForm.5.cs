@@ -9,7 +9,7 @@ public partial class MainForm : Form
 {
     static MainForm()
     {
-        grayBackground = Color.FromArgb(232, 232, 232);
+        activeColor = Color.FromArgb(232, 232, 232);
         DateTime now = DateTime.UtcNow;
         random = CreateRandom(now.Millisecond);
     }
@@ -86,8 +86,8 @@ public partial class MainForm : Form
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void EnableClearButton()
     {
-        SetText(clearButton, Module.r<string>(-1893975336));
-        SetEnabled(clearButton, true);
+        SetText(cloudLoginButton, Module.r<string>(-1893975336));
+        SetEnabled(cloudLoginButton, true);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -126,16 +126,16 @@ public partial class MainForm : Form
     private void EnableSaveAndStopTimer()
     {
         Log(Module.p<string>(1973815686), Module.q<string>(1018700841), null);
-        _1qoM6bItt9wy3D7DzZiFCIeFjkz();
+        StopPendingTimer();
         SetText(saveButton2, Module.t<string>(-1181323085));
         SetEnabled(saveButton2, true);
         isLoaded = false;
 
-        if (_29Mlcr1kh66ARWqCvss3PRAA66FA != null)
+        if (pendingTimer != null)
         {
-            StopTimer(_29Mlcr1kh66ARWqCvss3PRAA66FA);
-            DisposeComponent(_29Mlcr1kh66ARWqCvss3PRAA66FA);
-            _29Mlcr1kh66ARWqCvss3PRAA66FA = null;
+            StopTimer(pendingTimer);
+            DisposeComponent(pendingTimer);
+            pendingTimer = null;
         }
     }
 
@@ -151,23 +151,23 @@ public partial class MainForm : Form
     private void ShowTestMode()
     {
         Log(Module.q<string>(1676909134), Module.p<string>(692541061), null);
-        _C50jlWxl7TRtYPMlPj1td70E8OK();
-        SetText(_BMmAuS9jZOcAnH8RbqCMvAmbbmO, Module.q<string>(-915037583));
-        SetEnabled(_BMmAuS9jZOcAnH8RbqCMvAmbbmO, true);
+        StopBusyTimer();
+        SetText(skipButton, Module.q<string>(-915037583));
+        SetEnabled(skipButton, true);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void DisableTestButton()
     {
-        SetText(_BMmAuS9jZOcAnH8RbqCMvAmbbmO, Module.t<string>(-832673785));
-        SetEnabled(_BMmAuS9jZOcAnH8RbqCMvAmbbmO, false);
+        SetText(skipButton, Module.t<string>(-832673785));
+        SetEnabled(skipButton, false);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void ShowSkipMode()
     {
         Log(Module.t<string>(-984355406), Module.s<string>(605142838), null);
-        _JovO85ZJDwtCR6Ye2yqxgn0a4rQ();
+        StopCountdownTimer();
         SetText(refreshButton, Module.t<string>(-1181323085));
         SetEnabled(refreshButton, true);
     }
@@ -200,7 +200,7 @@ public partial class MainForm : Form
     {
         lock (pendingSelection)
         {
-            foreach (Viewer viewer in Catalog._gHeaFgPlB27iJwLflrp7ntVkasH())
+            foreach (Viewer viewer in Catalog.GetAllViewers())
             {
                 ShowViewerDetails(viewer);
             }

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 public partial class MainForm : Form
 {
-    private sealed partial class ParticipantBatch
+    private sealed partial class ViewerListClosure
     {
         internal void ProcessParticipants()
         {
@@ -142,10 +142,11 @@ public partial class MainForm : Form
 
         internal bool MatchesAudioDevice(NamedItem device)
         {
-            return device.GetSelectedVoice() == Audio.Device.AudioDevice;
+            return device.Id == Audio.Device.AudioDevice;
         }
     }
 
+#if DIALOGS
     private sealed class MessageNotifier
     {
         public MainForm Owner;
@@ -162,7 +163,9 @@ public partial class MainForm : Form
             Owner.BeginInvoke(new Action(closure.ShowStatus));
         }
     }
+#endif
 
+#if DIALOGS
     private sealed class MessageClosure
     {
         public string Message;
@@ -174,14 +177,14 @@ public partial class MainForm : Form
         {
             Notifier.Owner.Log(Module.r<string>(-1112072919), Module.q<string>(-1022295902) + Message, null);
             Serilog.Log.Information(Module.q<string>(-1022295902) + Message);
-            if (Notifier.Owner.statusMessageLabel != null)
+            if (Notifier.Owner.statusLabel != null)
             {
-                Notifier.Owner.statusStrip.Items.Remove(Notifier.Owner.statusMessageLabel);
+                Notifier.Owner.statusStrip.Items.Remove(Notifier.Owner.statusLabel);
             }
-            Notifier.Owner.statusMessageLabel = new ToolStripLabel(Module.s<string>(-516554248) + Message);
-            Notifier.Owner.statusMessageLabel.Alignment = ToolStripItemAlignment.Right;
-            Notifier.Owner.statusMessageLabel.Padding = new Padding(0, 0, 10, 0);
-            Notifier.Owner.statusStrip.Items.Add(Notifier.Owner.statusMessageLabel);
+            Notifier.Owner.statusLabel = new ToolStripLabel(Module.s<string>(-516554248) + Message);
+            Notifier.Owner.statusLabel.Alignment = ToolStripItemAlignment.Right;
+            Notifier.Owner.statusLabel.Padding = new Padding(0, 0, 10, 0);
+            Notifier.Owner.statusStrip.Items.Add(Notifier.Owner.statusLabel);
             if (Notifier.IsMuted)
             {
                 Notifier.OptionsDialog.ShowDialog();
@@ -192,4 +195,5 @@ public partial class MainForm : Form
             }
         }
     }
+#endif
 }

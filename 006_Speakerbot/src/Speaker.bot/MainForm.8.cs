@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Runtime.CompilerServices;
+using System.Text;
 using System.Windows.Forms;
 
 public partial class MainForm : Form
@@ -12,7 +13,7 @@ public partial class MainForm : Form
 		SecondTimerSetup setup = new SecondTimerSetup();
 		setup.Source = status;
 		setup.Form = this;
-		BeginInvoke(new Action(setup.Apply));
+		BeginInvoke(new Action(setup.UpdateRefresh));
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
@@ -63,47 +64,41 @@ public partial class MainForm : Form
 		countdownActive = false;
 	}
 
-	private void OnImageLoad(object sender, EventArgs e)
+	private async void OnImageLoad(object sender, EventArgs e)
 	{
-		ImageLoadStateMachine machine = default(ImageLoadStateMachine);
-		machine.Builder = AsyncVoidMethodBuilder.Create();
-		machine.Owner = this;
-		machine.State = -1;
-		machine.Builder.Start(ref machine);
+		SetEnabled(closeButton, false);
+		if (source.IsReady)
+		{
+			await source.DisconnectAsync(true);
+		}
+		else
+		{
+			await source.StartAsync();
+		}
+		SetEnabled(closeButton, true);
 	}
 
-	private void OnReloadRequested(object sender, EventArgs e)
+	private async void OnReloadRequested(object sender, EventArgs e)
 	{
-		if (source.IsRefreshing)
-			return;
-		source.Refresh();
+		await source.LogOutAsync();
 	}
 
-	private void OnSaveRecord(object sender, EventArgs e)
+	private async void OnSaveRecord(object sender, EventArgs e)
 	{
-		SaveRecordFlow machine = default(SaveRecordFlow);
-		machine.Builder = AsyncVoidMethodBuilder.Create();
-		machine.Owner = this;
-		machine.State = -1;
-		machine.Builder.Start(ref machine);
+		StopPendingTimer();
+		await source.ConnectAsync(true);
 	}
 
-	private void OnStatusUpdate(object sender, EventArgs e)
+	private async void OnStatusUpdate(object sender, EventArgs e)
 	{
-		StatusUpdateStateMachine machine = default(StatusUpdateStateMachine);
-		machine.Builder = AsyncVoidMethodBuilder.Create();
-		machine.Owner = this;
-		machine.State = -1;
-		machine.Builder.Start(ref machine);
+		StopBusyTimer();
+		await source.ConnectAsync(true);
 	}
 
-	private void OnControlUpdate(object sender, EventArgs e)
+	private async void OnControlUpdate(object sender, EventArgs e)
 	{
-		ControlUpdateStateMachine machine = default(ControlUpdateStateMachine);
-		machine.Builder = AsyncVoidMethodBuilder.Create();
-		machine.Owner = this;
-		machine.State = -1;
-		machine.Builder.Start(ref machine);
+		StopCountdownTimer();
+		await source.ConnectAsync(true);
 	}
 
 	private void RemoveEventItem(ListViewItem item, bool refresh = true)
@@ -115,16 +110,16 @@ public partial class MainForm : Form
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void InitializeTray()
 	{
-		notifyIcon.Icon = Icon;
+		trayIcon.Icon = Icon;
 		Resize += new EventHandler(OnFormResize);
-		notifyIcon.DoubleClick += new EventHandler(OnNotifyIconDoubleClick);
-		NotifyIconExtensions.SetLegacyText(notifyIcon, Text);
-		notifyIcon.ContextMenuStrip = new ContextMenuStrip();
-		notifyIcon.ContextMenuStrip.Items.Add(BuildMenuItem(Module.q<string>(222362539), new EventHandler(OnShowMenuClick), true, true, false, null));
-		notifyIcon.ContextMenuStrip.Items.Add(new ToolStripSeparator());
-		notifyIcon.ContextMenuStrip.Items.Add(BuildMenuItem(Module.q<string>(-1309349664), new EventHandler(OnExitMenuClick), true, true, false, null));
-		optionControl1.DataBindings.Add(Module.r<string>(-756301498), settings.General, Module.s<string>(-1608226622), false, DataSourceUpdateMode.OnPropertyChanged);
-		optionControl2.DataBindings.Add(Module.s<string>(-1024325640), settings.General, Module.s<string>(-51375437), false, DataSourceUpdateMode.OnPropertyChanged);
+		trayIcon.DoubleClick += new EventHandler(OnNotifyIconDoubleClick);
+		SetNotifyIconText(trayIcon, Text);
+		trayIcon.ContextMenuStrip = new ContextMenuStrip();
+		trayIcon.ContextMenuStrip.Items.Add(BuildMenuItem(Module.q<string>(222362539), new EventHandler(OnShowMenuClick), true, true, false, null));
+		trayIcon.ContextMenuStrip.Items.Add(new ToolStripSeparator());
+		trayIcon.ContextMenuStrip.Items.Add(BuildMenuItem(Module.q<string>(-1309349664), new EventHandler(OnExitMenuClick), true, true, false, null));
+		minimizeToTrayCheckBox.DataBindings.Add(Module.r<string>(-756301498), settings.windowSettings, Module.s<string>(-1608226622), false, DataSourceUpdateMode.OnPropertyChanged);
+		closeConfirmationCheckBox.DataBindings.Add(Module.s<string>(-1024325640), settings.windowSettings, Module.s<string>(-51375437), false, DataSourceUpdateMode.OnPropertyChanged);
 		instanceIdLabel.Text = settings.InstanceId.ToString();
 		instanceNameTextBox.Text = settings.InstanceName;
 		saveNameButton.Enabled = false;
@@ -167,21 +162,27 @@ public partial class MainForm : Form
 
 	private void OnActionButtonClick(object sender, EventArgs e)
 	{
-		PlaceholderStateMachine machine = default(PlaceholderStateMachine);
-		machine.Builder = AsyncVoidMethodBuilder.Create();
-		machine.Form = this;
-		machine.State = -1;
-		machine.Builder.Start(ref machine);
+		var message = new StringBuilder();
+		message.AppendLine(Module.t<string>(-23192381) + Program.AssemblyNameText + Module.t<string>(1235106246));
+		message.AppendLine("");
+		message.AppendLine(Module.t<string>(257554784));
+		if (new MessageDialog().ShowSimpleDialog(this, Module.p<string>(102873244) + Program.AssemblyNameText + Module.r<string>(-191473717), message.ToString(), MessageBoxIcon.Question) == DialogResult.OK)
+		{
+			settings.InstanceId = Guid.NewGuid();
+			instanceIdLabel.Text = settings.InstanceId.ToString();
+			Text = string.Format(Module.q<string>(1988782558), Program.AssemblyNameText, settings.InstanceName, Program.CurrentVersion);
+			settings.Save();
+		}
 	}
 
 	private void OnFormResize(object sender, EventArgs e)
 	{
-		if (settings.General.MinimizeToTray)
+		if (settings.windowSettings.MinimizeToTray)
 		{
 			if (WindowState == FormWindowState.Minimized)
 			{
 				Hide();
-				notifyIcon.Visible = true;
+				trayIcon.Visible = true;
 			}
 		}
 	}
@@ -190,14 +191,14 @@ public partial class MainForm : Form
 	{
 		Show();
 		WindowState = FormWindowState.Normal;
-		notifyIcon.Visible = false;
+		trayIcon.Visible = false;
 	}
 
 	private void OnShowMenuClick(object sender, EventArgs e)
 	{
 		Show();
 		WindowState = FormWindowState.Normal;
-		notifyIcon.Visible = false;
+		trayIcon.Visible = false;
 	}
 
 	private void OnExitMenuClick(object sender, EventArgs e)
@@ -222,7 +223,7 @@ public partial class MainForm : Form
 		voiceCombo2.SelectedIndexChanged += new EventHandler(OnVoiceSelected);
 		voiceCombo2.KeyDown += new KeyEventHandler(OnComboKeyDown);
 		ReloadVoiceCombo(voiceCombo2);
-		Catalog.Initialize();
+		Catalog.LoadFromLocalDatabase();
 		viewerTable = new DataTable(Module.t<string>(1659638321));
 		viewerTable.Columns.Add(Module.s<string>(-2102535052), typeof(int));
 		viewerTable.Columns.Add(Module.p<string>(-877461152), typeof(string));
@@ -234,8 +235,8 @@ public partial class MainForm : Form
 		filterView.RowFilter = Module.q<string>(-1742241523);
 		filterView.ListChanged += new ListChangedEventHandler(OnViewersListChanged);
 		viewerList.DisplayMember = Module.p<string>(-877461152);
-		Catalog.ViewerAdded += new EventHandler<Viewer>(BindViewer);
-		Catalog.ViewersLoaded += new EventHandler<IList<Viewer>>(BindViewers);
+		Catalog.ViewerChanged += new EventHandler<Viewer>(BindViewer);
+		Catalog.ViewersChanged += new EventHandler<IList<Viewer>>(BindViewers);
 		viewerList.DataSource = filterView;
 	}
 }

@@ -62,7 +62,7 @@ public partial class MainForm : Form
             while (MoveNext(enumerator))
             {
                 node = CreateTreeNode(enumerator.Current.FormattedMessage);
-                SetTreeNodeBackColor(node, (GetTreeNodeCount(GetNodes(logTreeView)) % 2 == 1) ? grayBackground : GetTreeNodeBackColor(node));
+                SetTreeNodeBackColor(node, (GetTreeNodeCount(GetNodes(logTreeView)) % 2 == 1) ? activeColor : GetTreeNodeBackColor(node));
                 AddTreeNode(GetNodes(logTreeView), node);
                 EnsureTreeNodeVisible(node);
             }
@@ -76,7 +76,9 @@ public partial class MainForm : Form
         }
         voiceEntries.CollectionChanged += OnVoicesChanged;
         BeginInvokeDelegate(this, new Action(ShowAllViewers));
+#if DIALOGS
         RunAsyncFunc(new Func<Task>(RunSpeakLoopAsync));
+#endif
         if (settings.streamlabs.AutoConnect)
         {
             BeginInvokeDelegate(this, new Action(OnSaveClicked));
@@ -175,7 +177,7 @@ public partial class MainForm : Form
     private void ReloadSourceCombo(ComboBox comboBox)
     {
         SetControlBindingContext(comboBox, CreateBindingContext());
-        SetComboBoxDataSource(comboBox, sourceItems);
+        SetComboBoxDataSource(comboBox, voiceList);
     }
 
     private void AdjustDropDownWidth(object sender, EventArgs e)
@@ -209,10 +211,16 @@ public partial class MainForm : Form
 
     private void RefreshSortedVoices(object sender, EventArgs e)
     {
-        filteredVoices.Clear();
-        sortedVoices.AddRange(((IEnumerable<NamedItem>)GetProfileRecords(Provider))
+        if (NeedsInvoke())
+        {
+            BeginInvokeDelegate(this, new EventHandler(RefreshSortedVoices), sender, e);
+            return;
+        }
+        sortedVoices.Clear();
+        sortedVoices.AddRange(((IEnumerable<NamedItem>)GetProfileRecords(Provider)).Where(device => showAllDevicesCheckBox.Checked || device.SuppressSuffix)
             .OrderBy(DelegateCache.IsNotDisabledFilter ?? (DelegateCache.IsNotDisabledFilter = new Func<NamedItem, bool>(DelegateCache.Instance.IsDeviceEnabled)))
             .ThenBy(DelegateCache.NameTextSelector ?? (DelegateCache.NameTextSelector = new Func<NamedItem, string>(DelegateCache.Instance.GetDeviceName))));
+        voiceList.ResetBindings();
     }
 
     private void OnFormClosing(object sender, FormClosingEventArgs e)
@@ -232,17 +240,19 @@ public partial class MainForm : Form
         if (IsTimerEnabled(refreshTimer))
         {
             StopElapsedTimer(refreshTimer);
+#if DIALOGS
             RemoveTimerElapsed(refreshTimer, new ElapsedEventHandler(OnRefreshTimerElapsed));
+#endif
         }
         voiceEntries.CollectionChanged -= OnVoicesChanged;
         UnwireEvents();
-        EventSource.VoiceUpdated -= ScheduleVoiceUpdate;
-        EventSource.SpeakerRefreshRequested -= ScheduleSpeakerRefresh;
-        EventSource.SelectionLogged -= LogSelection;
-        EventSource.ItemSelected -= OnItemSelected;
+        EventSource.SpeechRendered -= ScheduleVoiceUpdate;
+        EventSource.SpeechQueued -= ScheduleSpeakerRefresh;
+        EventSource.SpeechFailed -= LogSelection;
+        EventSource.SpeechStarted -= OnItemSelected;
         EventSource.StateChanged -= OnStateChanged;
-        EventSource.MessageLogged -= LogMessage;
-        JobRunner.PairReported -= LogPair;
+        EventSource.ErrorOccurred -= LogMessage;
+        webSocketClient.LogEntryAdded -= LogPair;
         UnsubscribeFromConnectionEvents();
         UnsubscribeFromEvents();
         UnsubscribeFromViewEvents();

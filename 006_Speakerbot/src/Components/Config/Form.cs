@@ -53,7 +53,7 @@ public partial class MainForm : Form
         if (voice == null)
             preset.Name = Module.t<string>(1661798637);
         else
-            preset.Name = GetNameText(voice);
+            preset.Name = voice.Name;
 
         TargetDisplay target = new TargetDisplay
         {
@@ -91,7 +91,7 @@ public partial class MainForm : Form
         VoiceInfo voice = PresetCombo.SelectedItem as VoiceInfo;
 
         if (voice != null)
-            preset.Name = GetNameText(voice);
+            preset.Name = voice.Name;
         else
             preset.Name = Module.q<string>(-1996883793);
 
@@ -146,7 +146,7 @@ public partial class MainForm : Form
     {
         startServerButton.Enabled = false;
 
-        if (!syncClient.StartListening())
+        if (!syncClient.StartServer())
         {
             MessageBox.Show(Module.t<string>(36748860),
                 Module.s<string>(-1890467240), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);

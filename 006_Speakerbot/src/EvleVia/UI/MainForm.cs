@@ -60,18 +60,18 @@ public partial class MainForm : Form
         {
             form.Log("", "", null);
 
-            Bitmap image = form.DownloadThumbnail(source.GetName());
+            Bitmap image = AppResources.ImageAsset3;
             form.previewBox.SizeMode = PictureBoxSizeMode.Normal;
             form.previewBox.Image = image;
-            form.titleLabel.Text = source.GetText();
+            form.titleLabel.Text = source.Display;
 
             string detail = "";
-            if (source.IsReady())
+            if ((source as ChatMessage2)?.BroadcasterType == "partner")
             {
                 detail = "";
             }
 
-            if (source.IsEmpty())
+            if ((source as ChatMessage2)?.BroadcasterType == "affiliate")
             {
                 detail = "";
             }
@@ -92,12 +92,12 @@ public partial class MainForm : Form
         {
             if (config.IsActive)
             {
-                owner.StopCountdownTimer();
+                owner.StopPendingTimer();
                 owner.retryCount = config.Priority;
-                owner.countdownTimer = new Timer();
-                owner.countdownTimer.Interval = 1000;
-                owner.countdownTimer.Tick += owner.OnPendingCountChanged;
-                owner.countdownTimer.Start();
+                owner.pendingTimer = new Timer();
+                owner.pendingTimer.Interval = 1000;
+                owner.pendingTimer.Tick += owner.OnPendingCountChanged;
+                owner.pendingTimer.Start();
                 owner.isLoaded = true;
                 owner.saveButton2.Text = string.Format("", owner.retryCount);
             }
@@ -106,10 +106,11 @@ public partial class MainForm : Form
                 owner.saveButton2.Text = "";
             }
 
-            owner.saveButton2.Enabled = owner.source.IsEditable;
+            owner.saveButton2.Enabled = owner.source.IsReady;
         }
     }
 
+#if DIALOGS
     private async Task ShowSettingsDialogAsync(bool isEnabled)
     {
         var notifier = new MessageNotifier();
@@ -123,9 +124,12 @@ public partial class MainForm : Form
         notifier.OptionsDialog.ReleaseSelected -= AddStatusLabel;
         notifier.OptionsDialog.Dispose();
     }
+#endif
 
+#if DIALOGS
     private async void ReloadVoices()
     {
         await LoadVoicesAsync(true);
     }
+#endif
 }

@@ -164,7 +164,7 @@ public partial class MainForm : Form
 				throw CreateArgumentException(Module.p<string>(-1312698311));
 			}
 
-			bool sameName = IsSameText(item.Device.Name, SearchBox.Text);
+			bool sameName = StringsEqual(item.Device.Name, SearchBox.Text);
 			SaveButton.Enabled = !(sameName & exists);
 		}
 		ApplyButton.Enabled = !exists;

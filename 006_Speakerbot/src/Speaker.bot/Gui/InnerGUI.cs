@@ -12,24 +12,20 @@ public partial class MainForm
 	private void InitializeLayout()
 	{
 		source.StatusChanged2 += this.LogPair;
-		source.ErrorRaised += this.OnErrorRaised;
-		source.ThumbnailAdded += this.OnThumbnailAdded;
-		source.ThumbnailRemoved += this.RemoveThumbnailItem;
-		source.PreviewRequested += this.OnPreviewRequested;
-		this.saveButton2.Click += this.OnSaveButtonClicked;
-		this.refreshButton.Click += this.OnRefreshButtonClicked;
-		this.skipButton.Click += this.OnSkipButtonClicked;
-		source.CloseRequested += this.OnCloseClicked;
-		this.closeButton.Click += this.OnCloseButtonClicked;
+		source.Connected += this.OnErrorRaised;
+		source.RewardAdded += this.OnThumbnailAdded;
+		source.RewardRemoved += this.RemoveThumbnailItem;
+		source.PageLoaded += this.OnPreviewRequested;
+		this.saveButton2.Click += this.OnSaveRecord;
+		this.refreshButton.Click += this.OnControlUpdate;
+		this.skipButton.Click += this.OnStatusUpdate;
+		this.closeButton.Click += this.OnImageLoad;
 		source.RefreshRequested += this.OnRefreshClicked;
-		this.cancelButton.Click += this.OnCancelButtonClicked;
-		source.OpenRequested += this.OnOpenClicked;
+		this.cancelButton.Click += this.OnReloadRequested;
 		source.StatusChanged += this.OnStatusChanged;
-		source.SaveRequested += this.OnSaveRequested;
-		source.ProgressUpdated += this.OnProgressUpdated;
-		source.CancelRequested += this.OnCancelClicked;
-		source.SelectionCleared += this.OnSelectionCleared;
-		source.PreviewClosed += this.OnPreviewClosed;
+		source.CloseRequested += this.OnSaveRequested;
+		source.TimedOut += this.OnProgressUpdated;
+		source.SessionClosed += this.OnCancelClicked;
 		this.saveButton2.Enabled = false;
 		this.skipButton.Enabled = false;
 		this.refreshButton.Enabled = false;
@@ -42,19 +38,15 @@ public partial class MainForm
 	private void UnwireEvents()
 	{
 		source.StatusChanged2 -= this.LogPair;
-		source.ThumbnailAdded -= this.OnThumbnailAdded;
-		source.ErrorRaised -= this.OnErrorRaised;
-		source.ThumbnailRemoved -= this.RemoveThumbnailItem;
-		source.PreviewRequested -= this.OnPreviewRequested;
-		source.CloseRequested -= this.OnCloseClicked;
+		source.RewardAdded -= this.OnThumbnailAdded;
+		source.Connected -= this.OnErrorRaised;
+		source.RewardRemoved -= this.RemoveThumbnailItem;
+		source.PageLoaded -= this.OnPreviewRequested;
 		source.RefreshRequested -= this.OnRefreshClicked;
-		source.OpenRequested -= this.OnOpenClicked;
 		source.StatusChanged -= this.OnStatusChanged;
-		source.SaveRequested -= this.OnSaveRequested;
-		source.ProgressUpdated -= this.OnProgressUpdated;
-		source.CancelRequested -= this.OnCancelClicked;
-		source.SelectionCleared -= this.OnSelectionCleared;
-		source.PreviewClosed -= this.OnPreviewClosed;
+		source.CloseRequested -= this.OnSaveRequested;
+		source.TimedOut -= this.OnProgressUpdated;
+		source.SessionClosed -= this.OnCancelClicked;
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
@@ -151,7 +143,7 @@ public partial class MainForm
 			SpeechListViewItem lv = (SpeechListViewItem)item;
 			if (!(lv.Entry != removeState.target))
 			{
-				MarkItemRemoved(lv, true);
+				RemoveEventItem(lv, true);
 				return;
 			}
 		}
@@ -167,18 +159,18 @@ public partial class MainForm
 
 	private void OnErrorRaised(object sender, StatusEventArgs e)
 	{
-		LogError(GetReportSourceLabel(e));
-		if (!IsReportSourceEnabled(e))
+		LogError(GetTextSecondary(e));
+		if (!IsSourceEnabled(e))
 		{
 			return;
 		}
-		MessageBox.Show(GetReportSourceLabel(e), GetReportSourceKey(e), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+		MessageBox.Show(GetTextSecondary(e), GetTextPrimary(e), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 		base.BeginInvoke(new Action(this.EnableSaveButton));
 	}
 
 	private void OnSelectionCleared(object sender, EventArgs e)
 	{
-		base.BeginInvoke(new Action(this.ClearSelection));
+		base.BeginInvoke(new Action(this.EnableSaveAndStopTimer));
 	}
 
 	private void OnPreviewClosed(object sender, EventArgs e)
@@ -207,7 +199,7 @@ public partial class MainForm
 		{
 			return;
 		}
-		this.RunSave();
+		this.StopPendingTimer();
 	}
 
 	private void OnRefreshClicked(object sender, EventArgs e)
@@ -225,13 +217,13 @@ public partial class MainForm
 		SaveState save = new SaveState();
 		save.Source = e;
 		save.Form = this;
-		base.BeginInvoke(new Action(save.Execute));
+		base.BeginInvoke(new Action(save.UpdateStatus));
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void OnBusyCountChanged(object sender, EventArgs e)
 	{
-		if (!isBusy)
+		if (!busyPending)
 		{
 			return;
 		}
@@ -241,7 +233,7 @@ public partial class MainForm
 		{
 			return;
 		}
-		this.RunSkip();
+		this.StopBusyTimer();
 	}
 
 	private void OnCancelClicked(object sender, EventArgs e)

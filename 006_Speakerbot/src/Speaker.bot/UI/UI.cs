@@ -10,13 +10,13 @@ public partial class MainForm : Form
     private void AddWordButtonClick(object o, EventArgs e)
     {
         string reward = GetControlText(filterTextBox);
-        if (IsNullOrEmptyText(reward))
+        if (IsTextEmpty(reward))
         {
             return;
         }
         AddListBoxItem(GetListBoxItems(wordListBox), reward);
-        settings._TranslatedRedeems.Add(reward);
-        settings.SaveTranslatedRedeems();
+        settings.badWords.Add(reward);
+        settings.Save();
         SetText(filterTextBox, string.Empty);
         SetEnabled(applyFilterButton, false);
     }
@@ -27,22 +27,22 @@ public partial class MainForm : Form
         {
             return;
         }
-        var selected = GetSelectedListBoxItem(wordListBox) as string;
+        var selected = GetListBoxSelectedItem(wordListBox) as string;
         RemoveListBoxItem(GetListBoxItems(wordListBox), selected);
-        settings._TranslatedRedeems.Remove(selected);
-        settings.SaveTranslatedRedeems();
-        SetSelectedListBoxItem(wordListBox, null);
+        settings.badWords.Remove(selected);
+        settings.Save();
+        SetListBoxSelectedItem(wordListBox, null);
     }
 
     private void FilterModeChanged(object o, EventArgs e)
     {
        settings.BadWordFilter = (ProfanityFilterMode) GetSelectedIndex((ComboBox)o);
-       settings.SaveTranslatedRedeems();
+       settings.Save();
     }
 
     private void WordListSelectionChanged(object sender, EventArgs e)
     {
-        SetEnabled(upButton, GetSelectedListBoxItem((ListBox)sender) != null);
+        SetEnabled(upButton, GetListBoxSelectedItem((ListBox)sender) != null);
     }
 
     #endregion
@@ -50,31 +50,31 @@ public partial class MainForm : Form
     #region General Subscriptions
     public void SubscribeToEvents()
     {
-        AsyncService.ErrorRaised += OnErrorRaised;
-        AsyncService.ConnectionChanged += OnConnectionChanged;
-        AsyncService.Ready += OnReady;
-        AsyncService.StatusTextChanged += OnStatusTextChanged;
-        AsyncService.ServerDisconnected += OnServerDisconnected;
-        AsyncService.LogUpdated += OnLogUpdated;
-        AsyncService.LogPairReceived += LogPair;
+        socketBridge.Closed += OnErrorRaised;
+        socketBridge.Reconnecting += OnConnectionChanged;
+        socketBridge.Ready += OnReady;
+        socketBridge.Stopped += OnStatusTextChanged;
+        socketBridge.Heartbeat += OnServerDisconnected;
+        socketBridge.SessionStarted += OnLogUpdated;
+        socketBridge.MessageReceived += LogPair;
 
-        SetChecked(autoConnectCheckBox, settings.Settings.AutoConnect);
-        SetChecked(autoReconnectCheckBox, settings.Settings.AutoReconnect);
+        SetChecked(autoConnectCheckBox, settings.StreamElements.AutoConnect);
+        SetChecked(autoReconnectCheckBox, settings.StreamElements.AutoReconnect);
 
         AddClickHandler(pauseButton, OnWordsLoadedAsync);
         AddClickHandler(resetButton, RefreshWhenReady);
-        BindCheckedChanged(autoConnectCheckBox, AutoConnectCheckChanged);
-        BindCheckedChanged(autoReconnectCheckBox, AutoReconnectCheckChanged);
+        AddCheckBoxCheckedChanged(autoConnectCheckBox, AutoConnectCheckChanged);
+        AddCheckBoxCheckedChanged(autoReconnectCheckBox, AutoReconnectCheckChanged);
     }
 
     public void UnsubscribeFromEvents()
     {
-        AsyncService.ErrorRaised -= OnErrorRaised;
-        AsyncService.ConnectionChanged -= OnConnectionChanged;
-        AsyncService.Ready -= OnReady;
-        AsyncService.StatusTextChanged -= OnStatusTextChanged;
-        AsyncService.ServerDisconnected -= OnServerDisconnected;
-        AsyncService.LogUpdated -= OnLogUpdated;
+        socketBridge.Closed -= OnErrorRaised;
+        socketBridge.Reconnecting -= OnConnectionChanged;
+        socketBridge.Ready -= OnReady;
+        socketBridge.Stopped -= OnStatusTextChanged;
+        socketBridge.Heartbeat -= OnServerDisconnected;
+        socketBridge.SessionStarted -= OnLogUpdated;
     }
 
     private void OnErrorRaised(object o, EventArgs e)
@@ -110,46 +110,46 @@ public partial class MainForm : Form
 
     private void RefreshWhenReady(object o, EventArgs e)
     {
-        if (AsyncService.IsRunning)
+        if (socketBridge.IsConnected)
         {
             return;
         }
 
-        AsyncService.Reset();
-        settings.SaveTranslatedRedeems();
+        socketBridge.Shutdown();
+        settings.Save();
     }
 
     #endregion
 
-    #region Settings
+    #region StreamElements
 
     private void AutoConnectCheckChanged(object o, EventArgs e)
     {
-        settings.Settings.AutoConnect = IsChecked((CheckBox)o);
+        settings.StreamElements.AutoConnect = IsChecked((CheckBox)o);
     }
 
     private void AutoReconnectCheckChanged(object o, EventArgs e)
     {
-        settings.Settings.AutoReconnect = IsChecked((CheckBox)o);
+        settings.StreamElements.AutoReconnect = IsChecked((CheckBox)o);
 
-        if (!settings.Settings.AutoReconnect)
+        if (!settings.StreamElements.AutoReconnect)
         {
-            AsyncService.CancelReconnect();
+            socketBridge.StopHeartbeat();
         }
     }
 
     private void ConnectAtStartupChecked(object o, EventArgs e)
     {
-        settings.StartupOptions.AutoConnect = IsChecked((CheckBox)o);
+        settings.streamlabs.AutoConnect = IsChecked((CheckBox)o);
     }
 
     private void ReconnectAtStartupChecked(object o, EventArgs e)
     {
-        settings.StartupOptions.AutoReconnect = IsChecked((CheckBox)o);
+        settings.streamlabs.AutoReconnect = IsChecked((CheckBox)o);
 
-        if (!settings.StartupOptions.AutoReconnect)
+        if (!settings.streamlabs.AutoReconnect)
         {
-            JobRunner.CancelReconnect();
+            webSocketClient.StopReconnect();
         }
     }
 
@@ -159,30 +159,30 @@ public partial class MainForm : Form
 
     public void SubscribeToViewEvents()
     {
-        ViewModel.StatusChanged += OnStatusChanged;
-        ViewModel.ErrorRaised += OnErrorRaised2;
+        streamerBotClient.ConnectionStateChanged += OnStatusChanged;
+        streamerBotClient.LogRaised += OnErrorRaised2;
 
-        SetPictureImage(logoPictureBox, AppResources.ImageAsset3);
+        SetPictureBoxImage(logoPictureBox, AppResources.ImageAsset3);
         RefreshControl(logoPictureBox);
         SetControlFont(headerLabel, CreateFontWithStyle(GetFontFamily(GetMessageBoxFont()), 12f, FontStyle.Bold));
-        AddClickHandler(clearButton, OnLayoutRequestedAsync);
-        AddClickHandler(refreshButton, PollStatusUpdate);
+        AddClickHandler(cloudLoginButton, OnLayoutRequestedAsync);
+        AddClickHandler(cloudRefreshButton, PollStatusUpdate);
     }
 
     public void UnsubscribeFromViewEvents()
     {
-        ViewModel.StatusChanged -= OnStatusChanged;
-        ViewModel.ErrorRaised -= OnErrorRaised2;
+        streamerBotClient.ConnectionStateChanged -= OnStatusChanged;
+        streamerBotClient.LogRaised -= OnErrorRaised2;
     }
 
-    private void OnErrorRaised2(object o, StatusEventArgs e)
+    private void OnErrorRaised2(object o, LogMessage e)
     {
-        LogError(GetReportSourceLabel(e));
-        ShowMessageBox(GetReportSourceLabel(e), GetReportSourceKey(e), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+        LogError(e.Message);
+        ShowMessageBox(e.Message, e.Source, MessageBoxButtons.OK, MessageBoxIcon.Hand);
         BeginInvokeDelegate(this, new Action(EnableClearButton));
     }
 
-    private void OnStatusChanged(object o, ConnectedEventArgs e)
+    private void OnStatusChanged(object o, ConnectionStateEventArgs e)
     {
         var closure = new StatusDisplayClosure();
         closure.Host = this;
@@ -192,12 +192,12 @@ public partial class MainForm : Form
 
     private void PollStatusUpdate(object o, EventArgs e)
     {
-        if (ViewModel.IsBusy)
+        if (streamerBotClient.IsAuthenticated)
         {
             return;
         }
 
-        ViewModel.UpdateStatus();
+        _ = streamerBotClient.ReceiveAsync(true);
     }
 
     #endregion
@@ -206,31 +206,31 @@ public partial class MainForm : Form
 
     public void SubscribeToConnectionEvents()
     {
-        ChatMessage message;
-        JobRunner.Connected += OnConnectedUi;
-        JobRunner.Disconnected += OnDisconnectedUi;
-        JobRunner.Reconnecting += OnReconnectingUi;
-        JobRunner.LogPairReceived += LogPair;
+        Speaker.bot.Models.OAuthTokens message;
+        webSocketClient.Connected += OnConnectedUi;
+        webSocketClient.Closed += OnDisconnectedUi;
+        webSocketClient.Disconnected += OnReconnectingUi;
+        webSocketClient.LogEntryAdded += LogPair;
 
-        SetChecked(connectAtStartupCheckBox, settings.StartupOptions.AutoConnect);
-        SetChecked(reconnectAtStartupCheckBox, settings.StartupOptions.AutoReconnect);
+        SetChecked(connectAtStartupCheckBox, settings.streamlabs.AutoConnect);
+        SetChecked(reconnectAtStartupCheckBox, settings.streamlabs.AutoReconnect);
 
-        if (KeyValueStore.TryGet(KnownGuids.ThirdId, out message) && !IsNullOrEmptyText(GetItemLabel(message)))
+        if (tokenStore.TryGetToken(KnownGuids.ThirdId, out message) && !IsTextEmpty(GetAlternateText(message)))
         {
-            SetText(nameTextBox, GetItemLabel(message));
+            SetText(nameTextBox, GetAlternateText(message));
         }
 
-        BindTextChanged(nameTextBox, OnAutoTaskRequestedAsync);
+        AddControlTextChanged(nameTextBox, OnAutoTaskRequestedAsync);
         AddClickHandler(startButton, OnWordListRefreshAsync);
-        BindCheckedChanged(connectAtStartupCheckBox, ConnectAtStartupChecked);
-        BindCheckedChanged(reconnectAtStartupCheckBox, ReconnectAtStartupChecked);
+        AddCheckBoxCheckedChanged(connectAtStartupCheckBox, ConnectAtStartupChecked);
+        AddCheckBoxCheckedChanged(reconnectAtStartupCheckBox, ReconnectAtStartupChecked);
     }
 
     public void UnsubscribeFromConnectionEvents()
     {
-        JobRunner.Connected -= OnConnectedUi;
-        JobRunner.Disconnected -= OnDisconnectedUi;
-        JobRunner.Reconnecting -= OnReconnectingUi;
+        webSocketClient.Connected -= OnConnectedUi;
+        webSocketClient.Closed -= OnDisconnectedUi;
+        webSocketClient.Disconnected -= OnReconnectingUi;
     }
 
     private void OnConnectedUi(object o, EventArgs e)
@@ -240,7 +240,7 @@ public partial class MainForm : Form
 
     private void OnDisconnectedUi(object o, EventArgs e)
     {
-        BeginInvokeDelegate(this, new Action(ShowDisconnectedState));
+        BeginInvokeDelegate(this, new Action(DisableStartButton));
     }
 
     private void OnReconnectingUi(object o, EventArgs e)

@@ -10,7 +10,7 @@ public partial class MainForm : Form
   private void OnEventItemSelected(object sender, ListViewItemSelectionChangedEventArgs e)
   {
     nameTextBox4.Text = Module.q<string>(1433842613);
-    clearCheck.Checked = false;
+    rewardMessageEnabledCheck.Checked = false;
     sayTextBox.Text = string.Empty;
     addButton2.Enabled = false;
     testButton.Enabled = false;
@@ -18,7 +18,7 @@ public partial class MainForm : Form
 
     if (eventList.SelectedItems.Count != 1)
     {
-      connectButton.Enabled = false;
+      removeRewardButton.Enabled = false;
       sayInputCheck.Enabled = false;
       activeCheck.Enabled = false;
       activeCheck.Checked = false;
@@ -47,7 +47,7 @@ public partial class MainForm : Form
     weightedListView.Items.AddRange(items.ToArray());
 
     profileCombo.SelectedIndex = speakerItems.ToList().FindIndex(a => a.SnapshotAudioDevice == p.Entry.Voice);
-    connectButton.Enabled = true;
+    removeRewardButton.Enabled = true;
     activeCheck.Checked = p.Entry.Ignored;
     sayInputCheck.Checked = p.Entry.SayInput;
     sayInputCheck.Enabled = true;

@@ -200,12 +200,12 @@ public partial class MainForm : Form
 
     internal static string GetTextPrimary(StatusEventArgs args)
     {
-        return args.GetPrimaryText();
+        return args.Title;
     }
 
     internal static string GetTextSecondary(StatusEventArgs args)
     {
-        return args.GetSecondaryText();
+        return args.Message;
     }
 
     internal static string GetAlternateText(Speaker.bot.Models.OAuthTokens source)
@@ -341,7 +341,7 @@ public partial class MainForm : Form
 
     internal static bool IsSourceEnabled(StatusEventArgs args)
     {
-        return args.IsSourceEnabled();
+        return args.IsError;
     }
 
     internal static string FormatString(string format, object arg)
@@ -744,10 +744,12 @@ public partial class MainForm : Form
         return new System.Timers.Timer();
     }
 
+#if DIALOGS
     internal static void InitializeStartup()
     {
         ModelRegistry.Initialize();
     }
+#endif
 
     internal static string FormatStringThreeArgs(string format, object arg0, object arg1, object arg2)
     {
@@ -956,32 +958,32 @@ public partial class MainForm : Form
 
     internal static object GetReportItemData(AudioSession args)
     {
-        return args.GetData();
+        return ((VoiceClip)args).Extra;
     }
 
     internal static string GetReportItemTitle(AudioSession args)
     {
-        return args.GetTitle();
+        return ((VoiceClip)args).VoiceName;
     }
 
     internal static double GetReportItemWidth(AudioSession args)
     {
-        return args.GetWidth();
+        return ((VoiceClip)args).Rate;
     }
 
     internal static double GetReportItemHeight(AudioSession args)
     {
-        return args.GetHeight();
+        return ((VoiceClip)args).Volume;
     }
 
     internal static float GetReportItemScale(AudioSession args)
     {
-        return args.GetScale();
+        return (float)((VoiceClip)args).Weight;
     }
 
     internal static bool IsReportItemVisible(AudioSession args)
     {
-        return args.IsVisible();
+        return ((VoiceClip)args).IsSsml;
     }
 
     internal static string FormatWithArguments(string format, object[] args)
@@ -991,7 +993,7 @@ public partial class MainForm : Form
 
     internal static string GetReportItemText(AudioSession args)
     {
-        return args.GetText();
+        return ((VoiceClip)args).Text;
     }
 
     internal static void LogInformationWithArgs(string messageTemplate, object[] args)

@@ -6,20 +6,20 @@ public class VoiceItemView : ListViewItem
 {
 	private readonly VoiceCommand _command;
 
-	private VoiceProfile2 _voice;
+	private DeviceModel _voice;
 
-	private readonly PresetStore _presetStore;
+	private readonly SpeakerPersistence _presetStore;
 
 	public VoiceCommand Voice => _command;
 
 	public VoiceItemView(VoiceCommand command)
 	{
-		_presetStore = (PresetStore)Program.Services.GetService(typeof(PresetStore));
+		_presetStore = (SpeakerPersistence)Program.Services.GetService(typeof(SpeakerPersistence));
 		_command = command;
 		base.Tag = command;
 		command.PropertyChanged += OnCommandPropertyChanged;
 		base.Text = command.Command;
-		_voice = _presetStore.FindItemWithVoices(_command.Voice);
+		_voice = _presetStore.FindSpeakerInIds(_command.Voice);
 		if (_voice != null)
 		{
 			_voice.PropertyChanged += OnVoicePropertyChanged;
@@ -43,7 +43,7 @@ public class VoiceItemView : ListViewItem
 		}
 		else
 		{
-			VoiceProfile2 voice = _presetStore.FindItemWithVoices(_command.Voice);
+			DeviceModel voice = _presetStore.FindSpeakerInIds(_command.Voice);
 			if (_voice != voice)
 			{
 				if (_voice != null)

@@ -6,9 +6,9 @@ using Speaker;
 
 public class ListWeights : ListViewItem
 {
-	private readonly WeightedSetting _weight;
+	private readonly WeightedEntry _weight;
 
-	public WeightedSetting WeightModel => _weight;
+	public WeightedEntry WeightModel => _weight;
 
 	public void Detach()
 	{
@@ -28,11 +28,14 @@ public class ListWeights : ListViewItem
 		subItems[2].Text = _weight.String;
 	}
 
-	public ListWeights(WeightedSetting weight)
+	public ListWeights(WeightedEntry weight)
 	{
 		_weight = weight;
 		base.Tag = weight;
 		_weight.PropertyChanged += OnWeightCommandChanged;
+		base.Text = _weight.Weight.ToString("F1");
+		base.SubItems.Add(_weight.Enabled ? Module.q<string>(-490629644) : Module.s<string>(2104186885));
+		base.SubItems.Add(_weight.String);
 	}
 
 }

@@ -14,9 +14,9 @@ public partial class MainForm : Form
 		}
 		try
 		{
-			if (await EventSource.InitializeGoogle(true))
+			if (await EventSource.ConnectGoogleAsync(true))
 			{
-				settings.Speech.EnabledVoiceTypes.Add(VoiceType.Google);
+				settings.textToSpeech.Engines.Add(VoiceType.Google);
 				addGoogleButton.Enabled = false;
 				voiceTypes.Add(VoiceType.Google);
 				deleteButton2.Enabled = true;
@@ -38,19 +38,19 @@ public partial class MainForm : Form
 			return;
 		}
 		string forAzureKeyInput = secretTextBox.Text;
-		string forAzureRegionInput = regionTextBox.Text;
+		string forAzureRegionInput = azureRegionTextBox.Text;
 		if (string.IsNullOrEmpty(forAzureKeyInput) || string.IsNullOrEmpty(forAzureRegionInput))
 		{
 			MessageBox.Show("Please Input Azure key and region.", "?", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			return;
 		}
-		settings.Speech.AzureSubscriptionKey = forAzureKeyInput;
-		settings.Speech.AzureServiceRegion = forAzureRegionInput;
+		settings.textToSpeech.AzureSubscriptionKey = forAzureKeyInput;
+		settings.textToSpeech.AzureServiceRegion = forAzureRegionInput;
 		try
 		{
-			if (await EventSource.InitializeAzure(true))
+			if (await EventSource.ConnectAzureAsync(true))
 			{
-				settings.Speech.EnabledVoiceTypes.Add(VoiceType.Azure);
+				settings.textToSpeech.Engines.Add(VoiceType.Azure);
 				addAzureButton.Enabled = false;
 				voiceTypes.Add(VoiceType.Azure);
 				deleteButton2.Enabled = true;
@@ -67,17 +67,17 @@ public partial class MainForm : Form
 
 	private async void AddSapiButton_Click(object sender, EventArgs e)
 	{
-		if (voiceTypes.Contains(VoiceType.Sapi))
+		if (voiceTypes.Contains(VoiceType.Windows))
 		{
 			return;
 		}
 		try
 		{
-			if (await EventSource.InitializeSapi(true))
+			if (await EventSource.EnsureVoiceAsync())
 			{
-				settings.Speech.EnabledVoiceTypes.Add(VoiceType.Sapi);
+				settings.textToSpeech.Engines.Add(VoiceType.Windows);
 				addSapiButton.Enabled = false;
-				voiceTypes.Add(VoiceType.Sapi);
+				voiceTypes.Add(VoiceType.Windows);
 				deleteButton2.Enabled = true;
 			}
 		}

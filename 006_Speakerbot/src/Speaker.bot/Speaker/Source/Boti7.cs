@@ -15,14 +15,14 @@ public partial class MainForm : Form
             return;
         }
 
-        settings.VoiceSettings.AcapelaUsername = acapelaUsernameTextBox.Text;
-        settings.VoiceSettings.AcapelaPassword = acapelaPasswordTextBox.Text;
+        settings.textToSpeech.AcapelaUsername = acapelaUsernameTextBox.Text;
+        settings.textToSpeech.AcapelaPassword = acapelaPasswordTextBox.Text;
         try
         {
-            var result = await EventSource.InitAcapelaAsync(true);
+            var result = await EventSource.ConnectAcapelaAsync(true);
             if (result)
             {
-                settings.VoiceSettings.EnabledVoices.Add(VoiceType.Acapela);
+                settings.textToSpeech.Engines.Add(VoiceType.Acapela);
                 acapelaLoginButton.Enabled = false;
                 voiceTypes.Add(VoiceType.Acapela);
                 deleteButton2.Enabled = true;
@@ -34,15 +34,15 @@ public partial class MainForm : Form
             Log(@"acapela", ae.Message, null);
             Serilog.Log.Error("{Error}", ae);
         }
-        settings.EnableEventProcessorMenuItem();
+        settings.Save();
     }
 
     private async void AwsLogin()
     {
-        if (voiceTypes.Contains(VoiceType.AmazonPolly))
+        if (voiceTypes.Contains(VoiceType.Amazon))
             return;
-        if (string.IsNullOrEmpty(awsAccessKeyIdTextBox.Text) ||
-            string.IsNullOrEmpty(awsSecretAccessKeyTextBox.Text))
+        if (string.IsNullOrEmpty(awsAccessKeyTextBox.Text) ||
+            string.IsNullOrEmpty(awsSecretKeyTextBox.Text))
         {
             MessageBox.Show(
                 "Please ensure the Access key id, and Secret Access Key text boxes have valid Amazon Polly Credentials, and then try again.",
@@ -51,16 +51,16 @@ public partial class MainForm : Form
             return;
         }
 
-        settings.VoiceSettings.AwsAccessKeyId = awsAccessKeyIdTextBox.Text;
-        settings.VoiceSettings.AwsSecretAccessKey = awsSecretAccessKeyTextBox.Text;
+        settings.textToSpeech.AwsAccessKeyId = awsAccessKeyTextBox.Text;
+        settings.textToSpeech.AwsSecretAccessKey = awsSecretKeyTextBox.Text;
         try
         {
-            var result = await EventSource.InitAmazonPollyAsync(true);
+            var result = await EventSource.ConnectAwsAsync(true);
             if (result)
             {
-                settings.VoiceSettings.EnabledVoices.Add(VoiceType.AmazonPolly);
+                settings.textToSpeech.Engines.Add(VoiceType.Amazon);
                 awsLoginButton.Enabled = false;
-                voiceTypes.Add(VoiceType.AmazonPolly);
+                voiceTypes.Add(VoiceType.Amazon);
                 deleteButton2.Enabled = true;
             }
         }
@@ -70,7 +70,7 @@ public partial class MainForm : Form
             Log(@"amazonpolly", ape.Message, null);
             Serilog.Log.Error("{Error}", ape);
         }
-        settings.EnableEventProcessorMenuItem();
+        settings.Save();
     }
 
     private async void AllaVelLogin()
@@ -84,14 +84,14 @@ public partial class MainForm : Form
             return;
         }
 
-        settings.VoiceSettings.AllaVelUsername = allaVelUsernameTextBox.Text;
-        settings.VoiceSettings.AllaVelPassword = allaVelPasswordTextBox.Text;
+        settings.textToSpeech.AllaVelUsername = allaVelUsernameTextBox.Text;
+        settings.textToSpeech.AllaVelPassword = allaVelPasswordTextBox.Text;
         try
         {
-            var result = await EventSource.InitAllaVelAsync(true);
+            var result = await EventSource.ConnectAllaVelAsync(true);
             if (result)
             {
-                settings.VoiceSettings.EnabledVoices.Add(VoiceType.AllaVel);
+                settings.textToSpeech.Engines.Add(VoiceType.AllaVel);
                 allaVelLoginButton.Enabled = false;
                 voiceTypes.Add(VoiceType.AllaVel);
                 deleteButton2.Enabled = true;
@@ -103,6 +103,6 @@ public partial class MainForm : Form
             Log(@"allavel", ce.Message, null);
             Serilog.Log.Error("{Error}", ce);
         }
-        settings.EnableEventProcessorMenuItem();
+        settings.Save();
     }
 }

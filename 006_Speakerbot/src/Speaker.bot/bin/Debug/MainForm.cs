@@ -22,15 +22,15 @@ public partial class MainForm : Form
 			global::MainForm.ShowMessage(global::Module.q<string>(433023620), global::Module.t<string>(-830513469), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			return;
 		}
-		this.settings.VoiceSettings.TalteNoUserId = global::MainForm.GetControlText(talteNoUserIdTextBox);
-		this.settings.VoiceSettings.TalteNoApiKey = global::MainForm.GetControlText(talteNoApiKeyTextBox);
+		this.settings.textToSpeech.TalteNoUserId = global::MainForm.GetControlText(talteNoUserIdTextBox);
+		this.settings.textToSpeech.TalteNoApiKey = global::MainForm.GetControlText(talteNoApiKeyTextBox);
 		try
 		{
-			bool connected = await this.EventSource.ConnectTalteNo(supressMessage: true);
+			bool connected = await this.EventSource.ConnectTalteNoAsync(supressMessage: true);
 			if (connected)
 			{
-				this.settings.VoiceSettings.EnabledVoiceTypes.Add(VoiceType.TalteNo);
-				global::MainForm.SetControlEnabled(this.talteNoConnectButton, enabled: false);
+				this.settings.textToSpeech.Engines.Add(VoiceType.TalteNo);
+				global::MainForm.SetControlEnabled(this.talteNoLoginButton, enabled: false);
 				this.voiceTypes.Add(VoiceType.TalteNo);
 				global::MainForm.SetControlEnabled(this.deleteButton2, enabled: true);
 			}
@@ -62,17 +62,17 @@ public partial class MainForm : Form
 			global::MainForm.ShowMessage(global::Module.s<string>(-1041300899), global::Module.s<string>(-803856557), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			return;
 		}
-		this.settings.VoiceSettings.MideMexClient = global::MainForm.GetControlText(mideMexClientTextBox);
-		this.settings.VoiceSettings.MideMexSecret = global::MainForm.GetControlText(mideMexSecretTextBox);
-		int minimumQuality = global::MainForm.ParseInteger(global::MainForm.GetControlText(mideMexMinimumQualityTextBox));
-		this.settings.VoiceSettings.MideMexMinimumQuality = minimumQuality;
+		this.settings.textToSpeech.MideMexClient = global::MainForm.GetControlText(mideMexClientTextBox);
+		this.settings.textToSpeech.MideMexSecret = global::MainForm.GetControlText(mideMexSecretTextBox);
+		int minimumQuality = global::MainForm.ParseInteger(global::MainForm.GetControlText(mideMexQualityTextBox));
+		this.settings.textToSpeech.MideMexMinimumQuality = minimumQuality;
 		try
 		{
-			bool connected = await this.EventSource.ConnectMideMex(supressMessage: true);
+			bool connected = await this.EventSource.ConnectMideMexAsync(supressMessage: true);
 			if (connected)
 			{
-				this.settings.VoiceSettings.EnabledVoiceTypes.Add(VoiceType.MideMex);
-				global::MainForm.SetControlEnabled(this.mideMexConnectButton, enabled: false);
+				this.settings.textToSpeech.Engines.Add(VoiceType.MideMex);
+				global::MainForm.SetControlEnabled(this.mideMexLoginButton, enabled: false);
 				this.voiceTypes.Add(VoiceType.MideMex);
 				global::MainForm.SetControlEnabled(this.deleteButton2, enabled: true);
 			}
@@ -94,12 +94,13 @@ public partial class MainForm : Form
 			global::MainForm.ShowMessage(global::Module.q<string>(-371028822), global::Module.p<string>(-926774515), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			return;
 		}
+		this.settings.textToSpeech.ElevenLabsApiKey = global::MainForm.GetControlText(elevenLabsApiKeyTextBox);
 		try
 		{
-			bool connected = await this.EventSource.ConnectElevenLabs(supressMessage: true);
+			bool connected = await this.EventSource.ConnectElevenLabsAsync(supressMessage: true);
 			if (connected)
 			{
-				this.settings.VoiceSettings.EnabledVoiceTypes.Add(VoiceType.ElevenLabs);
+				this.settings.textToSpeech.Engines.Add(VoiceType.ElevenLabs);
 				global::MainForm.SetControlEnabled(this.elevenLabsConnectButton, enabled: false);
 				this.voiceTypes.Add(VoiceType.ElevenLabs);
 				global::MainForm.SetControlEnabled(this.deleteButton2, enabled: true);

@@ -14,7 +14,7 @@ public partial class MainForm : Form
         SetComboBoxDataSource(PresetCombo, ComboItems);
 
         NamedItem filter = CreateProfileRecord();
-        SetProfileName(filter, "No deaf peoples");
+        SetProfileName(filter, "Default");
         SetProfileId(filter, null);
         SetProfileActive(filter, true);
         filteredVoices.Add(filter);
@@ -34,7 +34,7 @@ public partial class MainForm : Form
         SubscribeProfilesChanged(Provider, new EventHandler(RefreshVoices));
 
         ReloadPresets(null, EventArgs.Empty);
-        EventSource.VoicesUpdated += new EventHandler(ReloadPresets);
+        EventSource.VoicesLoaded += new EventHandler(ReloadPresets);
 
         BindMouseDown(deviceListView, new MouseEventHandler(VoiceListMouseDown));
         AddListViewSelectedIndexChanged(deviceListView, new EventHandler(DeviceList_SelectedIndexChanged));
@@ -66,10 +66,15 @@ public partial class MainForm : Form
 
     private void RefreshVoices(object? sender, EventArgs e)
     {
+        if (NeedsInvoke())
+        {
+            BeginInvoke(new EventHandler(RefreshVoices), sender, e);
+            return;
+        }
         filteredVoices.Clear();
 
         NamedItem filter = CreateProfileRecord();
-        SetProfileName(filter, "No deaf peoples");
+        SetProfileName(filter, "Default");
         SetProfileId(filter, null);
         SetProfileActive(filter, true);
         filteredVoices.Add(filter);
@@ -79,6 +84,7 @@ public partial class MainForm : Form
             .ThenBy(x => x.Id != Guid.Empty)
             .ThenBy(x => !x.SuppressSuffix)
             .ThenBy(x => x.Name));
+        Voices.ResetBindings();
     }
 
     private void ReloadPresets(object? sender, EventArgs e)

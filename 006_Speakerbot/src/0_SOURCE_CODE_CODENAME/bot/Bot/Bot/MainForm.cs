@@ -48,7 +48,7 @@ public partial class MainForm : Form
     internal bool IsAssignedVoice(Viewer viewer)
     {
       Guid id = Entry.Id;
-      Guid? voiceId = viewer.VoiceId;
+      Guid? voiceId = viewer.Voice;
       if (voiceId.HasValue)
       {
         return voiceId == id;
@@ -60,14 +60,14 @@ public partial class MainForm : Form
 
   private sealed class DeviceVoiceMatchFilter
   {
-    public Guid VoiceId;
-    public VoiceSettings Configuration;
+    public Guid Voice;
+    public DeviceListItem Configuration;
     internal bool MatchesVoiceSelection(VoiceCommand command)
     {
       bool result;
       if (command.Voice.HasValue)
       {
-        result = command.Voice == VoiceId;
+        result = command.Voice == Voice;
       }
       else
       {
@@ -83,7 +83,7 @@ public partial class MainForm : Form
       if (choice.Voice.HasValue)
       {
         Guid? voice = choice.Voice;
-        Guid id = VoiceId;
+        Guid id = Voice;
         result = voice.GetValueOrDefault() == id;
       }
       else
@@ -96,8 +96,8 @@ public partial class MainForm : Form
 
     internal bool IsAssignedVoice(Viewer viewer)
     {
-      Guid id = VoiceId;
-      Guid? voiceId = viewer.VoiceId;
+      Guid id = Voice;
+      Guid? voiceId = viewer.Voice;
       if (voiceId.HasValue)
       {
         return voiceId == id;
@@ -109,7 +109,7 @@ public partial class MainForm : Form
     internal bool MatchesAudioDevice(NamedItem device)
     {
       bool result;
-      if (GetSelectedVoice(device) == Configuration.Profile.NamedItem)
+      if (GetSelectedVoice(device) == Configuration.Device.AudioDevice)
       {
         result = true;
       }
@@ -123,10 +123,11 @@ public partial class MainForm : Form
 
     internal static Guid? GetSelectedVoice(NamedItem device)
     {
-      return device.GetVoiceId();
+      return device.Id;
     }
   }
 
+#if DIALOGS
   private sealed class DialogLauncher
   {
     public UpdateForm Form;
@@ -140,7 +141,9 @@ public partial class MainForm : Form
       return form.ShowDialog();
     }
   }
+#endif
 
+#if DIALOGS
   private sealed class SettingsApplier
   {
     public MainForm Owner;
@@ -151,7 +154,9 @@ public partial class MainForm : Form
       markdownViewerForm.RenderMarkdown(this.Owner, this.Entry);
     }
   }
+#endif
 
+#if DIALOGS
   private sealed class StatusUpdater
   {
     public MainForm Owner;
@@ -172,7 +177,9 @@ public partial class MainForm : Form
       return control.BeginInvoke(method);
     }
   }
+#endif
 
+#if DIALOGS
   private sealed class UiRefreshHandler
   {
     public string Message;
@@ -180,25 +187,25 @@ public partial class MainForm : Form
     [MethodImpl(MethodImplOptions.NoInlining)]
     internal void RefreshToolStrip()
     {
-      this.Updater.Owner.LogMessage(Module.s<string>(-6787747), JoinText(Module.q<string>(-481227855), Message), null);
+      this.Updater.Owner.Log(Module.s<string>(-6787747), JoinText(Module.q<string>(-481227855), Message), null);
       LogInformation(JoinText(Module.s<string>(1926350328), this.Message));
-      if (this.Updater.Owner.statusLabel2 != null)
+      if (this.Updater.Owner.statusLabel != null)
       {
-        RemoveToolStripItem(GetToolStripItems(this.Updater.Owner.toolStrip), this.Updater.Owner.statusLabel2);
+        RemoveToolStripItem(GetToolStripItems(this.Updater.Owner.statusStrip), this.Updater.Owner.statusLabel);
       }
 
-      this.Updater.Owner.statusLabel2 = CreateToolStripLabel(JoinText(Module.q<string>(-648458889), this.Message));
-      SetToolStripAlignment(this.Updater.Owner.statusLabel2, ToolStripItemAlignment.Right);
-      SetToolStripPadding(this.Updater.Owner.statusLabel2, new Padding(0, 0, 10, 0));
-      AddToolStripItem(GetToolStripItems(this.Updater.Owner.toolStrip), this.Updater.Owner.statusLabel2);
+      this.Updater.Owner.statusLabel = CreateToolStripLabel(JoinText(Module.q<string>(-648458889), this.Message));
+      SetToolStripAlignment(this.Updater.Owner.statusLabel, ToolStripItemAlignment.Right);
+      SetToolStripPadding(this.Updater.Owner.statusLabel, new Padding(0, 0, 10, 0));
+      AddToolStripItem(GetToolStripItems(this.Updater.Owner.statusStrip), this.Updater.Owner.statusLabel);
       if (this.Updater.IsEnabled)
       {
         ShowForm(this.Updater.Dialog);
       }
 
-      if (!IsTimerEnabled(Updater.Owner.pollTimer2))
+      if (!IsTimerEnabled(Updater.Owner.refreshTimer))
       {
-        StartTimer(Updater.Owner.pollTimer2);
+        StartTimer(Updater.Owner.refreshTimer);
       }
     }
 
@@ -209,12 +216,12 @@ public partial class MainForm : Form
 
     internal static void LogInformation(string message)
     {
-      Log.Information(message);
+      Serilog.Log.Information(message);
     }
 
-    internal static ToolStripItemCollection GetToolStripItems(ToolStrip toolStrip)
+    internal static ToolStripItemCollection GetToolStripItems(ToolStrip statusStrip)
     {
-      return toolStrip.Items;
+      return statusStrip.Items;
     }
 
     internal static void RemoveToolStripItem(ToolStripItemCollection items, ToolStripItem item)
@@ -257,6 +264,7 @@ public partial class MainForm : Form
       timer.Start();
     }
   }
+#endif
 
   private sealed class EventStringFilter
   {
@@ -282,7 +290,7 @@ public partial class MainForm : Form
       foreach (LogEntry item in GetNewItems(ChangeArgs))
       {
         TreeNode treeNode = CreateTreeNode(item.FormattedMessage);
-        treeNode.BackColor = ((GetTreeNodes(Owner.logTreeView).Count) % 2 == 1) ? MainForm.grayBackground : GetBackColor(treeNode);
+        treeNode.BackColor = ((GetTreeNodes(Owner.logTreeView).Count) % 2 == 1) ? MainForm.activeColor : GetBackColor(treeNode);
         GetTreeNodes(Owner.logTreeView).Add(treeNode);
         EnsureVisible(treeNode);
       }

@@ -10,11 +10,11 @@ public partial class MainForm : Form
 {
     private void RemoveUrl(object b, EventArgs x)
     {
-        if (urlListBox.SelectedIndex < 0)
+        if (prefixListBox.SelectedIndex < 0)
         {
             return;
         }
-        var listBox = urlListBox;
+        var listBox = prefixListBox;
         var obj = listBox.SelectedItem;
         var s = obj as string;
         if (string.IsNullOrEmpty(s))
@@ -22,9 +22,9 @@ public partial class MainForm : Form
             return;
         }
         listBox.Items.Remove(s);
-        settings.urls.Remove(s);
+        settings.IgnorePrefixes.Remove(s);
         settings.Save();
-        urlListBox.SelectedItem = null;
+        prefixListBox.SelectedItem = null;
     }
 
     private void OnFilterModeChanged(object b, EventArgs x)
@@ -97,7 +97,7 @@ public partial class MainForm : Form
         {
             saveButton.Enabled = false;
             deleteButton3.Enabled = false;
-            statusLabel.Visible = false;
+            replacementErrorLabel.Visible = false;
             selectedEntry = null;
             return;
         }
@@ -106,13 +106,13 @@ public partial class MainForm : Form
         {
             throw new ArgumentException(Module.q<string>(-1136501486));
         }
-        enabledCheckBox.Checked = item.Replacement.Enabled;
-        replaceTextBox.Text = item.Replacement.Replace;
-        replacementTextBox.Text = item.Replacement.With;
+        enabledCheckBox.Checked = item.CommandModel.Enabled;
+        replaceTextBox.Text = item.CommandModel.Replace;
+        replacementTextBox.Text = item.CommandModel.With;
         selectedEntry = item;
         saveButton.Enabled = true;
         deleteButton3.Enabled = true;
-        statusLabel.Visible = false;
+        replacementErrorLabel.Visible = false;
     }
 
     private void OnEntryKeyDown(object b, KeyEventArgs x)
@@ -143,7 +143,7 @@ public partial class MainForm : Form
                 entryListView.Items.RemoveAt(index);
                 entryListView.Items.Insert(newIndex, item);
                 settings.replacements.RemoveAt(index);
-                settings.replacements.Insert(newIndex, item.Replacement);
+                settings.replacements.Insert(newIndex, item.CommandModel);
                 settings.Save();
                 UpdatePreview();
                 item.Focused = true;
@@ -171,7 +171,7 @@ public partial class MainForm : Form
 
     private void AddEntry(object b, EventArgs x)
     {
-        statusLabel.Visible = false;
+        replacementErrorLabel.Visible = false;
         Replacement replacement;
         try
         {
@@ -179,8 +179,8 @@ public partial class MainForm : Form
         }
         catch (ArgumentException ex)
         {
-            statusLabel.Text = ex.Message;
-            statusLabel.Visible = true;
+            replacementErrorLabel.Text = ex.Message;
+            replacementErrorLabel.Visible = true;
             return;
         }
         replacement = new Replacement(replaceTextBox.Text, replacementTextBox.Text, enabledCheckBox.Checked);
@@ -207,7 +207,7 @@ public partial class MainForm : Form
             throw new ArgumentException(Module.s<string>(-619609762));
         }
         entryListView.Items.RemoveAt(item.Index);
-        settings.replacements.Remove(item.Replacement);
+        settings.replacements.Remove(item.CommandModel);
         settings.Save();
         UpdatePreview();
     }
@@ -216,7 +216,7 @@ public partial class MainForm : Form
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void SaveEntry(object b, EventArgs x)
     {
-        statusLabel.Visible = false;
+        replacementErrorLabel.Visible = false;
         if (entryListView.SelectedItems.Count != 1)
         {
             return;
@@ -232,14 +232,14 @@ public partial class MainForm : Form
         }
         catch (ArgumentException ex)
         {
-            statusLabel.Text = ex.Message;
-            statusLabel.Visible = true;
+            replacementErrorLabel.Text = ex.Message;
+            replacementErrorLabel.Visible = true;
             return;
         }
 
-        item.Replacement.Enabled = enabledCheckBox.Checked;
-        item.Replacement.Replace = replaceTextBox.Text;
-        item.Replacement.With = replacementTextBox.Text;
+        item.CommandModel.Enabled = enabledCheckBox.Checked;
+        item.CommandModel.Replace = replaceTextBox.Text;
+        item.CommandModel.With = replacementTextBox.Text;
         settings.Save();
         UpdatePreview();
     }
@@ -269,7 +269,7 @@ public partial class MainForm : Form
                 }
                 catch (ArgumentException ex)
                 {
-                    Log.Error(string.Concat(Module.t<string>(149544793), replacement.Replace, Module.r<string>(1074844213), ex.Message));
+                    Serilog.Log.Error(string.Concat(Module.t<string>(149544793), replacement.Replace, Module.r<string>(1074844213), ex.Message));
                 }
             }
         }

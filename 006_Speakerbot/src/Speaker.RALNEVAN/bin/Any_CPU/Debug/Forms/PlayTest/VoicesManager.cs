@@ -21,8 +21,9 @@ handler.Args = e;
 if (NeedsInvoke())
 {
 BeginInvoke(new Action(handler.Handle));
+return;
 }
-EventSource.VoiceTypes.ForEach(new Action<VoiceType>(handler.SetVoiceSelection));
+EventSource.SupportedVoiceTypes.ForEach(new Action<VoiceType>(handler.SetVoiceSelection));
 voiceListBox.DataSource = voiceTypes;
 }
 
@@ -42,7 +43,7 @@ BeginInvoke(new Action(handler.AddItem));
 [MethodImpl(MethodImplOptions.NoInlining)]
 private void LogSelection(object sender, AudioSession session)
 {
-Log("", "" + GetAudioSessionName(session), null);
+Log("", "" + GetReportItemTitle(session), null);
 }
 
 private void ScheduleSpeakerRefresh(object sender, AudioSession session)
@@ -67,42 +68,42 @@ if (!settings.SaveAudio || string.IsNullOrEmpty(settings.AudioFolder))
 return;
 }
 Directory.CreateDirectory(settings.AudioFolder);
-object value = GetAudioSessionValue(session);
-string typeName = value == null ? null : ReplaceText(value.GetType().Name, "", "").ToLower();
+object value = GetReportItemData(session);
+string typeName = value == null ? null : ReplaceByRegex(value.GetType().Name, "Report", "").ToLower();
 if (typeName == null)
 {
-typeName = "";
+typeName = "unknown";
 }
-string path = Path.Combine(settings.AudioFolder, string.Format("", new object[]
+string path = Path.Combine(settings.AudioFolder, string.Format("{0}-{1}-{2}-{3}-{4}", new object[]
 {
-DateTime.Now.ToString(""),
+DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss"),
 typeName,
-GetAudioSessionKey(session),
-GetAudioVolume(session),
-GetAudioLevel(session)
+GetReportItemTitle(session),
+GetReportItemHeight(session),
+GetReportItemWidth(session)
 }));
-object data = GetAudioSessionValue(session);
+object data = GetReportItemData(session);
 MeasurementReport report = data as MeasurementReport;
 if (report != null)
 {
-path = string.Concat(path, "", report.Unit.Name);
+path = string.Concat(path, "-Name-", report.Unit.Name);
 }
 else
 {
 EventReport eventReport = data as EventReport;
 if (eventReport != null)
 {
-path = string.Concat(path, "", ConvertToText(eventReport.EventData));
+path = string.Concat(path, "-Uuid-", ObjectToString(eventReport.EventData));
 }
 }
-if (File.Exists(path))
+if (File.Exists(path + ".wav"))
 {
 int index = 1;
-string candidate = string.Format("", path, index);
-while (File.Exists(candidate))
+string candidate = string.Format("{0}-{1}", path, index);
+while (File.Exists(candidate + ".wav"))
 {
 index++;
-candidate = string.Format("", path, index);
+candidate = string.Format("{0}-{1}", path, index);
 }
 path = candidate;
 }
@@ -110,7 +111,7 @@ BufferedWaveProvider provider = new BufferedWaveProvider(GetAudioWaveFormat(sess
 provider.BufferLength = GetAudioBytes(session).Length;
 provider.ReadFully = false;
 provider.AddSamples(GetAudioBytes(session), 0, GetAudioBytes(session).Length);
-WaveFileWriter.CreateWaveFile(path + "", provider);
+WaveFileWriter.CreateWaveFile(path + ".wav", provider);
 SetAudioBytes(session, null);
 SetAudioWaveFormat(session, null);
 }
@@ -168,6 +169,7 @@ throw new ArgumentNullException("");
 Catalog.SetForced(viewer, !forcedMenuItem.Checked);
 }
 
+#if DIALOGS
 [MethodImpl(MethodImplOptions.NoInlining)]
 private void UpdateActiveVoice(object sender, EventArgs e)
 {
@@ -181,6 +183,7 @@ if(((ServiceLocator2)serviceProvider.GetService(typeof(ServiceLocator2))).Resolv
 RefreshDetails();
 }
 }
+#endif
 
 [MethodImpl(MethodImplOptions.NoInlining)]
 private void RenameSpeaker(object sender, EventArgs e)
@@ -191,7 +194,7 @@ if(viewer == null)
 {
 throw new ArgumentNullException("");
 }
-newName = (new TextInputDialog()).ShowInputDialog(this, "", viewer.Nickname);
+newName = (new InputDialog()).Prompt(this, "", viewer.Nickname);
 if(newName == null)
 {
 return;
@@ -222,9 +225,9 @@ if(item == null)
 {
 throw new ArgumentException("");
 }
-var viewer = GetSelectedViewer();
+var viewer = _CurrentViewer();
 var device = deviceRegistry.AddSpeaker("" + viewer.Name);
-deviceRegistry.AddVoice(device, item.Group.GetVoiceSettings());
+deviceRegistry.AddVoice(device, item.Reference.ToSettings());
 viewer.Voice = device.Id;
 }
 
@@ -240,15 +243,15 @@ if(item == null)
 {
 throw new ArgumentException("");
 }
-var viewer = GetSelectedViewer();
+var viewer = _CurrentViewer();
 Guid? voice = viewer.Voice;
 if(voice.HasValue)
 {
-deviceRegistry.AddVoiceById(viewer.Voice, item.Group.GetVoiceSettings());
+deviceRegistry.AddVoiceById(viewer.Voice, item.Reference.ToSettings());
 return;
 }
 var device = deviceRegistry.AddSpeaker("" + viewer.Name);
-deviceRegistry.AddVoice(device, item.Group.GetVoiceSettings());
+deviceRegistry.AddVoice(device, item.Reference.ToSettings());
 viewer.Voice = device.Id;
 }
 
@@ -263,7 +266,7 @@ if(!(pastVoicesListView.SelectedItems[0] is ReferenceListItem))
 {
 throw new ArgumentException("");
 }
-var viewer = GetSelectedViewer();
+var viewer = _CurrentViewer();
 pastVoiceTracker.ClearPastVoicesFor(viewer);
 pastVoicesListView.SelectedItems.Clear();
 pastVoicesListView.Items.Clear();
@@ -276,7 +279,7 @@ if(e.Button != MouseButtons.Right)
 return;
 }
 var hitInfo = pastVoicesListView.HitTest(e.X, e.Y);
-var viewer = GetSelectedViewer();
+var viewer = _CurrentViewer();
 saveMenuItem.Visible = false;
 removeVoiceMenuItem.Visible = false;
 menuSeparator.Visible = false;
@@ -296,11 +299,11 @@ pastVoicesContextMenu.Show(Cursor.Position);
 
 private void OnSpeakerListMouseDown(object sender, MouseEventArgs e)
 {
-var session = speakerListBox.SelectedItem as AudioSession;
+var session = (speakerListBox.SelectedItem as ReportBase)?.Measurement;
 if(session == null)
 {
 return;
 }
-EventSource.EnqueueRequest(session);
+EventSource.SpeakRequest(session);
 }
 }
