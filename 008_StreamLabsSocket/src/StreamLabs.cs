@@ -15,6 +15,7 @@ using Timer = System.Timers.Timer;
 public class SocketIoClient {
 
   public const string SocketUrl = "wss://sockets.streamlabs.com/socket.io/";
+  public string BaseUrl { get; set; } = SocketIoClient.SocketUrl;
   private readonly SemaphoreSlim connectLock = new SemaphoreSlim(1);
   private readonly SemaphoreSlim sendLock = new SemaphoreSlim(1);
   private readonly object pingLock = new object();
@@ -32,14 +33,14 @@ public class SocketIoClient {
   public event EventHandler<HostEventArgs> BinaryReceived;
   private Timer pingTimer;
 
-  private string Endpoint => SocketIoClient.SocketUrl + this.path;
+  private string Endpoint => this.BaseUrl + this.path;
 
   public bool IsConnected =>
     this.socket?.IsAlive == true;
 
   public void SetPath(string path) => this.path = path;
 
-  private async void OnPingTimedEvent(object sender, ElapsedEventArgs e) => await this.SendTextAsync("42[\"ping\"]");
+  private async void OnPingTimedEvent(object sender, ElapsedEventArgs e) => await this.SendTextAsync("2");
 
   public async Task<bool> TryConnectAsync() {
     await this.connectLock.WaitAsync();
@@ -62,7 +63,7 @@ public class SocketIoClient {
           return true;
         }
 
-        this.socket?.Dispose();
+        this.socket?.Close();
         this.socket = null;
         return false;
 
@@ -73,7 +74,7 @@ public class SocketIoClient {
           return false;
         }
 
-        this.socket?.Dispose();
+        this.socket?.Close();
         this.socket = null;
         if (this.pingTimer != null) {
           this.pingTimer.Elapsed -= this.OnPingTimedEvent;
@@ -101,7 +102,7 @@ public class SocketIoClient {
     if (this.socket != null) {
       try {
         this.socket.Close(CloseStatusCode.Normal, "Main Disconnect");
-        this.socket?.Dispose();
+        this.socket?.Close();
       }
       catch {
       }
@@ -159,7 +160,7 @@ public class SocketIoClient {
             var eventArray = JArray.Parse(evt);
             var name = eventArray[0];
             var data = eventArray[1];
-            if (JTokenExtensions.IsNullOrEmpty(name) || JTokenExtensions.IsNullOrEmpty(data)) break;
+            if (JTokenChecks.IsNullOrEmpty(name) || JTokenChecks.IsNullOrEmpty(data)) break;
 
             var type = name.Value<string>().ToLowerInvariant();
             if (type != "event") {
@@ -167,21 +168,21 @@ public class SocketIoClient {
               break;
             }
 
-            var forToken = data[""];
-            var typeToken = data[""];
-            var payload = data[""];
-            if (JTokenExtensions.IsNullOrEmpty(typeToken)) break;
+            var forToken = data["for"];
+            var typeToken = data["type"];
+            var payload = data["message"];
+            if (JTokenChecks.IsNullOrEmpty(typeToken)) break;
 
             var source = forToken != null ? forToken.Value<string>().ToLowerInvariant() : null;
             if (source == null) {
-              source = "";
+              source = "streamlabs";
             }
             var eventType = typeToken.Value<string>().ToLowerInvariant();
-            if (source == "") {
+            if (source == "streamlabs") {
               this.HandleDonationEvent(eventType, payload);
-            } else if (source == "") {
+            } else if (source == "twitch_account") {
               this.HandleHostEvent(eventType, payload);
-            } else if (source == "") {
+            } else if (source == "youtube_account") {
               this.HandleUnknownEvent(eventType, payload);
             } else {
               Log.Debug(string.Format("Unhandled source {0}: {1}", eventType, payload));
@@ -204,7 +205,7 @@ public class SocketIoClient {
       foreach (var a in donations) {
         this.DonationReceived?.Invoke(this, new DonationEventArgs(a));
       }
-    } else if (type == "") {
+    } else if (type == "merch") {
       Log.Debug("Event " + type + " data: " + data.ToString(Formatting.None) + ".");
       var merch = JsonConvert.DeserializeObject<List<MerchPayload>>(data.ToString());
       foreach (var a in merch) {
@@ -216,7 +217,7 @@ public class SocketIoClient {
   }
 
   private void HandleHostEvent(string type, JToken data) {
-    if (type == "") {
+    if (type == "host") {
       Log.Debug("Host event " + type + ": " + data.ToString(Formatting.None) + ".");
       var hosts = JsonConvert.DeserializeObject<List<HostPayload>>(data.ToString());
       foreach (var a in hosts) {
