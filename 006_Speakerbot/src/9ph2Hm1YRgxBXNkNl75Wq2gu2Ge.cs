@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
@@ -51,6 +52,16 @@ namespace Speaker.bot.Models
         public OAuthTokens()
         {
         }
+
+        // The OAuth session's other members, as the log-in clients read them (SessionInfo, Channel2); not stored.
+        [JsonIgnore]
+        public string ClientId { get; set; }
+
+        [JsonIgnore]
+        public string ClientSecret { get; set; }
+
+        [JsonIgnore]
+        public DateTimeOffset ExpiresAt { get; set; }
 
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -5,14 +5,17 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
+using System.Windows.Forms;
+using Speaker.bot.Models;
+using Streamer.bot.Auth;
 
 public class StreamerBotClient
 {
-	private readonly VoiceStore _voiceStore;
+	private readonly TokenStore2 _voiceStore;
 
-	private readonly BotSettings2 _settings;
+	private readonly TtsSettings _settings;
 
-	private Channel2 _session;
+	private OAuthTokens _session;
 
 	private ConnectionStateEventArgs _connectionState;
 
@@ -20,7 +23,7 @@ public class StreamerBotClient
 
 	private readonly StreamerBotSocket _socket;
 
-	private readonly TokenStore _tokenStore;
+	private readonly TokenStore2 _tokenStore;
 
 	private bool _manualDisconnect;
 
@@ -42,9 +45,9 @@ public class StreamerBotClient
 		Secret = Module.r<string>(41603527)
 	};
 
-	public event EventHandler<ErrorEventArgs> LogRaised;
+	public event EventHandler<LogMessage> LogRaised;
 
-	public event EventHandler<Channel2> ResponseReceived;
+	public event EventHandler<OAuthTokens> ResponseReceived;
 
 	public event EventHandler<string> StatusChanged;
 
@@ -54,24 +57,24 @@ public class StreamerBotClient
 	{
 		get
 		{
-			return _tokenStore.IsValid();
+			return _voiceStore.HasRefreshToken(KnownGuids.FirstId);
 		}
 	}
 
 	public bool IsAuthenticated { get; private set; }
 
-	public StreamerBotClient(VoiceStore voiceStore, BotSettings2 settings)
+	public StreamerBotClient(TokenStore2 voiceStore, TtsSettings settings)
 	{
 		_voiceStore = voiceStore;
 		_settings = settings;
-		if (File.Exists(ArchiveTasks.ResolveInputPath(Module.r<string>(-77150440))))
+		if (File.Exists(FileArchiver.CombineWithOutput(Module.r<string>(-77150440))))
 		{
 			TextReader reader = null;
 			JObject json = new JObject();
 			bool loaded = false;
 			try
 			{
-				reader = new StreamReader(ArchiveTasks.ResolveInputPath(Module.s<string>(-141541438)));
+				reader = new StreamReader(FileArchiver.CombineWithOutput(Module.s<string>(-141541438)));
 				json = JObject.Parse(reader.ReadToEnd());
 				loaded = true;
 			}
@@ -126,13 +129,13 @@ public class StreamerBotClient
 		ResponseReceived += OnResponseReceived;
 		string baseApiUrl = _config.BaseApiUrl;
 		Guid instanceId = _settings.InstanceId;
-		_socket = new StreamerBotSocket(baseApiUrl, instanceId.ToString(), Program.CurrentVersion.ToString(), Program.BuildType.ToString().ToLowerInvariant(), Module.q<string>(-1007693676));
+		_socket = new StreamerBotSocket(baseApiUrl, instanceId.ToString(), Application.ProductVersion, EnvironmentHelper.GetOsPlatform().ToString().ToLowerInvariant(), Module.q<string>(-1007693676));
 	}
 
-	private void OnResponseReceived(object sender, Channel2 session)
+	private void OnResponseReceived(object sender, OAuthTokens session)
 	{
 		_lastTokenRefresh = DateTime.Now;
-		_voiceStore.SaveVoice(KnownGuids.PrimaryGuid, session);
+		_voiceStore.Upsert(KnownGuids.FirstId, session);
 		_socket.SetToken(session.AccessToken);
 	}
 
@@ -145,7 +148,7 @@ public class StreamerBotClient
 	{
 		Log.Debug(Module.r<string>(901174425));
 		_session = null;
-		_voiceStore.DeleteVoice(KnownGuids.PrimaryGuid);
+		_voiceStore.DeleteToken(KnownGuids.FirstId);
 	}
 
 	public async Task<bool> ConnectAsync()
@@ -156,7 +159,7 @@ public class StreamerBotClient
 			if (_session == null)
 			{
 				Disconnect();
-				LogRaised?.Invoke(this, new ErrorEventArgs(Module.t<string>(-671408495), Module.q<string>(1868733926), true));
+				LogRaised?.Invoke(this, new LogMessage(Module.t<string>(-671408495), Module.q<string>(1868733926), true));
 				return false;
 			}
 			ResponseReceived?.Invoke(this, _session);
@@ -164,11 +167,11 @@ public class StreamerBotClient
 		}
 		catch (FailureException ex)
 		{
-			LogRaised?.Invoke(this, new ErrorEventArgs(Module.s<string>(-788606075), ex.Message, true));
+			LogRaised?.Invoke(this, new LogMessage(Module.s<string>(-788606075), ex.Message, true));
 		}
 		catch (TimeoutException ex)
 		{
-			LogRaised?.Invoke(this, new ErrorEventArgs(Module.t<string>(-671408495), ex.Message, true));
+			LogRaised?.Invoke(this, new LogMessage(Module.t<string>(-671408495), ex.Message, true));
 		}
 		Disconnect();
 		return false;
@@ -176,7 +179,7 @@ public class StreamerBotClient
 
 	public async Task<bool> ReconnectAsync()
 	{
-		Channel2 refreshed = null;
+		OAuthTokens refreshed = null;
 		try
 		{
 			refreshed = await _authClient.RefreshAsync(_session);
@@ -184,13 +187,13 @@ public class StreamerBotClient
 		catch (ClientException ex)
 		{
 			Log.Error(ex, Module.r<string>(-2115792363) + ex.Message);
-			LogRaised?.Invoke(this, new ErrorEventArgs(Module.q<string>(1688570092), Module.s<string>(1767429129), true));
+			LogRaised?.Invoke(this, new LogMessage(Module.q<string>(1688570092), Module.s<string>(1767429129), true));
 			return false;
 		}
 		if (refreshed == null)
 		{
 			Disconnect();
-			LogRaised?.Invoke(this, new ErrorEventArgs(Module.q<string>(1688570092), Module.r<string>(-105443569), true));
+			LogRaised?.Invoke(this, new LogMessage(Module.q<string>(1688570092), Module.r<string>(-105443569), true));
 			return false;
 		}
 		_session = refreshed;
@@ -206,12 +209,12 @@ public class StreamerBotClient
 	public async Task<bool> ReceiveAsync(bool force = false)
 	{
 		_manualDisconnect = false;
-		if (!_voiceStore.TryGetVoice(KnownGuids.PrimaryGuid, out _session))
+		if (!_voiceStore.TryGetToken(KnownGuids.FirstId, out _session))
 		{
-			_session = new Channel2();
+			_session = new OAuthTokens();
 		}
 		_session.ClientId = _config.ClientId;
-		_session.Secret = _config.Secret;
+		_session.ClientSecret = _config.Secret;
 		if (string.IsNullOrEmpty(_session.RefreshToken))
 		{
 			if (!force)

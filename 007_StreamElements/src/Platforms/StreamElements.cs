@@ -6,19 +6,21 @@ using System.Threading.Channels;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Speaker.bot.Models;
 using Streamer.bot.Auth;
 using WebSocketSharp;
-using Common;
 
 public class StreamElementsClient
 {
     public const string SocketUrl = "wss://realtime.streamelements.com/socket.io/?EIO=3&transport=websocket";
     private const string LocalHostUri = "http://localhost:8113/";
+    public const string ApiUrl = "https://api.streamelements.com/oauth2/";
+    public string BaseUrl { get; set; } = SocketUrl;
     private readonly string _streamElementJwt;
-    private readonly SocketIoClient _socketClient;
+    private readonly AuthApiClient _socketClient;
     protected readonly List<string> Topics;
-    protected SessionInfo Session;
-    public event EventHandler<SessionInfo> SessionChanged;
+    protected OAuthTokens Session;
+    public event EventHandler<OAuthTokens> SessionChanged;
     public event EventHandler<LogMessage> Log;
     public bool IsConnected => _webSocket?.IsAlive ?? false;
     public event EventHandler<string> EventMessageReceived;
@@ -30,8 +32,8 @@ public class StreamElementsClient
     public event EventHandler<System.Net.WebSockets.WebSocketCloseStatus> Disconnected;
     public event EventHandler Opened;
     public event EventHandler Errored;
-    public event EventHandler<ChannelEvent> ChannelEventReceived;
-    public event EventHandler<ChatMessageEvent> ChatMessageReceived;
+    public event EventHandler<TipEvent> ChannelEventReceived;
+    public event EventHandler<PurchaseEvent> ChatMessageReceived;
     public event EventHandler<RedemptionEvent> PayloadReceived;
     public event EventHandler<FollowEvent> IdReceived;
 
@@ -44,23 +46,23 @@ public class StreamElementsClient
     private readonly object _socketLock = new object();
     
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public StreamElementsClient(string streamElementsJwt, List<string> streamElementChannelIds, SessionInfo socketSession, string localhostUri = LocalHostUri)
+    public StreamElementsClient(string streamElementsJwt, List<string> streamElementChannelIds, OAuthTokens socketSession, string localhostUri = LocalHostUri, string apiUrl = ApiUrl)
     {
         _streamElementJwt = streamElementsJwt;
         Topics = streamElementChannelIds;
         Session = socketSession;
 
-        var options = new SocketIoOptions();
-        options.Name = Module.o<string>(-1536725749);
+        var options = new AuthRequestBody();
+        options.ProviderName = Module.o<string>(-1536725749);
         options.ClientId = Session.ClientId;
         options.ClientSecret = Session.ClientSecret;
         options.RedirectUri = localhostUri;
-        options.AuthorizationUrl = Module.q<string>(460611948);
-        options.TokenUrl = Module.s<string>(-586661353);
-        options.ValidationUrl = Module.s<string>(2137964467);
-        options.RevocationUrl = Module.q<string>(2077937067);
-        options.Topics = Topics;
-        _socketClient = new SocketIoClient(options);
+        options.AuthorizationEndpoint = apiUrl + Module.q<string>(460611948);
+        options.TokenEndpoint = apiUrl + Module.s<string>(-586661353);
+        options.UserInfoEndpoint = apiUrl + Module.s<string>(2137964467);
+        options.LogoutEndpoint = apiUrl + Module.q<string>(2077937067);
+        options.Scopes = Topics;
+        _socketClient = new AuthApiClient(options);
     }
 
     private async void _onPingTimer(object sender, System.Timers.ElapsedEventArgs e)
@@ -131,7 +133,7 @@ public class StreamElementsClient
             SessionChanged?.Invoke(this, Session);
             return true;
         }
-        catch (SocketIoException ex)
+        catch (FailureException ex)
         {
             Log?.Invoke(this, new LogMessage(Module.o<string>(-1536725749), ex.Message, true));
         }
@@ -146,9 +148,9 @@ public class StreamElementsClient
     {
         try
         {
-            Session = await _socketClient.RefreshSessionAsync(Session);
+            Session = await _socketClient.RefreshAsync(Session);
         }
-        catch (ReconnectException ex)
+        catch (ClientException ex)
         {
             Serilog.Log.Error(ex, Module.p<string>(-608199566) + ex.Message);
             Log?.Invoke(this, new LogMessage(Module.o<string>(-1536725749), Module.o<string>(1988354831), true));
@@ -165,7 +167,7 @@ public class StreamElementsClient
         return true;
     }
 
-    internal async Task<SessionInfo> InitializeSocketSessionAsync(bool alwaysCreateNew = true)
+    internal async Task<OAuthTokens> InitializeSocketSessionAsync(bool alwaysCreateNew = true)
     {
         if (alwaysCreateNew && Session.ExpiresAt < DateTimeOffset.Now)
         {
@@ -219,7 +221,7 @@ public class StreamElementsClient
 
                 _outputQueue = Channel.CreateUnbounded<string>(new UnboundedChannelOptions { SingleReader = true });
                 var protocols = Array.Empty<string>();
-                _webSocket = new WebSocket(SocketUrl, protocols);
+                _webSocket = new WebSocket(BaseUrl, protocols);
                 // Explicitly enable TLS protocols
                 _webSocket!.SslConfiguration.EnabledSslProtocols = 
                     System.Security.Authentication.SslProtocols.Tls12 | 
@@ -232,14 +234,14 @@ public class StreamElementsClient
                 _ = Task.Run(_processOutputQueueAsync);
                 if (!IsConnected)
                 {
-                    _webSocket?.Dispose();
+                    _webSocket?.Close();
                     _webSocket = null;
                     return false;
                 }
             }
             catch (WebSocketException)
             {
-                _webSocket?.Dispose();
+                _webSocket?.Close();
                 _webSocket = null;
                 if (_pingTimer != null)
                 {
@@ -267,7 +269,7 @@ public class StreamElementsClient
             try
             {
                 _webSocket.Close(CloseStatusCode.Normal, "Client-initiated disconnect");
-                _webSocket?.Dispose();
+                _webSocket?.Close();
             }
             catch
             {
@@ -384,7 +386,7 @@ public class StreamElementsClient
         var eventArray = JArray.Parse(payload);
         var nameToken = eventArray[0];
         var dataToken = eventArray[1];
-        if (JsonTokenUtilities.IsNullOrEmpty(dataToken) || JsonTokenUtilities.IsNullOrEmpty(nameToken))
+        if (JTokenChecks.IsNullOrEmpty(dataToken) || JTokenChecks.IsNullOrEmpty(nameToken))
         {
             return;
         }
@@ -409,7 +411,7 @@ public class StreamElementsClient
             var providerToken = dataToken[Module.s<string>(-1106732768)];
             var typeToken = dataToken[Module.s<string>(-783648697)];
             var contentToken = dataToken[Module.q<string>(-1962585005)];
-            if (JsonTokenUtilities.IsNullOrEmpty(typeToken))
+            if (JTokenChecks.IsNullOrEmpty(typeToken))
             {
                 return;
             }
@@ -447,12 +449,12 @@ public class StreamElementsClient
         if (type == Module.q<string>(-1631729039))
         {
             var channelEvent = data.ToObject<ChannelEventData>();
-            ChannelEventReceived?.Invoke(this, new ChannelEvent(channelEvent, Module.s<string>(-1428902848)));
+            ChannelEventReceived?.Invoke(this, new TipEvent(channelEvent, Module.s<string>(-1428902848)));
         }
         else if (type == Module.p<string>(1626269128))
         {
             var chatMessage = data.ToObject<ChatMessageData>();
-            ChatMessageReceived?.Invoke(this, new ChatMessageEvent(chatMessage, Module.r<string>(-567171144)));
+            ChatMessageReceived?.Invoke(this, new PurchaseEvent(chatMessage, Module.r<string>(-567171144)));
         }
         else if (type == Module.p<string>(-211620555))
         {
@@ -467,12 +469,12 @@ public class StreamElementsClient
         if (type == Module.r<string>(-1783138697))
         {
             var channelEvent = data.ToObject<ChannelEventData>();
-            ChannelEventReceived?.Invoke(this, new ChannelEvent(channelEvent, Module.r<string>(1646390471)));
+            ChannelEventReceived?.Invoke(this, new TipEvent(channelEvent, Module.r<string>(1646390471)));
         }
         else if (type == Module.s<string>(1992527269))
         {
             var chatMessage = data.ToObject<ChatMessageData>();
-            ChatMessageReceived?.Invoke(this, new ChatMessageEvent(chatMessage, Module.o<string>(1081846205)));
+            ChatMessageReceived?.Invoke(this, new PurchaseEvent(chatMessage, Module.o<string>(1081846205)));
         }
         else if (type == Module.r<string>(500528803))
         {
@@ -491,12 +493,12 @@ public class StreamElementsClient
         if (type == Module.o<string>(1367190093))
         {
             var channelEvent = data.ToObject<ChannelEventData>();
-            ChannelEventReceived?.Invoke(this, new ChannelEvent(channelEvent, Module.s<string>(1482583085)));
+            ChannelEventReceived?.Invoke(this, new TipEvent(channelEvent, Module.s<string>(1482583085)));
         }
         else if (type == Module.o<string>(1474194051))
         {
             var chatMessage = data.ToObject<ChatMessageData>();
-            ChatMessageReceived?.Invoke(this, new ChatMessageEvent(chatMessage, Module.q<string>(1455874103)));
+            ChatMessageReceived?.Invoke(this, new PurchaseEvent(chatMessage, Module.q<string>(1455874103)));
         }
         else
         {
