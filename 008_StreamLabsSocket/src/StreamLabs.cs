@@ -14,8 +14,7 @@ using Timer = System.Timers.Timer;
 
 public class SocketIoClient {
 
-  public const string SocketUrl = "wss://sockets.streamlabs.com/socket.io/";
-  public string BaseUrl { get; set; } = SocketIoClient.SocketUrl;
+  public static string SocketUrl { get; set; } = Environment.GetEnvironmentVariable("STREAMLABS_SOCKET_ENDPOINT") ?? "wss://sockets.streamlabs.com/socket.io/";
   private readonly SemaphoreSlim connectLock = new SemaphoreSlim(1);
   private readonly SemaphoreSlim sendLock = new SemaphoreSlim(1);
   private readonly object pingLock = new object();
@@ -33,7 +32,7 @@ public class SocketIoClient {
   public event EventHandler<HostEventArgs> BinaryReceived;
   private Timer pingTimer;
 
-  private string Endpoint => this.BaseUrl + this.path;
+  private string Endpoint => SocketIoClient.SocketUrl + this.path;
 
   public bool IsConnected =>
     this.socket?.IsAlive == true;

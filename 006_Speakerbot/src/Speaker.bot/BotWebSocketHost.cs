@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 using Serilog;
+using System.Windows.Forms;
 using WebSocketSharp.Server;
 using Speaker.bot.Services.Events.Models;
 
@@ -16,9 +17,9 @@ public class BotWebSocketHost
 {
     private static readonly JsonSerializer Serializer;
     
-    private readonly BotSettings2 _settings;
+    private readonly TtsSettings _settings;
     private readonly SpeechService _speechService;
-    private readonly PresetStore _presetStore;
+    private readonly SpeakerPersistence _presetStore;
     private readonly EventDispatcher _eventDispatcher;
 
     public event EventHandler<Tuple<string, string>> MessageReceived;
@@ -31,13 +32,13 @@ public class BotWebSocketHost
     private readonly ConcurrentDictionary<string, EventSocketBehavior> 
         _sessions = new ConcurrentDictionary<string, EventSocketBehavior>();
     
-    private Channel<InboundCommand> _inboundChannel;
+    private Channel<SocketMessage> _inboundChannel;
     
-    private Channel<EventSubscription2> _outboundChannel;
+    private Channel<EventEnvelope2> _outboundChannel;
     
-    public BotWebSocketHost(BotSettings2 settings,
+    public BotWebSocketHost(TtsSettings settings,
         SpeechService speechService,
-        PresetStore presetStore,
+        SpeakerPersistence presetStore,
         EventDispatcher eventDispatcher)
     {
         this._settings = settings;
@@ -65,26 +66,26 @@ public class BotWebSocketHost
         try
         {
             Log.Debug(
-                $"[WS] Starting WebSocket server on {_settings.Websockets.Address }:{ _settings.Websockets.Port}");
+                $"[WS] Starting WebSocket server on {_settings.websockets.Address }:{ _settings.websockets.Port}");
 
-            if (_settings.Websockets.Address.Length == 1 && _settings.Websockets.Address[0] == '*')
+            if (_settings.websockets.Address.Length == 1 && _settings.websockets.Address[0] == '*')
             {
 
-                _server = new WebSocketServer(_settings.Websockets.Port);
+                _server = new WebSocketServer(_settings.websockets.Port);
 
             }
-            else if (IPAddress.TryParse(_settings.Websockets.Address, out var address))
+            else if (IPAddress.TryParse(_settings.websockets.Address, out var address))
             {
-                _server = new WebSocketServer(address, _settings.Websockets.Port);
+                _server = new WebSocketServer(address, _settings.websockets.Port);
             }
             else
             {
-                Log.Debug(Module.q<string>(-1670601344) + _settings.Websockets.Address + Module.r<string>(1896822454));
+                Log.Debug(Module.q<string>(-1670601344) + _settings.websockets.Address + Module.r<string>(1896822454));
 
-                _server = new WebSocketServer(_settings.Websockets.Port);
+                _server = new WebSocketServer(_settings.websockets.Port);
             }
 
-             _server.AddWebSocketService<EventSocketBehavior>(_settings.Websockets.Endpoint,
+             _server.AddWebSocketService<EventSocketBehavior>(_settings.websockets.Endpoint,
                 () => new EventSocketBehavior(
                     OnSessionOpened,
                      OnSessionClosed,
@@ -146,11 +147,11 @@ public class BotWebSocketHost
         if (_sessions.Count == 0)
             return;
         
-        EventSubscription2 eventData = 
-            new EventSubscription2()
+        EventEnvelope2 eventData = 
+            new EventEnvelope2()
             {
-                sessionId = envelope.Descriptor,
-                payload = envelope.Data,
+                Event = envelope.Descriptor,
+                Data = envelope.Data,
             };
         
         _outboundChannel.Writer.TryWrite(eventData);
@@ -166,11 +167,11 @@ public class BotWebSocketHost
 
         while (await _outboundChannel.Reader.WaitToReadAsync())
         {
-            while (_outboundChannel.Reader.TryRead(out EventSubscription2 eventData))
+            while (_outboundChannel.Reader.TryRead(out EventEnvelope2 eventData))
             {
                 foreach (EventSocketBehavior session in _sessions.Values)
                 {
-                    session.SendEvent(eventData);
+                    session.ForwardEvent(eventData);
                 }
             }
         }
@@ -188,10 +189,10 @@ public class BotWebSocketHost
 
         while (await _inboundChannel.Reader.WaitToReadAsync())
         {
-            while (_inboundChannel.Reader.TryRead(out InboundCommand command))
+            while (_inboundChannel.Reader.TryRead(out SocketMessage command))
             {
                 JObject response = new JObject();
-                string request = command.Request;
+                string request = command.Name;
 
                 if (request == Module.q<string>(-930271901))
                     response = Speak(command);
@@ -268,7 +269,7 @@ public class BotWebSocketHost
                 return;
             }
             
-            InboundCommand command = new InboundCommand(session, jObject);
+            SocketMessage command = new SocketMessage(session, jObject);
             _inboundChannel.Writer.TryWrite(command);
 
         }
@@ -278,30 +279,30 @@ public class BotWebSocketHost
         }
     }
 
-    private JObject GetEvents(InboundCommand command)
+    private JObject GetEvents(SocketMessage command)
     {
         var response = new ResponseBuilder(command);
         
-        EventSubscription subscription = new EventSubscription();
+        EventSubscriptions subscription = new EventSubscriptions();
         subscription.Events = EventDescriptorRegistry.AvailableEvents;
         
-        return response.Success(JObject.FromObject(subscription, Serializer));
+        return response.BaseEventFormat(JObject.FromObject(subscription, Serializer));
     }
 
-    private JObject ChangeSubscriptions(InboundCommand command, bool subscribe = true)
+    private JObject ChangeSubscriptions(SocketMessage command, bool subscribe = true)
     {
         ResponseBuilder response = new ResponseBuilder(command);
         List<EventType> events = new List<EventType>();
-        EventSubscription request = command.Data.ToObject<EventSubscription>();
+        EventSubscriptions request = command.Payload.ToObject<EventSubscriptions>();
 
         if (request == null)
         {
-            return response.Error(Module.t<string>(778393530));
+            return response.BuildEvent(Module.t<string>(778393530));
         }
 
         if (request.Events == null)
         {
-            return response.Error(Module.p<string>(505424504));
+            return response.BuildEvent(Module.p<string>(505424504));
         }
 
         if (request.Events.Keys.Any(key => string.Equals(key, Module.t<string>(185603516), StringComparison.OrdinalIgnoreCase)))
@@ -343,15 +344,15 @@ public class BotWebSocketHost
             }
         }
 
-        command.Session.UpdateSubscriptions(events, subscribe);
+        command.Server.UpdateSubscriptions(events, subscribe);
 
         JObject jObject2 = new JObject();
         jObject2[Module.s<string>(44407591)] = JObject.FromObject(request.Events);
 
-        return response.Success(jObject2);
+        return response.BaseEventFormat(jObject2);
     }
     
-    private JObject ListRequests(InboundCommand command)
+    private JObject ListRequests(SocketMessage command)
     {
         var response = new ResponseBuilder(command);
 
@@ -365,36 +366,36 @@ public class BotWebSocketHost
                 Module.p<string>(344918567), Module.r<string>(-1914660329), Module.t<string>(2067987841), Module.s<string>(-486612784),
             });
 
-        return response.Success(jObject2);
+        return response.BaseEventFormat(jObject2);
     }
     
-    private JObject Speak(InboundCommand command)
+    private JObject Speak(SocketMessage command)
     {
         var response = new ResponseBuilder(command);
 
         JToken voiceToken;
-        if (!command.Data.TryGetValue(Module.s<string>(-1592195272), out voiceToken))
+        if (!command.Payload.TryGetValue(Module.s<string>(-1592195272), out voiceToken))
         {
-            return response.Error(Module.r<string>(2142799033));
+            return response.BuildEvent(Module.r<string>(2142799033));
         }
 
         JToken messageToken;
-        if (!command.Data.TryGetValue(Module.s<string>(-524495325), out messageToken))
+        if (!command.Payload.TryGetValue(Module.s<string>(-524495325), out messageToken))
         {
-            return response.Error(Module.q<string>(1706969546));
+            return response.BuildEvent(Module.q<string>(1706969546));
         }
 
         string voiceName = voiceToken.Value<string>();
         string message = messageToken.Value<string>();
 
         if (string.IsNullOrEmpty(voiceName))
-            return response.Error(Module.q<string>(-1149783949));
+            return response.BuildEvent(Module.q<string>(-1149783949));
 
         if (string.IsNullOrEmpty(message))
-            return response.Error(Module.q<string>(-1408644211));
+            return response.BuildEvent(Module.q<string>(-1408644211));
 
-        if (command.Data.TryGetValue(Module.r<string>(-2013589812), out JToken filterToken) && filterToken.Value<bool>()
-            && _settings.BadWordFilter != SpamFilterMode.None && _settings.BadWords.Count > 0)
+        if (command.Payload.TryGetValue(Module.r<string>(-2013589812), out JToken filterToken) && filterToken.Value<bool>()
+            && _settings.BadWordFilter != ProfanityFilterMode.Disabled && _settings.badWords.Count > 0)
         {
             List<string> words = new List<string>();
             string[] parts = message.Split(' ');
@@ -405,10 +406,10 @@ public class BotWebSocketHost
             {
                 string word = parts[index];
 
-                if (_settings.BadWords.Any(badWord => string.Equals(badWord, word, StringComparison.OrdinalIgnoreCase)))
+                if (_settings.badWords.Any(badWord => string.Equals(badWord, word, StringComparison.OrdinalIgnoreCase)))
                 {
-                    if (_settings.BadWordFilter == SpamFilterMode.YeetAll)
-                        return response.Error(Module.s<string>(-152195031));
+                    if (_settings.BadWordFilter == ProfanityFilterMode.YeetAll)
+                        return response.BuildEvent(Module.s<string>(-152195031));
                     continue;
                 }
 
@@ -418,34 +419,34 @@ public class BotWebSocketHost
             message = string.Join(Module.r<string>(-2013396875), words);
         }
 
-        VoiceProfile2 preset = _presetStore.FindItemByName(voiceName);
+        DeviceModel preset = _presetStore.FindSpeakerByName(voiceName);
         if (preset == null)
-            return response.Error(Module.q<string>(-2008158034));
+            return response.BuildEvent(Module.q<string>(-2008158034));
 
-        VoiceProfile3 voice = preset.PickRandomVoice();
+        VoicePreset voice = preset.GetRandomVoice();
         if (voice == null)
-            return response.Error(Module.r<string>(146693272));
+            return response.BuildEvent(Module.r<string>(146693272));
 
         Guid? deviceGuid =
             RandomTokenGenerator.CoalesceGuid(preset.AudioDevice,
-                _settings.TextToSpeech.DeviceGuid);
+                _settings.textToSpeech.DeviceGuid);
 
         bool interrupt = false;
-        if (command.Data.TryGetValue(Module.s<string>(-292406801), out JToken interruptToken))
+        if (command.Payload.TryGetValue(Module.s<string>(-292406801), out JToken interruptToken))
             interrupt = interruptToken.Value<bool>();
 
-        var request = new SpeechRequest
+        var request = new CompactReport
         {
-            voice = voice,
-            Id = command.Id,
-            text = message,
+            Target = voice,
+            Caption = command.Id,
+            Label = message,
         };
 
         try
         {
-            Guid speechId = _speechService.EnqueueSpeech(
+            Guid speechId = _speechService.SpeakText(
                 message, voice, deviceGuid,
-                request, interrupt);
+                request);
             
             var result = new JObject();
 
@@ -465,103 +466,103 @@ public class BotWebSocketHost
                 command.Id,
                 message));
             
-            return response.Success(result);
+            return response.BaseEventFormat(result);
         }
-        catch (SpeechException)
+        catch (SuffixedException)
         {
             Log.Debug(voice.Name + Module.p<string>(-894385892) + command.Id);
 
             RaiseMessage(Module.q<string>(105169147), voice.Name + Module.s<string>(214446066) + command.Id);
             
-            return response.Error(voice.Name + Module.p<string>(-1251065752));
+            return response.BuildEvent(voice.Name + Module.p<string>(-1251065752));
         }
     }
 
-    private JObject Pause(InboundCommand command)
+    private JObject Pause(SocketMessage command)
     {
         var response = new ResponseBuilder(command);
         
         _speechService.Pause();
 
-        return response.Success(null);
+        return response.BaseEventFormat(null);
     }
 
-    private JObject Resume(InboundCommand command)
+    private JObject Resume(SocketMessage command)
     {
         var response = new ResponseBuilder(command);
         
         _speechService.Resume();
-        return response.Success(null);
+        return response.BaseEventFormat(null);
     }
 
-    private JObject ClearQueue(InboundCommand command)
+    private JObject ClearQueue(SocketMessage command)
     {
         var response = new ResponseBuilder(command);
         
-        _speechService.ClearQueue();
-        return response.Success(null);
+        _speechService.Stop();
+        return response.BaseEventFormat(null);
     }
 
-    private JObject Stop(InboundCommand command)
+    private JObject Stop(SocketMessage command)
     {
         var response = new ResponseBuilder(command);
 
         if (_speechService.IsSpeaking)
-            _speechService.StopSpeaking();
-        return response.Success(null);
+            _speechService.Reset();
+        return response.BaseEventFormat(null);
     }
     
-    private JObject Disable(InboundCommand command)
+    private JObject Disable(SocketMessage command)
     {
         var response = new ResponseBuilder(command);
         
-        _speechService.ClearQueue();
-        _speechService.StopSpeaking();
+        _speechService.Stop();
+        _speechService.Reset();
 
         _settings.Enabled = false;
         
-        return response.Success(null);
+        return response.BaseEventFormat(null);
     }
 
-    private JObject Enable(InboundCommand command)
+    private JObject Enable(SocketMessage command)
     {
         var response = new ResponseBuilder(command);
         
         _settings.Enabled = true;
         
-        return response.Success(null);
+        return response.BaseEventFormat(null);
     }
     
-    private JObject SetEventsSpeak(InboundCommand command)
+    private JObject SetEventsSpeak(SocketMessage command)
     {
         var response = new ResponseBuilder(command);
         
-        if (!command.Data.TryGetValue(Module.p<string>(989967332), out JToken stateToken))
+        if (!command.Payload.TryGetValue(Module.p<string>(989967332), out JToken stateToken))
         {
-            return response.Error(Module.p<string>(-1233231759));
+            return response.BuildEvent(Module.p<string>(-1233231759));
         }
 
         string state = stateToken.Value<string>().ToLowerInvariant();
 
         if (state == Module.t<string>(632042341))
         {
-            _settings.Events.Speak = true;
+            _settings.events.Speak = true;
         }
         else if (state == Module.p<string>(2042172919))
         {
-            _settings.Events.Speak = false;
+            _settings.events.Speak = false;
         }
         
-        return response.Success(null);
+        return response.BaseEventFormat(null);
     }
     
-    private JObject SetSayEverything(InboundCommand command)
+    private JObject SetSayEverything(SocketMessage command)
     {
         var response = new ResponseBuilder(command);
         
-        if (!command.Data.TryGetValue(Module.r<string>(737575913), out JToken stateToken))
+        if (!command.Payload.TryGetValue(Module.r<string>(737575913), out JToken stateToken))
         {
-            return response.Error(Module.t<string>(-283831744));
+            return response.BuildEvent(Module.t<string>(-283831744));
         }
 
         string state = stateToken.Value<string>().ToLowerInvariant();
@@ -572,16 +573,16 @@ public class BotWebSocketHost
         }
         else if (state == Module.s<string>(278892754))
         {
-            if (_settings.SpeakingCommands.Count == 0)
-                return response.Error(Module.q<string>(1569250797));
+            if (_settings.speakingCommands.Count == 0)
+                return response.BuildEvent(Module.q<string>(1569250797));
 
             _settings.SayEverything = false;
         }
 
-        return response.Success(null);
+        return response.BaseEventFormat(null);
     }
 
-    private JObject GetInfo(InboundCommand command)
+    private JObject GetInfo(SocketMessage command)
     {
         var response = new ResponseBuilder(command);
 
@@ -590,20 +591,20 @@ public class BotWebSocketHost
         result[Module.r<string>(1088256363)] = _settings.InstanceId;
         result[Module.s<string>(457852984)] = _settings.InstanceName;
         
-        result[Module.p<string>(-1910923493)] = Program.CurrentVersion.ToString();
-        result[Module.r<string>(932740622)] = Program.ReleaseChannel.ToString().ToLowerInvariant();
+        result[Module.p<string>(-1910923493)] = Application.ProductVersion;
+        result[Module.r<string>(932740622)] = EnvironmentHelper.GetOsPlatform().ToString().ToLowerInvariant();
         
-        return response.Success(result);
+        return response.BaseEventFormat(result);
     }
 
-    private JObject GetVoices(InboundCommand command)
+    private JObject GetVoices(SocketMessage command)
     {
         var response = new ResponseBuilder(command);
 
         var presets = new JArray();
 
         JObject result;
-        foreach (VoiceProfile2 preset in _presetStore.Items)
+        foreach (DeviceModel preset in _presetStore.Speakers)
         {
             result = new JObject();
 
@@ -616,7 +617,7 @@ public class BotWebSocketHost
 
         result = new JObject();
         result[Module.t<string>(1109776850)] = presets;
-        return response.Success(result);
+        return response.BaseEventFormat(result);
     }
     
     static BotWebSocketHost()

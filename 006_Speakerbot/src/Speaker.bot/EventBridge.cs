@@ -4,20 +4,21 @@ using System.Threading.Tasks;
 using System.Timers;
 using Serilog;
 using Speaker.bot.Enums;
+using Speaker.bot.Models;
 
 public class EventBridge
 {
-    private readonly BotSettings2 _settings;
+    private readonly TtsSettings _settings;
 
-    private readonly VoiceStore _voiceStore;
+    private readonly TokenStore2 _voiceStore;
 
-    private readonly ViewerCache _viewerCache;
+    private readonly ViewerRegistry _viewerCache;
 
-    private readonly PresetStore _presetStore;
+    private readonly SpeakerPersistence _presetStore;
 
     private readonly SpeechService _speechService;
 
-    private readonly SocketClient _socketClient;
+    private readonly SocketIoClient _socketClient;
 
     private bool _stopRequested;
 
@@ -41,22 +42,22 @@ public class EventBridge
             if (socketClient == null) {
                 return false;
             }
-            return socketClient.IsConnected();
+            return socketClient.IsConnected;
         }
     }
 
-    public EventBridge(BotSettings2 settings, VoiceStore voiceStore, ViewerCache viewerCache, PresetStore presetStore, SpeechService speechService)
+    public EventBridge(TtsSettings settings, TokenStore2 voiceStore, ViewerRegistry viewerCache, SpeakerPersistence presetStore, SpeechService speechService)
     {
         this._settings = settings;
         this._voiceStore = voiceStore;
         this._viewerCache = viewerCache;
         this._presetStore = presetStore;
         this._speechService = speechService;
-        this._socketClient = new SocketClient();
-        this._socketClient.AddConnectedHandler(new EventHandler<string>(this.OnSocketConnected));
-        this._socketClient.AddClosedHandler(new EventHandler<WebSocketCloseStatus>(this.OnSocketClosed));
-        this._socketClient.AddDonationHandler(new EventHandler<DonationArgs>(this.OnDonation));
-        this._socketClient.AddMerchandiseHandler(new EventHandler<MerchandiseArgs>(this.OnMerchandise));
+        this._socketClient = new SocketIoClient();
+        this._socketClient.MessageReceived += this.OnSocketConnected;
+        this._socketClient.Disconnected += this.OnSocketClosed;
+        this._socketClient.DonationReceived += this.OnDonation;
+        this._socketClient.MerchReceived += this.OnMerchandise;
         this._reconnectTimer = new Timer();
         this._reconnectTimer.Interval = TimeSpan.FromSeconds(2d).TotalMilliseconds;
         this._reconnectTimer.AutoReset = false;
@@ -76,7 +77,7 @@ public class EventBridge
         {
             return;
         }
-        if (!this._settings.Streamlabs.AutoReconnect)
+        if (!this._settings.streamlabs.AutoReconnect)
         {
             return;
         }
@@ -115,8 +116,8 @@ public class EventBridge
 
     public async Task<bool> ConnectAsync()
     {
-        Channel2 channel;
-        if (!this._voiceStore.TryGetVoice(KnownGuids.TertiaryGuid, out channel) || string.IsNullOrEmpty(channel.GetToken()))
+        OAuthTokens channel;
+        if (!this._voiceStore.TryGetToken(KnownGuids.ThirdId, out channel) || string.IsNullOrEmpty(channel.AccessToken))
         {
             this.AddLogEntry(Module.p<string>(-166217196), Module.q<string>(-645543790));
             Log.Error(Module.q<string>(-226193801));
@@ -125,8 +126,8 @@ public class EventBridge
         }
         this._stopRequested = false;
         Disconnected?.Invoke(this, EventArgs.Empty);
-        this._socketClient.SetToken(channel.GetToken());
-        if (!await this._socketClient.ConnectAsync().ConfigureAwait(false))
+        this._socketClient.SetPath("?token=" + Uri.EscapeDataString(channel.AccessToken) + "&EIO=3&transport=websocket");
+        if (!await this._socketClient.TryConnectAsync().ConfigureAwait(false))
         {
             ErrorOccurred?.Invoke(this, EventArgs.Empty);
             return false;
@@ -142,7 +143,7 @@ public class EventBridge
             this._reconnectTimer.Elapsed -= this.OnReconnectTimerElapsed;
             this._reconnectTimer.Stop();
         }
-        if (this._socketClient.IsConnected())
+        if (this._socketClient.IsConnected)
         {
             this._socketClient.Disconnect();
         }
@@ -150,7 +151,7 @@ public class EventBridge
 
     public void Send(string message)
     {
-        this._socketClient.Send(message);
+        _ = this._socketClient.SendTextAsync(message);
     }
 
     private void AddLogEntry(string title, string message)
@@ -158,94 +159,94 @@ public class EventBridge
         LogEntryAdded?.Invoke(this, new Tuple<string, string>(title, message));
     }
 
-    private void OnDonation(object sender, DonationArgs donation)
+    private void OnDonation(object sender, DonationEventArgs donation)
     {
         this.AddLogEntry(Module.s<string>(1031549178), string.Concat(new string[]
         {
-            donation.GetName(), Module.q<string>(1012182059), donation.GetFormattedAmount(), Module.q<string>(377509774), donation.GetCurrency(), Module.s<string>(-2047450565)
+            donation.From, Module.q<string>(1012182059), donation.FormattedAmount, Module.q<string>(377509774), donation.Currency, Module.s<string>(-2047450565)
         }));
-        if (!this._settings.Enabled || !this._settings.Events.Speak)
+        if (!this._settings.Enabled || !this._settings.events.Speak)
         {
             return;
         }
-        if (!this._settings.Events.Donations)
+        if (!this._settings.events.Donations)
         {
             return;
         }
-        if (this._settings.Events.DonationMinAmount > 0 && (decimal)this._settings.Events.DonationMinAmount > donation.GetAmount())
+        if (this._settings.events.DonationMinAmount > 0 && (decimal)this._settings.events.DonationMinAmount > donation.Amount)
         {
             return;
         }
-        var payload = new DonationPayload<string, decimal, string, string, string>(donation.GetName(), donation.GetAmount(), donation.GetFormattedAmount(), donation.GetCurrency(), donation.GetMessage());
-        string text = TemplateFormatter.Format(this._settings.Events.GetTemplate(EventString.Donation), new object[] { payload });
-        VoiceProfile2 preset = this._presetStore.FindItemWithVoices(this._settings.Events.Voice, new Guid?[] { this._settings.DefaultVoice });
+        var payload = new { user = donation.From, amount = donation.Amount, formatted_amount = donation.FormattedAmount, currency = donation.Currency, message = donation.Message };
+        string text = TemplateFormatter.Format(this._settings.events.GetEventString(EventString.Donation), new object[] { payload });
+        DeviceModel preset = this._presetStore.FindSpeakerInIds(this._settings.events.Voice, new Guid?[] { this._settings.DefaultVoice });
         if (preset == null)
         {
             return;
         }
-        VoiceProfile3 voice = preset.PickRandomVoice();
-        if (VoiceProfile3.AreRoutesEqual(voice, null))
+        VoicePreset voice = preset.GetRandomVoice();
+        if (voice == null)
         {
             return;
         }
-        Guid? deviceId = RandomTokenGenerator.CoalesceGuid(preset.AudioDevice, this._settings.TextToSpeech.DeviceGuid);
-        SpeechRequest2 item = new SpeechRequest2()
+        Guid? deviceId = RandomTokenGenerator.CoalesceGuid(preset.AudioDevice, this._settings.textToSpeech.DeviceGuid);
+        EventReport item = new EventReport()
         {
-            Name = donation.GetName(),
-            voice = voice,
-            text = text,
-            args = donation
+            Message = donation.From,
+            Target = voice,
+            Label = text,
+            EventData = donation
         };
         try
         {
-            this._speechService.EnqueueSpeech(text, voice, deviceId, item, false);
+            this._speechService.SpeakText(text, voice, deviceId, item);
         }
-        catch (SpeechException)
+        catch (SuffixedException)
         {
-            Log.Debug(voice.Name + Module.t<string>(-231367607) + donation.GetName());
-            this.AddLogEntry(Module.s<string>(1697122126), voice.Name + Module.q<string>(-1844571436) + donation.GetName());
+            Log.Debug(voice.Name + Module.t<string>(-231367607) + donation.From);
+            this.AddLogEntry(Module.s<string>(1697122126), voice.Name + Module.q<string>(-1844571436) + donation.From);
         }
     }
 
-    private void OnMerchandise(object sender, MerchandiseArgs merchandise)
+    private void OnMerchandise(object sender, MerchEventArgs merchandise)
     {
-        this.AddLogEntry(Module.r<string>(1899709648), merchandise.GetName() + Module.t<string>(1515706751) + merchandise.GetProduct() + Module.s<string>(-2047450565));
-        if (!this._settings.Enabled || !this._settings.Events.Speak)
+        this.AddLogEntry(Module.r<string>(1899709648), merchandise.From + Module.t<string>(1515706751) + merchandise.Product + Module.s<string>(-2047450565));
+        if (!this._settings.Enabled || !this._settings.events.Speak)
         {
             return;
         }
-        if (!this._settings.Events.Merchandise)
+        if (!this._settings.events.Merchandise)
         {
             return;
         }
-        var payload = new MerchandisePayload<string, string, string>(merchandise.GetName(), merchandise.GetProduct(), merchandise.GetMessage());
-        string text = TemplateFormatter.Format(this._settings.Events.GetTemplate(EventString.Merchandise), new object[] { payload });
-        VoiceProfile2 preset = this._presetStore.FindItemWithVoices(this._settings.Events.Voice, new Guid?[] { this._settings.DefaultVoice });
+        var payload = new { user = merchandise.From, product = merchandise.Product, message = merchandise.Message };
+        string text = TemplateFormatter.Format(this._settings.events.GetEventString(EventString.Merchandise), new object[] { payload });
+        DeviceModel preset = this._presetStore.FindSpeakerInIds(this._settings.events.Voice, new Guid?[] { this._settings.DefaultVoice });
         if (preset == null)
         {
             return;
         }
-        VoiceProfile3 voice = preset.PickRandomVoice();
-        if (VoiceProfile3.AreRoutesEqual(voice, null))
+        VoicePreset voice = preset.GetRandomVoice();
+        if (voice == null)
         {
             return;
         }
-        Guid? deviceId = RandomTokenGenerator.CoalesceGuid(preset.AudioDevice, this._settings.TextToSpeech.DeviceGuid);
-        SpeechRequest2 item = new SpeechRequest2()
+        Guid? deviceId = RandomTokenGenerator.CoalesceGuid(preset.AudioDevice, this._settings.textToSpeech.DeviceGuid);
+        EventReport item = new EventReport()
         {
-            Name = merchandise.GetName(),
-            voice = voice,
-            text = text,
-            args = merchandise
+            Message = merchandise.From,
+            Target = voice,
+            Label = text,
+            EventData = merchandise
         };
         try
         {
-            this._speechService.EnqueueSpeech(text, voice, deviceId, item, false);
+            this._speechService.SpeakText(text, voice, deviceId, item);
         }
-        catch (SpeechException)
+        catch (SuffixedException)
         {
-            Log.Debug(voice.Name + Module.t<string>(-928171904) + merchandise.GetName());
-            this.AddLogEntry(Module.p<string>(-80072248), voice.Name + Module.r<string>(-1134194430) + merchandise.GetName());
+            Log.Debug(voice.Name + Module.t<string>(-928171904) + merchandise.From);
+            this.AddLogEntry(Module.p<string>(-80072248), voice.Name + Module.r<string>(-1134194430) + merchandise.From);
         }
     }
 }

@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Net.WebSockets;
 using System.Threading.Tasks;
 using System.Timers;
+using System.Windows.Forms;
 using Serilog;
 using Speaker.bot.Enums;
+using Speaker.bot.Models;
 
 public class DonationSpeechClient
 {
@@ -12,28 +14,28 @@ public class DonationSpeechClient
 
 	private const string AppSecret = "YOUR_APP_SECRET";
 
-	private readonly BotSettings _settings;
+	private readonly TtsSettings _settings;
 
-	private readonly RecordStore _recordStore;
+	private readonly TokenStore2 _recordStore;
 
 	private readonly ViewerRegistry _viewerRegistry;
 
-	private readonly VoiceCatalog _voiceCatalog;
+	private readonly SpeakerPersistence _voiceCatalog;
 
-	private readonly TextToSpeechService _textToSpeech;
+	private readonly SpeechService _textToSpeech;
 
-	private readonly SocketClient _socket;
+	private readonly StreamElementsClient _socket;
 
 	private static readonly List<string> Topics = new List<string>
 	{
-		""
+		OAuthScopes.ActivitiesRead
 	};
 
 	private bool _stopped;
 
 	private readonly Timer _reconnectTimer;
 
-	public event EventHandler<StatusEventArgs> SessionStarted;
+	public event EventHandler<LogMessage> SessionStarted;
 
 	public event EventHandler Heartbeat;
 
@@ -49,7 +51,7 @@ public class DonationSpeechClient
 	{
 		get
 		{
-			SocketClient socket = this._socket;
+			StreamElementsClient socket = this._socket;
 			if (socket == null)
 			{
 				return false;
@@ -60,28 +62,28 @@ public class DonationSpeechClient
 
 	public event EventHandler<Tuple<string, string>> MessageReceived;
 
-	public DonationSpeechClient(BotSettings settings, RecordStore recordStore, ViewerRegistry viewerRegistry, VoiceCatalog voiceCatalog, TextToSpeechService textToSpeech)
+	public DonationSpeechClient(TtsSettings settings, TokenStore2 recordStore, ViewerRegistry viewerRegistry, SpeakerPersistence voiceCatalog, SpeechService textToSpeech)
 	{
-		AlternateTextSource source;
+		OAuthTokens source;
 		this._settings = settings;
 		this._recordStore = recordStore;
 		this._viewerRegistry = viewerRegistry;
 		this._voiceCatalog = voiceCatalog;
 		this._textToSpeech = textToSpeech;
-		if (!this._recordStore.TryGet(GuidRegistry.FourthKey, out source))
+		if (!this._recordStore.TryGetToken(KnownGuids.FourthId, out source))
 		{
-			source = new AlternateTextSource();
+			source = new OAuthTokens();
 		}
-		source.Text = "";
-		source.Author = "";
-		this._socket = new SocketClient(HeadlessServiceHost.AssemblyName, DonationSpeechClient.Topics, source, "");
-		this._socket.SessionStarted += OnSessionStarted;
-		this._socket.Message += OnMessage;
-		this._socket.Text += OnTextReceived;
+		source.ClientId = AppId;
+		source.ClientSecret = AppSecret;
+		this._socket = new StreamElementsClient(Application.ProductName, DonationSpeechClient.Topics, source, "http://localhost:8113/");
+		this._socket.Log += OnSessionStarted;
+		this._socket.SessionChanged += OnMessage;
+		this._socket.StatusChanged += OnTextReceived;
 		this._socket.Connected += OnConnected;
-		this._socket.Ready += OnReady;
-		this._socket.Closed += OnClosed;
-		this._socket.Tip += OnTip;
+		this._socket.Opened += OnReady;
+		this._socket.Disconnected += OnClosed;
+		this._socket.ChannelEventReceived += OnTip;
 		this._reconnectTimer = new Timer();
 		Timer timer = this._reconnectTimer;
 		TimeSpan timeSpan = TimeSpan.FromSeconds(2d);
@@ -89,7 +91,7 @@ public class DonationSpeechClient
 		this._reconnectTimer.AutoReset = false;
 	}
 
-	private void OnSessionStarted(object sender, StatusEventArgs e)
+	private void OnSessionStarted(object sender, LogMessage e)
 	{
 		this.SessionStarted?.Invoke(this, e);
 	}
@@ -112,7 +114,7 @@ public class DonationSpeechClient
 
 	private async void OnTextReceived(object sender, string text)
 	{
-		await this._socket.CloseAsync();
+		await this._socket.SubscribeAsync();
 	}
 
 	private void OnClosed(object sender, WebSocketCloseStatus status)
@@ -126,7 +128,7 @@ public class DonationSpeechClient
 		{
 			return;
 		}
-		if (!this._settings.streamElements.AutoReconnect)
+		if (!this._settings.StreamElements.AutoReconnect)
 		{
 			return;
 		}
@@ -150,21 +152,21 @@ public class DonationSpeechClient
 		{
 			this._reconnectTimer.Interval = TimeSpan.FromMinutes(2d).TotalMilliseconds;
 		}
-		Log.Debug("");
+		Log.Debug("StreamElements: Trying again soon");
 		this._reconnectTimer.Elapsed -= OnReconnectTimerElapsed;
 		await this.ConnectAsync(false);
 	}
 
-	private void OnMessage(object sender, AlternateTextSource source)
+	private void OnMessage(object sender, OAuthTokens source)
 	{
-		this._recordStore.Save(GuidRegistry.FourthKey, source);
+		this._recordStore.Upsert(KnownGuids.FourthId, source);
 	}
 
 	public void Shutdown()
 	{
-		Log.Debug("");
-		this._socket.Shutdown();
-		this._recordStore.Delete2(GuidRegistry.FourthKey);
+		Log.Debug("StreamElements: log out");
+		this._socket.ResetSession();
+		this._recordStore.DeleteToken(KnownGuids.FourthId);
 	}
 
 	public void StopHeartbeat()
@@ -205,13 +207,13 @@ public class DonationSpeechClient
 		}
 		if (this._socket.IsConnected)
 		{
-			this._socket.Close();
+			this._socket.Disconnect();
 		}
 	}
 
 	public void SendMessage(string message)
 	{
-		this._socket.Send(message);
+		_ = this._socket.SendAsync(message);
 	}
 
 	private void RaiseMessageReceived(string label, string message)
@@ -224,9 +226,9 @@ public class DonationSpeechClient
 		eventHandler(this, new Tuple<string, string>(label, message));
 	}
 
-	private void OnTip(object sender, DonationArgs e)
+	private void OnTip(object sender, TipEvent e)
 	{
-		this.RaiseMessageReceived("", string.Format("", e.Name, e.Amount, e.Message));
+		this.RaiseMessageReceived("StreamElementsTip", string.Format("{0} ({1:c})\n{2}", e.Username, e.Amount, e.Message));
 		if (!this._settings.Enabled)
 		{
 			return;
@@ -243,34 +245,34 @@ public class DonationSpeechClient
 		{
 			return;
 		}
-		PaymentRecord<string, decimal, string, string> record = new PaymentRecord<string, decimal, string, string>(e.Name, e.Amount, e.Message, e.Currency);
-		string text = TemplateRenderer.Render(this._settings.events.GetText(EventString.StreamElementsTip), new object[] { record });
-		AudioSource profile = this._voiceCatalog.FindProfile(this._settings.events.Voice, new Guid?[] { this._settings.DefaultVoice });
+		var record = new { user = e.Username, amount = e.Amount, message = e.Message, currency = e.Currency };
+		string text = TemplateFormatter.Format(this._settings.events.GetEventString(EventString.StreamElementsTip), new object[] { record });
+		DeviceModel profile = this._voiceCatalog.FindSpeakerInIds(this._settings.events.Voice, new Guid?[] { this._settings.DefaultVoice });
 		if (profile == null)
 		{
 			return;
 		}
-		SpeechPreset preset = profile.GetPreset();
-		if (SpeechPreset.IsEqualTo(preset, null))
+		VoicePreset preset = profile.GetRandomVoice();
+		if (preset == null)
 		{
 			return;
 		}
 		Guid? deviceGuid = RandomTokenGenerator.CoalesceGuid(profile.AudioDevice, this._settings.textToSpeech.DeviceGuid);
-		NamedEventInfo info = new NamedEventInfo
+		EventReport info = new EventReport
 		{
-			Name = e.Name,
-			State = preset,
+			Message = e.Username,
+			Target = preset,
 			Label = text,
-			Details = e
+			EventData = e
 		};
 		try
 		{
-			this._textToSpeech.QueueSpeech(text, preset, deviceGuid, info, false);
+			this._textToSpeech.SpeakText(text, preset, deviceGuid, info);
 		}
-		catch (SpeechException)
+		catch (SuffixedException)
 		{
-			Log.Debug(preset.Name + "" + e.Name);
-			this.RaiseMessageReceived("", preset.Name + "" + e.Name);
+			Log.Debug(preset.Name + " TTS Cancelled: " + e.Username);
+			this.RaiseMessageReceived("StreamElementsTip", preset.Name + " cancelled: " + e.Username);
 		}
 	}
 }

@@ -12,10 +12,9 @@ using WebSocketSharp;
 
 public class StreamElementsClient
 {
-    public const string SocketUrl = "wss://realtime.streamelements.com/socket.io/?EIO=3&transport=websocket";
+    public static string SocketUrl { get; set; } = Environment.GetEnvironmentVariable("STREAMELEMENTS_SOCKET_ENDPOINT") ?? "wss://realtime.streamelements.com/socket.io/?EIO=3&transport=websocket";
     private const string LocalHostUri = "http://localhost:8113/";
-    public const string ApiUrl = "https://api.streamelements.com/oauth2/";
-    public string BaseUrl { get; set; } = SocketUrl;
+    public static string ApiUrl { get; set; } = Environment.GetEnvironmentVariable("STREAMELEMENTS_AUTH_ENDPOINT") ?? "https://api.streamelements.com/oauth2/";
     private readonly string _streamElementJwt;
     private readonly AuthApiClient _socketClient;
     protected readonly List<string> Topics;
@@ -46,7 +45,7 @@ public class StreamElementsClient
     private readonly object _socketLock = new object();
     
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public StreamElementsClient(string streamElementsJwt, List<string> streamElementChannelIds, OAuthTokens socketSession, string localhostUri = LocalHostUri, string apiUrl = ApiUrl)
+    public StreamElementsClient(string streamElementsJwt, List<string> streamElementChannelIds, OAuthTokens socketSession, string localhostUri = LocalHostUri)
     {
         _streamElementJwt = streamElementsJwt;
         Topics = streamElementChannelIds;
@@ -57,10 +56,10 @@ public class StreamElementsClient
         options.ClientId = Session.ClientId;
         options.ClientSecret = Session.ClientSecret;
         options.RedirectUri = localhostUri;
-        options.AuthorizationEndpoint = apiUrl + Module.q<string>(460611948);
-        options.TokenEndpoint = apiUrl + Module.s<string>(-586661353);
-        options.UserInfoEndpoint = apiUrl + Module.s<string>(2137964467);
-        options.LogoutEndpoint = apiUrl + Module.q<string>(2077937067);
+        options.AuthorizationEndpoint = ApiUrl + Module.q<string>(460611948);
+        options.TokenEndpoint = ApiUrl + Module.s<string>(-586661353);
+        options.UserInfoEndpoint = ApiUrl + Module.s<string>(2137964467);
+        options.LogoutEndpoint = ApiUrl + Module.q<string>(2077937067);
         options.Scopes = Topics;
         _socketClient = new AuthApiClient(options);
     }
@@ -221,7 +220,7 @@ public class StreamElementsClient
 
                 _outputQueue = Channel.CreateUnbounded<string>(new UnboundedChannelOptions { SingleReader = true });
                 var protocols = Array.Empty<string>();
-                _webSocket = new WebSocket(BaseUrl, protocols);
+                _webSocket = new WebSocket(SocketUrl, protocols);
                 // Explicitly enable TLS protocols
                 _webSocket!.SslConfiguration.EnabledSslProtocols = 
                     System.Security.Authentication.SslProtocols.Tls12 | 

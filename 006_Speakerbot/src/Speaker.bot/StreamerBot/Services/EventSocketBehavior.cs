@@ -47,7 +47,7 @@ internal class EventSocketBehavior : WebSocketBehavior {
   }
 
   public void UpdateSubscriptions(List<EventType> events, bool subscribe = true) {
-    Log.Debug("[StreamerBot-WebsocketConnection: " + ID + "]" + (!subscribe ? " [UNSUBSCRIBE]" : "") + " Updating Event Subscritions with " + string.Join(", ", events));
+    Serilog.Log.Debug("[StreamerBot-WebsocketConnection: " + ID + "]" + (!subscribe ? " [UNSUBSCRIBE]" : "") + " Updating Event Subscritions with " + string.Join(", ", events));
     foreach (var eventType in events)
       if (subscribe)
         _subscriptions.TryAdd(eventType, 0);
@@ -56,10 +56,10 @@ internal class EventSocketBehavior : WebSocketBehavior {
   }
 
   public void ForwardEvent(EventEnvelope2 envelope) {
-    if (!_subscriptions.TryGetValue(envelope.Event.Type, out _)) return;
+    if (!_subscriptions.TryGetValue(envelope.Event.EventKind, out _)) return;
 
     var json = envelope.ToJson();
-    Log.Verbose("[StreamerBot-WebsocketConnection: " + ID + "] Sending Event with " + json);
+    Serilog.Log.Verbose("[StreamerBot-WebsocketConnection: " + ID + "] Sending Event with " + json);
     Send(json);
   }
 }

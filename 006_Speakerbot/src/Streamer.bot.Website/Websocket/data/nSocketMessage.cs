@@ -1,6 +1,5 @@
 using System;
 using Newtonsoft.Json;
-using Streamer.bot.Common.Events;
 
 public class EventEnvelope2
 {
@@ -12,7 +11,7 @@ public class EventEnvelope2
 	};
 
 	[JsonProperty( "event" )]
-	public nSocketEvent Event { get; set; }
+	public EventDescriptor Event { get; set; }
 
 	[JsonProperty( "data" )]
 	public object Data { get; set; }

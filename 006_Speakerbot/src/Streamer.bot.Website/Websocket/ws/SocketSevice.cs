@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Streamer.bot.Common.Events;
 using System.Runtime.CompilerServices;
 
 internal class ResponseBuilder
