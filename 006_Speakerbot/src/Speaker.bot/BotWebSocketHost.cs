@@ -46,7 +46,23 @@ public class BotWebSocketHost
         this._presetStore = presetStore;
         this._eventDispatcher = eventDispatcher;
         _eventDispatcher.EventReceived += OnEventReceived;
+
+        // What is spoken goes onto the event bus (nothing else in the program publishes to it), for the subscribed sessions.
+        _speechService.SpeechQueued += (s, clip) => PublishSpeech(EventType.TextToSpeechTextQueued, clip);
+        _speechService.SpeechRendered += (s, clip) => PublishSpeech(EventType.TextToSpeechEngineProcessed, clip);
+        _speechService.SpeechStarted += (s, clip) => PublishSpeech(EventType.TextToSpeechPlaying, clip);
+        _speechService.SpeechFinished += (s, clip) => PublishSpeech(EventType.TextToSpeechFinished, clip);
+        _speechService.SpeechCancelled += (s, clip) => PublishSpeech(EventType.TextToSpeechDeleted, clip);
+        _speechService.SpeechFailed += (s, clip) => PublishSpeech(EventType.TextToSpeechError, clip);
+        _speechService.StateChanged += (s, state) =>
+        {
+            if (state == Speaker.Enums.State.Speaking || state == Speaker.Enums.State.Waiting)
+                _eventDispatcher.Publish(state == Speaker.Enums.State.Speaking ? EventType.ApplicationStartedSpeaking : EventType.ApplicationStoppedSpeaking, new { state = state.ToString() });
+        };
     }
+
+    private void PublishSpeech(EventType type, VoiceClip clip) =>
+        _eventDispatcher.Publish(type, new { id = clip.Id, text = clip.Text, voice = clip.VoiceName, error = clip.ExceptionText });
     
     public void Shutdown()
     {
@@ -94,12 +110,12 @@ public class BotWebSocketHost
             UnboundedChannelOptions inboundOptions = new UnboundedChannelOptions();
             inboundOptions.SingleReader = true;
             
-            _inboundChannel = Channel.CreateUnbounded<InboundCommand>(inboundOptions);
+            _inboundChannel = Channel.CreateUnbounded<SocketMessage>(inboundOptions);
 
             UnboundedChannelOptions outboundOptions = new UnboundedChannelOptions();
             outboundOptions.SingleReader = true;
             
-            _outboundChannel = Channel.CreateUnbounded<EventSubscription2>(outboundOptions);
+            _outboundChannel = Channel.CreateUnbounded<EventEnvelope2>(outboundOptions);
 
             Task.Factory.StartNew(ProcessCommandsAsync, TaskCreationOptions.LongRunning);
             Task.Factory.StartNew(SendEventsAsync, TaskCreationOptions.LongRunning);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net.WebSockets;
 using System.Threading.Tasks;
 using System.Timers;
-using System.Windows.Forms;
 using Serilog;
 using Speaker.bot.Enums;
 using Speaker.bot.Models;
@@ -76,7 +75,7 @@ public class DonationSpeechClient
 		}
 		source.ClientId = AppId;
 		source.ClientSecret = AppSecret;
-		this._socket = new StreamElementsClient(Application.ProductName, DonationSpeechClient.Topics, source, "http://localhost:8113/");
+		this._socket = new StreamElementsClient(System.Windows.Forms.Application.ProductName, DonationSpeechClient.Topics, source, "http://localhost:8113/");
 		this._socket.Log += OnSessionStarted;
 		this._socket.SessionChanged += OnMessage;
 		this._socket.StatusChanged += OnTextReceived;
