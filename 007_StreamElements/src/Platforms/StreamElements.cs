@@ -222,6 +222,7 @@ public class StreamElementsClient
                 var protocols = Array.Empty<string>();
                 _webSocket = new WebSocket(SocketUrl, protocols);
                 // Explicitly enable TLS protocols
+                if (_webSocket!.IsSecure)
                 _webSocket!.SslConfiguration.EnabledSslProtocols = 
                     System.Security.Authentication.SslProtocols.Tls12 | 
                     System.Security.Authentication.SslProtocols.Default;
