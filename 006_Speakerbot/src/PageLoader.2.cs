@@ -6,7 +6,7 @@ using Twitch.Common.Enums;
 
 public partial class PageLoader
 {
-	private async void UpdateCheckTimer()
+	private async void UpdateCheckTimer(object sender, System.Net.WebSockets.WebSocketCloseStatus status)
 	{
 		StatusChanged?.Invoke(this, new SpeakerStatus
 		{
@@ -31,10 +31,10 @@ public partial class PageLoader
 		checkTimer.Start();
 	}
 
-	private async void SendSessionParts()
+	private async System.Threading.Tasks.Task<bool> SendSessionParts()
 	{
 		List<MessagePart> list = new List<MessagePart>();
-		string value = currentMessage.ReadSessionName().ToString();
+		string value = _messageFilter.Id;
 		list.Add(new PairedTextPart(value, value));
 		list.Add(new ImagePart(value));
 		list.Add(new LinkPart(value));
@@ -46,57 +46,58 @@ public partial class PageLoader
 		list.Add(new CodePart(value));
 		if (await hubConnection.SendBatchAsync(list))
 		{
-			await hubConnection.ConnectAsync();
+			return await hubConnection.ConnectAsync();
 		}
+		return false;
 	}
 
-	private async void AnnounceGoalContribution(ChannelEventArgs e)
+	private async void AnnounceGoalContribution(object sender, ContributorGoalEventArgs e)
 	{
 		if (!settings.Enabled)
 		{
 			return;
 		}
-		if (!settings.Events.Speak)
+		if (!settings.events.Speak)
 		{
 			return;
 		}
-		if (!settings.Events.CommunityGoal)
+		if (!settings.events.CommunityGoal)
 		{
 			return;
 		}
-		Viewer viewer = await SendMessageAsync(e.GetVoiceName(), e.GetVoiceGender(), e.GetVoiceLocale(), default(ViewerRole), null).ConfigureAwait(false);
-		RaisePairReceived(Module.q<string>(1676909134), string.Format(Module.s<string>(1707420178), e.GetVoiceId(), e.GetVoiceLocale(), e.GetVoiceSpeed()));
+		Viewer viewer = await SendMessageAsync(e.UserId, e.UserName, e.DisplayName, default(ViewerRole), null).ConfigureAwait(false);
+		RaisePairReceived(Module.q<string>(1676909134), string.Format(Module.s<string>(1707420178), e.Title, e.DisplayName, e.Contributed));
 		PledgeRecord<string, string, string, int, int, string> record = new PledgeRecord<string, string, string, int, int, string>(
 			GetDisplayName(viewer),
-			string.Format(Module.t<string>(-1841356234), e.GetVoiceSpeed()),
-			e.GetVoiceId(),
-			e.GetVoiceVolume(),
-			e.GetVoicePitch(),
-			string.Format(Module.r<string>(300207537), (decimal)e.GetVoiceNumerator() / (decimal)e.GetVoiceDenominator()));
-		string text = TemplateFormatter.Format(settings.Events.GetEventString(EventString.GoalContribution), new object[] { record });
-		DeviceModel speaker2 = retryPolicy.ResolveVoice(settings.Events.Voice, new Guid?[] { settings.DefaultVoice });
+			string.Format(Module.t<string>(-1841356234), e.Contributed),
+			e.Title,
+			e.Contributed,
+			e.Amount,
+			string.Format(Module.r<string>(300207537), (decimal)e.Contributed / (decimal)e.Amount));
+		string text = TemplateFormatter.Format(settings.events.GetEventString(EventString.GoalContribution), new object[] { record });
+		DeviceModel speaker2 = retryPolicy.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
 		if (speaker2 == null)
 		{
 			return;
 		}
-		VoicePreset speaker = speaker2.GetPreset();
+		VoicePreset speaker = speaker2.GetRandomVoice();
 		if (speaker == null)
 		{
 			return;
 		}
-		Guid? speaking = TokenGenerator.PickNonEmptyGuid(speaker2.AudioDevice, settings.Audio.DeviceGuid);
-		SpeakerMessageEventArgs speakerMessageEventArgs = new SpeakerMessageEventArgs
+		Guid? speaking = RandomTokenGenerator.CoalesceGuid(speaker2.AudioDevice, settings.textToSpeech.DeviceGuid);
+		EventReport speakerMessageEventArgs = new EventReport
 		{
-			Message = Module.r<string>(-1672339973) + e.GetVoiceId(),
+			Message = Module.r<string>(-1672339973) + e.Title,
 			EventData = e,
 			Target = speaker,
 			Label = text
 		};
 		try
 		{
-			diagnosticLog.Speak(text, speaker, speaking, speakerMessageEventArgs);
+			diagnosticLog.SpeakText(text, speaker, speaking, speakerMessageEventArgs);
 		}
-		catch (SpeechException)
+		catch (SuffixedException)
 		{
 			Log.Debug(speaker.Name + Module.q<string>(-47717089) + viewer.Display);
 			RaisePairReceived(Module.p<string>(1668742177), speaker.Name + Module.r<string>(187309699) + viewer.Display);

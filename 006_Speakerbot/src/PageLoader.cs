@@ -7,13 +7,13 @@ public partial class PageLoader
 {
     private async Task LoadPagesAsync()
     {
-        if (!_account.IsEnabled() && !_account.IsActive())
+        if (string.IsNullOrEmpty(_messageFilter.BroadcasterType))
         {
-            Log.Debug("Subscriptions disabled for {Account}", _account.GetDisplayText());
+            Log.Debug("Subscriptions disabled for {Account}", _messageFilter.Display);
             return;
         }
 
-        Log.Debug("Loading subscriptions for " + _account.GetKey());
+        Log.Debug("Loading subscriptions for " + _messageFilter.Name);
         var subEvents = await ExecuteAsync<List<ChatMessage2>>(GetRecentMessagesAsync).ConfigureAwait(false);
         if (subEvents == null)
         {
@@ -21,15 +21,15 @@ public partial class PageLoader
             return;
         }
 
-        Log.Debug("{Account}: found {Count} subscriptions", _account.GetDisplayText(), subEvents.Count);
-        RaisePairReceived("Subscriptions", string.Format("{0}: {1} subscriptions", _account.GetDisplayText(), subEvents.Count));
+        Log.Debug("{Account}: found {Count} subscriptions", _messageFilter.Display, subEvents.Count);
+        RaisePairReceived("Subscriptions", string.Format("{0}: {1} subscriptions", _messageFilter.Display, subEvents.Count));
         _seenMessageIds.Clear();
-        subEvents.ForEach(AddSeenMessage);
+        subEvents.ForEach(MarkMessageSeen);
 
-        var (regular, skip) = _viewerRepository.SplitByStatus(subEvents);
+        var (regular, skip) = _viewerRepository.UpdateSubscribers(subEvents);
         if (skip.Count > 0)
         {
-            var toDelete = _viewerRepository.ResolvePending(skip);
+            var toDelete = _viewerRepository.AddNewViewers(skip);
             Log.Debug($"Remove {toDelete.Count} subscriptions");
             regular.AddRange(toDelete);
         }
@@ -38,7 +38,7 @@ public partial class PageLoader
     private async Task RefreshAsync()
     {
         var syncTime = Stopwatch.StartNew();
-        var eventSubs = await ExecuteAsync<List<ChatMessage2>>(GetNewMessagesAsync).ConfigureAwait(false);
+        var eventSubs = await ExecuteAsync<List<ChatMessage2>>(GetAllMessagesAsync).ConfigureAwait(false);
         if (eventSubs == null)
         {
             Log.Error("Failed to fetch subs");
@@ -48,7 +48,7 @@ public partial class PageLoader
             Log.Debug("Found {Count}", eventSubs.Count);
 
             var subTime = Stopwatch.StartNew();
-            var (actives, inactives) = _viewerRepository.SplitForRefresh(eventSubs);
+            var (actives, inactives) = _viewerRepository.ComputeViewerDiff(eventSubs);
             subTime.Stop();
             Log.Debug(string.Format("Sub: {0} total, {1} active, {2} inactive in {3} ms", eventSubs.Count, actives.Count, inactives.Count, subTime.Elapsed.TotalMilliseconds));
 
@@ -60,7 +60,7 @@ public partial class PageLoader
                         e.Subscribed = _seenMessageIds.Contains(e.Id.ToString());
                 }
 
-                var toDelete = _viewerRepository.ResolvePending(inactives);
+                var toDelete = _viewerRepository.AddNewViewers(inactives);
                 Log.Debug($"Remove {toDelete.Count} subscriptions");
                 actives.AddRange(toDelete);
             }

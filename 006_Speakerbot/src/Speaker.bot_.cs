@@ -7,7 +7,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.Versioning;
 using System.Security.Cryptography;
 using System.Windows.Forms;
-using Microsoft.Extensions.DependencyInjection;
 using Serilog;
 
 public partial class PageLoader
@@ -15,14 +14,14 @@ public partial class PageLoader
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private bool TryFilterBadWords(ref string b)
 	{
-		if (settings.BadWordFilter != ProfanityFilterMode.None && settings.badWords.Count > 0)
+		if (settings.BadWordFilter != ProfanityFilterMode.Disabled && settings.badWords.Count > 0)
 		{
 			List<string> x = new List<string>();
 			string[] y = b.Split(new char[1] { ' ' });
 			for (int i = 0; i < y.Length; i++)
 			{
 				string text = y[i];
-				if (settings.badWords.Contains(text))
+				if (settings.badWords.Any(word => string.Equals(word, text, StringComparison.OrdinalIgnoreCase)))
 				{
 					if (settings.BadWordFilter == ProfanityFilterMode.YeetAll)
 					{

@@ -57,7 +57,7 @@ public partial class PageLoader
 				{
 					StringBuilder builder = NewBuilder();
 					AppendText(builder, ConcatStrings(name, Module.t<string>(933796112)));
-					if (!IsReady(message) && !IsTextEmpty(settings.UserSaidPostfix))
+					if (!IsAction(message) && !IsTextEmpty(settings.UserSaidPostfix))
 					{
 						AppendText(builder, ConcatStrings(settings.UserSaidPostfix, Module.q<string>(886748196)));
 					}
@@ -70,7 +70,7 @@ public partial class PageLoader
 			{
 				StringBuilder builder = NewBuilder();
 				AppendText(builder, ConcatStrings(name, Module.p<string>(158401576)));
-				if (!IsReady(message) && !IsTextEmpty(settings.UserSaidPostfix))
+				if (!IsAction(message) && !IsTextEmpty(settings.UserSaidPostfix))
 				{
 					AppendText(builder, ConcatStrings(settings.UserSaidPostfix, Module.r<string>(1263318122)));
 				}
@@ -81,33 +81,33 @@ public partial class PageLoader
 		}
 		VoicePreset voice = null;
 		Guid? deviceId = null;
-		DeviceModel userVoice = retryPolicy.FindVoice(viewer.Voice);
+		DeviceModel userVoice = retryPolicy.FindSpeakerInIds(viewer.Voice);
 		if (userVoice != null)
 		{
-			voice = userVoice.PickVoice();
-			deviceId = TokenGenerator.PickNonEmptyGuid(userVoice.AudioDevice, settings.textToSpeech.DeviceGuid);
+			voice = userVoice.GetRandomVoice();
+			deviceId = RandomTokenGenerator.CoalesceGuid(userVoice.AudioDevice, settings.textToSpeech.DeviceGuid);
 		}
 		if (settings.StickyRandomVoice && viewer.LastVoice != null)
 		{
 			voice = viewer.LastVoice;
-			deviceId = TokenGenerator.PickNonEmptyGuid(viewer.LastVoiceDevice, settings.textToSpeech.DeviceGuid);
+			deviceId = RandomTokenGenerator.CoalesceGuid(viewer.LastVoiceDevice, settings.textToSpeech.DeviceGuid);
 		}
 		if (settings.HighlightVoiceOverride && IsEnabled(message))
 		{
-			DeviceModel highlightVoice = retryPolicy.FindVoice(settings.HighlightVoice);
+			DeviceModel highlightVoice = retryPolicy.FindSpeakerInIds(settings.HighlightVoice);
 			if (highlightVoice != null)
 			{
-				voice = highlightVoice.PickVoice();
-				deviceId = TokenGenerator.PickNonEmptyGuid(highlightVoice.AudioDevice, settings.textToSpeech.DeviceGuid);
+				voice = highlightVoice.GetRandomVoice();
+				deviceId = RandomTokenGenerator.CoalesceGuid(highlightVoice.AudioDevice, settings.textToSpeech.DeviceGuid);
 			}
 		}
 		if (voice == null)
 		{
-			DeviceModel defaultVoice = retryPolicy.FindVoice(settings.DefaultVoice);
+			DeviceModel defaultVoice = retryPolicy.FindSpeakerInIds(settings.DefaultVoice);
 			if (defaultVoice != null)
 			{
-				voice = defaultVoice.PickVoice();
-				deviceId = TokenGenerator.PickNonEmptyGuid(defaultVoice.AudioDevice, settings.textToSpeech.DeviceGuid);
+				voice = defaultVoice.GetRandomVoice();
+				deviceId = RandomTokenGenerator.CoalesceGuid(defaultVoice.AudioDevice, settings.textToSpeech.DeviceGuid);
 			}
 		}
 		if (overrideVoice != null)
@@ -130,7 +130,7 @@ public partial class PageLoader
 		{
 			diagnosticLog.SpeakText(text, voice, deviceId, report);
 		}
-		catch (SpeechException)
+		catch (SuffixedException)
 		{
 			LogDebug(JoinThreeStrings(voice.Name, Module.q<string>(-1851042670), viewer.Display));
 			RaisePairReceived(Module.p<string>(1668742177), JoinThreeStrings(voice.Name, Module.r<string>(-1802936544), viewer.Display));

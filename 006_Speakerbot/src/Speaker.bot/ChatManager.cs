@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using Twitch.Common.Enums;
 
 public partial class PageLoader {
-    private async void SendBatch(List<LogModel> Viewers) {
+    private async void SendBatch(List<ChatterEntry> Viewers) {
         if (Viewers.Count == 0) {
             return;
         }
@@ -19,13 +19,13 @@ public partial class PageLoader {
         if (!settings.Enabled) {
             return;
         }
-        if (!settings.Events.Speak) {
+        if (!settings.events.Speak) {
             return;
         }
-        if (!settings.Events.Subscriptions) {
+        if (!settings.events.Subscriptions) {
             return;
         }
-        string tier = TierNames.GetName(args.Tier);
+        string tier = TierFormatter.ToTierKey(args.Tier);
         string displayName = GetDisplayName(viewer);
         string message = args.Message.Trim();
         if (TryFilterBadWords(ref message)) {
@@ -35,7 +35,7 @@ public partial class PageLoader {
         if (!string.IsNullOrEmpty(message)) {
             ApplyEmoteFilters(args.Emotes, new List<EmoteDefinition>(), ref message);
         }
-        if (!string.IsNullOrEmpty(message) && settings.UrlFilter != ProfanityFilterMode.None) {
+        if (!string.IsNullOrEmpty(message) && settings.UrlFilter != ProfanityFilterMode.Disabled) {
             int index = message.IndexOf(Module.t<string>(-1958472799));
             if (index > -1) {
                 if (settings.UrlFilter == ProfanityFilterMode.Strip) {
@@ -52,32 +52,32 @@ public partial class PageLoader {
             RaisePairReceived(Module.r<string>(-1027989455), string.Format(Module.s<string>(-254146885), viewer.Display, (object)wordCount, message));
             message = string.Empty;
         }
-        var record = (displayName, args.CumulativeMonths, args.StreakMonths, tier, message);
+        var record = new ResubRecord<string, int, int, string, string>(displayName, args.CumulativeMonths, args.StreakMonths, tier, message);
         string template = string.IsNullOrEmpty(args.Message) || args.Message.Length <= 0
-            ? settings.Events.GetString(EventString.Resub)
-            : settings.Events.GetString(EventString.ResubWithMessage);
+            ? settings.events.GetEventString(EventString.Resub)
+            : settings.events.GetEventString(EventString.ResubWithMessage);
         string text = TemplateFormatter.Format(template, new object[] { record });
         RaisePairReceived(Module.s<string>(-1745714238), string.Format(Module.t<string>(-438278926), new object[] { viewer.Display, tier, (object)args.CumulativeMonths, (object)args.StreakMonths }));
         RaisePairReceived(Module.t<string>(-1470644273), Module.q<string>(1398342439) + text + Module.t<string>(351453761));
-        DeviceModel device = retryPolicy.ResolveVoice(settings.Events.Voice, new Guid?[] { settings.DefaultVoice });
+        DeviceModel device = retryPolicy.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
         if (device == null) {
             return;
         }
-        VoicePreset preset = device.GetPreset();
+        VoicePreset preset = device.GetRandomVoice();
         if (preset == null) {
             return;
         }
-        Guid? deviceGuid = TokenGenerator.PickNonEmptyGuid(device.AudioDevice, settings.Output.DeviceGuid);
-        QueuedMessageModel queued = new QueuedMessageModel() {
+        Guid? deviceGuid = RandomTokenGenerator.CoalesceGuid(device.AudioDevice, settings.textToSpeech.DeviceGuid);
+        EventReport queued = new EventReport() {
             Message = Module.p<string>(1290469653),
             EventData = args,
             Target = preset,
             Label = text
         };
         try {
-            diagnosticLog.Speak(text, preset, deviceGuid, queued);
+            diagnosticLog.SpeakText(text, preset, deviceGuid, queued);
         }
-        catch (SpeechException) {
+        catch (SuffixedException) {
             Serilog.Log.Debug(preset.Name + Module.r<string>(-448284836) + viewer.Display);
             RaisePairReceived(Module.r<string>(-1027989455), preset.Name + Module.r<string>(-448284836) + viewer.Display);
         }

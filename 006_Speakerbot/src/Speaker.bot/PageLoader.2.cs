@@ -54,17 +54,18 @@ public partial class PageLoader
 
 	private async void OnPollTimerElapsedAsync(object sender, ElapsedEventArgs e)
 	{
-		if (!await PollAsync(true))
+		if (!await RefreshAsync(true))
 		{
 			_pollTimer.Interval = TimeSpan.FromMinutes(1.0).TotalMilliseconds;
 			_pollTimer.Start();
 		}
 	}
 
-	private async void OnSessionClosedAsync(object sender, ElapsedEventArgs e)
+	private async void OnSessionClosedAsync(object sender, EventArgs e)
 	{
 		SessionClosed?.Invoke(this, EventArgs.Empty);
-		await clientSocket.LoadPageAsync(keySource.ReadKey());
+		isConnected = true;
+		await clientSocket.JoinAsync(_messageFilter.Name);
 		checkTimer.Interval = TimeSpan.FromSeconds(2.0).TotalMilliseconds;
 		Serilog.Log.Information(Module.q<string>(410638997));
 	}

@@ -342,6 +342,12 @@ public class TtsSettings : INotifyPropertyChanged
     [JsonProperty("websockets")]
     public ServerSettings websockets = new();
 
+    [JsonProperty("twitch")]
+    public TwitchSettings twitch = new();
+
+    [JsonProperty("udpPort")]
+    public int UdpPort { get; set; } = 6669;
+
     private void SetField<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
     {
         ChangeNotifier.SetProperty(this, ref field, value, PropertyChanged, propertyName);

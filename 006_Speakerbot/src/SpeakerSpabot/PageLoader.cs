@@ -5,32 +5,32 @@ using System.Threading.Tasks;
 
 public partial class PageLoader
 {
-    private async void ProcessChatMessage(ChatEnvelope envelope)
+    private async void ProcessChatMessage(RaidRequest envelope)
     {
-        IViewer viewer = envelope.GetViewer();
-        if (viewer.IsPrivileged())
-            _seenMessageIds.Add(viewer.GetName().ToString());
+        ChannelState viewer = GetRoomStateSource(envelope);
+        if (viewer.IsSubscriber)
+            _seenMessageIds.Add(viewer.UserId);
         else
-            _seenMessageIds.Remove(viewer.GetName().ToString());
+            _seenMessageIds.Remove(viewer.UserId);
 
-        if (viewer.IsBroadcaster())
+        if (viewer.IsBroadcaster)
             return;
 
-        ChatResult result = null;
-        if (!viewer.IsModerator())
-            result = await SendMessageAsync(viewer.GetName(), viewer.GetDisplayName(), viewer.GetChannel(), viewer.GetRole(), null).ConfigureAwait(false);
+        Viewer result = null;
+        if (!viewer.IsBroadcaster)
+            result = await SendMessageAsync(viewer.UserId, viewer.Login, viewer.DisplayName, viewer.Role, null).ConfigureAwait(false);
 
-        if (viewer.CanUseVoice())
+        if (viewer.Bits > 0)
         {
             SpeakCheerMessage(result, envelope);
             return;
         }
 
-        if (viewer.IsModerator())
+        if (viewer.IsBroadcaster)
             return;
 
-        string message = viewer.GetMessage().Trim();
-        if (message.StartsWith(""))
+        string message = viewer.Text.Trim();
+        if (message.StartsWith(CommandPrefix, StringComparison.OrdinalIgnoreCase))
         {
             HandleCommand(result, message, !settings.SilenceCommandOutput);
             return;
@@ -39,19 +39,19 @@ public partial class PageLoader
         if (!settings.Enabled)
             return;
 
-        if (settings.VoiceCommands.Options.Count > 0 && message.StartsWith(""))
+        if (settings.customCommands.Commands.Count > 0 && message.StartsWith("!"))
         {
             ArgumentHolder holder = new ArgumentHolder();
             string[] words = message.Split(new char[] { ' ' });
             holder.Keyword = words[0].ToLowerInvariant();
             if (holder.Keyword.Length > 1)
             {
-                VoiceOption option = settings.VoiceCommands.Options.FirstOrDefault(holder.Matches);
+                VoiceCommand option = settings.customCommands.Commands.FirstOrDefault(holder.Matches);
                 if (option != null)
                 {
                     if (!HasPermission(result))
                         return;
-                    ChannelState voice = retryPolicy.ResolveVoice(option.Voice, new Guid?[] { settings.DefaultVoice });
+                    VoicePreset voice = retryPolicy.FindSpeakerInIds(option.Voice, new Guid?[] { settings.DefaultVoice })?.GetRandomVoice();
                     Announce(viewer, result, holder.Keyword, voice, true);
                     return;
                 }
@@ -66,22 +66,22 @@ public partial class PageLoader
             if (settings.IgnoreExclamation)
             {
                 string firstChar = message.Substring(0, 1);
-                if (viewer.IsAllowed())
+                if (!IsTextEmpty(viewer.ReplyParentLogin))
                 {
-                    string text = viewer.GetMessage().Substring(viewer.GetPrefix().Length + 2);
+                    string text = viewer.Text.Substring(viewer.ReplyParentLogin.Length + 2);
                     if (string.IsNullOrEmpty(text))
                         return;
                     firstChar = text.Substring(0, 1);
                 }
-                if (settings.IgnoredPrefixes.Contains(firstChar))
+                if (settings.IgnorePrefixes.Contains(firstChar))
                     return;
             }
 
-            if (!_viewerRepository.CanSpeak(result))
+            if (!_viewerRepository.IsPermitted(result))
             {
                 if (string.IsNullOrEmpty(settings.NotAllowedText))
                     return;
-                await clientSocket.SendAsync(settings.NotAllowedText).ConfigureAwait(false);
+                await clientSocket.SendMessageAsync(settings.NotAllowedText).ConfigureAwait(false);
                 return;
             }
 
@@ -95,14 +95,14 @@ public partial class PageLoader
             return;
         }
 
-        if (!message.StartsWith(""))
+        if (!message.StartsWith("!"))
             return;
 
         string command = message.Split(new char[] { ' ' })[0].ToLowerInvariant();
-        if (!settings.AllowedCommands.Contains(command))
+        if (!settings.speakingCommands.Contains(command))
             return;
 
-        if (_viewerRepository.CanSpeak(result))
+        if (_viewerRepository.IsPermitted(result))
         {
             Announce(viewer, result, command, null, false);
             return;
@@ -110,17 +110,17 @@ public partial class PageLoader
 
         if (string.IsNullOrEmpty(settings.NotAllowedText))
             return;
-        await clientSocket.SendAsync(settings.NotAllowedText).ConfigureAwait(false);
+        await clientSocket.SendMessageAsync(settings.NotAllowedText).ConfigureAwait(false);
     }
 
-    private async void SendQueuedBatch(List<BatchedViewer> viewers)
+    private async void SendQueuedBatch(List<ChatterEntry> viewers)
     {
         if (viewers.Count == 0)
             return;
         await SendBatchAsync(viewers, true);
     }
 
-    private async void SendPendingBatch(List<BatchedViewer> viewers)
+    private async void SendPendingBatch(List<ChatterEntry> viewers)
     {
         if (viewers.Count == 0)
             return;

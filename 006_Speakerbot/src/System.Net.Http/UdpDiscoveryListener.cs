@@ -15,10 +15,11 @@ public class UdpDiscoveryListener
 
 	private readonly UdpClient _client = CreateUdpClient();
 
-	private readonly IPEndPoint _endPoint = CreateEndPoint(IPAddress.Any, 6669);
+	private readonly IPEndPoint _endPoint;
 
-	public UdpDiscoveryListener()
+	public UdpDiscoveryListener(TtsSettings settings)
 	{
+		_endPoint = CreateEndPoint(IPAddress.Any, settings.UdpPort);
 		SetSocketOption(GetSocket(_client), SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 		SetExclusiveAddressUse(GetSocket(_client), false);
 		BindSocket(GetSocket(_client), _endPoint);

@@ -33,19 +33,19 @@ public partial class PageLoader
 
     public class SpeakerStatus
     {
-        private bool _enabled;
+        private bool _isActive;
 
         private int _priority;
 
-        public bool Enabled
+        public bool IsActive
         {
             get
             {
-                return _enabled;
+                return _isActive;
             }
             set
             {
-                _enabled = value;
+                _isActive = value;
             }
         }
 

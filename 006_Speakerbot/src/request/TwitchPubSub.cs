@@ -9,7 +9,7 @@ public partial class PageLoader
 	{
 		internal bool MatchesId(Character character)
 		{
-			return string.Equals(character.Id, Target.GetKey());
+			return string.Equals(character.Id, Target.Id);
 		}
 	}
 
@@ -29,7 +29,7 @@ public partial class PageLoader
 
 		internal bool MatchesPrefix(ChatToken token)
 		{
-			return token.GetDisplayName().StartsWith(Prefix, StringComparison.OrdinalIgnoreCase);
+			return token.Source.StartsWith(Prefix, StringComparison.OrdinalIgnoreCase);
 		}
 	}
 
@@ -50,7 +50,7 @@ public partial class PageLoader
 
 		internal async Task<bool> SaveAsync()
 		{
-			ChatMessage result;
+			Speaker.bot.Models.OAuthTokens result;
 			string error = null;
 			try
 			{
@@ -73,7 +73,7 @@ public partial class PageLoader
 				return false;
 			}
 
-			if (!Service.connectionOptions.Validate(result, ref error, Service.scopes))
+			if (!Service.connectionOptions.Validate(result, ref error, Service._defaultKeys))
 			{
 				Service.Close();
 				Service.Connected?.Invoke(Service, new StatusEventArgs(Module.s<string>(-1754529018), error, true));
@@ -86,7 +86,7 @@ public partial class PageLoader
 		}
 	}
 
-	private async Task<ChatResult> LoadViewerAsync(string login, string name, string title, ViewerRole role)
+	private async Task<Viewer> LoadViewerAsync(string login, string name, string title, ViewerRole role)
 	{
 		if (string.IsNullOrEmpty(login))
 		{
@@ -96,16 +96,16 @@ public partial class PageLoader
 		if (string.IsNullOrEmpty(name))
 		{
 			var viewer = await ExecuteAsync<ChatMessage2>(() => _channel.GetViewerAsync(login)).ConfigureAwait(false);
-			name = viewer?.Status ?? throw new ArgumentNullException(Module.r<string>(-1885840179));
+			name = viewer?.Display ?? throw new ArgumentNullException(Module.r<string>(-1885840179));
 		}
 
 		var res = new ChatMessage2
 		{
-			Login = login,
-			Title = title,
-			Status = name,
+			Id = login,
+			Name = title,
+			Display = name,
 			Role = role,
-			IsVerified = _seenMessageIds.Contains(login.ToString())
+			Subscribed = _seenMessageIds.Contains(login.ToString())
 		};
 		return AddViewer(res);
 	}

@@ -4,31 +4,31 @@ using Twitch.Common.Enums;
 
 public partial class PageLoader {
 	private async void OnGiftSubscription(ReplyRequest request) {
-		_seenMessageIds.Add(request.ViewerLogin);
+		_seenMessageIds.Add(request.ViewerId);
 
-		var gifter = await SendMessageAsync(request.SenderLogin, request.SenderDisplayName, request.SenderId, default(ViewerRole), null).ConfigureAwait(false);
-		var recipient = await SendMessageAsync(request.ViewerLogin, request.ViewerDisplayName, request.ViewerId, default(ViewerRole), null).ConfigureAwait(false);
+		var gifter = await SendMessageAsync(request.SenderId, request.SenderLogin, request.SenderDisplayName, default(ViewerRole), null).ConfigureAwait(false);
+		var recipient = await SendMessageAsync(request.ViewerId, request.ViewerLogin, request.ViewerDisplayName, default(ViewerRole), null).ConfigureAwait(false);
 
 		if (!settings.Enabled)
 			return;
 
-		if (!settings.Events.Speak)
+		if (!settings.events.Speak)
 			return;
 
-		if (!settings.Events.Subscriptions)
+		if (!settings.events.Subscriptions)
 			return;
 
 		if (request.IsResubscription)
 			return;
 
-		var tier = TierFormatter.ToText(request.Tier);
+		var tier = TierFormatter.ToTierKey(request.Tier);
 		var gifterName = request.IsAnonymous ? "" : GetDisplayName(gifter);
 		var recipientName = GetDisplayName(recipient);
 		var award = new TierAward<string, string, string, string>(gifterName, tier, tier, recipientName);
 
 		var template = request.IsAnonymous
-			? settings.Events.GetMessage(EventString.GiftSubAnon)
-			: settings.Events.GetMessage(EventString.GiftSub);
+			? settings.events.GetEventString(EventString.GiftSubAnon)
+			: settings.events.GetEventString(EventString.GiftSub);
 
 		var text = TemplateFormatter.Format(template, new object[] { award });
 
@@ -40,19 +40,19 @@ public partial class PageLoader {
 		}));
 		RaisePairReceived("", "" + text + "");
 
-		var voice = retryPolicy.SelectVoice(settings.Events.Voice, new Guid?[] { settings.DefaultVoice });
+		var voice = retryPolicy.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
 
 		if (voice == null)
 			return;
 
-		var preset = voice.GetPreset();
+		var preset = voice.GetRandomVoice();
 
 		if (preset == null)
 			return;
 
-		var deviceId = TokenGenerator.PickNonEmptyGuid(voice.AudioDevice, settings.AudioOutput.DeviceGuid);
+		var deviceId = RandomTokenGenerator.CoalesceGuid(voice.AudioDevice, settings.textToSpeech.DeviceGuid);
 
-		var report = new SpeechReport {
+		var report = new EventReport {
 			Message = "",
 			EventData = request,
 			Target = preset,
@@ -60,9 +60,9 @@ public partial class PageLoader {
 		};
 
 		try {
-			diagnosticLog.Speak(text, preset, deviceId, report);
+			diagnosticLog.SpeakText(text, preset, deviceId, report);
 		}
-		catch (SpeechException) {
+		catch (SuffixedException) {
 			Serilog.Log.Debug(string.Concat(new string[] { preset.Name, "", gifterName, "", recipientName }));
 			RaisePairReceived("", string.Concat(new string[] { preset.Name, "", gifterName, "", recipientName }));
 		}

@@ -18,7 +18,7 @@ public partial class PageLoader {
         if (b.Ignored) {
             return;
         }
-        IViewer cheer = GetRoomStateSource(x);
+        ChannelState cheer = GetRoomStateSource(x);
         int bits = GetRoomStateCount(cheer);
         if (settings.events.CheerMinAmount > 0 && settings.events.CheerMinAmount > bits) {
             RaisePairReceived(Module.p<string>(1668742177), FormatFourValues(Module.q<string>(-323189050), b != null ? ConcatStrings(Module.q<string>(27908717), b.Display) : string.Empty, bits, settings.events.CheerMinAmount));
@@ -33,7 +33,7 @@ public partial class PageLoader {
         if (!IsTextEmpty(text)) {
             ApplyEmoteFilters(GetRoomUsers(cheer), GetRoomBadges(cheer), ref text);
         }
-        if (!IsTextEmpty(text) && settings.UrlFilter != ProfanityFilterMode.None) {
+        if (!IsTextEmpty(text) && settings.UrlFilter != ProfanityFilterMode.Disabled) {
             int cutIndex = IndexOfText(text, Module.t<string>(-1958472799));
             if (cutIndex > -1) {
                 if (settings.UrlFilter != ProfanityFilterMode.Strip) {
@@ -53,22 +53,22 @@ public partial class PageLoader {
         RaisePairReceived(Module.t<string>(-984355406), FormatFourValues(Module.p<string>(-1703189261), b == null ? Module.t<string>(2104961762) : b.Display ?? "", bits, text));
         if (IsRoomActive(cheer)) {
             var anonymous = new BitMessage<int, string>(bits, text);
-            text = TemplateFormatter.Format(settings.events.GetTemplate(EventString.CheerAnon), new object[] { anonymous });
+            text = TemplateFormatter.Format(settings.events.GetEventString(EventString.CheerAnon), new object[] { anonymous });
         } else {
             var named = new NamedBitMessage<string, int, string>(b.Display, bits, text);
-            text = TemplateFormatter.Format(settings.events.GetTemplate(EventString.Cheer), new object[] { named });
+            text = TemplateFormatter.Format(settings.events.GetEventString(EventString.Cheer), new object[] { named });
         }
 
-        DeviceModel device = retryPolicy.ResolveDevice(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
+        DeviceModel device = retryPolicy.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
         if (device == null) {
             return;
         }
-        VoicePreset voice = device.GetVoicePreset();
+        VoicePreset voice = device.GetRandomVoice();
         if (voice == null) {
             return;
         }
-        Guid? deviceGuid = TokenGenerator.PickNonEmptyGuid(device.AudioDevice, settings.textToSpeech.DeviceGuid);
-        var report = new SpeechReport {
+        Guid? deviceGuid = RandomTokenGenerator.CoalesceGuid(device.AudioDevice, settings.textToSpeech.DeviceGuid);
+        var report = new EventReport {
             Message = Module.r<string>(-1586517677),
             EventData = x,
             Target = voice,
@@ -76,15 +76,15 @@ public partial class PageLoader {
         };
         try {
             diagnosticLog.SpeakText(text, voice, deviceGuid, report);
-        } catch (SpeechException) {
+        } catch (SuffixedException) {
             LogDebug(JoinThreeStrings(voice.Name, Module.t<string>(-1609283420), b.Display));
             RaisePairReceived(Module.t<string>(-1470644273), JoinThreeStrings(voice.Name, Module.t<string>(-1609283420), b.Display));
         }
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void SpeakGoalFinished(object b, ChannelClosedEventArgs x) {
-        GoalFinishedEvent goal = x as GoalFinishedEvent;
+    private void SpeakGoalFinished(object b, GoalCompletedEventArgs x) {
+        GoalCompletedEventArgs goal = x;
         if (goal == null) {
             return;
         }
@@ -99,18 +99,18 @@ public partial class PageLoader {
         }
         RaisePairReceived(Module.p<string>(1973815686), FormatPair(Module.t<string>(247839171), GetEventText(goal), GetCount(goal)));
         var record = new CampaignRecord<string, string, int>(GetEventText(x), FormatText(Module.r<string>(-961107544), GetCount(x)), GetIndex(x));
-        string text = TemplateFormatter.Format(settings.events.GetTemplate(EventString.GoalFinished), new object[] { record });
+        string text = TemplateFormatter.Format(settings.events.GetEventString(EventString.GoalFinished), new object[] { record });
 
-        DeviceModel device = retryPolicy.ResolveDevice(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
+        DeviceModel device = retryPolicy.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
         if (device == null) {
             return;
         }
-        VoicePreset voice = device.GetVoicePreset();
+        VoicePreset voice = device.GetRandomVoice();
         if (voice == null) {
             return;
         }
-        Guid? deviceGuid = TokenGenerator.PickNonEmptyGuid(device.AudioDevice, settings.textToSpeech.DeviceGuid);
-        var report = new SpeechReport {
+        Guid? deviceGuid = RandomTokenGenerator.CoalesceGuid(device.AudioDevice, settings.textToSpeech.DeviceGuid);
+        var report = new EventReport {
             Message = ConcatStrings(Module.r<string>(228916723), GetEventText(x)),
             EventData = x,
             Target = voice,
@@ -118,7 +118,7 @@ public partial class PageLoader {
         };
         try {
             diagnosticLog.SpeakText(text, voice, deviceGuid, report);
-        } catch (SpeechException) {
+        } catch (SuffixedException) {
             LogDebug(ConcatStrings(voice.Name, Module.s<string>(1024630280)));
             RaisePairReceived(Module.p<string>(1668742177), ConcatStrings(voice.Name, Module.s<string>(1024630280)));
         }

@@ -5,14 +5,14 @@ using Newtonsoft.Json.Linq;
 
 public partial class PageLoader
 {
-	private void OnCommandReceived(object sender, CommandMessage command)
+	private void OnCommandReceived(object sender, DiscoveryMessage command)
 	{
 		JObject payload = command.Payload;
 		switch(command.Message)
 		{
 			case "skip":
 				RaisePairReceived("Chat", "Skipping the current message");
-				diagnosticLog.SkipCurrent();
+				diagnosticLog.Reset();
 				return;
 			case "resume":
 			case "enable":
@@ -22,23 +22,23 @@ public partial class PageLoader
 			case "pause":
 			case "disable":
 				RaisePairReceived("Chat", "Speaker disabled");
-				diagnosticLog.ClearQueue();
-				diagnosticLog.StopSpeech();
+				diagnosticLog.Stop();
+				diagnosticLog.Reset();
 				settings.Enabled = false;
 				return;
 			case "clear":
 				RaisePairReceived("Chat", "Queue cleared");
-				diagnosticLog.ClearQueue();
+				diagnosticLog.Stop();
 				return;
 			case "start":
 				RaisePairReceived("Chat", "Speech started");
-				diagnosticLog.StartSpeech();
+				diagnosticLog.Resume();
 				return;
 			case "stop":
-				if(diagnosticLog.IsEnabled)
+				if(diagnosticLog.IsSpeaking)
 				{
 					RaisePairReceived("Speech", "Speech stopped");
-					diagnosticLog.StopSpeech();
+					diagnosticLog.Reset();
 				}
 				return;
 			case "speak.chat":
@@ -116,11 +116,11 @@ public partial class PageLoader
 				int? viewerId = GetJsonToken(payload, "fmon").Value<int?>();
 				Viewer viewer = null;
 				if(viewerId.HasValue)
-					viewer = _viewerRepository.FindById(viewerId.ToString());
+					viewer = _viewerRepository.FindViewerById(viewerId.ToString());
 				else if(!IsTextEmpty(login))
-					viewer = _viewerRepository.FindVoice(login);
+					viewer = _viewerRepository.FindViewerByDisplayName(login);
 				if(viewer == null) return;
-				_viewerRepository.ContainsVoice(viewer, string.Equals(mode, "add", StringComparison.OrdinalIgnoreCase));
+				_viewerRepository.SetIgnored(viewer, string.Equals(mode, "add", StringComparison.OrdinalIgnoreCase));
 				return;
 			}
 			case "ignoredvoices.profile":
@@ -150,9 +150,9 @@ public partial class PageLoader
 				string alias = payload.Value<string>("alias");
 				if(IsTextEmpty(user)) return;
 				if(IsTextEmpty(alias)) return;
-				Viewer viewer = _viewerRepository.FindVoice(user);
+				Viewer viewer = _viewerRepository.FindViewerByDisplayName(user);
 				if(viewer == null) return;
-				_viewerRepository.SaveVoiceAlias(viewer, alias);
+				_viewerRepository.SetNickname(viewer, alias);
 				return;
 			}
 			case "voice.restore":
@@ -164,14 +164,14 @@ public partial class PageLoader
 				if(action != "restore") return;
 				lock(syncLock)
 				{
-					Viewer viewer = _viewerRepository.FindVoice(user);
+					Viewer viewer = _viewerRepository.FindViewerByDisplayName(user);
 					if(viewer != null && viewer.LastVoice != null)
 					{
-						DeviceModel voiceUser = retryPolicy.FindUser(string.Concat("voice:", viewer.Name));
-						retryPolicy.SetLastVoice(voiceUser, viewer.LastVoice);
+						DeviceModel voiceUser = retryPolicy.AddSpeaker(string.Concat("voice:", viewer.Name));
+						retryPolicy.AddVoice(voiceUser, viewer.LastVoice);
 						viewer.Voice = voiceUser.Id;
 						RaisePairReceived("voices", string.Concat("Restored the voice of ", viewer.Name, " to ", voiceUser.Name));
-						_viewerRepository.ResetVoiceCache();
+						_viewerRepository.SaveState();
 					}
 				}
 				return;
@@ -186,17 +186,17 @@ public partial class PageLoader
 				if(IsTextEmpty(voiceName)) return;
 				if(IsTextEmpty(input)) return;
 				if(filter && TryFilterBadWords(ref input)) return;
-				DeviceModel voiceUser = retryPolicy.FindByName(voiceName);
+				DeviceModel voiceUser = retryPolicy.FindSpeakerByName(voiceName);
 				if(voiceUser == null) return;
-				VoicePreset voice = voiceUser.GetVoicePreset();
+				VoicePreset voice = voiceUser.GetRandomVoice();
 				if(voice == null) return;
-				Guid? audioDevice = TokenGenerator.PickNonEmptyGuid(voiceUser.AudioDevice, settings.textToSpeech.DeviceGuid);
+				Guid? audioDevice = RandomTokenGenerator.CoalesceGuid(voiceUser.AudioDevice, settings.textToSpeech.DeviceGuid);
 				var report = new SummaryReport { Target = voice, Suffix = tag, Label = input };
 				try
 				{
-					diagnosticLog.Enqueue(input, voice, audioDevice, report);
+					diagnosticLog.SpeakText(input, voice, audioDevice, report);
 				}
-				catch(SpeechException)
+				catch(SuffixedException)
 				{
 					LogDebug(string.Concat(voice.Name, " was unable to speak ", tag));
 					RaisePairReceived("Chat", string.Concat(voice.Name, " was unable to speak ", tag));

@@ -1,4 +1,3 @@
-using Common;
 using Serilog;
 using System;
 using System.Collections.Generic;
@@ -16,23 +15,22 @@ public partial class PageLoader
         }
 
         // Transform them into the standard unique viewers format
-        var viewers = items.Select(item => new ChatMessage2(item)).ToList();
+        var viewers = items.Select(item => new ChatMessage2 { Name = item.Login, Display = item.Login }).ToList();
 
         // And fetch corresponding viewers role from Twitch
-        var (primary, secondary) = _viewerRepository.PartitionViewers(viewers, includeHidden);
+        var (primary, secondary) = _viewerRepository.ComputeViewerPresence(viewers, includeHidden);
 
         Log.Debug($"Fetched moderators role for {viewers.Count} viewers - {(includeHidden ? "please be patient" : "don't worry")} ({primary.Count} / {secondary.Count})");
 
         if (secondary.Count > 0)
         {
-            var batches = BatchSplitter.Batch(secondary.Select(viewer => viewer.UserId), 100);
+            var batches = secondary.Select(viewer => viewer.Name).Select((name, index) => new { name, index }).GroupBy(item => item.index / 100, item => item.name);
 
             var collected = new List<ChatMessage2>();
 
             foreach (var batch in batches)
             {
-                var result = await ExecuteAsync<IEnumerable<ChatMessage2>>(async () => await _twitchApi.GetChannelVIPsAsync(new(),
-                    128, batch)).ConfigureAwait(false);
+                var result = await ExecuteAsync<IEnumerable<ChatMessage2>>(async () => await _channel.GetUsersAsync(null, batch)).ConfigureAwait(false);
                 if (result != null)
                 {
                     collected.AddRange(result);
@@ -46,18 +44,18 @@ public partial class PageLoader
 
             foreach (var viewer in updated)
             {
-                var match = secondary.FirstOrDefault(candidate => candidate.UserId == viewer.UserId);
+                var match = secondary.FirstOrDefault(candidate => candidate.Name == viewer.Name);
 
-                viewer.SetRoleDependingOnOwner(match?.Role ?? ViewerRole.Viewer);
+                viewer.Role = match?.Role ?? ViewerRole.Viewer;
 
-                if (!viewer.IsViewerEligible())
+                if (!viewer.Subscribed)
                 {
-                    var isCrown = _seenMessageIds.Contains(viewer.DatabaseId.ToString());
-                    viewer.IsCrown = isCrown;
+                    var isCrown = _seenMessageIds.Contains(viewer.Id.ToString());
+                    viewer.Subscribed = isCrown;
                 }
             }
 
-            var newViewers = _viewerRepository.AddViewers(updated);
+            var newViewers = _viewerRepository.MergeViewers(updated);
 
             Log.Debug($"Found {newViewers.Count} new viewers - {(includeHidden ? "please be patient" : "don't worry")}");
             primary.AddRange(newViewers);
@@ -72,14 +70,14 @@ public partial class PageLoader
             if (members != null)
             {
                 Log.Debug("Fetched member role for {Count} viewers", members.Count);
-                _viewerRepository.SaveViewers(members, null);
+                _viewerRepository.ApplyViewerUpdates(members, null);
             }
             else
             {
                 Log.Error("Failed to retrieve channel members !");
             }
         }
-        catch (ApiRequestException)
+        catch (System.Net.Http.HttpRequestException)
         {
         }
     }

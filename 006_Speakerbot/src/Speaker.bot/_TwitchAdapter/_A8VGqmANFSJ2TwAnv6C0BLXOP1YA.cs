@@ -6,14 +6,14 @@ using Twitch.Common.Enums;
 
 public partial class PageLoader
 {
-    private async void OnFollow(ClearChatArgs args)
+    private async void OnFollow(object sender, ClearChatArgs args)
     {
-        string userName = args.GetUserName();
+        string userName = args.UserId;
 
         Viewer viewer = await SendMessageAsync(
             userName,
-            args.GetDisplayName(),
-            args.GetChannelName(),
+            args.UserLogin,
+            args.UserName,
             default(ViewerRole),
             null
         ).ConfigureAwait(false);
@@ -32,25 +32,25 @@ public partial class PageLoader
             return;
         }
 
-        if (!settings.Events.Speak)
+        if (!settings.events.Speak)
         {
             return;
         }
 
-        if (!settings.Events.Follows)
+        if (!settings.events.Follows)
         {
             return;
         }
 
         // Format the string that will be spoken.
         string text = TemplateFormatter.Format(
-            settings.Events.GetEventString(EventString.Follow),
+            settings.events.GetEventString(EventString.Follow),
             new TemplateValue<string>(GetDisplayName(viewer))
         );
 
         // Get the voice to use for this event.
-        DeviceModel device = retryPolicy.Find(
-            settings.Events.Voice,
+        DeviceModel device = retryPolicy.FindSpeakerInIds(
+            settings.events.Voice,
             settings.DefaultVoice
         );
 
@@ -59,7 +59,7 @@ public partial class PageLoader
             return;
         }
 
-        VoicePreset voice = device.GetVoice();
+        VoicePreset voice = device.GetRandomVoice();
 
         if (voice == null)
         {
@@ -67,22 +67,22 @@ public partial class PageLoader
         }
 
         // Get the audio device to use for this event.
-        Guid? deviceId = TokenGenerator.PickNonEmptyGuid(
+        Guid? deviceId = RandomTokenGenerator.CoalesceGuid(
             device.AudioDevice,
-            settings.OutputDevice.DeviceGuid
+            settings.textToSpeech.DeviceGuid
         );
 
         // Speak the message.
         try
         {
-            diagnosticLog.Speak(
+            diagnosticLog.SpeakText(
                 text,
                 voice,
                 deviceId,
                 null
             );
         }
-        catch (SpeechException)
+        catch (SuffixedException)
         {
             Log.Debug($"{voice.Name}:{viewer.Display}");
             RaisePairReceived(
@@ -92,45 +92,45 @@ public partial class PageLoader
         }
     }
 
-    private async void OnHypeTrain(EventContext context)
+    private async void OnHypeTrain(object sender, EventContext context)
     {
         if (!settings.Enabled)
         {
             return;
         }
 
-        if (!settings.Events.Speak)
+        if (!settings.events.Speak)
         {
             return;
         }
 
-        if (!settings.Events.HypeTrain)
+        if (!settings.events.HypeTrain)
         {
             return;
         }
 
         Viewer viewer = await SendMessageAsync(
-            context.GetUser().GetUserId(),
-            context.GetUser().GetUserName(),
-            context.GetUser().GetUserToken(),
+            context.LastContribution.UserId,
+            context.LastContribution.UserLogin,
+            context.LastContribution.UserName,
             default(ViewerRole),
             null
         );
 
-        viewerCache.TryAdd(viewer.Id, viewer);
+        _viewers.Clear();
 
-        viewerCache.Clear();
+        _viewers.TryAdd(viewer.Id, viewer);
 
-        hypeTrainProgress = ((double)context.GetTotal() / (double)context.GetGoal());
+        hypeTrainProgress = ((double)context.Total / (double)context.Goal);
 
-        Interlocked.Exchange(ref hypeTrainLevel, context.GetLevel());
+        Interlocked.Exchange(ref hypeTrainLevel, context.Level);
 
-        RaisePairReceived("HypeTrain", $"{hypeTrainProgress}:{context.GetLevel()}");
+        RaisePairReceived("HypeTrain", $"{hypeTrainProgress}:{context.Level}");
 
         // Format the string that will be spoken.
         string text = TemplateFormatter.Format(
-            settings.Events.GetEventString(EventString.HypeTrainStarted),
-            new LevelPercent<int, string>(context.GetLevel(), hypeTrainProgress.ToString(""))
+            settings.events.GetEventString(EventString.HypeTrainStarted),
+            new LevelPercent<int, string>(context.Level, hypeTrainProgress.ToString("P0"))
         );
 
         if (string.IsNullOrEmpty(text))
@@ -139,8 +139,8 @@ public partial class PageLoader
         }
 
         // Get the voice to use for this event.
-        DeviceModel device = retryPolicy.Find(
-            settings.Events.Voice,
+        DeviceModel device = retryPolicy.FindSpeakerInIds(
+            settings.events.Voice,
             settings.DefaultVoice
         );
 
@@ -149,7 +149,7 @@ public partial class PageLoader
             return;
         }
 
-        VoicePreset voice = device.GetVoice();
+        VoicePreset voice = device.GetRandomVoice();
 
         if (voice == null)
         {
@@ -157,9 +157,9 @@ public partial class PageLoader
         }
 
         // Get the audio device to use for this event.
-        Guid? deviceId = TokenGenerator.PickNonEmptyGuid(
+        Guid? deviceId = RandomTokenGenerator.CoalesceGuid(
             device.AudioDevice,
-            settings.OutputDevice.DeviceGuid
+            settings.textToSpeech.DeviceGuid
         );
 
         EventReport report = new EventReport()
@@ -173,14 +173,14 @@ public partial class PageLoader
         // Speak the message.
         try
         {
-            diagnosticLog.Speak(
+            diagnosticLog.SpeakText(
                 text,
                 voice,
                 deviceId,
                 report
             );
         }
-        catch (SpeechException)
+        catch (SuffixedException)
         {
             Log.Debug($"{voice.Name}:");
             RaisePairReceived(

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Net.WebSockets;
 using System.Timers;
+using Speaker.bot.Models;
 
 public partial class PageLoader
 {
@@ -109,7 +110,7 @@ public partial class PageLoader
         TokenStore2 eventSink,
         ViewerRegistry viewerRepository,
         RewardRedemptionStore transportOptions,
-        RetryPolicy retryPolicy,
+        SpeakerPersistence retryPolicy,
         SpeechService diagnosticLog,
         UdpDiscoveryListener connection)
     {
@@ -120,18 +121,20 @@ public partial class PageLoader
         this.retryPolicy = retryPolicy;
         this.diagnosticLog = diagnosticLog;
         _connection = connection;
+        _clientDefaults.Key = settings.twitch.ClientId;
+        _clientDefaults.Value2 = settings.twitch.ClientSecret;
 
-        PingReceived += new EventHandler<ChatMessage>(OnPingReceived);
+        PingReceived += new EventHandler<OAuthTokens>(OnPingReceived);
         ConnectOptions builder = CreateMessageBuilder();
         SetSender(builder, Module.s<string>(-1159368769));
-        SetRecipient(builder, Module.p<string>(1973815686));
-        SetBody(builder, Module.t<string>(-1497567645));
+        SetRecipient(builder, settings.twitch.RedirectUri);
+        SetBody(builder, settings.twitch.RedirectUri);
         SetTag(builder, _clientDefaults.Key);
         SetBadge(builder, _clientDefaults.Value2);
-        SetEmote(builder, Module.s<string>(-472412273));
-        SetTimestamp(builder, Module.r<string>(877303908));
-        SetRoom(builder, Module.q<string>(1174571859));
-        SetLanguage(builder, Module.p<string>(901133621));
+        SetEmote(builder, settings.twitch.AuthUrl + Module.s<string>(-472412273));
+        SetTimestamp(builder, settings.twitch.AuthUrl + Module.r<string>(877303908));
+        SetRoom(builder, settings.twitch.AuthUrl + Module.q<string>(1174571859));
+        SetLanguage(builder, settings.twitch.AuthUrl + Module.p<string>(901133621));
         SetLabel(builder, Module.s<string>(-1525245155));
         connectionOptions = CreateBuilderView(builder);
 
@@ -139,44 +142,44 @@ public partial class PageLoader
 
         clientSocket = CreateChatRoom(Module.p<string>(-902337663), _channel);
         SubscribeClosed(clientSocket, new EventHandler(OnSessionClosedAsync));
-        SubscribeCloseStatus(clientSocket, new EventHandler<WebSocketCloseStatus>(OnSocketClosedAsync));
+        SubscribeCloseStatus(clientSocket, new EventHandler<WebSocketCloseStatus>(UpdateCheckTimer));
         SubscribeRoomStateChanged(clientSocket, new EventHandler<RaidRequest>(ProcessRaidAsync));
         SubscribeRoomModeChanged(clientSocket, new EventHandler<ChatNoticeArgs>(ProcessSubscriptionAsync));
-        SubscribeBadgesChanged(clientSocket, new EventHandler<List<QueuedMessage>>(OnMessagesQueued));
-        SubscribeBadgesUpdated(clientSocket, new EventHandler<List<QueuedMessage>>(DispatchMessagesAsync));
+        SubscribeBadgesChanged(clientSocket, new EventHandler<List<ChatterEntry>>(OnMessagesReceived));
+        SubscribeBadgesUpdated(clientSocket, new EventHandler<List<ChatterEntry>>(DispatchMessagesAsync));
         SubscribeMessageReceived(clientSocket, new EventHandler<ClientConnectedEventArgs>(ProcessWhisperAsync));
         SubscribeReplyReceived(clientSocket, new EventHandler<ClientDisconnectedEventArgs>(ProcessTimeoutAsync));
         SubscribeViewerJoined(clientSocket, new EventHandler<ReplyRequest>(ReplyAsync));
-        SubscribeViewerLeft(clientSocket, new EventHandler<CommandRequest>(OnCommandRequested));
+        SubscribeViewerLeft(clientSocket, new EventHandler<CommandRequest>(OnCommandReceived));
         SubscribeModerationChanged(clientSocket, new EventHandler<DeliveryInfo>(OnMessageReceived));
 
         diagnosticsSink = CreateIrcClient();
         SubscribeIrcClosed(diagnosticsSink, new EventHandler(RaiseRefreshRequested));
         SubscribeIrcCloseStatus(diagnosticsSink, new EventHandler<WebSocketCloseStatus>(RaiseStatusChanged));
         SubscribeIrcError(diagnosticsSink, new EventHandler(SyncSubscriptions));
-        SubscribeIrcNotice(diagnosticsSink, new EventHandler<ChannelEventArgs>(OnChannelNotice));
-        SubscribeIrcRaid(diagnosticsSink, new EventHandler<ChannelClosedEventArgs>(SpeakGoalFinished));
-        SubscribeIrcWhisper(diagnosticsSink, new EventHandler<ChannelErrorEventArgs>(EnforceBanPolicy));
-        SubscribeIrcClear(diagnosticsSink, new EventHandler<ChannelClearedEventArgs>(OnChannelCleared));
+        SubscribeIrcNotice(diagnosticsSink, new EventHandler<ContributorGoalEventArgs>(AnnounceGoalContribution));
+        SubscribeIrcRaid(diagnosticsSink, new EventHandler<GoalCompletedEventArgs>(SpeakGoalFinished));
+        SubscribeIrcWhisper(diagnosticsSink, new EventHandler<BanEventArgs>(EnforceBanPolicy));
+        SubscribeIrcClear(diagnosticsSink, new EventHandler<TimeoutEventArgs>(OnUserTimedOut));
 
         hubConnection = CreateChannelSubscription(_channel);
         SubscribeSubClosed(hubConnection, new EventHandler(OnHeartbeatStarted));
         SubscribeSubCloseStatus(hubConnection, new EventHandler<WebSocketCloseStatus>(OnCloseRequested));
         SubscribeSubError(hubConnection, new EventHandler(OnReconnectTick));
-        SubscribeSubBan(hubConnection, new EventHandler<ClearChatArgs>(OnErrorAsync));
+        SubscribeSubBan(hubConnection, new EventHandler<ClearChatArgs>(OnFollow));
         SubscribeSubTimeout(hubConnection, new EventHandler<BanArgs>(OnMessageAsync));
-        SubscribeSubRitual(hubConnection, new EventHandler<HubUnsubscribeEventArgs>(HandleSpeakAsync));
+        SubscribeSubRitual(hubConnection, new EventHandler<HubUnsubscribeEventArgs>(OnRewardAddedHandler));
         SubscribeSubPoll(hubConnection, new EventHandler<CheerEventArgs>(HandleCheerAsync));
         SubscribeSubPrediction(hubConnection, new EventHandler<AnonymousCheerEventArgs>(HandleAnonCheerAsync));
         SubscribeSubHypeTrain(hubConnection, new EventHandler<GoalEventArgs>(HandleGoalAsync));
-        SubscribeSubCharity(hubConnection, new EventHandler<EventContext>(HandleEventAsync));
-        SubscribeSubStream(hubConnection, new EventHandler<AudioEventArgs>(HandleAudioAsync));
-        SubscribeSubGift(hubConnection, new EventHandler<HandlerArgs>(HandleMessageAsync));
+        SubscribeSubCharity(hubConnection, new EventHandler<EventContext>(OnHypeTrain));
+        SubscribeSubStream(hubConnection, new EventHandler<AudioEventArgs>(OnHypeTrainProgressionHandler));
+        SubscribeSubGift(hubConnection, new EventHandler<HandlerArgs>(OnHypeTrainEndedHandler));
 
         _pollTimer = CreateTimer();
         SetTimerAutoReset(_pollTimer, false);
 
-        SubscribeTimerElapsed(_keepAliveTimer, new ElapsedEventHandler(OnKeepAliveElapsed));
+        SubscribeTimerElapsed(_keepAliveTimer, new ElapsedEventHandler(OnCooldownTimerElapsed));
         SetTimerInterval(_keepAliveTimer, 1000d);
         StartTimer(_keepAliveTimer);
 
@@ -192,14 +195,14 @@ public partial class PageLoader
         SetTimerInterval(heartbeatTimer, TimeSpan.FromSeconds(2d).TotalMilliseconds);
         SetTimerAutoReset(heartbeatTimer, false);
 
-        _connection.MessageReceived += new EventHandler<DiscoveryPacket>(OnDiscoveryPacket);
+        _connection.MessageReceived += new EventHandler<DiscoveryMessage>(OnCommandReceived);
     }
 
-    private void OnPingReceived(object sender, ChatMessage message)
+    private void OnPingReceived(object sender, OAuthTokens message)
     {
         lastPingTime = DateTime.Now;
 
-        eventSink.Upsert(KnownGuids.ChatAccount, message);
+        eventSink.Upsert(KnownGuids.SecondId, message);
         SetSessionToken(_channel, GetSessionId(message));
 
         UnsubscribeTimerElapsed(_pollTimer, new ElapsedEventHandler(OnPollTimerElapsedAsync));
@@ -209,28 +212,28 @@ public partial class PageLoader
         StartTimer(_pollTimer);
     }
 
-    public event EventHandler<ChatMessage> PingReceived
+    public event EventHandler<OAuthTokens> PingReceived
     {
         add
         {
-            EventHandler<ChatMessage> current = pingReceivedHandler;
-            EventHandler<ChatMessage> previous;
+            EventHandler<OAuthTokens> current = pingReceivedHandler;
+            EventHandler<OAuthTokens> previous;
             do
             {
                 previous = current;
-                var updated = (EventHandler<ChatMessage>)CombineDelegates(previous, value);
+                var updated = (EventHandler<OAuthTokens>)CombineDelegates(previous, value);
                 current = System.Threading.Interlocked.CompareExchange(ref pingReceivedHandler, updated, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<ChatMessage> current = pingReceivedHandler;
-            EventHandler<ChatMessage> previous;
+            EventHandler<OAuthTokens> current = pingReceivedHandler;
+            EventHandler<OAuthTokens> previous;
             do
             {
                 previous = current;
-                var updated = (EventHandler<ChatMessage>)RemoveDelegate(previous, value);
+                var updated = (EventHandler<OAuthTokens>)RemoveDelegate(previous, value);
                 current = System.Threading.Interlocked.CompareExchange(ref pingReceivedHandler, updated, previous);
             }
             while (!ReferenceEquals(current, previous));

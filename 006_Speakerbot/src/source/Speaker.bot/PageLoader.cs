@@ -9,7 +9,7 @@ public partial class PageLoader
   [MethodImpl(MethodImplOptions.NoInlining)]
   private void OnHeartbeatStarted(object b, EventArgs x)
   {
-    this.LogInformation(Module.t<string>(361715262));
+    LogInformation(Module.t<string>(361715262));
     this.heartbeatTimer.Interval = TimeSpan.FromSeconds(2.0).TotalMilliseconds;
     EventHandler eventHandler = this.reconnectHandler;
     if (eventHandler == null)
@@ -27,12 +27,12 @@ public partial class PageLoader
     {
       SpeakerStatus status = new SpeakerStatus
       {
-        WillReconnect = !this.isSecure,
+        IsActive = !this.isSecure,
         Priority = (int)TimeSpan.FromMilliseconds(this.heartbeatTimer.Interval).TotalSeconds
       };
       eventHandler(this, status);
     }
-    this.LogInformation(Module.r<string>(805454091));
+    LogInformation(Module.r<string>(805454091));
     if (this.isConnected)
     {
       return;
@@ -54,15 +54,15 @@ public partial class PageLoader
   {
     if (x)
     {
-      this.SetSocketUrl(this.clientSocket, b);
+      SetSocketUrl(this.clientSocket, b);
       return;
     }
-    this.SetIrcCommand(this.diagnosticsSink, b);
+    SetIrcCommand(this.diagnosticsSink, b);
   }
 
   private void EnqueueMessage(string b)
   {
-    this.SendRoomMessageAsync(this.clientSocket, b).Wait(1);
+    SendRoomMessageAsync(this.clientSocket, b).Wait(1);
   }
 
   private void RaisePairReceived(string b, string x)
@@ -78,17 +78,17 @@ public partial class PageLoader
   [MethodImpl(MethodImplOptions.NoInlining)]
   private void OnMessageReceived(object b, DeliveryInfo x)
   {
-    MessageEnvelope voice;
+    ToggleState voice;
     if (!this.settings.StopAndSkipOnMessageDeleted)
     {
       return;
     }
-    voice = this._viewerRepository.FindVoice(this.GetReplyParentId(x), this.GetUserDisplayName(x));
-    if (!this.IsModerator(voice) && !this.IsVip(voice))
+    voice = this.diagnosticLog.FindVoice(x.UserId, GetReplyParentId(x));
+    if (!IsModerator(voice) && !IsVip(voice))
     {
       return;
     }
-    this.RaisePairReceived(Module.r<string>(1271763692), string.Concat(this.GetReplyBody(x), Module.p<string>(-793638288), this.IsModerator(voice) ? Module.t<string>(-1959552957) : string.Empty, this.IsVip(voice) ? string.Format(Module.t<string>(1407123083), this.GetModeratorLevel(voice)) : string.Empty));
+    this.RaisePairReceived(Module.r<string>(1271763692), string.Concat(GetReplyBody(x), Module.p<string>(-793638288), IsModerator(voice) ? Module.t<string>(-1959552957) : string.Empty, IsVip(voice) ? string.Format(Module.t<string>(1407123083), GetModeratorLevel(voice)) : string.Empty));
   }
 
   private void OnCooldownTimerElapsed(object b, ElapsedEventArgs x)
@@ -104,7 +104,7 @@ public partial class PageLoader
         KeyValuePair<string, DateTime> keyValuePair = enumerator.Current;
         if (DateTime.Now >= keyValuePair.Value)
         {
-          this._viewerRepository.Remove(keyValuePair.Key);
+          this._viewerRepository.ClearTimeout(keyValuePair.Key);
           this.cooldowns.TryRemove(keyValuePair.Key, out DateTime dateTime);
         }
       }

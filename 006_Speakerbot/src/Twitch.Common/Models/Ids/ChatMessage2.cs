@@ -20,6 +20,8 @@ public class Account
 /// <summary>A user seen in the channel's chat (missing from the first commit, like Account).</summary>
 public class ChatMessage2 : Account
 {
+    /// <summary>Twitch's broadcaster type: "partner", "affiliate" or empty (a channel without subscriptions).</summary>
+    public string BroadcasterType { get; set; }
 }
 
 /// <summary>

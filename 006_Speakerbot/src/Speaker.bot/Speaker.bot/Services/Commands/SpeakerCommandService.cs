@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Net.WebSockets;
 using System.Threading.Tasks;
 using System.Timers;
+using Speaker.bot.Models;
 using Twitch.Common.Enums;
 
 public partial class PageLoader
@@ -11,11 +12,11 @@ public partial class PageLoader
     public void Shutdown()
     {
         PingReceived -= OnPingReceived;
-        _connection.MessageReceived -= OnDiscoveryMessageReceived;
+        _connection.MessageReceived -= OnCommandReceived;
         _connection.Stop();
         UnsubscribeTimerElapsed(_pollTimer, OnPollTimerElapsedAsync);
         StopTimer(_pollTimer);
-        UnsubscribeTimerElapsed(_keepAliveTimer, OnKeepAliveTimerElapsed);
+        UnsubscribeTimerElapsed(_keepAliveTimer, OnCooldownTimerElapsed);
         StopTimer(_keepAliveTimer);
     }
 
@@ -107,7 +108,7 @@ public partial class PageLoader
 
     internal static bool IsSubscribed(ChannelSubscription subscription)
     {
-        return subscription.IsActive();
+        return subscription.IsOpen();
     }
 
     internal static Delegate CombineDelegates(Delegate first, Delegate second)
@@ -122,7 +123,7 @@ public partial class PageLoader
 
     internal static string GetMessageText(ChatMessage2 message)
     {
-        return message.GetText();
+        return message.Display;
     }
 
     internal static string ConcatStrings(string first, string second)
@@ -147,52 +148,52 @@ public partial class PageLoader
 
     internal static void SetSender(ConnectOptions options, string value)
     {
-        options.SetSender(value);
+        options.Name = value;
     }
 
     internal static void SetRecipient(ConnectOptions options, string value)
     {
-        options.SetRecipient(value);
+        options.RedirectUri = value;
     }
 
     internal static void SetBody(ConnectOptions options, string value)
     {
-        options.SetBody(value);
+        options.ListenerPrefix = value;
     }
 
     internal static void SetTag(ConnectOptions options, string value)
     {
-        options.SetTag(value);
+        options.ClientId = value;
     }
 
     internal static void SetBadge(ConnectOptions options, string value)
     {
-        options.SetBadge(value);
+        options.ClientSecret = value;
     }
 
     internal static void SetEmote(ConnectOptions options, string value)
     {
-        options.SetEmote(value);
+        options.AuthorizeUrl = value;
     }
 
     internal static void SetTimestamp(ConnectOptions options, string value)
     {
-        options.SetTimestamp(value);
+        options.TokenUrl = value;
     }
 
     internal static void SetRoom(ConnectOptions options, string value)
     {
-        options.SetRoom(value);
+        options.ValidateUrl = value;
     }
 
     internal static void SetLanguage(ConnectOptions options, string value)
     {
-        options.SetLanguage(value);
+        options.RevokeUrl = value;
     }
 
     internal static void SetLabel(ConnectOptions options, string value)
     {
-        options.SetLabel(value);
+        options.UserAgent = value;
     }
 
     internal static ConnectionOptions CreateBuilderView(ConnectOptions options)
@@ -212,7 +213,7 @@ public partial class PageLoader
 
     internal static void SubscribeClosed(IStatusProbe probe, EventHandler handler)
     {
-        probe.Closed += handler;
+        probe.Connected += handler;
     }
 
     internal static void SubscribeCloseStatus(IStatusProbe probe, EventHandler<WebSocketCloseStatus> handler)
@@ -222,47 +223,47 @@ public partial class PageLoader
 
     internal static void SubscribeRoomStateChanged(global::ChatClient client, EventHandler<RaidRequest> handler)
     {
-        client.RoomStateChanged += handler;
+        client.ChatMessage += handler;
     }
 
     internal static void SubscribeRoomModeChanged(global::ChatClient client, EventHandler<ChatNoticeArgs> handler)
     {
-        client.RoomModeChanged += handler;
+        client.Whisper += handler;
     }
 
-    internal static void SubscribeBadgesChanged(global::ChatClient client, EventHandler<List<BadgeInfo>> handler)
+    internal static void SubscribeBadgesChanged(global::ChatClient client, EventHandler<List<ChatterEntry>> handler)
     {
-        client.BadgesChanged += handler;
+        client.ViewersJoined += handler;
     }
 
-    internal static void SubscribeBadgesUpdated(global::ChatClient client, EventHandler<List<BadgeInfo>> handler)
+    internal static void SubscribeBadgesUpdated(global::ChatClient client, EventHandler<List<ChatterEntry>> handler)
     {
-        client.BadgesUpdated += handler;
+        client.ViewersLeft += handler;
     }
 
     internal static void SubscribeMessageReceived(global::ChatClient client, EventHandler<ClientConnectedEventArgs> handler)
     {
-        client.MessageReceived += handler;
+        client.Subscription += handler;
     }
 
     internal static void SubscribeReplyReceived(global::ChatClient client, EventHandler<ClientDisconnectedEventArgs> handler)
     {
-        client.ReplyReceived += handler;
+        client.Resubscription += handler;
     }
 
     internal static void SubscribeViewerJoined(global::ChatClient client, EventHandler<ReplyRequest> handler)
     {
-        client.ViewerJoined += handler;
+        client.GiftSubscription += handler;
     }
 
     internal static void SubscribeViewerLeft(global::ChatClient client, EventHandler<CommandRequest> handler)
     {
-        client.ViewerLeft += handler;
+        client.GiftBomb += handler;
     }
 
     internal static void SubscribeModerationChanged(global::ChatClient client, EventHandler<DeliveryInfo> handler)
     {
-        client.ModerationChanged += handler;
+        client.MessageDeleted += handler;
     }
 
     internal static ChannelTransport CreateIrcClient()
@@ -272,7 +273,7 @@ public partial class PageLoader
 
     internal static void SubscribeIrcClosed(ChannelTransport transport, EventHandler handler)
     {
-        transport.Closed += handler;
+        transport.Connected += handler;
     }
 
     internal static void SubscribeIrcCloseStatus(ChannelTransport transport, EventHandler<WebSocketCloseStatus> handler)
@@ -282,27 +283,27 @@ public partial class PageLoader
 
     internal static void SubscribeIrcError(ChannelTransport transport, EventHandler handler)
     {
-        transport.Error += handler;
+        transport.ListenRequested += handler;
     }
 
-    internal static void SubscribeIrcNotice(ChannelTransport transport, EventHandler<ChannelEventArgs> handler)
+    internal static void SubscribeIrcNotice(ChannelTransport transport, EventHandler<ContributorGoalEventArgs> handler)
     {
-        transport.Notice += handler;
+        transport.GoalContribution += handler;
     }
 
-    internal static void SubscribeIrcRaid(ChannelTransport transport, EventHandler<ChannelClosedEventArgs> handler)
+    internal static void SubscribeIrcRaid(ChannelTransport transport, EventHandler<GoalCompletedEventArgs> handler)
     {
-        transport.Raid += handler;
+        transport.GoalCompleted += handler;
     }
 
-    internal static void SubscribeIrcWhisper(ChannelTransport transport, EventHandler<ChannelErrorEventArgs> handler)
+    internal static void SubscribeIrcWhisper(ChannelTransport transport, EventHandler<BanEventArgs> handler)
     {
-        transport.Whisper += handler;
+        transport.Banned += handler;
     }
 
-    internal static void SubscribeIrcClear(ChannelTransport transport, EventHandler<ClearEventArgs> handler)
+    internal static void SubscribeIrcClear(ChannelTransport transport, EventHandler<TimeoutEventArgs> handler)
     {
-        transport.Clear += handler;
+        transport.TimedOut += handler;
     }
 
     internal static ChannelSubscription CreateChannelSubscription(ChatChannel channel)
@@ -312,7 +313,7 @@ public partial class PageLoader
 
     internal static void SubscribeSubClosed(ChannelSubscription subscription, EventHandler handler)
     {
-        subscription.Closed += handler;
+        subscription.Connected += handler;
     }
 
     internal static void SubscribeSubCloseStatus(ChannelSubscription subscription, EventHandler<WebSocketCloseStatus> handler)
@@ -322,52 +323,52 @@ public partial class PageLoader
 
     internal static void SubscribeSubError(ChannelSubscription subscription, EventHandler handler)
     {
-        subscription.Error += handler;
+        subscription.Reconnecting += handler;
     }
 
     internal static void SubscribeSubBan(ChannelSubscription subscription, EventHandler<ClearChatArgs> handler)
     {
-        subscription.Ban += handler;
+        subscription.Follow += handler;
     }
 
     internal static void SubscribeSubTimeout(ChannelSubscription subscription, EventHandler<BanArgs> handler)
     {
-        subscription.Timeout += handler;
+        subscription.Raid += handler;
     }
 
     internal static void SubscribeSubRitual(ChannelSubscription subscription, EventHandler<HubUnsubscribeEventArgs> handler)
     {
-        subscription.Ritual += handler;
+        subscription.RewardAdded += handler;
     }
 
     internal static void SubscribeSubPoll(ChannelSubscription subscription, EventHandler<CheerEventArgs> handler)
     {
-        subscription.Poll += handler;
+        subscription.RewardUpdated += handler;
     }
 
-    internal static void SubscribeSubPrediction(ChannelSubscription subscription, EventHandler<PredictionEventArgs> handler)
+    internal static void SubscribeSubPrediction(ChannelSubscription subscription, EventHandler<AnonymousCheerEventArgs> handler)
     {
-        subscription.Prediction += handler;
+        subscription.RewardRemoved += handler;
     }
 
     internal static void SubscribeSubHypeTrain(ChannelSubscription subscription, EventHandler<GoalEventArgs> handler)
     {
-        subscription.HypeTrain += handler;
+        subscription.Redemption += handler;
     }
 
     internal static void SubscribeSubCharity(ChannelSubscription subscription, EventHandler<EventContext> handler)
     {
-        subscription.Charity += handler;
+        subscription.HypeTrainBegan += handler;
     }
 
     internal static void SubscribeSubStream(ChannelSubscription subscription, EventHandler<AudioEventArgs> handler)
     {
-        subscription.StreamChanged += handler;
+        subscription.HypeTrainProgressed += handler;
     }
 
     internal static void SubscribeSubGift(ChannelSubscription subscription, EventHandler<HandlerArgs> handler)
     {
-        subscription.Gift += handler;
+        subscription.HypeTrainEnded += handler;
     }
 
     internal static void SetTimerAutoReset(Timer timer, bool autoReset)
@@ -390,9 +391,9 @@ public partial class PageLoader
         timer.Start();
     }
 
-    internal static string GetSessionId(ChatMessage message)
+    internal static string GetSessionId(OAuthTokens message)
     {
-        return message.GetSessionId();
+        return message.AccessToken;
     }
 
     internal static void SetSessionToken(ChatChannel channel, string token)
@@ -410,9 +411,9 @@ public partial class PageLoader
         timer.Stop();
     }
 
-    internal static long GetSessionTicks(ChatMessage message)
+    internal static long GetSessionTicks(OAuthTokens message)
     {
-        return message.GetSessionTicks();
+        return message.ExpiresIn;
     }
 
     internal static void LogDebug(string text)
@@ -437,32 +438,32 @@ public partial class PageLoader
 
     internal static string GetMessageId(ChatMessage2 message)
     {
-        return message.GetId();
+        return message.Id;
     }
 
     internal static void SetIrcNick(ChannelTransport transport, string value)
     {
-        transport.SetNick(value);
+        transport.UserId = value;
     }
 
     internal static void SetIrcPass(ChannelTransport transport, string value)
     {
-        transport.SetPass(value);
+        transport.Token = value;
     }
 
     internal static void SetIrcChannel(ChannelTransport transport, string value)
     {
-        transport.SetChannel(value);
+        transport.ChannelId = value;
     }
 
     internal static void SetSocketUrl(IStatusProbe probe, string url)
     {
-        probe.SetUrl(url);
+        probe.SendRaw(url);
     }
 
     internal static void SetIrcCommand(ChannelTransport transport, string value)
     {
-        transport.SetCommand(value);
+        transport.SendRaw(value);
     }
 
     internal static Task SendRoomMessageAsync(global::ChatClient client, string text)
@@ -475,34 +476,34 @@ public partial class PageLoader
         return task.Wait(timeout);
     }
 
-    internal static string GetReplyParentId(ReplyInfo reply)
+    internal static string GetReplyParentId(DeliveryInfo reply)
     {
-        return reply.GetParentId();
+        return reply.MessageId;
     }
 
     internal static string GetUserDisplayName(DeliveryInfo info)
     {
-        return info.GetUserDisplayName();
+        return info.Login;
     }
 
-    internal static bool IsModerator(MessageEnvelope envelope)
+    internal static bool IsModerator(ToggleState envelope)
     {
-        return envelope.IsModerator();
+        return envelope.IsEnabled;
     }
 
-    internal static bool IsVip(MessageEnvelope envelope)
+    internal static bool IsVip(ToggleState envelope)
     {
-        return envelope.IsVip();
+        return envelope.IsVisible;
     }
 
-    internal static string GetReplyBody(ReplyInfo reply)
+    internal static string GetReplyBody(DeliveryInfo reply)
     {
-        return reply.GetBody();
+        return reply.Text;
     }
 
-    internal static int GetModeratorLevel(MessageEnvelope envelope)
+    internal static int GetModeratorLevel(ToggleState envelope)
     {
-        return envelope.GetModeratorLevel();
+        return envelope.Level;
     }
 
     internal static string FormatText(string format, object value)
@@ -527,12 +528,12 @@ public partial class PageLoader
 
     internal static global::ChannelState GetRoomStateSource(RaidRequest request)
     {
-        return request.GetState();
+        return request.Message;
     }
 
     internal static int GetRoomStateCount(global::ChannelState state)
     {
-        return state.GetCount();
+        return state.Bits;
     }
 
     internal static string FormatFourValues(string format, object first, object second, object third)
@@ -542,7 +543,7 @@ public partial class PageLoader
 
     internal static string GetRoomStateLabel(global::ChannelState state)
     {
-        return state.GetLabel();
+        return state.Text;
     }
 
     internal static string TrimText(string text)
@@ -562,12 +563,12 @@ public partial class PageLoader
 
     internal static List<ChatToken> GetRoomUsers(global::ChannelState state)
     {
-        return state.GetUsers();
+        return state.Emotes;
     }
 
     internal static List<EmoteDefinition> GetRoomBadges(global::ChannelState state)
     {
-        return state.GetBadges();
+        return state.CheerEmotes;
     }
 
     internal static int IndexOfText(string text, string value)
@@ -582,11 +583,11 @@ public partial class PageLoader
 
     internal static bool IsRoomActive(global::ChannelState state)
     {
-        return state.IsActive();
+        return state.IsAnonymous;
     }
 
-    internal static string GetEventText(ChannelClosedEventArgs args)
+    internal static string GetEventText(GoalCompletedEventArgs args)
     {
-        return args.GetText();
+        return args.Title;
     }
 }

@@ -14,37 +14,37 @@ public partial class PageLoader
     /// Handles the OnHypeTrainEnded event.
     /// </summary>
     /// <param name="args">The arguments of the event.</param>
-    private async void OnHypeTrainEndedHandler(HandlerArgs args)
+    private async void OnHypeTrainEndedHandler(object sender, HandlerArgs args)
     {
         if (!settings.Enabled)
             return;
 
-        if (!settings.Events.Speak || !settings.Events.HypeTrain)
+        if (!settings.events.Speak || !settings.events.HypeTrain)
             return;
 
-        RaisePairReceived(Module.s<string>(-1745714238), string.Format(Module.r<string>(740870015), hypeTrainLevel, hypeTrainProgress, hypeTrainContributors.Count));
+        RaisePairReceived(Module.s<string>(-1745714238), string.Format(Module.r<string>(740870015), hypeTrainLevel, hypeTrainProgress, _viewers.Count));
 
-        var stats = new LevelStats<int, int, string>(hypeTrainLevel, hypeTrainContributors.Count, hypeTrainProgress.ToString(Module.t<string>(1887309925)));
-        var message = TemplateFormatter.Format(settings.Events.GetMessage(EventString.HypeTrainEnded), new object[] { stats });
+        var stats = new LevelStats<int, int, string>(hypeTrainLevel, _viewers.Count, hypeTrainProgress.ToString(Module.t<string>(1887309925)));
+        var message = TemplateFormatter.Format(settings.events.GetEventString(EventString.HypeTrainEnded), new object[] { stats });
 
         if (!string.IsNullOrEmpty(message))
         {
-            var voice = retryPolicy.GetVoice(settings.Events.Voice, new Guid?[] { settings.DefaultVoice });
+            var voice = retryPolicy.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
             if (voice == null)
                 return;
 
-            var preset = voice.GetPreset();
+            var preset = voice.GetRandomVoice();
             if (preset == null)
                 return;
 
-            var deviceGuid = TokenGenerator.PickNonEmptyGuid(voice.AudioDevice, settings.AudioDevice.DeviceGuid);
-            var request = new SpeechRequest { Message = Module.t<string>(843602919), EventData = args, Target = preset, Label = message };
+            var deviceGuid = RandomTokenGenerator.CoalesceGuid(voice.AudioDevice, settings.textToSpeech.DeviceGuid);
+            var request = new EventReport { Message = Module.t<string>(843602919), EventData = args, Target = preset, Label = message };
 
             try
             {
-                diagnosticLog.Speak(message, preset, deviceGuid, request);
+                diagnosticLog.SpeakText(message, preset, deviceGuid, request);
             }
-            catch (SpeechException)
+            catch (SuffixedException)
             {
                 Log.Debug(preset.Name + Module.t<string>(-898644001));
                 RaisePairReceived(Module.t<string>(-1470644273), preset.Name + Module.s<string>(471649103));
@@ -53,59 +53,59 @@ public partial class PageLoader
 
         hypeTrainLevel = 0;
         hypeTrainProgress = 0d;
-        hypeTrainContributors.Clear();
+        _viewers.Clear();
     }
 
     /// <summary>
     /// Handles the OnHypeTrainProgression event by processing the Hype Train progression and speaking relevant information.
     /// </summary>
     /// <param name="args">The arguments containing the information about the progression.</param>
-    private async void OnHypeTrainProgressionHandler(AudioEventArgs args)
+    private async void OnHypeTrainProgressionHandler(object sender, AudioEventArgs args)
     {
         if (!settings.Enabled)
             return;
 
-        if (!settings.Events.Speak || !settings.Events.HypeTrain)
+        if (!settings.events.Speak || !settings.events.HypeTrain)
             return;
 
-        var viewer = await SendMessageAsync(args.GetRewardInfo().GetTitle(), args.GetRewardInfo().GetPrompt(), args.GetRewardInfo().GetDescription(), default(ViewerRole), null);
-        hypeTrainContributors.TryAdd(viewer.Id, viewer);
+        var viewer = await SendMessageAsync(args.LastContribution.UserId, args.LastContribution.UserLogin, args.LastContribution.UserName, default(ViewerRole), null);
+        _viewers.TryAdd(viewer.Id, viewer);
 
-        hypeTrainProgress = (double)args.GetRewardAmount() / (double)args.GetCountLimit();
+        hypeTrainProgress = (double)args.Total / (double)args.Goal;
         var message = string.Empty;
 
-        if (args.GetRewardLevel() > hypeTrainLevel)
+        if (args.Level > hypeTrainLevel)
         {
-            Interlocked.Exchange(ref hypeTrainLevel, args.GetRewardLevel());
+            Interlocked.Exchange(ref hypeTrainLevel, args.Level);
             RaisePairReceived(Module.q<string>(1676909134), string.Format(Module.s<string>(600081147), hypeTrainProgress, hypeTrainLevel));
 
             var levelPercent = new LevelPercent<int, string>(hypeTrainLevel, hypeTrainProgress.ToString(Module.s<string>(-151091371)));
-            message = TemplateFormatter.Format(settings.Events.GetMessage(EventString.HypeTrainLevelUp), new object[] { levelPercent });
+            message = TemplateFormatter.Format(settings.events.GetEventString(EventString.HypeTrainLevelUp), new object[] { levelPercent });
         }
         else
         {
-            RaisePairReceived(Module.s<string>(-1745714238), string.Format(Module.r<string>(-1738662881), hypeTrainProgress, hypeTrainLevel, hypeTrainContributors.Count));
+            RaisePairReceived(Module.s<string>(-1745714238), string.Format(Module.r<string>(-1738662881), hypeTrainProgress, hypeTrainLevel, _viewers.Count));
         }
 
         if (string.IsNullOrEmpty(message))
             return;
 
-        var voice = retryPolicy.GetVoice(settings.Events.Voice, new Guid?[] { settings.DefaultVoice });
+        var voice = retryPolicy.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
         if (voice == null)
             return;
 
-        var preset = voice.GetPreset();
+        var preset = voice.GetRandomVoice();
         if (preset == null)
             return;
 
-        var deviceGuid = TokenGenerator.PickNonEmptyGuid(voice.AudioDevice, settings.AudioDevice.DeviceGuid);
-        var request = new SpeechRequest { Message = Module.q<string>(1230128797), EventData = args, Target = preset, Label = message };
+        var deviceGuid = RandomTokenGenerator.CoalesceGuid(voice.AudioDevice, settings.textToSpeech.DeviceGuid);
+        var request = new EventReport { Message = Module.q<string>(1230128797), EventData = args, Target = preset, Label = message };
 
         try
         {
-            diagnosticLog.Speak(message, preset, deviceGuid, request);
+            diagnosticLog.SpeakText(message, preset, deviceGuid, request);
         }
-        catch (SpeechException)
+        catch (SuffixedException)
         {
             Log.Debug(preset.Name + Module.q<string>(-1279259979));
             RaisePairReceived(Module.p<string>(1668742177), preset.Name + Module.q<string>(-1279259979));
@@ -116,24 +116,24 @@ public partial class PageLoader
     /// Adds a newly created channel point reward to the settings if it is not known yet.
     /// </summary>
     /// <param name="reward">The reward that was created.</param>
-    private async void OnRewardAddedHandler(HubUnsubscribeEventArgs reward)
+    private async void OnRewardAddedHandler(object sender, HubUnsubscribeEventArgs reward)
     {
-        var existing = settings.Rewards.Rewards.FirstOrDefault(x => x.Id == reward.GetId());
+        var existing = settings.channelPoints.Rewards.FirstOrDefault(x => x.Id == reward.Id);
         if (existing != null)
             return;
 
         var character = new Character
         {
-            Id = reward.GetId(),
-            Name = reward.GetName(),
-            Cost = reward.GetCost(),
-            UserInput = reward.IsUserInput(),
+            Id = reward.Id,
+            Name = reward.Title,
+            Cost = reward.Cost,
+            UserInput = reward.IsUserInputRequired,
             Ignored = false,
             SayInput = false,
             Voice = Guid.Empty
         };
 
-        settings.Rewards.Rewards.Add(character);
+        settings.channelPoints.Rewards.Add(character);
         settings.Save();
         RewardAdded?.Invoke(this, character);
     }

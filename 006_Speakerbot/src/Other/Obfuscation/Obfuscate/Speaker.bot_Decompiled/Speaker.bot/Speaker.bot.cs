@@ -8,14 +8,14 @@ public partial class PageLoader
 {
     private async Task SendChatMessageAsync(string text)
     {
-        await clientSocket.SendAsync(text).ConfigureAwait(false);
+        await clientSocket.SendMessageAsync(text).ConfigureAwait(false);
     }
 
     private async Task ApplyCooldownAsync(Viewer viewer, int seconds)
     {
         Cooldown cooldown = new Cooldown();
         cooldown.Seconds = seconds;
-        await _channel.RequestAsync(_account.GetName(), viewer.Id.ToString(), cooldown.Seconds, null).ConfigureAwait(false);
+        await _channel.RequestAsync(_messageFilter.Id, viewer.Id.ToString(), cooldown.Seconds, null).ConfigureAwait(false);
         cooldowns.AddOrUpdate(viewer.Id, DateTime.Now.AddSeconds(cooldown.Seconds), cooldown.Update);
     }
 
@@ -24,23 +24,23 @@ public partial class PageLoader
         Viewer viewer = null;
         if (!request.IsAnonymous())
         {
-            viewer = await SendMessageAsync(request.GetLogin(), request.GetDisplayName(), request.GetUserId(), default(ViewerRole), null).ConfigureAwait(false);
+            viewer = await SendMessageAsync(request.GetUserId(), request.GetLogin(), request.GetDisplayName(), default(ViewerRole), null).ConfigureAwait(false);
         }
 
         if (!settings.Enabled)
         {
             return;
         }
-        if (!settings.Events.Speak)
+        if (!settings.events.Speak)
         {
             return;
         }
-        if (!settings.Events.GiftBomb)
+        if (!settings.events.GiftBomb)
         {
             return;
         }
 
-        string tier = EventPayloadFormatter.Format(request.GetEventPayload());
+        string tier = TierFormatter.ToTierKey(request.GetEventPayload());
         string gifter;
         if (request.IsAnonymous())
         {
@@ -56,32 +56,32 @@ public partial class PageLoader
         string template;
         if (request.GetTotal() > 0)
         {
-            template = settings.Events.GetTemplate(EventString.GiftBombWithTotal);
+            template = settings.events.GetEventString(EventString.GiftBombWithTotal);
         }
         else
         {
-            template = settings.Events.GetTemplate(EventString.GiftBomb);
+            template = settings.events.GetEventString(EventString.GiftBomb);
         }
 
         string message = TemplateFormatter.Format(template, new object[] { gift });
         RaisePairReceived(Module.s<string>(-1745714238), string.Format(Module.s<string>(-16702543), new object[] { request.GetCount(), tier, gifter, request.GetTotal() }));
         RaisePairReceived(Module.p<string>(1668742177), Module.s<string>(1915734901) + message + Module.p<string>(593638735));
 
-        DeviceModel voice = retryPolicy.ResolveVoice(settings.Events.Voice, new Guid?[] { settings.DefaultVoice });
+        DeviceModel voice = retryPolicy.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
         if (voice == null)
         {
             return;
         }
 
-        VoicePreset preset = voice.GetPreset();
+        VoicePreset preset = voice.GetRandomVoice();
         if (preset == null)
         {
             return;
         }
 
-        Guid? device = TokenGenerator.PickNonEmptyGuid(voice.AudioDevice, settings.Output.DeviceGuid);
+        Guid? device = RandomTokenGenerator.CoalesceGuid(voice.AudioDevice, settings.textToSpeech.DeviceGuid);
 
-        SpeechReport report = new SpeechReport
+        EventReport report = new EventReport
         {
             Message = Module.t<string>(1301727100),
             EventData = request,
@@ -90,9 +90,9 @@ public partial class PageLoader
         };
         try
         {
-            diagnosticLog.Speak(message, preset, device, report);
+            diagnosticLog.SpeakText(message, preset, device, report);
         }
-        catch (SpeechException)
+        catch (SuffixedException)
         {
             Log.Debug(string.Format(Module.r<string>(-1632782194), preset.Name, request.GetCount(), gifter));
             RaisePairReceived(Module.q<string>(-1498402075), string.Format(Module.s<string>(-199640736), preset.Name, request.GetCount(), gifter));
