@@ -64,7 +64,6 @@ public partial class PageLoader
 	private async void OnSessionClosedAsync(object sender, EventArgs e)
 	{
 		SessionClosed?.Invoke(this, EventArgs.Empty);
-		isConnected = true;
 		await clientSocket.JoinAsync(_messageFilter.Name);
 		checkTimer.Interval = TimeSpan.FromSeconds(2.0).TotalMilliseconds;
 		Serilog.Log.Information(Module.q<string>(410638997));

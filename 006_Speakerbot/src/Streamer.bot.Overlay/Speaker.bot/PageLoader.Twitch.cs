@@ -89,6 +89,9 @@ public partial class PageLoader
         remove => reconnectHandler -= value;
     }
 
+    /// <summary>Raised when the PubSub connection closed, likewise.</summary>
+    public event EventHandler<SpeakerStatus> TimedOut;
+
     public event EventHandler<Character> RewardAdded;
     public event EventHandler<Character> RewardRemoved;
 
@@ -121,6 +124,7 @@ public partial class PageLoader
     public async Task ConnectAsync(bool silent)
     {
         isStopped = false;
+        _channel.BaseUrl = settings.twitch.ApiUrl;
         if (!eventSink.TryGetToken(KnownGuids.SecondId, out options))
         {
             options = new OAuthTokens();
@@ -317,6 +321,11 @@ public partial class PageLoader
 
     private void RaiseStatusChanged(object sender, WebSocketCloseStatus status)
     {
+        TimedOut?.Invoke(this, new SpeakerStatus
+        {
+            IsActive = !isPersistent,
+            Priority = (int)TimeSpan.FromMilliseconds(idleTimer.Interval).TotalSeconds
+        });
         LogInformation("Disconnected from Twitch PubSub");
         if (isStopped || isPersistent)
         {
