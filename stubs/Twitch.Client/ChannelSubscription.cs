@@ -1,7 +1,8 @@
 // Stand-in for Twitch's EventSub client library (Twitch.EventSub), which no package registry serves. It speaks the
 // EventSub WebSocket protocol for real: on the session's welcome it subscribes the session to the events the program
-// asked for (through the Helix API client), follows a session_reconnect to its new address, and turns notifications
-// (follow, raid, channel-point rewards and redemptions, hype train) into the events the program listens to.
+// asked for (through the Helix API client), closes on a session_reconnect for the program to connect it again, and
+// turns notifications (follow, raid, channel-point rewards and redemptions, hype train) into the events the program
+// listens to.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,7 +24,7 @@ public class ChannelSubscription : TwitchSocket
     /// <summary>The session id Twitch gave in its welcome.</summary>
     public string SessionId { get; private set; }
 
-    /// <summary>Raised when Twitch asks the session to move to another address (the client follows it).</summary>
+    /// <summary>Raised when Twitch asks the session to move: the client closes and the program connects it again.</summary>
     public event EventHandler Reconnecting;
 
     public event EventHandler<ClearChatArgs> Follow;
@@ -62,13 +63,8 @@ public class ChannelSubscription : TwitchSocket
                 _ = SubscribeAllAsync();
                 break;
             case "session_reconnect":
-                string url = (string)payload?["session"]?["reconnect_url"];
                 Reconnecting?.Invoke(this, EventArgs.Empty);
-                if (!string.IsNullOrEmpty(url))
-                {
-                    Url = url;
-                    _ = CloseAsync();
-                }
+                _ = CloseAsync();
                 break;
             case "notification":
                 Dispatch((string)payload?["subscription"]?["type"], payload?["event"] as JObject);

@@ -564,12 +564,12 @@ public partial class PageLoader
     }
 
     /// <summary>
-    /// A built-in command ("!speaker skip", from chat or a whisper): the broadcaster and moderators give the same
-    /// commands as the remote control; the answer goes to chat unless the command output is silenced.
+    /// A built-in command ("!speaker skip", from chat or a whisper): the broadcaster (the signed-in account) and
+    /// moderators give the same commands as the remote control; the answer goes to chat unless the output is silenced.
     /// </summary>
     private void HandleCommand(Viewer viewer, string text, bool reply)
     {
-        if (viewer == null || (viewer.Role != ViewerRole.Broadcaster && viewer.Role != ViewerRole.Moderator))
+        if (viewer == null || (viewer.Role != ViewerRole.Broadcaster && viewer.Role != ViewerRole.Moderator && viewer.Id != _messageFilter?.Id))
         {
             return;
         }
