@@ -668,11 +668,11 @@ public partial class MainForm
         rateBox.Maximum = 1000000;
         rateBox.Width = 70;
         hostCheck = new CheckBox();
-        hostCheck.Text = "Merchandise";
+        hostCheck.Text = "Hype train";
         muteCheck = new CheckBox();
-        muteCheck.Text = "Channel points";
+        muteCheck.Text = "Merchandise";
         nameCheck = new CheckBox();
-        nameCheck.Text = "Hype train";
+        nameCheck.Text = "Channel points";
         tagCheck = new CheckBox();
         tagCheck.Text = "Speak rewards without a message";
         ttsCheck = new CheckBox();

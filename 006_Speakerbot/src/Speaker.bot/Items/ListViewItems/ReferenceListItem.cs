@@ -23,6 +23,11 @@ public class ReferenceListItem : System.Windows.Forms.ListViewItem
     {
         this._itemValue = item;
         this.Tag = item;
+        this.Text = item.Timestamp.ToString();
+        this.SubItems.Add(item.VoiceName);
+        this.SubItems.Add(item.VoicePitch.ToString());
+        this.SubItems.Add(item.VoiceRate.ToString());
+        this.SubItems.Add(string.Format(Module.s<string>(1921521509), item.VoiceVolume));
     }
 
     #endregion
