@@ -20,6 +20,9 @@ public partial class DeviceConfig : INotifyPropertyChanged
 
     [JsonProperty("enabledEngines")] public HashSet<string> enabledEngines = new HashSet<string>();
     [JsonProperty("engineConfig")] public Dictionary<string, JObject> EngineConfig = new Dictionary<string, JObject>();
+
+    private bool SetField<T>(ref T field, T value, [CallerMemberName] string propertyName = null) =>
+        ChangeNotifier.SetField(this, ref field, value, PropertyChanged, propertyName);
 }
 
 public enum ActionKind
@@ -30,7 +33,7 @@ public enum ActionKind
 
 public interface IRefreshable
 {
-    void PlayQueueAsync();
+    void Release();
 }
 
 [Flags]

@@ -13,7 +13,7 @@ using Xunit;
 [Collection("Speech output")]
 public class SpeechServiceTests
 {
-    private const string Voice = "eSpeak English (America)";
+    internal const string Voice = "eSpeak English (America)";
 
     static SpeechServiceTests()
     {
@@ -22,7 +22,7 @@ public class SpeechServiceTests
         Directory.CreateDirectory(FileArchiver.OutputDirectory);
     }
 
-    private static SpeechService Start()
+    internal static SpeechService Start()
     {
         var settings = new TtsSettings();
         settings.textToSpeech.Engines.Add(VoiceType.Windows);

@@ -9,9 +9,9 @@ public class ProfileEditorForm : Form
 {
 	private readonly SpeechService speechService;
 
-	private readonly BotSettings2 settings;
+	private readonly TtsSettings settings;
 
-	private readonly PresetStore presetStore;
+	private readonly SpeakerPersistence presetStore;
 
 	private readonly List<object> voiceItems = new List<object>();
 
@@ -54,15 +54,15 @@ public class ProfileEditorForm : Form
 	private Label label4;
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	public ProfileEditorForm(SpeechService b, BotSettings2 x, PresetStore y)
+	public ProfileEditorForm(SpeechService b, TtsSettings x, SpeakerPersistence y)
 	{
 		InitializeComponent();
 		speechService = b;
 		settings = x;
 		presetStore = y;
-		speechService.SpeechPlaying += OnSpeechPlaying;
+		speechService.SpeechStarted += OnSpeechPlaying;
 		speechService.SpeechFinished += OnSpeechFinished;
-		speechService.Cleared += OnCleared;
+		speechService.VoicesLoaded += OnCleared;
 		voiceItems.Add(Module.q<string>(268937517));
 		voiceBinding = new BindingList<object>(voiceItems);
 		comboBox1.DataSource = voiceBinding;
@@ -78,21 +78,21 @@ public class ProfileEditorForm : Form
 		label4.Text = string.Format(Module.q<string>(-1954236574), num);
 	}
 
-	public VoiceProfile3 CurrentProfile
+	public VoicePreset CurrentProfile
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		get
 		{
-			VoiceProfile3 profile = new VoiceProfile3
+			VoicePreset profile = new VoicePreset
 			{
-				Volume = StringExtensions.ToDoubleSafe(textBox3.Text),
-				Pitch = StringExtensions.ToDoubleSafe(textBox1.Text),
-				Speed = trackBar1.Value / 100f
+				Volume = (float)InvariantDoubleExtensions.ToInvariantDouble(textBox3.Text),
+				Pitch = InvariantDoubleExtensions.ToInvariantDouble(textBox1.Text),
+				Rate = trackBar1.Value / 100f
 			};
-			VoiceEntry obj = comboBox1.SelectedItem as VoiceEntry;
+			VoiceInfo obj = comboBox1.SelectedItem as VoiceInfo;
 			if (obj != null)
 			{
-				profile.Name = obj.GetName();
+				profile.Name = obj.Name;
 			}
 			else
 			{
@@ -115,7 +115,7 @@ public class ProfileEditorForm : Form
 	{
 		voiceItems.Clear();
 		voiceItems.Add(Module.q<string>(268937517));
-		voiceItems.AddRange(speechService.History.ToArray());
+		voiceItems.AddRange(speechService.Voices.ToArray());
 		voiceBinding.ResetBindings();
 		if (base.IsHandleCreated)
 		{
@@ -126,14 +126,14 @@ public class ProfileEditorForm : Form
 		}
 	}
 
-	private void OnSpeechFinished(object b, EventData x)
+	private void OnSpeechFinished(object b, VoiceClip x)
 	{
 		if (!base.IsDisposed && base.IsHandleCreated)
 		{
 			BeginInvoke(new Action(delegate
 			{
 				label1.Text = Module.q<string>(1379432806);
-				if (x.GetRequest() is DeviceRequest)
+				if (x.Extra is TargetDisplay)
 				{
 					listBox1.Items.Add(x);
 				}
@@ -141,7 +141,7 @@ public class ProfileEditorForm : Form
 		}
 	}
 
-	private void OnSpeechPlaying(object b, EventData x)
+	private void OnSpeechPlaying(object b, VoiceClip x)
 	{
 		if (!base.IsDisposed && base.IsHandleCreated)
 		{
@@ -154,13 +154,13 @@ public class ProfileEditorForm : Form
 
 	private void ListBox1_MouseDoubleClick(object b, MouseEventArgs x)
 	{
-		EventData obj = listBox1.SelectedItem as EventData;
+		VoiceClip obj = listBox1.SelectedItem as VoiceClip;
 		if (obj != null)
 		{
-			textBox2.Text = obj.GetText().Trim();
-			textBox3.Text = obj.GetVolume().ToString();
-			textBox1.Text = obj.GetPitch().ToString();
-			comboBox1.SelectedIndex = comboBox1.FindString(obj.GetVoiceName());
+			textBox2.Text = obj.Text.Trim();
+			textBox3.Text = obj.Volume.ToString();
+			textBox1.Text = obj.Rate.ToString();
+			comboBox1.SelectedIndex = comboBox1.FindString(obj.VoiceName);
 		}
 	}
 
@@ -177,27 +177,27 @@ public class ProfileEditorForm : Form
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void Button1_Click(object b, EventArgs x)
 	{
-		VoiceProfile3 obj2 = new VoiceProfile3
+		VoicePreset obj2 = new VoicePreset
 		{
-			Volume = StringExtensions.ToDoubleSafe(textBox3.Text),
-			Pitch = StringExtensions.ToDoubleSafe(textBox1.Text),
-			Speed = trackBar1.Value / 100f
+			Volume = (float)InvariantDoubleExtensions.ToInvariantDouble(textBox3.Text),
+			Pitch = InvariantDoubleExtensions.ToInvariantDouble(textBox1.Text),
+			Rate = trackBar1.Value / 100f
 		};
-		VoiceEntry obj = comboBox1.SelectedItem as VoiceEntry;
+		VoiceInfo obj = comboBox1.SelectedItem as VoiceInfo;
 		if (obj == null)
 		{
 			obj2.Name = Module.q<string>(1562145946);
 		}
 		else
 		{
-			obj2.Name = obj.GetName();
+			obj2.Name = obj.Name;
 		}
-		DeviceRequest request = new DeviceRequest
+		TargetDisplay request = new TargetDisplay
 		{
-			voice = obj2,
-			text = textBox2.Text
+			Target = obj2,
+			Label = textBox2.Text
 		};
-		speechService.EnqueueSpeech(textBox2.Text, obj2, settings.TextToSpeech.DeviceGuid, request, false);
+		speechService.SpeakText(textBox2.Text, obj2, settings.textToSpeech.DeviceGuid, request);
 	}
 
 	protected override void Dispose(bool b)

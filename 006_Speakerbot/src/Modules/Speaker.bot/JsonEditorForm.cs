@@ -14,20 +14,20 @@ public partial class JsonEditorForm : Form {
     public JsonEditorForm() { InitializeComponent(); this.m_apply.Enabled = false; }
 
     public JObject ShowEditor(Form owner, String name, JObject json = null) {
-        if (!ModelRegistry.GetModels().TryGetValue(name, out var model))
+        if (!PluginRegistry.PluginsByName.TryGetValue(name, out var model))
             return null;
 
-        var label = model.GetCommandLabel();
-        var type = label.GetModelType();
+        var label = model.Attribute;
+        var type = label.ValueType;
 
         if (type == null)
             return new JObject();
 
         // Prepare.
-        this.Text = label.GetName() + " Configuration";
+        this.Text = label.Name + " Configuration";
         this.StartPosition = FormStartPosition.CenterParent;
 
-        var args = PropertyReader.GetProperties(type);
+        var args = CredentialsBase.GetSettingAttributes(type);
 
         this.m_layout.Controls.Clear();
         this.m_layout.RowCount = args.Count;
@@ -37,36 +37,36 @@ public partial class JsonEditorForm : Form {
             TextBox t = null;
             this.m_layout.RowStyles.Add(new RowStyle());
 
-            if (arg is RequiredProperty required) {
-                if (required.IsSecret()) {
+            if (arg is BooleanSettingAttribute required) {
+                if (required.Required) {
                     var value = String.Empty;
-                    if (json?.ContainsKey(required.GetKey()) ?? false)
-                        value = json.Value<String>(required.GetKey());
+                    if (json?.ContainsKey(required.Name) ?? false)
+                        value = json.Value<String>(required.Name);
 
                     t = this.AddSecret(required, value);
                 } else {
                     var value = String.Empty;
-                    if (json?.ContainsKey(required.GetKey()) ?? false)
-                        value = json.Value<String>(required.GetKey());
+                    if (json?.ContainsKey(required.Name) ?? false)
+                        value = json.Value<String>(required.Name);
 
                     t = this.AddString(required, value);
                 }
-            } else if (arg is IntegerProperty integer) {
-                var value = integer.GetDefaultValue();
-                if (json?.ContainsKey(integer.GetKey()) ?? false)
-                    value = json.Value<Int32>(integer.GetKey());
+            } else if (arg is IntegerSettingAttribute integer) {
+                var value = integer.Value;
+                if (json?.ContainsKey(integer.Name) ?? false)
+                    value = json.Value<Int32>(integer.Name);
 
                 t = this.AddInteger(integer, value.ToString());
-            } else if (arg is FileProperty file) {
+            } else if (arg is FileSettingAttribute file) {
                 var value = String.Empty;
-                if (json?.ContainsKey(file.GetKey()) ?? false)
-                    value = json.Value<String>(file.GetKey());
+                if (json?.ContainsKey(file.Name) ?? false)
+                    value = json.Value<String>(file.Name);
 
                 t = this.AddFile(file, value);
             }
 
             if (t != null)
-                this.m_controls[arg.GetKey()] = t;
+                this.m_controls[arg.Name] = t;
         }
 
         this.UpdateOptions();
@@ -113,12 +113,12 @@ public partial class JsonEditorForm : Form {
         return textBox;
     }
 
-    private TextBox AddString(RequiredProperty property, String value) {
-        var label = this.CreateLabel(property.GetLabelText());
+    private TextBox AddString(BooleanSettingAttribute property, String value) {
+        var label = this.CreateLabel(property.Label);
 
         this.m_layout.Controls.Add(label, 0, this.m_row);
 
-        var textBox = this.CreateTextBox(value, property.GetDescription());
+        var textBox = this.CreateTextBox(value, property.Description);
 
         this.m_layout.Controls.Add(textBox, 1, this.m_row);
         this.m_row++;
@@ -126,12 +126,12 @@ public partial class JsonEditorForm : Form {
         return textBox;
     }
 
-    private TextBox AddSecret(RequiredProperty property, String value) {
-        var label = this.CreateLabel(property.GetLabelText());
+    private TextBox AddSecret(BooleanSettingAttribute property, String value) {
+        var label = this.CreateLabel(property.Label);
 
         this.m_layout.Controls.Add(label, 0, this.m_row);
 
-        var textBox = this.CreateTextBox(value, property.GetDescription());
+        var textBox = this.CreateTextBox(value, property.Description);
         textBox.PasswordChar = '●';
 
         this.m_layout.Controls.Add(textBox, 1, this.m_row);
@@ -153,12 +153,12 @@ public partial class JsonEditorForm : Form {
         return textBox;
     }
 
-    private TextBox AddInteger(IntegerProperty property, String value) {
-        var label = this.CreateLabel(property.GetLabelText());
+    private TextBox AddInteger(IntegerSettingAttribute property, String value) {
+        var label = this.CreateLabel(property.Label);
 
         this.m_layout.Controls.Add(label, 0, this.m_row);
 
-        var textBox = this.CreateTextBox(value, property.GetDescription());
+        var textBox = this.CreateTextBox(value, property.Description);
         textBox.KeyPress += new KeyPressEventHandler(this.OnKeyPressEvent);
 
         this.m_layout.Controls.Add(textBox, 1, this.m_row);
@@ -167,12 +167,12 @@ public partial class JsonEditorForm : Form {
         return textBox;
     }
 
-    private TextBox AddFile(FileProperty property, String value) {
-        var label = this.CreateLabel(property.GetLabelText());
+    private TextBox AddFile(FileSettingAttribute property, String value) {
+        var label = this.CreateLabel(property.Label);
 
         this.m_layout.Controls.Add(label, 0, this.m_row);
 
-        var textBox = this.CreateTextBox(value, property.GetDescription());
+        var textBox = this.CreateTextBox(value, property.Description);
         textBox.Tag = property;
 
         textBox.ReadOnlyChanged += new EventHandler(this.OnReadOnlyChangedEvent);
@@ -247,13 +247,13 @@ public partial class JsonEditorForm : Form {
         if (null == textBox)
             return;
 
-        var property = textBox.Tag as FileProperty;
+        var property = textBox.Tag as FileSettingAttribute;
 
         if (null == property)
             return;
 
-        this.m_dialog.Title = property.GetDialogTitle();
-        this.m_dialog.Filter = property.GetFilter();
+        this.m_dialog.Title = property.FilePrompt;
+        this.m_dialog.Filter = property.FileFilter;
         this.m_dialog.FileName = textBox.Text;
 
         if (DialogResult.OK == this.m_dialog.ShowDialog())

@@ -10,5 +10,5 @@ public class ServiceLocator
         _serviceProvider = serviceProvider;
     }
 
-    public DeviceForm GetDeviceForm()  => _serviceProvider.GetService<DeviceForm>();
+    public ProfileEditorForm GetDeviceForm()  => _serviceProvider.GetService<ProfileEditorForm>();
 }

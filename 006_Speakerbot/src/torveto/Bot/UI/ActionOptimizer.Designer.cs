@@ -59,7 +59,7 @@ partial class DeviceSelectionForm
         this._settingsGroupBox.Size = new System.Drawing.Size(622, 102);
         this._settingsGroupBox.TabIndex = 23;
         this._settingsGroupBox.TabStop = false;
-        this._settingsGroupBox.Text = "Selected Action";
+        this._settingsGroupBox.Text = "Voice Settings";
         // 
         // _resetButton
         // 
@@ -68,7 +68,7 @@ partial class DeviceSelectionForm
         this._resetButton.Name = "_resetButton";
         this._resetButton.Size = new System.Drawing.Size(66, 26);
         this._resetButton.TabIndex = 10;
-        this._resetButton.Text = "Add";
+        this._resetButton.Text = "Reset";
         this._resetButton.UseVisualStyleBackColor = true;
         this._resetButton.Click += new System.EventHandler(this.ResetButton_Click);
         // 
@@ -79,7 +79,7 @@ partial class DeviceSelectionForm
         this._volumeTextBox.Name = "_volumeTextBox";
         this._volumeTextBox.Size = new System.Drawing.Size(36, 20);
         this._volumeTextBox.TabIndex = 9;
-        this._volumeTextBox.Text = "50";
+        this._volumeTextBox.Text = "1";
         // 
         // _volumeLabel
         // 
@@ -89,7 +89,7 @@ partial class DeviceSelectionForm
         this._volumeLabel.Name = "_volumeLabel";
         this._volumeLabel.Size = new System.Drawing.Size(30, 13);
         this._volumeLabel.TabIndex = 8;
-        this._volumeLabel.Text = "+/- ms";
+        this._volumeLabel.Text = "Vol:";
         // 
         // _rateTextBox
         // 
@@ -98,7 +98,7 @@ partial class DeviceSelectionForm
         this._rateTextBox.Name = "_rateTextBox";
         this._rateTextBox.Size = new System.Drawing.Size(36, 20);
         this._rateTextBox.TabIndex = 5;
-        this._rateTextBox.Text = "5";
+        this._rateTextBox.Text = "1";
         // 
         // _rateLabel
         // 
@@ -108,7 +108,7 @@ partial class DeviceSelectionForm
         this._rateLabel.Name = "_rateLabel";
         this._rateLabel.Size = new System.Drawing.Size(31, 13);
         this._rateLabel.TabIndex = 4;
-        this._rateLabel.Text = "Cast:";
+        this._rateLabel.Text = "Rate:";
         // 
         // _voiceLabel
         // 
@@ -118,7 +118,7 @@ partial class DeviceSelectionForm
         this._voiceLabel.Name = "_voiceLabel";
         this._voiceLabel.Size = new System.Drawing.Size(34, 13);
         this._voiceLabel.TabIndex = 3;
-        this._voiceLabel.Text = "Action";
+        this._voiceLabel.Text = "Voice:";
         // 
         // _voiceComboBox
         // 
@@ -138,7 +138,7 @@ partial class DeviceSelectionForm
         this._testTextBox.Name = "_testTextBox";
         this._testTextBox.Size = new System.Drawing.Size(300, 20);
         this._testTextBox.TabIndex = 1;
-        this._testTextBox.Text = "Condition...";
+        this._testTextBox.Text = "This is a test message.";
         // 
         // _testButton
         // 
@@ -147,7 +147,7 @@ partial class DeviceSelectionForm
         this._testButton.Name = "_testButton";
         this._testButton.Size = new System.Drawing.Size(66, 26);
         this._testButton.TabIndex = 0;
-        this._testButton.Text = "Override";
+        this._testButton.Text = "Test";
         this._testButton.UseVisualStyleBackColor = true;
         this._testButton.Click += new System.EventHandler(this.TestButton_Click);
         // 
@@ -161,7 +161,7 @@ partial class DeviceSelectionForm
         this._historyGroupBox.Size = new System.Drawing.Size(622, 272);
         this._historyGroupBox.TabIndex = 24;
         this._historyGroupBox.TabStop = false;
-        this._historyGroupBox.Text = "Filter";
+        this._historyGroupBox.Text = "History";
         // 
         // _historyListBox
         // 
@@ -182,7 +182,7 @@ partial class DeviceSelectionForm
         this._statusLabel.Name = "_statusLabel";
         this._statusLabel.Size = new System.Drawing.Size(52, 13);
         this._statusLabel.TabIndex = 25;
-        this._statusLabel.Text = "Clear filter";
+        this._statusLabel.Text = "Idle";
         // 
         // _pitchValueLabel
         // 
@@ -193,7 +193,7 @@ partial class DeviceSelectionForm
         this._pitchValueLabel.Name = "_pitchValueLabel";
         this._pitchValueLabel.Size = new System.Drawing.Size(37, 13);
         this._pitchValueLabel.TabIndex = 96;
-        this._pitchValueLabel.Text = "100%";
+        this._pitchValueLabel.Text = "1%";
         // 
         // _pitchTrackBar
         // 
@@ -215,7 +215,7 @@ partial class DeviceSelectionForm
         this._pitchLabel.Name = "_pitchLabel";
         this._pitchLabel.Size = new System.Drawing.Size(42, 13);
         this._pitchLabel.TabIndex = 94;
-        this._pitchLabel.Text = "Accepts";
+        this._pitchLabel.Text = "Pitch:";
         // 
         // _cancelButton
         // 
@@ -236,7 +236,7 @@ partial class DeviceSelectionForm
         this._okButton.Name = "_okButton";
         this._okButton.Size = new System.Drawing.Size(481, 26);
         this._okButton.TabIndex = 27;
-        this._okButton.Text = "Add script";
+        this._okButton.Text = "Save";
         this._okButton.UseVisualStyleBackColor = true;
         // 
         // DeviceSelectionForm
@@ -254,7 +254,7 @@ partial class DeviceSelectionForm
         this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
         this.Margin = new System.Windows.Forms.Padding(2);
         this.Name = "DeviceSelectionForm";
-        this.Text = "Speaker.bot action optimizer";
+        this.Text = "Select Voice";
         this._settingsGroupBox.ResumeLayout(false);
         this._settingsGroupBox.PerformLayout();
         ((System.ComponentModel.ISupportInitialize)this._pitchTrackBar).EndInit();

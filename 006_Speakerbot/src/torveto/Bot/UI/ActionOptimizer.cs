@@ -1,23 +1,23 @@
 public partial class DeviceSelectionForm : System.Windows.Forms.Form
 {
     private readonly SpeechService _speechService;
-    private readonly BotSettings2 _settings;
-    private readonly PresetStore _presetStore;
+    private readonly TtsSettings _settings;
+    private readonly SpeakerPersistence _presetStore;
     private readonly System.Collections.Generic.List<object> _voices = new();
     private readonly System.ComponentModel.BindingList<object> _voiceBinding;
 
     private Viewer? _viewer = null;
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public DeviceSelectionForm(SpeechService speechService, BotSettings2 settings, PresetStore presetStore)
+    public DeviceSelectionForm(SpeechService speechService, TtsSettings settings, SpeakerPersistence presetStore)
     {
         InitializeComponent();
         _speechService = speechService;
         _settings = settings;
         _presetStore = presetStore;
-        _speechService.SpeechPlaying += OnSpeechPlaying;
+        _speechService.SpeechStarted += OnSpeechPlaying;
         _speechService.SpeechFinished += OnSpeechFinished;
-        _speechService.Cleared += RefreshVoiceList;
+        _speechService.VoicesLoaded += RefreshVoiceList;
         _voices.Add(Module.p<string>(1002699618));
         _voiceBinding = new(_voices);
         _voiceComboBox.DataSource = _voiceBinding;
@@ -32,14 +32,14 @@ public partial class DeviceSelectionForm : System.Windows.Forms.Form
         _pitchValueLabel.Text = string.Format(Module.q<string>(-1954236574), pitch);
     }
 
-    public VoiceProfile3 CurrentConfig
+    public VoicePreset CurrentConfig
     {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        get => new VoiceProfile3
+        get => new VoicePreset
         {
-            Name = _voiceComboBox.SelectedItem is VoiceInfo voiceInfo ? voiceInfo.GetName() : Module.r<string>(1715707841),
-            Rate = StringExtensions.ToDoubleSafe(_rateTextBox.Text),
-            Volume = StringExtensions.ToDoubleSafe(_volumeTextBox.Text),
+            Name = _voiceComboBox.SelectedItem is VoiceInfo voiceInfo ? voiceInfo.Name : Module.r<string>(1715707841),
+            Rate = InvariantDoubleExtensions.ToInvariantDouble(_rateTextBox.Text),
+            Volume = (float)InvariantDoubleExtensions.ToInvariantDouble(_volumeTextBox.Text),
             Pitch = _pitchTrackBar.Value / 100.0f
         };
     }
@@ -57,14 +57,14 @@ public partial class DeviceSelectionForm : System.Windows.Forms.Form
             return false;
         }
 
-        if (VoiceProfile3.AreRoutesEqual(CurrentConfig, null))
+        if (CurrentConfig == null)
         {
             return false;
         }
 
-        VoiceProfile2 profile = _presetStore.AddItem(Module.q<string>(1903710616) + viewer.Name);
-        viewer.VoiceProfileId = profile.Id;
-        _presetStore.SetProfile(profile, CurrentConfig);
+        DeviceModel profile = _presetStore.AddSpeaker(Module.q<string>(1903710616) + viewer.Name);
+        viewer.Voice = profile.Id;
+        _presetStore.AddVoice(profile, CurrentConfig);
         return true;
     }
 
@@ -73,19 +73,19 @@ public partial class DeviceSelectionForm : System.Windows.Forms.Form
     {
         _voices.Clear();
         _voices.Add(Module.p<string>(1002699618));
-        _voices.AddRange(_speechService.History.ToArray());
+        _voices.AddRange(_speechService.Voices.ToArray());
         _voiceBinding.ResetBindings();
         _testButton.Enabled = _voices.Count > 1;
     }
 
-    private void OnSpeechFinished(object sender, EventData entry)
+    private void OnSpeechFinished(object sender, VoiceClip entry)
     {
         if (IsHandleCreated && !IsDisposed)
         {
             BeginInvoke(new System.Action(() =>
             {
                 _statusLabel.Text = Module.s<string>(-1315497973);
-                if (entry.GetPayload() is DeviceRequest)
+                if (entry.Extra is TargetDisplay)
                 {
                     _historyListBox.Items.Add(entry);
                 }
@@ -93,7 +93,7 @@ public partial class DeviceSelectionForm : System.Windows.Forms.Form
         }
     }
 
-    private void OnSpeechPlaying(object sender, EventData entry)
+    private void OnSpeechPlaying(object sender, VoiceClip entry)
     {
         if (IsHandleCreated && !IsDisposed)
         {
@@ -103,12 +103,12 @@ public partial class DeviceSelectionForm : System.Windows.Forms.Form
 
     private void HistoryListBox_MouseDoubleClick(object sender, System.Windows.Forms.MouseEventArgs e)
     {
-        if (_historyListBox.SelectedItem is EventData entry)
+        if (_historyListBox.SelectedItem is VoiceClip entry)
         {
-            _testTextBox.Text = entry.GetText().Trim();
-            _rateTextBox.Text = entry.GetRate().ToString();
-            _volumeTextBox.Text = entry.GetVolume().ToString();
-            int i = _voiceComboBox.FindString(entry.GetVoiceName());
+            _testTextBox.Text = entry.Text.Trim();
+            _rateTextBox.Text = entry.Weight.ToString();
+            _volumeTextBox.Text = entry.Volume.ToString();
+            int i = _voiceComboBox.FindString(entry.VoiceName);
             _voiceComboBox.SelectedIndex = i;
         }
     }
@@ -126,25 +126,25 @@ public partial class DeviceSelectionForm : System.Windows.Forms.Form
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void TestButton_Click(object? sender, System.EventArgs e)
     {
-        DeviceRequest request = new()
+        TargetDisplay request = new()
         {
-            voice = new VoiceProfile3
+            Target = new VoicePreset
             {
-                Rate = StringExtensions.ToDoubleSafe(_rateTextBox.Text),
-                Volume = StringExtensions.ToDoubleSafe(_volumeTextBox.Text),
+                Rate = InvariantDoubleExtensions.ToInvariantDouble(_rateTextBox.Text),
+                Volume = (float)InvariantDoubleExtensions.ToInvariantDouble(_volumeTextBox.Text),
                 Pitch = _pitchTrackBar.Value / 100.0f
             },
-            text = _testTextBox.Text
+            Label = _testTextBox.Text
         };
         if (_voiceComboBox.SelectedItem is VoiceInfo voiceInfo)
         {
-            request.voice.Name = voiceInfo.GetName();
+            request.Target.Name = voiceInfo.Name;
         }
         else
         {
-            request.voice.Name = Module.s<string>(429556999);
+            request.Target.Name = Module.s<string>(429556999);
         }
 
-        _speechService.EnqueueSpeech(_testTextBox.Text, request.voice, _settings.TextToSpeech.DeviceGuid, request, false);
+        _speechService.SpeakText(_testTextBox.Text, request.Target, _settings.textToSpeech.DeviceGuid, request);
     }
 }
