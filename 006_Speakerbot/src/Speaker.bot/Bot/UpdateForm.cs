@@ -19,15 +19,15 @@ public class UpdateForm : Form
     private bool _downloading;
     private bool _busy;
 
-    string CurrentPath => Path.Combine(FileArchiver.RootPath, "_current_.zip");
-    string NewPath => Path.Combine(FileArchiver.RootPath, string.Format("_new_{0}", HeadlessServiceHost.AppVersion));
+    string CurrentPath => Path.Combine(FileArchiver.BaseDirectory, "_current_.zip");
+    string NewPath => Path.Combine(FileArchiver.BaseDirectory, string.Format("_new_{0}", Program.CurrentVersion));
 
     private CancellationTokenSource _cancellationTokenSource;
-    Dictionary<string, UpdateInformation> _updateInformations;
-    UpdateInformation _candidateInformation;
-    private readonly BotSettings _settings;
+    Dictionary<string, ActionEntry> _updateInformations;
+    ActionEntry _candidateInformation;
+    private readonly TtsSettings _settings;
     private readonly StreamerBotClient _client;
-    private readonly RecordStore _recordStore;
+    private readonly TokenStore2 _recordStore;
 
     private IContainer components;
     private Label label1;
@@ -46,7 +46,7 @@ public class UpdateForm : Form
 
     List<string> _updateChannels = new List<string>();
 
-    public UpdateForm(BotSettings settings, StreamerBotClient client, RecordStore recordStore)
+    public UpdateForm(TtsSettings settings, StreamerBotClient client, TokenStore2 recordStore)
     {
         _settings = settings;
         _client = client;
@@ -55,13 +55,13 @@ public class UpdateForm : Form
 
         this.StartPosition = FormStartPosition.CenterParent;
         InitializeComponent();
-        this.Owner = HeadlessServiceHost.MainForm;
+        this.Owner = Program.MainWindow;
         progressBar1.Minimum = 0;
         progressBar1.Maximum = 100;
         progressBar1.Value = 0;
         button2.Click += button2_Click;
         button1.Click += button1_Click;
-        label2.Text = string.Format("Current version: {0}", HeadlessServiceHost.AppVersion);
+        label2.Text = string.Format("Current version: {0}", Program.CurrentVersion);
         label4.Text = string.Empty;
         comboBox1.SelectionChangeCommitted += comboBox1_SelectionChangeCommitted;
         linkLabel1.LinkClicked += linkLabel1_LinkClicked;
@@ -75,8 +75,8 @@ public class UpdateForm : Form
 
         _candidateInformation = _updateInformations[_settings.UpdateChannel];
 
-        label3.Text = "New build of " + _candidateInformation.GetName() + " found! (" + _candidateInformation.GetBuild() + ")";
-        if (!_candidateInformation.IsNewerThan(HeadlessServiceHost.AppVersion))
+        label3.Text = "New build of " + _candidateInformation.GetTitle() + " found! (" + _candidateInformation.GetSummary() + ")";
+        if (!_candidateInformation.IsNewerThan(Program.CurrentVersion))
         {
             label1.Text = "You already have the latest version!";
             button2.Enabled = false;
@@ -85,10 +85,10 @@ public class UpdateForm : Form
 
         }
         label1.Text = "New version available!";
-        Log.Information("Update available: " + _candidateInformation.GetName());
+        Log.Information("Update available: " + _candidateInformation.GetTitle());
         button2.Enabled = true;
 
-        UpdateChannelChanged?.Invoke(this, _candidateInformation.GetName());
+        UpdateChannelChanged?.Invoke(this, _candidateInformation.GetTitle());
     }
 
 
@@ -96,9 +96,9 @@ public class UpdateForm : Form
     {
         try
         {
-            _updateInformations = await _client.GetActionsAsync().ConfigureAwait(false);
+            _updateInformations = await _client.FetchEntriesAsync().ConfigureAwait(false);
         }
-        catch (FallbackVersionException)
+        catch (ChannelException)
         {
             return false;
         }
@@ -127,9 +127,9 @@ public class UpdateForm : Form
             return false;
         }
 
-        if (onUpdate != null && (_candidateInformation?.IsNewerThan(HeadlessServiceHost.AppVersion) ?? false))
+        if (onUpdate != null && (_candidateInformation?.IsNewerThan(Program.CurrentVersion) ?? false))
         {
-            onUpdate(_candidateInformation.GetName());
+            onUpdate(_candidateInformation.GetTitle());
         }
         return true;
     }
@@ -148,13 +148,13 @@ public class UpdateForm : Form
         }
         if (comboBox1.Items.Count == 1)
             comboBox1.Enabled = false;
-        label3.Text = "New build of " + _candidateInformation.GetName() + " found! (" + _candidateInformation.GetBuild() + ")";
+        label3.Text = "New build of " + _candidateInformation.GetTitle() + " found! (" + _candidateInformation.GetSummary() + ")";
         linkLabel1.Left = label3.Left + label3.Width + 6;
         linkLabel1.Visible = true;
-        if (_candidateInformation.IsNewerThan(HeadlessServiceHost.AppVersion))
+        if (_candidateInformation.IsNewerThan(Program.CurrentVersion))
         {
             label1.Text = "New version available!";
-            Log.Information("Update available: " + _candidateInformation.GetName());
+            Log.Information("Update available: " + _candidateInformation.GetTitle());
             button2.Enabled = true;
             return;
         }
@@ -209,13 +209,13 @@ public class UpdateForm : Form
     {
         _busy = true;
         _cancellationTokenSource = new CancellationTokenSource();
-        var filePath = FileArchiver.ToOutputPath(_candidateInformation.GetFileName());
+        var filePath = FileArchiver.CombineWithWork(_candidateInformation.GetFileName());
         if (File.Exists(filePath))
         {
             File.Delete(filePath);
         }
 
-        var url = await _client.GetVariableAsync(_candidateInformation.GetDownloadUrl());
+        var url = await _client.RequestTextAsync(_candidateInformation.GetDownloadUrl());
         using (var job = new DownloadJob(url, filePath, null, _cancellationTokenSource.Token))
         {
             this.Invoke(new Action(SetDownloadingStatus));
@@ -241,17 +241,17 @@ public class UpdateForm : Form
     {
         _busy = true;
         var fileName = _candidateInformation.GetFileName();
-        Log.Information(string.Format("Updating from {0} to {1}", HeadlessServiceHost.AppVersion, _candidateInformation.GetVersion()));
+        Log.Information(string.Format("Updating from {0} to {1}", Program.CurrentVersion, _candidateInformation.GetVersion()));
         Log.Information("Update file: " + fileName);
-        if (!File.Exists(FileArchiver.ToOutputPath(fileName)))
+        if (!File.Exists(FileArchiver.CombineWithWork(fileName)))
         {
             Log.Error("Update file could not be found: {Reason}", "missing download");
-            MessageBox.Show("The update file " + fileName + " could not be found." + Environment.NewLine + Environment.NewLine + "Please restart " + HeadlessServiceHost.AssemblyName + " and try again.", "Update", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            MessageBox.Show("The update file " + fileName + " could not be found." + Environment.NewLine + Environment.NewLine + "Please restart " + Program.AssemblyNameText + " and try again.", "Update", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             Environment.Exit(0);
         }
 
-        var backupPath = Path.Combine(FileArchiver.BackupPath, string.Format("{0}_{1:yyyyMMdd_HHmmss}.zip", HeadlessServiceHost.AppVersion, DateTime.Now));
-        var filesToArchive = Directory.GetFiles(FileArchiver.RootPath, "*.*").Where(file => !file.EndsWith(".zip")).ToList();
+        var backupPath = Path.Combine(FileArchiver.ArchiveDirectory, string.Format("{0}_{1:yyyyMMdd_HHmmss}.zip", Program.CurrentVersion, DateTime.Now));
+        var filesToArchive = Directory.GetFiles(FileArchiver.BaseDirectory, "*.*").Where(file => !file.EndsWith(".zip")).ToList();
         this.Invoke(new Action(() =>
         {
             progressBar1.Value = 0;
@@ -259,7 +259,7 @@ public class UpdateForm : Form
             label4.Text = "Backing up current version...";
         }));
 
-        Log.Information(string.Format("Creating backup {0} of {1} {2} with {3} files", Path.GetFileName(backupPath), HeadlessServiceHost.AssemblyName, HeadlessServiceHost.AppVersion, filesToArchive.Count));
+        Log.Information(string.Format("Creating backup {0} of {1} {2} with {3} files", Path.GetFileName(backupPath), Program.AssemblyNameText, Program.CurrentVersion, filesToArchive.Count));
         try
         {
             if (filesToArchive.Count > 0)
@@ -300,7 +300,7 @@ public class UpdateForm : Form
         Log.Information("Extracting update to " + CurrentPath);
         try
         {
-            using (var archive = ZipFile.OpenRead(FileArchiver.ToOutputPath(fileName)))
+            using (var archive = ZipFile.OpenRead(FileArchiver.CombineWithWork(fileName)))
             {
                 var entryCount = archive.Entries.Count;
                 this.Invoke(new Action(() =>
@@ -353,7 +353,7 @@ public class UpdateForm : Form
         {
             foreach (var file in newFiles)
             {
-                var target = Path.Combine(FileArchiver.RootPath, Path.GetFileName(file));
+                var target = Path.Combine(FileArchiver.BaseDirectory, Path.GetFileName(file));
                 if (File.Exists(target))
                 {
                     Log.Verbose("Replacing " + target);
@@ -377,14 +377,14 @@ public class UpdateForm : Form
         Log.Information("Update installed");
         Directory.Delete(CurrentPath);
         Log.Information("Update complete");
-        Log.Information("Restarting " + HeadlessServiceHost.AssemblyName + "...");
+        Log.Information("Restarting " + Program.AssemblyNameText + "...");
         this.Invoke(new Action(() => label4.Text = "Restarting..."));
         _busy = false;
         await Task.Delay(200);
         var processId = Process.GetCurrentProcess().Id;
-        var arguments = string.Format("--updated {0} {1}", processId, HeadlessServiceHost.AppVersion);
-        Log.Information("Shutting down " + HeadlessServiceHost.AssemblyName);
-        var mainForm = (MainForm)HeadlessServiceHost.Services.GetService(typeof(MainForm));
+        var arguments = string.Format("--updated {0} {1}", processId, Program.CurrentVersion);
+        Log.Information("Shutting down " + Program.AssemblyNameText);
+        var mainForm = (MainForm)Program.Services.GetService(typeof(MainForm));
         this.BeginInvoke(new Action(Close));
         mainForm.Shutdown(arguments);
     }
@@ -399,7 +399,7 @@ public class UpdateForm : Form
         button1.Enabled = false;
         _downloading = false;
         _cancellationTokenSource = null;
-        if (!_candidateInformation.Verify(FileArchiver.ToOutputPath(_candidateInformation.GetFileName())))
+        if (!_candidateInformation.HasArchive(FileArchiver.CombineWithWork(_candidateInformation.GetFileName())))
         {
             label4.Text = "Download verification failed";
             MessageBox.Show("The downloaded update could not be verified.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -629,7 +629,7 @@ public class UpdateForm : Form
         this.PerformLayout();
     }
 
-    private class ChangelogForm : Form
+    internal class ChangelogForm : Form
     {
         private WebBrowser _browser = new WebBrowser();
 
@@ -652,12 +652,12 @@ public class UpdateForm : Form
             this.Location = new Point(Math.Max(0, x), Math.Max(0, y));
         }
 
-        public void ShowChangelog(Form owner, UpdateInformation release)
+        public void ShowChangelog(Form owner, ActionEntry release)
         {
             this.Text = string.Format("Changelog {0}", release.GetVersion());
             var style = "<style>" + LocalizedResources.StringResource + "</style>";
             var pipeline = new MarkdownPipelineBuilder().UseAdvancedExtensions().Build();
-            var html = Markdown.ToHtml(release.GetChangelog(), pipeline, null);
+            var html = Markdown.ToHtml(release.GetNotes(), pipeline, null);
             var builder = new StringBuilder();
             builder.AppendLine("<html>");
             builder.AppendLine("<head>");
