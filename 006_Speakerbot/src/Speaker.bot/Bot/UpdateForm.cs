@@ -383,7 +383,7 @@ public class UpdateForm : Form
         await Task.Delay(200);
         var processId = Process.GetCurrentProcess().Id;
         var arguments = string.Format("--updated {0} {1}", processId, Program.CurrentVersion);
-        Log.Information("Shutting down " + Program.AssemblyNameText);
+        Log.Information("Shutting down " + Program.AssemblyNameText + " to restart it with " + arguments);
         var mainForm = (MainForm)Program.Services.GetService(typeof(MainForm));
         this.BeginInvoke(new Action(Close));
         mainForm.Shutdown(arguments);
