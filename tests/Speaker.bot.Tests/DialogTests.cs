@@ -11,7 +11,7 @@ using Xunit;
 public class DialogTests
 {
     // Runs a window's work on a thread of its own, as the program's window thread.
-    private static void OnWindowThread(Action action)
+    internal static void OnWindowThread(Action action)
     {
         Exception error = null;
         var thread = new Thread(() =>
@@ -25,11 +25,11 @@ public class DialogTests
         if (error != null) throw new Exception(error.Message, error);
     }
 
-    private static T Find<T>(Control parent, string name = null) where T : Control =>
+    internal static T Find<T>(Control parent, string name = null) where T : Control =>
         parent.Controls.Cast<Control>().SelectMany(c => new[] { c as T }.Concat(new[] { Find<T>(c, name) }))
             .FirstOrDefault(c => c != null && (name == null || c.Name == name));
 
-    private static void WaitFor(Func<bool> done)
+    internal static void WaitFor(Func<bool> done)
     {
         for (var i = 0; i < 600 && !done(); i++)
         {

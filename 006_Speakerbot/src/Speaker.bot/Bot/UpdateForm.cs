@@ -655,7 +655,7 @@ public class UpdateForm : Form
         public void ShowChangelog(Form owner, ActionEntry release)
         {
             this.Text = string.Format("Changelog {0}", release.GetVersion());
-            var style = "<style>" + LocalizedResources.StringResource + "</style>";
+            var style = "<style>" + AppResources.TextResource + "</style>";
             var pipeline = new MarkdownPipelineBuilder().UseAdvancedExtensions().Build();
             var html = Markdown.ToHtml(release.GetNotes(), pipeline, null);
             var builder = new StringBuilder();
