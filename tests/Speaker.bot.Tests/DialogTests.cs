@@ -67,6 +67,33 @@ public class DialogTests
     }
 
     [Fact]
+    public void ViewerVoiceDialogSavesTheChosenVoiceAsTheViewersSpeaker()
+    {
+        var speech = SpeechServiceTests.Start();
+        var presets = new SpeakerPersistence();
+        var viewer = new Viewer { Id = "7", Name = "ann", Display = "Ann" };
+        var saved = false;
+        OnWindowThread(() =>
+        {
+            var dialog = new DeviceSelectionForm(speech, new TtsSettings(), presets);
+            dialog.Shown += (s, e) =>
+            {
+                var voices = Find<ComboBox>(dialog, "_voiceComboBox");
+                voices.SelectedIndex = voices.Items.Cast<object>().ToList().FindIndex(v => v is VoiceInfo i && i.Name == SpeechServiceTests.Voice);
+                Find<TextBox>(dialog, "_rateTextBox").Text = "2";
+                Find<Button>(dialog, "_okButton").PerformClick();
+            };
+            saved = dialog.ShowDialogFor(null, viewer);
+        });
+        speech.InitializeAsync();
+
+        Assert.True(saved);
+        var speaker = presets.FindSpeakerByName("User ann");
+        Assert.Equal(speaker.Id, viewer.Voice);
+        Assert.Equal(new VoicePreset { Name = SpeechServiceTests.Voice, Rate = 2, Volume = 1, Pitch = 1 }, Assert.Single(speaker.Voices));
+    }
+
+    [Fact]
     public void TestSpeechWindowSpeaksItsTextAndKeepsItInItsHistory()
     {
         var speech = SpeechServiceTests.Start();
