@@ -149,7 +149,7 @@ public partial class MainForm : Form
     cooldownBox.DataBindings.Add(Module.r<string>(-794989861), settings.events, Module.q<string>(1561163748), false, DataSourceUpdateMode.OnPropertyChanged);
     followCheck.DataBindings.Add(Module.t<string>(30267912), settings.events, Module.r<string>(444776587), false, DataSourceUpdateMode.OnPropertyChanged);
     rateBox.DataBindings.Add(Module.t<string>(-549914123), settings.events, Module.r<string>(-1392765449), false, DataSourceUpdateMode.OnPropertyChanged);
-    hostCheck.DataBindings.Add(Module.p<string>(665407232), settings.events, Module.q<string>(1230128797), false, DataSourceUpdateMode.OnPropertyChanged);
+    hostCheck.DataBindings.Add(Module.p<string>(665407232), settings.events, nameof(AlertSettings.HypeTrain), false, DataSourceUpdateMode.OnPropertyChanged);
     muteCheck.DataBindings.Add(Module.s<string>(-1024325640), settings.events, Module.p<string>(-961723675), false, DataSourceUpdateMode.OnPropertyChanged);
     nameCheck.DataBindings.Add(Module.s<string>(-1024325640), settings.events, Module.q<string>(74978588), false, DataSourceUpdateMode.OnPropertyChanged);
     tagCheck.DataBindings.Add(Module.t<string>(30267912), settings.channelPoints, Module.r<string>(-1414873085), false, DataSourceUpdateMode.OnPropertyChanged);
