@@ -5,18 +5,18 @@ public partial class MainForm : Form
 {
     private void OnDevicesClick(object b, EventArgs x)
     {
-        if (_DGi4VHmYZiaIjP93arakFl37czI == null)
+        if (deviceForm == null)
         {
-            _DGi4VHmYZiaIjP93arakFl37czI = controllerFactory.CreateDeviceForm();
-            BindFormClosed(_DGi4VHmYZiaIjP93arakFl37czI, new EventHandler(OnDeviceFormClosed));
+            deviceForm = controllerFactory.GetDeviceForm();
+            BindFormClosed(deviceForm, new EventHandler(OnDeviceFormClosed));
         }
-        _DGi4VHmYZiaIjP93arakFl37czI.ShowCentered(this);
+        deviceForm.ShowAsChild(this);
     }
     
     private void OnDeviceFormClosed(object b, EventArgs x)
     {
-        UnbindFormClosed(_DGi4VHmYZiaIjP93arakFl37czI, new EventHandler(OnDeviceFormClosed));
-        _DGi4VHmYZiaIjP93arakFl37czI = null;
+        UnbindFormClosed(deviceForm, new EventHandler(OnDeviceFormClosed));
+        deviceForm = null;
     }
     
     protected override void Dispose(bool b)

@@ -30,7 +30,6 @@ public partial class MainForm : Form
         }
     }
 
-#if DIALOGS
     [StructLayout(LayoutKind.Auto)]
     private struct ShowDialogStateMachine : IAsyncStateMachine
     {
@@ -53,9 +52,9 @@ public partial class MainForm : Form
                 TaskAwaiter<bool> resultAwaiter;
                 if (num != 0)
                 {
-                    listener = new UpdateForm(owner.settings, owner.updateClient, owner.currentVersion);
-                    listener.ReleaseSelected += owner.AddStatusLabel;
-                    resultAwaiter = listener.LoadAsync(null).GetAwaiter();
+                    listener = new UpdateForm(owner.settings, owner.streamerBotClient, owner.tokenStore);
+                    listener.UpdateChannelChanged += owner.AddStatusLabel;
+                    resultAwaiter = listener.CheckForPatches(null).GetAwaiter();
                     if (!resultAwaiter.IsCompleted)
                     {
                         State = (num = 0);
@@ -74,7 +73,7 @@ public partial class MainForm : Form
                 {
                     ShowForm(listener);
                 }
-                listener.ReleaseSelected -= owner.AddStatusLabel;
+                listener.UpdateChannelChanged -= owner.AddStatusLabel;
             }
             catch (Exception exception)
             {
@@ -99,7 +98,6 @@ public partial class MainForm : Form
             return f.ShowDialog();
         }
     }
-#endif
 
     [StructLayout(LayoutKind.Auto)]
     private struct AwaitTaskStateMachine : IAsyncStateMachine
@@ -160,7 +158,6 @@ public partial class MainForm : Form
         }
     }
 
-#if DIALOGS
     [StructLayout(LayoutKind.Auto)]
     private partial struct AsyncWorkflow : IAsyncStateMachine
     {
@@ -174,7 +171,6 @@ public partial class MainForm : Form
 
         private TaskAwaiter taskAwaiter;
     }
-#endif
 
     internal static ToolStripMenuItem CreateMenuItem()
     {

@@ -8,7 +8,6 @@ using Speaker.bot.Enums;
 
 public partial class MainForm : Form
 {
-#if DIALOGS
 	private partial struct AsyncWorkflow : IAsyncStateMachine
 	{
 		void IAsyncStateMachine.MoveNext()
@@ -22,7 +21,7 @@ public partial class MainForm : Form
 					TaskAwaiter<bool> initAwaiter;
 					if (state != 0)
 					{
-						initAwaiter = owner.voiceService.InitializeAsync().GetAwaiter();
+						initAwaiter = owner.streamerBotClient.ReceiveAsync().GetAwaiter();
 						if (!initAwaiter.IsCompleted)
 						{
 							State = 0;
@@ -38,7 +37,7 @@ public partial class MainForm : Form
 						State = -1;
 					}
 					initAwaiter.GetResult();
-					TaskAwaiter loadAwaiter = GetTaskAwaiter(owner.LoadVoicesAsync(login: true));
+					TaskAwaiter loadAwaiter = GetTaskAwaiter(owner.ShowSettingsDialogAsync(isEnabled: true));
 					if (!loadAwaiter.IsCompleted)
 					{
 						State = 1;
@@ -77,7 +76,6 @@ public partial class MainForm : Form
 			return b.GetAwaiter();
 		}
 	}
-#endif
 
 	[Serializable]
 	private sealed class DelegateCache

@@ -40,6 +40,7 @@ public partial class MainForm : Form
     private readonly EventBridge webSocketClient;
     private readonly DeviceNotifier Provider;
     private readonly DonationSpeechClient socketBridge;
+    private readonly ServiceLocator controllerFactory;
     private readonly BotWebSocketHost syncClient;
     private static readonly Color activeColor;
     private bool suppressEvents = false;

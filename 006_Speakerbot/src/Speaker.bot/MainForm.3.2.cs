@@ -25,6 +25,7 @@ public partial class MainForm : Form
           EventBridge       webSocketClient,
          DeviceNotifier   provider,
           DonationSpeechClient       socketBridge,
+      ServiceLocator            controllerFactory,
            BotWebSocketHost   syncClient,
            StreamerBotClient   streamerBotClient
     )
@@ -61,6 +62,7 @@ public partial class MainForm : Form
             this.webSocketClient = webSocketClient;
             Provider = provider;
             this.socketBridge = socketBridge;
+            this.controllerFactory = controllerFactory;
             this.syncClient = syncClient;
             this.streamerBotClient = streamerBotClient;
         }
@@ -198,15 +200,11 @@ public partial class MainForm : Form
         exitMenuItem.Click += OnExitMenuClick;
         trayOpenMenuItem.Click += OnShowMenuClick;
         trayExitMenuItem.Click += OnExitMenuClick;
-#if DIALOGS
         optionsMenuItem.Click += OnOptionsClick;
-#endif
         startMenuItem.Click += OnStartClickedAsync;
         helpMenuItem5.Click += DelegateCache.Instance.OpenSourceDirectory;
         refreshTimer.AutoReset = false;
         refreshTimer.Interval = System.TimeSpan.FromHours(12).TotalMilliseconds;
-#if DIALOGS
         refreshTimer.Elapsed += OnRefreshTimerElapsed;
-#endif
     }
 }

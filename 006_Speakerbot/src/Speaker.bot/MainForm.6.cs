@@ -146,7 +146,6 @@ public partial class MainForm : Form
         }
     }
 
-#if DIALOGS
     private sealed class MessageNotifier
     {
         public MainForm Owner;
@@ -163,9 +162,7 @@ public partial class MainForm : Form
             Owner.BeginInvoke(new Action(closure.ShowStatus));
         }
     }
-#endif
 
-#if DIALOGS
     private sealed class MessageClosure
     {
         public string Message;
@@ -195,5 +192,4 @@ public partial class MainForm : Form
             }
         }
     }
-#endif
 }

@@ -128,6 +128,8 @@ public partial class MainForm
     private ToolStripMenuItem forcedMenuItem;
     private ToolStripMenuItem nicknameMenuItem;
     private ToolStripMenuItem clearNicknameMenuItem;
+    private ToolStripMenuItem voiceMenuItem;
+    private Button voiceSettingsButton;
     private TextBox idBox;
     private TextBox displayBox;
     private TextBox roleBox;
@@ -276,13 +278,13 @@ public partial class MainForm
         menuStrip = new MenuStrip();
         fileMenu = new ToolStripMenuItem("File");
         openMenuItem = new ToolStripMenuItem("Show");
-        optionsMenuItem = new ToolStripMenuItem("Options");
+        optionsMenuItem = new ToolStripMenuItem("Check for updates");
         startMenuItem = new ToolStripMenuItem("Connect");
         exitMenuItem = new ToolStripMenuItem("Exit");
         fileMenu.DropDownItems.AddRange(new ToolStripItem[] { openMenuItem, startMenuItem, exitMenuItem });
         helpMenu = new ToolStripMenuItem("Help");
         helpMenuItem5 = new ToolStripMenuItem("Open the logs folder");
-        helpMenu.DropDownItems.AddRange(new ToolStripItem[] { helpMenuItem5 });
+        helpMenu.DropDownItems.AddRange(new ToolStripItem[] { optionsMenuItem, helpMenuItem5 });
         menuStrip.Items.AddRange(new ToolStripItem[] { fileMenu, helpMenu });
         statusStrip = new StatusStrip();
         trayIcon = new NotifyIcon(components);
@@ -532,6 +534,10 @@ public partial class MainForm
         ResetButton.Text = "Add voice to speaker";
         AddButton = new Button();
         AddButton.Text = "Reset";
+        voiceSettingsButton = new Button();
+        voiceSettingsButton.Text = "Voice settings…";
+        voiceSettingsButton.AutoSize = true;
+        voiceSettingsButton.Click += OnDevicesClick;
         filterCheck = new CheckBox();
         filterCheck.Text = "Present only";
         viewerList = new ListBox();
@@ -558,6 +564,10 @@ public partial class MainForm
         clearNicknameMenuItem.Text = "Clear nickname";
         clearNicknameMenuItem.Click += ClearSpeakerVoice;
         viewerMenu.Items.Add(clearNicknameMenuItem);
+        voiceMenuItem = new ToolStripMenuItem();
+        voiceMenuItem.Text = "Voice…";
+        voiceMenuItem.Click += UpdateActiveVoice;
+        viewerMenu.Items.Add(voiceMenuItem);
         idBox = new TextBox();
         idBox.ReadOnly = true;
         displayBox = new TextBox();
@@ -989,7 +999,7 @@ public partial class MainForm
         cloudRefreshButton.Text = "Refresh";
         AddTab("General", activeCheckBox, stickyCheckBox, Caption("Log level"), logLevelComboBox, disconnectButton, Caption("Volume"), volumeTrackBar, volumeLabel, Caption("Output device"), outputDeviceComboBox, showAllDevicesCheckBox, refreshDevicesButton, saveAllButton, null, Caption("Test as chat"), modeComboBox, testMessagesTextBox, sendTestButton, null, Caption("Queue"), sessionListBox, Caption("Spoken (double-click to speak again)"), speakerListBox, null, Caption("Instance id"), instanceIdLabel, actionButton, Caption("Instance name"), instanceNameTextBox, saveNameButton, minimizeToTrayCheckBox, closeConfirmationCheckBox);
         AddTab("Voices", Caption("Amazon Polly access key"), awsAccessKeyTextBox, Caption("secret key"), awsSecretKeyTextBox, revealButton1, awsLoginButton, null, Caption("Azure key"), secretTextBox, revealButton, Caption("region"), azureRegionTextBox, addAzureButton, null, Caption("Google credentials file"), googleJsonTextBox, browseGoogleButton, addGoogleButton, null, Caption("IBM Watson credentials file"), watsonServiceFileTextBox, browseWatsonButton, addWatsonButton, null, Caption("Acapela user"), acapelaUsernameTextBox, Caption("password"), acapelaPasswordTextBox, revealButton2, acapelaLoginButton, null, Caption("AllaVel user"), allaVelUsernameTextBox, Caption("password"), allaVelPasswordTextBox, revealButton3, allaVelLoginButton, null, Caption("MideMex client"), mideMexClientTextBox, Caption("secret"), mideMexSecretTextBox, Caption("minimum quality"), mideMexQualityTextBox, revealButton4, mideMexLoginButton, null, Caption("TalteNo user id"), talteNoUserIdTextBox, Caption("API key"), talteNoApiKeyTextBox, revealButton5, talteNoLoginButton, null, Caption("ElevenLabs API key"), elevenLabsApiKeyTextBox, elevenLabsConnectButton, addSapiButton, null, Caption("Engines in use"), voiceListBox, deleteButton2, null, Caption("Voice profile"), profileComboBox, nameTextBox2, addProfileButton, deleteProfileButton, null, Caption("Voices (double-click to ignore)"), availableVoicesBox, Caption("Ignored"), ignoredVoicesBox, Caption("Not in profile"), candidateVoicesBox, Caption("In profile"), includedVoicesBox);
-        AddTab("Speakers", deviceListView, Caption("Used by"), UsageTree, null, Caption("Name"), SearchBox, ApplyButton, SaveButton, Caption("Output device"), VoiceCombo, null, RewardList, null, Caption("Voice"), PresetCombo, Caption("Pitch"), nameTextBox3, Caption("Rate"), addressTextBox, Caption("Volume"), SpeedSlider, speedLabel, null, Caption("Test text"), locationTextBox, RemoveButton, ResetButton, AddButton);
+        AddTab("Speakers", deviceListView, Caption("Used by"), UsageTree, null, Caption("Name"), SearchBox, ApplyButton, SaveButton, Caption("Output device"), VoiceCombo, null, RewardList, null, Caption("Voice"), PresetCombo, Caption("Pitch"), nameTextBox3, Caption("Rate"), addressTextBox, Caption("Volume"), SpeedSlider, speedLabel, null, Caption("Test text"), locationTextBox, RemoveButton, ResetButton, AddButton, null, voiceSettingsButton);
         AddTab("Viewers", filterCheck, viewerList, null, Caption("Id"), idBox, Caption("Name"), displayBox, Caption("Role"), roleBox, Caption("Last active"), lastActiveBox, Caption("Nickname"), nicknameBox, null, ignoredCheck, regularCheck, forcedCheck, subscribedCheck, Caption("Voice"), voiceCombo2, null, Caption("Past voices (right-click)"), pastVoicesListView);
         AddTab("Commands", entryList, null, Caption("Command"), commandTextBox, Caption("Voice"), voiceComboBox, addButton4, removeCommandButton, null, Caption("Who may use commands"), moderatorCheckBox, subscriberCheckBox, vipCheckBox, regularCheckBox, viewerCheckBox);
         AddTab("Events", enableCheck, Caption("Voice"), voiceCombo, null, whisperCheck, chatCheck, speakCheck, subsCheck, Caption("min. raiders"), raidMinRaidersBox, bitsCheck, Caption("min. bits"), cooldownBox, followCheck, Caption("min. amount"), rateBox, hostCheck, muteCheck, nameCheck, tagCheck, ttsCheck, null, eventTree, eventStringsListView, null, Caption("Weight"), weightTextBox, Caption("Message (%tokens%)"), nameTextBox5, clearCheck, addButton3, saveButton3, deleteButton, null, Caption("Channel-point rewards"), eventList, null, Caption("Voice"), profileCombo, activeCheck, sayInputCheck, removeRewardButton, null, weightedListView, null, Caption("Weight"), nameTextBox4, Caption("Message"), sayTextBox, rewardMessageEnabledCheck, addButton2, testButton, removeButton);

@@ -1,7 +1,9 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using System.Timers;
 using System.Windows.Forms;
 using NAudio.Wave;
 using Serilog;
@@ -113,6 +115,48 @@ public partial class MainForm
     internal static void SetAudioWaveFormat(AudioSession session, WaveFormat format)
     {
         ((VoiceClip)session).Format = format;
+    }
+
+    /// <summary>The test-speech window opened from the speakers tab (BottomBar.cs), while it is open.</summary>
+    private ProfileEditorForm deviceForm;
+
+    internal static void BindFormClosed(Form form, EventHandler handler)
+    {
+        form.Closed += handler;
+    }
+
+    internal static void UnbindFormClosed(Form form, EventHandler handler)
+    {
+        form.Closed -= handler;
+    }
+
+    /// <summary>Starts AsyncWorkflow (MainForm.Nested.cs): the cloud session, then the update check at start.</summary>
+    private Task RunSpeakLoopAsync()
+    {
+        var workflow = new AsyncWorkflow { Builder = AsyncTaskMethodBuilder.Create(), Owner = this, State = -1 };
+        workflow.Builder.Start(ref workflow);
+        return workflow.Builder.Task;
+    }
+
+    /// <summary>Starts ShowDialogStateMachine (MainForm.2.3.cs): the update check asked for from the menu.</summary>
+    private void OnOptionsClick(object sender, EventArgs e)
+    {
+        var machine = new ShowDialogStateMachine { Builder = AsyncVoidMethodBuilder.Create(), Owner = this, State = -1 };
+        machine.Builder.Start(ref machine);
+    }
+
+    private void OnRefreshTimerElapsed(object sender, ElapsedEventArgs e)
+    {
+        ReloadVoices();
+    }
+
+    /// <summary>Closes the window without asking and starts the program again with these arguments (the updater's
+    /// restart); as WinApp/Controls/Controls/ServerEventLog.cs has it.</summary>
+    internal void Shutdown(string arguments)
+    {
+        hasPendingChanges = true;
+        Close();
+        System.Diagnostics.Process.Start(Application.ExecutablePath, arguments);
     }
 
     private Task RunResetAsync()

@@ -76,9 +76,7 @@ public partial class MainForm : Form
         }
         voiceEntries.CollectionChanged += OnVoicesChanged;
         BeginInvokeDelegate(this, new Action(ShowAllViewers));
-#if DIALOGS
         RunAsyncFunc(new Func<Task>(RunSpeakLoopAsync));
-#endif
         if (settings.streamlabs.AutoConnect)
         {
             BeginInvokeDelegate(this, new Action(OnSaveClicked));
@@ -226,7 +224,7 @@ public partial class MainForm : Form
     private void OnFormClosing(object sender, FormClosingEventArgs e)
     {
         bool dontAskAgain = false;
-        if (settings.windowSettings.CloseConfirmation && GetCloseReason(e) == CloseReason.UserClosing)
+        if (!hasPendingChanges && settings.windowSettings.CloseConfirmation && GetCloseReason(e) == CloseReason.UserClosing)
         {
             MessageDialog messageBox = new MessageDialog();
             if (messageBox.ShowMessageWithCheckBox(this, ConcatenateStrings(Module.q<string>(1544959515), GetControlText(this)), ConcatenateStrings(Module.t<string>(1895491688), GetControlText(this)), Module.t<string>(-425776531), MessageBoxIcon.Exclamation, out dontAskAgain) == DialogResult.Cancel)
@@ -240,9 +238,7 @@ public partial class MainForm : Form
         if (IsTimerEnabled(refreshTimer))
         {
             StopElapsedTimer(refreshTimer);
-#if DIALOGS
             RemoveTimerElapsed(refreshTimer, new ElapsedEventHandler(OnRefreshTimerElapsed));
-#endif
         }
         voiceEntries.CollectionChanged -= OnVoicesChanged;
         UnwireEvents();

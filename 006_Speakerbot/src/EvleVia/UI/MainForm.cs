@@ -110,26 +110,25 @@ public partial class MainForm : Form
         }
     }
 
-#if DIALOGS
     private async Task ShowSettingsDialogAsync(bool isEnabled)
     {
         var notifier = new MessageNotifier();
         notifier.Owner = this;
         notifier.IsMuted = isEnabled;
-        notifier.OptionsDialog = new MainForm2(settings, appState, appServices);
-        notifier.OptionsDialog.ReleaseSelected += AddStatusLabel;
+        notifier.OptionsDialog = new UpdateForm(settings, streamerBotClient, tokenStore);
+        notifier.OptionsDialog.UpdateChannelChanged += AddStatusLabel;
 
-        await notifier.OptionsDialog.RunAsync(notifier.ShowMessage);
+        await notifier.OptionsDialog.CheckForPatches(notifier.ShowMessage);
 
-        notifier.OptionsDialog.ReleaseSelected -= AddStatusLabel;
-        notifier.OptionsDialog.Dispose();
+        notifier.OptionsDialog.UpdateChannelChanged -= AddStatusLabel;
+        if (!isEnabled)
+        {
+            notifier.OptionsDialog.Dispose();
+        }
     }
-#endif
 
-#if DIALOGS
     private async void ReloadVoices()
     {
-        await LoadVoicesAsync(true);
+        await ShowSettingsDialogAsync(true);
     }
-#endif
 }

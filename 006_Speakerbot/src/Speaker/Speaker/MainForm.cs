@@ -744,12 +744,10 @@ public partial class MainForm : Form
         return new System.Timers.Timer();
     }
 
-#if DIALOGS
     internal static void InitializeStartup()
     {
-        ModelRegistry.Initialize();
+        _ = PluginRegistry.Plugins;
     }
-#endif
 
     internal static string FormatStringThreeArgs(string format, object arg0, object arg1, object arg2)
     {

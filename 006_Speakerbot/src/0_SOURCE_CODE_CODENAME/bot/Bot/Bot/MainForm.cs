@@ -127,7 +127,6 @@ public partial class MainForm : Form
     }
   }
 
-#if DIALOGS
   private sealed class DialogLauncher
   {
     public UpdateForm Form;
@@ -141,22 +140,18 @@ public partial class MainForm : Form
       return form.ShowDialog();
     }
   }
-#endif
 
-#if DIALOGS
   private sealed class SettingsApplier
   {
     public MainForm Owner;
     public ActionEntry Entry;
     internal void ApplySettings()
     {
-      MarkdownViewerForm markdownViewerForm = new();
-      markdownViewerForm.RenderMarkdown(this.Owner, this.Entry);
+      UpdateForm.ChangelogForm markdownViewerForm = new();
+      markdownViewerForm.ShowChangelog(this.Owner, this.Entry);
     }
   }
-#endif
 
-#if DIALOGS
   private sealed class StatusUpdater
   {
     public MainForm Owner;
@@ -177,9 +172,7 @@ public partial class MainForm : Form
       return control.BeginInvoke(method);
     }
   }
-#endif
 
-#if DIALOGS
   private sealed class UiRefreshHandler
   {
     public string Message;
@@ -264,7 +257,6 @@ public partial class MainForm : Form
       timer.Start();
     }
   }
-#endif
 
   private sealed class EventStringFilter
   {

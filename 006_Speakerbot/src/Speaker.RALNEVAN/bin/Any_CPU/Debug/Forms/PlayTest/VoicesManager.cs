@@ -169,7 +169,6 @@ throw new ArgumentNullException("");
 Catalog.SetForced(viewer, !forcedMenuItem.Checked);
 }
 
-#if DIALOGS
 [MethodImpl(MethodImplOptions.NoInlining)]
 private void UpdateActiveVoice(object sender, EventArgs e)
 {
@@ -178,12 +177,11 @@ if(viewer == null)
 {
 throw new ArgumentNullException("");
 }
-if(((ServiceLocator2)serviceProvider.GetService(typeof(ServiceLocator2))).ResolveService().ShowEditor(this, viewer))
+if(((IValueSource<DeviceSelectionForm>)serviceProvider.GetService(typeof(IValueSource<DeviceSelectionForm>))).Resolve().ShowDialogFor(this, viewer))
 {
 RefreshDetails();
 }
 }
-#endif
 
 [MethodImpl(MethodImplOptions.NoInlining)]
 private void RenameSpeaker(object sender, EventArgs e)
