@@ -130,6 +130,10 @@ public partial class MainForm
     private ToolStripMenuItem clearNicknameMenuItem;
     private ToolStripMenuItem voiceMenuItem;
     private Button voiceSettingsButton;
+    private Button pauseSpeechButton;
+    private Button resumeSpeechButton;
+    private Button skipSpeechButton;
+    private Button clearQueueButton;
     private TextBox idBox;
     private TextBox displayBox;
     private TextBox roleBox;
@@ -300,8 +304,16 @@ public partial class MainForm
         logLevelComboBox = new ComboBox();
         logLevelComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
         disconnectButton = new Button();
-        disconnectButton.Text = "Stop speaking and clear the queue";
+        disconnectButton.Text = "Stop: disable speaking and clear";
         disconnectButton.Click += disconnectButton_Click;
+        pauseSpeechButton = new Button { Text = "Pause", AutoSize = true };
+        pauseSpeechButton.Click += OnPauseSpeechClick;
+        resumeSpeechButton = new Button { Text = "Resume", AutoSize = true };
+        resumeSpeechButton.Click += OnResumeSpeechClick;
+        skipSpeechButton = new Button { Text = "Skip this message", AutoSize = true };
+        skipSpeechButton.Click += OnSkipSpeechClick;
+        clearQueueButton = new Button { Text = "Clear the queue", AutoSize = true };
+        clearQueueButton.Click += OnClearQueueClick;
         volumeTrackBar = new TrackBar();
         volumeTrackBar.Maximum = 100;
         volumeTrackBar.TickFrequency = 10;
@@ -997,7 +1009,7 @@ public partial class MainForm
         cloudLoginButton.Text = "Log in";
         cloudRefreshButton = new Button();
         cloudRefreshButton.Text = "Refresh";
-        AddTab("General", activeCheckBox, stickyCheckBox, Caption("Log level"), logLevelComboBox, disconnectButton, Caption("Volume"), volumeTrackBar, volumeLabel, Caption("Output device"), outputDeviceComboBox, showAllDevicesCheckBox, refreshDevicesButton, saveAllButton, null, Caption("Test as chat"), modeComboBox, testMessagesTextBox, sendTestButton, null, Caption("Queue"), sessionListBox, Caption("Spoken (double-click to speak again)"), speakerListBox, null, Caption("Instance id"), instanceIdLabel, actionButton, Caption("Instance name"), instanceNameTextBox, saveNameButton, minimizeToTrayCheckBox, closeConfirmationCheckBox);
+        AddTab("General", activeCheckBox, stickyCheckBox, Caption("Log level"), logLevelComboBox, null, pauseSpeechButton, resumeSpeechButton, skipSpeechButton, clearQueueButton, disconnectButton, null, Caption("Volume"), volumeTrackBar, volumeLabel, Caption("Output device"), outputDeviceComboBox, showAllDevicesCheckBox, refreshDevicesButton, saveAllButton, null, Caption("Test as chat"), modeComboBox, testMessagesTextBox, sendTestButton, null, Caption("Queue"), sessionListBox, Caption("Spoken (double-click to speak again)"), speakerListBox, null, Caption("Instance id"), instanceIdLabel, actionButton, Caption("Instance name"), instanceNameTextBox, saveNameButton, minimizeToTrayCheckBox, closeConfirmationCheckBox);
         AddTab("Voices", Caption("Amazon Polly access key"), awsAccessKeyTextBox, Caption("secret key"), awsSecretKeyTextBox, revealButton1, awsLoginButton, null, Caption("Azure key"), secretTextBox, revealButton, Caption("region"), azureRegionTextBox, addAzureButton, null, Caption("Google credentials file"), googleJsonTextBox, browseGoogleButton, addGoogleButton, null, Caption("IBM Watson credentials file"), watsonServiceFileTextBox, browseWatsonButton, addWatsonButton, null, Caption("Acapela user"), acapelaUsernameTextBox, Caption("password"), acapelaPasswordTextBox, revealButton2, acapelaLoginButton, null, Caption("AllaVel user"), allaVelUsernameTextBox, Caption("password"), allaVelPasswordTextBox, revealButton3, allaVelLoginButton, null, Caption("MideMex client"), mideMexClientTextBox, Caption("secret"), mideMexSecretTextBox, Caption("minimum quality"), mideMexQualityTextBox, revealButton4, mideMexLoginButton, null, Caption("TalteNo user id"), talteNoUserIdTextBox, Caption("API key"), talteNoApiKeyTextBox, revealButton5, talteNoLoginButton, null, Caption("ElevenLabs API key"), elevenLabsApiKeyTextBox, elevenLabsConnectButton, addSapiButton, null, Caption("Engines in use"), voiceListBox, deleteButton2, null, Caption("Voice profile"), profileComboBox, nameTextBox2, addProfileButton, deleteProfileButton, null, Caption("Voices (double-click to ignore)"), availableVoicesBox, Caption("Ignored"), ignoredVoicesBox, Caption("Not in profile"), candidateVoicesBox, Caption("In profile"), includedVoicesBox);
         AddTab("Speakers", deviceListView, Caption("Used by"), UsageTree, null, Caption("Name"), SearchBox, ApplyButton, SaveButton, Caption("Output device"), VoiceCombo, null, RewardList, null, Caption("Voice"), PresetCombo, Caption("Pitch"), nameTextBox3, Caption("Rate"), addressTextBox, Caption("Volume"), SpeedSlider, speedLabel, null, Caption("Test text"), locationTextBox, RemoveButton, ResetButton, AddButton, null, voiceSettingsButton);
         AddTab("Viewers", filterCheck, viewerList, null, Caption("Id"), idBox, Caption("Name"), displayBox, Caption("Role"), roleBox, Caption("Last active"), lastActiveBox, Caption("Nickname"), nicknameBox, null, ignoredCheck, regularCheck, forcedCheck, subscribedCheck, Caption("Voice"), voiceCombo2, null, Caption("Past voices (right-click)"), pastVoicesListView);
@@ -1036,7 +1048,7 @@ public partial class MainForm
                     continue;
                 }
 
-                if (control is CheckBox || control is Label)
+                if (control is CheckBox || control is Label || control is Button)
                 {
                     control.AutoSize = true;
                 }

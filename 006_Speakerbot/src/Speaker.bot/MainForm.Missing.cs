@@ -159,6 +159,16 @@ public partial class MainForm
         System.Diagnostics.Process.Start(Application.ExecutablePath, arguments);
     }
 
+    /// <summary>The speech controls of the general tab (J5): SpeechService's pause, resume, skip (the message being
+    /// spoken) and clear (what waits), which no piece of the window gives a control.</summary>
+    private void OnPauseSpeechClick(object sender, EventArgs e) => EventSource.Pause();
+
+    private void OnResumeSpeechClick(object sender, EventArgs e) => EventSource.Resume();
+
+    private void OnSkipSpeechClick(object sender, EventArgs e) => EventSource.Reset();
+
+    private void OnClearQueueClick(object sender, EventArgs e) => EventSource.Stop();
+
     private Task RunResetAsync()
     {
         return source.ConnectAsync(true);
