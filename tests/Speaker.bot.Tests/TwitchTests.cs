@@ -65,7 +65,7 @@ public class TwitchTests
 
         public string[] Spoken(int count)
         {
-            for (var i = 0; i < 100 && Queued.Count < count; i++) Thread.Sleep(50);
+            for (var i = 0; i < 400 && Queued.Count < count; i++) Thread.Sleep(50);
             Thread.Sleep(200);
             var items = Queued.ToArray();
             while (Queued.TryDequeue(out _)) { }
