@@ -219,7 +219,7 @@ public class EventBridge
         {
             return;
         }
-        var payload = new { user = merchandise.From, product = merchandise.Product, message = merchandise.Message };
+        var payload = new { user = merchandise.From, product = merchandise.Product, message = merchandise.Message, amount = 1, type = merchandise.Product };
         string text = TemplateFormatter.Format(this._settings.events.GetEventString(EventString.Merchandise), new object[] { payload });
         DeviceModel preset = this._presetStore.FindSpeakerInIds(this._settings.events.Voice, new Guid?[] { this._settings.DefaultVoice });
         if (preset == null)

@@ -244,7 +244,7 @@ public class DonationSpeechClient
 		{
 			return;
 		}
-		var record = new { user = e.Username, amount = e.Amount, message = e.Message, currency = e.Currency };
+		var record = new { user = e.Username, amount = e.Amount, message = e.Message, currency = e.Currency, formatted_amount = e.Amount.ToString("0.00") + " " + e.Currency };
 		string text = TemplateFormatter.Format(this._settings.events.GetEventString(EventString.StreamElementsTip), new object[] { record });
 		DeviceModel profile = this._voiceCatalog.FindSpeakerInIds(this._settings.events.Voice, new Guid?[] { this._settings.DefaultVoice });
 		if (profile == null)
