@@ -83,7 +83,7 @@ public abstract class TwitchSocket : IStatusProbe
             if (socket.State == WebSocketState.Open)
                 await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "bye", CancellationToken.None).ConfigureAwait(false);
         }
-        catch (WebSocketException)
+        catch (Exception ex) when (ex is WebSocketException || ex is ObjectDisposedException)
         {
         }
         _cancel?.Cancel();
@@ -105,7 +105,7 @@ public abstract class TwitchSocket : IStatusProbe
             var bytes = Encoding.UTF8.GetBytes(text);
             await socket.SendAsync(new ArraySegment<byte>(bytes), WebSocketMessageType.Text, true, CancellationToken.None).ConfigureAwait(false);
         }
-        catch (WebSocketException ex)
+        catch (Exception ex) when (ex is WebSocketException || ex is ObjectDisposedException)
         {
             Log.Debug(ex, "Send to {Url} failed", Url);
         }

@@ -278,6 +278,8 @@ namespace StandIns
 
         private void Serve(HttpRequestEventArgs e)
         {
+            // One request to a connection: the clients' reuse of a kept-alive connection is not always understood by this server.
+            e.Response.KeepAlive = false;
             try
             {
                 string path = e.Request.Url.AbsolutePath.TrimStart('/');

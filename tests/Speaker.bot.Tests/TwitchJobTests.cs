@@ -190,6 +190,7 @@ public class TwitchJobTests : IDisposable
         _server.Whisper("mia", "!speaker disable");
         _server.Whisper("ann", "!speaker enable");
         WaitFor(() => _viewers.FindViewerByName("ann") != null);
+        Thread.Sleep(200);
 
         Assert.False(_settings.Enabled);
     }
