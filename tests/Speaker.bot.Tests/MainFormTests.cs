@@ -10,6 +10,8 @@ using Xunit;
 [Collection("Speech output")]
 public class MainFormTests
 {
+    private static volatile bool started;
+
     private static MainForm Resolve(TtsSettings settings)
     {
         System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(CoreDataTests).TypeHandle);
@@ -21,7 +23,8 @@ public class MainFormTests
         devices.RefreshDevices();
         var dispatcher = new EventDispatcher();
         var services = new ServiceCollection();
-        services.AddSingleton(settings).AddSingleton(TokenStore2.Open()).AddSingleton(presets).AddSingleton(dispatcher)
+        // No stored sign-ins (the data folder holds the other tests' tokens): nothing connects to a real service.
+        services.AddSingleton(settings).AddSingleton(new TokenStore2()).AddSingleton(presets).AddSingleton(dispatcher)
             .AddSingleton(new ViewerRegistry(settings, presets)).AddSingleton(new VoiceHistory()).AddSingleton(devices)
             .AddSingleton(new UsageTracker()).AddSingleton(new RewardRedemptionStore()).AddSingleton<SpeechEngine>()
             .AddSingleton<SpeechService>().AddSingleton<UdpDiscoveryListener>().AddSingleton<PageLoader>()
@@ -31,9 +34,19 @@ public class MainFormTests
         services.AddLazyTransient<DeviceSelectionForm>();
         services.AddLazyTransient<UpdateForm>();
         Program.Services = services.BuildServiceProvider();
+        started = false;
+        Program.Services.GetRequiredService<SpeechService>().Started += (s, e) => started = true;
         var form = Program.Services.GetRequiredService<MainForm>();
         File.Delete(FileArchiver.CombineWithOutput("cloud.json"));
         return form;
+    }
+
+    // Shows the window and lets the speech service it started finish loading the voices, as the window shows them.
+    private static void ShowStarted(MainForm form)
+    {
+        form.Show();
+        DialogTests.WaitFor(() => started);
+        Application.DoEvents();
     }
 
     [Fact]
@@ -43,8 +56,7 @@ public class MainFormTests
         DialogTests.OnWindowThread(() =>
         {
             var form = Resolve(new TtsSettings());
-            form.Show();
-            Application.DoEvents();
+            ShowStarted(form);
             tabs = DialogTests.Find<TabControl>(form).TabPages.Cast<TabPage>().Select(page => page.Text).ToArray();
             form.Close();
         });
@@ -58,7 +70,7 @@ public class MainFormTests
         DialogTests.OnWindowThread(() =>
         {
             var form = Resolve(settings);
-            form.Show();
+            ShowStarted(form);
             var mode = (ComboBox)typeof(MainForm).GetField("filterModeBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
             mode.SelectedIndex = (int)ProfanityFilterMode.YeetAll;
             form.Close();

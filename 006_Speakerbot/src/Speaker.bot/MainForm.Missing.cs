@@ -130,9 +130,15 @@ public partial class MainForm
         form.Closed -= handler;
     }
 
-    /// <summary>Starts AsyncWorkflow (MainForm.Nested.cs): the cloud session, then the update check at start.</summary>
+    /// <summary>Starts AsyncWorkflow (MainForm.Nested.cs): the cloud session, then the update check at start. OnLoad
+    /// runs it on the thread pool; it starts on the window's thread, as the updater window it creates must.</summary>
     private Task RunSpeakLoopAsync()
     {
+        if (InvokeRequired)
+        {
+            BeginInvoke(new Func<Task>(RunSpeakLoopAsync));
+            return Task.CompletedTask;
+        }
         var workflow = new AsyncWorkflow { Builder = AsyncTaskMethodBuilder.Create(), Owner = this, State = -1 };
         workflow.Builder.Start(ref workflow);
         return workflow.Builder.Task;
@@ -147,7 +153,7 @@ public partial class MainForm
 
     private void OnRefreshTimerElapsed(object sender, ElapsedEventArgs e)
     {
-        ReloadVoices();
+        BeginInvoke(new Action(ReloadVoices));
     }
 
     /// <summary>Closes the window without asking and starts the program again with these arguments (the updater's

@@ -121,7 +121,7 @@ public partial class MainForm : Form
         await notifier.OptionsDialog.CheckForPatches(notifier.ShowMessage);
 
         notifier.OptionsDialog.UpdateChannelChanged -= AddStatusLabel;
-        if (!isEnabled)
+        if (!notifier.OptionsDialog.Visible)
         {
             notifier.OptionsDialog.Dispose();
         }

@@ -177,6 +177,11 @@ public partial class MainForm : Form
 
     private void OnErrorRaised2(object o, LogMessage e)
     {
+        if (NeedsInvoke())
+        {
+            BeginInvokeDelegate(this, new EventHandler<LogMessage>(OnErrorRaised2), o, e);
+            return;
+        }
         LogError(e.Message);
         ShowMessageBox(e.Message, e.Source, MessageBoxButtons.OK, MessageBoxIcon.Hand);
         BeginInvokeDelegate(this, new Action(EnableClearButton));
