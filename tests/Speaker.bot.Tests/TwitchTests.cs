@@ -33,7 +33,7 @@ public class TwitchTests
                 FileArchiver.BaseDirectory = Path.Combine(Path.GetTempPath(), "speakerbot-twitch-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(FileArchiver.OutputDirectory);
             Settings.textToSpeech.Engines.Add(VoiceType.Windows);
-            Settings.UdpPort = 46669;
+            Settings.UdpPort = 16669; // below the ephemeral range, where other tests' listeners (port 0) land
             Settings.Enabled = true;
             Settings.SayEverything = true;
             Settings.Permissions |= UserRoles.Viewer;
