@@ -39,7 +39,7 @@ public partial class MainForm : Form
 
         public MainForm Owner;
 
-        private MainForm2 listener;
+        private UpdateForm listener;
 
         private TaskAwaiter<bool> boolAwaiter;
 
@@ -52,9 +52,9 @@ public partial class MainForm : Form
                 TaskAwaiter<bool> resultAwaiter;
                 if (num != 0)
                 {
-                    listener = new MainForm2(owner.settings, owner.updateClient, owner.currentVersion);
-                    listener.ReleaseSelected += owner.AddStatusLabel;
-                    resultAwaiter = listener.LoadAsync(null).GetAwaiter();
+                    listener = new UpdateForm(owner.settings, owner.streamerBotClient, owner.tokenStore);
+                    listener.UpdateChannelChanged += owner.AddStatusLabel;
+                    resultAwaiter = listener.CheckForPatches(null).GetAwaiter();
                     if (!resultAwaiter.IsCompleted)
                     {
                         State = (num = 0);
@@ -73,7 +73,7 @@ public partial class MainForm : Form
                 {
                     ShowForm(listener);
                 }
-                listener.ReleaseSelected -= owner.AddStatusLabel;
+                listener.UpdateChannelChanged -= owner.AddStatusLabel;
             }
             catch (Exception exception)
             {

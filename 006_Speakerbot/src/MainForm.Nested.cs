@@ -21,12 +21,12 @@ public partial class MainForm : Form
 					TaskAwaiter<bool> initAwaiter;
 					if (state != 0)
 					{
-						initAwaiter = owner.voiceService.InitializeAsync().GetAwaiter();
+						initAwaiter = owner.streamerBotClient.ReceiveAsync().GetAwaiter();
 						if (!initAwaiter.IsCompleted)
 						{
 							State = 0;
 							boolAwaiter = initAwaiter;
-							_ckgaCXY4Dmlb5ROzc36o6mbbakKb.AwaitUnsafeOnCompleted(ref initAwaiter, ref this);
+							Builder.AwaitUnsafeOnCompleted(ref initAwaiter, ref this);
 							return;
 						}
 					}
@@ -37,12 +37,12 @@ public partial class MainForm : Form
 						State = -1;
 					}
 					initAwaiter.GetResult();
-					TaskAwaiter loadAwaiter = GetTaskAwaiter(owner.LoadVoicesAsync(login: true));
+					TaskAwaiter loadAwaiter = GetTaskAwaiter(owner.ShowSettingsDialogAsync(isEnabled: true));
 					if (!loadAwaiter.IsCompleted)
 					{
 						State = 1;
 						taskAwaiter = loadAwaiter;
-						_ckgaCXY4Dmlb5ROzc36o6mbbakKb.AwaitUnsafeOnCompleted(ref loadAwaiter, ref this);
+						Builder.AwaitUnsafeOnCompleted(ref loadAwaiter, ref this);
 						return;
 					}
 					loadAwaiter.GetResult();
@@ -58,17 +58,17 @@ public partial class MainForm : Form
 			catch (Exception exception)
 			{
 				State = -2;
-				_ckgaCXY4Dmlb5ROzc36o6mbbakKb.SetException(exception);
+				Builder.SetException(exception);
 				return;
 			}
 			State = -2;
-			_ckgaCXY4Dmlb5ROzc36o6mbbakKb.SetResult();
+			Builder.SetResult();
 		}
 
 		[DebuggerHidden]
 		void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
 		{
-			_ckgaCXY4Dmlb5ROzc36o6mbbakKb.SetStateMachine(stateMachine);
+			Builder.SetStateMachine(stateMachine);
 		}
 
 		internal static TaskAwaiter GetTaskAwaiter(Task b)
@@ -84,21 +84,21 @@ public partial class MainForm : Form
 
 		public static Func<EventString, EventTreeNode> EventWrapperSelector;
 
-		public static Func<AudioDeviceInfo, bool> HasNoGuidFilter;
+		public static Func<NamedItem, bool> HasNoGuidFilter;
 
-		public static Func<AudioDeviceInfo, bool> IsNotDisabledFilter;
+		public static Func<NamedItem, bool> IsNotDisabledFilter;
 
-		public static Func<AudioDeviceInfo, bool> IsNotHiddenFilter;
+		public static Func<NamedItem, bool> IsNotHiddenFilter;
 
-		public static Func<AudioDeviceInfo, string> NameTextSelector;
+		public static Func<NamedItem, string> NameTextSelector;
 
-		public static Func<AudioDeviceInfo, bool> HasNoIdentifierFilter;
+		public static Func<NamedItem, bool> HasNoIdentifierFilter;
 
-		public static Func<AudioDeviceInfo, bool> IsNotVisibleFilter;
+		public static Func<NamedItem, bool> IsNotVisibleFilter;
 
-		public static Func<AudioDeviceInfo, bool> IsNotLockedFilter;
+		public static Func<NamedItem, bool> IsNotLockedFilter;
 
-		public static Func<AudioDeviceInfo, string> LabelSelector;
+		public static Func<NamedItem, string> LabelSelector;
 
 		public static Func<VoiceCommand, TreeNode> CommandNodeSelector;
 
@@ -106,9 +106,9 @@ public partial class MainForm : Form
 
 		public static Func<Viewer, TreeNode> EntryNodeSelector;
 
-		public static Func<AudioDeviceInfo, bool> IsNotSelectedFilter;
+		public static Func<NamedItem, bool> IsNotSelectedFilter;
 
-		public static Func<AudioDeviceInfo, string> TitleSelector;
+		public static Func<NamedItem, string> TitleSelector;
 
 		public static EventHandler OnStartHandler;
 
@@ -120,9 +120,9 @@ public partial class MainForm : Form
 
 		public static EventHandler OnLoadHandler;
 
-		public static Func<AudioDeviceInfo, bool> IsNotMutedFilter;
+		public static Func<NamedItem, bool> IsNotMutedFilter;
 
-		public static Func<AudioDeviceInfo, string> CaptionSelector;
+		public static Func<NamedItem, string> CaptionSelector;
 
 		public static Func<VoiceInfo, string> ItemTextSelector;
 
@@ -137,44 +137,44 @@ public partial class MainForm : Form
 			return new EventTreeNode(eventString);
 		}
 
-		internal bool HasNoDeviceId(AudioDeviceInfo device)
+		internal bool HasNoDeviceId(NamedItem device)
 		{
-			return !device.GetId().HasValue;
+			return !device.Id.HasValue;
 		}
 
-		internal bool HasNonEmptyDeviceId(AudioDeviceInfo device)
+		internal bool HasNonEmptyDeviceId(NamedItem device)
 		{
-			return device.GetId() != Guid.Empty;
+			return device.Id != Guid.Empty;
 		}
 
-		internal bool IsDeviceEnabled(AudioDeviceInfo device)
+		internal bool IsDeviceEnabled(NamedItem device)
 		{
-			return !device.IsDisabled();
+			return device.SuppressSuffix;
 		}
 
-		internal string GetDeviceName(AudioDeviceInfo device)
+		internal string GetDeviceName(NamedItem device)
 		{
-			return device.GetName();
+			return device.Name;
 		}
 
-		internal bool HasNoDeviceId2(AudioDeviceInfo device)
+		internal bool HasNoDeviceId2(NamedItem device)
 		{
-			return !device.GetId().HasValue;
+			return !device.Id.HasValue;
 		}
 
-		internal bool HasNonEmptyDeviceId2(AudioDeviceInfo device)
+		internal bool HasNonEmptyDeviceId2(NamedItem device)
 		{
-			return device.GetId() != Guid.Empty;
+			return device.Id != Guid.Empty;
 		}
 
-		internal bool IsDeviceEnabled2(AudioDeviceInfo device)
+		internal bool IsDeviceEnabled2(NamedItem device)
 		{
-			return !device.IsDisabled();
+			return device.SuppressSuffix;
 		}
 
-		internal string GetDeviceName2(AudioDeviceInfo device)
+		internal string GetDeviceName2(NamedItem device)
 		{
-			return device.GetName();
+			return device.Name;
 		}
 
 		internal TreeNode CreateCommandNode(VoiceCommand command)
@@ -192,58 +192,58 @@ public partial class MainForm : Form
 			return new TreeNode(viewer.Name);
 		}
 
-		internal bool IsDeviceEnabled3(AudioDeviceInfo device)
+		internal bool IsDeviceEnabled3(NamedItem device)
 		{
-			return !device.IsDisabled();
+			return device.SuppressSuffix;
 		}
 
-		internal string GetDeviceName3(AudioDeviceInfo device)
+		internal string GetDeviceName3(NamedItem device)
 		{
-			return device.GetName();
+			return device.Name;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void OpenFirstLink(object sender, EventArgs e)
 		{
-			Log2.Open(Module.s<string>(1914839808));
+			StartProcess(Module.s<string>(1914839808), null);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void OpenSecondLink(object sender, EventArgs e)
 		{
-			Log2.Open(Module.p<string>(-1546167382));
+			StartProcess(Module.p<string>(-1546167382), null);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void OpenThirdLink(object sender, EventArgs e)
 		{
-			Log2.Open(Module.t<string>(-1644928634));
+			StartProcess(Module.t<string>(-1644928634), null);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void OpenFourthLink(object sender, EventArgs e)
 		{
-			Log2.Open(Module.q<string>(183782761));
+			StartProcess(Module.q<string>(183782761), null);
 		}
 
 		internal void OpenSourceDirectory(object sender, EventArgs e)
 		{
-			Log2.Open(FileArchiver.SourceDirectory);
+			StartProcess(FileArchiver.SourceDirectory, null);
 		}
 
-		internal bool IsDeviceEnabled4(AudioDeviceInfo device)
+		internal bool IsDeviceEnabled4(NamedItem device)
 		{
-			return !device.IsDisabled();
+			return device.SuppressSuffix;
 		}
 
-		internal string GetDeviceName4(AudioDeviceInfo device)
+		internal string GetDeviceName4(NamedItem device)
 		{
-			return device.GetName();
+			return device.Name;
 		}
 
 		internal string GetVoiceName(VoiceInfo voice)
 		{
-			return voice.GetName();
+			return voice.Name;
 		}
 
 		internal string ReturnFirst(string value)
@@ -266,7 +266,7 @@ public partial class MainForm : Form
 	{
 		public SpeechListViewItem Context;
 
-		internal bool MatchesSnapshot(VoiceSnapshot snapshot)
+		internal bool MatchesSnapshot(SelectedSpeakerSettings snapshot)
 		{
 			return Context.Entry.Voice == snapshot.SnapshotAudioDevice;
 		}
@@ -283,20 +283,20 @@ public partial class MainForm : Form
 		{
 			if (Source.IsActive)
 			{
-				Form.StopStatusTimer();
+				Form.StopBusyTimer();
 				Form.lastVoiceIndex = Source.Priority;
-				Form.statusTimerRunning = true;
-				Form.statusTimer = new System.Windows.Forms.Timer();
-				Form.statusTimer.Interval = 1000;
-				Form.statusTimer.Tick += Form.OnBusyCountChanged;
-				Form.statusTimer.Start();
-				Form.statusButton.Text = string.Format(Module.p<string>(-1175434589), Form.lastVoiceIndex);
+				Form.busyPending = true;
+				Form.busyTimer = new System.Windows.Forms.Timer();
+				Form.busyTimer.Interval = 1000;
+				Form.busyTimer.Tick += Form.OnBusyCountChanged;
+				Form.busyTimer.Start();
+				Form.skipButton.Text = string.Format(Module.p<string>(-1175434589), Form.lastVoiceIndex);
 			}
 			else
 			{
-				Form.statusButton.Text = Module.q<string>(1824293085);
+				Form.skipButton.Text = Module.q<string>(1824293085);
 			}
-			Form.statusButton.Enabled = Form.source.IsReady;
+			Form.skipButton.Enabled = Form.source.IsReady;
 		}
 	}
 
@@ -311,13 +311,13 @@ public partial class MainForm : Form
 		{
 			if (Source.IsActive)
 			{
-				Form.StopRefreshTimer();
+				Form.StopCountdownTimer();
 				Form.pendingLoads = Source.Priority;
-				Form.refreshTimerRunning = true;
-				Form.refreshTimer = new System.Windows.Forms.Timer();
-				Form.refreshTimer.Interval = 1000;
-				Form.refreshTimer.Tick += Form.OnRefreshTimerTick;
-				Form.refreshTimer.Start();
+				Form.countdownActive = true;
+				Form.countdownTimer = new System.Windows.Forms.Timer();
+				Form.countdownTimer.Interval = 1000;
+				Form.countdownTimer.Tick += Form.OnCountdownTick;
+				Form.countdownTimer.Start();
 				Form.refreshButton.Text = string.Format(Module.p<string>(-1175434589), Form.pendingLoads);
 			}
 			else

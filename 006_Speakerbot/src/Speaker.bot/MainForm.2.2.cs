@@ -59,7 +59,7 @@ public partial class MainForm : Form
             }
             catch (IndexOutOfRangeException)
             {
-                Log.Error("Tried to access invalid viewer.");
+                Serilog.Log.Error("Tried to access invalid viewer.");
                 return null;
             }
         }
@@ -91,16 +91,16 @@ public partial class MainForm : Form
             regularCheck.Checked = viewer.Regular;
             forcedCheck.Checked = viewer.Forced;
             subscribedCheck.Checked = viewer.Subscribed;
-            nicknameBox.TextChanged -= OnNicknameChange;
+            nicknameBox.TextChanged -= previewTextBox_TextChanged;
             nicknameBox.Text = viewer.Nickname ?? string.Empty;
-            nicknameBox.TextChanged += OnNicknameChange;
-            var index = ((IEnumerable<VoiceItem>)speakerItems).ToList()
+            nicknameBox.TextChanged += previewTextBox_TextChanged;
+            var index = ((IEnumerable<SelectedSpeakerSettings>)speakerItems).ToList()
                 .FindIndex(item => Equals(item.SnapshotAudioDevice, viewer.Voice));
             voiceCombo2.SelectedIndex = index;
 
             var items = new List<ListViewItem>();
             foreach (var entry in pastVoiceTracker.GetPastVoicesFor(viewer))
-                items.Add(new GroupListViewItem(entry));
+                items.Add(new ReferenceListItem(entry));
 
             pastVoicesListView.SelectedItems.Clear();
             pastVoicesListView.Items.Clear();
@@ -113,7 +113,7 @@ public partial class MainForm : Form
             }
             catch (ArgumentOutOfRangeException exception)
             {
-                Log.Error(exception, "Could not scroll to the last voice used.");
+                Serilog.Log.Error(exception, "Could not scroll to the last voice used.");
             }
         }
     }
@@ -148,7 +148,7 @@ public partial class MainForm : Form
     {
         var viewer = _CurrentViewer();
         if (viewer == null) return;
-        var item = ((ComboBox)sender).SelectedItem as VoiceItem;
+        var item = ((ComboBox)sender).SelectedItem as SelectedSpeakerSettings;
         if (item == null)
             throw new ArgumentException("Unexpected voice selection!");
         viewer.Voice = item.SnapshotAudioDevice;

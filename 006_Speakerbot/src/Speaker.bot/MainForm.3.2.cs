@@ -17,37 +17,37 @@ public partial class MainForm : Form
       TtsSettings    settings,
       TokenStore2            tokenStore,
                           ViewerRegistry   catalog,
-        DeviceRegistry     deviceRegistry,
-                FormController   formController,
+        SpeakerPersistence     deviceRegistry,
      VoiceHistory       pastVoiceTracker,
             UsageTracker     usageTracker,
              SpeechService    eventSource,
                               PageLoader   source,
-          BotWebSocketClient       webSocketClient,
-         ConnectionPool   provider,
-          SocketBridge       socketBridge,
+          EventBridge       webSocketClient,
+         DeviceNotifier   provider,
+          DonationSpeechClient       socketBridge,
       ServiceLocator            controllerFactory,
-           SyncClient   syncClient
+           BotWebSocketHost   syncClient,
+           StreamerBotClient   streamerBotClient
     )
     {
         retryCount = 5;
         lastVoiceIndex = 5;
         pendingLoads = 5;
         dropDownWidth = 5;
-        selectedVoice = CreateLockObject();
-        selectedSpeaker = CreateLockObject();
+        selectedVoice = CreateObject();
+        selectedSpeaker = CreateObject();
         statusItems = new List<object>();
-        filteredVoices = new List<AudioDeviceInfo>();
+        filteredVoices = new List<NamedItem>();
         voiceEntries = new ObservableCollection<LogEntry>();
-        pendingSelection = CreateLockObject();
-        speakerItems = new BindingList<Snapshot>();
+        pendingSelection = CreateObject();
+        speakerItems = new BindingList<SelectedSpeakerSettings>();
         voiceTypes = new BindingList<VoiceType>();
-        sortedVoices = new List<AudioDeviceInfo>();
+        sortedVoices = new List<NamedItem>();
         channels = new BindingList<AudioSession>();
         presets = new BindingList<ReportBase>();
-        refreshTimer = CreateElapsedTimer();
-        loadLock = CreateLockObject();
-        profiles = new BindingList<Profile>();
+        refreshTimer = CreateTimersTimer();
+        loadLock = CreateObject();
+        profiles = new BindingList<AudioDeviceLocalViewModel>();
         InitializeComponent();
         {
             this.serviceProvider = serviceProvider;
@@ -55,7 +55,6 @@ public partial class MainForm : Form
             this.tokenStore = tokenStore;
             Catalog = catalog;
             this.deviceRegistry = deviceRegistry;
-            this.formController = formController;
             this.pastVoiceTracker = pastVoiceTracker;
             this.usageTracker = usageTracker;
             EventSource = eventSource;
@@ -65,8 +64,9 @@ public partial class MainForm : Form
             this.socketBridge = socketBridge;
             this.controllerFactory = controllerFactory;
             this.syncClient = syncClient;
+            this.streamerBotClient = streamerBotClient;
         }
-        Text = string.Format(Module.s<string>(911864893), Bootstrap.AssemblyName, this.settings.InstanceName, Bootstrap.CurrentVersion);
+        Text = string.Format(Module.s<string>(911864893), Program.AssemblyNameText, this.settings.InstanceName, Program.CurrentVersion);
         Icon = Icon.ExtractAssociatedIcon(Application.ExecutablePath);
         logLevelComboBox.Items.Add(LogEventLevel.Information);
         logLevelComboBox.Items.Add(LogEventLevel.Debug);
@@ -78,34 +78,33 @@ public partial class MainForm : Form
         this.settings.PropertyChanged += OnSettingChanged;
         sessionListBox.DataSource = channels;
         speakerListBox.DataSource = presets;
-        Log.Information(Module.s<string>(-1826251218));
-        EventSource.Completed += ScheduleVoiceUpdate;
-        EventSource.Queued += ScheduleSpeakerRefresh;
-        EventSource.Finished += LogSelection;
-        EventSource.Speaking += OnItemSelected;
+        Serilog.Log.Information(Module.s<string>(-1826251218));
+        EventSource.SpeechRendered += ScheduleVoiceUpdate;
+        EventSource.SpeechQueued += ScheduleSpeakerRefresh;
+        EventSource.SpeechFailed += LogSelection;
+        EventSource.SpeechStarted += OnItemSelected;
         EventSource.StateChanged += OnStateChanged;
         EventSource.ErrorOccurred += LogMessage;
         EventSource.Release();
-        InitializeBindings();
+        BindSettings();
         InitializeLayout();
         SubscribeToConnectionEvents();
         SubscribeToEvents();
         SubscribeToViewEvents();
         BindControls3();
-        Log.Information(Module.t<string>(-1703797245));
-        speakerItems.Add(new Snapshot { SnapshotName = Module.t<string>(153865425), SnapshotAudioDevice = null });
+        Serilog.Log.Information(Module.t<string>(-1703797245));
+        speakerItems.Add(new SelectedSpeakerSettings { SnapshotName = Module.t<string>(153865425), SnapshotAudioDevice = null });
         foreach (var dat in this.deviceRegistry.Speakers)
         {
-            speakerItems.Add(new Snapshot(dat));
+            speakerItems.Add(new SelectedSpeakerSettings(dat));
             deviceListView.Items.Add(new DeviceListItem(dat));
         }
         this.deviceRegistry.SpeakerAdded += OnDeviceItemChecked;
-        UpdateDeviceSelection();
         BindControls2();
         List<ListViewItem> itms = new List<ListViewItem>();
         foreach (var c in this.settings.customCommands.Commands)
         {
-            itms.Add(new VoiceCommandListViewItem(c));
+            itms.Add(new VoiceItemView(c));
         }
         entryList.Items.AddRange(itms.ToArray());
         moderatorCheckBox.Tag = UserRoles.Moderator;
@@ -121,7 +120,7 @@ public partial class MainForm : Form
         ReloadVoiceCombo(voiceComboBox);
         voiceComboBox.KeyDown += OnComboKeyDown;
         voiceComboBox.DropDown += AdjustDropDownWidth;
-        voiceComboBox.SelectedIndexChanged += OnVoiceComboSelectionChanged;
+        voiceComboBox.SelectedIndexChanged += VoiceComboBox_SelectedIndexChanged;
         awsAccessKeyTextBox.Text = this.settings.textToSpeech.AwsAccessKeyId;
         awsSecretKeyTextBox.Text = this.settings.textToSpeech.AwsSecretAccessKey;
         googleJsonTextBox.Text = this.settings.textToSpeech.GoogleJsonConfig;
@@ -137,49 +136,51 @@ public partial class MainForm : Form
         mideMexQualityTextBox.Text = this.settings.textToSpeech.MideMexMinimumQuality.ToString();
         talteNoApiKeyTextBox.Text = this.settings.textToSpeech.TalteNoApiKey;
         talteNoUserIdTextBox.Text = this.settings.textToSpeech.TalteNoUserId;
-        acapelaLoginButton.Click += OnAcapelaLoginClick;
-        acapelaUsernameTextBox.TextChanged += OnAcapelaUsernameChanged;
-        acapelaPasswordTextBox.TextChanged += OnAcapelaPasswordChanged;
-        allaVelLoginButton.Click += OnAllaVelLoginClick;
-        allaVelUsernameTextBox.TextChanged += OnAllaVelUsernameChanged;
-        allaVelPasswordTextBox.TextChanged += OnAllaVelPasswordChanged;
-        mideMexLoginButton.Click += OnMideMexLoginClick;
-        mideMexClientTextBox.TextChanged += OnMideMexClientChanged;
-        mideMexSecretTextBox.TextChanged += OnMideMexSecretChanged;
-        mideMexQualityTextBox.KeyPress += OnMideMexQualityKeyPress;
-        mideMexQualityTextBox.TextChanged += OnMideMexQualityChanged;
-        talteNoLoginButton.Click += OnTalteNoLoginClick;
-        talteNoUserIdTextBox.TextChanged += OnTalteNoUserIdChanged;
-        talteNoApiKeyTextBox.TextChanged += OnTalteNoApiKeyChanged;
-        EventSource.VoicesUpdated += RefreshSpeakers;
-        EventSource.VoicesReloaded += LoadVoices;
+        elevenLabsApiKeyTextBox.Text = this.settings.textToSpeech.ElevenLabsApiKey;
+        acapelaLoginButton.Click += delegate { AcapelaLogin(); };
+        acapelaUsernameTextBox.TextChanged += AcapelaUsernameTextBox_TextChanged;
+        acapelaPasswordTextBox.TextChanged += acapelaPasswordTextBox_TextChanged;
+        allaVelLoginButton.Click += delegate { AllaVelLogin(); };
+        allaVelUsernameTextBox.TextChanged += allaVelUsernameTextBox_TextChanged;
+        allaVelPasswordTextBox.TextChanged += allaVelPasswordTextBox_TextChanged;
+        mideMexLoginButton.Click += delegate { AddMideMexVoice(); };
+        mideMexClientTextBox.TextChanged += mideMexClientTextBox_TextChanged;
+        mideMexSecretTextBox.TextChanged += mideMexSecretTextBox_TextChanged;
+        mideMexQualityTextBox.KeyPress += numericTextBox_KeyPress;
+        mideMexQualityTextBox.TextChanged += mideMexMinimumQualityTextBox_TextChanged;
+        talteNoLoginButton.Click += delegate { AddTalteNoVoice(); };
+        talteNoUserIdTextBox.TextChanged += talteNoUserIdTextBox_TextChanged;
+        talteNoApiKeyTextBox.TextChanged += talteNoApiKeyTextBox_TextChanged;
+        EventSource.VoicesLoaded += RefreshSpeakers;
+        EventSource.Started += LoadVoices;
         RefreshSpeakers(null, EventArgs.Empty);
         voiceButtons = new Dictionary<VoiceType, Button>()
         {
-            {VoiceType.MALE1, male1Button},
-            {VoiceType.FEMALE1, female1Button},
-            {VoiceType.FEMALE2, female2Button},
-            {VoiceType.FEMALE3, female3Button},
-            {VoiceType.FEMALE4, female4Button},
-            {VoiceType.FEMALE5, female5Button},
-            {VoiceType.FEMALE6, female6Button},
-            {VoiceType.FEMALE7, female7Button},
-            {VoiceType.MALE2, male2Button},
+            {VoiceType.Windows, addSapiButton},
+            {VoiceType.Amazon, awsLoginButton},
+            {VoiceType.Google, addGoogleButton},
+            {VoiceType.IBM_Watson, addWatsonButton},
+            {VoiceType.Azure, addAzureButton},
+            {VoiceType.Acapela, acapelaLoginButton},
+            {VoiceType.AllaVel, allaVelLoginButton},
+            {VoiceType.MideMex, mideMexLoginButton},
+            {VoiceType.TalteNo, talteNoLoginButton},
+            {VoiceType.ElevenLabs, elevenLabsConnectButton},
         };
-        voiceList = new BindingList<AudioDeviceInfo>(sortedVoices);
-        sortedVoices.AddRange(GetRecordItems(Provider).OrderBy(v => v.Age == VoiceAge.NotSet).ThenBy(v => v.Name));
-        BindRecordSetChanged(Provider, RefreshSortedVoices);
-        ConfigureDeviceCombo(outputDeviceComboBox);
-        OnShowAllDevicesChanged(null, EventArgs.Empty);
+        voiceList = new BindingList<NamedItem>(sortedVoices);
+        sortedVoices.AddRange(GetProfileRecords(Provider).OrderBy(v => !v.SuppressSuffix).ThenBy(v => v.Name));
+        SubscribeProfilesChanged(Provider, RefreshSortedVoices);
+        SetComboBoxDataSource(outputDeviceComboBox, voiceList);
+        RefreshSortedVoices(null, EventArgs.Empty);
         var ndx = sortedVoices.FindIndex(IsSameDevice);
         if (ndx < 0)
         {
             ndx = 0;
         }
         outputDeviceComboBox.SelectedIndex = ndx;
-        outputDeviceComboBox.SelectedIndexChanged += OnOutputDeviceChanged;
+        outputDeviceComboBox.SelectedIndexChanged += deviceComboBox_SelectedIndexChanged;
         outputDeviceComboBox.DropDown += AdjustDropDownWidth;
-        showAllDevicesCheckBox.Click += OnShowAllDevicesChanged;
+        showAllDevicesCheckBox.Click += RefreshSortedVoices;
         foreach (var reward in this.settings.channelPoints.Rewards)
         {
             var model = new SpeechListViewItem(reward);
@@ -189,22 +190,19 @@ public partial class MainForm : Form
         profileCombo.KeyDown += OnComboKeyDown;
         profileCombo.DropDown += AdjustDropDownWidth;
         profileCombo.SelectedIndexChanged += OnVoiceChanged;
-        BindControls();
+        InitializeTray();
+        InitializeViewerList();
         InitializeForm();
         PopulateProfiles();
         InitializeControls();
         volumeTrackBar.Value = (int)(this.settings.Volume * 100f);
-        openMenuItem.Click += OnOpenClick;
-        exitMenuItem.Click += OnExitClick;
-        trayOpenMenuItem.Click += OnOpenClick;
-        trayExitMenuItem.Click += OnExitClick;
+        openMenuItem.Click += OnShowMenuClick;
+        exitMenuItem.Click += OnExitMenuClick;
+        trayOpenMenuItem.Click += OnShowMenuClick;
+        trayExitMenuItem.Click += OnExitMenuClick;
         optionsMenuItem.Click += OnOptionsClick;
         startMenuItem.Click += OnStartClickedAsync;
-        helpMenuItem1.Click += OnHelpMenuItem1Click;
-        helpMenuItem2.Click += OnHelpMenuItem2Click;
-        helpMenuItem3.Click += OnHelpMenuItem3Click;
-        helpMenuItem4.Click += OnHelpMenuItem4Click;
-        helpMenuItem5.Click += OnHelpMenuItem5Click;
+        helpMenuItem5.Click += DelegateCache.Instance.OpenSourceDirectory;
         refreshTimer.AutoReset = false;
         refreshTimer.Interval = System.TimeSpan.FromHours(12).TotalMilliseconds;
         refreshTimer.Elapsed += OnRefreshTimerElapsed;

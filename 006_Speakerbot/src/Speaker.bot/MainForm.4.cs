@@ -12,14 +12,14 @@ public partial class MainForm : Form
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void PopulateProfiles()
 	{
-		profiles.Add(new _efeTFmN8u1V1URponVUsSf0HdCH
+		profiles.Add(new AudioDeviceLocalViewModel
 		{
 			DisplayName = Module.q<string>(-1895026885),
 			Id = default(Guid?)
 		});
 		foreach (SpeechProfile item in settings.ignoredVoicesProfiles)
 		{
-			profiles.Add(new _efeTFmN8u1V1URponVUsSf0HdCH(item));
+			profiles.Add(new AudioDeviceLocalViewModel(item));
 		}
 		int num = profiles.ToList().FindIndex(IsIgnoredVoice);
 		profileComboBox.BindingContext = new BindingContext();
@@ -30,7 +30,7 @@ public partial class MainForm : Form
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void OnProfileSelected(object sender, EventArgs e)
 	{
-		_efeTFmN8u1V1URponVUsSf0HdCH item = profileComboBox.SelectedItem as _efeTFmN8u1V1URponVUsSf0HdCH;
+		AudioDeviceLocalViewModel item = profileComboBox.SelectedItem as AudioDeviceLocalViewModel;
 		if (item == null)
 		{
 			throw new ArgumentException(Module.t<string>(1201433562));
@@ -44,7 +44,7 @@ public partial class MainForm : Form
 		candidateVoicesBox.Enabled = item.Id.HasValue;
 		ignoredVoicesBox.Enabled = item.Id.HasValue;
 		RefreshVoiceLists();
-		EventSource.ApplyProfile(selectedProfile);
+		EventSource.ApplyVoiceProfile(selectedProfile);
 	}
 
 	private void OnNameChanged(object sender, EventArgs e)
@@ -61,7 +61,7 @@ public partial class MainForm : Form
 			speechProfile.Id = Guid.NewGuid();
 			speechProfile.Name = text;
 			settings.ignoredVoicesProfiles.Add(speechProfile);
-			_efeTFmN8u1V1URponVUsSf0HdCH item = new _efeTFmN8u1V1URponVUsSf0HdCH(speechProfile);
+			AudioDeviceLocalViewModel item = new AudioDeviceLocalViewModel(speechProfile);
 			profiles.Add(item);
 			addProfileButton.Enabled = false;
 			profileComboBox.SelectedItem = item;
@@ -71,7 +71,7 @@ public partial class MainForm : Form
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void OnDeleteProfileClick(object sender, EventArgs e)
 	{
-		_efeTFmN8u1V1URponVUsSf0HdCH item = profileComboBox.SelectedItem as _efeTFmN8u1V1URponVUsSf0HdCH;
+		AudioDeviceLocalViewModel item = profileComboBox.SelectedItem as AudioDeviceLocalViewModel;
 		if (item == null)
 		{
 			throw new ArgumentException(Module.t<string>(1201433562));
@@ -93,7 +93,7 @@ public partial class MainForm : Form
 		settings.Save();
 		ignoredVoicesBox.Items.Add(text);
 		availableVoicesBox.Items.Remove(text);
-		EventSource.ApplyProfile(selectedProfile);
+		EventSource.ApplyVoiceProfile(selectedProfile);
 	}
 
 	private void OnIgnoredVoiceMouseDown(object sender, MouseEventArgs e)
@@ -107,7 +107,7 @@ public partial class MainForm : Form
 		ignoredVoicesBox.Items.Remove(text);
 		selectedProfile.Locales.Remove(text);
 		settings.Save();
-		EventSource.ApplyProfile(selectedProfile);
+		EventSource.ApplyVoiceProfile(selectedProfile);
 	}
 
 	private void OnCandidateVoiceMouseDown(object sender, MouseEventArgs e)
@@ -121,7 +121,7 @@ public partial class MainForm : Form
 		candidateVoicesBox.Items.Remove(text);
 		selectedProfile.Voices.Add(text);
 		settings.Save();
-		EventSource.ApplyProfile(selectedProfile);
+		EventSource.ApplyVoiceProfile(selectedProfile);
 	}
 
 	private void OnIncludedVoiceMouseDown(object sender, MouseEventArgs e)
@@ -135,7 +135,7 @@ public partial class MainForm : Form
 		candidateVoicesBox.Items.Add(text);
 		settings.Save();
 		selectedProfile.Voices.Remove(text);
-		EventSource.ApplyProfile(selectedProfile);
+		EventSource.ApplyVoiceProfile(selectedProfile);
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
@@ -151,16 +151,16 @@ public partial class MainForm : Form
 		SpeechProfile speechProfile = settings.ignoredVoicesProfiles.FirstOrDefault((SpeechProfile profile) => profile.Id == profileId);
 		if (speechProfile == null)
 		{
-			throw new ArgumentNullException(Module.s<string>(1712241077));
+			speechProfile = new SpeechProfile();
 		}
 		List<string> list = speechProfile.Voices.ToList();
 		List<string> list2 = speechProfile.Locales.ToList();
-		IEnumerable<string> enumerable = EventSource.Voices.Select((VoiceInfo voice) => voice.VoiceName).Except(list2);
+		IEnumerable<string> enumerable = EventSource.Voices.Select((VoiceInfo voice) => voice.Name).Except(list2);
 		availableVoicesBox.Items.Clear();
 		availableVoicesBox.Items.AddRange(enumerable.OrderBy((string name) => name).Cast<object>().ToArray());
 		ignoredVoicesBox.Items.Clear();
 		ignoredVoicesBox.Items.AddRange(list2.OrderBy((string name) => name).Cast<object>().ToArray());
-		IEnumerable<string> source = EventSource.Voices.Select((VoiceInfo voice) => voice.VoiceName).Except(list);
+		IEnumerable<string> source = EventSource.Voices.Select((VoiceInfo voice) => voice.Name).Except(list);
 		candidateVoicesBox.Items.Clear();
 		candidateVoicesBox.Items.AddRange(source.Cast<object>().ToArray());
 		includedVoicesBox.Items.Clear();
@@ -185,10 +185,10 @@ public partial class MainForm : Form
 			}));
 			return;
 		}
-		speakerItems.Add(new _Bb3ZWCbafEClIS8L46vr08zjc7y(e));
+		speakerItems.Add(new SelectedSpeakerSettings(e));
 		DeviceListItem deviceListItem = new DeviceListItem(e);
-		_sxgPDace9BhHl4FCcoDaG55FZI1.SelectedItems.Clear();
-		_sxgPDace9BhHl4FCcoDaG55FZI1.Items.Add(deviceListItem);
+		deviceListView.SelectedItems.Clear();
+		deviceListView.Items.Add(deviceListItem);
 		deviceListItem.Selected = true;
 		deviceListItem.EnsureVisible();
 	}

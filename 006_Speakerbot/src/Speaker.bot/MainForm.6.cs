@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 public partial class MainForm : Form
 {
-    private sealed partial class ParticipantBatch
+    private sealed partial class ViewerListClosure
     {
         internal void ProcessParticipants()
         {
@@ -93,7 +93,7 @@ public partial class MainForm : Form
     {
         public Viewer Member;
 
-        internal bool HasSameVoice(VoiceSnapshot snapshot)
+        internal bool HasSameVoice(SelectedSpeakerSettings snapshot)
         {
             return Member.Voice == snapshot.SnapshotAudioDevice;
         }
@@ -140,9 +140,9 @@ public partial class MainForm : Form
             return viewer.Voice == DefaultVoice;
         }
 
-        internal bool MatchesAudioDevice(AudioDeviceInfo device)
+        internal bool MatchesAudioDevice(NamedItem device)
         {
-            return device.GetSelectedVoice() == Audio.Device.AudioDevice;
+            return device.Id == Audio.Device.AudioDevice;
         }
     }
 
@@ -152,7 +152,7 @@ public partial class MainForm : Form
 
         public bool IsMuted;
 
-        public MainForm2 OptionsDialog;
+        public UpdateForm OptionsDialog;
 
         internal void ShowMessage(string message)
         {
@@ -174,14 +174,14 @@ public partial class MainForm : Form
         {
             Notifier.Owner.Log(Module.r<string>(-1112072919), Module.q<string>(-1022295902) + Message, null);
             Serilog.Log.Information(Module.q<string>(-1022295902) + Message);
-            if (Notifier.Owner.statusMessageLabel != null)
+            if (Notifier.Owner.statusLabel != null)
             {
-                Notifier.Owner.statusStrip.Items.Remove(Notifier.Owner.statusMessageLabel);
+                Notifier.Owner.statusStrip.Items.Remove(Notifier.Owner.statusLabel);
             }
-            Notifier.Owner.statusMessageLabel = new ToolStripLabel(Module.s<string>(-516554248) + Message);
-            Notifier.Owner.statusMessageLabel.Alignment = ToolStripItemAlignment.Right;
-            Notifier.Owner.statusMessageLabel.Padding = new Padding(0, 0, 10, 0);
-            Notifier.Owner.statusStrip.Items.Add(Notifier.Owner.statusMessageLabel);
+            Notifier.Owner.statusLabel = new ToolStripLabel(Module.s<string>(-516554248) + Message);
+            Notifier.Owner.statusLabel.Alignment = ToolStripItemAlignment.Right;
+            Notifier.Owner.statusLabel.Padding = new Padding(0, 0, 10, 0);
+            Notifier.Owner.statusStrip.Items.Add(Notifier.Owner.statusLabel);
             if (Notifier.IsMuted)
             {
                 Notifier.OptionsDialog.ShowDialog();

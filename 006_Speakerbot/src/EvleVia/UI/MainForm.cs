@@ -19,9 +19,9 @@ public partial class MainForm : Form
     private sealed class EventTypeFilter
     {
         public EventString eventKind;
-        public Func<WeightedPhrase, bool> matchesEventKindPredicate;
+        public Func<WeightedEvent, bool> matchesEventKindPredicate;
 
-        internal bool MatchesEventKind(WeightedPhrase phrase)
+        internal bool MatchesEventKind(WeightedEvent phrase)
         {
             return phrase.Type == eventKind;
         }
@@ -60,18 +60,18 @@ public partial class MainForm : Form
         {
             form.Log("", "", null);
 
-            Bitmap image = form.DownloadThumbnail(source.GetName());
+            Bitmap image = AppResources.ImageAsset3;
             form.previewBox.SizeMode = PictureBoxSizeMode.Normal;
             form.previewBox.Image = image;
-            form.titleLabel.Text = source.GetText();
+            form.titleLabel.Text = source.Display;
 
             string detail = "";
-            if (source.IsReady())
+            if ((source as ChatMessage2)?.BroadcasterType == "partner")
             {
                 detail = "";
             }
 
-            if (source.IsEmpty())
+            if ((source as ChatMessage2)?.BroadcasterType == "affiliate")
             {
                 detail = "";
             }
@@ -92,12 +92,12 @@ public partial class MainForm : Form
         {
             if (config.IsActive)
             {
-                owner.StopCountdownTimer();
+                owner.StopPendingTimer();
                 owner.retryCount = config.Priority;
-                owner.countdownTimer = new Timer();
-                owner.countdownTimer.Interval = 1000;
-                owner.countdownTimer.Tick += owner.OnPendingCountChanged;
-                owner.countdownTimer.Start();
+                owner.pendingTimer = new Timer();
+                owner.pendingTimer.Interval = 1000;
+                owner.pendingTimer.Tick += owner.OnPendingCountChanged;
+                owner.pendingTimer.Start();
                 owner.isLoaded = true;
                 owner.saveButton2.Text = string.Format("", owner.retryCount);
             }
@@ -106,7 +106,7 @@ public partial class MainForm : Form
                 owner.saveButton2.Text = "";
             }
 
-            owner.saveButton2.Enabled = owner.source.IsEditable;
+            owner.saveButton2.Enabled = owner.source.IsReady;
         }
     }
 
@@ -115,17 +115,20 @@ public partial class MainForm : Form
         var notifier = new MessageNotifier();
         notifier.Owner = this;
         notifier.IsMuted = isEnabled;
-        notifier.OptionsDialog = new MainForm2(settings, appState, appServices);
-        notifier.OptionsDialog.ReleaseSelected += AddStatusLabel;
+        notifier.OptionsDialog = new UpdateForm(settings, streamerBotClient, tokenStore);
+        notifier.OptionsDialog.UpdateChannelChanged += AddStatusLabel;
 
-        await notifier.OptionsDialog.RunAsync(notifier.ShowMessage);
+        await notifier.OptionsDialog.CheckForPatches(notifier.ShowMessage);
 
-        notifier.OptionsDialog.ReleaseSelected -= AddStatusLabel;
-        notifier.OptionsDialog.Dispose();
+        notifier.OptionsDialog.UpdateChannelChanged -= AddStatusLabel;
+        if (!notifier.OptionsDialog.Visible)
+        {
+            notifier.OptionsDialog.Dispose();
+        }
     }
 
     private async void ReloadVoices()
     {
-        await LoadVoicesAsync(true);
+        await ShowSettingsDialogAsync(true);
     }
 }

@@ -12,7 +12,7 @@ public partial class MainForm : Form
 {
   private sealed class VoiceMatchFilter
   {
-    public VoiceProfile2 Entry;
+    public DeviceModel Entry;
     internal bool IsVoiceMatch(VoiceCommand command)
     {
       bool result;
@@ -28,7 +28,7 @@ public partial class MainForm : Form
       return result;
     }
 
-    internal bool IsSelectedVoice(Choice choice)
+    internal bool IsSelectedVoice(Character choice)
     {
       bool result;
       if (choice.Voice.HasValue)
@@ -48,7 +48,7 @@ public partial class MainForm : Form
     internal bool IsAssignedVoice(Viewer viewer)
     {
       Guid id = Entry.Id;
-      Guid? voiceId = viewer.VoiceId;
+      Guid? voiceId = viewer.Voice;
       if (voiceId.HasValue)
       {
         return voiceId == id;
@@ -60,14 +60,14 @@ public partial class MainForm : Form
 
   private sealed class DeviceVoiceMatchFilter
   {
-    public Guid VoiceId;
-    public VoiceSettings Configuration;
+    public Guid Voice;
+    public DeviceListItem Configuration;
     internal bool MatchesVoiceSelection(VoiceCommand command)
     {
       bool result;
       if (command.Voice.HasValue)
       {
-        result = command.Voice == VoiceId;
+        result = command.Voice == Voice;
       }
       else
       {
@@ -77,13 +77,13 @@ public partial class MainForm : Form
       return result;
     }
 
-    internal bool MatchesVoiceItem(Choice choice)
+    internal bool MatchesVoiceItem(Character choice)
     {
       bool result;
       if (choice.Voice.HasValue)
       {
         Guid? voice = choice.Voice;
-        Guid id = VoiceId;
+        Guid id = Voice;
         result = voice.GetValueOrDefault() == id;
       }
       else
@@ -96,8 +96,8 @@ public partial class MainForm : Form
 
     internal bool IsAssignedVoice(Viewer viewer)
     {
-      Guid id = VoiceId;
-      Guid? voiceId = viewer.VoiceId;
+      Guid id = Voice;
+      Guid? voiceId = viewer.Voice;
       if (voiceId.HasValue)
       {
         return voiceId == id;
@@ -106,10 +106,10 @@ public partial class MainForm : Form
       return false;
     }
 
-    internal bool MatchesAudioDevice(AudioDevice device)
+    internal bool MatchesAudioDevice(NamedItem device)
     {
       bool result;
-      if (GetSelectedVoice(device) == Configuration.Profile.AudioDevice)
+      if (GetSelectedVoice(device) == Configuration.Device.AudioDevice)
       {
         result = true;
       }
@@ -121,9 +121,9 @@ public partial class MainForm : Form
       return result;
     }
 
-    internal static Guid? GetSelectedVoice(AudioDevice device)
+    internal static Guid? GetSelectedVoice(NamedItem device)
     {
-      return device.GetVoiceId();
+      return device.Id;
     }
   }
 
@@ -147,8 +147,8 @@ public partial class MainForm : Form
     public ActionEntry Entry;
     internal void ApplySettings()
     {
-      MarkdownViewerForm markdownViewerForm = new();
-      markdownViewerForm.RenderMarkdown(this.Owner, this.Entry);
+      UpdateForm.ChangelogForm markdownViewerForm = new();
+      markdownViewerForm.ShowChangelog(this.Owner, this.Entry);
     }
   }
 
@@ -180,25 +180,25 @@ public partial class MainForm : Form
     [MethodImpl(MethodImplOptions.NoInlining)]
     internal void RefreshToolStrip()
     {
-      this.Updater.Owner.LogMessage(Module.s<string>(-6787747), JoinText(Module.q<string>(-481227855), Message), null);
+      this.Updater.Owner.Log(Module.s<string>(-6787747), JoinText(Module.q<string>(-481227855), Message), null);
       LogInformation(JoinText(Module.s<string>(1926350328), this.Message));
-      if (this.Updater.Owner.statusLabel2 != null)
+      if (this.Updater.Owner.statusLabel != null)
       {
-        RemoveToolStripItem(GetToolStripItems(this.Updater.Owner.toolStrip), this.Updater.Owner.statusLabel2);
+        RemoveToolStripItem(GetToolStripItems(this.Updater.Owner.statusStrip), this.Updater.Owner.statusLabel);
       }
 
-      this.Updater.Owner.statusLabel2 = CreateToolStripLabel(JoinText(Module.q<string>(-648458889), this.Message));
-      SetToolStripAlignment(this.Updater.Owner.statusLabel2, ToolStripItemAlignment.Right);
-      SetToolStripPadding(this.Updater.Owner.statusLabel2, new Padding(0, 0, 10, 0));
-      AddToolStripItem(GetToolStripItems(this.Updater.Owner.toolStrip), this.Updater.Owner.statusLabel2);
+      this.Updater.Owner.statusLabel = CreateToolStripLabel(JoinText(Module.q<string>(-648458889), this.Message));
+      SetToolStripAlignment(this.Updater.Owner.statusLabel, ToolStripItemAlignment.Right);
+      SetToolStripPadding(this.Updater.Owner.statusLabel, new Padding(0, 0, 10, 0));
+      AddToolStripItem(GetToolStripItems(this.Updater.Owner.statusStrip), this.Updater.Owner.statusLabel);
       if (this.Updater.IsEnabled)
       {
         ShowForm(this.Updater.Dialog);
       }
 
-      if (!IsTimerEnabled(Updater.Owner.pollTimer2))
+      if (!IsTimerEnabled(Updater.Owner.refreshTimer))
       {
-        StartTimer(Updater.Owner.pollTimer2);
+        StartTimer(Updater.Owner.refreshTimer);
       }
     }
 
@@ -209,12 +209,12 @@ public partial class MainForm : Form
 
     internal static void LogInformation(string message)
     {
-      Log.Information(message);
+      Serilog.Log.Information(message);
     }
 
-    internal static ToolStripItemCollection GetToolStripItems(ToolStrip toolStrip)
+    internal static ToolStripItemCollection GetToolStripItems(ToolStrip statusStrip)
     {
-      return toolStrip.Items;
+      return statusStrip.Items;
     }
 
     internal static void RemoveToolStripItem(ToolStripItemCollection items, ToolStripItem item)
@@ -281,9 +281,9 @@ public partial class MainForm : Form
 
       foreach (LogEntry item in GetNewItems(ChangeArgs))
       {
-        TreeNode treeNode = CreateTreeNode(item.Message);
-        treeNode.BackColor = ((GetTreeNodes(Owner.userTreeView).Count) % 2 == 1) ? MainForm.defaultBackColor : GetBackColor(treeNode);
-        GetTreeNodes(Owner.userTreeView).Add(treeNode);
+        TreeNode treeNode = CreateTreeNode(item.FormattedMessage);
+        treeNode.BackColor = ((GetTreeNodes(Owner.logTreeView).Count) % 2 == 1) ? MainForm.activeColor : GetBackColor(treeNode);
+        GetTreeNodes(Owner.logTreeView).Add(treeNode);
         EnsureVisible(treeNode);
       }
     }
@@ -364,7 +364,7 @@ public partial class MainForm : Form
       this.Owner.OnSettingChanged(this.Sender, this.ChangedArgs);
     }
 
-    internal bool IsIgnoredProfileMatch(ItemViewModel item)
+    internal bool IsIgnoredProfileMatch(AudioDeviceLocalViewModel item)
     {
       Guid? ignoredProfile = this.Owner.settings.IgnoredVoicesProfile;
       Guid? id = item.Id;
@@ -375,10 +375,10 @@ public partial class MainForm : Form
   private sealed class IgnoredVoiceFilter
   {
     public Guid? ProfileId;
-    internal bool IsIgnoredVoice(ProfileSnapshot snapshot)
+    internal bool IsIgnoredVoice(SelectedSpeakerSettings snapshot)
     {
       Guid? profileId = this.ProfileId;
-      Guid? id = snapshot.Id;
+      Guid? id = snapshot.SnapshotAudioDevice;
       return profileId == id;
     }
   }
@@ -390,7 +390,7 @@ public partial class MainForm : Form
     public EventArgs Args;
     internal void RaiseEvent()
     {
-      this.Owner.RunOnUiThread(this.Sender, this.Args);
+      this.Owner.RefreshSpeakers(this.Sender, this.Args);
     }
   }
 
@@ -398,10 +398,10 @@ public partial class MainForm : Form
   {
     public MainForm Owner;
     public object Sender;
-    public PageEventArgs Args;
+    public AudioSession Args;
     internal void RaisePageAdded()
     {
-      this.Owner.OnPageAdded(this.Sender, this.Args);
+      this.Owner.ScheduleSpeakerRefresh(this.Sender, this.Args);
     }
   }
 }

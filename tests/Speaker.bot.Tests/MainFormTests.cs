@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+// The main window, resolved with the services that the start registers, on a window thread of its own.
+[Collection("Speech output")]
+public class MainFormTests
+{
+    private static volatile bool started;
+
+    private static MainForm Resolve(TtsSettings settings)
+    {
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(CoreDataTests).TypeHandle);
+        // The cloud client's release look-up goes to a closed port on this machine.
+        File.WriteAllText(FileArchiver.CombineWithOutput("cloud.json"), "{\"baseApiUrl\":\"http://127.0.0.1:9/\"}");
+        settings.windowSettings.CloseConfirmation = false;
+        var presets = new SpeakerPersistence();
+        var devices = new DeviceNotifier();
+        devices.RefreshDevices();
+        var dispatcher = new EventDispatcher();
+        var services = new ServiceCollection();
+        // No stored sign-ins (the data folder holds the other tests' tokens): nothing connects to a real service.
+        services.AddSingleton(settings).AddSingleton(new TokenStore2()).AddSingleton(presets).AddSingleton(dispatcher)
+            .AddSingleton(new ViewerRegistry(settings, presets)).AddSingleton(new VoiceHistory()).AddSingleton(devices)
+            .AddSingleton(new UsageTracker()).AddSingleton(new RewardRedemptionStore()).AddSingleton<SpeechEngine>()
+            .AddSingleton<SpeechService>().AddSingleton<UdpDiscoveryListener>().AddSingleton<PageLoader>()
+            .AddSingleton<EventBridge>().AddSingleton<DonationSpeechClient>().AddSingleton<BotWebSocketHost>()
+            .AddSingleton<StreamerBotClient>().AddSingleton<ServiceLocator>().AddSingleton<MainForm>();
+        services.AddTransient<ProfileEditorForm>();
+        services.AddLazyTransient<DeviceSelectionForm>();
+        services.AddLazyTransient<UpdateForm>();
+        Program.Services = services.BuildServiceProvider();
+        started = false;
+        Program.Services.GetRequiredService<SpeechService>().Started += (s, e) => started = true;
+        var form = Program.Services.GetRequiredService<MainForm>();
+        File.Delete(FileArchiver.CombineWithOutput("cloud.json"));
+        return form;
+    }
+
+    // Shows the window and lets the speech service it started finish loading the voices, as the window shows them.
+    private static void ShowStarted(MainForm form)
+    {
+        form.Show();
+        DialogTests.WaitFor(() => started);
+        Application.DoEvents();
+    }
+
+    [Fact]
+    public void MainWindowShowsATabForEachArea()
+    {
+        string[] tabs = null;
+        DialogTests.OnWindowThread(() =>
+        {
+            var form = Resolve(new TtsSettings());
+            ShowStarted(form);
+            tabs = DialogTests.Find<TabControl>(form).TabPages.Cast<TabPage>().Select(page => page.Text).ToArray();
+            form.Close();
+        });
+        Assert.Equal(new[] { "General", "Voices", "Speakers", "Viewers", "Commands", "Events", "Filters", "Settings", "Connections", "Log", "Twitch" }, tabs);
+    }
+
+    [Fact]
+    public void BadWordModeChosenInTheWindowIsTheFilterSetting()
+    {
+        var settings = new TtsSettings();
+        DialogTests.OnWindowThread(() =>
+        {
+            var form = Resolve(settings);
+            ShowStarted(form);
+            var mode = (ComboBox)typeof(MainForm).GetField("filterModeBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            mode.SelectedIndex = (int)ProfanityFilterMode.YeetAll;
+            form.Close();
+        });
+        Assert.Equal(ProfanityFilterMode.YeetAll, settings.BadWordFilter);
+    }
+}
