@@ -18,21 +18,10 @@ public class MainFormTests
         // The cloud client's release look-up goes to a closed port on this machine.
         File.WriteAllText(FileArchiver.CombineWithOutput("cloud.json"), "{\"baseApiUrl\":\"http://127.0.0.1:9/\"}");
         settings.windowSettings.CloseConfirmation = false;
-        var presets = new SpeakerPersistence();
-        var devices = new DeviceNotifier();
-        devices.RefreshDevices();
-        var dispatcher = new EventDispatcher();
-        var services = new ServiceCollection();
-        // No stored sign-ins (the data folder holds the other tests' tokens): nothing connects to a real service.
-        services.AddSingleton(settings).AddSingleton(new TokenStore2()).AddSingleton(presets).AddSingleton(dispatcher)
-            .AddSingleton(new ViewerRegistry(settings, presets)).AddSingleton(new VoiceHistory()).AddSingleton(devices)
-            .AddSingleton(new UsageTracker()).AddSingleton(new RewardRedemptionStore()).AddSingleton<SpeechEngine>()
-            .AddSingleton<SpeechService>().AddSingleton<UdpDiscoveryListener>().AddSingleton<PageLoader>()
-            .AddSingleton<EventBridge>().AddSingleton<DonationSpeechClient>().AddSingleton<BotWebSocketHost>()
-            .AddSingleton<StreamerBotClient>().AddSingleton<ServiceLocator>().AddSingleton<MainForm>();
-        services.AddTransient<ProfileEditorForm>();
-        services.AddLazyTransient<DeviceSelectionForm>();
-        services.AddLazyTransient<UpdateForm>();
+        // The start's own registrations; no stored sign-ins (the data folder holds the other tests' tokens), so nothing
+        // connects to a real service.
+        var services = Program.SetupServices(settings);
+        services.AddSingleton(new TokenStore2());
         Program.Services = services.BuildServiceProvider();
         started = false;
         Program.Services.GetRequiredService<SpeechService>().Started += (s, e) => started = true;

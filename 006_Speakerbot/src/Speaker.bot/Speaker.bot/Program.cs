@@ -15,7 +15,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Common;
 using Microsoft.Extensions.DependencyInjection;
 using Semver;
 using Sentry;
@@ -32,8 +31,6 @@ internal static class Program {
 
     public static Form MainWindow;
 
-    public static App TrayApp;
-
     public static bool HeadlessStart;
 
     public static bool IsSilent;
@@ -47,6 +44,8 @@ internal static class Program {
     public static LoggingLevelSwitch FileLevelSwitch;
 
     private static Mutex InstanceMutex;
+
+    private static FileStream InstanceLock;
 
     const string BackendServiceName = "SpeakerBotHeadlessService";
 
@@ -77,10 +76,10 @@ internal static class Program {
         return Services.GetService<T>();
     }
 
-    private static void SetupServices(BotSettings2 settings) {
+    internal static ServiceCollection SetupServices(TtsSettings settings) {
         var services = new ServiceCollection();
 
-        var voiceStore = VoiceStore.Open();
+        var voiceStore = TokenStore2.Open();
         var dispatcher = new EventDispatcher();
         dispatcher.Start();
 
@@ -88,46 +87,50 @@ internal static class Program {
         services.AddSingleton(settings);
         services.AddSingleton(voiceStore);
 
-        var presets = new PresetStore();
+        var presets = new SpeakerPersistence();
         presets.Load();
         services.AddSingleton(presets);
 
-        var viewerCache = new ViewerCache(settings, presets);
-        viewerCache.LoadCache();
+        var viewerCache = new ViewerRegistry(settings, presets);
+        viewerCache.LoadFromLocalDatabase();
         services.AddSingleton(viewerCache);
 
-        var repository = new VoiceRepository();
+        var repository = new VoiceHistory();
         services.AddSingleton(repository);
 
         var channels = new ChannelDatabase();
         services.AddSingleton(channels);
+        services.AddSingleton(new RewardRedemptionStore());
 
-        var config = new ConfigLoader();
+        var config = new UsageTracker();
         config.Load();
         services.AddSingleton(config);
 
         services.AddSingleton<SpeechEngine>();
         services.AddSingleton<SpeechService>();
-        services.AddSingleton<SpeechEventHandler>();
+        services.AddSingleton<UdpDiscoveryListener>();
+        services.AddSingleton<PageLoader>();
         services.AddSingleton<EventBridge>();
-        services.AddSingleton<NotificationQueue>();
+        services.AddSingleton<DonationSpeechClient>();
         services.AddSingleton<StreamerBotClient>();
         services.AddSingleton<BotWebSocketHost>();
-        services.AddSingleton<VoiceBridgeClient>();
 
         LazyServiceExtensions.AddLazyTransient<UpdateForm>(services);
 
         if (HeadlessStart)
             services.AddSingleton<PageCache>();
-        else if (IsSilent)
-            services.AddSingleton<App>();
         else {
+            var devices = new DeviceNotifier();
+            devices.RefreshDevices();
+            services.AddSingleton(devices);
+            services.AddSingleton<ServiceLocator>();
             LazyServiceExtensions.AddLazyTransient<ProfileEditorForm>(services);
             LazyServiceExtensions.AddLazyTransient<DeviceSelectionForm>(services);
             services.AddSingleton<MainForm>();
         }
 
         Services = services.BuildServiceProvider();
+        return services;
     }
 
     public static byte[] ComputeSha256(string input) {
@@ -160,8 +163,8 @@ internal static class Program {
     [MethodImpl(MethodImplOptions.NoInlining)]
     private static void Main() {
         string releaseVersion = null;
-        ArchiveTasks.RootDirectory = Path.GetDirectoryName(Application.ExecutablePath);
-        var hash = ToHex(ArchiveTasks.RootDirectory);
+        FileArchiver.BaseDirectory = Path.GetDirectoryName(Application.ExecutablePath);
+        var hash = ToHex(FileArchiver.BaseDirectory);
         var args = Environment.GetCommandLineArgs().Skip(1).ToArray();
 
         HeadlessStart = args.Any(e => e.Equals("--headless", StringComparison.OrdinalIgnoreCase));
@@ -180,10 +183,9 @@ internal static class Program {
                    options.IsGlobalModeEnabled = true;
                    options.AttachStacktrace = true;
                    options.Environment = releaseVersion;
-                   options.EnableTracing = true;
                    options.TracesSampleRate = 0.5;
                })) {
-            BotSettings2 runtime = null;
+            TtsSettings runtime = null;
 
             SentrySdk.ConfigureScope(scope => scope.SetTag("mode", HeadlessStart ? "headless" : IsSilent ? "silent" : "normal"));
             EnvironmentHelper.Initialize();
@@ -209,7 +211,7 @@ internal static class Program {
                 }
             }
 
-            if (EnvironmentHelper.IsFirstRun() && !PathChecker.IsValid(ArchiveTasks.RootDirectory)) {
+            if (EnvironmentHelper.IsFirstRun() && !PathChecker.IsValid(FileArchiver.BaseDirectory)) {
                 MessageBox.Show(AssemblyNameText + " cannot run from this folder. Move " + AssemblyNameText + " to another folder.",
                     "Invalid location", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
@@ -219,12 +221,13 @@ internal static class Program {
                 "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", ""
             };
             foreach (var file in obsoleteFiles) {
-                var path = Path.Combine(ArchiveTasks.RootDirectory, file);
+                var path = Path.Combine(FileArchiver.BaseDirectory, file);
                 if (File.Exists(path))
                     File.Delete(path);
             }
 
             InstanceMutex = new Mutex(true, "Local\\" + AppGuid + "-" + hash, out var createdNew);
+            createdNew &= LockInstance(AppGuid + "-" + hash);
             if (!createdNew) {
                 if (!HeadlessStart)
                     MessageBox.Show("Another instance of " + AssemblyNameText + " is already running.", "Already running", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -238,7 +241,7 @@ internal static class Program {
 
             var transaction = SentrySdk.StartTransaction("startup", "launch");
             OsPlatform = EnvironmentHelper.GetOsPlatform();
-            ArchiveTasks.SortIncomingFiles();
+            FileArchiver.MoveMatchingFiles();
 
             if (!HeadlessStart) {
                 Application.EnableVisualStyles();
@@ -250,7 +253,7 @@ internal static class Program {
 
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
 
-            ArchiveTasks.ArchiveInputFiles();
+            FileArchiver.CreateZipArchive();
 
             var commandSwitch = new LoggingLevelSwitch(LogEventLevel.Information);
             commandSwitch.MinimumLevel = CurrentVersion.IsPrerelease ? LogEventLevel.Verbose : LogEventLevel.Debug;
@@ -266,7 +269,7 @@ internal static class Program {
                                            .MinimumLevel.Override("TwitchLib", FileLevelSwitch)
                                            .MinimumLevel.Override("StreamLabs", FileLevelSwitch)
                                            .WriteTo.File(
-                                                Path.Combine(ArchiveTasks.ProcessedDirectory, "bot-.log"),
+                                                Path.Combine(FileArchiver.SourceDirectory, "bot-.log"),
                                                 LogEventLevel.Verbose,
                                                 outputTemplate:
                                                 "[{Timestamp:yyyy/MM/dd HH:mm:ss zzz} {Level:u3} {ThreadId, 2}] {Message:lj}{NewLine}{Exception}",
@@ -278,7 +281,7 @@ internal static class Program {
             Log.Logger = logConfig.CreateLogger().ForContext("Component", AssemblyNameText ?? "");
 
             try {
-                runtime = BotSettings2.Load();
+                runtime = TtsSettings.Load();
                 if (runtime == null) {
                     Log.Error("Settings could not be loaded");
                     if (!HeadlessStart)
@@ -307,7 +310,7 @@ internal static class Program {
             FileLevelSwitch.MinimumLevel = runtime.LogLevel == LogEventLevel.Verbose ? LogEventLevel.Debug : runtime.LogLevel;
 
             Log.Information(string.Format("Starting {0} {1}", AssemblyNameText, CurrentVersion));
-            Log.Information("Root directory: " + ArchiveTasks.RootDirectory);
+            Log.Information("Root directory: " + FileArchiver.BaseDirectory);
             Log.Information("Arguments: " + string.Join(" ", Environment.GetCommandLineArgs().Skip(1)));
             Log.Information("Mode: " + (HeadlessStart ? "headless" : IsSilent ? "silent" : "normal"));
             Log.Information(string.Format("Console log level: {0}", ConsoleLevelSwitch.MinimumLevel));
@@ -325,20 +328,20 @@ internal static class Program {
             }
 
             foreach (KeyValuePair<string, string> file in FileHashes) {
-                if (!string.Equals(ComputeFileHash(Path.Combine(ArchiveTasks.RootDirectory, file.Key)), file.Value))
+                if (!string.Equals(ComputeFileHash(Path.Combine(FileArchiver.BaseDirectory, file.Key)), file.Value))
                     Log.Warning("File " + file.Key + " has been modified");
             }
 
             var programFiles = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
             var programFiles64 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
-            if (ArchiveTasks.RootDirectory.IndexOf(programFiles64 + "\\") == 0 || ArchiveTasks.RootDirectory.IndexOf(programFiles + "\\") == 0) {
+            if (FileArchiver.BaseDirectory.IndexOf(programFiles64 + "\\") == 0 || FileArchiver.BaseDirectory.IndexOf(programFiles + "\\") == 0) {
                 Log.Warning("Move to either the user profile folder or any non-OS drives for this to work correctly.");
             }
 
             SetupServices(runtime);
 
             try {
-                string[] directories = Directory.GetDirectories(ArchiveTasks.RootDirectory, "runtimes-*");
+                string[] directories = Directory.GetDirectories(FileArchiver.BaseDirectory, "runtimes-*");
 
                 foreach (string directory in directories) {
                     Log.Information($"Deleting {directory}");
@@ -352,16 +355,9 @@ internal static class Program {
             transaction.Finish();
 
             if (HeadlessStart) {
-                ResolveService<PageCache>().RunAsync().GetAwaiter().GetResult();
+                ResolveService<PageCache>().StartAsync().GetAwaiter().GetResult();
                 HandleApplicationClosing();
                 CloseChannel(_serverChannel);
-                return;
-            }
-
-            if (IsSilent) {
-                TrayApp = ResolveService<App>();
-                TrayApp.InitializeComponent();
-                TrayApp.Run();
                 return;
             }
 
@@ -387,13 +383,14 @@ internal static class Program {
         Task.WaitAll(events.ToArray());
 
         events.Clear();
-        events.Add(Task.Run(() => Services.GetService<ViewerCache>().SaveCache()));
-        events.Add(Task.Run(() => Services.GetService<BotSettings2>().Save()));
-        events.Add(Task.Run(() => Services.GetService<PresetStore>().Save()));
-        events.Add(Task.Run(() => Services.GetService<VoiceStore>().Dispose()));
-        events.Add(Task.Run(() => Services.GetService<VoiceRepository>().Dispose()));
-        events.Add(Task.Run(() => Services.GetService<ConfigLoader>().Save()));
+        events.Add(Task.Run(() => Services.GetService<ViewerRegistry>().SaveState()));
+        events.Add(Task.Run(() => Services.GetService<TtsSettings>().Save()));
+        events.Add(Task.Run(() => Services.GetService<SpeakerPersistence>().Save()));
+        events.Add(Task.Run(() => Services.GetService<TokenStore2>().Dispose()));
+        events.Add(Task.Run(() => Services.GetService<VoiceHistory>().Dispose()));
+        events.Add(Task.Run(() => Services.GetService<UsageTracker>().CloseDatabase()));
         events.Add(Task.Run(() => Services.GetService<ChannelDatabase>().Dispose()));
+        events.Add(Task.Run(() => Services.GetService<RewardRedemptionStore>().Dispose()));
         Task.WaitAll(events.ToArray());
 
         events.Clear();
@@ -401,20 +398,20 @@ internal static class Program {
             var speech = Services.GetService<SpeechService>();
             if (speech.IsSpeaking) {
                 speech.Pause();
-                speech.ClearQueue();
+                speech.Stop();
             }
 
-            speech.WaitForIdleAsync();
+            speech.InitializeAsync();
         }));
         events.Add(Task.Run(async () => {
-            var handler = Services.GetService<SpeechEventHandler>();
-            await handler.ReceiveAsync(true);
-            handler.Stop();
+            var handler = Services.GetService<PageLoader>();
+            await handler.DisconnectAsync(true);
+            handler.Shutdown();
         }));
-        events.Add(Task.Run(() => Services.GetService<VoiceBridgeClient>().Disconnect()));
+        events.Add(Task.Run(() => Services.GetService<UdpDiscoveryListener>().Stop()));
         events.Add(Task.Run(() => Services.GetService<BotWebSocketHost>().Shutdown()));
-        events.Add(Task.Run(() => Services.GetService<EventBridge>().Stop(true)));
-        events.Add(Task.Run(() => Services.GetService<NotificationQueue>().Stop(true)));
+        events.Add(Task.Run(() => Services.GetService<EventBridge>().Disconnect(true)));
+        events.Add(Task.Run(() => Services.GetService<DonationSpeechClient>().Restart(true)));
 
         try {
             Task.WaitAll(events.ToArray());
@@ -440,7 +437,7 @@ internal static class Program {
             message.AppendLine();
             message.AppendLine("Please report this error together with the log files.");
             message.AppendLine();
-            message.AppendLine("Log folder: " + ArchiveTasks.ProcessedDirectory);
+            message.AppendLine("Log folder: " + FileArchiver.SourceDirectory);
             MessageBox.Show(message.ToString(), "Unhandled exception", MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
 
@@ -461,7 +458,7 @@ internal static class Program {
             message.AppendLine();
             message.AppendLine("Please report this error together with the log files.");
             message.AppendLine();
-            message.AppendLine("Log folder: " + ArchiveTasks.ProcessedDirectory);
+            message.AppendLine("Log folder: " + FileArchiver.SourceDirectory);
             MessageBox.Show(message.ToString(), "Thread exception", MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
 
@@ -470,7 +467,20 @@ internal static class Program {
         Environment.Exit(-1);
     }
 
+    // Under Mono a named mutex is seen by its own process only; a lock on a file of the same name is seen by every process.
+    private static bool LockInstance(string name) {
+        try {
+            InstanceLock = new FileStream(Path.Combine(Path.GetTempPath(), name + ".lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+            InstanceLock.Lock(0, 1);
+            return true;
+        }
+        catch (IOException) {
+            return false;
+        }
+    }
+
     private static string ComputeFileHash(string path) {
+        if (!File.Exists(path)) return null;
         using var algorithm = SHA256.Create();
         using var stream = File.OpenRead(path);
         return Convert.ToBase64String(algorithm.ComputeHash(stream));
@@ -479,7 +489,8 @@ internal static class Program {
     [MethodImpl(MethodImplOptions.NoInlining)]
     static void RemoteActivation(string channelName) {
         var channel = new IpcClientChannel();
-        ChannelServices.RegisterChannel(channel, true);
+        // Secured where the channel is a Windows named pipe; under Mono elsewhere it is a Unix socket, which it cannot secure.
+        ChannelServices.RegisterChannel(channel, EnvironmentHelper.GetOsPlatform() == OsPlatform.Windows);
 
         string URI = "ipc://" + channelName + "/" + BackendServiceName;
         var serverObject = (RemoteLogger)RemotingServices.Connect(typeof(RemoteLogger), URI);
@@ -498,7 +509,7 @@ internal static class Program {
         };
 
         _serverChannel = new IpcServerChannel(properties, provider);
-        ChannelServices.RegisterChannel(_serverChannel, true);
+        ChannelServices.RegisterChannel(_serverChannel, EnvironmentHelper.GetOsPlatform() == OsPlatform.Windows);
         RemotingServices.Marshal(new RemoteLogger(), BackendServiceName);
     }
 

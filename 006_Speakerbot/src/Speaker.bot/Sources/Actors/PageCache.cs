@@ -9,31 +9,31 @@ using System.Threading.Tasks;
 /// </summary>
 public class PageCache
 {
-    private readonly BotSettings2 _settings;
-    private readonly VoiceStore _voiceStore;
+    private readonly TtsSettings _settings;
+    private readonly TokenStore2 _voiceStore;
     private readonly StreamerBotClient _streamerBotClient;
     private readonly SpeechService _speechService;
-    private readonly SpeechEventHandler _speechEventHandler;
+    private readonly PageLoader _speechEventHandler;
     private readonly EventBridge _eventBridge;
     private readonly SpeechEngine _speechEngine;
-    private readonly StreamElementsService _streamElementsService;
+    private readonly DonationSpeechClient _streamElementsService;
     private readonly BotWebSocketHost _webSocketHost;
-    private readonly VoiceBridgeClient _voiceBridgeClient;
+    private readonly UdpDiscoveryListener _voiceBridgeClient;
     private static readonly CancellationTokenSource _shutdownSource = new CancellationTokenSource();
     private const int DelayMilliseconds = 250;
 
     /// <param name="settings">The application settings</param>
     public PageCache(
-        BotSettings2 settings,
-        VoiceStore voiceStore,
+        TtsSettings settings,
+        TokenStore2 voiceStore,
         StreamerBotClient streamerBotClient,
         SpeechService speechService,
-        SpeechEventHandler speechEventHandler,
+        PageLoader speechEventHandler,
         EventBridge eventBridge,
         SpeechEngine speechEngine,
-        StreamElementsService streamElementsService,
+        DonationSpeechClient streamElementsService,
         BotWebSocketHost webSocketHost,
-        VoiceBridgeClient voiceBridgeClient
+        UdpDiscoveryListener voiceBridgeClient
     )
     {
 
@@ -73,19 +73,16 @@ public class PageCache
 
     public async Task InitializeAsync()
     {
-        _speechEngine.ReleaseConnection();
+        // The speech queue and the UDP command receiver run from their construction.
+        _speechService.Release();
+        await _speechEventHandler.ConnectAsync(true);
 
-        _speechService.PlayQueueAsync();
-        await _speechEventHandler.StartAsync();
-
-        _voiceBridgeClient.Start();
-
-        if (_settings.Websockets.AutoStart)
+        if (_settings.websockets.AutoStart)
         {
             _webSocketHost.StartServer();
         }
 
-        if (_settings.Streamlabs.AutoConnect)
+        if (_settings.streamlabs.AutoConnect)
         {
             await _eventBridge.ConnectAsync();
         }
@@ -100,7 +97,7 @@ public class PageCache
 
     private async Task ConnectClientAsync()
     {
-        await _streamerBotClient.ConnectAsync();
+        await _streamerBotClient.ReceiveAsync();
         await RefreshChannelsAsync(true);
     }
 
@@ -109,6 +106,6 @@ public class PageCache
         await Program.Services
             .GetRequiredService<IValueSource<UpdateForm>>()
             .Resolve()
-            .LoadChannelsAsync((message) => Log.Information("More Messages: " + message)).ConfigureAwait(false);
+            .CheckForPatches((message) => Log.Information("More Messages: " + message)).ConfigureAwait(false);
     }
 }
