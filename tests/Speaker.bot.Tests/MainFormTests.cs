@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
+using Speaker.Enums;
 using Xunit;
 
 // The main window, resolved with the services that the start registers, on a window thread of its own.
@@ -65,5 +66,33 @@ public class MainFormTests
             form.Close();
         });
         Assert.Equal(ProfanityFilterMode.YeetAll, settings.BadWordFilter);
+    }
+
+    private static T Field<T>(MainForm form, string name) =>
+        (T)typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+
+    [Fact]
+    public void TestMessageSentFromTheWindowIsSpokenAndItsAudioSavedAsWave()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), "speakerbot-saved-" + Guid.NewGuid().ToString("N"));
+        var settings = new TtsSettings { Enabled = true, SayEverything = true, SaveAudio = true, AudioFolder = folder };
+        settings.textToSpeech.Engines.Add(VoiceType.Windows);
+        settings.Permissions |= UserRoles.Viewer;
+        DialogTests.OnWindowThread(() =>
+        {
+            var form = Resolve(settings);
+            var speakers = Program.Services.GetRequiredService<SpeakerPersistence>();
+            var speaker = speakers.AddSpeaker("Bot voice");
+            speakers.AddVoice(speaker, new VoicePreset { Name = SpeechServiceTests.Voice, Volume = 1, Rate = 1, Pitch = 1 });
+            settings.DefaultVoice = speaker.Id;
+            ShowStarted(form);
+            Field<TextBox>(form, "testMessagesTextBox").Text = "Hello from the test box.";
+            Field<ComboBox>(form, "modeComboBox").SelectedIndex = 0;
+            Field<Button>(form, "sendTestButton").PerformClick();
+            DialogTests.WaitFor(() => Directory.Exists(folder) && Directory.GetFiles(folder, "*.wav").Any());
+            form.Close();
+        });
+        using var wave = new NAudio.Wave.WaveFileReader(Directory.GetFiles(folder, "*.wav").Single());
+        Assert.InRange(wave.TotalTime.TotalSeconds, 0.5, 15);
     }
 }
