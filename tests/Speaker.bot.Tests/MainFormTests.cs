@@ -39,6 +39,9 @@ public class MainFormTests
         Application.DoEvents();
     }
 
+    private static T Field<T>(MainForm form, string name) =>
+        (T)typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+
     [Fact]
     public void MainWindowShowsATabForEachArea()
     {
@@ -61,15 +64,11 @@ public class MainFormTests
         {
             var form = Resolve(settings);
             ShowStarted(form);
-            var mode = (ComboBox)typeof(MainForm).GetField("filterModeBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-            mode.SelectedIndex = (int)ProfanityFilterMode.YeetAll;
+            Field<ComboBox>(form, "filterModeBox").SelectedIndex = (int)ProfanityFilterMode.YeetAll;
             form.Close();
         });
         Assert.Equal(ProfanityFilterMode.YeetAll, settings.BadWordFilter);
     }
-
-    private static T Field<T>(MainForm form, string name) =>
-        (T)typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
 
     [Fact]
     public void TestMessageSentFromTheWindowIsSpokenAndItsAudioSavedAsWave()
