@@ -26,6 +26,22 @@ public class SpeechEngineTests
         return condition();
     }
 
+    // The WAV file lasts between the given seconds and holds sound, not silence.
+    internal static void AssertSounds(string file, double minSeconds, double maxSeconds)
+    {
+        using (var wave = new WaveFileReader(file))
+        {
+            Assert.InRange(wave.TotalTime.TotalSeconds, minSeconds, maxSeconds);
+            var samples = wave.ToSampleProvider();
+            var buffer = new float[wave.WaveFormat.SampleRate * wave.WaveFormat.Channels];
+            var peak = 0f;
+            int read;
+            while ((read = samples.Read(buffer, 0, buffer.Length)) > 0)
+                peak = Math.Max(peak, buffer.Take(read).Max(Math.Abs));
+            Assert.True(peak > 0.1f);
+        }
+    }
+
     [Fact]
     public void QueuedTextIsSpokenByTheWindowsVoicesOntoTheChosenDevice()
     {
@@ -44,17 +60,7 @@ public class SpeechEngineTests
         Assert.NotEqual(Guid.Empty, id);
         Assert.True(WaitFor(() => events.Count >= 3));
         Assert.Equal(new[] { "queued", "speaking", "finished" }, events.ToArray());
-        using (var wave = new WaveFileReader(WasapiOut.FileOf(device)))
-        {
-            Assert.InRange(wave.TotalTime.TotalSeconds, 0.8, 5);
-            var samples = wave.ToSampleProvider();
-            var buffer = new float[wave.WaveFormat.SampleRate * wave.WaveFormat.Channels];
-            var peak = 0f;
-            int read;
-            while ((read = samples.Read(buffer, 0, buffer.Length)) > 0)
-                peak = Math.Max(peak, buffer.Take(read).Max(Math.Abs));
-            Assert.True(peak > 0.1f);
-        }
+        AssertSounds(WasapiOut.FileOf(device), 0.8, 5);
 
         engine.ShutdownAsync().Wait();
         Directory.Delete(folder, true);

@@ -57,17 +57,7 @@ public class SpeechServiceTests
         Assert.Equal(report.Label.Length, report.Measurement.CharacterCount);
         Assert.Equal(report.Measurement.VoiceName, viewer.LastVoice?.Name);
         Assert.Equal(deviceId, viewer.LastVoiceDevice);
-        using (var wave = new WaveFileReader(WasapiOut.FileOf(device)))
-        {
-            Assert.InRange(wave.TotalTime.TotalSeconds, 0.5, 15);
-            var samples = wave.ToSampleProvider();
-            var buffer = new float[wave.WaveFormat.SampleRate * wave.WaveFormat.Channels];
-            var peak = 0f;
-            int read;
-            while ((read = samples.Read(buffer, 0, buffer.Length)) > 0)
-                peak = Math.Max(peak, buffer.Take(read).Max(Math.Abs));
-            Assert.True(peak > 0.1f);
-        }
+        SpeechEngineTests.AssertSounds(WasapiOut.FileOf(device), 0.5, 15);
 
         speech.InitializeAsync();
     }
