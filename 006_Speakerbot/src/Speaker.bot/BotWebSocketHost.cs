@@ -262,7 +262,6 @@ public class BotWebSocketHost
     private void OnSessionClosed(EventSocketBehavior session)
     {
         Log.Debug(Module.q<string>(-1729623665) + session.ID);
-        RaiseMessage(Module.p<string>(1361456168), string.Format(Module.s<string>(1937266486), session.Context.UserEndPoint.Address, session.ID));
 
         _sessions.TryRemove(session.ID, out EventSocketBehavior _);
     }
