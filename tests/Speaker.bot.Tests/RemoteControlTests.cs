@@ -61,7 +61,7 @@ public class RemoteControlTests
     }
 
     [Fact]
-    public void SpeakRequestQueuesTheTextAnswersItsIdAndPushesTheEventToSubscribers()
+    public void SpeakRequestQueuesTheTextAnswersItsIdAndPushesTheEventToSubscribersAlsoAfterOneLeaves()
     {
         var (settings, presets, speaker, speech, queued) = Start();
         settings.websockets.Port = FreePort();
@@ -89,6 +89,19 @@ public class RemoteControlTests
         var pushed = answers.Single(a => a["id"] == null);
         Assert.Equal("TextQueued", (string)pushed["event"]["type"]);
         Assert.Equal("Hello from the API.", (string)pushed["data"]["text"]);
+
+        // A subscriber that leaves is dropped; the events go on to one that comes after.
+        client.Close();
+        var next = new ConcurrentQueue<JObject>();
+        using var nextClient = new WebSocket(client.Url.ToString());
+        nextClient.OnMessage += (s, e) => next.Enqueue(JObject.Parse(e.Data));
+        nextClient.Connect();
+        nextClient.Send("{'origin':'Subscribe','id':'s2','events':{'TextToSpeech':['TextQueued']}}");
+        WaitFor(() => next.Count == 1);
+        nextClient.Send("{'origin':'Speak','id':'r3','voice':'announcer','message':'One.'}");
+        nextClient.Send("{'origin':'Speak','id':'r4','voice':'announcer','message':'Two.'}");
+        WaitFor(() => next.Count == 5);
+        Assert.Equal(new[] { "One.", "Two." }, next.Where(a => a["id"] == null).Select(a => (string)a["data"]["text"]));
         host.Shutdown();
         speech.InitializeAsync();
     }
