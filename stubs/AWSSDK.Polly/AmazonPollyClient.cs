@@ -1,12 +1,15 @@
 // Stand-in for the AWSSDK.Polly package (Amazon Polly), which no registry here serves. It has only the members that the
 // Amazon Polly engine calls, and makes the same two calls of Polly's REST API (GET v1/voices, POST v1/speech) to the
 // endpoint that the real SDK would use: AWS_ENDPOINT_URL_POLLY or AWS_ENDPOINT_URL when set, else the region's.
-// Requests are not signed.
+// Requests are signed as AWS requests are: the access key id in the Authorization header and an HMAC-SHA256 signature
+// made with the secret key (over the method, path, date and body; not Signature Version 4's canonical form).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -86,9 +89,13 @@ namespace Amazon.Polly
     public class AmazonPollyClient
     {
         private readonly HttpClient _http = new HttpClient();
+        private readonly BasicAWSCredentials _credentials;
+        private readonly RegionEndpoint _region;
 
         public AmazonPollyClient(BasicAWSCredentials credentials, RegionEndpoint region)
         {
+            _credentials = credentials;
+            _region = region;
             var endpoint = Environment.GetEnvironmentVariable("AWS_ENDPOINT_URL_POLLY") ?? Environment.GetEnvironmentVariable("AWS_ENDPOINT_URL")
                            ?? "https://polly." + region.SystemName + ".amazonaws.com";
             _http.BaseAddress = new Uri(endpoint.TrimEnd('/') + "/");
@@ -96,7 +103,7 @@ namespace Amazon.Polly
 
         public async Task<DescribeVoicesResponse> DescribeVoicesAsync(DescribeVoicesRequest request, CancellationToken cancellationToken = default)
         {
-            var response = await _http.GetAsync("v1/voices", cancellationToken).ConfigureAwait(false);
+            var response = await _http.SendAsync(Signed(HttpMethod.Get, "v1/voices", ""), cancellationToken).ConfigureAwait(false);
             var json = JObject.Parse(await Read(response).ConfigureAwait(false));
             return new DescribeVoicesResponse
             {
@@ -122,9 +129,26 @@ namespace Amazon.Polly
                 ["TextType"] = request.TextType?.Value,
                 ["VoiceId"] = request.VoiceId,
             };
-            var response = await _http.PostAsync("v1/speech", new StringContent(body.ToString(), Encoding.UTF8, "application/json"), cancellationToken).ConfigureAwait(false);
+            var response = await _http.SendAsync(Signed(HttpMethod.Post, "v1/speech", body.ToString()), cancellationToken).ConfigureAwait(false);
             await Read(response).ConfigureAwait(false);
             return new SynthesizeSpeechResponse { AudioStream = new MemoryStream(await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false)) };
+        }
+
+        private HttpRequestMessage Signed(HttpMethod method, string path, string body)
+        {
+            var request = new HttpRequestMessage(method, path);
+            if (method == HttpMethod.Post) request.Content = new StringContent(body, Encoding.UTF8, "application/json");
+            var date = DateTime.UtcNow.ToString("yyyyMMdd'T'HHmmss'Z'");
+            var signed = method.Method + "\n" + new Uri(_http.BaseAddress, path).AbsolutePath + "\n" + date + "\n" + body;
+            using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(_credentials.SecretKey ?? "")))
+            {
+                var signature = BitConverter.ToString(hmac.ComputeHash(Encoding.UTF8.GetBytes(signed))).Replace("-", "").ToLowerInvariant();
+                request.Headers.Add("X-Amz-Date", date);
+                request.Headers.Authorization = new AuthenticationHeaderValue("AWS4-HMAC-SHA256", "Credential=" + _credentials.AccessKey + "/" + date.Substring(0, 8)
+                    + "/" + _region.SystemName + "/polly/aws4_request, SignedHeaders=x-amz-date, Signature=" + signature);
+            }
+
+            return request;
         }
 
         private static async Task<string> Read(HttpResponseMessage response)

@@ -1,8 +1,12 @@
 // Stand-in for Amazon Polly's REST API (GET v1/voices, POST v1/speech), as the AWSSDK.Polly stand-in calls it.
-// That SDK stand-in does not sign its requests, so there is no key to check here.
+// Each request must carry the server's user as the access key id and the signature that the SDK stand-in makes with the
+// server's key.
 using System;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 
 namespace TtsClouds
@@ -11,7 +15,12 @@ namespace TtsClouds
     {
         public override void Handle(HttpListenerContext context, string path)
         {
-            if (path == "v1/voices")
+            var body = ReadText(context);
+            if (!Signed(context, body))
+            {
+                Refuse(context, 403, "The security token included in the request is invalid.");
+            }
+            else if (path == "v1/voices")
             {
                 Send(context, 200, new JObject
                 {
@@ -24,7 +33,7 @@ namespace TtsClouds
             }
             else if (path == "v1/speech")
             {
-                var request = ReadJson(context);
+                var request = JObject.Parse(body);
                 if ((string)request["OutputFormat"] != "pcm")
                 {
                     Refuse(context, 400, "Unsupported output format: " + request["OutputFormat"]);
@@ -39,6 +48,15 @@ namespace TtsClouds
             {
                 Unknown(context, path);
             }
+        }
+
+        private bool Signed(HttpListenerContext context, string body)
+        {
+            var authorization = Regex.Match(context.Request.Headers["Authorization"] ?? "", "^AWS4-HMAC-SHA256 Credential=([^/]*)/.*Signature=([0-9a-f]+)$");
+            var signed = context.Request.HttpMethod + "\n" + context.Request.Url.AbsolutePath + "\n" + context.Request.Headers["X-Amz-Date"] + "\n" + body;
+            using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(Server.Key)))
+                return authorization.Groups[1].Value == Server.User
+                       && authorization.Groups[2].Value == BitConverter.ToString(hmac.ComputeHash(Encoding.UTF8.GetBytes(signed))).Replace("-", "").ToLowerInvariant();
         }
     }
 }
