@@ -1,8 +1,11 @@
 // Stand-in for Google Cloud Text-to-Speech's REST API (GET v1/voices, POST v1/text:synthesize), as the
-// Google.Cloud.TextToSpeech.V1 stand-in calls it. That SDK stand-in sends no OAuth token, so there is no key to check.
+// Google.Cloud.TextToSpeech.V1 stand-in calls it: the bearer token must be a JWT issued by the server's user and signed
+// with the server's key, as that SDK stand-in makes it from the service key file.
 using System;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography;
+using System.Text;
 using Newtonsoft.Json.Linq;
 
 namespace TtsClouds
@@ -13,7 +16,11 @@ namespace TtsClouds
 
         public override void Handle(HttpListenerContext context, string path)
         {
-            if (path == "v1/voices")
+            if (!Authorized(context))
+            {
+                Refuse(context, 401, "Request had invalid authentication credentials.");
+            }
+            else if (path == "v1/voices")
             {
                 Send(context, 200, new JObject
                 {
@@ -44,6 +51,17 @@ namespace TtsClouds
             {
                 Unknown(context, path);
             }
+        }
+
+        private bool Authorized(HttpListenerContext context)
+        {
+            var token = (context.Request.Headers["Authorization"] ?? "").Replace("Bearer ", "").Split('.');
+            if (token.Length != 3) return false;
+            using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(Server.Key)))
+                if (Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(token[0] + "." + token[1]))).TrimEnd('=').Replace('+', '-').Replace('/', '_') != token[2])
+                    return false;
+            var claims = token[1].Replace('-', '+').Replace('_', '/');
+            return (string)JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(claims.PadRight(claims.Length + (4 - claims.Length % 4) % 4, '='))))["iss"] == Server.User;
         }
     }
 }

@@ -26,7 +26,7 @@ public class TtsCloudFixture : IDisposable
             Environment.SetEnvironmentVariable(setting[0], setting[1]);
         Directory.CreateDirectory(Folder);
         Environment.SetEnvironmentVariable("SPEAKERBOT_AUDIO_OUT", Folder);
-        File.WriteAllText(Path.Combine(Folder, "google.json"), "{ \"type\": \"service_account\" }");
+        File.WriteAllText(Path.Combine(Folder, "google.json"), "{ \"type\": \"service_account\", \"client_email\": \"" + User + "\", \"private_key\": \"" + Key + "\" }");
         File.WriteAllText(Path.Combine(Folder, "ibm-credentials.env"), "TEXT_TO_SPEECH_APIKEY=" + Key + "\nTEXT_TO_SPEECH_URL=" + Server.Url("watson") + "\n");
     }
 
