@@ -213,8 +213,8 @@ public partial class MainForm : Form
     {
         Speaker.bot.Models.OAuthTokens message;
         webSocketClient.Connected += OnConnectedUi;
-        webSocketClient.Closed += OnDisconnectedUi;
-        webSocketClient.Disconnected += OnReconnectingUi;
+        webSocketClient.Closed += OnReconnectingUi;
+        webSocketClient.Disconnected += OnDisconnectedUi;
         webSocketClient.LogEntryAdded += LogPair;
 
         SetChecked(connectAtStartupCheckBox, settings.streamlabs.AutoConnect);
@@ -234,8 +234,8 @@ public partial class MainForm : Form
     public void UnsubscribeFromConnectionEvents()
     {
         webSocketClient.Connected -= OnConnectedUi;
-        webSocketClient.Closed -= OnDisconnectedUi;
-        webSocketClient.Disconnected -= OnReconnectingUi;
+        webSocketClient.Closed -= OnReconnectingUi;
+        webSocketClient.Disconnected -= OnDisconnectedUi;
     }
 
     private void OnConnectedUi(object o, EventArgs e)
