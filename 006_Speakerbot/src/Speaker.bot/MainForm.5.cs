@@ -61,7 +61,7 @@ public partial class MainForm : Form
     {
         Log(Module.s<string>(97130654), Module.s<string>(1401111632), null);
         SetText(pauseButton, Module.t<string>(1023368648));
-        SetEnabled(pauseButton, false);
+        SetEnabled(pauseButton, true);
         SetEnabled(resetButton, false);
     }
 
