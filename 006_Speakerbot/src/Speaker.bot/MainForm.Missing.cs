@@ -225,7 +225,7 @@ public partial class MainForm
         }
         else
         {
-            await streamerBotClient.ConnectAsync();
+            await streamerBotClient.ReceiveAsync(true);
         }
         cloudLoginButton.Enabled = true;
     }
