@@ -172,6 +172,7 @@ public partial class MainForm : Form
 			instanceIdLabel.Text = settings.InstanceId.ToString();
 			Text = string.Format(Module.q<string>(1988782558), Program.AssemblyNameText, settings.InstanceName, Program.CurrentVersion);
 			settings.Save();
+			streamerBotClient.SendMessage(settings.InstanceId.ToString());
 		}
 	}
 
