@@ -62,6 +62,21 @@ public class SpeechServiceTests
         speech.InitializeAsync();
     }
 
+    // The clip has no pitch field: the pitch is its third value, Weight, as in the queue's other version.
+    [Fact]
+    public void SpeakersRateVolumeAndPitchReachTheClipAsItsRateVolumeAndWeight()
+    {
+        var speech = Start();
+        VoiceClip queued = null;
+        speech.SpeechQueued += (s, clip) => queued = clip;
+        speech.Pause();
+
+        speech.SpeakText("Hello.", new VoicePreset { Name = Voice, Rate = 2, Volume = 0.5f, Pitch = 3 }, null);
+
+        Assert.Equal((2.0, 0.5f, 3.0), (queued.Rate, queued.Volume, queued.Weight));
+        speech.InitializeAsync();
+    }
+
     [Fact]
     public void DeletedMessageAndBannedViewerAreDroppedFromTheQueueAndOthersAreSpoken()
     {
