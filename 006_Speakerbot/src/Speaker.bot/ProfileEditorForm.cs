@@ -186,7 +186,7 @@ public class ProfileEditorForm : Form
 		VoiceInfo obj = comboBox1.SelectedItem as VoiceInfo;
 		if (obj == null)
 		{
-			obj2.Name = Module.q<string>(1562145946);
+			obj2.Name = Module.t<string>(1661798637);
 		}
 		else
 		{

@@ -142,7 +142,7 @@ public partial class DeviceSelectionForm : System.Windows.Forms.Form
         }
         else
         {
-            request.Target.Name = Module.s<string>(429556999);
+            request.Target.Name = Module.t<string>(1661798637);
         }
 
         _speechService.SpeakText(_testTextBox.Text, request.Target, _settings.textToSpeech.DeviceGuid, request);
