@@ -71,6 +71,25 @@ public class MainFormTests
     }
 
     [Fact]
+    public void BadWordAddedTwiceInTheWindowIsStoredOnce()
+    {
+        var settings = new TtsSettings();
+        DialogTests.OnWindowThread(() =>
+        {
+            var form = Resolve(settings);
+            ShowStarted(form);
+            DialogTests.Find<TabControl>(form).SelectedIndex = 6;
+            for (var i = 0; i < 2; i++)
+            {
+                Field<TextBox>(form, "filterTextBox").Text = "darn";
+                Field<Button>(form, "applyFilterButton").PerformClick();
+            }
+            form.Close();
+        });
+        Assert.Equal(new[] { "darn" }, settings.badWords);
+    }
+
+    [Fact]
     public void TestMessageSentFromTheWindowIsSpokenAndItsAudioSavedAsWave()
     {
         var folder = Path.Combine(Path.GetTempPath(), "speakerbot-saved-" + Guid.NewGuid().ToString("N"));

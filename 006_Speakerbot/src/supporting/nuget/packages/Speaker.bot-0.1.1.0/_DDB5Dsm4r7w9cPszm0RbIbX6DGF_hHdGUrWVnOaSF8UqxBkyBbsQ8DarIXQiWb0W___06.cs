@@ -83,7 +83,7 @@ public partial class MainForm : Form
         filterTextBox.TextChanged += OnFilterTextChanged;
         entryListView.KeyDown += OnEntryKeyDown;
         upButton.Click += RemoveWordButtonClick;
-        applyFilterButton.Click += AddWordButtonClick;
+        applyFilterButton.Click += addWordButton_Click;
         entryListView.Items.Clear();
         entryListView.Items.AddRange(items.ToArray());
         UpdatePreview();
