@@ -167,6 +167,7 @@ public partial class MainForm : Form
             {VoiceType.TalteNo, talteNoLoginButton},
             {VoiceType.ElevenLabs, elevenLabsConnectButton},
         };
+        LoadVoices(null, EventArgs.Empty);
         voiceList = new BindingList<NamedItem>(sortedVoices);
         sortedVoices.AddRange(GetProfileRecords(Provider).OrderBy(v => !v.SuppressSuffix).ThenBy(v => v.Name));
         SubscribeProfilesChanged(Provider, RefreshSortedVoices);
