@@ -132,7 +132,7 @@ Log(pair.Item1, pair.Item2, null);
 [MethodImpl(MethodImplOptions.NoInlining)]
 private void Log(string source, string message, ReportBase report = null)
 {
-Serilog.Log.Information("", new object[] { source, message });
+Serilog.Log.Information("{Type} {Message}", new object[] { source, message });
 voiceEntries.Add(new LogEntry(source, message, report));
 }
 
