@@ -159,7 +159,7 @@ public class ProfileEditorForm : Form
 		{
 			textBox2.Text = obj.Text.Trim();
 			textBox3.Text = obj.Volume.ToString();
-			textBox1.Text = obj.Rate.ToString();
+			textBox1.Text = obj.Weight.ToString();
 			comboBox1.SelectedIndex = comboBox1.FindString(obj.VoiceName);
 		}
 	}
@@ -186,7 +186,7 @@ public class ProfileEditorForm : Form
 		VoiceInfo obj = comboBox1.SelectedItem as VoiceInfo;
 		if (obj == null)
 		{
-			obj2.Name = Module.q<string>(1562145946);
+			obj2.Name = Module.t<string>(1661798637);
 		}
 		else
 		{

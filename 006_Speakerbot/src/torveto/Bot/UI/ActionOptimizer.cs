@@ -106,7 +106,7 @@ public partial class DeviceSelectionForm : System.Windows.Forms.Form
         if (_historyListBox.SelectedItem is VoiceClip entry)
         {
             _testTextBox.Text = entry.Text.Trim();
-            _rateTextBox.Text = entry.Weight.ToString();
+            _rateTextBox.Text = entry.Rate.ToString();
             _volumeTextBox.Text = entry.Volume.ToString();
             int i = _voiceComboBox.FindString(entry.VoiceName);
             _voiceComboBox.SelectedIndex = i;
@@ -142,7 +142,7 @@ public partial class DeviceSelectionForm : System.Windows.Forms.Form
         }
         else
         {
-            request.Target.Name = Module.s<string>(429556999);
+            request.Target.Name = Module.t<string>(1661798637);
         }
 
         _speechService.SpeakText(_testTextBox.Text, request.Target, _settings.textToSpeech.DeviceGuid, request);
