@@ -150,4 +150,25 @@ public class TwitchTests
 
         Assert.Equal(new[] { "hello over udp" }, bot.Spoken(1));
     }
+
+    [Fact]
+    public void ViewerVoiceDatagramWithOnlyANameIgnoresThatViewer()
+    {
+        var bot = Shared.Value;
+        bot.Chat("51", "", "before the datagram");
+        bot.Spoken(1);
+        var ignore = Encoding.UTF8.GetBytes("{\"event\":\"viewer.voice\",\"mode\":\"add\",\"user\":\"U51\"}");
+        var speak = Encoding.UTF8.GetBytes("{\"event\":\"speak\",\"tag\":\"deck\",\"voice\":\"Bot voice\",\"input\":\"still running\"}");
+
+        using (var client = new UdpClient())
+        {
+            client.Send(ignore, ignore.Length, "127.0.0.1", bot.Settings.UdpPort);
+            client.Send(speak, speak.Length, "127.0.0.1", bot.Settings.UdpPort);
+        }
+
+        Assert.Equal(new[] { "still running" }, bot.Spoken(1));
+        bot.Chat("51", "", "from the ignored viewer");
+        bot.Chat("52", "", "from another viewer");
+        Assert.Equal(new[] { "from another viewer" }, bot.Spoken(1));
+    }
 }

@@ -766,7 +766,7 @@ public partial class PageLoader
 
     private static bool HasKey(Newtonsoft.Json.Linq.JObject json, string key) => json != null && json.ContainsKey(key);
 
-    private static Newtonsoft.Json.Linq.JToken GetJsonToken(Newtonsoft.Json.Linq.JObject json, string key) => json?[key];
+    private static Newtonsoft.Json.Linq.JToken GetJsonToken(Newtonsoft.Json.Linq.JObject json, string key) => json?[key] ?? Newtonsoft.Json.Linq.JValue.CreateNull();
 }
 
 /// <summary>Walks an exception and its inner exceptions (for the Twitch calls' error logs).</summary>
