@@ -77,9 +77,9 @@ public partial class MainForm : Form
             }
 
             form.detailLabel.Text = detail;
-            form.closeButton.Text = "";
+            form.closeButton.Text = "Disconnect";
             form.closeButton.Enabled = true;
-            form.cancelButton.Enabled = false;
+            form.cancelButton.Enabled = true;
         }
     }
 
