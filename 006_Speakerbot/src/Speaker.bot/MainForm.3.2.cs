@@ -86,7 +86,6 @@ public partial class MainForm : Form
         EventSource.StateChanged += OnStateChanged;
         EventSource.ErrorOccurred += LogMessage;
         EventSource.Release();
-        BindSettings();
         InitializeLayout();
         SubscribeToConnectionEvents();
         SubscribeToEvents();
@@ -100,6 +99,7 @@ public partial class MainForm : Form
             deviceListView.Items.Add(new DeviceListItem(dat));
         }
         this.deviceRegistry.SpeakerAdded += OnDeviceItemChecked;
+        BindSettings();
         BindControls2();
         List<ListViewItem> itms = new List<ListViewItem>();
         foreach (var c in this.settings.customCommands.Commands)
