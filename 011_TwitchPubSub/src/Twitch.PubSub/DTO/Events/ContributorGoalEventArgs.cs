@@ -59,7 +59,7 @@ public class ContributorGoalEventArgs : GoalUpdateEventArgs
 		Description = message.Data.Contribution.Goal.Description;
 		InStock = message.Data.Contribution.Goal.InStock;
 		Amount = message.Data.Contribution.Goal.Amount;
-		Contributed = message.Data.Contribution.Goal.Contributed;
+		Contributed = message.Data.Contribution.Amount;
 		Duration = message.Data.Contribution.Goal.Duration;
 		UserId = message.Data.Contribution.User.Id;
 		UserName = message.Data.Contribution.User.Login;
