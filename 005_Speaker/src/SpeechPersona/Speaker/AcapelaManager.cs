@@ -31,7 +31,14 @@ public class AcapelaCloudProvider : WasapiAudioPlayer
     /// </summary>
     public override async Task<bool> ValidateAsync()
     {
-        return await _acapelaClient.LogInAsync(_credentials.Email, _credentials.Password);
+        try
+        {
+            return await _acapelaClient.LogInAsync(_credentials.Email, _credentials.Password);
+        }
+        catch (ApiStateException)
+        {
+            return false;
+        }
     }
 
     public override async Task InitializeAsync()

@@ -25,7 +25,14 @@ public class AllaVelVoiceProvider : WasapiAudioPlayer
 
     public override async Task<bool> ValidateAsync()
     {
-        return await _client.LoginAsync(_settings.Email, _settings.Password);
+        try
+        {
+            return await _client.LoginAsync(_settings.Email, _settings.Password);
+        }
+        catch (ApiStateException)
+        {
+            return false;
+        }
     }
 
     public override async Task InitializeAsync()
