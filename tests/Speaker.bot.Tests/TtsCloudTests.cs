@@ -104,11 +104,24 @@ public class TtsCloudTests : IClassFixture<TtsCloudFixture>
     public void AWrongPasswordIsRefusedAtLogInAndTheEngineIsNotLoaded()
     {
         var engine = new SpeechEngine();
-        var refused = Assert.ThrowsAny<Exception>(() =>
-            engine.AddSynthesizerAsync("acapela", new JObject { ["email"] = TtsCloudFixture.User, ["password"] = "wrong" }).Wait());
+        Assert.False(engine.AddSynthesizerAsync("acapela", new JObject { ["email"] = TtsCloudFixture.User, ["password"] = "wrong" }).Result);
 
-        Assert.Equal("Invalid login or password", refused.GetBaseException().Message);
         Assert.Empty(engine.Synthesizers);
         engine.ShutdownAsync().Wait();
+    }
+
+    [Fact]
+    public void AWrongAllaVelPasswordAtStartIsReportedAsUnableToConnect()
+    {
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(SpeechServiceTests).TypeHandle);
+        var settings = new TtsSettings();
+        settings.textToSpeech.AllaVelUsername = TtsCloudFixture.User;
+        settings.textToSpeech.AllaVelPassword = "wrong";
+        var speech = new SpeechService(settings, new ViewerRegistry(settings, new SpeakerPersistence()), new VoiceHistory(), new SpeechEngine());
+        string error = null;
+        speech.ErrorOccurred += (s, message) => error = message;
+
+        Assert.False(speech.ConnectAllaVelAsync().Result);
+        Assert.Equal("Unable to connect to AllaVel.", error);
     }
 }
