@@ -537,9 +537,9 @@ public class SpeechEngine
         SpeechSkipped?.Invoke(this, _current);
     }
 
-    private async void ThreadStart()
+    private void ThreadStart()
     {
-        await SpeakAsync(_shutdownToken);
+        SpeakAsync(_shutdownToken).Wait();
     }
 
     private async Task SpeakAsync(CancellationTokenSource shutdownToken)
