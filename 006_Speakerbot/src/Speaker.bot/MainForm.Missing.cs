@@ -161,7 +161,7 @@ public partial class MainForm
     internal void Shutdown(string arguments)
     {
         hasPendingChanges = true;
-        Close();
+        Invoke(new Action(Close));
         System.Diagnostics.Process.Start(Application.ExecutablePath, arguments);
     }
 

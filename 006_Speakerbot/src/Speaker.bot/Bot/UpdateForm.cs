@@ -386,6 +386,8 @@ public class UpdateForm : Form
         Log.Information("Shutting down " + Program.AssemblyNameText + " to restart it with " + arguments);
         var mainForm = (MainForm)Program.Services.GetService(typeof(MainForm));
         this.BeginInvoke(new Action(Close));
+        while (Modal)
+            await Task.Delay(100);
         mainForm.Shutdown(arguments);
     }
 
