@@ -195,7 +195,8 @@ internal static class Program {
                 var count = 0;
                 while (true) {
                     try {
-                        Process.GetProcessById(processId);
+                        if (Process.GetProcessById(processId).HasExited)
+                            break;
                     }
                     catch (Exception) {
                         break;
