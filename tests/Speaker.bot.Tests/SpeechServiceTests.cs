@@ -62,18 +62,22 @@ public class SpeechServiceTests
         speech.InitializeAsync();
     }
 
-    // The clip has no pitch field: the pitch is its third value, Weight, as in the queue's other version.
+    // A speaker's pitch travels in the clip's Rate and its speaking rate in the clip's Weight, as the engines read them.
     [Fact]
-    public void SpeakersRateVolumeAndPitchReachTheClipAsItsRateVolumeAndWeight()
+    public void SpeakersRateReachesTheWindowsVoicesAsTheirSpeakingRate()
     {
         var speech = Start();
-        VoiceClip queued = null;
-        speech.SpeechQueued += (s, clip) => queued = clip;
-        speech.Pause();
+        var lengths = new ConcurrentQueue<TimeSpan>();
+        speech.SpeechFinished += (s, clip) => lengths.Enqueue(clip.Length);
+        speech.SpeechFailed += (s, clip) => lengths.Enqueue(TimeSpan.Zero);
 
-        speech.SpeakText("Hello.", new VoicePreset { Name = Voice, Rate = 2, Volume = 0.5f, Pitch = 3 }, null);
+        foreach (var rate in new[] { 0, 6 })
+            speech.SpeakText("Hello from the speaker bot, reading a chat line aloud.", new VoicePreset { Name = Voice, Rate = rate, Volume = 1, Pitch = 0 }, null);
 
-        Assert.Equal((2.0, 0.5f, 3.0), (queued.Rate, queued.Volume, queued.Weight));
+        for (var i = 0; i < 300 && lengths.Count < 2; i++) Thread.Sleep(100);
+        var normal = lengths.ElementAt(0);
+        var faster = lengths.ElementAt(1);
+        Assert.InRange(faster.TotalSeconds, 0.5, normal.TotalSeconds * 0.8);
         speech.InitializeAsync();
     }
 

@@ -159,7 +159,7 @@ public class ProfileEditorForm : Form
 		{
 			textBox2.Text = obj.Text.Trim();
 			textBox3.Text = obj.Volume.ToString();
-			textBox1.Text = obj.Weight.ToString();
+			textBox1.Text = obj.Rate.ToString();
 			comboBox1.SelectedIndex = comboBox1.FindString(obj.VoiceName);
 		}
 	}

@@ -665,9 +665,9 @@ public class SpeechService : IRefreshable
             VoicePreset settings = new VoicePreset
             {
                 Name = item.VoiceName,
-                Pitch = item.Weight,
+                Pitch = item.Rate,
                 Volume = item.Volume,
-                Rate = item.Rate
+                Rate = item.Weight
             };
             _voiceStore.RecordVoice(context.Unit, settings);
             _viewerStore.SetLastVoiceDevice(context.Unit, settings, item.RequestId);
@@ -710,7 +710,7 @@ public class SpeechService : IRefreshable
         }
 
         float volume = settings.Volume != 1f ? settings.Volume : _settings.Volume;
-        return _engine.AddToQueue(text, settings.Name, settings.Rate, volume, settings.Pitch, device, state);
+        return _engine.AddToQueue(text, settings.Name, settings.Pitch, volume, settings.Rate, device, state);
     }
 
     /// <summary>

@@ -330,18 +330,18 @@ public class SpeechEngine
     /// <param name="cacheAsWav">if set to <c>true</c> [cache as wav].</param>
     /// <returns>Guid.</returns>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public Guid AddToQueue(string text, string voiceName, double rate = 1, float volume = 1.0f, double pitch = 1, Guid? cacheUri = null, object context = null, bool cacheAsWav = false)
+    public Guid AddToQueue(string text, string voiceName, double volume = 1, float rate = 1.0f, double pitch = 1, Guid? cacheUri = null, object context = null, bool cacheAsWav = false)
     {
         var isRandom = string.Equals(RandomVoiceName, voiceName, StringComparison.OrdinalIgnoreCase);
         var voice = SelectVoice(voiceName, isRandom);
         if (isRandom)
         {
-            RandomizeVoice(isRandom, voice.EngineId, ref rate, ref pitch);
+            RandomizeVoice(isRandom, voice.EngineId, ref volume, ref pitch);
         }
 
         text = text.Replace("[break ", "<break ");
         text = text.Replace("/]", "/>");
-        var item = new VoiceClip(text, isRandom, voice, rate, volume, pitch, cacheUri, context, cacheAsWav);
+        var item = new VoiceClip(text, isRandom, voice, volume, rate, pitch, cacheUri, context, cacheAsWav);
 
         return EnqueueItem(item);
     }

@@ -13,9 +13,9 @@ public class MeasurementReport : ReportBase
     public string FormatMeasurement()
     {
         return string.Format(Module.r<string>(111112802), Measurement.VoiceName,
-            Measurement.Weight,
-            Measurement.Volume,
             Measurement.Rate,
+            Measurement.Volume,
+            Measurement.Weight,
             Measurement.IsSsml ? Module.r<string>(736522935) : string.Empty,
             Unit.Display,
             Label);

@@ -106,7 +106,7 @@ public partial class DeviceSelectionForm : System.Windows.Forms.Form
         if (_historyListBox.SelectedItem is VoiceClip entry)
         {
             _testTextBox.Text = entry.Text.Trim();
-            _rateTextBox.Text = entry.Rate.ToString();
+            _rateTextBox.Text = entry.Weight.ToString();
             _volumeTextBox.Text = entry.Volume.ToString();
             int i = _voiceComboBox.FindString(entry.VoiceName);
             _voiceComboBox.SelectedIndex = i;
