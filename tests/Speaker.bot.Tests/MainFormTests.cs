@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using Speaker.Enums;
@@ -54,6 +55,52 @@ public class MainFormTests
             form.Close();
         });
         Assert.Equal(new[] { "General", "Voices", "Speakers", "Viewers", "Commands", "Events", "Filters", "Settings", "Connections", "Log", "Twitch" }, tabs);
+    }
+
+    [DllImport("libX11")] private static extern IntPtr XOpenDisplay(IntPtr name);
+    [DllImport("libX11")] private static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+    [DllImport("libX11")] private static extern int XQueryTree(IntPtr display, IntPtr window, out IntPtr root, out IntPtr parent, out IntPtr children, out int count);
+    [DllImport("libX11")] private static extern int XChangeProperty(IntPtr display, IntPtr window, IntPtr property, IntPtr type, int format, int mode, IntPtr[] data, int count);
+    [DllImport("libX11")] private static extern int XCloseDisplay(IntPtr display);
+
+    // The virtual display has no window manager: mark the window's top-level X window hidden, as one does when it
+    // iconifies a window that asked to be minimised.
+    private static void IconifyAsTheWindowManagerDoes(Form form)
+    {
+        var display = XOpenDisplay(IntPtr.Zero);
+        var window = form.Handle;
+        while (XQueryTree(display, window, out var root, out var parent, out _, out _) != 0 && parent != root)
+            window = parent;
+        XChangeProperty(display, window, XInternAtom(display, "_NET_WM_STATE", false), XInternAtom(display, "ATOM", false), 32, 0,
+            new[] { XInternAtom(display, "_NET_WM_STATE_HIDDEN", false) }, 1);
+        XCloseDisplay(display);
+    }
+
+    [Fact]
+    public void MinimisedWindowGoesToTheTrayAndTheTrayExitClosesItWithTheIconHidden()
+    {
+        var settings = new TtsSettings();
+        settings.windowSettings.MinimizeToTray = true;
+        bool hidden = false, shown = false, closed = false, left = true;
+        DialogTests.OnWindowThread(() =>
+        {
+            var form = Resolve(settings);
+            ShowStarted(form);
+            var trayIcon = Field<NotifyIcon>(form, "trayIcon");
+            form.WindowState = FormWindowState.Minimized;
+            IconifyAsTheWindowManagerDoes(form);
+            DialogTests.WaitFor(() => !form.Visible);
+            hidden = !form.Visible;
+            shown = trayIcon.Visible;
+            form.FormClosed += (s, e) => closed = true;
+            trayIcon.ContextMenuStrip.Items[2].PerformClick();
+            Application.DoEvents();
+            left = trayIcon.Visible;
+        });
+        Assert.True(hidden);
+        Assert.True(shown);
+        Assert.True(closed);
+        Assert.False(left);
     }
 
     [Fact]

@@ -205,6 +205,7 @@ public partial class MainForm : Form
 	private void OnExitMenuClick(object sender, EventArgs e)
 	{
 		exitRequested = true;
+		trayIcon.Visible = false;
 		Close();
 	}
 
