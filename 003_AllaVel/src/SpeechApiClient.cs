@@ -121,10 +121,14 @@ public class SpeechApiClient : IDisposable
 		catch (HttpStatusException ex)
 		{
 			Log.Error(ex, Module.p<string>(1659920879));
+			_refreshTimer.Interval = TimeSpan.FromMinutes(1).TotalMilliseconds;
+			_refreshTimer.Start();
 		}
 		catch (ApiStateException ex2)
 		{
 			Log.Error(ex2, Module.p<string>(1659920879));
+			_refreshTimer.Interval = TimeSpan.FromMinutes(1).TotalMilliseconds;
+			_refreshTimer.Start();
 		}
 	}
 
