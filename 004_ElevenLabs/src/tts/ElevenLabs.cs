@@ -128,7 +128,7 @@ public partial class ElevenLabsClient
             var voiceList = resultJson.ToObject<VoiceListResponse>();
 
             var models = await GetCustomVoicesAsync().ConfigureAwait(false);
-            _defaultSettings = await GetVoiceSettingsAsync().ConfigureAwait(false);
+            _defaultSettings = await GetVoiceSettingsAsync().ConfigureAwait(false) ?? new VoiceSettings();
 
             var modelsById = models.ToDictionary(a => a.ModelId, a => a);
 
