@@ -136,12 +136,9 @@ public class SpeechQueue
 				engine.SpeechStarted -= OnItemStarted;
 				engine.SpeechFinished -= OnItemFinished;
 				engine.SpeechFailed -= OnItemFailed;
-				if (entry.Attribute.RequiresConnection)
-				{
-					_engines.TryRemove(name, out var _);
-					_voicesByEngine.TryRemove(name, out var _);
-					RebuildVoiceList();
-				}
+				_engines.TryRemove(name, out var _);
+				_voicesByEngine.TryRemove(name, out var _);
+				RebuildVoiceList();
 			}
 		}
 		else
@@ -246,7 +243,9 @@ public class SpeechQueue
 		_current = request;
 		if (!_engines.ContainsKey(request.VoiceEngineId))
 		{
-			throw new ArgumentException(request.VoiceEngineName + " is not loaded");
+			Log.Error(request.VoiceEngineName + " is not loaded");
+			ItemSkipped?.Invoke(this, request);
+			return;
 		}
 		try
 		{
