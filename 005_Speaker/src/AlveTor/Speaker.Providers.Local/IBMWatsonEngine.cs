@@ -52,7 +52,7 @@ public class IBMWatsonEngine : AudioPlugin
                 rate = -100d;
             if (rate > 100d)
                 rate = 100d;
-            query_params.Add($"rate={rate.ToString("+#;-#;0")}%");
+            query_params.Add($"rate=\"{rate.ToString("+#;-#;0")}%\"");
         }
 
         double volume = (1d - clip.Volume) * 5d * -1d;
@@ -62,7 +62,7 @@ public class IBMWatsonEngine : AudioPlugin
                 volume = -100d;
             if (volume > 100d)
                 volume = 100d;
-            query_params.Add($"pitch={volume.ToString("+#;-#;0")}%");
+            query_params.Add($"pitch=\"{volume.ToString("+#;-#;0")}%\"");
         }
 
         StringBuilder sb = new StringBuilder();
