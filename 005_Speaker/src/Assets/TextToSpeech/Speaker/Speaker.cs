@@ -568,13 +568,13 @@ public class SpeechEngine
         }
 
         _current = item;
-        if (!_synthesizers.ContainsKey(item.EngineId))
-        {
-            throw new ArgumentException(item.EngineName + " is not loaded.");
-        }
-
         try
         {
+            if (!_synthesizers.ContainsKey(item.EngineId))
+            {
+                throw new ArgumentException(item.EngineName + " is not loaded.");
+            }
+
             await _synthesizers[item.EngineId].SaveAsync(item);
         }
         catch (Exception ex)
