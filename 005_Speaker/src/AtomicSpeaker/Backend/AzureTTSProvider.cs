@@ -117,7 +117,7 @@ public class AzureVoiceProvider : WasapiAudioPlayer {
 			}
 
 			if (MSt.GetBuffer().Length > 0)
-				clip.Audio = MSt.GetBuffer();
+				clip.Audio = MSt.ToArray();
 			else {
 				OnFaulted(Registration.Attribute.Id);
 				throw new MessageException("Unable to acquire stream for voice "
