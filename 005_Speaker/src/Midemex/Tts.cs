@@ -85,7 +85,7 @@ public class MidemexSpeechProvider : AudioPlugin
 
             OnStateChanged(Host.Descriptor.Id);
 
-            if (clip.IsStreamed)
+            if (!clip.IsStreamed)
             {
                 PlayBuffered(provider, clip.GroupId, clip.Speed);
             }
