@@ -48,7 +48,7 @@ namespace Speaker
             TalteNoVoice voice = req.VoiceData as TalteNoVoice;
             req.Retries = req.Text.Length;
             MemoryStream stream = await tmClient.TextToSpeech(voice, req.Text);
-            byte[] buffer = stream.GetBuffer();
+            byte[] buffer = stream.ToArray();
             stream.Seek(0, SeekOrigin.Begin);
             Mp3FileReader mp3 = new Mp3FileReader(stream);
             req.Length = mp3.TotalTime;
