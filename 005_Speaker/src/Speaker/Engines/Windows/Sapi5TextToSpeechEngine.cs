@@ -76,7 +76,7 @@ public class Sapi5VoiceProvider : AudioPlugin
             $"<speak version=\"1.0\" xmlns=\"http://www.w3.org/2001/10/synthesis\" xml:lang=\"{installedVoice.VoiceInfo.Culture}\">");
 
         builder.Append(
-            $"<voice name=\"{_voicesToOutput[(int) request.Volume + 2]}\">");
+            $"<voice name=\"{installedVoice.VoiceInfo.Name}\">");
 
         builder.Append(text);
         builder.Append("</voice>");
