@@ -109,7 +109,7 @@ public class AzureVoiceProvider : AudioPlugin {
                         memStream.Write(buffer, 0, (int)readBytes);
                     }
 
-                    var bytes = memStream.GetBuffer();
+                    var bytes = memStream.ToArray();
                     if (bytes.Length == 0) {
                         throw new ProviderException(Module.p<string>(-1225116369) + cmbt.VoiceName +
                                                    Module.o<string>(1832977016) + Host.Descriptor.Name + Module.r<string>(1922831438));
