@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 
 public static class TextNormalizer
 {
@@ -16,5 +17,11 @@ public static class TextNormalizer
                 strArray[index] = "<sub alias=\"" + strArray[index].Substring(1) + "\"></sub>";
         }
         return string.Join(" ", strArray);
+    }
+
+    /// <summary>Escapes the text's ampersands and angle brackets for SSML, keeping the break and sub tags that the queue and TransformWords write.</summary>
+    public static string EscapeMarkup(this string text)
+    {
+        return Regex.Replace(text.Replace("&", "&amp;"), "<(?!break |sub |/sub>)", "&lt;");
     }
 }

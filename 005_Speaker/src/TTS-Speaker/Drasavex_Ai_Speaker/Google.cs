@@ -58,6 +58,7 @@ public class GoogleSpeaker : WasapiAudioPlayer
         var voice = req.VoiceData as Google.Cloud.TextToSpeech.V1.Voice;
         var text = TextNormalizer.TransformWords(req.Text);
         req.Retries = text.Length;
+        text = text.EscapeMarkup();
 
         StringBuilder sb = new StringBuilder();
         sb.Append("<speak>");
@@ -130,7 +131,7 @@ public class GoogleSpeaker : WasapiAudioPlayer
 
         using var audio = new MemoryStream();
         response.AudioContent.WriteTo(audio);
-        var bytes = audio.GetBuffer();            
+        var bytes = audio.ToArray();            
 
         var ww = new naudio.WaveFormat(voice.NaturalSampleRateHertz, 16, 1);
         var bf = new naudio.BufferedWaveProvider(ww);
