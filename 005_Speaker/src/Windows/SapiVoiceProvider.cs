@@ -70,8 +70,8 @@ public class SapiVoiceProvider : WasapiAudioPlayer
 
         System.Text.StringBuilder ssmlBuilder = new System.Text.StringBuilder();
         _ = ssmlBuilder.Append($"<speak version=\"1.0\" xmlns=\"http://www.w3.org/2001/10/synthesis\" xml:lang=\"{installedVoice.VoiceInfo.Culture}\">");
-        _ = ssmlBuilder.Append($"<voice name=\"{voiceNames[(int)query.Rate + 2]}\">");
-        _ = ssmlBuilder.Append(content);
+        _ = ssmlBuilder.Append($"<voice name=\"{voiceNames[Math.Max(0, Math.Min(voiceNames.Count - 1, (int)query.Rate + 2))]}\">");
+        _ = ssmlBuilder.Append(content.EscapeMarkup());
         _ = ssmlBuilder.Append("</voice></speak>");
 
         string ssml = ssmlBuilder.ToString();
