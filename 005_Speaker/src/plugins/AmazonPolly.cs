@@ -67,6 +67,7 @@ public class AmazonPollyPlugin : WasapiAudioPlayer
         {
             text = TextNormalizer.TransformWords(text);
         }
+        text = text.EscapeMarkup();
 
         var prosody = new List<string>();
         double volume = args.Weight * 5.0;
