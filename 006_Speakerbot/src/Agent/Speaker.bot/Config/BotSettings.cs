@@ -28,7 +28,7 @@ public class BotSettings : INotifyPropertyChanged
 
     public event PropertyChangedEventHandler PropertyChanged;
 
-    [JsonProperty("eventStrings")]
+    [JsonProperty("eventStrings", ObjectCreationHandling = ObjectCreationHandling.Replace)]
     public ObservableCollection<WeightedPhrase> EventStrings { get; set; } = new()
     {
         new WeightedPhrase(EventString.Follow, 0f, "{user} followed", true),
