@@ -124,6 +124,21 @@ public class EntryEditorForm : Form
 
 	private void OnQueueEmptied(object sender, EventArgs e)
 	{
+		if (base.InvokeRequired)
+		{
+			if (base.IsHandleCreated && !base.IsDisposed)
+			{
+				BeginInvoke(new Action(delegate
+				{
+					OnQueueEmptied(sender, e);
+				}));
+			}
+			return;
+		}
+		if (base.IsDisposed)
+		{
+			return;
+		}
 		_voiceItems.Clear();
 		_voiceItems.Add(Module.q<string>(-1032496280));
 		_voiceItems.AddRange(_textToSpeechService.pendingSpeech.ToArray());
