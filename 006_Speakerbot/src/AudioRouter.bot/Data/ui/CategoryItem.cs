@@ -18,8 +18,9 @@ public class ProfileListItem : ListViewItem
 
     private void PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
     {
-        if (ListView.InvokeRequired)
-            ListView.BeginInvoke(new Action(() => PropertyChanged(sender, e)));
+        var listView = ListView;
+        if (listView != null && listView.InvokeRequired)
+            listView.BeginInvoke(new Action(() => PropertyChanged(sender, e)));
         else
         {
             SubItems[0].Text = _source.Name;
