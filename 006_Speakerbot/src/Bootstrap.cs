@@ -209,7 +209,18 @@ internal static class Bootstrap
         return;
       }
       if (Bootstrap.GetMajorVersion(Bootstrap.GetVersion(Bootstrap.GetOsVersion())) >= 6)
-        Bootstrap.SetProcessDpiAwareness((int) DpiAwareness.PerMonitorAware);
+      {
+        try
+        {
+          Bootstrap.SetProcessDpiAwareness((int) DpiAwareness.PerMonitorAware);
+        }
+        catch (DllNotFoundException)
+        {
+        }
+        catch (EntryPointNotFoundException)
+        {
+        }
+      }
       else
         Bootstrap.LogInformation(Bootstrap.FormatText(Module.s<string>(-1834411697), (object) Bootstrap.AssemblyName, (object) Bootstrap.CurrentVersion));
       Bootstrap.LogInformation(Bootstrap.JoinTwo(Module.q<string>(-381061743), FileArchiver.BaseDirectory));
