@@ -90,8 +90,6 @@ public partial class ChatSocketHost
 					return false;
 				}
 			}
-			_ = Task.Factory.StartNew(new Func<Task>(ForwardEventsAsync), TaskCreationOptions.LongRunning);
-			_ = Task.Factory.StartNew(new Func<Task>(ProcessRequestsAsync), TaskCreationOptions.LongRunning);
 			server.AddWebSocketService(settings.websocketServer.Endpoint, new Func<EventSocketBehavior>(CreateBehavior));
 			eventChannel = Channel.CreateUnbounded<EventEnvelope2>(new UnboundedChannelOptions
 			{
@@ -101,14 +99,18 @@ public partial class ChatSocketHost
 			{
 				SingleReader = true
 			});
+			_ = Task.Factory.StartNew(new Func<Task>(ForwardEventsAsync), TaskCreationOptions.LongRunning);
+			_ = Task.Factory.StartNew(new Func<Task>(ProcessRequestsAsync), TaskCreationOptions.LongRunning);
 			server.Start();
 			Started?.Invoke(this, EventArgs.Empty);
 			OnStatusChanged("", "");
 		}
-		catch (Exception)
+		catch (Exception ex)
 		{
+			Log.Error(ex, "Failed to start sockets service");
 			requestChannel?.Writer.TryComplete();
 			eventChannel?.Writer.TryComplete();
+			server = null;
 			return false;
 		}
 		return true;
@@ -485,8 +487,8 @@ public partial class ChatSocketHost
 		{
 			["instanceId"] = settings.InstanceId,
 			["instanceName"] = settings.InstanceName,
-			["os"] = HeadlessServiceHost.AppVersion.ToString(),
-			["version"] = HeadlessServiceHost.HostPlatform.ToString().ToLowerInvariant()
+			["os"] = HeadlessServiceHost.HostPlatform.ToString().ToLowerInvariant(),
+			["version"] = HeadlessServiceHost.AppVersion.ToString()
 		};
 		return response.BuildPayload(result);
 	}
@@ -518,7 +520,7 @@ public partial class ChatSocketHost
 		JObject result = new JObject
 		{
 			["enabled"] = settings.Enabled,
-			["sayEverything"] = settings.events.Speak,
+			["sayEverything"] = settings.SayEverything,
 			["notListening"] = textToSpeech.IsEnabled,
 			["socketClosed"] = textToSpeech.IsBusy
 		};
