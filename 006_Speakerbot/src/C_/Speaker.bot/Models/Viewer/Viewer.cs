@@ -15,7 +15,7 @@ public class ViewerInfo : INotifyPropertyChanged {
     /// </summary>
     public string Id {
         get => this._Id; 
-        set => this._Id = value;
+        set { this._Id = value; this.OnPropertyChanged(); }
     }
     
     private string _Type;
@@ -24,7 +24,7 @@ public class ViewerInfo : INotifyPropertyChanged {
     /// </summary>
     public string Type {
         get => this._Type; 
-        set => this._Type = value;
+        set { this._Type = value; this.OnPropertyChanged(); }
     }
     
     private string _Name;
@@ -33,7 +33,7 @@ public class ViewerInfo : INotifyPropertyChanged {
     /// </summary>
     public string Name {
         get { return this._Name; }
-        set { this._Name = value; }
+        set { this._Name = value; this.OnPropertyChanged(); }
     }
     
    public string displayName;
@@ -43,7 +43,7 @@ public class ViewerInfo : INotifyPropertyChanged {
     /// 
     public string Display {
         get { return this.displayName; }
-        set { this.displayName = value; }
+        set { this.displayName = value; this.OnPropertyChanged(); }
     }
 
     private bool _exampt;
@@ -54,7 +54,7 @@ public class ViewerInfo : INotifyPropertyChanged {
     /// </summary>
     public bool Exempt {
         get { return this._exampt; }
-        set { this._exampt = value; }
+        set { this._exampt = value; this.OnPropertyChanged(); }
     }
     
     private ViewerRole _Role;
@@ -65,7 +65,7 @@ public class ViewerInfo : INotifyPropertyChanged {
         get {
             return this._Role;
         }
-        set { this._Role = value; }
+        set { this._Role = value; this.OnPropertyChanged(); }
     }
     
     private bool _Present; 
@@ -76,7 +76,7 @@ public class ViewerInfo : INotifyPropertyChanged {
         get {
             return this._Present;
         }
-        set { this._Present = value; }
+        set { this._Present = value; this.OnPropertyChanged(); }
     }
     
     private DateTime _LastActive;
@@ -87,7 +87,7 @@ public class ViewerInfo : INotifyPropertyChanged {
         get {
             return this._LastActive;
         }
-        set { this._LastActive = value; }
+        set { this._LastActive = value; this.OnPropertyChanged(); }
     }
     
     /// <summary>
@@ -116,5 +116,9 @@ public class ViewerInfo : INotifyPropertyChanged {
     public bool IsYouTubeUser { get => string.Equals(this.Type, "youtube", StringComparison.OrdinalIgnoreCase); }
     
     public event PropertyChangedEventHandler PropertyChanged;
+
+    private void OnPropertyChanged([CallerMemberName] string propertyName = null) {
+        this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+    }
     #endregion
 }
