@@ -258,6 +258,8 @@ public class ViewerRegistry
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void SyncViewers(List<ChatMessage2> mods, List<ChatMessage2> vips)
     {
+        lock (_lock)
+        {
         var watch = Stopwatch.StartNew();
 
         var moderators = mods.Select(message => ViewerExtensions.ToViewer(message)).ToList();
@@ -319,6 +321,7 @@ public class ViewerRegistry
 
         Log.Debug(string.Format(Module.t<string>(-1616844526), watch.Elapsed.TotalMilliseconds,
             addedModerators, updatedModerators, addedVips, updatedVips, demoted.Count));
+        }
     }
 
     public List<Viewer> MergeViewers(List<ChatMessage2> messages)
@@ -333,6 +336,8 @@ public class ViewerRegistry
     {
         var added = new List<Viewer>();
 
+        lock (_lock)
+        {
         foreach (var viewer in viewers)
         {
             if (_viewers.TryGetValue(viewer.Id, out var existing))
@@ -354,6 +359,7 @@ public class ViewerRegistry
 
             _viewers.Add(viewer.Id, viewer);
             added.Add(viewer);
+        }
         }
 
         if (added.Count > 0)
@@ -392,8 +398,8 @@ public class ViewerRegistry
                 var message = messages.First(item => item.Id == viewer.Id);
                 var userId = message.Id;
 
-                existing.Display = viewer.Display;
-                existing.Subscribed = viewer.Subscribed;
+                existing.Display = message.Display;
+                existing.Subscribed = message.Subscribed;
                 existing.TimedOut = timedOutViewers.ContainsKey(userId) && !timedOutViewers[userId].IsActive();
                 existing.Role = message.Role;
                 existing.LastActive = DateTime.Now;
@@ -698,7 +704,7 @@ public class ViewerRegistry
         {
             Log.Error(Module.q<string>(-1481424915));
         }
-        else if (!File.Exists(StateFilePath))
+        if (!File.Exists(StateFilePath))
         {
             _loaded = true;
             SaveState();
@@ -916,11 +922,16 @@ public class ViewerRegistry
             {
                 acquired = mutex.WaitOne();
 
-                var data = new ViewerStateFile
+                ViewerStateFile data;
+
+                lock (_lock)
                 {
-                    Version = _version,
-                    Users = new Dictionary<string, Viewer>(_viewers)
-                };
+                    data = new ViewerStateFile
+                    {
+                        Version = _version,
+                        Users = new Dictionary<string, Viewer>(_viewers)
+                    };
+                }
 
                 using (var streamWriter = new StreamWriter(TempFilePath, false))
                 {
