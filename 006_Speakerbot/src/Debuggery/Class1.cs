@@ -40,7 +40,7 @@ public class PlaybackSettings : System.IEquatable<PlaybackSettings>
 
 	public override int GetHashCode()
 	{
-		return string.Format("{0}|{1}|{2}|{3}", Name, Rate, Pitch, Volume).GetHashCode();
+		return string.Format("{0}|{1}|{2}|{3}", Name?.ToUpperInvariant(), Rate, Pitch, Volume).GetHashCode();
 	}
 
 	public override string ToString()
