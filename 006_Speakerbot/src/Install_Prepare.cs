@@ -79,7 +79,7 @@ internal static class ArchiveTasks
 
     internal static void ArchiveInputFiles()
     {
-        var zipFileName = Path.Combine(ExportDirectory, $"Install_{DateTime.Now}.zip");
+        var zipFileName = Path.Combine(ExportDirectory, $"Install_{DateTime.Now:yyyyMMdd_HHmmss}.zip");
         if (!Directory.Exists(ExportDirectory))
         {
             Directory.CreateDirectory(ExportDirectory);
