@@ -63,7 +63,9 @@ public partial class MainForm2 : Form
             }
             settings.Tts.MideMexClient = MideMexClientBox.Text;
             settings.Tts.MideMexSecret = MideMexSecretBox.Text;
-            settings.Tts.MideMexMinimumQuality = Convert.ToInt32(MideMexQualityBox.Text);
+            if (int.TryParse(MideMexQualityBox.Text, out int minimumQuality)) {
+                settings.Tts.MideMexMinimumQuality = minimumQuality;
+            }
             try {
                 bool success = await catalog2.SyncMideMexVoicesAsync();
                 if (success) {
