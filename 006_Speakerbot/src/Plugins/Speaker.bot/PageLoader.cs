@@ -90,18 +90,18 @@ public partial class PageLoader {
 				var state = (string)payload[role.Key];
 				if (state == Module.s<string>(1284898916))
 				{
-					if (!settings.events.Speak)
+					if ((settings.Permissions & role.Value) == 0)
 					{
-						return;
+						continue;
 					}
 					ShowNotification(Module.r<string>(-1143726919), Module.t<string>(-1704102535) + role.Key + Module.s<string>(-585806872));
 					settings.Permissions &= ~role.Value;
 				}
 				else if (state == Module.t<string>(-138674725))
 				{
-					if (settings.events.Speak)
+					if ((settings.Permissions & role.Value) != 0)
 					{
-						return;
+						continue;
 					}
 					ShowNotification(Module.t<string>(-1130578313), Module.s<string>(2017855388) + role.Key + Module.p<string>(228138832));
 					settings.Permissions |= role.Value;
@@ -131,7 +131,7 @@ public partial class PageLoader {
 		{
 			var value = (string)payload[Module.q<string>(1428410122)];
 			var userName = payload[Module.s<string>(-1570228704)]?.ToString();
-			var userId = payload[Module.q<string>(1203780451)].Value<int?>();
+			var userId = payload[Module.q<string>(1203780451)]?.Value<int?>();
 			ChatUser user = null;
 			if (userId.HasValue)
 			{
