@@ -204,6 +204,8 @@ public class RemoteControlServer
 			while (_channel.Reader.TryRead(out IncomingMessage message))
 			{
 				JObject response = NewJsonObject();
+				try
+				{
 				switch (message._iqxaX7w9HXkAUa6nP5GkvdM91Os)
 				{
 				case "JoinConnection":
@@ -236,6 +238,11 @@ public class RemoteControlServer
 				case "SayEverything":
 					response = HandleSayEverything(message);
 					break;
+				}
+				}
+				catch (Exception ex)
+				{
+					LogDebug(Concat("Invalid command data: ", ex.Message));
 				}
 				SetJsonValue(response, "Id", message._tnNdLkauJY8vIZ9xFquTwRUvxWF);
 				SendText(message._v2PPUvsUe35UdDFsJqBIhhhbbDP, response.ToString(Formatting.None));
