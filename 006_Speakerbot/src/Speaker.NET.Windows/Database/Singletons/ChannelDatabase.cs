@@ -87,10 +87,10 @@ public partial class ChannelDatabase : IDisposable
                .GetCollection<RedemptionRecord>(RewardRedemptionTable, BsonAutoId.ObjectId)
                .Query()
                .GroupBy("Name")
-               .Select("@key.Name")
+               .Select("{ Name: @key, Count: COUNT(*) }")
                .ToDocuments()
                .OrderByDescending(x => x["Count"])
-               .Select(x => x["@key.Name"].AsString)
+               .Select(x => x["Name"].AsString)
                .Take(count).ToList();
     }
 
