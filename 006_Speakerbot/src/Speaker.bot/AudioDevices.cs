@@ -34,6 +34,7 @@ public class VoiceListItem : ListViewItem
 		{
 			_profile.PropertyChanged -= new PropertyChangedEventHandler(OnProfilePropertyChanged);
 		}
+		_voiceCommand.PropertyChanged -= new PropertyChangedEventHandler(OnCommandPropertyChanged);
 	}
 
 	private void RefreshVoice(string b)
