@@ -196,7 +196,11 @@ public class UpdateForm : Form
         button2.Text = "Downloading...";
         _downloading = true;
         button1.Enabled = true;
-        Task.Run(() => DownloadAsync());
+        Task.Run(() => DownloadAsync()).ContinueWith(t =>
+        {
+            Log.Error("Failed to download update {Exception}", t.Exception);
+            OnDownloadError();
+        }, TaskContinuationOptions.OnlyOnFaulted);
     }
 
     private void linkLabel1_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
