@@ -123,8 +123,10 @@ public class BotWebSocketHost
             _server.Start();
             RaiseMessage(Module.t<string>(102757686), Module.q<string>(-632063425));
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            Log.Error(ex, "[WS] Failed to start WebSocket server");
+            _server = null;
             _inboundChannel?.Writer.TryComplete();
             _outboundChannel?.Writer.TryComplete();
             return false;
@@ -181,9 +183,11 @@ public class BotWebSocketHost
     {
         Log.Debug(Module.q<string>(1510228476));
 
-        while (await _outboundChannel.Reader.WaitToReadAsync())
+        Channel<EventEnvelope2> channel = _outboundChannel;
+
+        while (await channel.Reader.WaitToReadAsync())
         {
-            while (_outboundChannel.Reader.TryRead(out EventEnvelope2 eventData))
+            while (channel.Reader.TryRead(out EventEnvelope2 eventData))
             {
                 foreach (EventSocketBehavior session in _sessions.Values)
                 {
@@ -192,7 +196,8 @@ public class BotWebSocketHost
             }
         }
 
-        _outboundChannel = null;
+        if (_outboundChannel == channel)
+            _outboundChannel = null;
         Log.Debug(Module.t<string>(1858131293));
     }
     
@@ -203,10 +208,14 @@ public class BotWebSocketHost
     {
         Log.Debug(Module.q<string>(570061092));
 
-        while (await _inboundChannel.Reader.WaitToReadAsync())
+        Channel<SocketMessage> channel = _inboundChannel;
+
+        while (await channel.Reader.WaitToReadAsync())
         {
-            while (_inboundChannel.Reader.TryRead(out SocketMessage command))
+            while (channel.Reader.TryRead(out SocketMessage command))
             {
+                try
+                {
                 JObject response = new JObject();
                 string request = command.Name;
 
@@ -243,10 +252,16 @@ public class BotWebSocketHost
 
                 response[Module.t<string>(455309459)] = command.Id;
                 command.Socket.Send(response.ToString(Formatting.None));
+                }
+                catch (Exception ex)
+                {
+                    Log.Error(ex, "[WS] Command processing failed");
+                }
             }
         }
 
-        _inboundChannel = null;
+        if (_inboundChannel == channel)
+            _inboundChannel = null;
         Log.Debug(Module.t<string>(953298430));
     }
     
