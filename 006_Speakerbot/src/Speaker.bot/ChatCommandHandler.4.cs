@@ -15,7 +15,7 @@ public partial class ChatCommandHandler
 
     private async Task StartServicesAsync()
     {
-        Log.Debug(Module.q<string>(754181806));
+        Serilog.Log.Debug(Module.q<string>(754181806));
 
         await Task.WhenAll(new List<Task>
         {
@@ -33,7 +33,7 @@ public partial class ChatCommandHandler
         userFilter.BulkUpdateModerators(moderators);
         userFilter.SetBroadcasterId(CurrentSession.GetId());
 
-        Log.Information(string.Format(Module.t<string>(1257327779), moderators.Count, CurrentSession.GetLogin()));
+        Serilog.Log.Information(string.Format(Module.t<string>(1257327779), moderators.Count, CurrentSession.GetLogin()));
         RaiseLogged(Module.p<string>(79132858), string.Format(Module.s<string>(186013409), moderators.Count, CurrentSession.GetLogin()));
 
         var vips = new List<PageItem>();
@@ -47,7 +47,7 @@ public partial class ChatCommandHandler
                 userFilter.BulkUpdateVips(list);
                 vips.AddRange(list);
 
-                Log.Information(string.Format(Module.s<string>(-385877860), vips.Count, CurrentSession.GetLogin()));
+                Serilog.Log.Information(string.Format(Module.s<string>(-385877860), vips.Count, CurrentSession.GetLogin()));
                 RaiseLogged(Module.r<string>(735741179), string.Format(Module.t<string>(1736780920), vips.Count, CurrentSession.GetLogin()));
             }
         }
@@ -55,12 +55,12 @@ public partial class ChatCommandHandler
         entryLogger.UpdateRoles(moderators, vips);
 
         stopwatch.Stop();
-        Log.Debug(string.Format(Module.r<string>(-135124955), CurrentSession.GetLogin(), stopwatch.Elapsed.TotalMilliseconds));
+        Serilog.Log.Debug(string.Format(Module.r<string>(-135124955), CurrentSession.GetLogin(), stopwatch.Elapsed.TotalMilliseconds));
     }
 
     private async Task SyncAsync()
     {
-        Log.Debug(Module.t<string>(-2032983285));
+        Serilog.Log.Debug(Module.t<string>(-2032983285));
 
         var tasks = new List<Task>();
         if (IsActive(CurrentSession) || IsPaused(CurrentSession))
