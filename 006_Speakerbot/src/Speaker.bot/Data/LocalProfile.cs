@@ -46,7 +46,7 @@ public class SpeechProfile : INotifyPropertyChanged
 
         else
         {
-            var index = new Random().Next(0, Voices.Count - 1);
+            var index = new Random().Next(0, Voices.Count);
 
             return Voices[index];
         }
