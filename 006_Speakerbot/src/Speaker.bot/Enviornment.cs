@@ -37,7 +37,7 @@ public partial class MainForm : Form
 
     private void OnInputChanged(object sender, EventArgs e)
     {
-        addButton3.Enabled = nameTextBox5.Text != string.Empty && (weightTextBox.Text != string.Empty || !float.TryParse(weightTextBox.Text, out _));
+        addButton3.Enabled = nameTextBox5.Text != string.Empty && weightTextBox.Text != string.Empty && float.TryParse(weightTextBox.Text, out _);
         saveButton3.Enabled = eventStringsListView.SelectedItems.Count == 1 && addButton3.Enabled;
     }
 
