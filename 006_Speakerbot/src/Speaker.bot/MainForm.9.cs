@@ -163,7 +163,7 @@ public partial class MainForm2 : Form
 
     private void OnVoiceSourceChanged(object sender, EventArgs e)
     {
-        pendingVoices.Clear();
+        sortedVoices.Clear();
         sortedVoices.AddRange(voiceSource.OrderBy(DelegateCache.Instance.LacksMarkerEntry).ThenBy(DelegateCache.Instance.GetSortName));
     }
 
