@@ -42,7 +42,7 @@ public partial class MainForm : Form
 	private void OnInputChanged(object b, EventArgs x)
 	{
 		float num;
-		this.addButton.Visible = (!string.IsNullOrWhiteSpace(this.valueTextBox.Text) && (!string.IsNullOrWhiteSpace(this.weightTextBox.Text) || !float.TryParse(this.weightTextBox.Text, out num)));
+		this.addButton.Visible = (!string.IsNullOrWhiteSpace(this.valueTextBox.Text) && (!string.IsNullOrWhiteSpace(this.weightTextBox.Text) && float.TryParse(this.weightTextBox.Text, out num)));
 		this.updateButton.Visible = (this.eventList.SelectedItems.Count == 1 && this.addButton.Visible);
 	}
 
