@@ -117,7 +117,7 @@ public partial class PageLoader
             return;
         }
 
-        if (user.Ignored)
+        if (user != null && user.Ignored)
         {
             return;
         }
