@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
@@ -159,7 +160,9 @@ public class ProfileEditorForm : Form
 		{
 			textBox2.Text = obj.Text.Trim();
 			textBox3.Text = obj.Volume.ToString();
-			textBox1.Text = obj.Rate.ToString();
+			VoicePreset target = ((TargetDisplay)obj.Extra).Target;
+			textBox1.Text = target.Pitch.ToString(CultureInfo.InvariantCulture);
+			trackBar1.Value = (int)Math.Round(target.Rate * 100f);
 			comboBox1.SelectedIndex = comboBox1.FindString(obj.VoiceName);
 		}
 	}
