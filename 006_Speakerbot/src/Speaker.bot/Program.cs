@@ -177,7 +177,10 @@ public class MainForm2 : Form {
             updateButton.Text = "Downloading...";
             downloading = true;
             cancelButton.Enabled = true;
-            Task.Run(DownloadUpdateAsync);
+            Task.Run(DownloadUpdateAsync).ContinueWith(t => {
+                Log.Error("Failed to download the update: {Exception}", t.Exception);
+                OnDownloadFailed();
+            }, TaskContinuationOptions.OnlyOnFaulted);
         } else {
             updateButton.Text = "Installing...";
             Task.Run(InstallUpdateAsync);
@@ -203,9 +206,9 @@ public class MainForm2 : Form {
         using (var downloader = new Downloader(url, downloadFile, null, _cancelTokenSource.Token)) {
             Invoke(new Action(() => progressLabel.Text = "Starting download..."));
             downloader.SetProgressHandler(new Downloader.ProgressHandler(OnDownloadProgress));
-            downloader.SetFailureHandler(new Downloader.FailureHandler(OnDownloadFinished));
-            downloader.SetCancelHandler(new Downloader.CancelHandler(OnDownloadFailed));
-            downloader.SetCompletionHandler(new Downloader.CompletionHandler(OnDownloadAborted));
+            downloader.SetFailureHandler(new Downloader.FailureHandler(OnDownloadFailed));
+            downloader.SetCancelHandler(new Downloader.CancelHandler(OnDownloadAborted));
+            downloader.SetCompletionHandler(new Downloader.CompletionHandler(OnDownloadFinished));
 
             try {
                 await downloader.StartDownload();
