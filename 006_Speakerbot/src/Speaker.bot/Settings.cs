@@ -485,7 +485,7 @@ public class TtsSettings : INotifyPropertyChanged
 
         if (version != null && version.Value<int>() == 0)
         {
-            settingsJson["version"] = 7;
+            settingsJson.Remove("version");
             settingsJson.TryGetValue("version", out version);
         }
 
@@ -497,12 +497,12 @@ public class TtsSettings : INotifyPropertyChanged
                 profile.Id = Guid.NewGuid();
                 profile.Name = "Default";
 
-                foreach (var voice in settingsJson["ignoredVoices"])
+                foreach (var voice in settingsJson["ignoredVoices"] ?? new JArray())
                 {
                     profile.Voices.Add(voice.ToString());
                 }
 
-                foreach (var locale in settingsJson["ignoredLocales"])
+                foreach (var locale in settingsJson["ignoredLocales"] ?? new JArray())
                 {
                     profile.Locales.Add(locale.ToString());
                 }
