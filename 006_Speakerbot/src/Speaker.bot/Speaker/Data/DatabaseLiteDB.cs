@@ -26,7 +26,7 @@ public partial class ChannelDatabase : IDisposable
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void InsertRedemption(RewardRedemption redemption)
     {
-        var col = _db.GetCollection<RewardRedemption>("rewards");
+        var col = _db.GetCollection<RewardRedemption>(_collectionRedeems);
 
         try
         {
@@ -94,7 +94,7 @@ public partial class ChannelDatabase : IDisposable
         var col = _db.GetCollection<RewardRedemption>(_collectionRedeems);
 
         return col.Query().GroupBy("userId")
-            .Select("sum(cost)")
+            .Select("{ userId: @key, expr1: sum(cost) }")
             .ToDocuments()
             .OrderByDescending(d => d["expr1"])
             .Select(d => d["userId"].AsString)
