@@ -95,14 +95,14 @@ public partial class PageLoader
 					string state = ReadJsonString(GetJsonToken(payload, permission.Key));
 					if(state == "disable")
 					{
-						if(!settings.events.Speak) return;
+						if((settings.Permissions & permission.Value) == 0) continue;
 						RaisePairReceived("Permissions", string.Concat("Permission ", permission.Key, " disabled"));
 						settings.Permissions &= ~permission.Value;
 						continue;
 					}
 					if(state == "enable")
 					{
-						if(settings.events.Speak) return;
+						if((settings.Permissions & permission.Value) == permission.Value) continue;
 						RaisePairReceived("Speech", string.Concat("Permission ", permission.Key, " enabled"));
 						settings.Permissions |= permission.Value;
 					}
