@@ -110,7 +110,7 @@ public partial class MainForm : Form
 
     private void RefreshWhenReady(object o, EventArgs e)
     {
-        if (socketBridge.IsConnected)
+        if (!socketBridge.IsConnected)
         {
             return;
         }
