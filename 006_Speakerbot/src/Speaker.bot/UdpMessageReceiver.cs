@@ -101,6 +101,10 @@ public class UdpMessageReceiver
 			{
 				LogError(ex, Module.t<string>(1011994216));
 			}
+			catch (ArgumentException ex)
+			{
+				LogError(ex, Module.t<string>(1011994216));
+			}
 		}
 
 		BeginReceive(udpClient, OnReceive, GetAsyncState(result));
