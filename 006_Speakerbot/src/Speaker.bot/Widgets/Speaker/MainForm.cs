@@ -43,16 +43,23 @@ internal partial class MainForm : Form
 
         foreach (var x in viewers)
         {
-            var row = instanceTable.NewRow();
+            if (!rowCache.TryGetValue(x.Id, out var row))
+            {
+                row = instanceTable.NewRow();
+                row[Module.t<string>(184616195)] = 0;
+            }
+
             row[Module.p<string>(1962710223)] = x.Display;
             row[Module.t<string>(-688920984)] = x.LastActive;
             row[Module.p<string>(2016212202)] = x.Present;
             row[Module.r<string>(465807525)] = x.Id;
-            row[Module.t<string>(184616195)] = 0;
 
-            instanceTable.Rows.Add(row);
+            if (row.RowState == DataRowState.Detached)
+            {
+                instanceTable.Rows.Add(row);
 
-            rowCache.TryAdd(x.Id, row);
+                rowCache.TryAdd(x.Id, row);
+            }
         }
     }
 
