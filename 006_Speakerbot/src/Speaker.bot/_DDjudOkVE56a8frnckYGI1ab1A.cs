@@ -45,5 +45,6 @@ public partial class PageLoader
 		TimeSpan timeSpan = TimeSpan.FromMinutes(5.0);
 		obj.Interval = timeSpan.TotalMilliseconds;
 		refreshTimer.Elapsed += OnRefreshTimerElapsed;
+		refreshTimer.Start();
 	}
 }
