@@ -290,8 +290,8 @@ public class UdpApiServer
             case "req":
                 {
                     string mode = (string)payload["mode"];
-                    string userName = payload["user"].ToString();
-                    int? userId = payload["userId"].Value<int?>();
+                    string userName = (string)payload["user"];
+                    int? userId = (int?)payload["userId"];
                     Chatter chatter = null;
                     if (userId.HasValue)
                     {
@@ -380,18 +380,18 @@ public class UdpApiServer
                     string value = (string)payload[pair.Key];
                     if (value == "off")
                     {
-                        if (!settings.events.Speak)
+                        if (!settings.Permissions.HasFlag(pair.Value))
                         {
-                            return;
+                            continue;
                         }
                         RaiseMessageLogged("Raven", "Removing: " + pair.Key + " from permissions.");
                         settings.Permissions &= ~pair.Value;
                     }
                     else if (value == "on")
                     {
-                        if (settings.events.Speak)
+                        if (settings.Permissions.HasFlag(pair.Value))
                         {
-                            return;
+                            continue;
                         }
                         RaiseMessageLogged("Raven", "Adding: " + pair.Key + " to permissions.");
                         settings.Permissions |= pair.Value;
