@@ -32,7 +32,7 @@ public class ViewerStore
 	public event EventHandler<IList<ChatUser>> ViewersJoined;
 
 	private readonly IDictionary<string, ChatUser> _viewers = new Dictionary<string, ChatUser>();
-	private readonly DelegateEqualityComparer<ChatUser> _viewerComparer = new DelegateEqualityComparer<ChatUser>(AreSameViewer, viewer => viewer.Name?.GetHashCode() ?? 0);
+	private readonly DelegateEqualityComparer<ChatUser> _viewerComparer = new DelegateEqualityComparer<ChatUser>(AreSameViewer, viewer => 0);
 
 	static ViewerStore()
 	{
@@ -252,60 +252,64 @@ public class ViewerStore
 		List<ChatUser> moderators = moderatorSources.Select(source => ViewerFactory.Create(source)).ToList();
 		int newModerators = 0;
 		int knownModerators = 0;
-		foreach (ChatUser moderator in moderators)
-		{
-			ChatUser existing;
-			if (!_viewers.TryGetValue(moderator.Id, out existing))
-			{
-				newModerators++;
-				moderator.Role = ViewerRole.Moderator;
-				_viewers.Add(moderator.Id, moderator);
-			}
-			else
-			{
-				knownModerators++;
-				if (existing.Role != ViewerRole.Moderator)
-				{
-					existing.Role = ViewerRole.Moderator;
-				}
-			}
-		}
-
-		if (vipSources == null)
-		{
-			vipSources = new List<ChatMessageSource>();
-		}
-
-		List<ChatUser> vips = vipSources.Select(source => ViewerFactory.Create(source)).ToList();
 		int newVips = 0;
 		int knownVips = 0;
-		foreach (ChatUser vip in vips)
+		List<ChatUser> demoted;
+		lock (_lock)
 		{
-			ChatUser existing;
-			if (!_viewers.TryGetValue(vip.Id, out existing))
+			foreach (ChatUser moderator in moderators)
 			{
-				newVips++;
-				vip.Role = ViewerRole.VIP;
-				_viewers.Add(vip.Id, vip);
-			}
-			else
-			{
-				knownVips++;
-				if (existing.Role != ViewerRole.VIP)
+				ChatUser existing;
+				if (!_viewers.TryGetValue(moderator.Id, out existing))
 				{
-					existing.Role = ViewerRole.VIP;
+					newModerators++;
+					moderator.Role = ViewerRole.Moderator;
+					_viewers.Add(moderator.Id, moderator);
+				}
+				else
+				{
+					knownModerators++;
+					if (existing.Role != ViewerRole.Moderator)
+					{
+						existing.Role = ViewerRole.Moderator;
+					}
 				}
 			}
-		}
 
-		List<ChatUser> demoted = _viewers.Select(pair => pair.Value)
-			.Where(viewer => viewer.Role == ViewerRole.Moderator || viewer.Role == ViewerRole.VIP)
-			.Except(moderators, _viewerComparer)
-			.Except(vips, _viewerComparer)
-			.ToList();
-		foreach (ChatUser viewer in demoted)
-		{
-			viewer.Role = ViewerRole.Viewer;
+			if (vipSources == null)
+			{
+				vipSources = new List<ChatMessageSource>();
+			}
+
+			List<ChatUser> vips = vipSources.Select(source => ViewerFactory.Create(source)).ToList();
+			foreach (ChatUser vip in vips)
+			{
+				ChatUser existing;
+				if (!_viewers.TryGetValue(vip.Id, out existing))
+				{
+					newVips++;
+					vip.Role = ViewerRole.VIP;
+					_viewers.Add(vip.Id, vip);
+				}
+				else
+				{
+					knownVips++;
+					if (existing.Role != ViewerRole.VIP)
+					{
+						existing.Role = ViewerRole.VIP;
+					}
+				}
+			}
+
+			demoted = _viewers.Select(pair => pair.Value)
+				.Where(viewer => viewer.Role == ViewerRole.Moderator || viewer.Role == ViewerRole.VIP)
+				.Except(moderators, _viewerComparer)
+				.Except(vips, _viewerComparer)
+				.ToList();
+			foreach (ChatUser viewer in demoted)
+			{
+				viewer.Role = ViewerRole.Viewer;
+			}
 		}
 
 		stopwatch.Stop();
@@ -330,33 +334,36 @@ public class ViewerStore
 	public List<ChatUser> MergeViewers(List<ChatUser> viewers)
 	{
 		List<ChatUser> added = new List<ChatUser>();
-		foreach (ChatUser viewer in viewers)
+		lock (_lock)
 		{
-			ChatUser existing;
-			if (_viewers.TryGetValue(viewer.Id, out existing))
+			foreach (ChatUser viewer in viewers)
 			{
-				existing.Name = viewer.Name;
-				if (viewer.Role != ViewerRole.Unknown)
+				ChatUser existing;
+				if (_viewers.TryGetValue(viewer.Id, out existing))
 				{
-					existing.Role = viewer.Role;
-					existing.NotifyPropertyChanged("states");
+					existing.Name = viewer.Name;
+					if (viewer.Role != ViewerRole.Unknown)
+					{
+						existing.Role = viewer.Role;
+						existing.NotifyPropertyChanged("states");
+					}
+
+					existing.Display = viewer.Display;
+					existing.LastActive = DateTime.Now;
+					existing.Present = true;
+					existing.Type = existing.Type;
 				}
-
-				existing.Display = viewer.Display;
-				existing.LastActive = DateTime.Now;
-				existing.Present = true;
-				existing.Type = existing.Type;
+				else
+				{
+					added.Add(viewer);
+					_viewers.Add(viewer.Id, viewer);
+				}
 			}
-			else
+
+			if (added.Count > 0)
 			{
-				added.Add(viewer);
-				_viewers.Add(viewer.Id, viewer);
+				ViewersJoined?.Invoke(this, added);
 			}
-		}
-
-		if (added.Count > 0)
-		{
-			ViewersJoined?.Invoke(this, added);
 		}
 
 		return added;
@@ -381,8 +388,8 @@ public class ViewerStore
 				if (_viewers.TryGetValue(viewer.Id, out existing))
 				{
 					existing.Role = match.GetRole();
-					existing.Display = viewer.Display;
-					existing.Subscribed = viewer.Subscribed;
+					existing.Display = match.GetDisplayName();
+					existing.Subscribed = match.IsSubscriber();
 					existing.LastActive = DateTime.Now;
 					existing.Present = true;
 					existing.TimedOut = timeouts.ContainsKey(match.GetUserId()) && !timeouts[match.GetUserId()].IsExpired();
@@ -913,7 +920,10 @@ public class ViewerStore
 				acquired = mutex.WaitOne();
 				ViewerStoreFile storeFile = new ViewerStoreFile();
 				storeFile.Version = _version;
-				storeFile.Users = new Dictionary<string, ChatUser>(_viewers);
+				lock (_lock)
+				{
+					storeFile.Users = new Dictionary<string, ChatUser>(_viewers);
+				}
 				using (StreamWriter writer = new StreamWriter(TempPath, false))
 				{
 					JsonTypeRegistry.Serializer.Serialize(writer, storeFile);
