@@ -64,8 +64,11 @@ public partial class MainForm : Form
 		}
 		this.settings.textToSpeech.MideMexClient = global::MainForm.GetControlText(mideMexClientTextBox);
 		this.settings.textToSpeech.MideMexSecret = global::MainForm.GetControlText(mideMexSecretTextBox);
-		int minimumQuality = global::MainForm.ParseInteger(global::MainForm.GetControlText(mideMexQualityTextBox));
-		this.settings.textToSpeech.MideMexMinimumQuality = minimumQuality;
+		int minimumQuality;
+		if (int.TryParse(global::MainForm.GetControlText(mideMexQualityTextBox), out minimumQuality))
+		{
+			this.settings.textToSpeech.MideMexMinimumQuality = minimumQuality;
+		}
 		try
 		{
 			bool connected = await this.EventSource.ConnectMideMexAsync(supressMessage: true);
