@@ -329,7 +329,7 @@ public class VoiceCatalog
 
 	private static string BackupFilePath {
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		get => FileArchiver.ToBackupPath("aliases.json");
+		get => FileArchiver.ToBackupPath("aliases.json.bak");
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
