@@ -143,6 +143,7 @@ public partial class MainForm : Form
             .ThenBy(IsVoiceIdEmpty)
             .ThenBy(IsNotPrereleaseVersion)
             .ThenBy(GetSpeakerLabel));
+        rowItems.ResetBindings();
     }
 
     private void RefreshPendingActions(object sender, EventArgs e)
