@@ -516,12 +516,12 @@ public class BotSettings : INotifyPropertyChanged
                 profile.Id = Guid.NewGuid();
                 profile.Name = "Default";
 
-                foreach (JToken voice in root["ignoredVoices"])
+                foreach (JToken voice in root["ignoredVoices"] ?? new JArray())
                 {
                     profile.Voices.Add(voice.ToString());
                 }
 
-                foreach (JToken locale in root["ignoredLocales"])
+                foreach (JToken locale in root["ignoredLocales"] ?? new JArray())
                 {
                     profile.Locales.Add(locale.ToString());
                 }
