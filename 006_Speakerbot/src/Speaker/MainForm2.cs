@@ -182,7 +182,7 @@ public partial class MainForm2 : Form
 		var serilog_LogEventLevel_ = (Serilog.Events.LogEventLevel)GetSelectedComboItem(logLevelComboBox);
 		Log.Information("Setting log level to {logLevel}.", serilog_LogEventLevel_);
 		uh(Program.ConsoleLevelSwitch, serilog_LogEventLevel_);
-		uh(Program.FileLevelSwitch, (settings.LogLevel == Serilog.Events.LogEventLevel.Verbose) ? Serilog.Events.LogEventLevel.Debug : settings.LogLevel);
+		uh(Program.FileLevelSwitch, (serilog_LogEventLevel_ == Serilog.Events.LogEventLevel.Verbose) ? Serilog.Events.LogEventLevel.Debug : serilog_LogEventLevel_);
 		settings.LogLevel = serilog_LogEventLevel_;
 	}
 
