@@ -61,7 +61,9 @@ public partial class MainForm : Form {
 	public void DetachAuthEvents() {
 		authService.Opened -= OnSignInRequested;
 		authService.Disconnected -= OnConnectionChanged;
+		authService.Reconnecting -= OnDisconnected;
 		authService.Closed -= OnAuthStateReset;
+		authService.LogMessageReceived -= HandleMessageReceived;
 	}
 
 	[
