@@ -130,7 +130,7 @@ public partial class TokenStore2 : IDisposable
 
 	public void UpdateAccessToken(Guid id, string accessToken)
 	{
-		var model = new OAuthTokens();
+		if (!TryGetToken(id, out var model)) model = new OAuthTokens();
 
 		model.AccessToken = accessToken;
 
