@@ -394,7 +394,7 @@ public class ViewerCache
         var now = DateTime.Now;
 
         var storedChatters = cache.Select(p => p.Value).ToList();
-        var intersect = storedChatters.Intersect(chatters, viewerComparer).ToList();
+        var intersect = chatters.Intersect(storedChatters, viewerComparer).ToList();
         var newChatters = chatters.Except(intersect, viewerComparer).ToList();
         var inactiveChatters = storedChatters.Except(chatters, viewerComparer).ToList();
 
@@ -790,7 +790,7 @@ public class ViewerCache
                     foreach (JProperty viewerPair in users)
                     {
                         var viewer = (JObject)viewerPair.Value;
-                        var userId = viewer.Value<string>("I");
+                        var userId = viewer.Value<string>("I") ?? viewerPair.Name;
 
                         if (viewer.TryGetValue("chatters", out var voices) && voices.Type == JTokenType.Array)
                         {
