@@ -29,6 +29,7 @@ public class VoiceItemView : ListViewItem
 
 	public void DetachVoice()
 	{
+		_command.PropertyChanged -= OnCommandPropertyChanged;
 		if (_voice != null)
 		{
 			_voice.PropertyChanged -= OnVoicePropertyChanged;
