@@ -214,14 +214,14 @@ public class UpdateForm : Form
         if (_downloaded)
         {
             _updateButton.Text = Module.p<string>(807474022);
-            Task.Run(new Func<Task>(InstallUpdateAsync));
+            ObserveFailure(Task.Run(new Func<Task>(InstallUpdateAsync)), Module.s<string>(-544333238), Module.s<string>(178496481));
             return;
         }
 
         _updateButton.Text = Module.q<string>(1041876116);
         _downloading = true;
         _closeButton.Enabled = true;
-        Task.Run(new Func<Task>(DownloadUpdateAsync));
+        ObserveFailure(Task.Run(new Func<Task>(DownloadUpdateAsync)), Module.s<string>(-692600844), Module.s<string>(-762706729));
     }
 
     void WhatsNew_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
@@ -533,6 +533,18 @@ public class UpdateForm : Form
     private void ShowDownloadStarting()
     {
         _progressLabel.Text = Module.r<string>(667904244);
+    }
+
+    private void ObserveFailure(Task task, string buttonText, string caption)
+    {
+        task.ContinueWith(t =>
+        {
+            var ex = t.Exception.GetBaseException();
+            Log.Error(ex, "Update task failed");
+            _downloading = false;
+            MessageBox.Show(ex.Message, caption, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            ResetUpdate(buttonText);
+        }, TaskContinuationOptions.OnlyOnFaulted);
     }
 
     protected override void Dispose(bool disposing)
