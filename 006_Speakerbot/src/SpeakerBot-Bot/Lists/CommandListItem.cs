@@ -32,6 +32,9 @@ public class CommandListItem : ListViewItem
 	{
 		_vote = rule;
 		base.Tag = rule;
+		base.Text = (_vote.Enabled ? Module.p<string>(-786469813) : Module.s<string>(2104186885));
+		base.SubItems.Add(_vote.Replace);
+		base.SubItems.Add(_vote.With);
 		_vote.PropertyChanged += OnVoteCommandChanged;
 	}
 
