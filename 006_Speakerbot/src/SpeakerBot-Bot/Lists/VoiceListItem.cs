@@ -34,6 +34,7 @@ public class VoiceListItem : ListViewItem
 		{
 			_command.PropertyChanged -= OnCommandPropertyChanged;
 		}
+		_voice.PropertyChanged -= OnVoicePropertyChanged;
 	}
 
 	private void OnVoiceChanged(string propertyName)
