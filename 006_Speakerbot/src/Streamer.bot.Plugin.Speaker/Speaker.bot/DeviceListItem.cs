@@ -19,6 +19,10 @@ public class DeviceListItem : ListViewItem
 
     private void OnDevicePropertyChanged(object sender, PropertyChangedEventArgs args)
     {
+        if (ListView == null)
+        {
+            return;
+        }
         if (ListView.InvokeRequired)
         {
             ListView.BeginInvoke((Action)(() =>
