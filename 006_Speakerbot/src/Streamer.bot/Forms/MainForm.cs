@@ -233,7 +233,11 @@ public class MainForm : Form
         downloadStarted = true;
         updateButton.Text = "Downloading...";
         cancelButton.Enabled = true;
-        Task.Run(() => DownloadUpdateAsync());
+        Task.Run(() => DownloadUpdateAsync()).ContinueWith(t =>
+        {
+            Log.Error("Error downloading the update {Exception}", t.Exception);
+            OnDownloadFailed();
+        }, TaskContinuationOptions.OnlyOnFaulted);
     }
 
     private void ReleasePageLinkClicked(
