@@ -159,7 +159,7 @@ public class UdpDiscoveryListener
 
 	internal static string ToStringValue(JToken token)
 	{
-		return (string)token;
+		return token is JContainer ? token.ToString(Formatting.None) : (string)token;
 	}
 
 	internal static void LogError(Exception exception, string message)
