@@ -26,7 +26,7 @@ public partial class MainForm2 : Form
 			sayInputCheckBox.Checked = false;
 			return;
 		}
-		selection.Owner = e.Item as VoiceItem;
+		selection.Owner = eventList.SelectedItems[0] as VoiceItem;
 		if (selection.Owner == null)
 		{
 			throw new Exception(Module.s<string>(-1584838663));
