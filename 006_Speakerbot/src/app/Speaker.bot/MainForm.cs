@@ -198,6 +198,7 @@ public partial class MainForm : Form
         int num = presetList.FindIndex(context.Matches);
         if (num != -1)
         {
+            presetsByKey.Remove(presetList[num].Id);
             presetList.RemoveAt(num);
             presetBindingList.ResetBindings();
         }
