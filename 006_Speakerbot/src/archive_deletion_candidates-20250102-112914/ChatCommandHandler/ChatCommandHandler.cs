@@ -209,7 +209,7 @@ public partial class ChatCommandHandler
 		Timer timer = _reconnectTimer;
 		double lifetimeSeconds = GetSourceLength(source);
 		TimeSpan margin = TimeSpan.FromMinutes(10.0);
-		timer.Interval = (lifetimeSeconds - margin.TotalSeconds) * 1000.0;
+		timer.Interval = Math.Max((lifetimeSeconds - margin.TotalSeconds) * 1000.0, 1.0);
 		_reconnectTimer.Elapsed += new ElapsedEventHandler(_m1ltRCuYb4rE59NLyly5b4MmCgN);
 		_reconnectTimer.Start();
 	}
