@@ -21,7 +21,7 @@ public class ViewerRegistry
 	private static readonly object SyncRoot = new object();
 
 	private static readonly DelegateEqualityComparer<Chatter> Comparer =
-		new DelegateEqualityComparer<Chatter>(IsSameViewer, viewer => viewer.Name == null ? 0 : viewer.Name.GetHashCode());
+		new DelegateEqualityComparer<Chatter>(IsSameViewer, viewer => !string.IsNullOrEmpty(viewer.Id) ? viewer.Id.GetHashCode() : viewer.Name == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(viewer.Name));
 
 	[JsonIgnore]
 	private static bool _loaded = false;
@@ -379,7 +379,7 @@ public class ViewerRegistry
 		}
 
 		var current = _viewers.Select(pair => pair.Value).ToList();
-		var present = current.Intersect(incoming, Comparer).ToList();
+		var present = incoming.Intersect(current, Comparer).ToList();
 		var joined = incoming.Except(present, Comparer).ToList();
 		var left = current.Except(incoming, Comparer).ToList();
 
@@ -725,7 +725,7 @@ public class ViewerRegistry
 					foreach (var property in ((JObject)userList).Properties())
 					{
 						var user = (JObject)property.Value;
-						var id = user.Value<string>("id");
+						var id = user.Value<string>("userId");
 						var display = user.Value<string>("userName");
 						var login = user.Value<string>("name");
 						user.Remove("userId");
@@ -753,7 +753,7 @@ public class ViewerRegistry
 					foreach (var property in ((JObject)userEntries).Properties())
 					{
 						var user = (JObject)property.Value;
-						var userId = user.Value<string>("userId");
+						var userId = user.Value<string>("id");
 
 						if (user.TryGetValue("history", out var history) && history.Type == JTokenType.Array)
 						{
