@@ -365,7 +365,7 @@ public class WebSocketHandler
             return webSocketResult.Error("missing state");
         }
 
-        string state = item.Value<string>().ToLowerInvariant();
+        string? state = item.Value<string>()?.ToLowerInvariant();
         if (state == "on")
         {
             _Options.events.Speak = true;
@@ -387,7 +387,7 @@ public class WebSocketHandler
             return webSocketResult.Error("missing state");
         }
 
-        string state = item.Value<string>().ToLowerInvariant();
+        string? state = item.Value<string>()?.ToLowerInvariant();
         if (state == "on")
         {
             _Options.SayEverything = true;
