@@ -97,6 +97,8 @@ public partial class MainForm : Form {
                     .ThenBy(ComparisonCache.Instance.GetLabel)
             );
         }
+
+        voiceRows.ResetBindings();
     }
 
     private void RefreshOptions(object sender, EventArgs e) {
