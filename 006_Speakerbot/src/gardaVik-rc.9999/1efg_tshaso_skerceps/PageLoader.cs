@@ -10,25 +10,25 @@ public partial class PageLoader
 	{
 		add
 		{
-			EventHandler<ReconnectingEventArgs> current = IdleWarning;
+			EventHandler<ReconnectingEventArgs> current = reconnectingEvent;
 			EventHandler<ReconnectingEventArgs> previous;
 			do
 			{
 				previous = current;
 				EventHandler<ReconnectingEventArgs> combined = (EventHandler<ReconnectingEventArgs>)Delegate.Combine(previous, value);
-				current = Interlocked.CompareExchange(ref IdleWarning, combined, previous);
+				current = Interlocked.CompareExchange(ref reconnectingEvent, combined, previous);
 			}
 			while (current != previous);
 		}
 		remove
 		{
-			EventHandler<ReconnectingEventArgs> current = IdleWarning;
+			EventHandler<ReconnectingEventArgs> current = reconnectingEvent;
 			EventHandler<ReconnectingEventArgs> previous;
 			do
 			{
 				previous = current;
 				EventHandler<ReconnectingEventArgs> reduced = (EventHandler<ReconnectingEventArgs>)Delegate.Remove(previous, value);
-				current = Interlocked.CompareExchange(ref IdleWarning, reduced, previous);
+				current = Interlocked.CompareExchange(ref reconnectingEvent, reduced, previous);
 			}
 			while (current != previous);
 		}
