@@ -196,7 +196,7 @@ public partial class MainForm : Form
     {
         float weight;
         this.cacheRefreshButton.Enabled = !string.IsNullOrEmpty(this.cacheKeyTextBox.Text)
-            && (!string.IsNullOrEmpty(this.cacheValueTextBox.Text) || !float.TryParse(this.cacheValueTextBox.Text, out weight));
+            && (!string.IsNullOrEmpty(this.cacheValueTextBox.Text) && float.TryParse(this.cacheValueTextBox.Text, out weight));
         this.cacheSaveButton.Enabled = this.cacheList.SelectedItems.Count == 1 && this.cacheRefreshButton.Enabled;
     }
 
