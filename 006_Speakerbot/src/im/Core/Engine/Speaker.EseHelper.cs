@@ -30,7 +30,7 @@ public partial class SpeechEventHandler
                 }
 
                 replaced = string.Join(" ", newMessage);
-                return true;
+                return false;
             }
         }
 
