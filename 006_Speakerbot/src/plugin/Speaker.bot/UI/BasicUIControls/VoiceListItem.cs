@@ -36,6 +36,8 @@ public class VoiceListItem : ListViewItem
 
     public void Detach()
     {
+        _name.PropertyChanged -= UnitCommand;
+
         if (_voice != null)
         {
             _voice.PropertyChanged -= UnitVoice;
