@@ -26,7 +26,8 @@ public partial class MainForm2 : Form
 
   private void OnMinimumQualityChanged(object sender, System.EventArgs e)
   {
-    settings.Tts.MideMexMinimumQuality = float.Parse(((TextBox)sender).Text);
+    if (float.TryParse(((TextBox)sender).Text, out var quality))
+      settings.Tts.MideMexMinimumQuality = quality;
   }
 
   private void OnAddVoiceClick(object sender, System.EventArgs e)
