@@ -70,6 +70,7 @@ public partial class MainForm2 : Form
             .ThenBy(DelegateCache.Instance.HasNonEmptyGuid)
             .ThenBy(DelegateCache.Instance.HasNoMarker)
             .ThenBy(DelegateCache.Instance.GetIdentifierText));
+        voiceRows.ResetBindings();
     }
 
     private void ReloadVoices(object sender, EventArgs e)
