@@ -106,8 +106,8 @@ public partial class DeviceSelectionForm : System.Windows.Forms.Form
         if (_historyListBox.SelectedItem is VoiceClip entry)
         {
             _testTextBox.Text = entry.Text.Trim();
-            _rateTextBox.Text = entry.Weight.ToString();
-            _volumeTextBox.Text = entry.Volume.ToString();
+            _rateTextBox.Text = entry.Weight.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            _volumeTextBox.Text = entry.Volume.ToString(System.Globalization.CultureInfo.InvariantCulture);
             int i = _voiceComboBox.FindString(entry.VoiceName);
             _voiceComboBox.SelectedIndex = i;
         }
