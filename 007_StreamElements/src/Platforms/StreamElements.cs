@@ -224,8 +224,7 @@ public class StreamElementsClient
                 // Explicitly enable TLS protocols
                 if (_webSocket!.IsSecure)
                 _webSocket!.SslConfiguration.EnabledSslProtocols = 
-                    System.Security.Authentication.SslProtocols.Tls12 | 
-                    System.Security.Authentication.SslProtocols.Default;
+                    System.Security.Authentication.SslProtocols.Tls12;
                 _webSocket.OnOpen += _onOpen;
                 _webSocket.OnClose += _onClose;
                 _webSocket.OnError += _onError;
@@ -345,7 +344,14 @@ public class StreamElementsClient
             while (_outputQueue.Reader.TryRead(out var message))
             {
                 Serilog.Log.Verbose(Module.s<string>(47551576) + message);
-                await ProcessMessageAsync(message);
+                try
+                {
+                    await ProcessMessageAsync(message);
+                }
+                catch (Exception ex)
+                {
+                    Serilog.Log.Error(ex, "Failed to process socket message");
+                }
             }
         }
     }
