@@ -130,7 +130,14 @@ public class StreamlabsSocketClient
             while (_writeChannel.Reader.TryRead(out var toSend))
             {
                 Log.Verbose("Write " + toSend);
-                await ProcessPacketAsync(toSend).ConfigureAwait(false);
+                try
+                {
+                    await ProcessPacketAsync(toSend).ConfigureAwait(false);
+                }
+                catch (Exception ex)
+                {
+                    Log.Error(ex, "Failed to process packet: " + toSend);
+                }
             }
         }
     }
