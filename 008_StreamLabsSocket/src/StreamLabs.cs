@@ -117,7 +117,7 @@ public class SocketIoClient {
     await this.sendLock.WaitAsync();
     try {
       try {
-        this.socket.Send(payload);
+        this.socket?.Send(payload);
       }
       catch (WebSocketException ex) {
         Log.Debug("Send failed: " + ex.Message);
@@ -216,6 +216,7 @@ public class SocketIoClient {
   }
 
   private void HandleHostEvent(string type, JToken data) {
+    if (data == null) return;
     if (type == "host") {
       Log.Debug("Host event " + type + ": " + data.ToString(Formatting.None) + ".");
       var hosts = JsonConvert.DeserializeObject<List<HostPayload>>(data.ToString());
@@ -228,7 +229,7 @@ public class SocketIoClient {
   }
 
   private void HandleUnknownEvent(string type, JToken data) {
-    Log.Debug("Unknown event " + type + " data: " + data.ToString(Formatting.None));
+    Log.Debug("Unknown event " + type + " data: " + data?.ToString(Formatting.None));
   }
 
   public void RaiseMessageReceived(string message) {
