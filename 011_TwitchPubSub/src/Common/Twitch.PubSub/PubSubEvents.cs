@@ -188,7 +188,7 @@ public class ShoutoutEventArgs : EventArgs {
 		TargetLogin = b.Data.TargetLogin;
 		TargetDisplayName = b.Data.TargetUserDisplayName;
 		TargetUserPrimaryColorHex = b.Data.TargetUserPrimaryColorHex;
-		TargetProfileImageUrl = ReplaceText(b.Data.TargetUserProfileImageURL, "{width}", "300");
+		TargetProfileImageUrl = ReplaceText(ReplaceText(b.Data.TargetUserProfileImageURL, "{width}", "300"), "{height}", "300");
 		SourceUserID = b.Data.SourceUserID;
 		SourceLogin = b.Data.SourceLogin;
 	}
