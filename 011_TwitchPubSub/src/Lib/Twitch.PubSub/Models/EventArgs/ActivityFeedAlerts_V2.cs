@@ -58,7 +58,8 @@ public class ChannelSubscriptionEventArgs : System.EventArgs
         DisplayName = d.DisplayName;
         ChannelId = d.ChannelId;
         ChannelName = d.ChannelName;
-        Context = (SubContext)Enum.Parse(typeof(SubContext), d.Context, ignoreCase: true);
+        SubContext context;
+        Context = Enum.TryParse(d.Context, true, out context) ? context : default(SubContext);
         switch (d.SubPlan)
         {
             case "twitch_charity_donation":
