@@ -97,7 +97,8 @@ public partial class ChannelMessagePump
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void LogPairAndResult(string id)
     {
-        pendingLines.Add($"user.update-{id}user.ban-{id}");
+        pendingLines.Add($"user.update-{id}");
+        pendingLines.Add($"user.ban-{id}");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
