@@ -19,7 +19,7 @@ public static class HttpClientExtensions {
   {
     HttpResponseMessage response = null;
     try {
-      var m = new HttpRequestMessage(new HttpMethod("POST"), url);
+      var m = new HttpRequestMessage(new HttpMethod("GET"), url);
       if (headers != null) {
         foreach (var kvp in headers) {
           m.Headers.TryAddWithoutValidation(kvp.Key, kvp.Value);
@@ -50,7 +50,7 @@ public static class HttpClientExtensions {
   {
     HttpResponseMessage response = null;
     try {
-      var m = new HttpRequestMessage(new HttpMethod("PUT"), url);
+      var m = new HttpRequestMessage(new HttpMethod("POST"), url);
       m.Content = new StringContent(body.ToString(), Encoding.UTF8, mediaType);
       response = await client.SendAsync(m).ConfigureAwait(false);
     } catch (WebException e) {
