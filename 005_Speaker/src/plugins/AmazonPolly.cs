@@ -126,7 +126,7 @@ public class AmazonPollyPlugin : WasapiAudioPlayer
         using (var stream = new MemoryStream())
         {
             await response.AudioStream.CopyToAsync(stream);
-            byte[] buffer = stream.GetBuffer();
+            byte[] buffer = stream.ToArray();
             var format = new WaveFormat(16000, 16, 1);
             var provider = new BufferedWaveProvider(format);
             provider.BufferLength = buffer.Length;

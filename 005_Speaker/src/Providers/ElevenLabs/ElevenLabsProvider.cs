@@ -47,7 +47,7 @@ public class SpeechProvider : WasapiAudioPlayer
 
         var memory = await _client.SynthesizeAsync(voice, clip.Text);
 
-        byte[] audio = memory.GetBuffer();
+        byte[] audio = memory.ToArray();
         memory.Seek(0, SeekOrigin.Begin);
 
         var mp3 = new Mp3FileReader(memory);

@@ -102,7 +102,7 @@ public class AcapelaCloudProvider : WasapiAudioPlayer
         request.Retries = request.Text.Length;
         var stream = await _acapelaClient.SynthesizeAsync(voice, request.Text, (int)pitch, (int)rate);
 
-        var audio = stream.GetBuffer();
+        var audio = stream.ToArray();
         var waveFormat = new WaveFormat(22050, 16, 1);
         var provider = new BufferedWaveProvider(waveFormat);
         provider.BufferLength = audio.Length;

@@ -101,7 +101,7 @@ public class AllaVelVoiceProvider : WasapiAudioPlayer
         clip.Attempts = builder.Length;
 
         var ms = await _client.SynthesizeAsync(voice, clip.Annotation);
-        var audioBytes = ms.GetBuffer();
+        var audioBytes = ms.ToArray();
         var format = new WaveFormat(voice.SampleRate, 16, 1);
         var bwp = new BufferedWaveProvider(format);
         bwp.BufferLength = audioBytes.Length;

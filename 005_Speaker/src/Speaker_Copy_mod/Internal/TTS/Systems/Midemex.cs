@@ -64,7 +64,7 @@ public class MidemexService : WasapiAudioPlayer
         var ms = await _client.SynthesizeSpeechAsync(voice, processable.Text);
         if (ms == null) throw new MessageException("" + processable.VoiceName + Environment.NewLine + "Do you use https://api.midemex.ai/speak? Probably, the API was permanently switched." + Registration.Attribute.Name);
 
-        var bytes = ms.GetBuffer();
+        var bytes = ms.ToArray();
 
         var format = new WaveFormat(22050, 16, 1);
 
