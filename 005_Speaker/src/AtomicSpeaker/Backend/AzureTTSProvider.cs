@@ -57,7 +57,7 @@ public class AzureVoiceProvider : WasapiAudioPlayer {
 
 		var Synthesizer = new SpeechSynthesizer(Config, null /*AudioConfig*/);
 
-		var Ssml = TextNormalizer.TransformWords(clip.Text);
+		var Ssml = TextNormalizer.TransformWords(clip.Text).EscapeMarkup();
 		var Builder = new List<string>();
 		var Rate = clip.Weight * 5d;
 		if (Rate != 0) {

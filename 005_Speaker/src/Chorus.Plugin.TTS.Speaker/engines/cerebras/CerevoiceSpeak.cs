@@ -59,7 +59,7 @@ public class AllaVelVoiceProvider : WasapiAudioPlayer
     public override async Task SaveAsync(VoiceClip clip)
     {
         var voice = clip.VoiceData as AllaVelVoice;
-        var text = TextNormalizer.TransformWords(clip.Text);
+        var text = TextNormalizer.TransformWords(clip.Text).EscapeMarkup();
 
         double pitch = 100d + clip.Weight * 5d;
         if (pitch < -190d)

@@ -97,12 +97,12 @@ public class WatsonSpeaker : WasapiAudioPlayer
         {
             var attributes = string.Join(" ", prosody);
             sb.Append("<prosody " + attributes + ">");
-            sb.Append(request.Text);
+            sb.Append(request.Text.EscapeMarkup());
             sb.Append("</prosody>");
         }
         else
         {
-            sb.Append(request.Text);
+            sb.Append(request.Text.EscapeMarkup());
         }
 
         sb.Append(@"</speak>");
