@@ -92,7 +92,11 @@ public class SocketIoClient {
     while (await this.messageChannel.Reader.WaitToReadAsync()) {
       if (this.messageChannel.Reader.TryRead(out string msg)) {
         Log.Verbose("Verbose: " + msg);
-        await this.ProcessPacketAsync(msg).ConfigureAwait(false);
+        try {
+          await this.ProcessPacketAsync(msg).ConfigureAwait(false);
+        } catch (Exception ex) {
+          Log.Error(ex, "Failed to process packet: " + msg);
+        }
       }
     }
   }
