@@ -46,7 +46,8 @@ public partial class MainForm : Form
 
     private void mideMexMinimumQualityTextBox_TextChanged(object sender, EventArgs e)
     {
-        settings.textToSpeech.MideMexMinimumQuality = ParseInteger(GetControlText((TextBox)sender));
+        if (int.TryParse(GetControlText((TextBox)sender), out int quality))
+            settings.textToSpeech.MideMexMinimumQuality = quality;
     }
 
     private void addWordButton_Click(object sender, EventArgs e)
@@ -270,7 +271,7 @@ public partial class MainForm : Form
     private void weightedInput_TextChanged(object sender, EventArgs e)
     {
         float weight;
-        SetEnabled(addButton2, !IsTextEmpty(GetControlText(sayTextBox)) && (!IsTextEmpty(GetControlText(nameTextBox4)) || !float.TryParse(GetControlText(nameTextBox4), out weight)));
+        SetEnabled(addButton2, !IsTextEmpty(GetControlText(sayTextBox)) && !IsTextEmpty(GetControlText(nameTextBox4)) && float.TryParse(GetControlText(nameTextBox4), out weight));
         SetEnabled(testButton, GetSelectedCount(GetSelectedItems(weightedListView)) == 1 && IsControlEnabled(addButton2));
     }
 
