@@ -159,7 +159,7 @@ public class ProfileEditorForm : Form
 		if (obj != null)
 		{
 			textBox2.Text = obj.Text.Trim();
-			textBox3.Text = obj.Volume.ToString();
+			textBox3.Text = obj.Volume.ToString(CultureInfo.InvariantCulture);
 			VoicePreset target = ((TargetDisplay)obj.Extra).Target;
 			textBox1.Text = target.Pitch.ToString(CultureInfo.InvariantCulture);
 			trackBar1.Value = (int)Math.Round(target.Rate * 100f);

@@ -225,8 +225,8 @@ public partial class MainForm : Form
 			throw CreateArgumentException(Module.t<string>(965040116));
 		}
 
-		nameTextBox3.Text = item.Measure.Pitch.ToString();
-		addressTextBox.Text = item.Measure.Rate.ToString();
+		nameTextBox3.Text = item.Measure.Pitch.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		addressTextBox.Text = item.Measure.Rate.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		SpeedSlider.Value = (int)(item.Measure.Volume * 100f);
 		int presetIndex = FindComboBoxString(PresetCombo, item.Measure.Name);
 		PresetCombo.SelectedIndex = presetIndex;
