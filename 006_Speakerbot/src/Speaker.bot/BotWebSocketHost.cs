@@ -572,7 +572,7 @@ public class BotWebSocketHost
             return response.BuildEvent(Module.p<string>(-1233231759));
         }
 
-        string state = stateToken.Value<string>().ToLowerInvariant();
+        string state = stateToken.Value<string>()?.ToLowerInvariant();
 
         if (state == Module.t<string>(632042341))
         {
@@ -595,7 +595,7 @@ public class BotWebSocketHost
             return response.BuildEvent(Module.t<string>(-283831744));
         }
 
-        string state = stateToken.Value<string>().ToLowerInvariant();
+        string state = stateToken.Value<string>()?.ToLowerInvariant();
 
         if (state == Module.t<string>(-594960602))
         {
