@@ -75,6 +75,7 @@ public partial class MainForm : Form
         socketBridge.Stopped -= OnStatusTextChanged;
         socketBridge.Heartbeat -= OnServerDisconnected;
         socketBridge.SessionStarted -= OnLogUpdated;
+        socketBridge.MessageReceived -= LogPair;
     }
 
     private void OnErrorRaised(object o, EventArgs e)
