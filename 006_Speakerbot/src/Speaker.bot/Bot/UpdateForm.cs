@@ -190,7 +190,12 @@ public class UpdateForm : Form
         if (_downloaded)
         {
             button2.Text = "Installing...";
-            Task.Run(() => InstallAsync());
+            Task.Run(() => InstallAsync()).ContinueWith(t =>
+            {
+                Log.Error("Failed to install update {Exception}", t.Exception);
+                MessageBox.Show("Could not install the update.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                ResetUpdateButton("Install");
+            }, TaskContinuationOptions.OnlyOnFaulted);
             return;
         }
         button2.Text = "Downloading...";
