@@ -326,6 +326,9 @@ internal static class Program {
                 catch (DllNotFoundException) {
                     Log.Error("Could not set DPI awareness");
                 }
+                catch (EntryPointNotFoundException) {
+                    Log.Error("Could not set DPI awareness");
+                }
             }
 
             foreach (KeyValuePair<string, string> file in FileHashes) {
