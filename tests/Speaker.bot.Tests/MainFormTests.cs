@@ -137,6 +137,47 @@ public class MainFormTests
     }
 
     [Fact]
+    public void ReplacementRuleEditedInTheWindowIsSavedAndShownInItsRow()
+    {
+        var settings = new TtsSettings();
+        string[] row = null;
+        DialogTests.OnWindowThread(() =>
+        {
+            var form = Resolve(settings);
+            ShowStarted(form);
+            var rules = Field<ListView>(form, "entryListView");
+            Control page = rules;
+            while (!(page is TabPage)) page = page.Parent;
+            DialogTests.Find<TabControl>(form).SelectedTab = (TabPage)page;
+            Field<TextBox>(form, "replaceTextBox").Text = "lol";
+            Field<TextBox>(form, "replacementTextBox").Text = "laugh";
+            Field<Button>(form, "addButton").PerformClick();
+            rules.Items[rules.Items.Count - 1].Selected = true;
+            Field<TextBox>(form, "replacementTextBox").Text = "laughing out loud";
+            Field<Button>(form, "saveButton").PerformClick();
+            row = rules.Items[rules.Items.Count - 1].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(cell => cell.Text).ToArray();
+            form.Close();
+        });
+        Assert.Equal(("lol", "laughing out loud"), (settings.replacements.Last().Replace, settings.replacements.Last().With));
+        Assert.Equal(new[] { "lol", "laughing out loud" }, row.Skip(1));
+    }
+
+    [Fact]
+    public void EmptiedMideMexQualityBoxKeepsTheStoredQuality()
+    {
+        var settings = new TtsSettings();
+        settings.textToSpeech.MideMexMinimumQuality = 3;
+        DialogTests.OnWindowThread(() =>
+        {
+            var form = Resolve(settings);
+            ShowStarted(form);
+            Field<TextBox>(form, "mideMexQualityTextBox").Text = "";
+            form.Close();
+        });
+        Assert.Equal(3, settings.textToSpeech.MideMexMinimumQuality);
+    }
+
+    [Fact]
     public void TestMessageSentFromTheWindowIsSpokenAndItsAudioSavedAsWave()
     {
         var folder = Path.Combine(Path.GetTempPath(), "speakerbot-saved-" + Guid.NewGuid().ToString("N"));

@@ -76,6 +76,8 @@ public class RemoteControlTests
 
         client.Send("{'origin':'Subscribe','id':'s1','events':{'TextToSpeech':['TextQueued']}}");
         WaitFor(() => received.Count == 1);
+        // A request that fails (its filter is no true or false) goes unanswered; the requests after it are answered.
+        client.Send("{'origin':'Speak','id':'r0','voice':'announcer','message':'Lost.','filter':'sometimes'}");
         client.Send("{'origin':'Speak','id':'r1','voice':'Nobody','message':'Lost.'}");
         client.Send("{'origin':'Speak','id':'r2','voice':'announcer','message':'Hello from the API.'}");
         WaitFor(() => received.Count == 4);

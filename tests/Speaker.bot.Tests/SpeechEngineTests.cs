@@ -67,6 +67,22 @@ public class SpeechEngineTests
     }
 
     [Fact]
+    public void TextWaitingForAnEngineThatIsThenRemovedFailsWithoutEndingTheQueue()
+    {
+        var failed = new ConcurrentQueue<string>();
+        var engine = StartEngine();
+        engine.SpeechFailed += (s, clip) => failed.Enqueue(clip.ExceptionText);
+        engine.Pause();
+        engine.AddToQueue("Never spoken.", Voice);
+        engine.RemoveSynthesizerAsync("sapi5").Wait();
+        engine.Resume();
+
+        Assert.True(WaitFor(() => failed.Count == 1));
+        Assert.EndsWith("is not loaded.", failed.Single());
+        engine.ShutdownAsync().Wait();
+    }
+
+    [Fact]
     public void CancellingAndSkippingDropWhatIsWaitingButNotWhatIsSpeaking()
     {
         Environment.SetEnvironmentVariable("SPEAKERBOT_AUDIO_OUT", Path.Combine(Path.GetTempPath(), "speakerbot-audio-" + Guid.NewGuid()));
