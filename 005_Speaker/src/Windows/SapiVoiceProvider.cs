@@ -95,7 +95,7 @@ public class SapiVoiceProvider : WasapiAudioPlayer
         query.Audio = buffer;
         query.Format = waveFormat;
         query.Length = provider.BufferDuration;
-        OnFaulted(Registration.Attribute.Id);
+        OnRendered(Registration.Attribute.Id);
 
         if (!query.SkipPlayback)
         {

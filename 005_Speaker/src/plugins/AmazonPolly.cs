@@ -135,7 +135,7 @@ public class AmazonPollyPlugin : WasapiAudioPlayer
             args.Format = format;
             args.Length = provider.BufferDuration;
             args.Audio = buffer;
-            OnFaulted(Registration.Attribute.Id);
+            OnRendered(Registration.Attribute.Id);
             if (args.SkipPlayback)
             {
                 return;

@@ -119,7 +119,7 @@ public class AzureVoiceProvider : WasapiAudioPlayer {
 			if (MSt.GetBuffer().Length > 0)
 				clip.Audio = MSt.ToArray();
 			else {
-				OnFaulted(Registration.Attribute.Id);
+				OnRendered(Registration.Attribute.Id);
 				throw new MessageException("Unable to acquire stream for voice "
 					+ clip.VoiceName + " (" + Registration.Attribute.Name + ")");
 			}

@@ -55,7 +55,7 @@ public class SpeechProvider : WasapiAudioPlayer
         clip.Length = mp3.TotalTime;
         clip.Audio = audio;
 
-        OnFaulted(Registration.Attribute.Id);
+        OnRendered(Registration.Attribute.Id);
 
         if (!clip.SkipPlayback)
         {

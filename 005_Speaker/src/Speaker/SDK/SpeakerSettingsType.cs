@@ -9,8 +9,8 @@ public interface ISettingsStore
 	void Stop();
 	bool IsStopSignaled();
 	int EntryCount();
-	void RemoveFaultedHandler(System.EventHandler<string> handler);
-	void RemovePlaybackEndedHandler(System.EventHandler<string> handler);
+	void RemoveRenderedHandler(System.EventHandler<string> handler);
 	void RemovePlaybackStartedHandler(System.EventHandler<string> handler);
+	void RemovePlaybackEndedHandler(System.EventHandler<string> handler);
 	Task SaveAsync(VoiceClip ctx);
 }

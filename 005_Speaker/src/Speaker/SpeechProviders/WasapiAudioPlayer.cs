@@ -15,11 +15,11 @@ public class WasapiAudioPlayer : ISettingsStore
 
     private List<VoiceInfo> _entries;
 
-    private EventHandler<string> _faulted;
-
-    private EventHandler<string> _playbackEnded;
+    private EventHandler<string> _rendered;
 
     private EventHandler<string> _playbackStarted;
+
+    private EventHandler<string> _playbackEnded;
 
     protected TypeAttributePair2 Registration
     {
@@ -54,51 +54,27 @@ public class WasapiAudioPlayer : ISettingsStore
         return Entries?.Count ?? -1;
     }
 
-    public void AddFaultedHandler(EventHandler<string> handler)
+    public void AddRenderedHandler(EventHandler<string> handler)
     {
         EventHandler<string> original;
-        EventHandler<string> current = _faulted;
+        EventHandler<string> current = _rendered;
         do
         {
             original = current;
             EventHandler<string> combined = (EventHandler<string>)Delegate.Combine(original, handler);
-            current = Interlocked.CompareExchange(ref _faulted, combined, original);
+            current = Interlocked.CompareExchange(ref _rendered, combined, original);
         } while (current != original);
     }
 
-    public void RemoveFaultedHandler(EventHandler<string> handler)
+    public void RemoveRenderedHandler(EventHandler<string> handler)
     {
         EventHandler<string> original;
-        EventHandler<string> current = _faulted;
+        EventHandler<string> current = _rendered;
         do
         {
             original = current;
             EventHandler<string> remaining = (EventHandler<string>)Delegate.Remove(original, handler);
-            current = Interlocked.CompareExchange(ref _faulted, remaining, original);
-        } while (current != original);
-    }
-
-    public void AddPlaybackEndedHandler(EventHandler<string> handler)
-    {
-        EventHandler<string> original;
-        EventHandler<string> current = _playbackEnded;
-        do
-        {
-            original = current;
-            EventHandler<string> combined = (EventHandler<string>)Delegate.Combine(original, handler);
-            current = Interlocked.CompareExchange(ref _playbackEnded, combined, original);
-        } while (current != original);
-    }
-
-    public void RemovePlaybackEndedHandler(EventHandler<string> handler)
-    {
-        EventHandler<string> original;
-        EventHandler<string> current = _playbackEnded;
-        do
-        {
-            original = current;
-            EventHandler<string> remaining = (EventHandler<string>)Delegate.Remove(original, handler);
-            current = Interlocked.CompareExchange(ref _playbackEnded, remaining, original);
+            current = Interlocked.CompareExchange(ref _rendered, remaining, original);
         } while (current != original);
     }
 
@@ -123,6 +99,30 @@ public class WasapiAudioPlayer : ISettingsStore
             original = current;
             EventHandler<string> remaining = (EventHandler<string>)Delegate.Remove(original, handler);
             current = Interlocked.CompareExchange(ref _playbackStarted, remaining, original);
+        } while (current != original);
+    }
+
+    public void AddPlaybackEndedHandler(EventHandler<string> handler)
+    {
+        EventHandler<string> original;
+        EventHandler<string> current = _playbackEnded;
+        do
+        {
+            original = current;
+            EventHandler<string> combined = (EventHandler<string>)Delegate.Combine(original, handler);
+            current = Interlocked.CompareExchange(ref _playbackEnded, combined, original);
+        } while (current != original);
+    }
+
+    public void RemovePlaybackEndedHandler(EventHandler<string> handler)
+    {
+        EventHandler<string> original;
+        EventHandler<string> current = _playbackEnded;
+        do
+        {
+            original = current;
+            EventHandler<string> remaining = (EventHandler<string>)Delegate.Remove(original, handler);
+            current = Interlocked.CompareExchange(ref _playbackEnded, remaining, original);
         } while (current != original);
     }
 
@@ -154,21 +154,21 @@ public class WasapiAudioPlayer : ISettingsStore
         return Task.CompletedTask;
     }
 
-    protected virtual void OnFaulted(string pluginId)
+    protected virtual void OnRendered(string pluginId)
     {
-        _faulted?.Invoke(this, pluginId);
-    }
-
-    protected virtual void OnPlaybackEnded(string pluginId)
-    {
-        _playbackEnded?.Invoke(this, pluginId);
-        StopSignal.Set();
+        _rendered?.Invoke(this, pluginId);
     }
 
     protected virtual void OnPlaybackStarted(string pluginId)
     {
-        StopSignal.Reset();
         _playbackStarted?.Invoke(this, pluginId);
+        StopSignal.Set();
+    }
+
+    protected virtual void OnPlaybackEnded(string pluginId)
+    {
+        StopSignal.Reset();
+        _playbackEnded?.Invoke(this, pluginId);
     }
 
     private void OnOutputPlaybackStopped(object sender, StoppedEventArgs e)
@@ -176,7 +176,7 @@ public class WasapiAudioPlayer : ISettingsStore
         Output.PlaybackStopped -= OnOutputPlaybackStopped;
         Output.Dispose();
         Output = null;
-        OnPlaybackStarted(Registration.Attribute.Id);
+        OnPlaybackEnded(Registration.Attribute.Id);
         FrameReady.Set();
     }
 
@@ -213,7 +213,7 @@ public class WasapiAudioPlayer : ISettingsStore
         Output.Init(volumeProvider);
         FrameReady.Reset();
         Output.Play();
-        OnPlaybackEnded(Registration.Attribute.Id);
+        OnPlaybackStarted(Registration.Attribute.Id);
         FrameReady.WaitOne();
     }
 

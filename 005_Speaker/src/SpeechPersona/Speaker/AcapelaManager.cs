@@ -112,7 +112,7 @@ public class AcapelaCloudProvider : WasapiAudioPlayer
         request.Format = waveFormat;
         request.Length = provider.BufferDuration;
         request.Audio = audio;
-        OnFaulted(Registration.Attribute.Id);
+        OnRendered(Registration.Attribute.Id);
 
         if (!request.SkipPlayback)
         {

@@ -141,7 +141,7 @@ public class GoogleSpeaker : WasapiAudioPlayer
         req.Format = ww;
         req.Length = bf.BufferDuration;
         req.Audio = bytes;
-        OnFaulted(Registration.Attribute.Id);
+        OnRendered(Registration.Attribute.Id);
         if (!req.SkipPlayback)
         {
             PlayBuffered(bf, req.RequestId, req.Volume);

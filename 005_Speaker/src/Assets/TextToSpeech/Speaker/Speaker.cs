@@ -101,9 +101,9 @@ public class SpeechEngine
         }
 
         var synthesizer = (WasapiAudioPlayer)Activator.CreateInstance(plugin.Type, new object[] { credentials });
-        synthesizer.AddPlaybackEndedHandler(HandleSpeechStarted);
-        synthesizer.AddPlaybackStartedHandler(HandleSpeechFinished);
-        synthesizer.AddFaultedHandler(HandleSpeechSkipped);
+        synthesizer.AddPlaybackStartedHandler(HandleSpeechStarted);
+        synthesizer.AddPlaybackEndedHandler(HandleSpeechFinished);
+        synthesizer.AddRenderedHandler(HandleSpeechSkipped);
 
         if (plugin.Attribute.Required && !await synthesizer.ValidateAsync())
         {
@@ -123,9 +123,9 @@ public class SpeechEngine
             Log.Error(ex, "Synthesizer " + plugin.Attribute.Name + " is improperly configured or failed to start.");
             _synthesizers.TryRemove(name, out _);
 
-            synthesizer.RemovePlaybackEndedHandler(HandleSpeechStarted);
-            synthesizer.RemovePlaybackStartedHandler(HandleSpeechFinished);
-            synthesizer.RemoveFaultedHandler(HandleSpeechSkipped);
+            synthesizer.RemovePlaybackStartedHandler(HandleSpeechStarted);
+            synthesizer.RemovePlaybackEndedHandler(HandleSpeechFinished);
+            synthesizer.RemoveRenderedHandler(HandleSpeechSkipped);
             return false;
         }
         return true;
@@ -146,9 +146,9 @@ public class SpeechEngine
 
         if (_synthesizers.TryGetValue(name, out var synthesizer))
         {
-            synthesizer.RemovePlaybackEndedHandler(HandleSpeechStarted);
-            synthesizer.RemovePlaybackStartedHandler(HandleSpeechFinished);
-            synthesizer.RemoveFaultedHandler(HandleSpeechSkipped);
+            synthesizer.RemovePlaybackStartedHandler(HandleSpeechStarted);
+            synthesizer.RemovePlaybackEndedHandler(HandleSpeechFinished);
+            synthesizer.RemoveRenderedHandler(HandleSpeechSkipped);
             if (plugin.Attribute.Required)
             {
                 await synthesizer.InitializeAsync();

@@ -111,7 +111,7 @@ public class AllaVelVoiceProvider : WasapiAudioPlayer
         clip.Format = format;
         clip.Length = bwp.BufferDuration;
         clip.Audio = audioBytes;
-        OnFaulted(Registration.Attribute.Id);
+        OnRendered(Registration.Attribute.Id);
         if (clip.SkipPlayback)
             return;
 

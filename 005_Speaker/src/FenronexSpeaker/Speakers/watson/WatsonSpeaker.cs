@@ -135,7 +135,7 @@ public class WatsonSpeaker : WasapiAudioPlayer
         request.Length = bWProvider.BufferDuration;
         request.Audio = buffer;
 
-        OnFaulted(Registration.Attribute.Id);
+        OnRendered(Registration.Attribute.Id);
 
         if (!request.SkipPlayback)
         {

@@ -54,7 +54,7 @@ namespace Speaker
             req.Length = mp3.TotalTime;
             req.Format = mp3.Mp3WaveFormat;
             req.Audio = buffer;
-            OnFaulted(Registration.Attribute.Id);
+            OnRendered(Registration.Attribute.Id);
             if (!req.SkipPlayback)
             {
                 PlayMp3File(mp3, req.RequestId, req.Volume);

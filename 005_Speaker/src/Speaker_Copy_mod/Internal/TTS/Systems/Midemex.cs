@@ -80,7 +80,7 @@ public class MidemexService : WasapiAudioPlayer
         processable.Length = p.BufferDuration;
         processable.Audio = bytes;
 
-        OnFaulted(Registration.Attribute.Id);
+        OnRendered(Registration.Attribute.Id);
 
         if (processable.SkipPlayback) return;
 
