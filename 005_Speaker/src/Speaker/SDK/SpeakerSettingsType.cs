@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 public interface ISettingsStore
 {
 	Task<bool> ValidateAsync();
-	Task InitializeAsync();
+	Task LogoutAsync();
 	Task<List<VoiceInfo>> ListServicesAsync();
 	void Stop();
 	bool IsStopSignaled();

@@ -149,7 +149,7 @@ public class WasapiAudioPlayer : ISettingsStore
         return Task.FromResult(true);
     }
 
-    public virtual Task InitializeAsync()
+    public virtual Task LogoutAsync()
     {
         return Task.CompletedTask;
     }

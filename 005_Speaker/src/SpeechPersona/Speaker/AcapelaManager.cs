@@ -41,7 +41,7 @@ public class AcapelaCloudProvider : WasapiAudioPlayer
         }
     }
 
-    public override async Task InitializeAsync()
+    public override async Task LogoutAsync()
     {
         await _acapelaClient.LogOutAsync();
     }

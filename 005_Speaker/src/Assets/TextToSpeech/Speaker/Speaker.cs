@@ -151,7 +151,7 @@ public class SpeechEngine
             synthesizer.RemoveRenderedHandler(HandleSpeechSkipped);
             if (plugin.Attribute.Required)
             {
-                await synthesizer.InitializeAsync();
+                await synthesizer.LogoutAsync();
             }
         }
 

@@ -35,7 +35,7 @@ public class AllaVelVoiceProvider : WasapiAudioPlayer
         }
     }
 
-    public override async Task InitializeAsync()
+    public override async Task LogoutAsync()
     {
         await _client.LogoutAsync();
     }
