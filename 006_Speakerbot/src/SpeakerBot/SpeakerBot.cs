@@ -115,7 +115,7 @@ public class SpeechService : IRefreshable
     /// <summary>
     /// Gets a value indicating whether the engine is speaking or not.
     /// </summary>
-    public bool IsSpeaking => _engine.IsIdle;
+    public bool IsSpeaking => _engine.IsSpeaking;
 
     /// <summary>
     /// Gets a value indicating whether speaking is paused or not.
@@ -145,7 +145,7 @@ public class SpeechService : IRefreshable
         _viewerStore = viewerStore;
         _voiceStore = voiceStore;
         _engine = engine;
-        _engine.SpeechSkipped += OnEngineSpeechRendered;
+        _engine.SpeechRendered += OnEngineSpeechRendered;
         _engine.SpeechCancelled += OnEngineSpeechCancelled;
         _engine.SpeechFinished += OnEngineSpeechFinished;
         _engine.SpeechStarted += OnEngineSpeechStarted;

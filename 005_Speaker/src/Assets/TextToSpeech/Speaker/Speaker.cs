@@ -51,7 +51,7 @@ public class SpeechEngine
 
     public event EventHandler<VoiceClip> SpeechCancelled;
 
-    public event EventHandler<VoiceClip> SpeechSkipped;
+    public event EventHandler<VoiceClip> SpeechRendered;
 
     public event EventHandler<VoiceClip> RequestQueued;
 
@@ -66,7 +66,7 @@ public class SpeechEngine
     /// <summary>
     /// Gets a value indicating whether the speaking signal is set.
     /// </summary>
-    public bool IsIdle => _resetEvent.IsSet;
+    public bool IsSpeaking => _resetEvent.IsSet;
 
     /// <summary>
     /// Gets the synthesizers.
@@ -103,7 +103,7 @@ public class SpeechEngine
         var synthesizer = (WasapiAudioPlayer)Activator.CreateInstance(plugin.Type, new object[] { credentials });
         synthesizer.AddPlaybackStartedHandler(HandleSpeechStarted);
         synthesizer.AddPlaybackEndedHandler(HandleSpeechFinished);
-        synthesizer.AddRenderedHandler(HandleSpeechSkipped);
+        synthesizer.AddRenderedHandler(HandleSpeechRendered);
 
         if (plugin.Attribute.Required && !await synthesizer.ValidateAsync())
         {
@@ -125,7 +125,7 @@ public class SpeechEngine
 
             synthesizer.RemovePlaybackStartedHandler(HandleSpeechStarted);
             synthesizer.RemovePlaybackEndedHandler(HandleSpeechFinished);
-            synthesizer.RemoveRenderedHandler(HandleSpeechSkipped);
+            synthesizer.RemoveRenderedHandler(HandleSpeechRendered);
             return false;
         }
         return true;
@@ -148,7 +148,7 @@ public class SpeechEngine
         {
             synthesizer.RemovePlaybackStartedHandler(HandleSpeechStarted);
             synthesizer.RemovePlaybackEndedHandler(HandleSpeechFinished);
-            synthesizer.RemoveRenderedHandler(HandleSpeechSkipped);
+            synthesizer.RemoveRenderedHandler(HandleSpeechRendered);
             if (plugin.Attribute.Required)
             {
                 await synthesizer.LogoutAsync();
@@ -380,7 +380,7 @@ public class SpeechEngine
     public void Pause()
     {
         _pauseEvent.Set();
-        if (!IsIdle)
+        if (!IsSpeaking)
         {
             SetState(State.Paused);
         }
@@ -526,7 +526,7 @@ public class SpeechEngine
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void HandleSpeechSkipped(object sender, string id)
+    private void HandleSpeechRendered(object sender, string id)
     {
         if (!PluginRegistry.PluginsByName.TryGetValue(id, out var plugin))
         {
@@ -534,7 +534,7 @@ public class SpeechEngine
         }
 
         Console.WriteLine(plugin.Attribute.Name + " canceled");
-        SpeechSkipped?.Invoke(this, _current);
+        SpeechRendered?.Invoke(this, _current);
     }
 
     private void ThreadStart()
