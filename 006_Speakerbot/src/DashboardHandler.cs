@@ -33,7 +33,7 @@ public enum ActionKind
 
 public interface IRefreshable
 {
-    void Release();
+    void ConnectEngines();
 }
 
 [Flags]

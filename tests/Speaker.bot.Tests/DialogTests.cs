@@ -85,7 +85,7 @@ public class DialogTests
             };
             saved = dialog.ShowDialogFor(null, viewer);
         });
-        speech.InitializeAsync();
+        speech.Shutdown();
 
         Assert.True(saved);
         var speaker = presets.FindSpeakerByName("User ann");
@@ -118,6 +118,6 @@ public class DialogTests
             Assert.Equal("Idle", Find<Label>(window, "label1").Text);
             window.Close();
         });
-        speech.InitializeAsync();
+        speech.Shutdown();
     }
 }

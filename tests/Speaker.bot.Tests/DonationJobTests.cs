@@ -38,7 +38,7 @@ public class DonationJobTests : IDisposable
         _speech = new SpeechService(_settings, new ViewerRegistry(_settings, _speakers), new VoiceHistory(), new SpeechEngine());
         var started = new ManualResetEventSlim();
         _speech.Started += (s, e) => started.Set();
-        _speech.Release();
+        _speech.ConnectEngines();
         Assert.True(started.Wait(30000));
         _speech.Pause();
         _speech.SpeechQueued += (s, clip) => _queued.Enqueue(clip.Text);
@@ -47,7 +47,7 @@ public class DonationJobTests : IDisposable
 
     public void Dispose()
     {
-        _speech.InitializeAsync();
+        _speech.Shutdown();
         _tokens.Dispose();
         _server.Dispose();
     }

@@ -38,7 +38,7 @@ public class RemoteControlTests
         var speech = new SpeechService(settings, new ViewerRegistry(settings, presets), new VoiceHistory(), new SpeechEngine());
         var started = new ManualResetEventSlim();
         speech.Started += (s, e) => started.Set();
-        speech.Release();
+        speech.ConnectEngines();
         Assert.True(started.Wait(30000));
         speech.Pause();
         var queued = new ConcurrentQueue<VoiceClip>();
@@ -105,7 +105,7 @@ public class RemoteControlTests
         WaitFor(() => next.Count == 5);
         Assert.Equal(new[] { "One.", "Two." }, next.Where(a => a["id"] == null).Select(a => (string)a["data"]["text"]));
         host.Shutdown();
-        speech.InitializeAsync();
+        speech.Shutdown();
     }
 
     private class Streamlabs : WebSocketBehavior
@@ -148,6 +148,6 @@ public class RemoteControlTests
         Assert.Equal("Bob gave $10.50: big", Assert.Single(queued).Text);
         bridge.Disconnect(true);
         server.Stop();
-        speech.InitializeAsync();
+        speech.Shutdown();
     }
 }

@@ -29,7 +29,7 @@ public class SpeechServiceTests
         var speech = new SpeechService(settings, new ViewerRegistry(settings, new SpeakerPersistence()), new VoiceHistory(), new SpeechEngine());
         var started = new ManualResetEventSlim();
         speech.Started += (s, e) => started.Set();
-        speech.Release();
+        speech.ConnectEngines();
         Assert.True(started.Wait(30000));
         return speech;
     }
@@ -59,7 +59,7 @@ public class SpeechServiceTests
         Assert.Equal(deviceId, viewer.LastVoiceDevice);
         SpeechEngineTests.AssertSounds(WasapiOut.FileOf(device), 0.5, 15);
 
-        speech.InitializeAsync();
+        speech.Shutdown();
     }
 
     // A speaker's pitch travels in the clip's Rate and its speaking rate in the clip's Weight, as the engines read them.
@@ -78,7 +78,7 @@ public class SpeechServiceTests
         var normal = lengths.ElementAt(0);
         var faster = lengths.ElementAt(1);
         Assert.InRange(faster.TotalSeconds, 0.5, normal.TotalSeconds * 0.8);
-        speech.InitializeAsync();
+        speech.Shutdown();
     }
 
     [Fact]
@@ -105,6 +105,6 @@ public class SpeechServiceTests
         for (var i = 0; i < 300 && (spoken.Count < 1 || cancelled.Count < 2); i++) Thread.Sleep(100);
         Assert.Equal(new[] { "First." }, spoken.ToArray());
         Assert.Equal(new[] { "Second.", "Third." }, cancelled.ToArray());
-        speech.InitializeAsync();
+        speech.Shutdown();
     }
 }

@@ -46,7 +46,7 @@ public class TwitchJobTests : IDisposable
         _speech = new SpeechService(_settings, _viewers, new VoiceHistory(), new SpeechEngine());
         var started = new ManualResetEventSlim();
         _speech.Started += (s, e) => started.Set();
-        _speech.Release();
+        _speech.ConnectEngines();
         Assert.True(started.Wait(30000));
         _speech.Pause();
         _speech.SpeechQueued += (s, clip) => _queued.Enqueue(clip.Text);
@@ -58,7 +58,7 @@ public class TwitchJobTests : IDisposable
     {
         _twitch.DisconnectAsync(true).Wait();
         _twitch.Shutdown();
-        _speech.InitializeAsync();
+        _speech.Shutdown();
         _tokens.Dispose();
         _server.Dispose();
     }

@@ -45,7 +45,7 @@ public class TwitchTests
             Speech = new SpeechService(Settings, viewers, new VoiceHistory(), new SpeechEngine());
             var started = new ManualResetEventSlim();
             Speech.Started += (s, e) => started.Set();
-            Speech.Release();
+            Speech.ConnectEngines();
             Assert.True(started.Wait(30000));
             Speech.Pause();
             Speech.SpeechQueued += (s, clip) => Queued.Enqueue(((ReportBase)clip.Extra).Label);

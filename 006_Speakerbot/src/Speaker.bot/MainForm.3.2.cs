@@ -85,7 +85,7 @@ public partial class MainForm : Form
         EventSource.SpeechStarted += OnItemSelected;
         EventSource.StateChanged += OnStateChanged;
         EventSource.ErrorOccurred += LogMessage;
-        EventSource.Release();
+        EventSource.ConnectEngines();
         InitializeLayout();
         SubscribeToConnectionEvents();
         SubscribeToEvents();

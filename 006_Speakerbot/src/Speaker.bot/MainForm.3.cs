@@ -254,7 +254,7 @@ public partial class MainForm : Form
 
     private void OnRefreshSpeechEngineClick(object sender, EventArgs e)
     {
-        this.EventSource.Release();
+        this.EventSource.ConnectEngines();
     }
     
     private void UpdateIgnoreButtonState(object sender, EventArgs e)

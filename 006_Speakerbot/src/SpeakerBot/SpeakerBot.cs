@@ -161,7 +161,7 @@ public class SpeechService : IRefreshable
     /// <summary>
     /// Connects every configured voice provider, then reloads the voices.
     /// </summary>
-    public async void Release()
+    public async void ConnectEngines()
     {
         HashSet<VoiceType> enabled = _settings.textToSpeech.Engines;
 
@@ -563,7 +563,7 @@ public class SpeechService : IRefreshable
     /// <summary>
     /// Shuts the engine down: every engine is unloaded and the queue stops.
     /// </summary>
-    public async void InitializeAsync()
+    public async void Shutdown()
     {
         await _engine.ShutdownAsync();
     }

@@ -405,7 +405,7 @@ internal static class Program {
                 speech.Stop();
             }
 
-            speech.InitializeAsync();
+            speech.Shutdown();
         }));
         events.Add(Task.Run(async () => {
             var handler = Services.GetService<PageLoader>();

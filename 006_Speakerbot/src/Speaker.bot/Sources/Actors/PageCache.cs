@@ -74,7 +74,7 @@ public class PageCache
     public async Task InitializeAsync()
     {
         // The speech queue and the UDP command receiver run from their construction.
-        _speechService.Release();
+        _speechService.ConnectEngines();
         await _speechEventHandler.ConnectAsync(true);
 
         if (_settings.websockets.AutoStart)
