@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using Speaker.Enums;
 
 /// <summary>
-/// The main window's layout (missing from the first commit, which holds only the designer field block YACSCP.cs and
+/// The main window's layout (missing from the first commit, which holds only the designer field block MainForm.Fields.cs and
 /// the decompiled designer helpers): the controls that the window's pieces use, one tab per area, each tab a plain
 /// flow of its controls. The handlers that the designer wired by name are wired here; the pieces wire the others.
 /// </summary>

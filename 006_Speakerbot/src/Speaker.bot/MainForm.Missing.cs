@@ -11,7 +11,7 @@ using Speaker.Enums;
 
 /// <summary>
 /// Members of the main window that its pieces call and that no file holds (missing from the first commit): the
-/// decompiled helper wrappers that no helper file has, the closures of the speech-event handlers in VoicesManager.cs,
+/// decompiled helper wrappers that no helper file has, the closures of the speech-event handlers in MainForm.SpeechEventsAndViewerMenus.cs,
 /// written from their callers and from the same handlers of the window's other versions, and the Watson log-in,
 /// written in the pattern of the other engines' log-in buttons.
 /// </summary>
@@ -117,7 +117,7 @@ public partial class MainForm
         ((VoiceClip)session).Format = format;
     }
 
-    /// <summary>The test-speech window opened from the speakers tab (BottomBar.cs), while it is open.</summary>
+    /// <summary>The test-speech window opened from the speakers tab (MainForm.VoiceSettingsWindow.cs), while it is open.</summary>
     private ProfileEditorForm deviceForm;
 
     internal static void BindFormClosed(Form form, EventHandler handler)
@@ -144,7 +144,7 @@ public partial class MainForm
         return workflow.Builder.Task;
     }
 
-    /// <summary>Starts ShowDialogStateMachine (MainForm.2.3.cs): the update check asked for from the menu.</summary>
+    /// <summary>Starts ShowDialogStateMachine (MainForm.DesignerHelpers.cs): the update check asked for from the menu.</summary>
     private void OnOptionsClick(object sender, EventArgs e)
     {
         var machine = new ShowDialogStateMachine { Builder = AsyncVoidMethodBuilder.Create(), Owner = this, State = -1 };

@@ -16,7 +16,7 @@ using Twitch.Common.Enums;
 /// The parts of the Twitch service that its files reach but no file of its family holds: its fields, its connect,
 /// disconnect and log-out, the handlers its constructor wires whose bodies stand in the other families (sub, whisper,
 /// raid, channel-point rewards and redemptions, chat commands), and the one-line helpers beside the others in
-/// SpeakerCommandService. Each body takes the lines of its readable twin (named above it).
+/// PageLoader.Helpers.cs. Each body takes the lines of its readable twin (named above it).
 /// </summary>
 public partial class PageLoader
 {
@@ -688,7 +688,7 @@ public partial class PageLoader
         }
     }
 
-    // ---- one-line helpers (beside those of SpeakerCommandService)
+    // ---- one-line helpers (beside those of PageLoader.Helpers.cs)
 
     internal static Task<List<ChatMessage2>> FetchVoicesAsync(ChatChannel channel, ChatMessage2 account)
     {
