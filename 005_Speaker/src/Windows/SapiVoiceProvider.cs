@@ -49,7 +49,7 @@ public class SapiVoiceProvider : WasapiAudioPlayer
         return CreateDescriptor(_.VoiceInfo);
     }
 
-    public override async Task SaveAsync(VoiceClip query)
+    public override async Task SpeakAsync(VoiceClip query)
     {
         InstalledVoice installedVoice = installedVoices.First(
             v => string.Equals(v.VoiceInfo.Name, query.VoiceName, StringComparison.OrdinalIgnoreCase));

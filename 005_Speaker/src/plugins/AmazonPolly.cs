@@ -53,7 +53,7 @@ public class AmazonPollyPlugin : WasapiAudioPlayer
         return Entries;
     }
 
-    public override async Task SaveAsync(VoiceClip args)
+    public override async Task SpeakAsync(VoiceClip args)
     {
         var voice = args.VoiceData as AmazonVoiceBinding;
         var request = new SynthesizeSpeechRequest();

@@ -46,7 +46,7 @@ public class AzureVoiceProvider : WasapiAudioPlayer {
 		return Entries;
 	}
 
-	public override async Task SaveAsync(VoiceClip clip) {
+	public override async Task SpeakAsync(VoiceClip clip) {
 		var Voice = clip.VoiceData as Microsoft.CognitiveServices.Speech.VoiceInfo;
 
 		var Config = SpeechConfig.FromSubscription(

@@ -40,7 +40,7 @@ public class SpeechProvider : WasapiAudioPlayer
         return Entries;
     }
 
-    public override async Task SaveAsync(VoiceClip clip)
+    public override async Task SpeakAsync(VoiceClip clip)
     {
         var voice = clip.VoiceData as VoiceSummary;
         clip.Retries = clip.Text.Length;

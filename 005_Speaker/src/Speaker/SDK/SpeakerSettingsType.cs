@@ -12,5 +12,5 @@ public interface ISettingsStore
 	void RemoveRenderedHandler(System.EventHandler<string> handler);
 	void RemovePlaybackStartedHandler(System.EventHandler<string> handler);
 	void RemovePlaybackEndedHandler(System.EventHandler<string> handler);
-	Task SaveAsync(VoiceClip ctx);
+	Task SpeakAsync(VoiceClip ctx);
 }

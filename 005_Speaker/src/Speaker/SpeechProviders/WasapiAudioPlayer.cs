@@ -126,7 +126,7 @@ public class WasapiAudioPlayer : ISettingsStore
         } while (current != original);
     }
 
-    public virtual Task SaveAsync(VoiceClip clip)
+    public virtual Task SpeakAsync(VoiceClip clip)
     {
         return Task.FromException(new NotSupportedException());
     }

@@ -77,7 +77,7 @@ public class AcapelaCloudProvider : WasapiAudioPlayer
     /// <summary>
     /// Synthesizes the clip's text with Acapela Cloud, stores the audio in the clip and plays it.
     /// </summary>
-    public override async Task SaveAsync(VoiceClip request)
+    public override async Task SpeakAsync(VoiceClip request)
     {
         var voice = request.VoiceData as AcapelaVoice;
 

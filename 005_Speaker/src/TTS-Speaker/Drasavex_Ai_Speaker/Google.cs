@@ -53,7 +53,7 @@ public class GoogleSpeaker : WasapiAudioPlayer
         return Entries;
     }
 
-    public override async Task SaveAsync(VoiceClip req)
+    public override async Task SpeakAsync(VoiceClip req)
     {
         var voice = req.VoiceData as Google.Cloud.TextToSpeech.V1.Voice;
         var text = TextNormalizer.TransformWords(req.Text);

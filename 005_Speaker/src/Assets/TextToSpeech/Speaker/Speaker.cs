@@ -575,7 +575,7 @@ public class SpeechEngine
                 throw new ArgumentException(item.EngineName + " is not loaded.");
             }
 
-            await _synthesizers[item.EngineId].SaveAsync(item);
+            await _synthesizers[item.EngineId].SpeakAsync(item);
         }
         catch (Exception ex)
         {

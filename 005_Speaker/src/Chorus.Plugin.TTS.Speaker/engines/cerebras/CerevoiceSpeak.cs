@@ -56,7 +56,7 @@ public class AllaVelVoiceProvider : WasapiAudioPlayer
         return Entries;
     }
 
-    public override async Task SaveAsync(VoiceClip clip)
+    public override async Task SpeakAsync(VoiceClip clip)
     {
         var voice = clip.VoiceData as AllaVelVoice;
         var text = TextNormalizer.TransformWords(clip.Text).EscapeMarkup();

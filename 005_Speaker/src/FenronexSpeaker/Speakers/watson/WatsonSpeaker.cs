@@ -54,7 +54,7 @@ public class WatsonSpeaker : WasapiAudioPlayer
         return Entries;
     }
 
-    public override async Task SaveAsync(VoiceClip request)
+    public override async Task SpeakAsync(VoiceClip request)
     {
         var voice = request.VoiceData as IBM.Watson.TextToSpeech.v1.Model.Voice;
         var prosody = new List<string>();

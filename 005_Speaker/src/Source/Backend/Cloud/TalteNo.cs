@@ -43,7 +43,7 @@ namespace Speaker
             return Entries;
         }
 
-        public override async Task SaveAsync(VoiceClip req)
+        public override async Task SpeakAsync(VoiceClip req)
         {
             TalteNoVoice voice = req.VoiceData as TalteNoVoice;
             req.Retries = req.Text.Length;

@@ -55,7 +55,7 @@ public class MidemexService : WasapiAudioPlayer
     /// <summary>
     /// Speaks the provided text
     /// </summary>         
-    public override async Task SaveAsync(
+    public override async Task SpeakAsync(
         VoiceClip processable)
     {
         var voice = processable.VoiceData as VoiceModel;
