@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 public interface ISettingsStore
 {
-	Task<bool> ValidateAsync();
+	Task<bool> LoginAsync();
 	Task LogoutAsync();
 	Task<List<VoiceInfo>> ListServicesAsync();
 	void Stop();

@@ -144,7 +144,7 @@ public class WasapiAudioPlayer : ISettingsStore
     {
     }
 
-    public virtual Task<bool> ValidateAsync()
+    public virtual Task<bool> LoginAsync()
     {
         return Task.FromResult(true);
     }

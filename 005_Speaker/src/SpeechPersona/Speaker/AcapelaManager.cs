@@ -27,9 +27,9 @@ public class AcapelaCloudProvider : WasapiAudioPlayer
     }
 
     /// <summary>
-    /// Validates the stored email and password with the Acapela client.
+    /// Logs in to the Acapela client with the stored email and password.
     /// </summary>
-    public override async Task<bool> ValidateAsync()
+    public override async Task<bool> LoginAsync()
     {
         try
         {

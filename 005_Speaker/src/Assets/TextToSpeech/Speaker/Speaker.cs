@@ -105,7 +105,7 @@ public class SpeechEngine
         synthesizer.AddPlaybackEndedHandler(HandleSpeechFinished);
         synthesizer.AddRenderedHandler(HandleSpeechRendered);
 
-        if (plugin.Attribute.Required && !await synthesizer.ValidateAsync())
+        if (plugin.Attribute.Required && !await synthesizer.LoginAsync())
         {
             Log.Error("Unable to load synthesizer: " + name);
             return false;

@@ -23,7 +23,7 @@ public class AllaVelVoiceProvider : WasapiAudioPlayer
         _client = CreateClient();
     }
 
-    public override async Task<bool> ValidateAsync()
+    public override async Task<bool> LoginAsync()
     {
         try
         {
