@@ -33,7 +33,7 @@ public class SapiVoiceProvider : WasapiAudioPlayer
         return new VoiceInfo(_.Name, _.Culture.Name, _, Registration.Attribute.Id, Registration.Attribute.Name);
     }
 
-    public override Task<List<VoiceInfo>> ListServicesAsync()
+    public override Task<List<VoiceInfo>> ListVoicesAsync()
     {
         Entries = new List<VoiceInfo>();
         Entries.AddRange(installedVoices

@@ -40,7 +40,7 @@ public class AmazonPollyPlugin : WasapiAudioPlayer
             Registration.Attribute.Name);
     }
 
-    public override async Task<List<VoiceInfo>> ListServicesAsync()
+    public override async Task<List<VoiceInfo>> ListVoicesAsync()
     {
         DescribeVoicesResponse response = await mPolly.DescribeVoicesAsync(new DescribeVoicesRequest(), default(CancellationToken)).ConfigureAwait(false);
         mVoices = response.Voices;

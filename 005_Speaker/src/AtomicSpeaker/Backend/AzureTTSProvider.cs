@@ -30,7 +30,7 @@ public class AzureVoiceProvider : WasapiAudioPlayer {
 			Registration.Attribute.Id, Registration.Attribute.Name);
 	}
 
-	public override async Task<List<VoiceInfo>> ListServicesAsync() {
+	public override async Task<List<VoiceInfo>> ListVoicesAsync() {
 		var Config = SpeechConfig.FromSubscription(
 			Settings.SubscriptionKey, Settings.ServiceRegion);
 

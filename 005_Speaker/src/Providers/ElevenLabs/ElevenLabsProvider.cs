@@ -31,7 +31,7 @@ public class SpeechProvider : WasapiAudioPlayer
         return new VoiceInfo($"elevenlabs.{voice.Name}", "ElevenLabs", voice, Registration.Attribute.Id, Registration.Attribute.Name);
     }
 
-    public override async Task<List<VoiceInfo>> ListServicesAsync()
+    public override async Task<List<VoiceInfo>> ListVoicesAsync()
     {
         _voices = await _client.GetVoicesAsync().ConfigureAwait(false);
 

@@ -5,7 +5,7 @@ public interface ISettingsStore
 {
 	Task<bool> LoginAsync();
 	Task LogoutAsync();
-	Task<List<VoiceInfo>> ListServicesAsync();
+	Task<List<VoiceInfo>> ListVoicesAsync();
 	void Stop();
 	bool IsStopSignaled();
 	int EntryCount();

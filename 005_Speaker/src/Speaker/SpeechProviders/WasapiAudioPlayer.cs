@@ -238,7 +238,7 @@ public class WasapiAudioPlayer : ISettingsStore
         return null;
     }
 
-    public virtual Task<List<VoiceInfo>> ListServicesAsync()
+    public virtual Task<List<VoiceInfo>> ListVoicesAsync()
     {
         return Task.FromException<List<VoiceInfo>>(new NotSupportedException());
     }

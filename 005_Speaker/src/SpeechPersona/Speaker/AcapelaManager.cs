@@ -61,7 +61,7 @@ public class AcapelaCloudProvider : WasapiAudioPlayer
     /// <summary>
     /// Returns the list of voices offered by the Acapela client, ordered by name.
     /// </summary>
-    public override async Task<List<VoiceInfo>> ListServicesAsync()
+    public override async Task<List<VoiceInfo>> ListVoicesAsync()
     {
         var voicesResponse = await _acapelaClient
             .GetVoicesAsync()

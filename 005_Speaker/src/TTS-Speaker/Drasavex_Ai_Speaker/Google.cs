@@ -38,7 +38,7 @@ public class GoogleSpeaker : WasapiAudioPlayer
     }
 
 
-    public override async Task<List<VoiceInfo>> ListServicesAsync()
+    public override async Task<List<VoiceInfo>> ListVoicesAsync()
     {
         ListVoicesRequest request = new();
         var response = await _client.ListVoicesAsync(request).ConfigureAwait(false);

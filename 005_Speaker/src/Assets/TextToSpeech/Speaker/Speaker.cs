@@ -114,7 +114,7 @@ public class SpeechEngine
         _synthesizers.TryAdd(name, (ISettingsStore)synthesizer);
         try
         {
-            var voices = await synthesizer.ListServicesAsync().ConfigureAwait(false);
+            var voices = await synthesizer.ListVoicesAsync().ConfigureAwait(false);
             _synthesizerVoices.TryAdd(name, voices);
             RefreshVoices();
         }

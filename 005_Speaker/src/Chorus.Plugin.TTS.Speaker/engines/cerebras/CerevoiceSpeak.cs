@@ -46,7 +46,7 @@ public class AllaVelVoiceProvider : WasapiAudioPlayer
         return new VoiceInfo(displayName, voice.Accent, voice, Registration.Attribute.Id, Registration.Attribute.Name);
     }
 
-    public override async Task<List<VoiceInfo>> ListServicesAsync()
+    public override async Task<List<VoiceInfo>> ListVoicesAsync()
     {
         var voices = await _client.GetVoicesAsync().ConfigureAwait(false);
         Entries = new List<VoiceInfo>();

@@ -36,7 +36,7 @@ public class WatsonSpeaker : WasapiAudioPlayer
         _service = new TextToSpeechService();
     }
 
-    public override async Task<List<VoiceInfo>> ListServicesAsync()
+    public override async Task<List<VoiceInfo>> ListVoicesAsync()
     {
         var result = _service.ListVoices();
         _voices = new List<IBM.Watson.TextToSpeech.v1.Model.Voice>();

@@ -35,7 +35,7 @@ namespace Speaker
             return new VoiceInfo("TalteNo" + b.Name, "Unknown", b, Registration.Attribute.Id, Registration.Attribute.Name);
         }
 
-        public override async Task<List<VoiceInfo>> ListServicesAsync()
+        public override async Task<List<VoiceInfo>> ListVoicesAsync()
         {
             voices = await tmClient.GetVoicesAsync().ConfigureAwait(continueOnCapturedContext: false);
             Entries = new List<VoiceInfo>();

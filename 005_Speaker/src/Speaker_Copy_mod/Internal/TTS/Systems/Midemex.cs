@@ -40,7 +40,7 @@ public class MidemexService : WasapiAudioPlayer
     /// <summary>
     /// Returns the available voices
     /// </summary> 
-    public override async Task<List<VoiceInfo>> ListServicesAsync()
+    public override async Task<List<VoiceInfo>> ListVoicesAsync()
     {
         _voices = await _client.ListVoicesAsync().ConfigureAwait(false);
 
