@@ -7,7 +7,7 @@ public interface ISettingsStore
 	Task LogoutAsync();
 	Task<List<VoiceInfo>> ListVoicesAsync();
 	void Stop();
-	bool IsStopSignaled();
+	bool IsPlaying();
 	int EntryCount();
 	void RemoveRenderedHandler(System.EventHandler<string> handler);
 	void RemovePlaybackStartedHandler(System.EventHandler<string> handler);

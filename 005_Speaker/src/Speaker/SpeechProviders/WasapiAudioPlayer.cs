@@ -131,14 +131,14 @@ public class WasapiAudioPlayer : ISettingsStore
         return Task.FromException(new NotSupportedException());
     }
 
-    public bool IsStopSignaled()
+    public bool IsPlaying()
     {
-        return StopSignal.IsSet;
+        return PlayingSignal.IsSet;
     }
 
     protected readonly AutoResetEvent FrameReady = new AutoResetEvent(false);
 
-    internal readonly ManualResetEventSlim StopSignal = new ManualResetEventSlim(false);
+    internal readonly ManualResetEventSlim PlayingSignal = new ManualResetEventSlim(false);
 
     public WasapiAudioPlayer()
     {
@@ -162,12 +162,12 @@ public class WasapiAudioPlayer : ISettingsStore
     protected virtual void OnPlaybackStarted(string pluginId)
     {
         _playbackStarted?.Invoke(this, pluginId);
-        StopSignal.Set();
+        PlayingSignal.Set();
     }
 
     protected virtual void OnPlaybackEnded(string pluginId)
     {
-        StopSignal.Reset();
+        PlayingSignal.Reset();
         _playbackEnded?.Invoke(this, pluginId);
     }
 
@@ -245,11 +245,11 @@ public class WasapiAudioPlayer : ISettingsStore
 
     public virtual void Stop()
     {
-        if (StopSignal.IsSet)
+        if (PlayingSignal.IsSet)
         {
             Output.Stop();
-            if (StopSignal.IsSet)
-                StopSignal.Wait();
+            if (PlayingSignal.IsSet)
+                PlayingSignal.Wait();
         }
     }
 }

@@ -74,7 +74,7 @@ public class SpeechEngine
     /// <value>The synthesizers.</value>
     public List<string> Synthesizers => _synthesizers.Keys.ToList();
 
-    private bool AnySpeaking => _synthesizers.Values.Any(s => s.IsStopSignaled());
+    private bool AnySpeaking => _synthesizers.Values.Any(s => s.IsPlaying());
 
     #region Public Methods
 
@@ -403,7 +403,7 @@ public class SpeechEngine
     {
         foreach (var pair in _synthesizers)
         {
-            if (pair.Value.IsStopSignaled())
+            if (pair.Value.IsPlaying())
             {
                 pair.Value.Stop();
             }
