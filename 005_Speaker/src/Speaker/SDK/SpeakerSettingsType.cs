@@ -8,7 +8,7 @@ public interface ISettingsStore
 	Task<List<VoiceInfo>> ListVoicesAsync();
 	void Stop();
 	bool IsPlaying();
-	int EntryCount();
+	int VoiceCount();
 	void RemoveRenderedHandler(System.EventHandler<string> handler);
 	void RemovePlaybackStartedHandler(System.EventHandler<string> handler);
 	void RemovePlaybackEndedHandler(System.EventHandler<string> handler);

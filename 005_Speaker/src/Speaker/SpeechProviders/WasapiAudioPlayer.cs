@@ -49,7 +49,7 @@ public class WasapiAudioPlayer : ISettingsStore
         internal set { _entries = value; }
     }
 
-    public int EntryCount()
+    public int VoiceCount()
     {
         return Entries?.Count ?? -1;
     }

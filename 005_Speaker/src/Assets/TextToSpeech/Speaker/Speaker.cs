@@ -177,15 +177,15 @@ public class SpeechEngine
     }
 
     /// <summary>
-    /// Gets the character limit of a synthesizer.
+    /// Gets the number of voices a synthesizer has listed.
     /// </summary>
     /// <param name="name">The synthesizer name.</param>
-    /// <returns>The limit, or -1 if the synthesizer is not loaded.</returns>
-    public int GetCharacterLimit(string name)
+    /// <returns>The count, or -1 if the synthesizer is not loaded.</returns>
+    public int GetVoiceCount(string name)
     {
         if (_synthesizers.TryGetValue(name, out var synthesizer))
         {
-            return synthesizer.EntryCount();
+            return synthesizer.VoiceCount();
         }
 
         return -1;
