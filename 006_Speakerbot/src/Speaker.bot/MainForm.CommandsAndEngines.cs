@@ -132,7 +132,7 @@ public partial class MainForm : Form
 
         settings.textToSpeech.Engines.Remove(voice);
 
-        EventSource.LoadVoiceAsync(voice);
+        EventSource.DisconnectEngineAsync(voice);
 
         voiceTypes.Remove(voice);
         voiceButtons[voice].Enabled = true;

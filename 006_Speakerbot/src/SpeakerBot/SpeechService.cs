@@ -554,7 +554,7 @@ public class SpeechService : IRefreshable
     /// Unloads the voices of a given type (its engine logs out).
     /// </summary>
     /// <param name="voiceType">Type of voice to unload.</param>
-    public async Task LoadVoiceAsync(VoiceType voiceType)
+    public async Task DisconnectEngineAsync(VoiceType voiceType)
     {
         await _engine.RemoveSynthesizerAsync(EngineIds[voiceType]);
         ReloadVoices();
