@@ -124,7 +124,7 @@ public class TwitchTests
     public void BanDropsThatViewersQueuedSpeech()
     {
         var bot = Shared.Value;
-        bot.Speech.Stop();
+        bot.Speech.ClearQueue();
         bot.Chat("41", "", "first from the banned");
         bot.Chat("42", "", "from another viewer");
         bot.Chat("41", "", "second from the banned");

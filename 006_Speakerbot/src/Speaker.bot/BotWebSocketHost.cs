@@ -529,7 +529,7 @@ public class BotWebSocketHost
     {
         var response = new ResponseBuilder(command);
         
-        _speechService.Stop();
+        _speechService.ClearQueue();
         return response.BaseEventFormat(null);
     }
 
@@ -538,7 +538,7 @@ public class BotWebSocketHost
         var response = new ResponseBuilder(command);
 
         if (_speechService.IsSpeaking)
-            _speechService.Reset();
+            _speechService.StopSpeaking();
         return response.BaseEventFormat(null);
     }
     
@@ -546,8 +546,8 @@ public class BotWebSocketHost
     {
         var response = new ResponseBuilder(command);
         
-        _speechService.Stop();
-        _speechService.Reset();
+        _speechService.ClearQueue();
+        _speechService.StopSpeaking();
 
         _settings.Enabled = false;
         

@@ -274,7 +274,7 @@ public partial class MainForm : Form
     private void RefreshAfterVoiceChange(object sender, EventArgs e)
     {
         this.settings.Enabled = false;
-        this.EventSource.Stop();
-        this.EventSource.Reset();
+        this.EventSource.ClearQueue();
+        this.EventSource.StopSpeaking();
     }
 }

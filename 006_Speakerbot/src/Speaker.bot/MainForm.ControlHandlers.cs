@@ -156,8 +156,8 @@ public partial class MainForm : Form
     private void disconnectButton_Click(object sender, EventArgs e)
     {
         settings.Enabled = false;
-        EventSource.Stop();
-        EventSource.Reset();
+        EventSource.ClearQueue();
+        EventSource.StopSpeaking();
     }
 
     private void previewTextBox_TextChanged(object sender, EventArgs e)

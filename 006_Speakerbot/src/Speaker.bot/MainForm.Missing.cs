@@ -171,9 +171,9 @@ public partial class MainForm
 
     private void OnResumeSpeechClick(object sender, EventArgs e) => EventSource.Resume();
 
-    private void OnSkipSpeechClick(object sender, EventArgs e) => EventSource.Reset();
+    private void OnSkipSpeechClick(object sender, EventArgs e) => EventSource.StopSpeaking();
 
-    private void OnClearQueueClick(object sender, EventArgs e) => EventSource.Stop();
+    private void OnClearQueueClick(object sender, EventArgs e) => EventSource.ClearQueue();
 
     private Task RunResetAsync()
     {

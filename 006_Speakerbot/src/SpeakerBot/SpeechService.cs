@@ -587,7 +587,7 @@ public class SpeechService : IRefreshable
     /// <summary>
     /// Clears the messages waiting to be spoken.
     /// </summary>
-    public void Stop()
+    public void ClearQueue()
     {
         _engine.Skip();
     }
@@ -595,7 +595,7 @@ public class SpeechService : IRefreshable
     /// <summary>
     /// Stops the message being spoken.
     /// </summary>
-    public void Reset()
+    public void StopSpeaking()
     {
         _engine.Stop();
     }

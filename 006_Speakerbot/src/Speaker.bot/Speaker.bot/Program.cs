@@ -402,7 +402,7 @@ internal static class Program {
             var speech = Services.GetService<SpeechService>();
             if (speech.IsSpeaking) {
                 speech.Pause();
-                speech.Stop();
+                speech.ClearQueue();
             }
 
             speech.Shutdown();

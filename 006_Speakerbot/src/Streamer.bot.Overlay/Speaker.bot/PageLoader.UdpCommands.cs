@@ -12,7 +12,7 @@ public partial class PageLoader
 		{
 			case "skip":
 				RaisePairReceived("Chat", "Skipping the current message");
-				diagnosticLog.Reset();
+				diagnosticLog.StopSpeaking();
 				return;
 			case "resume":
 			case "enable":
@@ -22,13 +22,13 @@ public partial class PageLoader
 			case "pause":
 			case "disable":
 				RaisePairReceived("Chat", "Speaker disabled");
-				diagnosticLog.Stop();
-				diagnosticLog.Reset();
+				diagnosticLog.ClearQueue();
+				diagnosticLog.StopSpeaking();
 				settings.Enabled = false;
 				return;
 			case "clear":
 				RaisePairReceived("Chat", "Queue cleared");
-				diagnosticLog.Stop();
+				diagnosticLog.ClearQueue();
 				return;
 			case "start":
 				RaisePairReceived("Chat", "Speech started");
@@ -38,7 +38,7 @@ public partial class PageLoader
 				if(diagnosticLog.IsSpeaking)
 				{
 					RaisePairReceived("Speech", "Speech stopped");
-					diagnosticLog.Reset();
+					diagnosticLog.StopSpeaking();
 				}
 				return;
 			case "speak.chat":
