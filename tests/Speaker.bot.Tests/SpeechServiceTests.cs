@@ -96,8 +96,8 @@ public class SpeechServiceTests
         foreach (var report in new[] { Chat(ann, "m1", "First."), Chat(ann, "m2", "Second."), Chat(bob, "m3", "Third.") })
             speech.SpeakText(report.Label, voice, null, report);
 
-        var deleted = speech.FindVoice("1", "m2");
-        var banned = speech.FindVoice("2");
+        var deleted = speech.CancelViewerMessages("1", "m2");
+        var banned = speech.CancelViewerMessages("2");
         speech.Resume();
 
         Assert.Equal((1, false), (deleted.Level, deleted.IsEnabled));

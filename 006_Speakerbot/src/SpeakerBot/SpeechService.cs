@@ -760,7 +760,7 @@ public class SpeechService : IRefreshable
     /// Drops the messages of a viewer (only the given chat message when one is named): those waiting are cancelled, the
     /// one being spoken is stopped.
     /// </summary>
-    public ToggleState FindVoice(string userId, string messageId = null)
+    public ToggleState CancelViewerMessages(string userId, string messageId = null)
     {
         return _engine.CancelWhere(item =>
         {

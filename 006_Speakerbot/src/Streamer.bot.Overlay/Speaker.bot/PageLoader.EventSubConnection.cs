@@ -83,7 +83,7 @@ public partial class PageLoader
     {
       return;
     }
-    voice = this.diagnosticLog.FindVoice(x.UserId, GetReplyParentId(x));
+    voice = this.diagnosticLog.CancelViewerMessages(x.UserId, GetReplyParentId(x));
     if (!IsModerator(voice) && !IsVip(voice))
     {
       return;
