@@ -73,7 +73,7 @@ public partial class MainForm : Form
 		}
 		try
 		{
-			if (await EventSource.EnsureVoiceAsync())
+			if (await EventSource.ConnectWindowsAsync())
 			{
 				settings.textToSpeech.Engines.Add(VoiceType.Windows);
 				addSapiButton.Enabled = false;

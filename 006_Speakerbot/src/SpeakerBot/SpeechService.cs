@@ -167,7 +167,7 @@ public class SpeechService : IRefreshable
 
         if (enabled.Contains(VoiceType.Windows))
         {
-            await EnsureVoiceAsync();
+            await ConnectWindowsAsync();
         }
 
         if (enabled.Contains(VoiceType.Amazon))
@@ -534,7 +534,7 @@ public class SpeechService : IRefreshable
     /// <summary>
     /// Loads the local voices.
     /// </summary>
-    public async Task<bool> EnsureVoiceAsync()
+    public async Task<bool> ConnectWindowsAsync()
     {
         try
         {
