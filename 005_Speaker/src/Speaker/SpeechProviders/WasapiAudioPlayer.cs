@@ -136,7 +136,7 @@ public class WasapiAudioPlayer : ISettingsStore
         return PlayingSignal.IsSet;
     }
 
-    protected readonly AutoResetEvent FrameReady = new AutoResetEvent(false);
+    protected readonly AutoResetEvent PlaybackDone = new AutoResetEvent(false);
 
     internal readonly ManualResetEventSlim PlayingSignal = new ManualResetEventSlim(false);
 
@@ -177,7 +177,7 @@ public class WasapiAudioPlayer : ISettingsStore
         Output.Dispose();
         Output = null;
         OnPlaybackEnded(Registration.Attribute.Id);
-        FrameReady.Set();
+        PlaybackDone.Set();
     }
 
     protected void PlayBuffered(BufferedWaveProvider provider, Guid? deviceId, float volume = 1f)
@@ -211,10 +211,10 @@ public class WasapiAudioPlayer : ISettingsStore
             Volume = volume
         };
         Output.Init(volumeProvider);
-        FrameReady.Reset();
+        PlaybackDone.Reset();
         Output.Play();
         OnPlaybackStarted(Registration.Attribute.Id);
-        FrameReady.WaitOne();
+        PlaybackDone.WaitOne();
     }
 
     private MMDevice FindRenderDevice(Guid? deviceId)
