@@ -55,7 +55,7 @@ public class SpeechEngineTests
         engine.SpeechFinished += (s, clip) => events.Enqueue("finished");
         engine.SpeechFailed += (s, clip) => events.Enqueue("failed: " + clip.ExceptionText);
 
-        var id = engine.AddToQueue("Hello from the speaker bot.", Voice, cacheUri: Guid.Parse(device.ID.Split('.')[4].Trim('{', '}')));
+        var id = engine.AddToQueue("Hello from the speaker bot.", Voice, deviceId: Guid.Parse(device.ID.Split('.')[4].Trim('{', '}')));
 
         Assert.NotEqual(Guid.Empty, id);
         Assert.True(WaitFor(() => events.Count >= 3));

@@ -78,7 +78,7 @@ public class TtsCloudTests : IClassFixture<TtsCloudFixture>
             Assert.Equal(Espeak.Voices.Count, voices.Count);
 
             engine.AddToQueue("Hello from the speaker bot.", voices.First(v => v.Name.Contains("America")).Name, pitch: 0,
-                cacheUri: Guid.Parse(device.ID.Split('.')[4].Trim('{', '}')));
+                deviceId: Guid.Parse(device.ID.Split('.')[4].Trim('{', '}')));
 
             Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
             Assert.Null(failure);

@@ -24,7 +24,7 @@ public class SpeechEngine
     private VoiceClip _current;
     private State _state;
     private readonly ManualResetEventSlim _pauseEvent;
-    private readonly ManualResetEventSlim _resetEvent;
+    private readonly ManualResetEventSlim _speakingEvent;
     private readonly ConcurrentDictionary<string, ISettingsStore> _synthesizers = new ConcurrentDictionary<string, ISettingsStore>();
     private readonly ConcurrentDictionary<string, List<VoiceInfo>> _synthesizerVoices = new ConcurrentDictionary<string, List<VoiceInfo>>();
 
@@ -37,7 +37,7 @@ public class SpeechEngine
         _voices = new List<VoiceInfo>();
         _queueItems = new ConcurrentQueue<VoiceClip>();
         _pauseEvent = new ManualResetEventSlim(false);
-        _resetEvent = new ManualResetEventSlim(false);
+        _speakingEvent = new ManualResetEventSlim(false);
         _shutdownToken = new CancellationTokenSource();
         _thread = new Thread(ThreadStart);
         _thread.Start();
@@ -66,7 +66,7 @@ public class SpeechEngine
     /// <summary>
     /// Gets a value indicating whether the speaking signal is set.
     /// </summary>
-    public bool IsSpeaking => _resetEvent.IsSet;
+    public bool IsSpeaking => _speakingEvent.IsSet;
 
     /// <summary>
     /// Gets the synthesizers.
@@ -308,13 +308,13 @@ public class SpeechEngine
     /// <summary>
     /// Gets a random voice with randomized settings.
     /// </summary>
-    /// <param name="volume">The volume.</param>
     /// <param name="pitch">The pitch.</param>
-    public VoiceDescriptor GetRandomVoice(double volume = 1, double pitch = 1)
+    /// <param name="rate">The rate.</param>
+    public VoiceDescriptor GetRandomVoice(double pitch = 1, double rate = 1)
     {
         var voice = SelectVoice(string.Empty, true);
-        RandomizeVoice(true, voice.EngineId, ref volume, ref pitch);
-        return new VoiceDescriptor(voice, volume, 1, pitch);
+        RandomizeVoice(true, voice.EngineId, ref pitch, ref rate);
+        return new VoiceDescriptor(voice, pitch, 1, rate);
     }
 
     /// <summary>
@@ -322,26 +322,26 @@ public class SpeechEngine
     /// </summary>
     /// <param name="text">The text.</param>
     /// <param name="voiceName">The voice name.</param>
+    /// <param name="pitch">The pitch.</param>
     /// <param name="volume">The volume.</param>
     /// <param name="rate">The rate.</param>
-    /// <param name="pitch">The pitch.</param>
-    /// <param name="cacheUri">The cache URI.</param>
+    /// <param name="deviceId">The output device.</param>
     /// <param name="context">The context.</param>
-    /// <param name="cacheAsWav">if set to <c>true</c> [cache as wav].</param>
+    /// <param name="skipPlayback">if set to <c>true</c>, the clip is rendered but not played.</param>
     /// <returns>Guid.</returns>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public Guid AddToQueue(string text, string voiceName, double volume = 1, float rate = 1.0f, double pitch = 1, Guid? cacheUri = null, object context = null, bool cacheAsWav = false)
+    public Guid AddToQueue(string text, string voiceName, double pitch = 1, float volume = 1.0f, double rate = 1, Guid? deviceId = null, object context = null, bool skipPlayback = false)
     {
         var isRandom = string.Equals(RandomVoiceName, voiceName, StringComparison.OrdinalIgnoreCase);
         var voice = SelectVoice(voiceName, isRandom);
         if (isRandom)
         {
-            RandomizeVoice(isRandom, voice.EngineId, ref volume, ref pitch);
+            RandomizeVoice(isRandom, voice.EngineId, ref pitch, ref rate);
         }
 
         text = text.Replace("[break ", "<break ");
         text = text.Replace("/]", "/>");
-        var item = new VoiceClip(text, isRandom, voice, volume, rate, pitch, cacheUri, context, cacheAsWav);
+        var item = new VoiceClip(text, isRandom, voice, pitch, volume, rate, deviceId, context, skipPlayback);
 
         return EnqueueItem(item);
     }
@@ -508,7 +508,7 @@ public class SpeechEngine
         Console.WriteLine(plugin.Attribute.Name + " speaking");
         SpeechStarted?.Invoke(this, _current);
         SetState(State.Speaking);
-        _resetEvent.Set();
+        _speakingEvent.Set();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -522,7 +522,7 @@ public class SpeechEngine
         Console.WriteLine(plugin.Attribute.Name + " completed");
         SpeechFinished?.Invoke(this, _current);
         SetState(IsPaused ? State.Paused : State.Waiting);
-        _resetEvent.Reset();
+        _speakingEvent.Reset();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -602,26 +602,26 @@ public class SpeechEngine
         return CollectionExtensions.PickRandom(_voices.Where(v => !v.ExcludeFromRandom));
     }
 
-    private void RandomizeVoice(bool isRandom, string engineId, ref double volume, ref double pitch)
+    private void RandomizeVoice(bool isRandom, string engineId, ref double pitch, ref double rate)
     {
         if (!isRandom) return;
 
-        if (volume != 1)
+        if (pitch != 1)
         {
-            volume = 1;
+            pitch = 1;
         }
         else
         {
-            volume = _random.Next(-2, 3);
+            pitch = _random.Next(-2, 3);
         }
 
-        if (pitch == 1)
+        if (rate == 1)
         {
-            pitch = _random.Next(-10, 11);
+            rate = _random.Next(-10, 11);
         }
         else
         {
-            pitch = 0;
+            rate = 0;
         }
     }
 
