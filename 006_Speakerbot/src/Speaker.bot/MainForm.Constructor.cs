@@ -77,7 +77,7 @@ public partial class MainForm : Form
         mainTabControl.TabPages.Remove(hiddenTabPage);
         this.settings.PropertyChanged += OnSettingChanged;
         sessionListBox.DataSource = channels;
-        speakerListBox.DataSource = presets;
+        spokenListBox.DataSource = presets;
         Serilog.Log.Information(Module.s<string>(-1826251218));
         EventSource.SpeechRendered += ScheduleVoiceUpdate;
         EventSource.SpeechQueued += ScheduleSpeakerRefresh;
@@ -201,7 +201,7 @@ public partial class MainForm : Form
         exitMenuItem.Click += OnExitMenuClick;
         trayOpenMenuItem.Click += OnShowMenuClick;
         trayExitMenuItem.Click += OnExitMenuClick;
-        optionsMenuItem.Click += OnOptionsClick;
+        checkForUpdatesMenuItem.Click += OnCheckForUpdatesClick;
         startMenuItem.Click += OnStartClickedAsync;
         helpMenuItem5.Click += DelegateCache.Instance.OpenSourceDirectory;
         refreshTimer.AutoReset = false;

@@ -97,7 +97,7 @@ public partial class MainForm : Form
         SetEnabled(applyFilterButton, !IsTextEmpty(GetControlText(filterTextBox)) && !settings.badWords.Contains(GetControlText(filterTextBox)));
     }
 
-    private void applyButton_Click(object sender, EventArgs e)
+    private void saveAllButton_Click(object sender, EventArgs e)
     {
         settings.Save();
         Catalog.SaveState();
@@ -153,7 +153,7 @@ public partial class MainForm : Form
         }
     }
 
-    private void disconnectButton_Click(object sender, EventArgs e)
+    private void stopSpeakingButton_Click(object sender, EventArgs e)
     {
         settings.Enabled = false;
         EventSource.ClearQueue();
@@ -195,7 +195,7 @@ public partial class MainForm : Form
             settings.textToSpeech.DeviceGuid = GetProfileId(device);
     }
 
-    private void clearButton_Click(object sender, EventArgs e)
+    private void refreshDevicesButton_Click(object sender, EventArgs e)
     {
         RefreshProfiles(Provider);
     }

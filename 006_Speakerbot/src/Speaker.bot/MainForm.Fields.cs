@@ -373,7 +373,7 @@ public partial class MainForm : Form
     private ToolStripSeparator printToolSeparator;
     private Label printMarginLabel;
     private TextBox printMarginTextBox;
-    private Button disconnectButton;
+    private Button stopSpeakingButton;
     private TabPage helpTab;
     private GroupBox helpGroup;
     private Panel helpPanel;

@@ -145,7 +145,7 @@ public partial class MainForm
     }
 
     /// <summary>Starts ShowDialogStateMachine (MainForm.DesignerHelpers.cs): the update check asked for from the menu.</summary>
-    private void OnOptionsClick(object sender, EventArgs e)
+    private void OnCheckForUpdatesClick(object sender, EventArgs e)
     {
         var machine = new ShowDialogStateMachine { Builder = AsyncVoidMethodBuilder.Create(), Owner = this, State = -1 };
         machine.Builder.Start(ref machine);

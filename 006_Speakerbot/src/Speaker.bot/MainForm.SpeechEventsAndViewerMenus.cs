@@ -295,9 +295,9 @@ clearHistoryMenuItem.Enabled = true;
 pastVoicesContextMenu.Show(Cursor.Position);
 }
 
-private void OnSpeakerListMouseDown(object sender, MouseEventArgs e)
+private void OnSpokenListMouseDoubleClick(object sender, MouseEventArgs e)
 {
-var session = (speakerListBox.SelectedItem as ReportBase)?.Measurement;
+var session = (spokenListBox.SelectedItem as ReportBase)?.Measurement;
 if(session == null)
 {
 return;
