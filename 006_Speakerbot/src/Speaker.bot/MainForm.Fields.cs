@@ -72,7 +72,7 @@ public partial class MainForm : Form
     private Label searchLabel;
     private CheckBox matchCaseCheck;
     private CheckBox wholeWordCheck;
-    private TextBox nameTextBox3;
+    private TextBox pitchTextBox;
     private Label nameLabel;
     private TextBox pathTextBox;
     private Label pathLabel;
@@ -138,7 +138,7 @@ public partial class MainForm : Form
     private GroupBox navigationGroup;
     private Button ClearButton;
     private Button searchButton;
-    private TextBox SearchBox;
+    private TextBox speakerNameTextBox;
     private ListBox PatternList;
     private Label navigationLabel;
     private ComboBox ModeCombo;
@@ -252,7 +252,7 @@ public partial class MainForm : Form
     private Label replacementLabel;
     private CheckBox EnabledCheck;
     private Button DeleteButton;
-    private Button AddButton;
+    private Button resetVoiceButton;
     private Button UpdateButton;
     private TextBox PatternBox;
     private Label fileNotesLabel;
@@ -347,7 +347,7 @@ public partial class MainForm : Form
     private CheckBox readEmotesCheckBox;
     private GroupBox treeDisplayGroup;
     private Button treeExpandButton;
-    private Button ResetButton;
+    private Button addVoiceToSpeakerButton;
     private TextBox NewPatternBox;
     private ListBox WordList;
     private TabControl tertiaryTabs;

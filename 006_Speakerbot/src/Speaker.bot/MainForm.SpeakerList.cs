@@ -9,8 +9,8 @@ public partial class MainForm : Form
 		DefaultsContext context = new DefaultsContext();
 		if (deviceListView.SelectedItems.Count != 1)
 		{
-			RewardList.Items.Clear();
-			ResetButton.Enabled = false;
+			speakerVoicesListView.Items.Clear();
+			addVoiceToSpeakerButton.Enabled = false;
 			return;
 		}
 
@@ -20,15 +20,15 @@ public partial class MainForm : Form
 			throw CreateArgumentException(Module.t<string>(-80367705));
 		}
 
-		RewardList.Items.Clear();
-		RewardList.BeginUpdate();
+		speakerVoicesListView.Items.Clear();
+		speakerVoicesListView.BeginUpdate();
 		foreach (VoicePreset voice in context.Audio.Device.Voices)
 		{
-			RewardList.Items.Add(new MeasureListViewItem(voice));
+			speakerVoicesListView.Items.Add(new MeasureListViewItem(voice));
 		}
-		RewardList.EndUpdate();
-		SearchBox.Text = context.Audio.Device.Name;
-		ResetButton.Enabled = true;
+		speakerVoicesListView.EndUpdate();
+		speakerNameTextBox.Text = context.Audio.Device.Name;
+		addVoiceToSpeakerButton.Enabled = true;
 
 		UsageTree.BeginUpdate();
 		UsageTree.Nodes.Clear();
@@ -85,10 +85,10 @@ public partial class MainForm : Form
 		UsageTree.EndUpdate();
 
 		int index = filteredVoices.FindIndex(context.MatchesAudioDevice);
-		VoiceCombo.SelectedIndex = index;
+		speakerDeviceCombo.SelectedIndex = index;
 	}
 
-	private void VoiceCombo_SelectionChangeCommitted(object sender, EventArgs e)
+	private void SpeakerDeviceCombo_SelectionChangeCommitted(object sender, EventArgs e)
 	{
 		if (deviceListView.SelectedItems.Count != 1)
 		{
@@ -101,7 +101,7 @@ public partial class MainForm : Form
 			throw CreateArgumentException(Module.t<string>(-80367705));
 		}
 
-		NamedItem audioDevice = VoiceCombo.SelectedItem as NamedItem;
+		NamedItem audioDevice = speakerDeviceCombo.SelectedItem as NamedItem;
 		if (audioDevice != null)
 		{
 			deviceRegistry.SetSpeakerAudioDevice(item.Device, GetProfileId(audioDevice));
@@ -153,9 +153,9 @@ public partial class MainForm : Form
 		}
 	}
 
-	private void SearchBox_TextChanged(object sender, EventArgs e)
+	private void SpeakerNameTextBox_TextChanged(object sender, EventArgs e)
 	{
-		bool exists = deviceRegistry.ContainsSpeakerName(SearchBox.Text);
+		bool exists = deviceRegistry.ContainsSpeakerName(speakerNameTextBox.Text);
 		if (deviceListView.SelectedItems.Count == 1)
 		{
 			DeviceListItem item = deviceListView.SelectedItems[0] as DeviceListItem;
@@ -164,18 +164,18 @@ public partial class MainForm : Form
 				throw CreateArgumentException(Module.p<string>(-1312698311));
 			}
 
-			bool sameName = StringsEqual(item.Device.Name, SearchBox.Text);
-			SaveButton.Enabled = !(sameName & exists);
+			bool sameName = StringsEqual(item.Device.Name, speakerNameTextBox.Text);
+			renameSpeakerButton.Enabled = !(sameName & exists);
 		}
-		ApplyButton.Enabled = !exists;
+		addSpeakerButton.Enabled = !exists;
 	}
 
-	private void ApplyButton_Click(object sender, EventArgs e)
+	private void AddSpeakerButton_Click(object sender, EventArgs e)
 	{
-		deviceRegistry.AddSpeaker(SearchBox.Text);
+		deviceRegistry.AddSpeaker(speakerNameTextBox.Text);
 	}
 
-	private void SaveButton_Click(object sender, EventArgs e)
+	private void RenameSpeakerButton_Click(object sender, EventArgs e)
 	{
 		if (deviceListView.SelectedItems.Count != 1)
 		{
@@ -188,55 +188,55 @@ public partial class MainForm : Form
 			throw CreateArgumentException(Module.r<string>(1584189257));
 		}
 
-		deviceRegistry.RenameSpeaker(item.Device, SearchBox.Text);
-		SaveButton.Enabled = false;
-		ApplyButton.Enabled = false;
+		deviceRegistry.RenameSpeaker(item.Device, speakerNameTextBox.Text);
+		renameSpeakerButton.Enabled = false;
+		addSpeakerButton.Enabled = false;
 	}
 
-	private void RewardList_MouseUp(object sender, MouseEventArgs e)
+	private void SpeakerVoicesListView_MouseDown(object sender, MouseEventArgs e)
 	{
 		if (e.Button != MouseButtons.Right || deviceListView.SelectedItems.Count != 1)
 		{
 			return;
 		}
 
-		ListViewHitTestInfo hit = RewardList.HitTest(e.X, e.Y);
-		SortMenuItem.Visible = false;
-		DeleteMenuItem.Visible = true;
+		ListViewHitTestInfo hit = speakerVoicesListView.HitTest(e.X, e.Y);
+		removeSpeakerVoiceMenuItem.Visible = false;
+		removeAllSpeakerVoicesMenuItem.Visible = true;
 		MeasureListViewItem item = hit.Item as MeasureListViewItem;
 		if (item != null)
 		{
-			RewardListMenu.Tag = item;
-			SortMenuItem.Visible = true;
+			speakerVoicesMenu.Tag = item;
+			removeSpeakerVoiceMenuItem.Visible = true;
 		}
-		RewardListMenu.Show(Cursor.Position);
+		speakerVoicesMenu.Show(Cursor.Position);
 	}
 
-	private void RewardList_SelectedIndexChanged(object sender, EventArgs e)
+	private void SpeakerVoicesListView_SelectedIndexChanged(object sender, EventArgs e)
 	{
-		if (RewardList.SelectedItems.Count != 1)
+		if (speakerVoicesListView.SelectedItems.Count != 1)
 		{
 			return;
 		}
 
-		MeasureListViewItem item = RewardList.SelectedItems[0] as MeasureListViewItem;
+		MeasureListViewItem item = speakerVoicesListView.SelectedItems[0] as MeasureListViewItem;
 		if (item == null)
 		{
 			throw CreateArgumentException(Module.t<string>(965040116));
 		}
 
-		nameTextBox3.Text = item.Measure.Pitch.ToString(System.Globalization.CultureInfo.InvariantCulture);
-		addressTextBox.Text = item.Measure.Rate.ToString(System.Globalization.CultureInfo.InvariantCulture);
-		SpeedSlider.Value = (int)(item.Measure.Volume * 100f);
-		int presetIndex = FindComboBoxString(PresetCombo, item.Measure.Name);
-		PresetCombo.SelectedIndex = presetIndex;
+		pitchTextBox.Text = item.Measure.Pitch.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		rateTextBox.Text = item.Measure.Rate.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		volumeSlider.Value = (int)(item.Measure.Volume * 100f);
+		int presetIndex = FindComboBoxString(speakerVoiceCombo, item.Measure.Name);
+		speakerVoiceCombo.SelectedIndex = presetIndex;
 	}
 
-	private void DeviceList_KeyDown(object sender, KeyEventArgs e)
+	private void SpeakerVoicesListView_KeyUp(object sender, KeyEventArgs e)
 	{
 		if (e.KeyCode == Keys.Delete)
 		{
-			RefreshDeviceList();
+			RemoveSelectedSpeakerVoice();
 		}
 	}
 }

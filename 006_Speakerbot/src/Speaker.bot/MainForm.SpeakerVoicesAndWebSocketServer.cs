@@ -3,16 +3,16 @@ using System.Windows.Forms;
 
 public partial class MainForm : Form
 {
-    private void OnRefreshClick(object b, EventArgs x)
+    private void OnRemoveSpeakerVoiceClick(object b, EventArgs x)
     {
-        RefreshDeviceList();
+        RemoveSelectedSpeakerVoice();
     }
 
-    private void RefreshDeviceList()
+    private void RemoveSelectedSpeakerVoice()
     {
-        if (RewardList.SelectedItems.Count != 1) return;
+        if (speakerVoicesListView.SelectedItems.Count != 1) return;
 
-        MeasureListViewItem item = RewardList.SelectedItems[0] as MeasureListViewItem;
+        MeasureListViewItem item = speakerVoicesListView.SelectedItems[0] as MeasureListViewItem;
         if (item == null)
             throw new ArgumentException(Module.s<string>(-1588806876));
 
@@ -24,10 +24,10 @@ public partial class MainForm : Form
 
         deviceRegistry.RemoveVoice(device.Device, item.Measure);
 
-        RewardList.Items.Remove(item);
+        speakerVoicesListView.Items.Remove(item);
     }
 
-    private void RemoveSelectedDevice(object b, EventArgs x)
+    private void OnRemoveAllSpeakerVoicesClick(object b, EventArgs x)
     {
         if (deviceListView.SelectedItems.Count != 1) return;
 
@@ -36,19 +36,19 @@ public partial class MainForm : Form
             throw new ArgumentException(Module.p<string>(-1312698311));
 
         deviceRegistry.ClearVoices(device.Device);
-        RewardList.Items.Clear();
+        speakerVoicesListView.Items.Clear();
     }
 
-    private void AddDevice(object b, EventArgs x)
+    private void TestVoice(object b, EventArgs x)
     {
         VoicePreset preset = new VoicePreset
         {
-            Pitch = InvariantDoubleExtensions.ToInvariantDouble(nameTextBox3.Text),
-            Rate = InvariantDoubleExtensions.ToInvariantDouble(addressTextBox.Text),
-            Volume = SpeedSlider.Value / 100f
+            Pitch = InvariantDoubleExtensions.ToInvariantDouble(pitchTextBox.Text),
+            Rate = InvariantDoubleExtensions.ToInvariantDouble(rateTextBox.Text),
+            Volume = volumeSlider.Value / 100f
         };
 
-        VoiceInfo voice = PresetCombo.SelectedItem as VoiceInfo;
+        VoiceInfo voice = speakerVoiceCombo.SelectedItem as VoiceInfo;
 
         if (voice == null)
             preset.Name = Module.t<string>(1661798637);
@@ -58,22 +58,22 @@ public partial class MainForm : Form
         TargetDisplay target = new TargetDisplay
         {
             Target = preset,
-            Label = locationTextBox.Text
+            Label = voiceTestTextBox.Text
         };
 
-        EventSource.SpeakText(locationTextBox.Text, preset, settings.textToSpeech.DeviceGuid, target);
+        EventSource.SpeakText(voiceTestTextBox.Text, preset, settings.textToSpeech.DeviceGuid, target);
     }
 
     private void ResetFormFields(object b, EventArgs x)
     {
-        locationTextBox.Text = Module.r<string>(-1531807590);
-        nameTextBox3.Text = Module.r<string>(721122037);
-        addressTextBox.Text = Module.p<string>(-336221595);
-        SpeedSlider.Value = 100;
-        PresetCombo.SelectedIndex = 0;
+        voiceTestTextBox.Text = Module.r<string>(-1531807590);
+        pitchTextBox.Text = Module.r<string>(721122037);
+        rateTextBox.Text = Module.p<string>(-336221595);
+        volumeSlider.Value = 100;
+        speakerVoiceCombo.SelectedIndex = 0;
     }
 
-    private void SaveDevice(object b, EventArgs x)
+    private void AddVoiceToSpeaker(object b, EventArgs x)
     {
         if (deviceListView.SelectedItems.Count != 1) return;
 
@@ -83,12 +83,12 @@ public partial class MainForm : Form
 
         VoicePreset preset = new VoicePreset
         {
-            Pitch = InvariantDoubleExtensions.ToInvariantDouble(nameTextBox3.Text),
-            Rate = InvariantDoubleExtensions.ToInvariantDouble(addressTextBox.Text),
-            Volume = SpeedSlider.Value / 100f
+            Pitch = InvariantDoubleExtensions.ToInvariantDouble(pitchTextBox.Text),
+            Rate = InvariantDoubleExtensions.ToInvariantDouble(rateTextBox.Text),
+            Volume = volumeSlider.Value / 100f
         };
 
-        VoiceInfo voice = PresetCombo.SelectedItem as VoiceInfo;
+        VoiceInfo voice = speakerVoiceCombo.SelectedItem as VoiceInfo;
 
         if (voice != null)
             preset.Name = voice.Name;
@@ -96,14 +96,14 @@ public partial class MainForm : Form
             preset.Name = Module.q<string>(-1996883793);
 
         deviceRegistry.AddVoice(device.Device, preset);
-        RewardList.Items.Add(new MeasureListViewItem(preset));
+        speakerVoicesListView.Items.Add(new MeasureListViewItem(preset));
     }
 
     private void UpdateLevelLabel(object b, EventArgs x)
     {
-        var value = SpeedSlider.Value / 100f;
+        var value = volumeSlider.Value / 100f;
 
-        speedLabel.Text = string.Format(Module.t<string>(616930895), value);
+        volumeValueLabel.Text = string.Format(Module.t<string>(616930895), value);
     }
 
     private void BindControls3()

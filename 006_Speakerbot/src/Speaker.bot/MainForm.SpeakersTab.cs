@@ -11,7 +11,7 @@ public partial class MainForm : Form
         statusItems.Add("None");
 
         ComboItems = new BindingList<object>(statusItems);
-        SetComboBoxDataSource(PresetCombo, ComboItems);
+        SetComboBoxDataSource(speakerVoiceCombo, ComboItems);
 
         NamedItem filter = CreateProfileRecord();
         SetProfileName(filter, "Default");
@@ -26,10 +26,10 @@ public partial class MainForm : Form
             .ThenBy(x => x.Name));
 
         Voices = new BindingList<NamedItem>(filteredVoices);
-        SetComboBoxDataSource(VoiceCombo, Voices);
+        SetComboBoxDataSource(speakerDeviceCombo, Voices);
 
-        AddDropDownHandler(VoiceCombo, new EventHandler(AdjustDropDownWidth));
-        AddSelectionChangedHandler(VoiceCombo, new EventHandler(VoiceCombo_SelectionChangeCommitted));
+        AddDropDownHandler(speakerDeviceCombo, new EventHandler(AdjustDropDownWidth));
+        AddSelectionChangedHandler(speakerDeviceCombo, new EventHandler(SpeakerDeviceCombo_SelectionChangeCommitted));
 
         SubscribeProfilesChanged(Provider, new EventHandler(RefreshVoices));
 
@@ -39,29 +39,29 @@ public partial class MainForm : Form
         BindMouseDown(deviceListView, new MouseEventHandler(VoiceListMouseDown));
         AddListViewSelectedIndexChanged(deviceListView, new EventHandler(DeviceList_SelectedIndexChanged));
 
-        AddControlTextChanged(SearchBox, new EventHandler(SearchBox_TextChanged));
+        AddControlTextChanged(speakerNameTextBox, new EventHandler(SpeakerNameTextBox_TextChanged));
 
-        AddClickHandler(SaveButton, new EventHandler(SaveButton_Click));
-        SetEnabled(SaveButton, false);
-        AddClickHandler(ApplyButton, new EventHandler(ApplyButton_Click));
-        SetEnabled(ApplyButton, false);
+        AddClickHandler(renameSpeakerButton, new EventHandler(RenameSpeakerButton_Click));
+        SetEnabled(renameSpeakerButton, false);
+        AddClickHandler(addSpeakerButton, new EventHandler(AddSpeakerButton_Click));
+        SetEnabled(addSpeakerButton, false);
 
         AddToolStripItemClick(deleteDeviceMenuItem, new EventHandler(DeleteDeviceButton_Click));
         AddToolStripItemClick(duplicateDeviceMenuItem, new EventHandler(DuplicateDeviceButton_Click));
 
-        BindMouseDown(RewardList, new MouseEventHandler(RewardList_MouseUp));
-        AddControlMouseDoubleClick(RewardList, new MouseEventHandler(RewardList_SelectedIndexChanged));
-        AddKeyUpHandler(RewardList, new KeyEventHandler(DeviceList_KeyDown));
+        BindMouseDown(speakerVoicesListView, new MouseEventHandler(SpeakerVoicesListView_MouseDown));
+        AddControlMouseDoubleClick(speakerVoicesListView, new MouseEventHandler(SpeakerVoicesListView_SelectedIndexChanged));
+        AddKeyUpHandler(speakerVoicesListView, new KeyEventHandler(SpeakerVoicesListView_KeyUp));
 
-        AddToolStripItemClick(SortMenuItem, new EventHandler(OnRefreshClick));
-        AddToolStripItemClick(DeleteMenuItem, new EventHandler(RemoveSelectedDevice));
+        AddToolStripItemClick(removeSpeakerVoiceMenuItem, new EventHandler(OnRemoveSpeakerVoiceClick));
+        AddToolStripItemClick(removeAllSpeakerVoicesMenuItem, new EventHandler(OnRemoveAllSpeakerVoicesClick));
 
-        AddClickHandler(RemoveButton, new EventHandler(AddDevice));
-        AddClickHandler(ResetButton, new EventHandler(SaveDevice));
-        AddClickHandler(AddButton, new EventHandler(ResetFormFields));
+        AddClickHandler(testVoiceButton, new EventHandler(TestVoice));
+        AddClickHandler(addVoiceToSpeakerButton, new EventHandler(AddVoiceToSpeaker));
+        AddClickHandler(resetVoiceButton, new EventHandler(ResetFormFields));
 
-        SetEnabled(ResetButton, false);
-        AddTrackBarValueChanged(SpeedSlider, new EventHandler(UpdateLevelLabel));
+        SetEnabled(addVoiceToSpeakerButton, false);
+        AddTrackBarValueChanged(volumeSlider, new EventHandler(UpdateLevelLabel));
     }
 
     private void RefreshVoices(object? sender, EventArgs e)
@@ -95,7 +95,7 @@ public partial class MainForm : Form
 
         ComboItems.ResetBindings();
 
-        SetEnabled(RemoveButton, statusItems.Count > 1);
+        SetEnabled(testVoiceButton, statusItems.Count > 1);
     }
 
     private void VoiceListMouseDown(object? sender, MouseEventArgs e)

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 public partial class MainForm : Form
 {
-    private void OnDevicesClick(object b, EventArgs x)
+    private void OnVoiceSettingsClick(object b, EventArgs x)
     {
         if (deviceForm == null)
         {
