@@ -22,14 +22,14 @@ public partial class MainForm : Form
 
     private void OnPreviewTextChanged(object sender, EventArgs e)
     {
-        if (this.refreshTimer2 == null)
+        if (this.nicknameTimer == null)
         {
-            this.refreshTimer2 = new System.Windows.Forms.Timer { Interval = 500 };
-            this.refreshTimer2.Tick += OnPreviewTimerTick;
+            this.nicknameTimer = new System.Windows.Forms.Timer { Interval = 500 };
+            this.nicknameTimer.Tick += OnPreviewTimerTick;
         }
-        this.refreshTimer2.Stop();
-        this.refreshTimer2.Tag = (sender as TextBox).Text;
-        this.refreshTimer2.Start();
+        this.nicknameTimer.Stop();
+        this.nicknameTimer.Tag = (sender as TextBox).Text;
+        this.nicknameTimer.Start();
     }
 
     private void OnAudioDeviceSelectionChanged(object sender, EventArgs e)

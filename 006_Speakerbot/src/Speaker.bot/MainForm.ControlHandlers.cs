@@ -160,21 +160,21 @@ public partial class MainForm : Form
         EventSource.StopSpeaking();
     }
 
-    private void previewTextBox_TextChanged(object sender, EventArgs e)
+    private void nicknameBox_TextChanged(object sender, EventArgs e)
     {
-        if (refreshTimer2 == null)
+        if (nicknameTimer == null)
         {
-            refreshTimer2 = CreateFormsTimer();
-            SetFormsTimerInterval(refreshTimer2, 500);
-            AddFormsTimerTick(refreshTimer2, new EventHandler(refreshTimer2_Tick));
+            nicknameTimer = CreateFormsTimer();
+            SetFormsTimerInterval(nicknameTimer, 500);
+            AddFormsTimerTick(nicknameTimer, new EventHandler(nicknameTimer_Tick));
         }
 
-        StopTimer(refreshTimer2);
-        SetFormsTimerTag(refreshTimer2, GetControlText(sender as TextBox));
-        StartFormsTimer(refreshTimer2);
+        StopTimer(nicknameTimer);
+        SetFormsTimerTag(nicknameTimer, GetControlText(sender as TextBox));
+        StartFormsTimer(nicknameTimer);
     }
 
-    private void refreshTimer2_Tick(object sender, EventArgs e)
+    private void nicknameTimer_Tick(object sender, EventArgs e)
     {
         WriteConsoleLine(Module.t<string>(1897652004));
         Timer timer = sender as Timer;

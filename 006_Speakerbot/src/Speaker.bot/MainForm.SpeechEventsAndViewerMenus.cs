@@ -137,18 +137,18 @@ voiceEntries.Add(new LogEntry(source, message, report));
 }
 
 [MethodImpl(MethodImplOptions.NoInlining)]
-private void ValidateSpeakerSelection(object sender, EventArgs e)
+private void OnIgnoredMenuClick(object sender, EventArgs e)
 {
 var viewer = viewerMenu.Tag as Viewer;
 if(viewer == null)
 {
 throw new ArgumentNullException("");
 }
-Catalog.SetIgnored(viewer, !deleteMenuItem.Checked);
+Catalog.SetIgnored(viewer, !ignoredMenuItem.Checked);
 }
 
 [MethodImpl(MethodImplOptions.NoInlining)]
-private void UpdateDeleteMenu(object sender, EventArgs e)
+private void OnRegularMenuClick(object sender, EventArgs e)
 {
 var viewer = viewerMenu.Tag as Viewer;
 if(viewer == null)
@@ -159,7 +159,7 @@ Catalog.SetRegular(viewer, !regularMenuItem.Checked);
 }
 
 [MethodImpl(MethodImplOptions.NoInlining)]
-private void UpdatePinMenu(object sender, EventArgs e)
+private void OnForcedMenuClick(object sender, EventArgs e)
 {
 var viewer = viewerMenu.Tag as Viewer;
 if(viewer == null)
@@ -184,7 +184,7 @@ RefreshDetails();
 }
 
 [MethodImpl(MethodImplOptions.NoInlining)]
-private void RenameSpeaker(object sender, EventArgs e)
+private void OnNicknameMenuClick(object sender, EventArgs e)
 {
 string newName;
 var viewer = viewerMenu.Tag as Viewer;
@@ -201,7 +201,7 @@ Catalog.SetNickname(viewer, newName);
 }
 
 [MethodImpl(MethodImplOptions.NoInlining)]
-private void ClearSpeakerVoice(object sender, EventArgs e)
+private void OnClearNicknameMenuClick(object sender, EventArgs e)
 {
 var viewer = viewerMenu.Tag as Viewer;
 if(viewer == null)
@@ -278,8 +278,8 @@ return;
 }
 var hitInfo = pastVoicesListView.HitTest(e.X, e.Y);
 var viewer = _CurrentViewer();
-saveMenuItem.Visible = false;
-removeVoiceMenuItem.Visible = false;
+addToViewerVoiceMenuItem.Visible = false;
+makeViewerVoiceMenuItem.Visible = false;
 menuSeparator.Visible = false;
 int pastCount = pastVoiceTracker.GetPastVoicesCountFor(viewer);
 clearHistoryMenuItem.Visible = (pastCount > 0);
@@ -287,8 +287,8 @@ var item = hitInfo.Item as ReferenceListItem;
 if(item != null)
 {
 pastVoicesContextMenu.Tag = item;
-saveMenuItem.Visible = true;
-removeVoiceMenuItem.Visible = true;
+addToViewerVoiceMenuItem.Visible = true;
+makeViewerVoiceMenuItem.Visible = true;
 menuSeparator.Visible = true;
 clearHistoryMenuItem.Enabled = true;
 }

@@ -213,13 +213,13 @@ public partial class MainForm : Form
 	private void InitializeViewerList()
 	{
 		filterCheck.CheckedChanged += new EventHandler(OnFilterCheckChanged);
-		regularCheck.Click += new EventHandler(OnIgnoredChanged);
-		ignoredCheck.Click += new EventHandler(OnRegularChanged);
+		regularCheck.Click += new EventHandler(OnRegularChanged);
+		ignoredCheck.Click += new EventHandler(OnIgnoredChanged);
 		forcedCheck.Click += new EventHandler(OnForcedChanged);
-		removeVoiceMenuItem.Click += new EventHandler(SyncVoiceSelection);
-		saveMenuItem.Click += new EventHandler(ApplyVoiceSelection);
-		viewerList.MouseDown += new MouseEventHandler(OnViewerListMouseUp);
-		viewerList.SelectedIndexChanged += new EventHandler(OnRefreshTimerTick);
+		makeViewerVoiceMenuItem.Click += new EventHandler(SyncVoiceSelection);
+		addToViewerVoiceMenuItem.Click += new EventHandler(ApplyVoiceSelection);
+		viewerList.MouseDown += new MouseEventHandler(OnViewerListMouseDown);
+		viewerList.SelectedIndexChanged += new EventHandler(OnViewerListSelectedIndexChanged);
 		voiceCombo2.DropDown += new EventHandler(AdjustDropDownWidth);
 		pastVoicesListView.MouseDown += new MouseEventHandler(OnPastVoicesMouseDown);
 		voiceCombo2.SelectedIndexChanged += new EventHandler(OnVoiceSelected);

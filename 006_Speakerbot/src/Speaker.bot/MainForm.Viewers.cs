@@ -65,9 +65,9 @@ public partial class MainForm : Form
         }
     }
 
-    private void OnRefreshTimerTick(object sender, EventArgs e)
+    private void OnViewerListSelectedIndexChanged(object sender, EventArgs e)
     {
-        refreshTimer2?.Stop();
+        nicknameTimer?.Stop();
         RefreshDetails();
     }
 
@@ -91,9 +91,9 @@ public partial class MainForm : Form
             regularCheck.Checked = viewer.Regular;
             forcedCheck.Checked = viewer.Forced;
             subscribedCheck.Checked = viewer.Subscribed;
-            nicknameBox.TextChanged -= previewTextBox_TextChanged;
+            nicknameBox.TextChanged -= nicknameBox_TextChanged;
             nicknameBox.Text = viewer.Nickname ?? string.Empty;
-            nicknameBox.TextChanged += previewTextBox_TextChanged;
+            nicknameBox.TextChanged += nicknameBox_TextChanged;
             var index = ((IEnumerable<SelectedSpeakerSettings>)speakerItems).ToList()
                 .FindIndex(item => Equals(item.SnapshotAudioDevice, viewer.Voice));
             voiceCombo2.SelectedIndex = index;
@@ -123,14 +123,14 @@ public partial class MainForm : Form
         filterView.RowFilter = ((CheckBox)sender).Checked ? "Present = true" : string.Empty;
     }
 
-    private void OnRegularChanged(object sender, EventArgs e)
+    private void OnIgnoredChanged(object sender, EventArgs e)
     {
         var viewer = _CurrentViewer();
         if (viewer == null) return;
         Catalog.SetIgnored(viewer, ((CheckBox)sender).Checked);
     }
 
-    private void OnIgnoredChanged(object sender, EventArgs e)
+    private void OnRegularChanged(object sender, EventArgs e)
     {
         var viewer = _CurrentViewer();
         if (viewer == null) return;
@@ -154,7 +154,7 @@ public partial class MainForm : Form
         viewer.Voice = item.SnapshotAudioDevice;
     }
 
-    private void OnViewerListMouseUp(object sender, MouseEventArgs e)
+    private void OnViewerListMouseDown(object sender, MouseEventArgs e)
     {
         if (e.Button != MouseButtons.Right) return;
         var index = viewerList.IndexFromPoint(e.Location);
@@ -163,7 +163,7 @@ public partial class MainForm : Form
         viewerList.SelectedIndex = index;
         var viewer = _CurrentViewer();
         viewerMenu.Tag = viewer;
-        deleteMenuItem.Checked = viewer.Ignored;
+        ignoredMenuItem.Checked = viewer.Ignored;
         regularMenuItem.Checked = viewer.Regular;
         forcedMenuItem.Checked = viewer.Forced;
         viewerMenu.Show(Cursor.Position);
