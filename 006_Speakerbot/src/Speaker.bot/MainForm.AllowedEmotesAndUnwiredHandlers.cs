@@ -45,24 +45,24 @@ public partial class MainForm : Form
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void OnSaveVoiceOptionClick(object sender, EventArgs e)
     {
-        if (this.eventList.SelectedItems.Count != 1)
+        if (this.rewardListView.SelectedItems.Count != 1)
         {
             return;
         }
         
-        var voice = this.eventList.SelectedItems[0] as SpeechListViewItem;
+        var voice = this.rewardListView.SelectedItems[0] as SpeechListViewItem;
         
         if (voice == null)
         {
             throw new InvalidOperationException(Module.s<string>(-1173755483));
         }
-        float.TryParse(this.nameTextBox4.Text, out var weight);
+        float.TryParse(this.rewardMessageWeightTextBox.Text, out var weight);
         var option = new WeightedEntry(weight, this.sayTextBox.Text, this.rewardMessageEnabledCheck.Checked);
 
         voice.Entry.AddMessage(option);
 
         this.weightedListView.Items.Add(new ListWeights(option));
-        this.nameTextBox4.Text = Module.q<string>(-1457101266);
+        this.rewardMessageWeightTextBox.Text = Module.q<string>(-1457101266);
         this.sayTextBox.Text = string.Empty;
         this.weightedListView.SelectedItems.Clear();
         this.settings.Save();
@@ -71,12 +71,12 @@ public partial class MainForm : Form
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void OnRemoveVoiceOptionClick(object sender, EventArgs e)
     {
-        if (this.eventList.SelectedItems.Count != 1)
+        if (this.rewardListView.SelectedItems.Count != 1)
         {
             return;
         }
 
-        var voice = (this.eventList.SelectedItems[0] as SpeechListViewItem) ?? throw new InvalidOperationException(Module.p<string>(836143647));
+        var voice = (this.rewardListView.SelectedItems[0] as SpeechListViewItem) ?? throw new InvalidOperationException(Module.p<string>(836143647));
 
         if (this.weightedListView.SelectedItems.Count != 1)
         {
@@ -100,12 +100,12 @@ public partial class MainForm : Form
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void OnUpdateVoiceOptionClick(object sender, EventArgs e)
     {
-        if (this.eventList.SelectedItems.Count != 1)
+        if (this.rewardListView.SelectedItems.Count != 1)
         {
             return;
         }
 
-        var voice = (this.eventList.SelectedItems[0] as SpeechListViewItem) ?? throw new InvalidOperationException(Module.s<string>(-1173755483));
+        var voice = (this.rewardListView.SelectedItems[0] as SpeechListViewItem) ?? throw new InvalidOperationException(Module.s<string>(-1173755483));
         
         if (this.weightedListView.SelectedItems.Count != 1)
         {
@@ -114,7 +114,7 @@ public partial class MainForm : Form
 
         var option = (this.weightedListView.SelectedItems[0] as ListWeights) ?? throw new InvalidOperationException(Module.q<string>(-625687911));
 
-        float.TryParse(this.nameTextBox4.Text, out var weight);
+        float.TryParse(this.rewardMessageWeightTextBox.Text, out var weight);
         option.WeightModel.Weight = weight;
         option.WeightModel.Enabled = this.rewardMessageEnabledCheck.Checked;
         option.WeightModel.String = this.sayTextBox.Text;
@@ -126,8 +126,8 @@ public partial class MainForm : Form
 
     private void UpdateSaveVoiceOptionButtonState(object sender, EventArgs e)
     {
-        this.addButton2.Enabled = !string.IsNullOrWhiteSpace(this.sayTextBox.Text) && (!string.IsNullOrWhiteSpace(this.nameTextBox4.Text) && float.TryParse(this.nameTextBox4.Text, out _));
-        this.testButton.Enabled = this.weightedListView.SelectedItems.Count == 1 && this.addButton2.Enabled;
+        this.addButton2.Enabled = !string.IsNullOrWhiteSpace(this.sayTextBox.Text) && (!string.IsNullOrWhiteSpace(this.rewardMessageWeightTextBox.Text) && float.TryParse(this.rewardMessageWeightTextBox.Text, out _));
+        this.updateRewardMessageButton.Enabled = this.weightedListView.SelectedItems.Count == 1 && this.addButton2.Enabled;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -135,7 +135,7 @@ public partial class MainForm : Form
     {
         if (this.weightedListView.SelectedItems.Count != 1)
         {
-            this.testButton.Enabled = false;
+            this.updateRewardMessageButton.Enabled = false;
             this.removeButton.Enabled = false;
             
             return;
@@ -143,11 +143,11 @@ public partial class MainForm : Form
         
         var option = (this.weightedListView.SelectedItems[0] as ListWeights) ?? throw new InvalidOperationException(Module.t<string>(224211128));
         
-        this.nameTextBox4.Text = option.WeightModel.Weight.ToString(Module.s<string>(400797331));
+        this.rewardMessageWeightTextBox.Text = option.WeightModel.Weight.ToString(Module.s<string>(400797331));
         this.rewardMessageEnabledCheck.Checked = option.WeightModel.Enabled;
         this.sayTextBox.Text = option.WeightModel.String;
 
-        this.testButton.Enabled = true;
+        this.updateRewardMessageButton.Enabled = true;
         this.removeButton.Enabled = true;
     }
 

@@ -185,12 +185,12 @@ public partial class MainForm : Form
         foreach (var reward in this.settings.channelPoints.Rewards)
         {
             var model = new SpeechListViewItem(reward);
-            eventList.Items.Add(model);
+            rewardListView.Items.Add(model);
         }
-        ReloadVoiceCombo(profileCombo);
-        profileCombo.KeyDown += OnComboKeyDown;
-        profileCombo.DropDown += AdjustDropDownWidth;
-        profileCombo.SelectedIndexChanged += OnVoiceChanged;
+        ReloadVoiceCombo(rewardVoiceCombo);
+        rewardVoiceCombo.KeyDown += OnComboKeyDown;
+        rewardVoiceCombo.DropDown += AdjustDropDownWidth;
+        rewardVoiceCombo.SelectedIndexChanged += OnVoiceChanged;
         InitializeTray();
         InitializeViewerList();
         InitializeForm();

@@ -202,20 +202,20 @@ public partial class MainForm : Form
 
     private void addWeightedButton_Click(object sender, EventArgs e)
     {
-        if (GetSelectedCount(GetSelectedItems(eventList)) != 1)
+        if (GetSelectedCount(GetSelectedItems(rewardListView)) != 1)
             return;
 
-        SpeechListViewItem item = GetSelectedItemAt(GetSelectedItems(eventList), 0) as SpeechListViewItem;
+        SpeechListViewItem item = GetSelectedItemAt(GetSelectedItems(rewardListView), 0) as SpeechListViewItem;
         if (item == null)
             throw CreateArgumentException(Module.r<string>(-728666953));
 
         float weight;
-        float.TryParse(GetControlText(nameTextBox4), out weight);
+        float.TryParse(GetControlText(rewardMessageWeightTextBox), out weight);
         WeightedEntry entry = new WeightedEntry(weight, GetControlText(sayTextBox), IsChecked(rewardMessageEnabledCheck));
         item.Entry.AddMessage(entry);
         AddListViewItem(GetItems(weightedListView), new ListWeights(entry));
 
-        SetText(nameTextBox4, Module.q<string>(1433842613));
+        SetText(rewardMessageWeightTextBox, Module.q<string>(1433842613));
         SetText(sayTextBox, string.Empty);
         ClearSelectedListViewItems(GetSelectedItems(weightedListView));
         settings.Save();
@@ -223,10 +223,10 @@ public partial class MainForm : Form
 
     private void removeWeightedButton_Click(object sender, EventArgs e)
     {
-        if (GetSelectedCount(GetSelectedItems(eventList)) != 1)
+        if (GetSelectedCount(GetSelectedItems(rewardListView)) != 1)
             return;
 
-        SpeechListViewItem item = GetSelectedItemAt(GetSelectedItems(eventList), 0) as SpeechListViewItem;
+        SpeechListViewItem item = GetSelectedItemAt(GetSelectedItems(rewardListView), 0) as SpeechListViewItem;
         if (item == null)
             throw CreateArgumentException(Module.s<string>(-841387447));
 
@@ -244,10 +244,10 @@ public partial class MainForm : Form
 
     private void updateWeightedButton_Click(object sender, EventArgs e)
     {
-        if (GetSelectedCount(GetSelectedItems(eventList)) != 1)
+        if (GetSelectedCount(GetSelectedItems(rewardListView)) != 1)
             return;
 
-        SpeechListViewItem item = GetSelectedItemAt(GetSelectedItems(eventList), 0) as SpeechListViewItem;
+        SpeechListViewItem item = GetSelectedItemAt(GetSelectedItems(rewardListView), 0) as SpeechListViewItem;
         if (item == null)
             throw CreateArgumentException(Module.s<string>(-841387447));
 
@@ -259,7 +259,7 @@ public partial class MainForm : Form
             throw CreateArgumentException(Module.p<string>(501285281));
 
         float weight;
-        float.TryParse(GetControlText(nameTextBox4), out weight);
+        float.TryParse(GetControlText(rewardMessageWeightTextBox), out weight);
         weighted.WeightModel.Weight = weight;
         weighted.WeightModel.Enabled = IsChecked(rewardMessageEnabledCheck);
         weighted.WeightModel.String = GetControlText(sayTextBox);
@@ -271,15 +271,15 @@ public partial class MainForm : Form
     private void weightedInput_TextChanged(object sender, EventArgs e)
     {
         float weight;
-        SetEnabled(addButton2, !IsTextEmpty(GetControlText(sayTextBox)) && !IsTextEmpty(GetControlText(nameTextBox4)) && float.TryParse(GetControlText(nameTextBox4), out weight));
-        SetEnabled(testButton, GetSelectedCount(GetSelectedItems(weightedListView)) == 1 && IsControlEnabled(addButton2));
+        SetEnabled(addButton2, !IsTextEmpty(GetControlText(sayTextBox)) && !IsTextEmpty(GetControlText(rewardMessageWeightTextBox)) && float.TryParse(GetControlText(rewardMessageWeightTextBox), out weight));
+        SetEnabled(updateRewardMessageButton, GetSelectedCount(GetSelectedItems(weightedListView)) == 1 && IsControlEnabled(addButton2));
     }
 
     private void weightedListView_SelectedIndexChanged(object sender, EventArgs e)
     {
         if (GetSelectedCount(GetSelectedItems(weightedListView)) != 1)
         {
-            SetEnabled(testButton, false);
+            SetEnabled(updateRewardMessageButton, false);
             SetEnabled(removeButton, false);
             return;
         }
@@ -288,12 +288,12 @@ public partial class MainForm : Form
         if (weighted == null)
             throw CreateArgumentException(Module.p<string>(501285281));
 
-        TextBox weightTextBox = nameTextBox4;
+        TextBox weightTextBox = rewardMessageWeightTextBox;
         float weight = weighted.WeightModel.Weight;
         SetText(weightTextBox, weight.ToString(Module.p<string>(828497)));
         SetChecked(rewardMessageEnabledCheck, weighted.WeightModel.Enabled);
         SetText(sayTextBox, weighted.WeightModel.String);
-        SetEnabled(testButton, true);
+        SetEnabled(updateRewardMessageButton, true);
         SetEnabled(removeButton, true);
     }
 }

@@ -28,8 +28,8 @@ public partial class MainForm : Form
 
         eventStringsListView.Items.AddRange([.. derp]);
         weightTextBox.Text = Module.p<string>(828497);
-        clearCheck.Checked = false;
-        nameTextBox5.Text = string.Empty;
+        eventMessageEnabledCheck.Checked = false;
+        eventMessageTextBox.Text = string.Empty;
         addButton3.Enabled = false;
         saveButton3.Enabled = false;
         deleteButton.Enabled = false;
@@ -37,11 +37,11 @@ public partial class MainForm : Form
 
     private void OnInputChanged(object sender, EventArgs e)
     {
-        addButton3.Enabled = nameTextBox5.Text != string.Empty && weightTextBox.Text != string.Empty && float.TryParse(weightTextBox.Text, out _);
+        addButton3.Enabled = eventMessageTextBox.Text != string.Empty && weightTextBox.Text != string.Empty && float.TryParse(weightTextBox.Text, out _);
         saveButton3.Enabled = eventStringsListView.SelectedItems.Count == 1 && addButton3.Enabled;
     }
 
-    private void OnSaveClicked(object sender, EventArgs e)
+    private void OnAddEventMessageClick(object sender, EventArgs e)
     {
         if (eventTree.SelectedNode is not EventTreeNode node)
         {
@@ -50,11 +50,11 @@ public partial class MainForm : Form
 
         var eventType = node.Event;
         float.TryParse(weightTextBox.Text, out var _patternWeightToken);
-        var eventString = new WeightedEvent(eventType, _patternWeightToken, nameTextBox5.Text, clearCheck.Checked);
+        var eventString = new WeightedEvent(eventType, _patternWeightToken, eventMessageTextBox.Text, eventMessageEnabledCheck.Checked);
         settings.events.AddEvent(eventString);
         eventStringsListView.Items.Add(new ScoredListItem(eventString));
         weightTextBox.Text = Module.p<string>(828497);
-        nameTextBox5.Text = string.Empty;
+        eventMessageTextBox.Text = string.Empty;
         eventStringsListView.SelectedIndices.Clear();
         settings.Save();
     }
@@ -126,8 +126,8 @@ public partial class MainForm : Form
 
         float.TryParse(weightTextBox.Text, out var _patternWeightToken);
         selected.ItemValue.Weight = _patternWeightToken;
-        selected.ItemValue.Enabled = clearCheck.Checked;
-        selected.ItemValue.String = nameTextBox5.Text;
+        selected.ItemValue.Enabled = eventMessageEnabledCheck.Checked;
+        selected.ItemValue.String = eventMessageTextBox.Text;
         settings.events.TypeChanged(selected.ItemValue.Type);
         settings.Save();
     }
@@ -148,8 +148,8 @@ public partial class MainForm : Form
         }
 
         weightTextBox.Text = selected.ItemValue.Weight.ToString(Module.r<string>(-1957379583));
-        clearCheck.Checked = selected.ItemValue.Enabled;
-        nameTextBox5.Text = selected.ItemValue.String;
+        eventMessageEnabledCheck.Checked = selected.ItemValue.Enabled;
+        eventMessageTextBox.Text = selected.ItemValue.String;
         saveButton3.Enabled = true;
         deleteButton.Enabled = true;
     }

@@ -7,21 +7,21 @@ using Speaker.bot;
 public partial class MainForm : Form
 {
   [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-  private void OnEventItemSelected(object sender, ListViewItemSelectionChangedEventArgs e)
+  private void OnRewardItemSelected(object sender, ListViewItemSelectionChangedEventArgs e)
   {
-    nameTextBox4.Text = Module.q<string>(1433842613);
+    rewardMessageWeightTextBox.Text = Module.q<string>(1433842613);
     rewardMessageEnabledCheck.Checked = false;
     sayTextBox.Text = string.Empty;
     addButton2.Enabled = false;
-    testButton.Enabled = false;
+    updateRewardMessageButton.Enabled = false;
     removeButton.Enabled = false;
 
-    if (eventList.SelectedItems.Count != 1)
+    if (rewardListView.SelectedItems.Count != 1)
     {
       removeRewardButton.Enabled = false;
       sayInputCheck.Enabled = false;
-      activeCheck.Enabled = false;
-      activeCheck.Checked = false;
+      rewardIgnoredCheck.Enabled = false;
+      rewardIgnoredCheck.Checked = false;
       sayInputCheck.Checked = false;
       return;
     }
@@ -46,20 +46,20 @@ public partial class MainForm : Form
     weightedListView.Items.Clear();
     weightedListView.Items.AddRange(items.ToArray());
 
-    profileCombo.SelectedIndex = speakerItems.ToList().FindIndex(a => a.SnapshotAudioDevice == p.Entry.Voice);
+    rewardVoiceCombo.SelectedIndex = speakerItems.ToList().FindIndex(a => a.SnapshotAudioDevice == p.Entry.Voice);
     removeRewardButton.Enabled = true;
-    activeCheck.Checked = p.Entry.Ignored;
+    rewardIgnoredCheck.Checked = p.Entry.Ignored;
     sayInputCheck.Checked = p.Entry.SayInput;
     sayInputCheck.Enabled = true;
-    activeCheck.Enabled = true;
+    rewardIgnoredCheck.Enabled = true;
   }
 
   [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   private void OnVoiceChanged(object sender, EventArgs e)
   {
-    if (eventList.SelectedItems.Count != 1) return;
+    if (rewardListView.SelectedItems.Count != 1) return;
 
-    var p = eventList.SelectedItems[0] as SpeechListViewItem;
+    var p = rewardListView.SelectedItems[0] as SpeechListViewItem;
     if (p == null)
     {
       throw new ArgumentException(Module.q<string>(-1303948253));
@@ -83,8 +83,8 @@ public partial class MainForm : Form
   [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   private void OnRemoveReward(object sender, EventArgs e)
   {
-    if (eventList.SelectedItems.Count != 1) return;
-    var p = eventList.SelectedItems[0] as SpeechListViewItem;
+    if (rewardListView.SelectedItems.Count != 1) return;
+    var p = rewardListView.SelectedItems[0] as SpeechListViewItem;
     if (p == null)
     {
       throw new ArgumentException(Module.p<string>(-1053801529));
@@ -92,30 +92,30 @@ public partial class MainForm : Form
 
     settings.channelPoints.Rewards.Remove(p.Entry);
     p.UnsubscribeSpeaker();
-    eventList.Items.RemoveAt(p.Index);
+    rewardListView.Items.RemoveAt(p.Index);
     settings.Save();
   }
 
   [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-  private void OnIgnoredChanged2(object sender, EventArgs e)
+  private void OnRewardIgnoredChanged(object sender, EventArgs e)
   {
-    if (eventList.SelectedItems.Count != 1) return;
+    if (rewardListView.SelectedItems.Count != 1) return;
 
-    var p = eventList.SelectedItems[0] as SpeechListViewItem;
+    var p = rewardListView.SelectedItems[0] as SpeechListViewItem;
     if (p == null)
     {
       throw new ArgumentException(Module.p<string>(-1053801529));
     }
 
-    p.Entry.Ignored = activeCheck.Checked;
+    p.Entry.Ignored = rewardIgnoredCheck.Checked;
   }
 
   [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   private void OnSayInputChanged(object sender, EventArgs e)
   {
-    if (eventList.SelectedItems.Count != 1) return;
+    if (rewardListView.SelectedItems.Count != 1) return;
 
-    var p = eventList.SelectedItems[0] as SpeechListViewItem;
+    var p = rewardListView.SelectedItems[0] as SpeechListViewItem;
     if (p == null)
     {
       throw new ArgumentException(Module.t<string>(29727833));
@@ -140,20 +140,20 @@ public partial class MainForm : Form
 
     voiceCombo.DropDown += new EventHandler(AdjustDropDownWidth);
     voiceCombo.SelectionChangeCommitted += new EventHandler(OnVoiceCommitted);
-    whisperCheck.DataBindings.Add(Module.p<string>(665407232), settings.events, Module.r<string>(-141945183), false, DataSourceUpdateMode.OnPropertyChanged);
-    chatCheck.DataBindings.Add(Module.q<string>(1663020656), settings.events, Module.p<string>(1796484450), false, DataSourceUpdateMode.OnPropertyChanged);
-    speakCheck.DataBindings.Add(Module.s<string>(-1024325640), settings.events, Module.p<string>(-381407463), false, DataSourceUpdateMode.OnPropertyChanged);
-    subsCheck.DataBindings.Add(Module.t<string>(30267912), settings.events, Module.q<string>(-749136670), false, DataSourceUpdateMode.OnPropertyChanged);
+    followsCheck.DataBindings.Add(Module.p<string>(665407232), settings.events, Module.r<string>(-141945183), false, DataSourceUpdateMode.OnPropertyChanged);
+    subscriptionsCheck.DataBindings.Add(Module.q<string>(1663020656), settings.events, Module.p<string>(1796484450), false, DataSourceUpdateMode.OnPropertyChanged);
+    giftBombsCheck.DataBindings.Add(Module.s<string>(-1024325640), settings.events, Module.p<string>(-381407463), false, DataSourceUpdateMode.OnPropertyChanged);
+    raidsCheck.DataBindings.Add(Module.t<string>(30267912), settings.events, Module.q<string>(-749136670), false, DataSourceUpdateMode.OnPropertyChanged);
     raidMinRaidersBox.DataBindings.Add(Module.s<string>(-25998907), settings.events, Module.p<string>(-985169668), false, DataSourceUpdateMode.OnPropertyChanged);
     bitsCheck.DataBindings.Add(Module.p<string>(665407232), settings.events, Module.p<string>(520328179), false, DataSourceUpdateMode.OnPropertyChanged);
-    cooldownBox.DataBindings.Add(Module.r<string>(-794989861), settings.events, Module.q<string>(1561163748), false, DataSourceUpdateMode.OnPropertyChanged);
-    followCheck.DataBindings.Add(Module.t<string>(30267912), settings.events, Module.r<string>(444776587), false, DataSourceUpdateMode.OnPropertyChanged);
-    rateBox.DataBindings.Add(Module.t<string>(-549914123), settings.events, Module.r<string>(-1392765449), false, DataSourceUpdateMode.OnPropertyChanged);
-    hostCheck.DataBindings.Add(Module.p<string>(665407232), settings.events, nameof(AlertSettings.HypeTrain), false, DataSourceUpdateMode.OnPropertyChanged);
-    muteCheck.DataBindings.Add(Module.s<string>(-1024325640), settings.events, Module.p<string>(-961723675), false, DataSourceUpdateMode.OnPropertyChanged);
-    nameCheck.DataBindings.Add(Module.s<string>(-1024325640), settings.events, Module.q<string>(74978588), false, DataSourceUpdateMode.OnPropertyChanged);
-    tagCheck.DataBindings.Add(Module.t<string>(30267912), settings.channelPoints, Module.r<string>(-1414873085), false, DataSourceUpdateMode.OnPropertyChanged);
-    ttsCheck.DataBindings.Add(Module.t<string>(30267912), settings.events, Module.q<string>(-1935152517), false, DataSourceUpdateMode.OnPropertyChanged);
+    cheerMinBitsBox.DataBindings.Add(Module.r<string>(-794989861), settings.events, Module.q<string>(1561163748), false, DataSourceUpdateMode.OnPropertyChanged);
+    donationsCheck.DataBindings.Add(Module.t<string>(30267912), settings.events, Module.r<string>(444776587), false, DataSourceUpdateMode.OnPropertyChanged);
+    donationMinAmountBox.DataBindings.Add(Module.t<string>(-549914123), settings.events, Module.r<string>(-1392765449), false, DataSourceUpdateMode.OnPropertyChanged);
+    hypeTrainCheck.DataBindings.Add(Module.p<string>(665407232), settings.events, nameof(AlertSettings.HypeTrain), false, DataSourceUpdateMode.OnPropertyChanged);
+    merchandiseCheck.DataBindings.Add(Module.s<string>(-1024325640), settings.events, Module.p<string>(-961723675), false, DataSourceUpdateMode.OnPropertyChanged);
+    channelPointsCheck.DataBindings.Add(Module.s<string>(-1024325640), settings.events, Module.q<string>(74978588), false, DataSourceUpdateMode.OnPropertyChanged);
+    speakGenericRewardsCheck.DataBindings.Add(Module.t<string>(30267912), settings.channelPoints, Module.r<string>(-1414873085), false, DataSourceUpdateMode.OnPropertyChanged);
+    communityGoalsCheck.DataBindings.Add(Module.t<string>(30267912), settings.events, Module.q<string>(-1935152517), false, DataSourceUpdateMode.OnPropertyChanged);
 
     eventStringsListView.KeyUp += new KeyEventHandler(OnEventListKeyDown);
     eventTree.AfterSelect += new TreeViewEventHandler(OnEventNodeSelected);

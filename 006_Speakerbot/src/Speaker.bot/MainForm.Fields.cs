@@ -99,7 +99,7 @@ public partial class MainForm : Form
     private Label limitLabel;
     private TextBox templateTextBox;
     private Label templateLabel;
-    private ListView eventList;
+    private ListView rewardListView;
     private ColumnHeader resultNameHeader;
     private ColumnHeader resultValueHeader;
     private GroupBox exportGroup;

@@ -103,8 +103,8 @@ public partial class MainForm : Form
 
 	private void RemoveEventItem(ListViewItem item, bool refresh = true)
 	{
-		eventList.Items.Remove(item);
-		eventList.SelectedItems.Clear();
+		rewardListView.Items.Remove(item);
+		rewardListView.SelectedItems.Clear();
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]

@@ -124,7 +124,7 @@ public partial class MainForm
 			return;
 		}
 		SpeechListViewItem item = new SpeechListViewItem(addState.target);
-		this.eventList.Items.Add(item);
+		this.rewardListView.Items.Add(item);
 	}
 
 	private void RemoveThumbnailItem(object sender, Character e)
@@ -138,7 +138,7 @@ public partial class MainForm
 			this.BeginInvoke(new Action(removeState.Execute));
 			return;
 		}
-		foreach (object item in this.eventList.Items)
+		foreach (object item in this.rewardListView.Items)
 		{
 			SpeechListViewItem lv = (SpeechListViewItem)item;
 			if (!(lv.Entry != removeState.target))
