@@ -129,7 +129,7 @@ public class MainFormTests
             for (var i = 0; i < 2; i++)
             {
                 Field<TextBox>(form, "filterTextBox").Text = "darn";
-                Field<Button>(form, "applyFilterButton").PerformClick();
+                Field<Button>(form, "addBadWordButton").PerformClick();
             }
             form.Close();
         });

@@ -18,7 +18,7 @@ public partial class MainForm : Form
         settings.badWords.Add(reward);
         settings.Save();
         SetText(filterTextBox, string.Empty);
-        SetEnabled(applyFilterButton, false);
+        SetEnabled(addBadWordButton, false);
     }
 
     private void RemoveWordButtonClick(object o, EventArgs e)
@@ -42,7 +42,7 @@ public partial class MainForm : Form
 
     private void WordListSelectionChanged(object sender, EventArgs e)
     {
-        SetEnabled(upButton, GetListBoxSelectedItem((ListBox)sender) != null);
+        SetEnabled(removeBadWordButton, GetListBoxSelectedItem((ListBox)sender) != null);
     }
 
     #endregion

@@ -64,7 +64,7 @@ public partial class MainForm : Form
         }
 
         SetText(filterTextBox, string.Empty);
-        SetEnabled(applyFilterButton, false);
+        SetEnabled(addBadWordButton, false);
     }
 
     private void removeWordButton_Click(object sender, EventArgs e)
@@ -89,12 +89,12 @@ public partial class MainForm : Form
 
     private void wordListBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        SetEnabled(upButton, GetListBoxSelectedItem((ListBox)sender) != null);
+        SetEnabled(removeBadWordButton, GetListBoxSelectedItem((ListBox)sender) != null);
     }
 
     private void wordTextBox_TextChanged(object sender, EventArgs e)
     {
-        SetEnabled(applyFilterButton, !IsTextEmpty(GetControlText(filterTextBox)) && !settings.badWords.Contains(GetControlText(filterTextBox)));
+        SetEnabled(addBadWordButton, !IsTextEmpty(GetControlText(filterTextBox)) && !settings.badWords.Contains(GetControlText(filterTextBox)));
     }
 
     private void saveAllButton_Click(object sender, EventArgs e)

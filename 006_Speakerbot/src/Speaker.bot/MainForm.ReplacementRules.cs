@@ -8,7 +8,7 @@ using Serilog;
 
 public partial class MainForm : Form
 {
-    private void RemoveUrl(object b, EventArgs x)
+    private void RemovePrefix(object b, EventArgs x)
     {
         if (prefixListBox.SelectedIndex < 0)
         {
@@ -27,7 +27,7 @@ public partial class MainForm : Form
         prefixListBox.SelectedItem = null;
     }
 
-    private void OnFilterModeChanged(object b, EventArgs x)
+    private void OnLinkFilterModeChanged(object b, EventArgs x)
     {
         var comboBox = (ComboBox)b;
         settings.UrlFilter = (ProfanityFilterMode)comboBox.SelectedIndex;
@@ -82,8 +82,8 @@ public partial class MainForm : Form
         replacementTextBox.TextChanged += OnWithChanged;
         filterTextBox.TextChanged += OnFilterTextChanged;
         entryListView.KeyDown += OnEntryKeyDown;
-        upButton.Click += RemoveWordButtonClick;
-        applyFilterButton.Click += addWordButton_Click;
+        removeBadWordButton.Click += RemoveWordButtonClick;
+        addBadWordButton.Click += addWordButton_Click;
         entryListView.Items.Clear();
         entryListView.Items.AddRange(items.ToArray());
         UpdatePreview();
@@ -290,6 +290,6 @@ public partial class MainForm : Form
 
     private void OnFilterTextChanged(object b, EventArgs x)
     {
-        applyFilterButton.Enabled = !string.IsNullOrEmpty(filterTextBox.Text);
+        addBadWordButton.Enabled = !string.IsNullOrEmpty(filterTextBox.Text);
     }
 }

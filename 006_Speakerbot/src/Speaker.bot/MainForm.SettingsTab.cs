@@ -183,17 +183,17 @@ partial class MainForm
 		}
 	}
 
-	private void UrlList_SelectedIndexChanged(object sender, EventArgs e)
+	private void PrefixList_SelectedIndexChanged(object sender, EventArgs e)
 	{
 		removePrefixButton.Enabled = ((ListBox)sender).SelectedItem != null;
 	}
 
-	private void UrlText_TextChanged(object sender, EventArgs e)
+	private void PrefixText_TextChanged(object sender, EventArgs e)
 	{
 		addPrefixButton.Enabled = !string.IsNullOrWhiteSpace(prefixTextBox.Text);
 	}
 
-	private void AddUrl_Click(object sender, EventArgs e)
+	private void AddPrefix_Click(object sender, EventArgs e)
 	{
 		string itemToBeAdded = prefixTextBox.Text;
 		if (string.IsNullOrWhiteSpace(itemToBeAdded))
