@@ -174,7 +174,7 @@ public partial class MainForm : Form
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void AddIgnoredVoice(object sender, EventArgs eventArgs)
+    private void AddAllowedEmote(object sender, EventArgs eventArgs)
     {
         var ignoredVoice = this.allowedEmoteTextBox.Text;
 
@@ -195,7 +195,7 @@ public partial class MainForm : Form
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void RemoveIgnoredVoice(object sender, EventArgs eventArgs)
+    private void RemoveAllowedEmote(object sender, EventArgs eventArgs)
     {
         var selected = this.allowedEmotesListBox.SelectedIndex;
 
@@ -217,12 +217,12 @@ public partial class MainForm : Form
         this.allowedEmotesListBox.SelectedItem = null;
     }
 
-    private void OnIgnoredVoiceMouseDoubleClick(object sender, MouseEventArgs e)
+    private void OnAllowedEmoteMouseDoubleClick(object sender, MouseEventArgs e)
     {
-        this.RemoveIgnoredVoice(sender, EventArgs.Empty);
+        this.RemoveAllowedEmote(sender, EventArgs.Empty);
     }
 
-    private void UpdateRemoveIgnoredButtonState(object sender, EventArgs e)
+    private void UpdateRemoveEmoteButtonState(object sender, EventArgs e)
     {
         this.removeEmoteButton.Enabled = ((ListBox)sender).SelectedItem != null;
     }
@@ -257,7 +257,7 @@ public partial class MainForm : Form
         this.EventSource.ConnectEngines();
     }
     
-    private void UpdateIgnoreButtonState(object sender, EventArgs e)
+    private void UpdateAddEmoteButtonState(object sender, EventArgs e)
     {
         this.addEmoteButton.Enabled = 
             !string.IsNullOrWhiteSpace(this.allowedEmoteTextBox.Text) && 

@@ -70,11 +70,11 @@ partial class MainForm
 			allowedEmotesListBox.Items.Add(emote);
 		}
 
-		addEmoteButton.Click += AddIgnoredVoice;
-		removeEmoteButton.Click += RemoveIgnoredVoice;
-		allowedEmoteTextBox.TextChanged += UpdateIgnoreButtonState;
-		allowedEmotesListBox.SelectedIndexChanged += UpdateRemoveIgnoredButtonState;
-		allowedEmotesListBox.MouseDoubleClick += OnIgnoredVoiceMouseDoubleClick;
+		addEmoteButton.Click += AddAllowedEmote;
+		removeEmoteButton.Click += RemoveAllowedEmote;
+		allowedEmoteTextBox.TextChanged += UpdateAddEmoteButtonState;
+		allowedEmotesListBox.SelectedIndexChanged += UpdateRemoveEmoteButtonState;
+		allowedEmotesListBox.MouseDoubleClick += OnAllowedEmoteMouseDoubleClick;
 
 		highlightVoiceOverrideCheckBox.DataBindings.Add("Checked", settings, "HighlightVoiceOverride", false, DataSourceUpdateMode.OnPropertyChanged);
 		allowFirstEmoteCheckBox.DataBindings.Add("Checked", settings, "AllowFirstEmote", false, DataSourceUpdateMode.OnPropertyChanged);
@@ -146,17 +146,17 @@ partial class MainForm
 		settings.Save();
 	}
 
-	private void Filters_SelectedIndexChanged(object sender, EventArgs e)
+	private void SpeakingCommands_SelectedIndexChanged(object sender, EventArgs e)
 	{
 		removeSpeakingCommandButton.Enabled = ((ListBox)sender).SelectedItem != null;
 	}
 
-	private void Filter_TextChanged(object sender, EventArgs e)
+	private void SpeakingCommand_TextChanged(object sender, EventArgs e)
 	{
 		addSpeakingCommandButton.Enabled = !string.IsNullOrWhiteSpace(speakingCommandTextBox.Text);
 	}
 
-	private void AddFilter_Click(object sender, EventArgs e)
+	private void AddSpeakingCommand_Click(object sender, EventArgs e)
 	{
 		string itemToBeAdded = speakingCommandTextBox.Text;
 		if (string.IsNullOrWhiteSpace(itemToBeAdded))
@@ -171,7 +171,7 @@ partial class MainForm
 		addSpeakingCommandButton.Enabled = false;
 	}
 
-	private void RemoveFilter_Click(object sender, EventArgs e)
+	private void RemoveSpeakingCommand_Click(object sender, EventArgs e)
 	{
 		if (speakingCommandsListBox.SelectedIndex >= 0)
 		{
