@@ -82,7 +82,7 @@ public partial class MainForm : Form
 		profiles.Remove(item);
 	}
 
-	private void OnAvailableVoiceMouseDown(object sender, MouseEventArgs e)
+	private void OnAvailableVoiceMouseDoubleClick(object sender, MouseEventArgs e)
 	{
 		if (availableVoicesBox.SelectedIndex == -1)
 		{
@@ -96,7 +96,7 @@ public partial class MainForm : Form
 		EventSource.ApplyVoiceProfile(selectedProfile);
 	}
 
-	private void OnIgnoredVoiceMouseDown(object sender, MouseEventArgs e)
+	private void OnIgnoredVoiceMouseDoubleClick(object sender, MouseEventArgs e)
 	{
 		if (ignoredVoicesBox.SelectedIndex == -1)
 		{
@@ -110,7 +110,7 @@ public partial class MainForm : Form
 		EventSource.ApplyVoiceProfile(selectedProfile);
 	}
 
-	private void OnCandidateVoiceMouseDown(object sender, MouseEventArgs e)
+	private void OnCandidateVoiceMouseDoubleClick(object sender, MouseEventArgs e)
 	{
 		if (candidateVoicesBox.SelectedIndex == -1)
 		{
@@ -124,7 +124,7 @@ public partial class MainForm : Form
 		EventSource.ApplyVoiceProfile(selectedProfile);
 	}
 
-	private void OnIncludedVoiceMouseDown(object sender, MouseEventArgs e)
+	private void OnIncludedVoiceMouseDoubleClick(object sender, MouseEventArgs e)
 	{
 		if (includedVoicesBox.SelectedIndex == -1)
 		{
