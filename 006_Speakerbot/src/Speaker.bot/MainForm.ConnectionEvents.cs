@@ -61,8 +61,8 @@ public partial class MainForm : Form
         SetChecked(autoConnectCheckBox, settings.StreamElements.AutoConnect);
         SetChecked(autoReconnectCheckBox, settings.StreamElements.AutoReconnect);
 
-        AddClickHandler(pauseButton, OnWordsLoadedAsync);
-        AddClickHandler(resetButton, RefreshWhenReady);
+        AddClickHandler(streamElementsConnectButton, OnStreamElementsConnectClickAsync);
+        AddClickHandler(streamElementsLogOutButton, OnStreamElementsLogOutClick);
         AddCheckBoxCheckedChanged(autoConnectCheckBox, AutoConnectCheckChanged);
         AddCheckBoxCheckedChanged(autoReconnectCheckBox, AutoReconnectCheckChanged);
     }
@@ -109,7 +109,7 @@ public partial class MainForm : Form
         BeginInvokeDelegate(this, new Action(ShowSpeakingState));
     }
 
-    private void RefreshWhenReady(object o, EventArgs e)
+    private void OnStreamElementsLogOutClick(object o, EventArgs e)
     {
         if (!socketBridge.IsConnected)
         {
@@ -223,11 +223,11 @@ public partial class MainForm : Form
 
         if (tokenStore.TryGetToken(KnownGuids.ThirdId, out message) && !IsTextEmpty(GetAlternateText(message)))
         {
-            SetText(nameTextBox, GetAlternateText(message));
+            SetText(streamlabsTokenTextBox, GetAlternateText(message));
         }
 
-        AddControlTextChanged(nameTextBox, OnAutoTaskRequestedAsync);
-        AddClickHandler(startButton, OnWordListRefreshAsync);
+        AddControlTextChanged(streamlabsTokenTextBox, OnStreamlabsTokenChanged);
+        AddClickHandler(startButton, OnStreamlabsConnectClickAsync);
         AddCheckBoxCheckedChanged(connectAtStartupCheckBox, ConnectAtStartupChecked);
         AddCheckBoxCheckedChanged(reconnectAtStartupCheckBox, ReconnectAtStartupChecked);
     }

@@ -34,53 +34,53 @@ public partial class MainForm : Form
     {
         Log(Module.p<string>(-2060548710), Module.s<string>(-1969454826), null);
         ShowMessageBox(Module.r<string>(-929684922), Module.t<string>(1486974197), MessageBoxButtons.OK, MessageBoxIcon.Hand);
-        SetText(pauseButton, Module.s<string>(-906912071));
-        SetEnabled(pauseButton, true);
+        SetText(streamElementsConnectButton, Module.s<string>(-906912071));
+        SetEnabled(streamElementsConnectButton, true);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void ShowPausedState()
     {
         Log(Module.p<string>(-2060548710), Module.s<string>(1584049825), null);
-        SetText(pauseButton, Module.t<string>(1022828569));
-        SetEnabled(pauseButton, true);
-        SetEnabled(resetButton, false);
+        SetText(streamElementsConnectButton, Module.t<string>(1022828569));
+        SetEnabled(streamElementsConnectButton, true);
+        SetEnabled(streamElementsLogOutButton, false);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void ShowReadyState()
     {
         Log(Module.s<string>(97130654), Module.r<string>(1472471248), null);
-        SetText(pauseButton, Module.q<string>(520219123));
-        SetEnabled(pauseButton, true);
-        SetEnabled(resetButton, true);
+        SetText(streamElementsConnectButton, Module.q<string>(520219123));
+        SetEnabled(streamElementsConnectButton, true);
+        SetEnabled(streamElementsLogOutButton, true);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void ShowStoppedState()
     {
         Log(Module.s<string>(97130654), Module.s<string>(1401111632), null);
-        SetText(pauseButton, Module.t<string>(1023368648));
-        SetEnabled(pauseButton, true);
-        SetEnabled(resetButton, false);
+        SetText(streamElementsConnectButton, Module.t<string>(1023368648));
+        SetEnabled(streamElementsConnectButton, true);
+        SetEnabled(streamElementsLogOutButton, false);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void ShowResumedState()
     {
         Log(Module.s<string>(97130654), Module.p<string>(-1557670549), null);
-        SetText(pauseButton, Module.q<string>(520219123));
-        SetEnabled(pauseButton, true);
-        SetEnabled(resetButton, true);
+        SetText(streamElementsConnectButton, Module.q<string>(520219123));
+        SetEnabled(streamElementsConnectButton, true);
+        SetEnabled(streamElementsLogOutButton, true);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void ShowSpeakingState()
     {
         Log(Module.s<string>(97130654), Module.q<string>(-1495313393), null);
-        SetText(pauseButton, Module.r<string>(1489051975));
-        SetEnabled(pauseButton, true);
-        SetEnabled(resetButton, true);
+        SetText(streamElementsConnectButton, Module.r<string>(1489051975));
+        SetEnabled(streamElementsConnectButton, true);
+        SetEnabled(streamElementsLogOutButton, true);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -112,7 +112,7 @@ public partial class MainForm : Form
         Log(Module.q<string>(-242167885), Module.q<string>(-1642697344), null);
         SetText(startButton, Module.p<string>(-369904296));
         SetEnabled(startButton, true);
-        SetTextBoxReadOnly(nameTextBox, false);
+        SetTextBoxReadOnly(streamlabsTokenTextBox, false);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -207,14 +207,14 @@ public partial class MainForm : Form
         }
     }
 
-    private void OnSaveClicked()
+    private void ConnectStreamlabsAtStart()
     {
-        OnWordListRefreshAsync(startButton, EventArgs.Empty);
+        OnStreamlabsConnectClickAsync(startButton, EventArgs.Empty);
     }
 
-    private void OnPauseClicked()
+    private void ConnectStreamElementsAtStart()
     {
-        OnWordsLoadedAsync(pauseButton, EventArgs.Empty);
+        OnStreamElementsConnectClickAsync(streamElementsConnectButton, EventArgs.Empty);
     }
 
     private bool IsIgnoredVoice(AudioDeviceLocalViewModel voice)

@@ -311,7 +311,7 @@ public partial class MainForm : Form
     private ToolStripMenuItem highlightMenuItem;
     private ToolStripMenuItem assignMenuItem;
     private Button clearButton;
-    private TextBox nameTextBox;
+    private TextBox streamlabsTokenTextBox;
     private Label queueSearchLabel;
     private Button queueExportButton;
     private TreeView navigationTree;

@@ -79,11 +79,11 @@ public partial class MainForm : Form
         RunAsyncFunc(new Func<Task>(RunSpeakLoopAsync));
         if (settings.streamlabs.AutoConnect)
         {
-            BeginInvokeDelegate(this, new Action(OnSaveClicked));
+            BeginInvokeDelegate(this, new Action(ConnectStreamlabsAtStart));
         }
         if (settings.StreamElements.AutoConnect)
         {
-            BeginInvokeDelegate(this, new Action(OnPauseClicked));
+            BeginInvokeDelegate(this, new Action(ConnectStreamElementsAtStart));
         }
         RunAsyncFunc(new Func<Task>(RunResetAsync));
     }

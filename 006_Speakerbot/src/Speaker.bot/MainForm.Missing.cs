@@ -185,7 +185,7 @@ public partial class MainForm
         await source.StartAsync();
     }
 
-    private async void OnWordsLoadedAsync(object sender, EventArgs e)
+    private async void OnStreamElementsConnectClickAsync(object sender, EventArgs e)
     {
         if (socketBridge.IsConnected)
         {
@@ -195,7 +195,7 @@ public partial class MainForm
         settings.Save();
     }
 
-    private async void OnWordListRefreshAsync(object sender, EventArgs e)
+    private async void OnStreamlabsConnectClickAsync(object sender, EventArgs e)
     {
         if (!tokenStore.TryGetToken(KnownGuids.ThirdId, out var token) || string.IsNullOrEmpty(token.AccessToken))
         {
@@ -203,7 +203,7 @@ public partial class MainForm
             return;
         }
         startButton.Enabled = false;
-        nameTextBox.ReadOnly = true;
+        streamlabsTokenTextBox.ReadOnly = true;
         if (webSocketClient.IsConnected)
         {
             webSocketClient.Disconnect(true);
@@ -211,9 +211,9 @@ public partial class MainForm
         await webSocketClient.ConnectAsync();
     }
 
-    private void OnAutoTaskRequestedAsync(object sender, EventArgs e)
+    private void OnStreamlabsTokenChanged(object sender, EventArgs e)
     {
-        tokenStore.SaveToken(KnownGuids.ThirdId, nameTextBox.Text, null, 0);
+        tokenStore.SaveToken(KnownGuids.ThirdId, streamlabsTokenTextBox.Text, null, 0);
     }
 
     private async void OnLayoutRequestedAsync(object sender, EventArgs e)

@@ -115,13 +115,13 @@ public partial class MainForm : Form
 
         stopServerButton.Enabled = false;
 
-        startServerButton.Click += OnRetryClick;
-        stopServerButton.Click += OnAutoStartChanged;
+        startServerButton.Click += OnStartServerClick;
+        stopServerButton.Click += OnStopServerClick;
         portTextBox.TextChanged += OnPortTextChanged;
         portTextBox.KeyPress += FilterPortKeyPress;
 
         if (settings.websockets.AutoStart)
-            OnRetryClick(null, EventArgs.Empty);
+            OnStartServerClick(null, EventArgs.Empty);
     }
 
     private void OnPortTextChanged(object b, EventArgs x)
@@ -142,7 +142,7 @@ public partial class MainForm : Form
             x.Handled = true;
     }
 
-    private void OnRetryClick(object b, EventArgs x)
+    private void OnStartServerClick(object b, EventArgs x)
     {
         startServerButton.Enabled = false;
 
@@ -161,7 +161,7 @@ public partial class MainForm : Form
         serverEndpointTextBox.Enabled = false;
     }
 
-    private void OnAutoStartChanged(object b, EventArgs x)
+    private void OnStopServerClick(object b, EventArgs x)
     {
         if (!syncClient.IsListening) return;
 
