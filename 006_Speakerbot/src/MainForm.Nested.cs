@@ -290,13 +290,13 @@ public partial class MainForm : Form
 				Form.busyTimer.Interval = 1000;
 				Form.busyTimer.Tick += Form.OnBusyCountChanged;
 				Form.busyTimer.Start();
-				Form.skipButton.Text = string.Format(Module.p<string>(-1175434589), Form.lastVoiceIndex);
+				Form.eventSubReconnectButton.Text = string.Format(Module.p<string>(-1175434589), Form.lastVoiceIndex);
 			}
 			else
 			{
-				Form.skipButton.Text = Module.q<string>(1824293085);
+				Form.eventSubReconnectButton.Text = Module.q<string>(1824293085);
 			}
-			Form.skipButton.Enabled = Form.source.IsReady;
+			Form.eventSubReconnectButton.Enabled = Form.source.IsReady;
 		}
 	}
 
@@ -318,13 +318,13 @@ public partial class MainForm : Form
 				Form.countdownTimer.Interval = 1000;
 				Form.countdownTimer.Tick += Form.OnCountdownTick;
 				Form.countdownTimer.Start();
-				Form.refreshButton.Text = string.Format(Module.p<string>(-1175434589), Form.pendingLoads);
+				Form.chatReconnectButton.Text = string.Format(Module.p<string>(-1175434589), Form.pendingLoads);
 			}
 			else
 			{
-				Form.refreshButton.Text = Module.q<string>(1824293085);
+				Form.chatReconnectButton.Text = Module.q<string>(1824293085);
 			}
-			Form.refreshButton.Enabled = Form.source.IsReady;
+			Form.chatReconnectButton.Enabled = Form.source.IsReady;
 		}
 	}
 

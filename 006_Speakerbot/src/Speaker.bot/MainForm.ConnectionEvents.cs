@@ -166,8 +166,8 @@ public partial class MainForm : Form
         SetPictureBoxImage(logoPictureBox, AppResources.ImageAsset3);
         RefreshControl(logoPictureBox);
         SetControlFont(headerLabel, CreateFontWithStyle(GetFontFamily(GetMessageBoxFont()), 12f, FontStyle.Bold));
-        AddClickHandler(cloudLoginButton, OnLayoutRequestedAsync);
-        AddClickHandler(cloudRefreshButton, PollStatusUpdate);
+        AddClickHandler(cloudLoginButton, OnCloudLoginClickAsync);
+        AddClickHandler(cloudRefreshButton, OnCloudRefreshClick);
     }
 
     public void UnsubscribeFromViewEvents()
@@ -185,7 +185,7 @@ public partial class MainForm : Form
         }
         LogError(e.Message);
         ShowMessageBox(e.Message, e.Source, MessageBoxButtons.OK, MessageBoxIcon.Hand);
-        BeginInvokeDelegate(this, new Action(EnableClearButton));
+        BeginInvokeDelegate(this, new Action(EnableCloudLoginButton));
     }
 
     private void OnStatusChanged(object o, ConnectionStateEventArgs e)
@@ -196,7 +196,7 @@ public partial class MainForm : Form
         BeginInvokeDelegate(this, new Action(closure.ShowVoiceDetails));
     }
 
-    private void PollStatusUpdate(object o, EventArgs e)
+    private void OnCloudRefreshClick(object o, EventArgs e)
     {
         if (streamerBotClient.IsAuthenticated)
         {

@@ -84,7 +84,7 @@ public partial class MainForm : Form
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void EnableClearButton()
+    private void EnableCloudLoginButton()
     {
         SetText(cloudLoginButton, Module.r<string>(-1893975336));
         SetEnabled(cloudLoginButton, true);
@@ -116,10 +116,10 @@ public partial class MainForm : Form
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void EnableSaveButton()
+    private void EnableTwitchConnectButton()
     {
-        SetText(closeButton, Module.s<string>(700451382));
-        SetEnabled(closeButton, true);
+        SetText(twitchConnectButton, Module.s<string>(700451382));
+        SetEnabled(twitchConnectButton, true);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -127,8 +127,8 @@ public partial class MainForm : Form
     {
         Log(Module.p<string>(1973815686), Module.q<string>(1018700841), null);
         StopPendingTimer();
-        SetText(saveButton2, Module.t<string>(-1181323085));
-        SetEnabled(saveButton2, true);
+        SetText(pubSubReconnectButton, Module.t<string>(-1181323085));
+        SetEnabled(pubSubReconnectButton, true);
         isLoaded = false;
 
         if (pendingTimer != null)
@@ -143,8 +143,8 @@ public partial class MainForm : Form
     private void ResetStopMode()
     {
         isLoaded = false;
-        SetText(saveButton2, Module.s<string>(1475037527));
-        SetEnabled(saveButton2, false);
+        SetText(pubSubReconnectButton, Module.s<string>(1475037527));
+        SetEnabled(pubSubReconnectButton, false);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -152,15 +152,15 @@ public partial class MainForm : Form
     {
         Log(Module.q<string>(1676909134), Module.p<string>(692541061), null);
         StopBusyTimer();
-        SetText(skipButton, Module.q<string>(-915037583));
-        SetEnabled(skipButton, true);
+        SetText(eventSubReconnectButton, Module.q<string>(-915037583));
+        SetEnabled(eventSubReconnectButton, true);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void DisableTestButton()
+    private void DisableEventSubReconnectButton()
     {
-        SetText(skipButton, Module.t<string>(-832673785));
-        SetEnabled(skipButton, false);
+        SetText(eventSubReconnectButton, Module.t<string>(-832673785));
+        SetEnabled(eventSubReconnectButton, false);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -168,15 +168,15 @@ public partial class MainForm : Form
     {
         Log(Module.t<string>(-984355406), Module.s<string>(605142838), null);
         StopCountdownTimer();
-        SetText(refreshButton, Module.t<string>(-1181323085));
-        SetEnabled(refreshButton, true);
+        SetText(chatReconnectButton, Module.t<string>(-1181323085));
+        SetEnabled(chatReconnectButton, true);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void DisableSkipButton()
+    private void DisableChatReconnectButton()
     {
-        SetText(refreshButton, Module.r<string>(-447974423));
-        SetEnabled(refreshButton, false);
+        SetText(chatReconnectButton, Module.r<string>(-447974423));
+        SetEnabled(chatReconnectButton, false);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

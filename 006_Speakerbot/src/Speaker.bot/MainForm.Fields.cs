@@ -88,7 +88,7 @@ public partial class MainForm : Form
     private ListBox logListBox;
     private TabPage historyTab;
     private ToolStripSeparator firstMenuSeparator;
-    private Button refreshButton;
+    private Button chatReconnectButton;
     private ListView pageList;
     private ColumnHeader historyDateHeader;
     private ColumnHeader historyUserHeader;

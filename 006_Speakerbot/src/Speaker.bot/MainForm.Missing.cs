@@ -216,7 +216,7 @@ public partial class MainForm
         tokenStore.SaveToken(KnownGuids.ThirdId, streamlabsTokenTextBox.Text, null, 0);
     }
 
-    private async void OnLayoutRequestedAsync(object sender, EventArgs e)
+    private async void OnCloudLoginClickAsync(object sender, EventArgs e)
     {
         cloudLoginButton.Enabled = false;
         if (streamerBotClient.IsAuthenticated)
@@ -240,7 +240,7 @@ public partial class MainForm
         internal void ShowVoiceDetails()
         {
             Host.Log("Cloud", Item.Reason, null);
-            Host.EnableClearButton();
+            Host.EnableCloudLoginButton();
         }
     }
 

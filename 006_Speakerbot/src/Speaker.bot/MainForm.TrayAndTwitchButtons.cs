@@ -22,7 +22,7 @@ public partial class MainForm : Form
 		if (!countdownActive)
 			return;
 		pendingLoads--;
-		refreshButton.Text = string.Format(Module.t<string>(2123783949), (object)pendingLoads);
+		chatReconnectButton.Text = string.Format(Module.t<string>(2123783949), (object)pendingLoads);
 		if (pendingLoads > 0)
 			return;
 		StopCountdownTimer();
@@ -64,9 +64,9 @@ public partial class MainForm : Form
 		countdownActive = false;
 	}
 
-	private async void OnImageLoad(object sender, EventArgs e)
+	private async void OnTwitchConnectClick(object sender, EventArgs e)
 	{
-		SetEnabled(closeButton, false);
+		SetEnabled(twitchConnectButton, false);
 		if (source.IsReady)
 		{
 			await source.DisconnectAsync(true);
@@ -75,27 +75,27 @@ public partial class MainForm : Form
 		{
 			await source.StartAsync();
 		}
-		SetEnabled(closeButton, true);
+		SetEnabled(twitchConnectButton, true);
 	}
 
-	private async void OnReloadRequested(object sender, EventArgs e)
+	private async void OnTwitchLogOutClick(object sender, EventArgs e)
 	{
 		await source.LogOutAsync();
 	}
 
-	private async void OnSaveRecord(object sender, EventArgs e)
+	private async void OnPubSubReconnectClick(object sender, EventArgs e)
 	{
 		StopPendingTimer();
 		await source.ConnectAsync(true);
 	}
 
-	private async void OnStatusUpdate(object sender, EventArgs e)
+	private async void OnEventSubReconnectClick(object sender, EventArgs e)
 	{
 		StopBusyTimer();
 		await source.ConnectAsync(true);
 	}
 
-	private async void OnControlUpdate(object sender, EventArgs e)
+	private async void OnChatReconnectClick(object sender, EventArgs e)
 	{
 		StopCountdownTimer();
 		await source.ConnectAsync(true);

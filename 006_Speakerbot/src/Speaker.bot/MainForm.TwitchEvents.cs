@@ -16,19 +16,19 @@ public partial class MainForm
 		source.RewardAdded += this.OnThumbnailAdded;
 		source.RewardRemoved += this.RemoveThumbnailItem;
 		source.PageLoaded += this.OnPreviewRequested;
-		this.saveButton2.Click += this.OnSaveRecord;
-		this.refreshButton.Click += this.OnControlUpdate;
-		this.skipButton.Click += this.OnStatusUpdate;
-		this.closeButton.Click += this.OnImageLoad;
+		this.pubSubReconnectButton.Click += this.OnPubSubReconnectClick;
+		this.chatReconnectButton.Click += this.OnChatReconnectClick;
+		this.eventSubReconnectButton.Click += this.OnEventSubReconnectClick;
+		this.twitchConnectButton.Click += this.OnTwitchConnectClick;
 		source.RefreshRequested += this.OnRefreshClicked;
-		this.cancelButton.Click += this.OnReloadRequested;
+		this.twitchLogOutButton.Click += this.OnTwitchLogOutClick;
 		source.StatusChanged += this.OnStatusChanged;
 		source.CloseRequested += this.OnSaveRequested;
 		source.TimedOut += this.OnProgressUpdated;
 		source.SessionClosed += this.OnCancelClicked;
-		this.saveButton2.Enabled = false;
-		this.skipButton.Enabled = false;
-		this.refreshButton.Enabled = false;
+		this.pubSubReconnectButton.Enabled = false;
+		this.eventSubReconnectButton.Enabled = false;
+		this.chatReconnectButton.Enabled = false;
 		this.titleLabel.Font = new Font(SystemFonts.MessageBoxFont.FontFamily, 12f, FontStyle.Bold);
 		this.detailLabel.Font = new Font(SystemFonts.MessageBoxFont.FontFamily, 8f);
 		this.previewBox.Image = AppResources.ImageAsset3;
@@ -165,7 +165,7 @@ public partial class MainForm
 			return;
 		}
 		MessageBox.Show(GetTextSecondary(e), GetTextPrimary(e), MessageBoxButtons.OK, MessageBoxIcon.Hand);
-		base.BeginInvoke(new Action(this.EnableSaveButton));
+		base.BeginInvoke(new Action(this.EnableTwitchConnectButton));
 	}
 
 	private void OnSelectionCleared(object sender, EventArgs e)
@@ -194,7 +194,7 @@ public partial class MainForm
 			return;
 		}
 		this.retryCount--;
-		this.saveButton2.Text = String.Format(Module.s<string>(-115591459), this.retryCount);
+		this.pubSubReconnectButton.Text = String.Format(Module.s<string>(-115591459), this.retryCount);
 		if (this.retryCount > 0)
 		{
 			return;
@@ -209,7 +209,7 @@ public partial class MainForm
 
 	private void OnOpenClicked(object sender, EventArgs e)
 	{
-		base.BeginInvoke(new Action(this.DisableTestButton));
+		base.BeginInvoke(new Action(this.DisableEventSubReconnectButton));
 	}
 
 	private void OnSaveRequested(object sender, PageLoader.SpeakerStatus e)
@@ -228,7 +228,7 @@ public partial class MainForm
 			return;
 		}
 		this.lastVoiceIndex--;
-		this.skipButton.Text = String.Format(Module.p<string>(-1175434589), this.lastVoiceIndex);
+		this.eventSubReconnectButton.Text = String.Format(Module.p<string>(-1175434589), this.lastVoiceIndex);
 		if (this.lastVoiceIndex > 0)
 		{
 			return;
@@ -243,6 +243,6 @@ public partial class MainForm
 
 	private void OnCloseClicked(object sender, EventArgs e)
 	{
-		base.BeginInvoke(new Action(this.DisableSkipButton));
+		base.BeginInvoke(new Action(this.DisableChatReconnectButton));
 	}
 }

@@ -77,9 +77,9 @@ public partial class MainForm : Form
             }
 
             form.detailLabel.Text = detail;
-            form.closeButton.Text = "Disconnect";
-            form.closeButton.Enabled = true;
-            form.cancelButton.Enabled = true;
+            form.twitchConnectButton.Text = "Disconnect";
+            form.twitchConnectButton.Enabled = true;
+            form.twitchLogOutButton.Enabled = true;
         }
     }
 
@@ -99,14 +99,14 @@ public partial class MainForm : Form
                 owner.pendingTimer.Tick += owner.OnPendingCountChanged;
                 owner.pendingTimer.Start();
                 owner.isLoaded = true;
-                owner.saveButton2.Text = string.Format("", owner.retryCount);
+                owner.pubSubReconnectButton.Text = string.Format("", owner.retryCount);
             }
             else
             {
-                owner.saveButton2.Text = "";
+                owner.pubSubReconnectButton.Text = "";
             }
 
-            owner.saveButton2.Enabled = owner.source.IsReady;
+            owner.pubSubReconnectButton.Enabled = owner.source.IsReady;
         }
     }
 
