@@ -6,36 +6,36 @@ using Speaker;
 
 public class CommandListItem : ListViewItem
 {
-	private readonly Replacement _vote;
+	private readonly Replacement _replacement;
 
-	public Replacement CommandModel => _vote;
+	public Replacement CommandModel => _replacement;
 
 	public void Detach()
 	{
-		_vote.PropertyChanged -= OnVoteCommandChanged;
+		_replacement.PropertyChanged -= OnReplacementChanged;
 	}
 
-	private void OnVoteCommandChanged(object sender, PropertyChangedEventArgs e)
+	private void OnReplacementChanged(object sender, PropertyChangedEventArgs e)
 	{
 		if (ListView.InvokeRequired)
 		{
-			ListView.BeginInvoke(new Action(() => OnVoteCommandChanged(sender, e)));
+			ListView.BeginInvoke(new Action(() => OnReplacementChanged(sender, e)));
 			return;
 		}
 		ListViewItem.ListViewSubItemCollection subItems = base.SubItems;
-		subItems[0].Text = (_vote.Enabled ? Module.p<string>(-786469813) : Module.s<string>(2104186885));
-		subItems[1].Text = _vote.Replace;
-		subItems[2].Text = _vote.With;
+		subItems[0].Text = (_replacement.Enabled ? Module.p<string>(-786469813) : Module.s<string>(2104186885));
+		subItems[1].Text = _replacement.Replace;
+		subItems[2].Text = _replacement.With;
 	}
 
 	public CommandListItem(Replacement rule)
 	{
-		_vote = rule;
+		_replacement = rule;
 		base.Tag = rule;
-		base.Text = (_vote.Enabled ? Module.p<string>(-786469813) : Module.s<string>(2104186885));
-		base.SubItems.Add(_vote.Replace);
-		base.SubItems.Add(_vote.With);
-		_vote.PropertyChanged += OnVoteCommandChanged;
+		base.Text = (_replacement.Enabled ? Module.p<string>(-786469813) : Module.s<string>(2104186885));
+		base.SubItems.Add(_replacement.Replace);
+		base.SubItems.Add(_replacement.With);
+		_replacement.PropertyChanged += OnReplacementChanged;
 	}
 
 }
