@@ -114,8 +114,8 @@ public class TwitchTests
     {
         var bot = Shared.Value;
 
-        bot.Receive("hubConnection", "{\"metadata\":{\"message_type\":\"notification\"},\"payload\":{\"subscription\":{\"type\":\"channel.raid\"}," +
-                                     "\"event\":{\"from_broadcaster_user_id\":\"31\",\"from_broadcaster_user_login\":\"raider\",\"from_broadcaster_user_name\":\"Raider\",\"viewers\":7}}}");
+        bot.Receive("eventSub", "{\"metadata\":{\"message_type\":\"notification\"},\"payload\":{\"subscription\":{\"type\":\"channel.raid\"}," +
+                                "\"event\":{\"from_broadcaster_user_id\":\"31\",\"from_broadcaster_user_login\":\"raider\",\"from_broadcaster_user_name\":\"Raider\",\"viewers\":7}}}");
 
         Assert.Contains(bot.Spoken(1).Single(), new[] { "Raider is raiding the channel with 7 raiders!", "Raider raided the channel with 7 raiders!" });
     }
@@ -130,8 +130,8 @@ public class TwitchTests
         bot.Chat("41", "", "second from the banned");
         bot.Spoken(3);
 
-        bot.Receive("diagnosticsSink", "{\"type\":\"MESSAGE\",\"data\":{\"topic\":\"chat_moderator_actions.1.1\",\"message\":" +
-                                       "\"{\\\"type\\\":\\\"moderation_action\\\",\\\"data\\\":{\\\"moderation_action\\\":\\\"ban\\\",\\\"args\\\":[\\\"u41\\\",\\\"spam\\\"],\\\"target_user_id\\\":\\\"41\\\"}}\"}}");
+        bot.Receive("pubSub", "{\"type\":\"MESSAGE\",\"data\":{\"topic\":\"chat_moderator_actions.1.1\",\"message\":" +
+                              "\"{\\\"type\\\":\\\"moderation_action\\\",\\\"data\\\":{\\\"moderation_action\\\":\\\"ban\\\",\\\"args\\\":[\\\"u41\\\",\\\"spam\\\"],\\\"target_user_id\\\":\\\"41\\\"}}\"}}");
 
         bot.Speech.Resume();
         for (var i = 0; i < 100 && bot.Cancelled.Count < 2; i++) Thread.Sleep(100);

@@ -15,7 +15,7 @@ public partial class PageLoader {
 
         if(DateTime.Now > lastPingTime.AddHours(1)) {
             try {
-                var page = await connectionOptions.LoadPageAsync(options).ConfigureAwait(false);
+                var page = await authClient.LoadPageAsync(accountToken).ConfigureAwait(false);
                 if(page == null && !await RefreshAsync(true)) {
                     return default(T);
                 }

@@ -51,7 +51,7 @@ public partial class PageLoader
                 {
                     if (!HasPermission(result))
                         return;
-                    VoicePreset voice = retryPolicy.FindSpeakerInIds(option.Voice, new Guid?[] { settings.DefaultVoice })?.GetRandomVoice();
+                    VoicePreset voice = speakers.FindSpeakerInIds(option.Voice, new Guid?[] { settings.DefaultVoice })?.GetRandomVoice();
                     Announce(viewer, result, holder.Keyword, voice, true);
                     return;
                 }

@@ -59,7 +59,7 @@ public partial class PageLoader {
             text = TemplateFormatter.Format(settings.events.GetEventString(EventString.Cheer), new object[] { named });
         }
 
-        DeviceModel device = retryPolicy.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
+        DeviceModel device = speakers.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
         if (device == null) {
             return;
         }
@@ -75,7 +75,7 @@ public partial class PageLoader {
             Label = text
         };
         try {
-            diagnosticLog.SpeakText(text, voice, deviceGuid, report);
+            speechService.SpeakText(text, voice, deviceGuid, report);
         } catch (SuffixedException) {
             LogDebug(JoinThreeStrings(voice.Name, Module.t<string>(-1609283420), b.Display));
             RaisePairReceived(Module.t<string>(-1470644273), JoinThreeStrings(voice.Name, Module.t<string>(-1609283420), b.Display));
@@ -101,7 +101,7 @@ public partial class PageLoader {
         var record = new CampaignRecord<string, string, int>(GetEventText(x), FormatText(Module.r<string>(-961107544), GetCount(x)), GetIndex(x));
         string text = TemplateFormatter.Format(settings.events.GetEventString(EventString.GoalFinished), new object[] { record });
 
-        DeviceModel device = retryPolicy.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
+        DeviceModel device = speakers.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
         if (device == null) {
             return;
         }
@@ -117,7 +117,7 @@ public partial class PageLoader {
             Label = text
         };
         try {
-            diagnosticLog.SpeakText(text, voice, deviceGuid, report);
+            speechService.SpeakText(text, voice, deviceGuid, report);
         } catch (SuffixedException) {
             LogDebug(ConcatStrings(voice.Name, Module.s<string>(1024630280)));
             RaisePairReceived(Module.p<string>(1668742177), ConcatStrings(voice.Name, Module.s<string>(1024630280)));

@@ -54,7 +54,7 @@ public partial class PageLoader
 			string error = null;
 			try
 			{
-				result = await Service.connectionOptions.RefreshAsync(Service.options);
+				result = await Service.authClient.RefreshAsync(Service.accountToken);
 			}
 			catch (ClosedSocketException ex)
 			{
@@ -73,15 +73,15 @@ public partial class PageLoader
 				return false;
 			}
 
-			if (!Service.connectionOptions.Validate(result, ref error, Service._defaultKeys))
+			if (!Service.authClient.Validate(result, ref error, Service._scopes))
 			{
 				Service.Close();
 				Service.Connected?.Invoke(Service, new StatusEventArgs(Module.s<string>(-1754529018), error, true));
 				return false;
 			}
 
-			Service.options = result;
-			Service.pingReceivedHandler?.Invoke(Service, Service.options);
+			Service.accountToken = result;
+			Service.pingReceivedHandler?.Invoke(Service, Service.accountToken);
 			return true;
 		}
 	}
@@ -95,7 +95,7 @@ public partial class PageLoader
 
 		if (string.IsNullOrEmpty(name))
 		{
-			var viewer = await ExecuteAsync<ChatMessage2>(() => _channel.GetViewerAsync(login)).ConfigureAwait(false);
+			var viewer = await ExecuteAsync<ChatMessage2>(() => _api.GetViewerAsync(login)).ConfigureAwait(false);
 			name = viewer?.Display ?? throw new ArgumentNullException(Module.r<string>(-1885840179));
 		}
 

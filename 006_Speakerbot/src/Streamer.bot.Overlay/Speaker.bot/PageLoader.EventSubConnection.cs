@@ -57,7 +57,7 @@ public partial class PageLoader
       SetSocketUrl(this.clientSocket, b);
       return;
     }
-    SetIrcCommand(this.diagnosticsSink, b);
+    SetIrcCommand(this.pubSub, b);
   }
 
   private void EnqueueMessage(string b)
@@ -83,7 +83,7 @@ public partial class PageLoader
     {
       return;
     }
-    voice = this.diagnosticLog.CancelViewerMessages(x.UserId, GetReplyParentId(x));
+    voice = this.speechService.CancelViewerMessages(x.UserId, GetReplyParentId(x));
     if (!IsModerator(voice) && !IsVip(voice))
     {
       return;

@@ -49,7 +49,7 @@ public partial class PageLoader
         );
 
         // Get the voice to use for this event.
-        DeviceModel device = retryPolicy.FindSpeakerInIds(
+        DeviceModel device = speakers.FindSpeakerInIds(
             settings.events.Voice,
             settings.DefaultVoice
         );
@@ -75,7 +75,7 @@ public partial class PageLoader
         // Speak the message.
         try
         {
-            diagnosticLog.SpeakText(
+            speechService.SpeakText(
                 text,
                 voice,
                 deviceId,
@@ -139,7 +139,7 @@ public partial class PageLoader
         }
 
         // Get the voice to use for this event.
-        DeviceModel device = retryPolicy.FindSpeakerInIds(
+        DeviceModel device = speakers.FindSpeakerInIds(
             settings.events.Voice,
             settings.DefaultVoice
         );
@@ -173,7 +173,7 @@ public partial class PageLoader
         // Speak the message.
         try
         {
-            diagnosticLog.SpeakText(
+            speechService.SpeakText(
                 text,
                 voice,
                 deviceId,

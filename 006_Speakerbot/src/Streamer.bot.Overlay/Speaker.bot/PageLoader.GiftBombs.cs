@@ -15,7 +15,7 @@ public partial class PageLoader
     {
         Cooldown cooldown = new Cooldown();
         cooldown.Seconds = seconds;
-        await _channel.RequestAsync(_messageFilter.Id, viewer.Id.ToString(), cooldown.Seconds, null).ConfigureAwait(false);
+        await _api.RequestAsync(_account.Id, viewer.Id.ToString(), cooldown.Seconds, null).ConfigureAwait(false);
         cooldowns.AddOrUpdate(viewer.Id, DateTime.Now.AddSeconds(cooldown.Seconds), cooldown.Update);
     }
 
@@ -67,7 +67,7 @@ public partial class PageLoader
         RaisePairReceived(Module.s<string>(-1745714238), string.Format(Module.s<string>(-16702543), new object[] { request.GetCount(), tier, gifter, request.GetTotal() }));
         RaisePairReceived(Module.p<string>(1668742177), Module.s<string>(1915734901) + message + Module.p<string>(593638735));
 
-        DeviceModel voice = retryPolicy.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
+        DeviceModel voice = speakers.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
         if (voice == null)
         {
             return;
@@ -90,7 +90,7 @@ public partial class PageLoader
         };
         try
         {
-            diagnosticLog.SpeakText(message, preset, device, report);
+            speechService.SpeakText(message, preset, device, report);
         }
         catch (SuffixedException)
         {

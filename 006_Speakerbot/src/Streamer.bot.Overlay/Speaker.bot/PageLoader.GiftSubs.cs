@@ -40,7 +40,7 @@ public partial class PageLoader {
 		}));
 		RaisePairReceived("", "" + text + "");
 
-		var voice = retryPolicy.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
+		var voice = speakers.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
 
 		if (voice == null)
 			return;
@@ -60,7 +60,7 @@ public partial class PageLoader {
 		};
 
 		try {
-			diagnosticLog.SpeakText(text, preset, deviceId, report);
+			speechService.SpeakText(text, preset, deviceId, report);
 		}
 		catch (SuffixedException) {
 			Serilog.Log.Debug(string.Concat(new string[] { preset.Name, "", gifterName, "", recipientName }));

@@ -34,7 +34,7 @@ public partial class PageLoader
 	private async System.Threading.Tasks.Task<bool> SendSessionParts()
 	{
 		List<MessagePart> list = new List<MessagePart>();
-		string value = _messageFilter.Id;
+		string value = _account.Id;
 		list.Add(new PairedTextPart(value, value));
 		list.Add(new ImagePart(value));
 		list.Add(new LinkPart(value));
@@ -44,9 +44,9 @@ public partial class PageLoader
 		list.Add(new StylePart(value));
 		list.Add(new HighlightPart(value));
 		list.Add(new CodePart(value));
-		if (await hubConnection.SendBatchAsync(list))
+		if (await eventSub.SendBatchAsync(list))
 		{
-			return await hubConnection.ConnectAsync();
+			return await eventSub.ConnectAsync();
 		}
 		return false;
 	}
@@ -75,7 +75,7 @@ public partial class PageLoader
 			e.Amount,
 			string.Format(Module.r<string>(300207537), (decimal)e.Contributed / (decimal)e.Amount));
 		string text = TemplateFormatter.Format(settings.events.GetEventString(EventString.GoalContribution), new object[] { record });
-		DeviceModel speaker2 = retryPolicy.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
+		DeviceModel speaker2 = speakers.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
 		if (speaker2 == null)
 		{
 			return;
@@ -95,7 +95,7 @@ public partial class PageLoader
 		};
 		try
 		{
-			diagnosticLog.SpeakText(text, speaker, speaking, speakerMessageEventArgs);
+			speechService.SpeakText(text, speaker, speaking, speakerMessageEventArgs);
 		}
 		catch (SuffixedException)
 		{

@@ -12,8 +12,8 @@ public partial class PageLoader
     public void Shutdown()
     {
         PingReceived -= OnPingReceived;
-        _connection.MessageReceived -= OnCommandReceived;
-        _connection.Stop();
+        _remoteControl.MessageReceived -= OnCommandReceived;
+        _remoteControl.Stop();
         UnsubscribeTimerElapsed(_pollTimer, OnPollTimerElapsedAsync);
         StopTimer(_pollTimer);
         UnsubscribeTimerElapsed(_keepAliveTimer, OnCooldownTimerElapsed);
@@ -48,17 +48,17 @@ public partial class PageLoader
 
     private Task<List<ChatMessage2>> GetMessagesAsync()
     {
-        return FetchVoicesAsync(_channel, _messageFilter);
+        return FetchVoicesAsync(_api, _account);
     }
 
     private Task<Account> GetProfileAsync()
     {
-        return FetchSettingsAsync(_channel);
+        return FetchSettingsAsync(_api);
     }
 
     private Task<List<ChatMessage2>> GetRecentMessagesAsync()
     {
-        return FetchVoicesByNameAsync(_channel, GetMessageId(_messageFilter));
+        return FetchVoicesByNameAsync(_api, GetMessageId(_account));
     }
 
     private void MarkMessageSeen(ChatMessage2 message)
@@ -68,22 +68,22 @@ public partial class PageLoader
 
     private Task<IEnumerable<ChatMessage2>> GetMessageBatchAsync()
     {
-        return FetchFilteredVoicesAsync(_channel, GetMessageId(_messageFilter));
+        return FetchFilteredVoicesAsync(_api, GetMessageId(_account));
     }
 
     private Task<IEnumerable<ChatMessage2>> GetViewerBatchAsync()
     {
-        return FetchVoiceIdsAsync(_channel, GetMessageId(_messageFilter));
+        return FetchVoiceIdsAsync(_api, GetMessageId(_account));
     }
 
     private Task<List<ChatMessage2>> GetAllMessagesAsync()
     {
-        return FetchVoicesAsync(_channel, _messageFilter);
+        return FetchVoicesAsync(_api, _account);
     }
 
     private Task<List<ChatBadge>> GetBadgesAsync()
     {
-        return FetchVoiceListAsync(_channel, GetMessageId(_messageFilter), true);
+        return FetchVoiceListAsync(_api, GetMessageId(_account), true);
     }
 
     private bool IsIgnoredVoice(SpeechProfile profile)

@@ -29,7 +29,7 @@ public partial class PageLoader
 
         if (!string.IsNullOrEmpty(message))
         {
-            var voice = retryPolicy.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
+            var voice = speakers.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
             if (voice == null)
                 return;
 
@@ -42,7 +42,7 @@ public partial class PageLoader
 
             try
             {
-                diagnosticLog.SpeakText(message, preset, deviceGuid, request);
+                speechService.SpeakText(message, preset, deviceGuid, request);
             }
             catch (SuffixedException)
             {
@@ -90,7 +90,7 @@ public partial class PageLoader
         if (string.IsNullOrEmpty(message))
             return;
 
-        var voice = retryPolicy.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
+        var voice = speakers.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
         if (voice == null)
             return;
 
@@ -103,7 +103,7 @@ public partial class PageLoader
 
         try
         {
-            diagnosticLog.SpeakText(message, preset, deviceGuid, request);
+            speechService.SpeakText(message, preset, deviceGuid, request);
         }
         catch (SuffixedException)
         {

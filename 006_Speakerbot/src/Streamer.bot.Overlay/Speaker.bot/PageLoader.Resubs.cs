@@ -59,7 +59,7 @@ public partial class PageLoader {
         string text = TemplateFormatter.Format(template, new object[] { record });
         RaisePairReceived(Module.s<string>(-1745714238), string.Format(Module.t<string>(-438278926), new object[] { viewer.Display, tier, (object)args.CumulativeMonths, (object)args.StreakMonths }));
         RaisePairReceived(Module.t<string>(-1470644273), Module.q<string>(1398342439) + text + Module.t<string>(351453761));
-        DeviceModel device = retryPolicy.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
+        DeviceModel device = speakers.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
         if (device == null) {
             return;
         }
@@ -75,7 +75,7 @@ public partial class PageLoader {
             Label = text
         };
         try {
-            diagnosticLog.SpeakText(text, preset, deviceGuid, queued);
+            speechService.SpeakText(text, preset, deviceGuid, queued);
         }
         catch (SuffixedException) {
             Serilog.Log.Debug(preset.Name + Module.r<string>(-448284836) + viewer.Display);

@@ -81,7 +81,7 @@ public partial class PageLoader
 		}
 		VoicePreset voice = null;
 		Guid? deviceId = null;
-		DeviceModel userVoice = retryPolicy.FindSpeakerInIds(viewer.Voice);
+		DeviceModel userVoice = speakers.FindSpeakerInIds(viewer.Voice);
 		if (userVoice != null)
 		{
 			voice = userVoice.GetRandomVoice();
@@ -94,7 +94,7 @@ public partial class PageLoader
 		}
 		if (settings.HighlightVoiceOverride && IsEnabled(message))
 		{
-			DeviceModel highlightVoice = retryPolicy.FindSpeakerInIds(settings.HighlightVoice);
+			DeviceModel highlightVoice = speakers.FindSpeakerInIds(settings.HighlightVoice);
 			if (highlightVoice != null)
 			{
 				voice = highlightVoice.GetRandomVoice();
@@ -103,7 +103,7 @@ public partial class PageLoader
 		}
 		if (voice == null)
 		{
-			DeviceModel defaultVoice = retryPolicy.FindSpeakerInIds(settings.DefaultVoice);
+			DeviceModel defaultVoice = speakers.FindSpeakerInIds(settings.DefaultVoice);
 			if (defaultVoice != null)
 			{
 				voice = defaultVoice.GetRandomVoice();
@@ -128,7 +128,7 @@ public partial class PageLoader
 		};
 		try
 		{
-			diagnosticLog.SpeakText(text, voice, deviceId, report);
+			speechService.SpeakText(text, voice, deviceId, report);
 		}
 		catch (SuffixedException)
 		{

@@ -7,13 +7,13 @@ public partial class PageLoader
 {
     private async Task LoadPagesAsync()
     {
-        if (string.IsNullOrEmpty(_messageFilter.BroadcasterType))
+        if (string.IsNullOrEmpty(_account.BroadcasterType))
         {
-            Log.Debug("Subscriptions disabled for {Account}", _messageFilter.Display);
+            Log.Debug("Subscriptions disabled for {Account}", _account.Display);
             return;
         }
 
-        Log.Debug("Loading subscriptions for " + _messageFilter.Name);
+        Log.Debug("Loading subscriptions for " + _account.Name);
         var subEvents = await ExecuteAsync<List<ChatMessage2>>(GetRecentMessagesAsync).ConfigureAwait(false);
         if (subEvents == null)
         {
@@ -21,8 +21,8 @@ public partial class PageLoader
             return;
         }
 
-        Log.Debug("{Account}: found {Count} subscriptions", _messageFilter.Display, subEvents.Count);
-        RaisePairReceived("Subscriptions", string.Format("{0}: {1} subscriptions", _messageFilter.Display, subEvents.Count));
+        Log.Debug("{Account}: found {Count} subscriptions", _account.Display, subEvents.Count);
+        RaisePairReceived("Subscriptions", string.Format("{0}: {1} subscriptions", _account.Display, subEvents.Count));
         _seenMessageIds.Clear();
         subEvents.ForEach(MarkMessageSeen);
 

@@ -21,18 +21,18 @@ using Twitch.Common.Enums;
 public partial class PageLoader
 {
     private readonly TtsSettings settings;
-    private readonly TokenStore2 eventSink;
+    private readonly TokenStore2 tokenStore;
     private readonly ViewerRegistry _viewerRepository;
-    private readonly RewardRedemptionStore transportOptions;
-    private readonly SpeakerPersistence retryPolicy;
-    private readonly SpeechService diagnosticLog;
-    private readonly UdpDiscoveryListener _connection;
+    private readonly RewardRedemptionStore redemptionStore;
+    private readonly SpeakerPersistence speakers;
+    private readonly SpeechService speechService;
+    private readonly UdpDiscoveryListener _remoteControl;
 
-    private readonly ConnectionOptions connectionOptions;
-    private readonly ChatChannel _channel;
+    private readonly ConnectionOptions authClient;
+    private readonly ChatChannel _api;
     private readonly ChatClient clientSocket;
-    private readonly ChannelTransport diagnosticsSink;
-    private readonly ChannelSubscription hubConnection;
+    private readonly ChannelTransport pubSub;
+    private readonly ChannelSubscription eventSub;
 
     private readonly System.Timers.Timer _pollTimer;
     private readonly System.Timers.Timer checkTimer;
@@ -47,10 +47,10 @@ public partial class PageLoader
     private EventHandler<Viewer> _viewerUpdated;
 
     /// <summary>The signed-in account (the broadcaster whose channel is read).</summary>
-    private ChatMessage2 _messageFilter;
+    private ChatMessage2 _account;
 
     /// <summary>The account's token.</summary>
-    private OAuthTokens options;
+    private OAuthTokens accountToken;
 
     private Task<bool> pendingCheck;
     private DateTime lastPingTime;
@@ -109,7 +109,7 @@ public partial class PageLoader
     public bool IsReady { get; private set; }
 
     /// <summary>The signed-in account, or null.</summary>
-    public ChatMessage2 Account => _messageFilter;
+    public ChatMessage2 Account => _account;
 
     // ---- connect, disconnect, log out (twins: SpeechEventHandler ConnectAsync, ShutdownAsync and ResetVoice;
     //      PageLoader RefreshAsync(bool) of the StringTable version; ChatCommandHandler ConnectChatAsync/InitializeAsync)
@@ -124,12 +124,12 @@ public partial class PageLoader
     public async Task ConnectAsync(bool silent)
     {
         isStopped = false;
-        _channel.BaseUrl = settings.twitch.ApiUrl;
-        if (!eventSink.TryGetToken(KnownGuids.SecondId, out options))
+        _api.BaseUrl = settings.twitch.ApiUrl;
+        if (!tokenStore.TryGetToken(KnownGuids.SecondId, out accountToken))
         {
-            options = new OAuthTokens();
+            accountToken = new OAuthTokens();
         }
-        if (string.IsNullOrEmpty(options.AccessToken))
+        if (string.IsNullOrEmpty(accountToken.AccessToken))
         {
             if (silent || !await AuthorizeAsync())
             {
@@ -141,14 +141,14 @@ public partial class PageLoader
             return;
         }
         Log.Information("Connected to Twitch, loading the account");
-        _messageFilter = await ExecuteAsync<Account>(GetProfileAsync).ConfigureAwait(false) as ChatMessage2;
-        if (_messageFilter == null)
+        _account = await ExecuteAsync<Account>(GetProfileAsync).ConfigureAwait(false) as ChatMessage2;
+        if (_account == null)
         {
             return;
         }
-        Log.Information("Signed in to Twitch as " + _messageFilter.Display);
+        Log.Information("Signed in to Twitch as " + _account.Display);
         IsReady = true;
-        PageLoaded?.Invoke(this, _messageFilter);
+        PageLoaded?.Invoke(this, _account);
         await Task.WhenAll(ShutdownAsync(), PingAsync(), ResetAsync()).ConfigureAwait(false);
         await Task.WhenAll(LoadPagesAsync(), RunMaintenanceAsync(), SyncRolesAsync()).ConfigureAwait(false);
         refreshTimer?.Dispose();
@@ -173,15 +173,15 @@ public partial class PageLoader
         {
             await clientSocket.CloseAsync().ConfigureAwait(false);
         }
-        if (diagnosticsSink.IsRunning())
+        if (pubSub.IsRunning())
         {
             isPersistent = forced;
-            diagnosticsSink.Reset();
+            pubSub.Reset();
         }
-        if (IsSubscribed(hubConnection))
+        if (IsSubscribed(eventSub))
         {
             isSecure = forced;
-            await hubConnection.CloseAsync().ConfigureAwait(false);
+            await eventSub.CloseAsync().ConfigureAwait(false);
         }
         IsReady = false;
     }
@@ -191,19 +191,19 @@ public partial class PageLoader
     {
         LogDebug("Logging out of Twitch");
         await DisconnectAsync(true).ConfigureAwait(false);
-        if (options != null)
+        if (accountToken != null)
         {
-            await connectionOptions.RevokeAsync(options).ConfigureAwait(false);
+            await authClient.RevokeAsync(accountToken).ConfigureAwait(false);
         }
-        options = null;
-        _messageFilter = null;
-        eventSink.DeleteToken(KnownGuids.SecondId);
+        accountToken = null;
+        _account = null;
+        tokenStore.DeleteToken(KnownGuids.SecondId);
     }
 
     /// <summary>Reads a line typed into the window as if it came from chat (true) or as a whisper (false).</summary>
     public void SimulateMessage(string text, bool chat)
     {
-        var sender = _messageFilter ?? new ChatMessage2 { Id = "0", Name = "speakerbot", Display = "Speaker.bot" };
+        var sender = _account ?? new ChatMessage2 { Id = "0", Name = "speakerbot", Display = "Speaker.bot" };
         if (chat)
         {
             ProcessChatMessage(new RaidRequest
@@ -222,14 +222,14 @@ public partial class PageLoader
     {
         try
         {
-            OAuthTokens token = await connectionOptions.AuthorizeAsync(_defaultKeys).ConfigureAwait(false);
+            OAuthTokens token = await authClient.AuthorizeAsync(_scopes).ConfigureAwait(false);
             if (token == null)
             {
                 Connected?.Invoke(this, new StatusEventArgs("Twitch", "Signing in to Twitch did not finish.", true));
                 return false;
             }
-            options = token;
-            pingReceivedHandler?.Invoke(this, options);
+            accountToken = token;
+            pingReceivedHandler?.Invoke(this, accountToken);
             return true;
         }
         catch (Exception ex) when (ex is ClosedSocketException || ex is System.Net.HttpListenerException || ex is System.Net.Http.HttpRequestException)
@@ -254,8 +254,8 @@ public partial class PageLoader
     /// <summary>Drops the token after a failed check (twin: SpeechEventHandler Disconnect).</summary>
     private void Close()
     {
-        options = null;
-        eventSink.DeleteToken(KnownGuids.SecondId);
+        accountToken = null;
+        tokenStore.DeleteToken(KnownGuids.SecondId);
     }
 
     /// <summary>Connects the chat (twin: ChatCommandHandler ConnectChatAsync).</summary>
@@ -277,32 +277,32 @@ public partial class PageLoader
     /// <summary>Connects EventSub (twin: ChatCommandHandler InitializeAsync).</summary>
     private async Task ResetAsync()
     {
-        if (IsSubscribed(hubConnection))
+        if (IsSubscribed(eventSub))
         {
             return;
         }
         isSecure = false;
         Log.Information("Connecting to Twitch EventSub");
-        hubConnection.Url = settings.twitch.EventSubUrl;
+        eventSub.Url = settings.twitch.EventSubUrl;
         if (!await SendSessionParts().ConfigureAwait(false))
         {
-            OnCloseRequested(hubConnection, WebSocketCloseStatus.EndpointUnavailable);
+            OnCloseRequested(eventSub, WebSocketCloseStatus.EndpointUnavailable);
         }
     }
 
     /// <summary>Connects PubSub (twin: SpeechEventHandler EnsureChannelAsync).</summary>
     private async Task PingAsync()
     {
-        if (IsChatOpen(diagnosticsSink))
+        if (IsChatOpen(pubSub))
         {
             return;
         }
         isPersistent = false;
         Log.Information("Connecting to Twitch PubSub");
-        diagnosticsSink.Url = settings.twitch.PubSubUrl;
-        if (!await diagnosticsSink.ConnectAsync().ConfigureAwait(false))
+        pubSub.Url = settings.twitch.PubSubUrl;
+        if (!await pubSub.ConnectAsync().ConfigureAwait(false))
         {
-            RaiseStatusChanged(diagnosticsSink, WebSocketCloseStatus.EndpointUnavailable);
+            RaiseStatusChanged(pubSub, WebSocketCloseStatus.EndpointUnavailable);
         }
     }
 
@@ -343,10 +343,10 @@ public partial class PageLoader
     private void SyncSubscriptions(object sender, EventArgs e)
     {
         LogDebug("Listening to the PubSub topics");
-        SetIrcPass(diagnosticsSink, options?.AccessToken);
-        SetIrcNick(diagnosticsSink, _messageFilter?.Id);
-        SetIrcChannel(diagnosticsSink, _messageFilter?.Id);
-        diagnosticsSink.Listen();
+        SetIrcPass(pubSub, accountToken?.AccessToken);
+        SetIrcNick(pubSub, _account?.Id);
+        SetIrcChannel(pubSub, _account?.Id);
+        pubSub.Listen();
     }
 
     // ---- EventSub
@@ -414,7 +414,7 @@ public partial class PageLoader
             return;
         }
         Character reward = settings.channelPoints.Rewards.FirstOrDefault(c => c.Id == redemption.Reward.Id);
-        transportOptions.RecordRedemption(viewer, redemption.Id, redemption.Reward.Id, redemption.Reward.Title, redemption.Reward.Cost);
+        redemptionStore.RecordRedemption(viewer, redemption.Id, redemption.Reward.Id, redemption.Reward.Title, redemption.Reward.Cost);
         if (reward == null)
         {
             reward = new Character
@@ -569,7 +569,7 @@ public partial class PageLoader
     /// </summary>
     private void HandleCommand(Viewer viewer, string text, bool reply)
     {
-        if (viewer == null || (viewer.Role != ViewerRole.Broadcaster && viewer.Role != ViewerRole.Moderator && viewer.Id != _messageFilter?.Id))
+        if (viewer == null || (viewer.Role != ViewerRole.Broadcaster && viewer.Role != ViewerRole.Moderator && viewer.Id != _account?.Id))
         {
             return;
         }
@@ -606,7 +606,7 @@ public partial class PageLoader
         }
         List<ChatMessage2> moderatorList = moderators.ToList();
         List<ChatMessage2> vipList = vips?.ToList() ?? new List<ChatMessage2>();
-        RaisePairReceived("Roles", string.Format("{0} moderators and {1} VIPs in the channel of {2}", moderatorList.Count, vipList.Count, _messageFilter.Display));
+        RaisePairReceived("Roles", string.Format("{0} moderators and {1} VIPs in the channel of {2}", moderatorList.Count, vipList.Count, _account.Display));
         _viewerRepository.SyncViewers(moderatorList, vipList);
     }
 
@@ -626,8 +626,8 @@ public partial class PageLoader
             return;
         }
         DeviceModel device = voiceId.HasValue && voiceId != Guid.Empty
-            ? retryPolicy.FindSpeakerInIds(voiceId, settings.events.Voice, settings.DefaultVoice)
-            : retryPolicy.FindSpeakerInIds(settings.events.Voice, settings.DefaultVoice);
+            ? speakers.FindSpeakerInIds(voiceId, settings.events.Voice, settings.DefaultVoice)
+            : speakers.FindSpeakerInIds(settings.events.Voice, settings.DefaultVoice);
         if (device == null)
         {
             return;
@@ -641,7 +641,7 @@ public partial class PageLoader
         EventReport report = new EventReport { Message = name, EventData = data, Target = preset, Label = text };
         try
         {
-            diagnosticLog.SpeakText(text, preset, deviceId, report);
+            speechService.SpeakText(text, preset, deviceId, report);
         }
         catch (SuffixedException)
         {

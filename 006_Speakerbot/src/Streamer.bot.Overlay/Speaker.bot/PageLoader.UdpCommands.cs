@@ -12,7 +12,7 @@ public partial class PageLoader
 		{
 			case "skip":
 				RaisePairReceived("Chat", "Skipping the current message");
-				diagnosticLog.StopSpeaking();
+				speechService.StopSpeaking();
 				return;
 			case "resume":
 			case "enable":
@@ -22,23 +22,23 @@ public partial class PageLoader
 			case "pause":
 			case "disable":
 				RaisePairReceived("Chat", "Speaker disabled");
-				diagnosticLog.ClearQueue();
-				diagnosticLog.StopSpeaking();
+				speechService.ClearQueue();
+				speechService.StopSpeaking();
 				settings.Enabled = false;
 				return;
 			case "clear":
 				RaisePairReceived("Chat", "Queue cleared");
-				diagnosticLog.ClearQueue();
+				speechService.ClearQueue();
 				return;
 			case "start":
 				RaisePairReceived("Chat", "Speech started");
-				diagnosticLog.Resume();
+				speechService.Resume();
 				return;
 			case "stop":
-				if(diagnosticLog.IsSpeaking)
+				if(speechService.IsSpeaking)
 				{
 					RaisePairReceived("Speech", "Speech stopped");
-					diagnosticLog.StopSpeaking();
+					speechService.StopSpeaking();
 				}
 				return;
 			case "speak.chat":
@@ -167,8 +167,8 @@ public partial class PageLoader
 					Viewer viewer = _viewerRepository.FindViewerByDisplayName(user);
 					if(viewer != null && viewer.LastVoice != null)
 					{
-						DeviceModel voiceUser = retryPolicy.AddSpeaker(string.Concat("voice:", viewer.Name));
-						retryPolicy.AddVoice(voiceUser, viewer.LastVoice);
+						DeviceModel voiceUser = speakers.AddSpeaker(string.Concat("voice:", viewer.Name));
+						speakers.AddVoice(voiceUser, viewer.LastVoice);
 						viewer.Voice = voiceUser.Id;
 						RaisePairReceived("voices", string.Concat("Restored the voice of ", viewer.Name, " to ", voiceUser.Name));
 						_viewerRepository.SaveState();
@@ -186,7 +186,7 @@ public partial class PageLoader
 				if(IsTextEmpty(voiceName)) return;
 				if(IsTextEmpty(input)) return;
 				if(filter && TryFilterBadWords(ref input)) return;
-				DeviceModel voiceUser = retryPolicy.FindSpeakerByName(voiceName);
+				DeviceModel voiceUser = speakers.FindSpeakerByName(voiceName);
 				if(voiceUser == null) return;
 				VoicePreset voice = voiceUser.GetRandomVoice();
 				if(voice == null) return;
@@ -194,7 +194,7 @@ public partial class PageLoader
 				var report = new SummaryReport { Target = voice, Suffix = tag, Label = input };
 				try
 				{
-					diagnosticLog.SpeakText(input, voice, audioDevice, report);
+					speechService.SpeakText(input, voice, audioDevice, report);
 				}
 				catch(SuffixedException)
 				{

@@ -30,7 +30,7 @@ public partial class PageLoader
 
             foreach (var batch in batches)
             {
-                var result = await ExecuteAsync<IEnumerable<ChatMessage2>>(async () => await _channel.GetUsersAsync(null, batch)).ConfigureAwait(false);
+                var result = await ExecuteAsync<IEnumerable<ChatMessage2>>(async () => await _api.GetUsersAsync(null, batch)).ConfigureAwait(false);
                 if (result != null)
                 {
                     collected.AddRange(result);

@@ -67,7 +67,7 @@ public partial class PageLoader
     {
         get
         {
-            return ConcatStrings(Module.t<string>(1867488158), GetMessageText(_messageFilter));
+            return ConcatStrings(Module.t<string>(1867488158), GetMessageText(_account));
         }
     }
 
@@ -79,7 +79,7 @@ public partial class PageLoader
         Value2 = Module.s<string>(882080973)
     };
 
-    private readonly List<string> _defaultKeys = new List<string>
+    private readonly List<string> _scopes = new List<string>
     {
         Module.s<string>(-610554190),
         Module.s<string>(634926758),
@@ -107,20 +107,20 @@ public partial class PageLoader
 
     public PageLoader(
         TtsSettings settings,
-        TokenStore2 eventSink,
+        TokenStore2 tokenStore,
         ViewerRegistry viewerRepository,
-        RewardRedemptionStore transportOptions,
-        SpeakerPersistence retryPolicy,
-        SpeechService diagnosticLog,
-        UdpDiscoveryListener connection)
+        RewardRedemptionStore redemptionStore,
+        SpeakerPersistence speakers,
+        SpeechService speechService,
+        UdpDiscoveryListener remoteControl)
     {
         this.settings = settings;
-        this.eventSink = eventSink;
+        this.tokenStore = tokenStore;
         _viewerRepository = viewerRepository;
-        this.transportOptions = transportOptions;
-        this.retryPolicy = retryPolicy;
-        this.diagnosticLog = diagnosticLog;
-        _connection = connection;
+        this.redemptionStore = redemptionStore;
+        this.speakers = speakers;
+        this.speechService = speechService;
+        _remoteControl = remoteControl;
         _clientDefaults.Key = settings.twitch.ClientId;
         _clientDefaults.Value2 = settings.twitch.ClientSecret;
 
@@ -136,11 +136,11 @@ public partial class PageLoader
         SetRoom(builder, settings.twitch.AuthUrl + Module.q<string>(1174571859));
         SetLanguage(builder, settings.twitch.AuthUrl + Module.p<string>(901133621));
         SetLabel(builder, Module.s<string>(-1525245155));
-        connectionOptions = CreateBuilderView(builder);
+        authClient = CreateBuilderView(builder);
 
-        _channel = CreateChatChannel(_clientDefaults.Key);
+        _api = CreateChatChannel(_clientDefaults.Key);
 
-        clientSocket = CreateChatRoom(Module.p<string>(-902337663), _channel);
+        clientSocket = CreateChatRoom(Module.p<string>(-902337663), _api);
         SubscribeClosed(clientSocket, new EventHandler(OnSessionClosedAsync));
         SubscribeCloseStatus(clientSocket, new EventHandler<WebSocketCloseStatus>(UpdateCheckTimer));
         SubscribeRoomStateChanged(clientSocket, new EventHandler<RaidRequest>(ProcessRaidAsync));
@@ -153,28 +153,28 @@ public partial class PageLoader
         SubscribeViewerLeft(clientSocket, new EventHandler<CommandRequest>(OnCommandReceived));
         SubscribeModerationChanged(clientSocket, new EventHandler<DeliveryInfo>(OnMessageReceived));
 
-        diagnosticsSink = CreateIrcClient();
-        SubscribeIrcClosed(diagnosticsSink, new EventHandler(RaiseRefreshRequested));
-        SubscribeIrcCloseStatus(diagnosticsSink, new EventHandler<WebSocketCloseStatus>(RaiseStatusChanged));
-        SubscribeIrcError(diagnosticsSink, new EventHandler(SyncSubscriptions));
-        SubscribeIrcNotice(diagnosticsSink, new EventHandler<ContributorGoalEventArgs>(AnnounceGoalContribution));
-        SubscribeIrcRaid(diagnosticsSink, new EventHandler<GoalCompletedEventArgs>(SpeakGoalFinished));
-        SubscribeIrcWhisper(diagnosticsSink, new EventHandler<BanEventArgs>(EnforceBanPolicy));
-        SubscribeIrcClear(diagnosticsSink, new EventHandler<TimeoutEventArgs>(OnUserTimedOut));
+        pubSub = CreateIrcClient();
+        SubscribeIrcClosed(pubSub, new EventHandler(RaiseRefreshRequested));
+        SubscribeIrcCloseStatus(pubSub, new EventHandler<WebSocketCloseStatus>(RaiseStatusChanged));
+        SubscribeIrcError(pubSub, new EventHandler(SyncSubscriptions));
+        SubscribeIrcNotice(pubSub, new EventHandler<ContributorGoalEventArgs>(AnnounceGoalContribution));
+        SubscribeIrcRaid(pubSub, new EventHandler<GoalCompletedEventArgs>(SpeakGoalFinished));
+        SubscribeIrcWhisper(pubSub, new EventHandler<BanEventArgs>(EnforceBanPolicy));
+        SubscribeIrcClear(pubSub, new EventHandler<TimeoutEventArgs>(OnUserTimedOut));
 
-        hubConnection = CreateChannelSubscription(_channel);
-        SubscribeSubClosed(hubConnection, new EventHandler(OnHeartbeatStarted));
-        SubscribeSubCloseStatus(hubConnection, new EventHandler<WebSocketCloseStatus>(OnCloseRequested));
-        SubscribeSubError(hubConnection, new EventHandler(OnReconnectTick));
-        SubscribeSubBan(hubConnection, new EventHandler<ClearChatArgs>(OnFollow));
-        SubscribeSubTimeout(hubConnection, new EventHandler<BanArgs>(OnMessageAsync));
-        SubscribeSubRitual(hubConnection, new EventHandler<HubUnsubscribeEventArgs>(OnRewardAddedHandler));
-        SubscribeSubPoll(hubConnection, new EventHandler<CheerEventArgs>(HandleCheerAsync));
-        SubscribeSubPrediction(hubConnection, new EventHandler<AnonymousCheerEventArgs>(HandleAnonCheerAsync));
-        SubscribeSubHypeTrain(hubConnection, new EventHandler<GoalEventArgs>(HandleGoalAsync));
-        SubscribeSubCharity(hubConnection, new EventHandler<EventContext>(OnHypeTrain));
-        SubscribeSubStream(hubConnection, new EventHandler<AudioEventArgs>(OnHypeTrainProgressionHandler));
-        SubscribeSubGift(hubConnection, new EventHandler<HandlerArgs>(OnHypeTrainEndedHandler));
+        eventSub = CreateChannelSubscription(_api);
+        SubscribeSubClosed(eventSub, new EventHandler(OnHeartbeatStarted));
+        SubscribeSubCloseStatus(eventSub, new EventHandler<WebSocketCloseStatus>(OnCloseRequested));
+        SubscribeSubError(eventSub, new EventHandler(OnReconnectTick));
+        SubscribeSubBan(eventSub, new EventHandler<ClearChatArgs>(OnFollow));
+        SubscribeSubTimeout(eventSub, new EventHandler<BanArgs>(OnMessageAsync));
+        SubscribeSubRitual(eventSub, new EventHandler<HubUnsubscribeEventArgs>(OnRewardAddedHandler));
+        SubscribeSubPoll(eventSub, new EventHandler<CheerEventArgs>(HandleCheerAsync));
+        SubscribeSubPrediction(eventSub, new EventHandler<AnonymousCheerEventArgs>(HandleAnonCheerAsync));
+        SubscribeSubHypeTrain(eventSub, new EventHandler<GoalEventArgs>(HandleGoalAsync));
+        SubscribeSubCharity(eventSub, new EventHandler<EventContext>(OnHypeTrain));
+        SubscribeSubStream(eventSub, new EventHandler<AudioEventArgs>(OnHypeTrainProgressionHandler));
+        SubscribeSubGift(eventSub, new EventHandler<HandlerArgs>(OnHypeTrainEndedHandler));
 
         _pollTimer = CreateTimer();
         SetTimerAutoReset(_pollTimer, false);
@@ -195,15 +195,15 @@ public partial class PageLoader
         SetTimerInterval(heartbeatTimer, TimeSpan.FromSeconds(2d).TotalMilliseconds);
         SetTimerAutoReset(heartbeatTimer, false);
 
-        _connection.MessageReceived += new EventHandler<DiscoveryMessage>(OnCommandReceived);
+        _remoteControl.MessageReceived += new EventHandler<DiscoveryMessage>(OnCommandReceived);
     }
 
     private void OnPingReceived(object sender, OAuthTokens message)
     {
         lastPingTime = DateTime.Now;
 
-        eventSink.Upsert(KnownGuids.SecondId, message);
-        SetSessionToken(_channel, GetSessionId(message));
+        tokenStore.Upsert(KnownGuids.SecondId, message);
+        SetSessionToken(_api, GetSessionId(message));
 
         UnsubscribeTimerElapsed(_pollTimer, new ElapsedEventHandler(OnPollTimerElapsedAsync));
         StopTimer(_pollTimer);
