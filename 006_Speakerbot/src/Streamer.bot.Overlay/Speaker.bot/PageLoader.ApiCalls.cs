@@ -13,7 +13,7 @@ public partial class PageLoader {
             await pendingCheck.ContinueWith(_ => Task.FromResult(true), default(CancellationToken), TaskContinuationOptions.RunContinuationsAsynchronously, TaskScheduler.Default).Unwrap();
         }
 
-        if(DateTime.Now > lastPingTime.AddHours(1)) {
+        if(DateTime.Now > tokenReceivedTime.AddHours(1)) {
             try {
                 var page = await authClient.LoadPageAsync(accountToken).ConfigureAwait(false);
                 if(page == null && !await RefreshAsync(true)) {

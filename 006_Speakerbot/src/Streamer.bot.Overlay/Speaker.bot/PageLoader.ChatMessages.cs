@@ -9,9 +9,9 @@ public partial class PageLoader
     {
         ChannelState viewer = GetRoomStateSource(envelope);
         if (viewer.IsSubscriber)
-            _seenMessageIds.Add(viewer.UserId);
+            _subscriberIds.Add(viewer.UserId);
         else
-            _seenMessageIds.Remove(viewer.UserId);
+            _subscriberIds.Remove(viewer.UserId);
 
         if (viewer.IsBroadcaster)
             return;

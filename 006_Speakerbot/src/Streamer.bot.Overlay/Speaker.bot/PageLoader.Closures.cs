@@ -46,7 +46,7 @@ public partial class PageLoader
 	private sealed class PendingWorker
 	{
 		public PageLoader Service;
-		public bool IsModerator;
+		public bool IsRetry;
 
 		internal async Task<bool> SaveAsync()
 		{
@@ -59,7 +59,7 @@ public partial class PageLoader
 			catch (ClosedSocketException ex)
 			{
 				Log.Error(ex, Module.q<string>(-466714418) + ex.Message);
-				if (!IsModerator)
+				if (!IsRetry)
 				{
 					Service.Connected?.Invoke(Service, new StatusEventArgs(Module.p<string>(1699563842), Module.p<string>(217511988), true));
 				}
@@ -81,7 +81,7 @@ public partial class PageLoader
 			}
 
 			Service.accountToken = result;
-			Service.pingReceivedHandler?.Invoke(Service, Service.accountToken);
+			Service.tokenReceivedHandler?.Invoke(Service, Service.accountToken);
 			return true;
 		}
 	}
@@ -105,7 +105,7 @@ public partial class PageLoader
 			Name = title,
 			Display = name,
 			Role = role,
-			Subscribed = _seenMessageIds.Contains(login.ToString())
+			Subscribed = _subscriberIds.Contains(login.ToString())
 		};
 		return AddViewer(res);
 	}

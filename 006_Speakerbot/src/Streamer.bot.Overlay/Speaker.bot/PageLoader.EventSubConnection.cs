@@ -10,8 +10,8 @@ public partial class PageLoader
   private void OnHeartbeatStarted(object b, EventArgs x)
   {
     LogInformation(Module.t<string>(361715262));
-    this.heartbeatTimer.Interval = TimeSpan.FromSeconds(2.0).TotalMilliseconds;
-    EventHandler eventHandler = this.reconnectHandler;
+    this.eventSubReconnectTimer.Interval = TimeSpan.FromSeconds(2.0).TotalMilliseconds;
+    EventHandler eventHandler = this.eventSubConnectedHandler;
     if (eventHandler == null)
     {
       return;
@@ -27,27 +27,27 @@ public partial class PageLoader
     {
       SpeakerStatus status = new SpeakerStatus
       {
-        IsActive = !this.isSecure,
-        Priority = (int)TimeSpan.FromMilliseconds(this.heartbeatTimer.Interval).TotalSeconds
+        IsActive = !this.isEventSubStopped,
+        Priority = (int)TimeSpan.FromMilliseconds(this.eventSubReconnectTimer.Interval).TotalSeconds
       };
       eventHandler(this, status);
     }
     LogInformation(Module.r<string>(805454091));
-    if (this.isConnected)
+    if (this.isChatStopped)
     {
       return;
     }
-    if (this.isSecure)
+    if (this.isEventSubStopped)
     {
       return;
     }
-    if (this.heartbeatTimer.Enabled)
+    if (this.eventSubReconnectTimer.Enabled)
     {
-      this.heartbeatTimer.Elapsed -= OnTimerElapsed;
-      this.heartbeatTimer.Stop();
+      this.eventSubReconnectTimer.Elapsed -= OnTimerElapsed;
+      this.eventSubReconnectTimer.Stop();
     }
-    this.heartbeatTimer.Elapsed += OnTimerElapsed;
-    this.heartbeatTimer.Start();
+    this.eventSubReconnectTimer.Elapsed += OnTimerElapsed;
+    this.eventSubReconnectTimer.Start();
   }
 
   public void SendText(string b, bool x)

@@ -18,12 +18,12 @@ public partial class PageLoader
             null
         ).ConfigureAwait(false);
 
-        if (activeTopics.Contains(userName))
+        if (followerIds.Contains(userName))
         {
             return;
         }
 
-        activeTopics.Add(userName);
+        followerIds.Add(userName);
 
         RaisePairReceived("", viewer.Display + "");
 
@@ -117,9 +117,9 @@ public partial class PageLoader
             null
         );
 
-        _viewers.Clear();
+        _hypeTrainViewers.Clear();
 
-        _viewers.TryAdd(viewer.Id, viewer);
+        _hypeTrainViewers.TryAdd(viewer.Id, viewer);
 
         hypeTrainProgress = ((double)context.Total / (double)context.Goal);
 

@@ -4,7 +4,7 @@ using Twitch.Common.Enums;
 
 public partial class PageLoader {
 	private async void OnGiftSubscription(ReplyRequest request) {
-		_seenMessageIds.Add(request.ViewerId);
+		_subscriberIds.Add(request.ViewerId);
 
 		var gifter = await SendMessageAsync(request.SenderId, request.SenderLogin, request.SenderDisplayName, default(ViewerRole), null).ConfigureAwait(false);
 		var recipient = await SendMessageAsync(request.ViewerId, request.ViewerLogin, request.ViewerDisplayName, default(ViewerRole), null).ConfigureAwait(false);

@@ -11,10 +11,10 @@ public partial class PageLoader
 		StatusChanged?.Invoke(this, new SpeakerStatus
 		{
 			IsActive = !isStopped,
-			Priority = (int)TimeSpan.FromMilliseconds(checkTimer.Interval).TotalSeconds
+			Priority = (int)TimeSpan.FromMilliseconds(chatReconnectTimer.Interval).TotalSeconds
 		});
 		Log.Information(Module.r<string>(614620524));
-		if (isConnected)
+		if (isChatStopped)
 		{
 			return;
 		}
@@ -22,13 +22,13 @@ public partial class PageLoader
 		{
 			return;
 		}
-		if (checkTimer.Enabled)
+		if (chatReconnectTimer.Enabled)
 		{
-			checkTimer.Elapsed -= OnCheckTimerElapsedAsync;
-			checkTimer.Stop();
+			chatReconnectTimer.Elapsed -= OnCheckTimerElapsedAsync;
+			chatReconnectTimer.Stop();
 		}
-		checkTimer.Elapsed += OnCheckTimerElapsedAsync;
-		checkTimer.Start();
+		chatReconnectTimer.Elapsed += OnCheckTimerElapsedAsync;
+		chatReconnectTimer.Start();
 	}
 
 	private async System.Threading.Tasks.Task<bool> SendSessionParts()

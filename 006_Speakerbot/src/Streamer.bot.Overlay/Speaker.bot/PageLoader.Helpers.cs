@@ -14,10 +14,10 @@ public partial class PageLoader
         PingReceived -= OnPingReceived;
         _remoteControl.MessageReceived -= OnCommandReceived;
         _remoteControl.Stop();
-        UnsubscribeTimerElapsed(_pollTimer, OnPollTimerElapsedAsync);
-        StopTimer(_pollTimer);
-        UnsubscribeTimerElapsed(_keepAliveTimer, OnCooldownTimerElapsed);
-        StopTimer(_keepAliveTimer);
+        UnsubscribeTimerElapsed(_tokenRefreshTimer, OnPollTimerElapsedAsync);
+        StopTimer(_tokenRefreshTimer);
+        UnsubscribeTimerElapsed(_cooldownTimer, OnCooldownTimerElapsed);
+        StopTimer(_cooldownTimer);
     }
 
     private Viewer AddViewer(ChatMessage2 message)
@@ -63,7 +63,7 @@ public partial class PageLoader
 
     private void MarkMessageSeen(ChatMessage2 message)
     {
-        _seenMessageIds.Add(ToText(GetMessageId(message)));
+        _subscriberIds.Add(ToText(GetMessageId(message)));
     }
 
     private Task<IEnumerable<ChatMessage2>> GetMessageBatchAsync()

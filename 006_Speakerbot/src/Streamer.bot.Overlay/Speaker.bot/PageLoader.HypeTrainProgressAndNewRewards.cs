@@ -22,9 +22,9 @@ public partial class PageLoader
         if (!settings.events.Speak || !settings.events.HypeTrain)
             return;
 
-        RaisePairReceived(Module.s<string>(-1745714238), string.Format(Module.r<string>(740870015), hypeTrainLevel, hypeTrainProgress, _viewers.Count));
+        RaisePairReceived(Module.s<string>(-1745714238), string.Format(Module.r<string>(740870015), hypeTrainLevel, hypeTrainProgress, _hypeTrainViewers.Count));
 
-        var stats = new LevelStats<int, int, string>(hypeTrainLevel, _viewers.Count, hypeTrainProgress.ToString(Module.t<string>(1887309925)));
+        var stats = new LevelStats<int, int, string>(hypeTrainLevel, _hypeTrainViewers.Count, hypeTrainProgress.ToString(Module.t<string>(1887309925)));
         var message = TemplateFormatter.Format(settings.events.GetEventString(EventString.HypeTrainEnded), new object[] { stats });
 
         if (!string.IsNullOrEmpty(message))
@@ -53,7 +53,7 @@ public partial class PageLoader
 
         hypeTrainLevel = 0;
         hypeTrainProgress = 0d;
-        _viewers.Clear();
+        _hypeTrainViewers.Clear();
     }
 
     /// <summary>
@@ -69,7 +69,7 @@ public partial class PageLoader
             return;
 
         var viewer = await SendMessageAsync(args.LastContribution.UserId, args.LastContribution.UserLogin, args.LastContribution.UserName, default(ViewerRole), null);
-        _viewers.TryAdd(viewer.Id, viewer);
+        _hypeTrainViewers.TryAdd(viewer.Id, viewer);
 
         hypeTrainProgress = (double)args.Total / (double)args.Goal;
         var message = string.Empty;
@@ -84,7 +84,7 @@ public partial class PageLoader
         }
         else
         {
-            RaisePairReceived(Module.s<string>(-1745714238), string.Format(Module.r<string>(-1738662881), hypeTrainProgress, hypeTrainLevel, _viewers.Count));
+            RaisePairReceived(Module.s<string>(-1745714238), string.Format(Module.r<string>(-1738662881), hypeTrainProgress, hypeTrainLevel, _hypeTrainViewers.Count));
         }
 
         if (string.IsNullOrEmpty(message))

@@ -52,7 +52,7 @@ public partial class PageLoader
 			}
 			if (settings.LastSpokeGraceSeconds > 0.0)
 			{
-				expiryByKey.TryGetValue(viewer.Id, out DateTime lastSpoke);
+				lastSpokeByViewer.TryGetValue(viewer.Id, out DateTime lastSpoke);
 				if (DateTime.Now >= lastSpoke.AddSeconds(settings.LastSpokeGraceSeconds))
 				{
 					StringBuilder builder = NewBuilder();
@@ -64,9 +64,9 @@ public partial class PageLoader
 					AppendText(builder, text);
 					text = ToText(builder);
 				}
-				expiryByKey[viewer.Id] = DateTime.Now;
+				lastSpokeByViewer[viewer.Id] = DateTime.Now;
 			}
-			else if (!settings.SayUsernameLastDifferent || NotEqual(lastError, viewer.Id))
+			else if (!settings.SayUsernameLastDifferent || NotEqual(lastNamedViewerId, viewer.Id))
 			{
 				StringBuilder builder = NewBuilder();
 				AppendText(builder, ConcatStrings(name, Module.p<string>(158401576)));
@@ -76,7 +76,7 @@ public partial class PageLoader
 				}
 				AppendText(builder, text);
 				text = ToText(builder);
-				lastError = viewer.Id;
+				lastNamedViewerId = viewer.Id;
 			}
 		}
 		VoicePreset voice = null;

@@ -23,7 +23,7 @@ public partial class PageLoader
 
         Log.Debug("{Account}: found {Count} subscriptions", _account.Display, subEvents.Count);
         RaisePairReceived("Subscriptions", string.Format("{0}: {1} subscriptions", _account.Display, subEvents.Count));
-        _seenMessageIds.Clear();
+        _subscriberIds.Clear();
         subEvents.ForEach(MarkMessageSeen);
 
         var (regular, skip) = _viewerRepository.UpdateSubscribers(subEvents);
@@ -57,7 +57,7 @@ public partial class PageLoader
                 foreach (var e in inactives)
                 {
                     if (!e.Subscribed)
-                        e.Subscribed = _seenMessageIds.Contains(e.Id.ToString());
+                        e.Subscribed = _subscriberIds.Contains(e.Id.ToString());
                 }
 
                 var toDelete = _viewerRepository.AddNewViewers(inactives);

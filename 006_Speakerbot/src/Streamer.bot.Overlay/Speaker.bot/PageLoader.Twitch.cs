@@ -34,15 +34,15 @@ public partial class PageLoader
     private readonly ChannelTransport pubSub;
     private readonly ChannelSubscription eventSub;
 
-    private readonly System.Timers.Timer _pollTimer;
-    private readonly System.Timers.Timer checkTimer;
-    private readonly System.Timers.Timer idleTimer;
-    private readonly System.Timers.Timer heartbeatTimer;
+    private readonly System.Timers.Timer _tokenRefreshTimer;
+    private readonly System.Timers.Timer chatReconnectTimer;
+    private readonly System.Timers.Timer pubSubReconnectTimer;
+    private readonly System.Timers.Timer eventSubReconnectTimer;
 
-    private EventHandler<Character> messageReceivedHandler;
+    private EventHandler<Character> rewardUpdatedHandler;
     private EventHandler<Tuple<string, string>> pairHandler;
-    private EventHandler<OAuthTokens> pingReceivedHandler;
-    private EventHandler reconnectHandler;
+    private EventHandler<OAuthTokens> tokenReceivedHandler;
+    private EventHandler eventSubConnectedHandler;
     private EventHandler<SpeakerStatus> closeHandler;
     private EventHandler<Viewer> _viewerUpdated;
 
@@ -53,11 +53,11 @@ public partial class PageLoader
     private OAuthTokens accountToken;
 
     private Task<bool> pendingCheck;
-    private DateTime lastPingTime;
-    private bool isConnected;
+    private DateTime tokenReceivedTime;
+    private bool isChatStopped;
     private bool isStopped;
-    private bool isSecure;
-    private bool isPersistent;
+    private bool isEventSubStopped;
+    private bool isPubSubStopped;
     private System.Timers.Timer refreshTimer;
 
     private double hypeTrainProgress;
@@ -85,8 +85,8 @@ public partial class PageLoader
     /// <summary>Raised when the EventSub connection is up.</summary>
     public event EventHandler RefreshRequested
     {
-        add => reconnectHandler += value;
-        remove => reconnectHandler -= value;
+        add => eventSubConnectedHandler += value;
+        remove => eventSubConnectedHandler -= value;
     }
 
     /// <summary>Raised when the PubSub connection closed, likewise.</summary>
@@ -168,19 +168,19 @@ public partial class PageLoader
             refreshTimer.Dispose();
             refreshTimer = null;
         }
-        isConnected = forced;
+        isChatStopped = forced;
         if (IsSocketOpen(clientSocket))
         {
             await clientSocket.CloseAsync().ConfigureAwait(false);
         }
         if (pubSub.IsRunning())
         {
-            isPersistent = forced;
+            isPubSubStopped = forced;
             pubSub.Reset();
         }
         if (IsSubscribed(eventSub))
         {
-            isSecure = forced;
+            isEventSubStopped = forced;
             await eventSub.CloseAsync().ConfigureAwait(false);
         }
         IsReady = false;
@@ -229,7 +229,7 @@ public partial class PageLoader
                 return false;
             }
             accountToken = token;
-            pingReceivedHandler?.Invoke(this, accountToken);
+            tokenReceivedHandler?.Invoke(this, accountToken);
             return true;
         }
         catch (Exception ex) when (ex is ClosedSocketException || ex is System.Net.HttpListenerException || ex is System.Net.Http.HttpRequestException)
@@ -244,7 +244,7 @@ public partial class PageLoader
     {
         PendingWorker worker = new PendingWorker();
         worker.Service = this;
-        worker.IsModerator = isRetry;
+        worker.IsRetry = isRetry;
         pendingCheck = Task.Run(new Func<Task<bool>>(worker.SaveAsync));
         bool result = await pendingCheck.ContinueWith(task => task, CancellationToken.None, TaskContinuationOptions.RunContinuationsAsynchronously, TaskScheduler.Default).Unwrap().ConfigureAwait(false);
         pendingCheck = null;
@@ -265,7 +265,7 @@ public partial class PageLoader
         {
             return;
         }
-        isConnected = false;
+        isChatStopped = false;
         Log.Information("Connecting to the Twitch chat");
         clientSocket.Url = settings.twitch.ChatUrl;
         if (!await clientSocket.ConnectAsync().ConfigureAwait(false))
@@ -281,7 +281,7 @@ public partial class PageLoader
         {
             return;
         }
-        isSecure = false;
+        isEventSubStopped = false;
         Log.Information("Connecting to Twitch EventSub");
         eventSub.Url = settings.twitch.EventSubUrl;
         if (!await SendSessionParts().ConfigureAwait(false))
@@ -297,7 +297,7 @@ public partial class PageLoader
         {
             return;
         }
-        isPersistent = false;
+        isPubSubStopped = false;
         Log.Information("Connecting to Twitch PubSub");
         pubSub.Url = settings.twitch.PubSubUrl;
         if (!await pubSub.ConnectAsync().ConfigureAwait(false))
@@ -316,28 +316,28 @@ public partial class PageLoader
     private void RaiseRefreshRequested(object sender, EventArgs e)
     {
         LogInformation("Connected to Twitch PubSub");
-        idleTimer.Interval = TimeSpan.FromSeconds(2.0).TotalMilliseconds;
+        pubSubReconnectTimer.Interval = TimeSpan.FromSeconds(2.0).TotalMilliseconds;
     }
 
     private void RaiseStatusChanged(object sender, WebSocketCloseStatus status)
     {
         TimedOut?.Invoke(this, new SpeakerStatus
         {
-            IsActive = !isPersistent,
-            Priority = (int)TimeSpan.FromMilliseconds(idleTimer.Interval).TotalSeconds
+            IsActive = !isPubSubStopped,
+            Priority = (int)TimeSpan.FromMilliseconds(pubSubReconnectTimer.Interval).TotalSeconds
         });
         LogInformation("Disconnected from Twitch PubSub");
-        if (isStopped || isPersistent)
+        if (isStopped || isPubSubStopped)
         {
             return;
         }
-        if (idleTimer.Enabled)
+        if (pubSubReconnectTimer.Enabled)
         {
-            idleTimer.Elapsed -= OnRetryTimerElapsedAsync;
-            idleTimer.Stop();
+            pubSubReconnectTimer.Elapsed -= OnRetryTimerElapsedAsync;
+            pubSubReconnectTimer.Stop();
         }
-        idleTimer.Elapsed += OnRetryTimerElapsedAsync;
-        idleTimer.Start();
+        pubSubReconnectTimer.Elapsed += OnRetryTimerElapsedAsync;
+        pubSubReconnectTimer.Start();
     }
 
     private void SyncSubscriptions(object sender, EventArgs e)
@@ -388,7 +388,7 @@ public partial class PageLoader
         reward.Name = changed.Title;
         reward.UserInput = changed.IsUserInputRequired;
         settings.Save();
-        messageReceivedHandler?.Invoke(this, reward);
+        rewardUpdatedHandler?.Invoke(this, reward);
     }
 
     /// <summary>A reward removed (twin: SpeechEventHandler OnRewardRemoved, the RewardRedemption flow).</summary>
@@ -487,7 +487,7 @@ public partial class PageLoader
                 reward.Cost = item.Cost;
                 reward.Name = item.Title;
                 reward.UserInput = item.IsUserInputRequired;
-                messageReceivedHandler?.Invoke(this, reward);
+                rewardUpdatedHandler?.Invoke(this, reward);
             }
         }
         settings.Save();
@@ -498,7 +498,7 @@ public partial class PageLoader
     /// <summary>A new subscription.</summary>
     private async void OnSubscription(ClientConnectedEventArgs message)
     {
-        _seenMessageIds.Add(message.UserId);
+        _subscriberIds.Add(message.UserId);
         Viewer viewer = await SendMessageAsync(message.UserId, message.UserLogin, message.UserName, default(ViewerRole), null).ConfigureAwait(false);
         if (!settings.Enabled || !settings.events.Speak || !settings.events.Subscriptions)
         {

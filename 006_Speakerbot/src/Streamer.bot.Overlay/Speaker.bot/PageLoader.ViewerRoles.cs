@@ -50,7 +50,7 @@ public partial class PageLoader
 
                 if (!viewer.Subscribed)
                 {
-                    var isCrown = _seenMessageIds.Contains(viewer.Id.ToString());
+                    var isCrown = _subscriberIds.Contains(viewer.Id.ToString());
                     viewer.Subscribed = isCrown;
                 }
             }

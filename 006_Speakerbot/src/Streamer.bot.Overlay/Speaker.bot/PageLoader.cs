@@ -11,25 +11,25 @@ public partial class PageLoader
     {
         add
         {
-            EventHandler<Character> current = messageReceivedHandler;
+            EventHandler<Character> current = rewardUpdatedHandler;
             EventHandler<Character> previous;
             do
             {
                 previous = current;
                 var updated = (EventHandler<Character>)CombineDelegates(previous, value);
-                current = System.Threading.Interlocked.CompareExchange(ref messageReceivedHandler, updated, previous);
+                current = System.Threading.Interlocked.CompareExchange(ref rewardUpdatedHandler, updated, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<Character> current = messageReceivedHandler;
+            EventHandler<Character> current = rewardUpdatedHandler;
             EventHandler<Character> previous;
             do
             {
                 previous = current;
                 var updated = (EventHandler<Character>)RemoveDelegate(previous, value);
-                current = System.Threading.Interlocked.CompareExchange(ref messageReceivedHandler, updated, previous);
+                current = System.Threading.Interlocked.CompareExchange(ref rewardUpdatedHandler, updated, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -71,7 +71,7 @@ public partial class PageLoader
         }
     }
 
-    private readonly HashSet<string> _seenMessageIds = new HashSet<string>();
+    private readonly HashSet<string> _subscriberIds = new HashSet<string>();
 
     private readonly ClientDefaults _clientDefaults = new ClientDefaults
     {
@@ -98,12 +98,12 @@ public partial class PageLoader
     };
 
     private readonly ConcurrentDictionary<string, DateTime> cooldowns = new ConcurrentDictionary<string, DateTime>();
-    private readonly System.Timers.Timer _keepAliveTimer = CreateTimer();
-    private readonly HashSet<string> activeTopics = new HashSet<string>();
-    private readonly ConcurrentDictionary<string, Viewer> _viewers = new ConcurrentDictionary<string, Viewer>();
+    private readonly System.Timers.Timer _cooldownTimer = CreateTimer();
+    private readonly HashSet<string> followerIds = new HashSet<string>();
+    private readonly ConcurrentDictionary<string, Viewer> _hypeTrainViewers = new ConcurrentDictionary<string, Viewer>();
     private readonly object syncLock = CreateObject();
-    private readonly Dictionary<string, DateTime> expiryByKey = new Dictionary<string, DateTime>();
-    private string lastError = string.Empty;
+    private readonly Dictionary<string, DateTime> lastSpokeByViewer = new Dictionary<string, DateTime>();
+    private string lastNamedViewerId = string.Empty;
 
     public PageLoader(
         TtsSettings settings,
@@ -176,65 +176,65 @@ public partial class PageLoader
         SubscribeSubStream(eventSub, new EventHandler<AudioEventArgs>(OnHypeTrainProgressionHandler));
         SubscribeSubGift(eventSub, new EventHandler<HandlerArgs>(OnHypeTrainEndedHandler));
 
-        _pollTimer = CreateTimer();
-        SetTimerAutoReset(_pollTimer, false);
+        _tokenRefreshTimer = CreateTimer();
+        SetTimerAutoReset(_tokenRefreshTimer, false);
 
-        SubscribeTimerElapsed(_keepAliveTimer, new ElapsedEventHandler(OnCooldownTimerElapsed));
-        SetTimerInterval(_keepAliveTimer, 1000d);
-        StartTimer(_keepAliveTimer);
+        SubscribeTimerElapsed(_cooldownTimer, new ElapsedEventHandler(OnCooldownTimerElapsed));
+        SetTimerInterval(_cooldownTimer, 1000d);
+        StartTimer(_cooldownTimer);
 
-        checkTimer = CreateTimer();
-        SetTimerInterval(checkTimer, TimeSpan.FromSeconds(2d).TotalMilliseconds);
-        SetTimerAutoReset(checkTimer, false);
+        chatReconnectTimer = CreateTimer();
+        SetTimerInterval(chatReconnectTimer, TimeSpan.FromSeconds(2d).TotalMilliseconds);
+        SetTimerAutoReset(chatReconnectTimer, false);
 
-        idleTimer = CreateTimer();
-        SetTimerInterval(idleTimer, TimeSpan.FromSeconds(2d).TotalMilliseconds);
-        SetTimerAutoReset(idleTimer, false);
+        pubSubReconnectTimer = CreateTimer();
+        SetTimerInterval(pubSubReconnectTimer, TimeSpan.FromSeconds(2d).TotalMilliseconds);
+        SetTimerAutoReset(pubSubReconnectTimer, false);
 
-        heartbeatTimer = CreateTimer();
-        SetTimerInterval(heartbeatTimer, TimeSpan.FromSeconds(2d).TotalMilliseconds);
-        SetTimerAutoReset(heartbeatTimer, false);
+        eventSubReconnectTimer = CreateTimer();
+        SetTimerInterval(eventSubReconnectTimer, TimeSpan.FromSeconds(2d).TotalMilliseconds);
+        SetTimerAutoReset(eventSubReconnectTimer, false);
 
         _remoteControl.MessageReceived += new EventHandler<DiscoveryMessage>(OnCommandReceived);
     }
 
     private void OnPingReceived(object sender, OAuthTokens message)
     {
-        lastPingTime = DateTime.Now;
+        tokenReceivedTime = DateTime.Now;
 
         tokenStore.Upsert(KnownGuids.SecondId, message);
         SetSessionToken(_api, GetSessionId(message));
 
-        UnsubscribeTimerElapsed(_pollTimer, new ElapsedEventHandler(OnPollTimerElapsedAsync));
-        StopTimer(_pollTimer);
-        SetTimerInterval(_pollTimer, (GetSessionTicks(message) - TimeSpan.FromMinutes(10d).TotalSeconds) * 1000d);
-        SubscribeTimerElapsed(_pollTimer, new ElapsedEventHandler(OnPollTimerElapsedAsync));
-        StartTimer(_pollTimer);
+        UnsubscribeTimerElapsed(_tokenRefreshTimer, new ElapsedEventHandler(OnPollTimerElapsedAsync));
+        StopTimer(_tokenRefreshTimer);
+        SetTimerInterval(_tokenRefreshTimer, (GetSessionTicks(message) - TimeSpan.FromMinutes(10d).TotalSeconds) * 1000d);
+        SubscribeTimerElapsed(_tokenRefreshTimer, new ElapsedEventHandler(OnPollTimerElapsedAsync));
+        StartTimer(_tokenRefreshTimer);
     }
 
     public event EventHandler<OAuthTokens> PingReceived
     {
         add
         {
-            EventHandler<OAuthTokens> current = pingReceivedHandler;
+            EventHandler<OAuthTokens> current = tokenReceivedHandler;
             EventHandler<OAuthTokens> previous;
             do
             {
                 previous = current;
                 var updated = (EventHandler<OAuthTokens>)CombineDelegates(previous, value);
-                current = System.Threading.Interlocked.CompareExchange(ref pingReceivedHandler, updated, previous);
+                current = System.Threading.Interlocked.CompareExchange(ref tokenReceivedHandler, updated, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<OAuthTokens> current = pingReceivedHandler;
+            EventHandler<OAuthTokens> current = tokenReceivedHandler;
             EventHandler<OAuthTokens> previous;
             do
             {
                 previous = current;
                 var updated = (EventHandler<OAuthTokens>)RemoveDelegate(previous, value);
-                current = System.Threading.Interlocked.CompareExchange(ref pingReceivedHandler, updated, previous);
+                current = System.Threading.Interlocked.CompareExchange(ref tokenReceivedHandler, updated, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
