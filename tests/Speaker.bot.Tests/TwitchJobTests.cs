@@ -113,7 +113,7 @@ public class TwitchJobTests : IDisposable
         Assert.False(_tokens.TryGetToken(KnownGuids.SecondId, out _));
         _tokens.SaveToken(KnownGuids.SecondId, stored.AccessToken, revoked, 0);
         StatusEventArgs problem = null;
-        _twitch.Connected += (s, e) => problem = e;
+        _twitch.SignInFailed += (s, e) => problem = e;
         _twitch.ConnectAsync(true).Wait();
         Assert.False(_twitch.IsReady);
         Assert.True(problem?.IsError);

@@ -11,8 +11,8 @@ public partial class MainForm
 {
 	private void InitializeLayout()
 	{
-		source.StatusChanged2 += this.LogPair;
-		source.Connected += this.OnErrorRaised;
+		source.MessageLogged += this.LogPair;
+		source.SignInFailed += this.OnErrorRaised;
 		source.RewardAdded += this.OnThumbnailAdded;
 		source.RewardRemoved += this.RemoveThumbnailItem;
 		source.PageLoaded += this.OnPreviewRequested;
@@ -20,12 +20,12 @@ public partial class MainForm
 		this.chatReconnectButton.Click += this.OnChatReconnectClick;
 		this.eventSubReconnectButton.Click += this.OnEventSubReconnectClick;
 		this.twitchConnectButton.Click += this.OnTwitchConnectClick;
-		source.RefreshRequested += this.OnRefreshClicked;
+		source.EventSubConnected += this.OnRefreshClicked;
 		this.twitchLogOutButton.Click += this.OnTwitchLogOutClick;
 		source.StatusChanged += this.OnStatusChanged;
-		source.CloseRequested += this.OnSaveRequested;
-		source.TimedOut += this.OnProgressUpdated;
-		source.SessionClosed += this.OnCancelClicked;
+		source.EventSubClosed += this.OnSaveRequested;
+		source.PubSubClosed += this.OnProgressUpdated;
+		source.ChatConnected += this.OnCancelClicked;
 		this.pubSubReconnectButton.Enabled = false;
 		this.eventSubReconnectButton.Enabled = false;
 		this.chatReconnectButton.Enabled = false;
@@ -37,16 +37,16 @@ public partial class MainForm
 
 	private void UnwireEvents()
 	{
-		source.StatusChanged2 -= this.LogPair;
+		source.MessageLogged -= this.LogPair;
 		source.RewardAdded -= this.OnThumbnailAdded;
-		source.Connected -= this.OnErrorRaised;
+		source.SignInFailed -= this.OnErrorRaised;
 		source.RewardRemoved -= this.RemoveThumbnailItem;
 		source.PageLoaded -= this.OnPreviewRequested;
-		source.RefreshRequested -= this.OnRefreshClicked;
+		source.EventSubConnected -= this.OnRefreshClicked;
 		source.StatusChanged -= this.OnStatusChanged;
-		source.CloseRequested -= this.OnSaveRequested;
-		source.TimedOut -= this.OnProgressUpdated;
-		source.SessionClosed -= this.OnCancelClicked;
+		source.EventSubClosed -= this.OnSaveRequested;
+		source.PubSubClosed -= this.OnProgressUpdated;
+		source.ChatConnected -= this.OnCancelClicked;
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]

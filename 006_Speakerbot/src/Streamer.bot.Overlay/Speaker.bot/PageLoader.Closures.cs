@@ -61,7 +61,7 @@ public partial class PageLoader
 				Log.Error(ex, Module.q<string>(-466714418) + ex.Message);
 				if (!IsRetry)
 				{
-					Service.Connected?.Invoke(Service, new StatusEventArgs(Module.p<string>(1699563842), Module.p<string>(217511988), true));
+					Service.SignInFailed?.Invoke(Service, new StatusEventArgs(Module.p<string>(1699563842), Module.p<string>(217511988), true));
 				}
 				return false;
 			}
@@ -69,14 +69,14 @@ public partial class PageLoader
 			if (result == null)
 			{
 				Service.Close();
-				Service.Connected?.Invoke(Service, new StatusEventArgs(Module.r<string>(1208049032), Module.t<string>(837742628), true));
+				Service.SignInFailed?.Invoke(Service, new StatusEventArgs(Module.r<string>(1208049032), Module.t<string>(837742628), true));
 				return false;
 			}
 
 			if (!Service.authClient.Validate(result, ref error, Service._scopes))
 			{
 				Service.Close();
-				Service.Connected?.Invoke(Service, new StatusEventArgs(Module.s<string>(-1754529018), error, true));
+				Service.SignInFailed?.Invoke(Service, new StatusEventArgs(Module.s<string>(-1754529018), error, true));
 				return false;
 			}
 

@@ -11,7 +11,7 @@ public partial class PageLoader
 {
     public void Shutdown()
     {
-        PingReceived -= OnPingReceived;
+        TokenReceived -= OnPingReceived;
         _remoteControl.MessageReceived -= OnCommandReceived;
         _remoteControl.Stop();
         UnsubscribeTimerElapsed(_tokenRefreshTimer, OnPollTimerElapsedAsync);

@@ -63,7 +63,7 @@ public partial class PageLoader
 
 	private async void OnSessionClosedAsync(object sender, EventArgs e)
 	{
-		SessionClosed?.Invoke(this, EventArgs.Empty);
+		ChatConnected?.Invoke(this, EventArgs.Empty);
 		await clientSocket.JoinAsync(_account.Name);
 		chatReconnectTimer.Interval = TimeSpan.FromSeconds(2.0).TotalMilliseconds;
 		Serilog.Log.Information(Module.q<string>(410638997));

@@ -67,30 +67,30 @@ public partial class PageLoader
     private const string CommandPrefix = "!speaker";
 
     /// <summary>Raised with a notice for the window: a sign-in or connection problem (title, text, is error).</summary>
-    public event EventHandler<StatusEventArgs> Connected;
+    public event EventHandler<StatusEventArgs> SignInFailed;
 
     /// <summary>Raised when the chat connection is up again (the window re-enables its controls).</summary>
-    public event EventHandler SessionClosed;
+    public event EventHandler ChatConnected;
 
     /// <summary>Raised when the chat connection closed: whether it will reconnect, and in how many seconds.</summary>
     public event EventHandler<SpeakerStatus> StatusChanged;
 
     /// <summary>Raised when the EventSub connection closed, likewise.</summary>
-    public event EventHandler<SpeakerStatus> CloseRequested
+    public event EventHandler<SpeakerStatus> EventSubClosed
     {
         add => closeHandler += value;
         remove => closeHandler -= value;
     }
 
     /// <summary>Raised when the EventSub connection is up.</summary>
-    public event EventHandler RefreshRequested
+    public event EventHandler EventSubConnected
     {
         add => eventSubConnectedHandler += value;
         remove => eventSubConnectedHandler -= value;
     }
 
     /// <summary>Raised when the PubSub connection closed, likewise.</summary>
-    public event EventHandler<SpeakerStatus> TimedOut;
+    public event EventHandler<SpeakerStatus> PubSubClosed;
 
     public event EventHandler<Character> RewardAdded;
     public event EventHandler<Character> RewardRemoved;
@@ -225,7 +225,7 @@ public partial class PageLoader
             OAuthTokens token = await authClient.AuthorizeAsync(_scopes).ConfigureAwait(false);
             if (token == null)
             {
-                Connected?.Invoke(this, new StatusEventArgs("Twitch", "Signing in to Twitch did not finish.", true));
+                SignInFailed?.Invoke(this, new StatusEventArgs("Twitch", "Signing in to Twitch did not finish.", true));
                 return false;
             }
             accountToken = token;
@@ -234,7 +234,7 @@ public partial class PageLoader
         }
         catch (Exception ex) when (ex is ClosedSocketException || ex is System.Net.HttpListenerException || ex is System.Net.Http.HttpRequestException)
         {
-            Connected?.Invoke(this, new StatusEventArgs("Twitch", ex.Message, true));
+            SignInFailed?.Invoke(this, new StatusEventArgs("Twitch", ex.Message, true));
         }
         return false;
     }
@@ -321,7 +321,7 @@ public partial class PageLoader
 
     private void RaiseStatusChanged(object sender, WebSocketCloseStatus status)
     {
-        TimedOut?.Invoke(this, new SpeakerStatus
+        PubSubClosed?.Invoke(this, new SpeakerStatus
         {
             IsActive = !isPubSubStopped,
             Priority = (int)TimeSpan.FromMilliseconds(pubSubReconnectTimer.Interval).TotalSeconds

@@ -7,7 +7,7 @@ using Speaker.bot.Models;
 
 public partial class PageLoader
 {
-    public event EventHandler<Character> MessageReceived
+    public event EventHandler<Character> RewardUpdated
     {
         add
         {
@@ -35,7 +35,7 @@ public partial class PageLoader
         }
     }
 
-    public event EventHandler<Tuple<string, string>> StatusChanged2
+    public event EventHandler<Tuple<string, string>> MessageLogged
     {
         add
         {
@@ -124,7 +124,7 @@ public partial class PageLoader
         _clientDefaults.Key = settings.twitch.ClientId;
         _clientDefaults.Value2 = settings.twitch.ClientSecret;
 
-        PingReceived += new EventHandler<OAuthTokens>(OnPingReceived);
+        TokenReceived += new EventHandler<OAuthTokens>(OnPingReceived);
         ConnectOptions builder = CreateMessageBuilder();
         SetSender(builder, Module.s<string>(-1159368769));
         SetRecipient(builder, settings.twitch.RedirectUri);
@@ -212,7 +212,7 @@ public partial class PageLoader
         StartTimer(_tokenRefreshTimer);
     }
 
-    public event EventHandler<OAuthTokens> PingReceived
+    public event EventHandler<OAuthTokens> TokenReceived
     {
         add
         {
