@@ -12,7 +12,7 @@ public partial class MainForm
 	private void InitializeLayout()
 	{
 		source.MessageLogged += this.LogPair;
-		source.SignInFailed += this.OnErrorRaised;
+		source.SignInFailed += this.OnTwitchSignInFailed;
 		source.RewardAdded += this.OnThumbnailAdded;
 		source.RewardRemoved += this.RemoveThumbnailItem;
 		source.PageLoaded += this.OnPreviewRequested;
@@ -20,12 +20,12 @@ public partial class MainForm
 		this.chatReconnectButton.Click += this.OnChatReconnectClick;
 		this.eventSubReconnectButton.Click += this.OnEventSubReconnectClick;
 		this.twitchConnectButton.Click += this.OnTwitchConnectClick;
-		source.EventSubConnected += this.OnRefreshClicked;
+		source.EventSubConnected += this.OnEventSubConnected;
 		this.twitchLogOutButton.Click += this.OnTwitchLogOutClick;
 		source.StatusChanged += this.OnStatusChanged;
-		source.EventSubClosed += this.OnSaveRequested;
-		source.PubSubClosed += this.OnProgressUpdated;
-		source.ChatConnected += this.OnCancelClicked;
+		source.EventSubClosed += this.OnEventSubClosed;
+		source.PubSubClosed += this.OnPubSubClosed;
+		source.ChatConnected += this.OnChatConnected;
 		this.pubSubReconnectButton.Enabled = false;
 		this.eventSubReconnectButton.Enabled = false;
 		this.chatReconnectButton.Enabled = false;
@@ -39,14 +39,14 @@ public partial class MainForm
 	{
 		source.MessageLogged -= this.LogPair;
 		source.RewardAdded -= this.OnThumbnailAdded;
-		source.SignInFailed -= this.OnErrorRaised;
+		source.SignInFailed -= this.OnTwitchSignInFailed;
 		source.RewardRemoved -= this.RemoveThumbnailItem;
 		source.PageLoaded -= this.OnPreviewRequested;
-		source.EventSubConnected -= this.OnRefreshClicked;
+		source.EventSubConnected -= this.OnEventSubConnected;
 		source.StatusChanged -= this.OnStatusChanged;
-		source.EventSubClosed -= this.OnSaveRequested;
-		source.PubSubClosed -= this.OnProgressUpdated;
-		source.ChatConnected -= this.OnCancelClicked;
+		source.EventSubClosed -= this.OnEventSubClosed;
+		source.PubSubClosed -= this.OnPubSubClosed;
+		source.ChatConnected -= this.OnChatConnected;
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
@@ -157,7 +157,7 @@ public partial class MainForm
 		this.BeginInvoke(new Action(loader.LoadImage));
 	}
 
-	private void OnErrorRaised(object sender, StatusEventArgs e)
+	private void OnTwitchSignInFailed(object sender, StatusEventArgs e)
 	{
 		LogError(GetTextSecondary(e));
 		if (!IsSourceEnabled(e))
@@ -178,7 +178,7 @@ public partial class MainForm
 		base.BeginInvoke(new Action(this.ResetStopMode));
 	}
 
-	private void OnProgressUpdated(object sender, PageLoader.SpeakerStatus e)
+	private void OnPubSubClosed(object sender, PageLoader.SpeakerStatus e)
 	{
 		ProgressState progress = new ProgressState();
 		progress.config = e;
@@ -202,7 +202,7 @@ public partial class MainForm
 		this.StopPendingTimer();
 	}
 
-	private void OnRefreshClicked(object sender, EventArgs e)
+	private void OnEventSubConnected(object sender, EventArgs e)
 	{
 		base.BeginInvoke(new Action(this.ShowTestMode));
 	}
@@ -212,7 +212,7 @@ public partial class MainForm
 		base.BeginInvoke(new Action(this.DisableEventSubReconnectButton));
 	}
 
-	private void OnSaveRequested(object sender, PageLoader.SpeakerStatus e)
+	private void OnEventSubClosed(object sender, PageLoader.SpeakerStatus e)
 	{
 		SaveState save = new SaveState();
 		save.Source = e;
@@ -236,7 +236,7 @@ public partial class MainForm
 		this.StopBusyTimer();
 	}
 
-	private void OnCancelClicked(object sender, EventArgs e)
+	private void OnChatConnected(object sender, EventArgs e)
 	{
 		base.BeginInvoke(new Action(this.ShowSkipMode));
 	}

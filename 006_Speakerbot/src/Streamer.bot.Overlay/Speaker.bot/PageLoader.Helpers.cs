@@ -11,7 +11,7 @@ public partial class PageLoader
 {
     public void Shutdown()
     {
-        TokenReceived -= OnPingReceived;
+        TokenReceived -= OnTokenReceived;
         _remoteControl.MessageReceived -= OnCommandReceived;
         _remoteControl.Stop();
         UnsubscribeTimerElapsed(_tokenRefreshTimer, OnPollTimerElapsedAsync);

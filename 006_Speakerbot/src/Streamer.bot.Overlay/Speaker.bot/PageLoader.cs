@@ -124,7 +124,7 @@ public partial class PageLoader
         _clientDefaults.Key = settings.twitch.ClientId;
         _clientDefaults.Value2 = settings.twitch.ClientSecret;
 
-        TokenReceived += new EventHandler<OAuthTokens>(OnPingReceived);
+        TokenReceived += new EventHandler<OAuthTokens>(OnTokenReceived);
         ConnectOptions builder = CreateMessageBuilder();
         SetSender(builder, Module.s<string>(-1159368769));
         SetRecipient(builder, settings.twitch.RedirectUri);
@@ -198,7 +198,7 @@ public partial class PageLoader
         _remoteControl.MessageReceived += new EventHandler<DiscoveryMessage>(OnCommandReceived);
     }
 
-    private void OnPingReceived(object sender, OAuthTokens message)
+    private void OnTokenReceived(object sender, OAuthTokens message)
     {
         tokenReceivedTime = DateTime.Now;
 
