@@ -48,7 +48,7 @@ public partial class PageLoader
 		public PageLoader Service;
 		public bool IsRetry;
 
-		internal async Task<bool> SaveAsync()
+		internal async Task<bool> RefreshTokenAsync()
 		{
 			Speaker.bot.Models.OAuthTokens result;
 			string error = null;

@@ -17,7 +17,7 @@ public partial class PageLoader
 		{
 			chatReconnectTimer.Interval = TimeSpan.FromMinutes(2.0).TotalMilliseconds;
 		}
-		await ShutdownAsync();
+		await ConnectChatAsync();
 	}
 
 	private async void OnTimerElapsed(object sender, ElapsedEventArgs e)
@@ -33,7 +33,7 @@ public partial class PageLoader
 		{
 			eventSubReconnectTimer.Interval = TimeSpan.FromMinutes(2.0).TotalMilliseconds;
 		}
-		await ResetAsync();
+		await ConnectEventSubAsync();
 	}
 
 	private async void OnRetryTimerElapsedAsync(object sender, ElapsedEventArgs e)
@@ -49,7 +49,7 @@ public partial class PageLoader
 		{
 			pubSubReconnectTimer.Interval = TimeSpan.FromMinutes(2.0).TotalMilliseconds;
 		}
-		await PingAsync();
+		await ConnectPubSubAsync();
 	}
 
 	private async void OnPollTimerElapsedAsync(object sender, ElapsedEventArgs e)

@@ -149,7 +149,7 @@ public partial class PageLoader
         Log.Information("Signed in to Twitch as " + _account.Display);
         IsReady = true;
         PageLoaded?.Invoke(this, _account);
-        await Task.WhenAll(ShutdownAsync(), PingAsync(), ResetAsync()).ConfigureAwait(false);
+        await Task.WhenAll(ConnectChatAsync(), ConnectPubSubAsync(), ConnectEventSubAsync()).ConfigureAwait(false);
         await Task.WhenAll(LoadPagesAsync(), RunMaintenanceAsync(), SyncRolesAsync()).ConfigureAwait(false);
         refreshTimer?.Dispose();
         refreshTimer = new System.Timers.Timer(TimeSpan.FromMinutes(5).TotalMilliseconds);
@@ -245,7 +245,7 @@ public partial class PageLoader
         PendingWorker worker = new PendingWorker();
         worker.Service = this;
         worker.IsRetry = isRetry;
-        pendingCheck = Task.Run(new Func<Task<bool>>(worker.SaveAsync));
+        pendingCheck = Task.Run(new Func<Task<bool>>(worker.RefreshTokenAsync));
         bool result = await pendingCheck.ContinueWith(task => task, CancellationToken.None, TaskContinuationOptions.RunContinuationsAsynchronously, TaskScheduler.Default).Unwrap().ConfigureAwait(false);
         pendingCheck = null;
         return result;
@@ -259,7 +259,7 @@ public partial class PageLoader
     }
 
     /// <summary>Connects the chat (twin: ChatCommandHandler ConnectChatAsync).</summary>
-    private async Task ShutdownAsync()
+    private async Task ConnectChatAsync()
     {
         if (IsSocketOpen(clientSocket))
         {
@@ -275,7 +275,7 @@ public partial class PageLoader
     }
 
     /// <summary>Connects EventSub (twin: ChatCommandHandler InitializeAsync).</summary>
-    private async Task ResetAsync()
+    private async Task ConnectEventSubAsync()
     {
         if (IsSubscribed(eventSub))
         {
@@ -291,7 +291,7 @@ public partial class PageLoader
     }
 
     /// <summary>Connects PubSub (twin: SpeechEventHandler EnsureChannelAsync).</summary>
-    private async Task PingAsync()
+    private async Task ConnectPubSubAsync()
     {
         if (IsChatOpen(pubSub))
         {
