@@ -2,31 +2,31 @@ public partial class PageLoader
 {
     internal class ClientDefaults
     {
-        private string _key;
+        private string _clientId;
 
-        private string _value2;
+        private string _clientSecret;
 
-        public string Key
+        public string ClientId
         {
             get
             {
-                return _key;
+                return _clientId;
             }
             set
             {
-                _key = value;
+                _clientId = value;
             }
         }
 
-        public string Value2
+        public string ClientSecret
         {
             get
             {
-                return _value2;
+                return _clientSecret;
             }
             set
             {
-                _value2 = value;
+                _clientSecret = value;
             }
         }
     }

@@ -75,8 +75,8 @@ public partial class PageLoader
 
     private readonly ClientDefaults _clientDefaults = new ClientDefaults
     {
-        Key = Module.s<string>(-1920251160),
-        Value2 = Module.s<string>(882080973)
+        ClientId = Module.s<string>(-1920251160),
+        ClientSecret = Module.s<string>(882080973)
     };
 
     private readonly List<string> _scopes = new List<string>
@@ -121,16 +121,16 @@ public partial class PageLoader
         this.speakers = speakers;
         this.speechService = speechService;
         _remoteControl = remoteControl;
-        _clientDefaults.Key = settings.twitch.ClientId;
-        _clientDefaults.Value2 = settings.twitch.ClientSecret;
+        _clientDefaults.ClientId = settings.twitch.ClientId;
+        _clientDefaults.ClientSecret = settings.twitch.ClientSecret;
 
         TokenReceived += new EventHandler<OAuthTokens>(OnTokenReceived);
         ConnectOptions builder = CreateMessageBuilder();
         SetSender(builder, Module.s<string>(-1159368769));
         SetRecipient(builder, settings.twitch.RedirectUri);
         SetBody(builder, settings.twitch.RedirectUri);
-        SetTag(builder, _clientDefaults.Key);
-        SetBadge(builder, _clientDefaults.Value2);
+        SetTag(builder, _clientDefaults.ClientId);
+        SetBadge(builder, _clientDefaults.ClientSecret);
         SetEmote(builder, settings.twitch.AuthUrl + Module.s<string>(-472412273));
         SetTimestamp(builder, settings.twitch.AuthUrl + Module.r<string>(877303908));
         SetRoom(builder, settings.twitch.AuthUrl + Module.q<string>(1174571859));
@@ -138,7 +138,7 @@ public partial class PageLoader
         SetLabel(builder, Module.s<string>(-1525245155));
         authClient = CreateBuilderView(builder);
 
-        _api = CreateChatChannel(_clientDefaults.Key);
+        _api = CreateChatChannel(_clientDefaults.ClientId);
 
         clientSocket = CreateChatRoom(Module.p<string>(-902337663), _api);
         SubscribeClosed(clientSocket, new EventHandler(OnSessionClosedAsync));
