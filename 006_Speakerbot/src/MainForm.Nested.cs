@@ -281,10 +281,10 @@ public partial class MainForm : Form
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void UpdateStatus()
 		{
-			if (Source.IsActive)
+			if (Source.WillReconnect)
 			{
 				Form.StopBusyTimer();
-				Form.lastVoiceIndex = Source.Priority;
+				Form.lastVoiceIndex = Source.ReconnectSeconds;
 				Form.busyPending = true;
 				Form.busyTimer = new System.Windows.Forms.Timer();
 				Form.busyTimer.Interval = 1000;
@@ -309,10 +309,10 @@ public partial class MainForm : Form
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void UpdateRefresh()
 		{
-			if (Source.IsActive)
+			if (Source.WillReconnect)
 			{
 				Form.StopCountdownTimer();
-				Form.pendingLoads = Source.Priority;
+				Form.pendingLoads = Source.ReconnectSeconds;
 				Form.countdownActive = true;
 				Form.countdownTimer = new System.Windows.Forms.Timer();
 				Form.countdownTimer.Interval = 1000;

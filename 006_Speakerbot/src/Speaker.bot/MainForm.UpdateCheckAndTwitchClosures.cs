@@ -90,10 +90,10 @@ public partial class MainForm : Form
 
         internal void RunStatusSequence()
         {
-            if (config.IsActive)
+            if (config.WillReconnect)
             {
                 owner.StopPendingTimer();
-                owner.retryCount = config.Priority;
+                owner.retryCount = config.ReconnectSeconds;
                 owner.pendingTimer = new Timer();
                 owner.pendingTimer.Interval = 1000;
                 owner.pendingTimer.Tick += owner.OnPendingCountChanged;

@@ -33,31 +33,31 @@ public partial class PageLoader
 
     public class SpeakerStatus
     {
-        private bool _isActive;
+        private bool _willReconnect;
 
-        private int _priority;
+        private int _reconnectSeconds;
 
-        public bool IsActive
+        public bool WillReconnect
         {
             get
             {
-                return _isActive;
+                return _willReconnect;
             }
             set
             {
-                _isActive = value;
+                _willReconnect = value;
             }
         }
 
-        public int Priority
+        public int ReconnectSeconds
         {
             get
             {
-                return _priority;
+                return _reconnectSeconds;
             }
             set
             {
-                _priority = value;
+                _reconnectSeconds = value;
             }
         }
     }

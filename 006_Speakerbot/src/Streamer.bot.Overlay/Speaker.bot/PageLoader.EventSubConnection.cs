@@ -27,8 +27,8 @@ public partial class PageLoader
     {
       SpeakerStatus status = new SpeakerStatus
       {
-        IsActive = !this.isEventSubStopped,
-        Priority = (int)TimeSpan.FromMilliseconds(this.eventSubReconnectTimer.Interval).TotalSeconds
+        WillReconnect = !this.isEventSubStopped,
+        ReconnectSeconds = (int)TimeSpan.FromMilliseconds(this.eventSubReconnectTimer.Interval).TotalSeconds
       };
       eventHandler(this, status);
     }

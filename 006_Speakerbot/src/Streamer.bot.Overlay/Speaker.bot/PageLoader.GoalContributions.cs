@@ -10,8 +10,8 @@ public partial class PageLoader
 	{
 		StatusChanged?.Invoke(this, new SpeakerStatus
 		{
-			IsActive = !isStopped,
-			Priority = (int)TimeSpan.FromMilliseconds(chatReconnectTimer.Interval).TotalSeconds
+			WillReconnect = !isStopped,
+			ReconnectSeconds = (int)TimeSpan.FromMilliseconds(chatReconnectTimer.Interval).TotalSeconds
 		});
 		Log.Information(Module.r<string>(614620524));
 		if (isChatStopped)

@@ -323,8 +323,8 @@ public partial class PageLoader
     {
         PubSubClosed?.Invoke(this, new SpeakerStatus
         {
-            IsActive = !isPubSubStopped,
-            Priority = (int)TimeSpan.FromMilliseconds(pubSubReconnectTimer.Interval).TotalSeconds
+            WillReconnect = !isPubSubStopped,
+            ReconnectSeconds = (int)TimeSpan.FromMilliseconds(pubSubReconnectTimer.Interval).TotalSeconds
         });
         LogInformation("Disconnected from Twitch PubSub");
         if (isStopped || isPubSubStopped)
