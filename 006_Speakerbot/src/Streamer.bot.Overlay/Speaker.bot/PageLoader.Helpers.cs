@@ -211,7 +211,7 @@ public partial class PageLoader
         return new global::ChatClient(name, channel);
     }
 
-    internal static void SubscribeClosed(IStatusProbe probe, EventHandler handler)
+    internal static void SubscribeConnected(IStatusProbe probe, EventHandler handler)
     {
         probe.Connected += handler;
     }
@@ -221,47 +221,47 @@ public partial class PageLoader
         probe.ClosedWithStatus += handler;
     }
 
-    internal static void SubscribeRoomStateChanged(global::ChatClient client, EventHandler<RaidRequest> handler)
+    internal static void SubscribeChatMessage(global::ChatClient client, EventHandler<RaidRequest> handler)
     {
         client.ChatMessage += handler;
     }
 
-    internal static void SubscribeRoomModeChanged(global::ChatClient client, EventHandler<ChatNoticeArgs> handler)
+    internal static void SubscribeWhisper(global::ChatClient client, EventHandler<ChatNoticeArgs> handler)
     {
         client.Whisper += handler;
     }
 
-    internal static void SubscribeBadgesChanged(global::ChatClient client, EventHandler<List<ChatterEntry>> handler)
+    internal static void SubscribeViewersJoined(global::ChatClient client, EventHandler<List<ChatterEntry>> handler)
     {
         client.ViewersJoined += handler;
     }
 
-    internal static void SubscribeBadgesUpdated(global::ChatClient client, EventHandler<List<ChatterEntry>> handler)
+    internal static void SubscribeViewersLeft(global::ChatClient client, EventHandler<List<ChatterEntry>> handler)
     {
         client.ViewersLeft += handler;
     }
 
-    internal static void SubscribeMessageReceived(global::ChatClient client, EventHandler<ClientConnectedEventArgs> handler)
+    internal static void SubscribeSubscription(global::ChatClient client, EventHandler<ClientConnectedEventArgs> handler)
     {
         client.Subscription += handler;
     }
 
-    internal static void SubscribeReplyReceived(global::ChatClient client, EventHandler<ClientDisconnectedEventArgs> handler)
+    internal static void SubscribeResubscription(global::ChatClient client, EventHandler<ClientDisconnectedEventArgs> handler)
     {
         client.Resubscription += handler;
     }
 
-    internal static void SubscribeViewerJoined(global::ChatClient client, EventHandler<ReplyRequest> handler)
+    internal static void SubscribeGiftSubscription(global::ChatClient client, EventHandler<ReplyRequest> handler)
     {
         client.GiftSubscription += handler;
     }
 
-    internal static void SubscribeViewerLeft(global::ChatClient client, EventHandler<CommandRequest> handler)
+    internal static void SubscribeGiftBomb(global::ChatClient client, EventHandler<CommandRequest> handler)
     {
         client.GiftBomb += handler;
     }
 
-    internal static void SubscribeModerationChanged(global::ChatClient client, EventHandler<DeliveryInfo> handler)
+    internal static void SubscribeMessageDeleted(global::ChatClient client, EventHandler<DeliveryInfo> handler)
     {
         client.MessageDeleted += handler;
     }
@@ -271,37 +271,37 @@ public partial class PageLoader
         return new ChannelTransport();
     }
 
-    internal static void SubscribeIrcClosed(ChannelTransport transport, EventHandler handler)
+    internal static void SubscribePubSubConnected(ChannelTransport transport, EventHandler handler)
     {
         transport.Connected += handler;
     }
 
-    internal static void SubscribeIrcCloseStatus(ChannelTransport transport, EventHandler<WebSocketCloseStatus> handler)
+    internal static void SubscribePubSubCloseStatus(ChannelTransport transport, EventHandler<WebSocketCloseStatus> handler)
     {
         transport.ClosedWithStatus += handler;
     }
 
-    internal static void SubscribeIrcError(ChannelTransport transport, EventHandler handler)
+    internal static void SubscribePubSubListenRequested(ChannelTransport transport, EventHandler handler)
     {
         transport.ListenRequested += handler;
     }
 
-    internal static void SubscribeIrcNotice(ChannelTransport transport, EventHandler<ContributorGoalEventArgs> handler)
+    internal static void SubscribePubSubGoalContribution(ChannelTransport transport, EventHandler<ContributorGoalEventArgs> handler)
     {
         transport.GoalContribution += handler;
     }
 
-    internal static void SubscribeIrcRaid(ChannelTransport transport, EventHandler<GoalCompletedEventArgs> handler)
+    internal static void SubscribePubSubGoalCompleted(ChannelTransport transport, EventHandler<GoalCompletedEventArgs> handler)
     {
         transport.GoalCompleted += handler;
     }
 
-    internal static void SubscribeIrcWhisper(ChannelTransport transport, EventHandler<BanEventArgs> handler)
+    internal static void SubscribePubSubBanned(ChannelTransport transport, EventHandler<BanEventArgs> handler)
     {
         transport.Banned += handler;
     }
 
-    internal static void SubscribeIrcClear(ChannelTransport transport, EventHandler<TimeoutEventArgs> handler)
+    internal static void SubscribePubSubTimedOut(ChannelTransport transport, EventHandler<TimeoutEventArgs> handler)
     {
         transport.TimedOut += handler;
     }
@@ -311,62 +311,62 @@ public partial class PageLoader
         return new ChannelSubscription(channel);
     }
 
-    internal static void SubscribeSubClosed(ChannelSubscription subscription, EventHandler handler)
+    internal static void SubscribeEventSubConnected(ChannelSubscription subscription, EventHandler handler)
     {
         subscription.Connected += handler;
     }
 
-    internal static void SubscribeSubCloseStatus(ChannelSubscription subscription, EventHandler<WebSocketCloseStatus> handler)
+    internal static void SubscribeEventSubCloseStatus(ChannelSubscription subscription, EventHandler<WebSocketCloseStatus> handler)
     {
         subscription.ClosedWithStatus += handler;
     }
 
-    internal static void SubscribeSubError(ChannelSubscription subscription, EventHandler handler)
+    internal static void SubscribeEventSubReconnecting(ChannelSubscription subscription, EventHandler handler)
     {
         subscription.Reconnecting += handler;
     }
 
-    internal static void SubscribeSubBan(ChannelSubscription subscription, EventHandler<ClearChatArgs> handler)
+    internal static void SubscribeEventSubFollow(ChannelSubscription subscription, EventHandler<ClearChatArgs> handler)
     {
         subscription.Follow += handler;
     }
 
-    internal static void SubscribeSubTimeout(ChannelSubscription subscription, EventHandler<BanArgs> handler)
+    internal static void SubscribeEventSubRaid(ChannelSubscription subscription, EventHandler<BanArgs> handler)
     {
         subscription.Raid += handler;
     }
 
-    internal static void SubscribeSubRitual(ChannelSubscription subscription, EventHandler<HubUnsubscribeEventArgs> handler)
+    internal static void SubscribeEventSubRewardAdded(ChannelSubscription subscription, EventHandler<HubUnsubscribeEventArgs> handler)
     {
         subscription.RewardAdded += handler;
     }
 
-    internal static void SubscribeSubPoll(ChannelSubscription subscription, EventHandler<CheerEventArgs> handler)
+    internal static void SubscribeEventSubRewardUpdated(ChannelSubscription subscription, EventHandler<CheerEventArgs> handler)
     {
         subscription.RewardUpdated += handler;
     }
 
-    internal static void SubscribeSubPrediction(ChannelSubscription subscription, EventHandler<AnonymousCheerEventArgs> handler)
+    internal static void SubscribeEventSubRewardRemoved(ChannelSubscription subscription, EventHandler<AnonymousCheerEventArgs> handler)
     {
         subscription.RewardRemoved += handler;
     }
 
-    internal static void SubscribeSubHypeTrain(ChannelSubscription subscription, EventHandler<GoalEventArgs> handler)
+    internal static void SubscribeEventSubRedemption(ChannelSubscription subscription, EventHandler<GoalEventArgs> handler)
     {
         subscription.Redemption += handler;
     }
 
-    internal static void SubscribeSubCharity(ChannelSubscription subscription, EventHandler<EventContext> handler)
+    internal static void SubscribeEventSubHypeTrainBegan(ChannelSubscription subscription, EventHandler<EventContext> handler)
     {
         subscription.HypeTrainBegan += handler;
     }
 
-    internal static void SubscribeSubStream(ChannelSubscription subscription, EventHandler<AudioEventArgs> handler)
+    internal static void SubscribeEventSubHypeTrainProgressed(ChannelSubscription subscription, EventHandler<AudioEventArgs> handler)
     {
         subscription.HypeTrainProgressed += handler;
     }
 
-    internal static void SubscribeSubGift(ChannelSubscription subscription, EventHandler<HandlerArgs> handler)
+    internal static void SubscribeEventSubHypeTrainEnded(ChannelSubscription subscription, EventHandler<HandlerArgs> handler)
     {
         subscription.HypeTrainEnded += handler;
     }
