@@ -54,10 +54,10 @@ public partial class PageLoader
   {
     if (x)
     {
-      SetSocketUrl(this.clientSocket, b);
+      SendChatRaw(this.clientSocket, b);
       return;
     }
-    SetIrcCommand(this.pubSub, b);
+    SendPubSubRaw(this.pubSub, b);
   }
 
   private void EnqueueMessage(string b)

@@ -146,52 +146,52 @@ public partial class PageLoader
         return new ConnectOptions();
     }
 
-    internal static void SetSender(ConnectOptions options, string value)
+    internal static void SetName(ConnectOptions options, string value)
     {
         options.Name = value;
     }
 
-    internal static void SetRecipient(ConnectOptions options, string value)
+    internal static void SetRedirectUri(ConnectOptions options, string value)
     {
         options.RedirectUri = value;
     }
 
-    internal static void SetBody(ConnectOptions options, string value)
+    internal static void SetListenerPrefix(ConnectOptions options, string value)
     {
         options.ListenerPrefix = value;
     }
 
-    internal static void SetTag(ConnectOptions options, string value)
+    internal static void SetClientId(ConnectOptions options, string value)
     {
         options.ClientId = value;
     }
 
-    internal static void SetBadge(ConnectOptions options, string value)
+    internal static void SetClientSecret(ConnectOptions options, string value)
     {
         options.ClientSecret = value;
     }
 
-    internal static void SetEmote(ConnectOptions options, string value)
+    internal static void SetAuthorizeUrl(ConnectOptions options, string value)
     {
         options.AuthorizeUrl = value;
     }
 
-    internal static void SetTimestamp(ConnectOptions options, string value)
+    internal static void SetTokenUrl(ConnectOptions options, string value)
     {
         options.TokenUrl = value;
     }
 
-    internal static void SetRoom(ConnectOptions options, string value)
+    internal static void SetValidateUrl(ConnectOptions options, string value)
     {
         options.ValidateUrl = value;
     }
 
-    internal static void SetLanguage(ConnectOptions options, string value)
+    internal static void SetRevokeUrl(ConnectOptions options, string value)
     {
         options.RevokeUrl = value;
     }
 
-    internal static void SetLabel(ConnectOptions options, string value)
+    internal static void SetUserAgent(ConnectOptions options, string value)
     {
         options.UserAgent = value;
     }
@@ -441,27 +441,27 @@ public partial class PageLoader
         return message.Id;
     }
 
-    internal static void SetIrcNick(ChannelTransport transport, string value)
+    internal static void SetPubSubUserId(ChannelTransport transport, string value)
     {
         transport.UserId = value;
     }
 
-    internal static void SetIrcPass(ChannelTransport transport, string value)
+    internal static void SetPubSubToken(ChannelTransport transport, string value)
     {
         transport.Token = value;
     }
 
-    internal static void SetIrcChannel(ChannelTransport transport, string value)
+    internal static void SetPubSubChannelId(ChannelTransport transport, string value)
     {
         transport.ChannelId = value;
     }
 
-    internal static void SetSocketUrl(IStatusProbe probe, string url)
+    internal static void SendChatRaw(IStatusProbe probe, string text)
     {
-        probe.SendRaw(url);
+        probe.SendRaw(text);
     }
 
-    internal static void SetIrcCommand(ChannelTransport transport, string value)
+    internal static void SendPubSubRaw(ChannelTransport transport, string value)
     {
         transport.SendRaw(value);
     }

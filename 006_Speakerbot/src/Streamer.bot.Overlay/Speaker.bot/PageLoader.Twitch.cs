@@ -343,9 +343,9 @@ public partial class PageLoader
     private void SyncSubscriptions(object sender, EventArgs e)
     {
         LogDebug("Listening to the PubSub topics");
-        SetIrcPass(pubSub, accountToken?.AccessToken);
-        SetIrcNick(pubSub, _account?.Id);
-        SetIrcChannel(pubSub, _account?.Id);
+        SetPubSubToken(pubSub, accountToken?.AccessToken);
+        SetPubSubUserId(pubSub, _account?.Id);
+        SetPubSubChannelId(pubSub, _account?.Id);
         pubSub.Listen();
     }
 

@@ -126,16 +126,16 @@ public partial class PageLoader
 
         TokenReceived += new EventHandler<OAuthTokens>(OnTokenReceived);
         ConnectOptions builder = CreateMessageBuilder();
-        SetSender(builder, Module.s<string>(-1159368769));
-        SetRecipient(builder, settings.twitch.RedirectUri);
-        SetBody(builder, settings.twitch.RedirectUri);
-        SetTag(builder, _clientDefaults.ClientId);
-        SetBadge(builder, _clientDefaults.ClientSecret);
-        SetEmote(builder, settings.twitch.AuthUrl + Module.s<string>(-472412273));
-        SetTimestamp(builder, settings.twitch.AuthUrl + Module.r<string>(877303908));
-        SetRoom(builder, settings.twitch.AuthUrl + Module.q<string>(1174571859));
-        SetLanguage(builder, settings.twitch.AuthUrl + Module.p<string>(901133621));
-        SetLabel(builder, Module.s<string>(-1525245155));
+        SetName(builder, Module.s<string>(-1159368769));
+        SetRedirectUri(builder, settings.twitch.RedirectUri);
+        SetListenerPrefix(builder, settings.twitch.RedirectUri);
+        SetClientId(builder, _clientDefaults.ClientId);
+        SetClientSecret(builder, _clientDefaults.ClientSecret);
+        SetAuthorizeUrl(builder, settings.twitch.AuthUrl + Module.s<string>(-472412273));
+        SetTokenUrl(builder, settings.twitch.AuthUrl + Module.r<string>(877303908));
+        SetValidateUrl(builder, settings.twitch.AuthUrl + Module.q<string>(1174571859));
+        SetRevokeUrl(builder, settings.twitch.AuthUrl + Module.p<string>(901133621));
+        SetUserAgent(builder, Module.s<string>(-1525245155));
         authClient = CreateBuilderView(builder);
 
         _api = CreateChatChannel(_clientDefaults.ClientId);
