@@ -79,10 +79,10 @@ public class DonationSpeechClient
 		this._socket.Log += OnSessionStarted;
 		this._socket.SessionChanged += OnMessage;
 		this._socket.StatusChanged += OnTextReceived;
-		this._socket.Connected += OnConnected;
+		this._socket.SessionReady += OnConnected;
 		this._socket.Opened += OnReady;
 		this._socket.Disconnected += OnClosed;
-		this._socket.ChannelEventReceived += OnTip;
+		this._socket.TipReceived += OnTip;
 		this._reconnectTimer = new Timer();
 		Timer timer = this._reconnectTimer;
 		TimeSpan timeSpan = TimeSpan.FromSeconds(2d);

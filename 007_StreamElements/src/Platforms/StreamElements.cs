@@ -23,18 +23,18 @@ public class StreamElementsClient
     public event EventHandler<LogMessage> Log;
     public bool IsConnected => _webSocket?.IsAlive ?? false;
     public event EventHandler<string> EventMessageReceived;
-    public event EventHandler<object> MessageDropped;
+    public event EventHandler<object> MessageSent;
     public event EventHandler<string> StatusChanged;
-    public event EventHandler Connected;
-    public event EventHandler Started;
-    public event EventHandler Stopped;
+    public event EventHandler SessionReady;
+    public event EventHandler Authenticated;
+    public event EventHandler Unauthorized;
     public event EventHandler<System.Net.WebSockets.WebSocketCloseStatus> Disconnected;
     public event EventHandler Opened;
     public event EventHandler Errored;
-    public event EventHandler<TipEvent> ChannelEventReceived;
-    public event EventHandler<PurchaseEvent> ChatMessageReceived;
-    public event EventHandler<RedemptionEvent> PayloadReceived;
-    public event EventHandler<FollowEvent> IdReceived;
+    public event EventHandler<TipEvent> TipReceived;
+    public event EventHandler<PurchaseEvent> PurchaseReceived;
+    public event EventHandler<RedemptionEvent> RedemptionReceived;
+    public event EventHandler<FollowEvent> FollowReceived;
 
     private Channel<string> _outputQueue;
     private WebSocket? _webSocket;
@@ -113,7 +113,7 @@ public class StreamElementsClient
         }
         finally
         {
-            MessageDropped?.Invoke(this, socketMessage);
+            MessageSent?.Invoke(this, socketMessage);
             _sendSemaphore.Release();
         }
     }
@@ -215,7 +215,7 @@ public class StreamElementsClient
                     return false;
                 }
 
-                Connected?.Invoke(this, EventArgs.Empty);
+                SessionReady?.Invoke(this, EventArgs.Empty);
                 Serilog.Log.Debug(Module.s<string>(1097821637));
 
                 _outputQueue = Channel.CreateUnbounded<string>(new UnboundedChannelOptions { SingleReader = true });
@@ -400,12 +400,12 @@ public class StreamElementsClient
         var eventName = nameToken.Value<string>().ToLowerInvariant();
         if (eventName == Module.s<string>(-1283465650))
         {
-            Started?.Invoke(this, EventArgs.Empty);
+            Authenticated?.Invoke(this, EventArgs.Empty);
             return;
         }
         if (eventName == Module.r<string>(195937755))
         {
-            Stopped?.Invoke(this, EventArgs.Empty);
+            Unauthorized?.Invoke(this, EventArgs.Empty);
             return;
         }
         if (eventName == Module.r<string>(1341799423))
@@ -455,17 +455,17 @@ public class StreamElementsClient
         if (type == Module.q<string>(-1631729039))
         {
             var channelEvent = data.ToObject<ChannelEventData>();
-            ChannelEventReceived?.Invoke(this, new TipEvent(channelEvent, Module.s<string>(-1428902848)));
+            TipReceived?.Invoke(this, new TipEvent(channelEvent, Module.s<string>(-1428902848)));
         }
         else if (type == Module.p<string>(1626269128))
         {
             var chatMessage = data.ToObject<ChatMessageData>();
-            ChatMessageReceived?.Invoke(this, new PurchaseEvent(chatMessage, Module.r<string>(-567171144)));
+            PurchaseReceived?.Invoke(this, new PurchaseEvent(chatMessage, Module.r<string>(-567171144)));
         }
         else if (type == Module.p<string>(-211620555))
         {
             var profile = data.ToObject<UserProfile>();
-            IdReceived?.Invoke(this, new FollowEvent(profile));
+            FollowReceived?.Invoke(this, new FollowEvent(profile));
         }
     }
 
@@ -475,17 +475,17 @@ public class StreamElementsClient
         if (type == Module.r<string>(-1783138697))
         {
             var channelEvent = data.ToObject<ChannelEventData>();
-            ChannelEventReceived?.Invoke(this, new TipEvent(channelEvent, Module.r<string>(1646390471)));
+            TipReceived?.Invoke(this, new TipEvent(channelEvent, Module.r<string>(1646390471)));
         }
         else if (type == Module.s<string>(1992527269))
         {
             var chatMessage = data.ToObject<ChatMessageData>();
-            ChatMessageReceived?.Invoke(this, new PurchaseEvent(chatMessage, Module.o<string>(1081846205)));
+            PurchaseReceived?.Invoke(this, new PurchaseEvent(chatMessage, Module.o<string>(1081846205)));
         }
         else if (type == Module.r<string>(500528803))
         {
             var payload = data.ToObject<ChannelPayload>();
-            PayloadReceived?.Invoke(this, new RedemptionEvent(payload));
+            RedemptionReceived?.Invoke(this, new RedemptionEvent(payload));
         }
         else
         {
@@ -499,12 +499,12 @@ public class StreamElementsClient
         if (type == Module.o<string>(1367190093))
         {
             var channelEvent = data.ToObject<ChannelEventData>();
-            ChannelEventReceived?.Invoke(this, new TipEvent(channelEvent, Module.s<string>(1482583085)));
+            TipReceived?.Invoke(this, new TipEvent(channelEvent, Module.s<string>(1482583085)));
         }
         else if (type == Module.o<string>(1474194051))
         {
             var chatMessage = data.ToObject<ChatMessageData>();
-            ChatMessageReceived?.Invoke(this, new PurchaseEvent(chatMessage, Module.q<string>(1455874103)));
+            PurchaseReceived?.Invoke(this, new PurchaseEvent(chatMessage, Module.q<string>(1455874103)));
         }
         else
         {
