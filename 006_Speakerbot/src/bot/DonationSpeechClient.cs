@@ -113,7 +113,7 @@ public class DonationSpeechClient
 
 	private async void OnTextReceived(object sender, string text)
 	{
-		await this._socket.SubscribeAsync();
+		await this._socket.AuthenticateAsync();
 	}
 
 	private void OnClosed(object sender, WebSocketCloseStatus status)

@@ -15,9 +15,9 @@ public class StreamElementsClient
     public static string SocketUrl { get; set; } = Environment.GetEnvironmentVariable("STREAMELEMENTS_SOCKET_ENDPOINT") ?? "wss://realtime.streamelements.com/socket.io/?EIO=3&transport=websocket";
     private const string LocalHostUri = "http://localhost:8113/";
     public static string ApiUrl { get; set; } = Environment.GetEnvironmentVariable("STREAMELEMENTS_AUTH_ENDPOINT") ?? "https://api.streamelements.com/oauth2/";
-    private readonly string _streamElementJwt;
-    private readonly AuthApiClient _socketClient;
-    protected readonly List<string> Topics;
+    private readonly string _productName;
+    private readonly AuthApiClient _authClient;
+    protected readonly List<string> Scopes;
     protected OAuthTokens Session;
     public event EventHandler<OAuthTokens> SessionChanged;
     public event EventHandler<LogMessage> Log;
@@ -36,7 +36,7 @@ public class StreamElementsClient
     public event EventHandler<RedemptionEvent> RedemptionReceived;
     public event EventHandler<FollowEvent> FollowReceived;
 
-    private Channel<string> _outputQueue;
+    private Channel<string> _incomingQueue;
     private WebSocket? _webSocket;
     private System.Timers.Timer _pingTimer;
 
@@ -45,10 +45,10 @@ public class StreamElementsClient
     private readonly object _socketLock = new object();
     
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public StreamElementsClient(string streamElementsJwt, List<string> streamElementChannelIds, OAuthTokens socketSession, string localhostUri = LocalHostUri)
+    public StreamElementsClient(string productName, List<string> scopes, OAuthTokens socketSession, string localhostUri = LocalHostUri)
     {
-        _streamElementJwt = streamElementsJwt;
-        Topics = streamElementChannelIds;
+        _productName = productName;
+        Scopes = scopes;
         Session = socketSession;
 
         var options = new AuthRequestBody();
@@ -60,8 +60,8 @@ public class StreamElementsClient
         options.TokenEndpoint = ApiUrl + Module.s<string>(-586661353);
         options.UserInfoEndpoint = ApiUrl + Module.s<string>(2137964467);
         options.LogoutEndpoint = ApiUrl + Module.q<string>(2077937067);
-        options.Scopes = Topics;
-        _socketClient = new AuthApiClient(options);
+        options.Scopes = Scopes;
+        _authClient = new AuthApiClient(options);
     }
 
     private async void _onPingTimer(object sender, System.Timers.ElapsedEventArgs e)
@@ -69,7 +69,7 @@ public class StreamElementsClient
         await SendAsync(Module.s<string>(432313024), true);
     }
 
-    public async Task SubscribeAsync()
+    public async Task AuthenticateAsync()
     {
         var payload = new JObject();
         payload[Module.q<string>(-1761838845)] = Module.o<string>(1685176950);
@@ -122,7 +122,7 @@ public class StreamElementsClient
     {
         try
         {
-            Session = await _socketClient.AuthorizeAsync(null, true, null);
+            Session = await _authClient.AuthorizeAsync(null, true, null);
             if (Session == null)
             {
                 Log?.Invoke(this, new LogMessage(Module.q<string>(-1942760521), Module.q<string>(1693382037), true));
@@ -147,7 +147,7 @@ public class StreamElementsClient
     {
         try
         {
-            Session = await _socketClient.RefreshAsync(Session);
+            Session = await _authClient.RefreshAsync(Session);
         }
         catch (ClientException ex)
         {
@@ -166,9 +166,9 @@ public class StreamElementsClient
         return true;
     }
 
-    internal async Task<OAuthTokens> InitializeSocketSessionAsync(bool alwaysCreateNew = true)
+    internal async Task<OAuthTokens> GetSessionAsync(bool refreshIfExpired = true)
     {
-        if (alwaysCreateNew && Session.ExpiresAt < DateTimeOffset.Now)
+        if (refreshIfExpired && Session.ExpiresAt < DateTimeOffset.Now)
         {
             await RefreshSessionAsync();
         }
@@ -218,7 +218,7 @@ public class StreamElementsClient
                 SessionReady?.Invoke(this, EventArgs.Empty);
                 Serilog.Log.Debug(Module.s<string>(1097821637));
 
-                _outputQueue = Channel.CreateUnbounded<string>(new UnboundedChannelOptions { SingleReader = true });
+                _incomingQueue = Channel.CreateUnbounded<string>(new UnboundedChannelOptions { SingleReader = true });
                 var protocols = Array.Empty<string>();
                 _webSocket = new WebSocket(SocketUrl, protocols);
                 // Explicitly enable TLS protocols
@@ -230,7 +230,7 @@ public class StreamElementsClient
                 _webSocket.OnError += _onError;
                 _webSocket.OnMessage += _onMessage;
                 _webSocket.Connect();
-                _ = Task.Run(_processOutputQueueAsync);
+                _ = Task.Run(_processIncomingQueueAsync);
                 if (!IsConnected)
                 {
                     _webSocket?.Close();
@@ -248,7 +248,7 @@ public class StreamElementsClient
                     _pingTimer.Stop();
                     _pingTimer = null;
                 }
-                _outputQueue.Writer.Complete();
+                _incomingQueue.Writer.Complete();
                 Errored?.Invoke(this, EventArgs.Empty);
                 return false;
             }
@@ -291,7 +291,7 @@ public class StreamElementsClient
             _pingTimer.Stop();
             _pingTimer = null;
         }
-        _outputQueue.Writer.Complete();
+        _incomingQueue.Writer.Complete();
         _webSocket.OnOpen -= _onOpen;
         _webSocket.OnClose -= _onClose;
         _webSocket.OnError -= _onError;
@@ -327,21 +327,21 @@ public class StreamElementsClient
         {
             if (message.Length > 0)
             {
-                _outputQueue.Writer.TryWrite(message);
+                _incomingQueue.Writer.TryWrite(message);
             }
         }
     }
 
-    public void _doWrite(string data)
+    public void EnqueueMessage(string data)
     {
-        _outputQueue.Writer.TryWrite(data);
+        _incomingQueue.Writer.TryWrite(data);
     }
 
-    private async Task _processOutputQueueAsync()
+    private async Task _processIncomingQueueAsync()
     {
-        while (await _outputQueue.Reader.WaitToReadAsync())
+        while (await _incomingQueue.Reader.WaitToReadAsync())
         {
-            while (_outputQueue.Reader.TryRead(out var message))
+            while (_incomingQueue.Reader.TryRead(out var message))
             {
                 Serilog.Log.Verbose(Module.s<string>(47551576) + message);
                 try
@@ -426,7 +426,7 @@ public class StreamElementsClient
             var type = typeToken.Value<string>().ToLowerInvariant();
             if (provider == Module.p<string>(-1230484367))
             {
-                _handleProviderEvent(type, contentToken);
+                _handleTwitchEvent(type, contentToken);
                 return;
             }
             if (provider == Module.s<string>(1556215675))
@@ -435,7 +435,7 @@ public class StreamElementsClient
             }
             if (provider == Module.q<string>(1455874103))
             {
-                _handleChatProviderEvent(type, contentToken);
+                _handleYoutubeEvent(type, contentToken);
                 return;
             }
             _handleDefaultProviderEvent(type, contentToken);
@@ -450,7 +450,7 @@ public class StreamElementsClient
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void _handleProviderEvent(string type, JToken data)
+    private void _handleTwitchEvent(string type, JToken data)
     {
         if (type == Module.q<string>(-1631729039))
         {
@@ -494,7 +494,7 @@ public class StreamElementsClient
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void _handleChatProviderEvent(string type, JToken data)
+    private void _handleYoutubeEvent(string type, JToken data)
     {
         if (type == Module.o<string>(1367190093))
         {
