@@ -454,13 +454,13 @@ public class StreamElementsClient
     {
         if (type == Module.q<string>(-1631729039))
         {
-            var channelEvent = data.ToObject<ChannelEventData>();
-            TipReceived?.Invoke(this, new TipEvent(channelEvent, Module.s<string>(-1428902848)));
+            var tip = data.ToObject<ChannelEventData>();
+            TipReceived?.Invoke(this, new TipEvent(tip, Module.s<string>(-1428902848)));
         }
         else if (type == Module.p<string>(1626269128))
         {
-            var chatMessage = data.ToObject<ChatMessageData>();
-            PurchaseReceived?.Invoke(this, new PurchaseEvent(chatMessage, Module.r<string>(-567171144)));
+            var purchase = data.ToObject<ChatMessageData>();
+            PurchaseReceived?.Invoke(this, new PurchaseEvent(purchase, Module.r<string>(-567171144)));
         }
         else if (type == Module.p<string>(-211620555))
         {
@@ -474,13 +474,13 @@ public class StreamElementsClient
     {
         if (type == Module.r<string>(-1783138697))
         {
-            var channelEvent = data.ToObject<ChannelEventData>();
-            TipReceived?.Invoke(this, new TipEvent(channelEvent, Module.r<string>(1646390471)));
+            var tip = data.ToObject<ChannelEventData>();
+            TipReceived?.Invoke(this, new TipEvent(tip, Module.r<string>(1646390471)));
         }
         else if (type == Module.s<string>(1992527269))
         {
-            var chatMessage = data.ToObject<ChatMessageData>();
-            PurchaseReceived?.Invoke(this, new PurchaseEvent(chatMessage, Module.o<string>(1081846205)));
+            var purchase = data.ToObject<ChatMessageData>();
+            PurchaseReceived?.Invoke(this, new PurchaseEvent(purchase, Module.o<string>(1081846205)));
         }
         else if (type == Module.r<string>(500528803))
         {
@@ -498,13 +498,13 @@ public class StreamElementsClient
     {
         if (type == Module.o<string>(1367190093))
         {
-            var channelEvent = data.ToObject<ChannelEventData>();
-            TipReceived?.Invoke(this, new TipEvent(channelEvent, Module.s<string>(1482583085)));
+            var tip = data.ToObject<ChannelEventData>();
+            TipReceived?.Invoke(this, new TipEvent(tip, Module.s<string>(1482583085)));
         }
         else if (type == Module.o<string>(1474194051))
         {
-            var chatMessage = data.ToObject<ChatMessageData>();
-            PurchaseReceived?.Invoke(this, new PurchaseEvent(chatMessage, Module.q<string>(1455874103)));
+            var purchase = data.ToObject<ChatMessageData>();
+            PurchaseReceived?.Invoke(this, new PurchaseEvent(purchase, Module.q<string>(1455874103)));
         }
         else
         {
