@@ -23,13 +23,13 @@ public class SocketIoClient {
   public event EventHandler<object> MessageSent;
   private Channel<string> messageChannel;
   private WebSocket socket;
-  public event EventHandler<string> MessageReceived;
+  public event EventHandler<string> StatusChanged;
   public event EventHandler<System.Net.WebSockets.WebSocketCloseStatus> Disconnected;
   public event EventHandler Opened;
   public event EventHandler ErrorOccurred;
   public event EventHandler<DonationEventArgs> DonationReceived;
   public event EventHandler<MerchEventArgs> MerchReceived;
-  public event EventHandler<HostEventArgs> BinaryReceived;
+  public event EventHandler<HostEventArgs> HostReceived;
   private Timer pingTimer;
 
   private string Endpoint => SocketIoClient.SocketUrl + this.path;
@@ -152,7 +152,7 @@ public class SocketIoClient {
         var subtype = (SocketPacketType)Convert.ToInt32(message.Substring(1, 1));
         switch (subtype) {
           case SocketPacketType.Connected:
-            this.MessageReceived?.Invoke(this, "SiO.Connect");
+            this.StatusChanged?.Invoke(this, "SiO.Connect");
             break;
           case SocketPacketType.Disconnected:
             this.Disconnect();
@@ -182,7 +182,7 @@ public class SocketIoClient {
             }
             var eventType = typeToken.Value<string>().ToLowerInvariant();
             if (source == "streamlabs") {
-              this.HandleDonationEvent(eventType, payload);
+              this.HandleStreamlabsEvent(eventType, payload);
             } else if (source == "twitch_account") {
               this.HandleHostEvent(eventType, payload);
             } else if (source == "youtube_account") {
@@ -200,7 +200,7 @@ public class SocketIoClient {
     }
   }
 
-  private void HandleDonationEvent(string type, JToken data) {
+  private void HandleStreamlabsEvent(string type, JToken data) {
     if (data == null) return;
     if (type == "donation") {
       Log.Debug("Event " + type + ": " + data.ToString(Formatting.None) + ".");
@@ -225,7 +225,7 @@ public class SocketIoClient {
       Log.Debug("Host event " + type + ": " + data.ToString(Formatting.None) + ".");
       var hosts = JsonConvert.DeserializeObject<List<HostPayload>>(data.ToString());
       foreach (var a in hosts) {
-        this.BinaryReceived?.Invoke(this, new HostEventArgs(a));
+        this.HostReceived?.Invoke(this, new HostEventArgs(a));
       }
     } else {
       Log.Debug("Unhandled host event " + type + " data: " + data.ToString(Formatting.None));
@@ -236,8 +236,8 @@ public class SocketIoClient {
     Log.Debug("Unknown event " + type + " data: " + data?.ToString(Formatting.None));
   }
 
-  public void RaiseMessageReceived(string message) {
-    this.MessageReceived?.Invoke(this, message);
+  public void RaiseStatusChanged(string status) {
+    this.StatusChanged?.Invoke(this, status);
   }
 
   private void RaiseDisconnected(System.Net.WebSockets.WebSocketCloseStatus? status) {

@@ -54,7 +54,7 @@ public class EventBridge
         this._presetStore = presetStore;
         this._speechService = speechService;
         this._socketClient = new SocketIoClient();
-        this._socketClient.MessageReceived += this.OnSocketConnected;
+        this._socketClient.StatusChanged += this.OnSocketConnected;
         this._socketClient.Disconnected += this.OnSocketClosed;
         this._socketClient.DonationReceived += this.OnDonation;
         this._socketClient.MerchReceived += this.OnMerchandise;
