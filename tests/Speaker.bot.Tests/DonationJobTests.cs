@@ -69,7 +69,7 @@ public class DonationJobTests : IDisposable
         WaitFor(() => _queued.Count > 0);
 
         Assert.Equal("Tia donated 5.50 USD", Assert.Single(_queued));
-        client.Restart(true);
+        client.Disconnect(true);
     }
 
     [Fact]

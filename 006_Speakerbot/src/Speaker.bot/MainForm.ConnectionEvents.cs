@@ -51,12 +51,12 @@ public partial class MainForm : Form
     public void SubscribeToEvents()
     {
         socketBridge.Closed += OnErrorRaised;
-        socketBridge.Reconnecting += OnConnectionChanged;
+        socketBridge.Connecting += OnConnectionChanged;
         socketBridge.Ready += OnReady;
-        socketBridge.Stopped += OnStatusTextChanged;
-        socketBridge.Heartbeat += OnServerDisconnected;
-        socketBridge.SessionStarted += OnLogUpdated;
-        socketBridge.MessageReceived += LogPair;
+        socketBridge.ConnectFailed += OnStatusTextChanged;
+        socketBridge.SessionReady += OnServerDisconnected;
+        socketBridge.LogRaised += OnLogUpdated;
+        socketBridge.LogEntryAdded += LogPair;
 
         SetChecked(autoConnectCheckBox, settings.StreamElements.AutoConnect);
         SetChecked(autoReconnectCheckBox, settings.StreamElements.AutoReconnect);
@@ -70,12 +70,12 @@ public partial class MainForm : Form
     public void UnsubscribeFromEvents()
     {
         socketBridge.Closed -= OnErrorRaised;
-        socketBridge.Reconnecting -= OnConnectionChanged;
+        socketBridge.Connecting -= OnConnectionChanged;
         socketBridge.Ready -= OnReady;
-        socketBridge.Stopped -= OnStatusTextChanged;
-        socketBridge.Heartbeat -= OnServerDisconnected;
-        socketBridge.SessionStarted -= OnLogUpdated;
-        socketBridge.MessageReceived -= LogPair;
+        socketBridge.ConnectFailed -= OnStatusTextChanged;
+        socketBridge.SessionReady -= OnServerDisconnected;
+        socketBridge.LogRaised -= OnLogUpdated;
+        socketBridge.LogEntryAdded -= LogPair;
     }
 
     private void OnErrorRaised(object o, EventArgs e)
@@ -116,7 +116,7 @@ public partial class MainForm : Form
             return;
         }
 
-        socketBridge.Shutdown();
+        socketBridge.LogOut();
         settings.Save();
     }
 
@@ -135,7 +135,7 @@ public partial class MainForm : Form
 
         if (!settings.StreamElements.AutoReconnect)
         {
-            socketBridge.StopHeartbeat();
+            socketBridge.StopReconnect();
         }
     }
 

@@ -34,15 +34,15 @@ public class DonationSpeechClient
 
 	private readonly Timer _reconnectTimer;
 
-	public event EventHandler<LogMessage> SessionStarted;
+	public event EventHandler<LogMessage> LogRaised;
 
-	public event EventHandler Heartbeat;
+	public event EventHandler SessionReady;
 
 	public event EventHandler Ready;
 
-	public event EventHandler Reconnecting;
+	public event EventHandler Connecting;
 
-	public event EventHandler Stopped;
+	public event EventHandler ConnectFailed;
 
 	public event EventHandler Closed;
 
@@ -59,7 +59,7 @@ public class DonationSpeechClient
 		}
 	}
 
-	public event EventHandler<Tuple<string, string>> MessageReceived;
+	public event EventHandler<Tuple<string, string>> LogEntryAdded;
 
 	public DonationSpeechClient(TtsSettings settings, TokenStore2 recordStore, ViewerRegistry viewerRegistry, SpeakerPersistence voiceCatalog, SpeechService textToSpeech)
 	{
@@ -92,7 +92,7 @@ public class DonationSpeechClient
 
 	private void OnSessionStarted(object sender, LogMessage e)
 	{
-		this.SessionStarted?.Invoke(this, e);
+		this.LogRaised?.Invoke(this, e);
 	}
 
 	private void OnReady(object sender, EventArgs e)
@@ -104,7 +104,7 @@ public class DonationSpeechClient
 	{
 		this._reconnectTimer.Elapsed -= OnReconnectTimerElapsed;
 		this._reconnectTimer.Interval = TimeSpan.FromSeconds(2d).TotalMilliseconds;
-		EventHandler eventHandler = this.Heartbeat;
+		EventHandler eventHandler = this.SessionReady;
 		if (eventHandler != null)
 		{
 			eventHandler(this, EventArgs.Empty);
@@ -161,14 +161,14 @@ public class DonationSpeechClient
 		this._recordStore.Upsert(KnownGuids.FourthId, source);
 	}
 
-	public void Shutdown()
+	public void LogOut()
 	{
 		Log.Debug("StreamElements: log out");
 		this._socket.ResetSession();
 		this._recordStore.DeleteToken(KnownGuids.FourthId);
 	}
 
-	public void StopHeartbeat()
+	public void StopReconnect()
 	{
 		if (this._reconnectTimer.Enabled)
 		{
@@ -176,19 +176,19 @@ public class DonationSpeechClient
 		}
 	}
 
-	public async Task<bool> ConnectAsync(bool reconnect = false)
+	public async Task<bool> ConnectAsync(bool skipAuthorization = false)
 	{
 		this._stopped = false;
-		EventHandler eventHandler = this.Reconnecting;
+		EventHandler eventHandler = this.Connecting;
 		if (eventHandler != null)
 		{
 			eventHandler(this, EventArgs.Empty);
 		}
-		if (await this._socket.ConnectAsync(reconnect))
+		if (await this._socket.ConnectAsync(skipAuthorization))
 		{
 			return true;
 		}
-		EventHandler eventHandler2 = this.Stopped;
+		EventHandler eventHandler2 = this.ConnectFailed;
 		if (eventHandler2 != null)
 		{
 			eventHandler2(this, EventArgs.Empty);
@@ -196,9 +196,9 @@ public class DonationSpeechClient
 		return false;
 	}
 
-	public void Restart(bool stopped = false)
+	public void Disconnect(bool stop = false)
 	{
-		this._stopped = stopped;
+		this._stopped = stop;
 		if (this._reconnectTimer.Enabled)
 		{
 			this._reconnectTimer.Elapsed -= OnReconnectTimerElapsed;
@@ -217,7 +217,7 @@ public class DonationSpeechClient
 
 	private void RaiseMessageReceived(string label, string message)
 	{
-		EventHandler<Tuple<string, string>> eventHandler = this.MessageReceived;
+		EventHandler<Tuple<string, string>> eventHandler = this.LogEntryAdded;
 		if (eventHandler == null)
 		{
 			return;

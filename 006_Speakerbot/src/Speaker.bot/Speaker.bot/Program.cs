@@ -415,7 +415,7 @@ internal static class Program {
         events.Add(Task.Run(() => Services.GetService<UdpDiscoveryListener>().Stop()));
         events.Add(Task.Run(() => Services.GetService<BotWebSocketHost>().Shutdown()));
         events.Add(Task.Run(() => Services.GetService<EventBridge>().Disconnect(true)));
-        events.Add(Task.Run(() => Services.GetService<DonationSpeechClient>().Restart(true)));
+        events.Add(Task.Run(() => Services.GetService<DonationSpeechClient>().Disconnect(true)));
 
         try {
             Task.WaitAll(events.ToArray());
