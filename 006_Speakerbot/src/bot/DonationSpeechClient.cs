@@ -15,7 +15,7 @@ public class DonationSpeechClient
 
 	private readonly TtsSettings _settings;
 
-	private readonly TokenStore2 _recordStore;
+	private readonly TokenStore2 _tokenStore;
 
 	private readonly ViewerRegistry _viewerRegistry;
 
@@ -25,7 +25,7 @@ public class DonationSpeechClient
 
 	private readonly StreamElementsClient _socket;
 
-	private static readonly List<string> Topics = new List<string>
+	private static readonly List<string> Scopes = new List<string>
 	{
 		OAuthScopes.ActivitiesRead
 	};
@@ -61,25 +61,25 @@ public class DonationSpeechClient
 
 	public event EventHandler<Tuple<string, string>> LogEntryAdded;
 
-	public DonationSpeechClient(TtsSettings settings, TokenStore2 recordStore, ViewerRegistry viewerRegistry, SpeakerPersistence voiceCatalog, SpeechService textToSpeech)
+	public DonationSpeechClient(TtsSettings settings, TokenStore2 tokenStore, ViewerRegistry viewerRegistry, SpeakerPersistence voiceCatalog, SpeechService textToSpeech)
 	{
-		OAuthTokens source;
+		OAuthTokens tokens;
 		this._settings = settings;
-		this._recordStore = recordStore;
+		this._tokenStore = tokenStore;
 		this._viewerRegistry = viewerRegistry;
 		this._voiceCatalog = voiceCatalog;
 		this._textToSpeech = textToSpeech;
-		if (!this._recordStore.TryGetToken(KnownGuids.FourthId, out source))
+		if (!this._tokenStore.TryGetToken(KnownGuids.FourthId, out tokens))
 		{
-			source = new OAuthTokens();
+			tokens = new OAuthTokens();
 		}
-		source.ClientId = AppId;
-		source.ClientSecret = AppSecret;
-		this._socket = new StreamElementsClient(System.Windows.Forms.Application.ProductName, DonationSpeechClient.Topics, source, "http://localhost:8113/");
-		this._socket.Log += OnSessionStarted;
-		this._socket.SessionChanged += OnMessage;
-		this._socket.StatusChanged += OnTextReceived;
-		this._socket.SessionReady += OnConnected;
+		tokens.ClientId = AppId;
+		tokens.ClientSecret = AppSecret;
+		this._socket = new StreamElementsClient(System.Windows.Forms.Application.ProductName, DonationSpeechClient.Scopes, tokens, "http://localhost:8113/");
+		this._socket.Log += OnLog;
+		this._socket.SessionChanged += OnSessionChanged;
+		this._socket.StatusChanged += OnStatusChanged;
+		this._socket.SessionReady += OnSessionReady;
 		this._socket.Opened += OnReady;
 		this._socket.Disconnected += OnClosed;
 		this._socket.TipReceived += OnTip;
@@ -90,7 +90,7 @@ public class DonationSpeechClient
 		this._reconnectTimer.AutoReset = false;
 	}
 
-	private void OnSessionStarted(object sender, LogMessage e)
+	private void OnLog(object sender, LogMessage e)
 	{
 		this.LogRaised?.Invoke(this, e);
 	}
@@ -100,7 +100,7 @@ public class DonationSpeechClient
 		this.Ready?.Invoke(this, EventArgs.Empty);
 	}
 
-	private void OnConnected(object sender, EventArgs e)
+	private void OnSessionReady(object sender, EventArgs e)
 	{
 		this._reconnectTimer.Elapsed -= OnReconnectTimerElapsed;
 		this._reconnectTimer.Interval = TimeSpan.FromSeconds(2d).TotalMilliseconds;
@@ -111,7 +111,7 @@ public class DonationSpeechClient
 		}
 	}
 
-	private async void OnTextReceived(object sender, string text)
+	private async void OnStatusChanged(object sender, string status)
 	{
 		await this._socket.AuthenticateAsync();
 	}
@@ -156,16 +156,16 @@ public class DonationSpeechClient
 		await this.ConnectAsync(false);
 	}
 
-	private void OnMessage(object sender, OAuthTokens source)
+	private void OnSessionChanged(object sender, OAuthTokens tokens)
 	{
-		this._recordStore.Upsert(KnownGuids.FourthId, source);
+		this._tokenStore.Upsert(KnownGuids.FourthId, tokens);
 	}
 
 	public void LogOut()
 	{
 		Log.Debug("StreamElements: log out");
 		this._socket.ResetSession();
-		this._recordStore.DeleteToken(KnownGuids.FourthId);
+		this._tokenStore.DeleteToken(KnownGuids.FourthId);
 	}
 
 	public void StopReconnect()
@@ -215,7 +215,7 @@ public class DonationSpeechClient
 		_ = this._socket.SendAsync(message);
 	}
 
-	private void RaiseMessageReceived(string label, string message)
+	private void AddLogEntry(string label, string message)
 	{
 		EventHandler<Tuple<string, string>> eventHandler = this.LogEntryAdded;
 		if (eventHandler == null)
@@ -227,7 +227,7 @@ public class DonationSpeechClient
 
 	private void OnTip(object sender, TipEvent e)
 	{
-		this.RaiseMessageReceived("StreamElementsTip", string.Format("{0} ({1:c})\n{2}", e.Username, e.Amount, e.Message));
+		this.AddLogEntry("StreamElementsTip", string.Format("{0} ({1:c})\n{2}", e.Username, e.Amount, e.Message));
 		if (!this._settings.Enabled)
 		{
 			return;
@@ -271,7 +271,7 @@ public class DonationSpeechClient
 		catch (SuffixedException)
 		{
 			Log.Debug(preset.Name + " TTS Cancelled: " + e.Username);
-			this.RaiseMessageReceived("StreamElementsTip", preset.Name + " cancelled: " + e.Username);
+			this.AddLogEntry("StreamElementsTip", preset.Name + " cancelled: " + e.Username);
 		}
 	}
 }
