@@ -26,7 +26,7 @@ public class EventBridge
 
     public event EventHandler Connected;
 
-    public event EventHandler Disconnected;
+    public event EventHandler Connecting;
 
     public event EventHandler ErrorOccurred;
 
@@ -125,7 +125,7 @@ public class EventBridge
             return false;
         }
         this._stopRequested = false;
-        Disconnected?.Invoke(this, EventArgs.Empty);
+        Connecting?.Invoke(this, EventArgs.Empty);
         this._socketClient.SetPath("?token=" + Uri.EscapeDataString(channel.AccessToken) + "&EIO=3&transport=websocket");
         if (!await this._socketClient.TryConnectAsync().ConfigureAwait(false))
         {

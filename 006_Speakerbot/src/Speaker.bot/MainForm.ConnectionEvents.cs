@@ -215,7 +215,7 @@ public partial class MainForm : Form
         Speaker.bot.Models.OAuthTokens message;
         webSocketClient.Connected += OnConnectedUi;
         webSocketClient.Closed += OnReconnectingUi;
-        webSocketClient.Disconnected += OnDisconnectedUi;
+        webSocketClient.Connecting += OnDisconnectedUi;
         webSocketClient.LogEntryAdded += LogPair;
 
         SetChecked(connectAtStartupCheckBox, settings.streamlabs.AutoConnect);
@@ -236,7 +236,7 @@ public partial class MainForm : Form
     {
         webSocketClient.Connected -= OnConnectedUi;
         webSocketClient.Closed -= OnReconnectingUi;
-        webSocketClient.Disconnected -= OnDisconnectedUi;
+        webSocketClient.Connecting -= OnDisconnectedUi;
     }
 
     private void OnConnectedUi(object o, EventArgs e)
