@@ -10,11 +10,11 @@ public class EventBridge
 {
     private readonly TtsSettings _settings;
 
-    private readonly TokenStore2 _voiceStore;
+    private readonly TokenStore2 _tokenStore;
 
     private readonly ViewerRegistry _viewerCache;
 
-    private readonly SpeakerPersistence _presetStore;
+    private readonly SpeakerPersistence _speakerStore;
 
     private readonly SpeechService _speechService;
 
@@ -46,12 +46,12 @@ public class EventBridge
         }
     }
 
-    public EventBridge(TtsSettings settings, TokenStore2 voiceStore, ViewerRegistry viewerCache, SpeakerPersistence presetStore, SpeechService speechService)
+    public EventBridge(TtsSettings settings, TokenStore2 tokenStore, ViewerRegistry viewerCache, SpeakerPersistence speakerStore, SpeechService speechService)
     {
         this._settings = settings;
-        this._voiceStore = voiceStore;
+        this._tokenStore = tokenStore;
         this._viewerCache = viewerCache;
-        this._presetStore = presetStore;
+        this._speakerStore = speakerStore;
         this._speechService = speechService;
         this._socketClient = new SocketIoClient();
         this._socketClient.StatusChanged += this.OnSocketConnected;
@@ -116,8 +116,8 @@ public class EventBridge
 
     public async Task<bool> ConnectAsync()
     {
-        OAuthTokens channel;
-        if (!this._voiceStore.TryGetToken(KnownGuids.ThirdId, out channel) || string.IsNullOrEmpty(channel.AccessToken))
+        OAuthTokens token;
+        if (!this._tokenStore.TryGetToken(KnownGuids.ThirdId, out token) || string.IsNullOrEmpty(token.AccessToken))
         {
             this.AddLogEntry(Module.p<string>(-166217196), Module.q<string>(-645543790));
             Log.Error(Module.q<string>(-226193801));
@@ -126,7 +126,7 @@ public class EventBridge
         }
         this._stopRequested = false;
         Connecting?.Invoke(this, EventArgs.Empty);
-        this._socketClient.SetPath("?token=" + Uri.EscapeDataString(channel.AccessToken) + "&EIO=3&transport=websocket");
+        this._socketClient.SetPath("?token=" + Uri.EscapeDataString(token.AccessToken) + "&EIO=3&transport=websocket");
         if (!await this._socketClient.TryConnectAsync().ConfigureAwait(false))
         {
             ErrorOccurred?.Invoke(this, EventArgs.Empty);
@@ -179,17 +179,17 @@ public class EventBridge
         }
         var payload = new { user = donation.From, amount = donation.Amount, formatted_amount = donation.FormattedAmount, currency = donation.Currency, message = donation.Message };
         string text = TemplateFormatter.Format(this._settings.events.GetEventString(EventString.Donation), new object[] { payload });
-        DeviceModel preset = this._presetStore.FindSpeakerInIds(this._settings.events.Voice, new Guid?[] { this._settings.DefaultVoice });
-        if (preset == null)
+        DeviceModel speaker = this._speakerStore.FindSpeakerInIds(this._settings.events.Voice, new Guid?[] { this._settings.DefaultVoice });
+        if (speaker == null)
         {
             return;
         }
-        VoicePreset voice = preset.GetRandomVoice();
+        VoicePreset voice = speaker.GetRandomVoice();
         if (voice == null)
         {
             return;
         }
-        Guid? deviceId = RandomTokenGenerator.CoalesceGuid(preset.AudioDevice, this._settings.textToSpeech.DeviceGuid);
+        Guid? deviceId = RandomTokenGenerator.CoalesceGuid(speaker.AudioDevice, this._settings.textToSpeech.DeviceGuid);
         EventReport item = new EventReport()
         {
             Message = donation.From,
@@ -221,17 +221,17 @@ public class EventBridge
         }
         var payload = new { user = merchandise.From, product = merchandise.Product, message = merchandise.Message, amount = 1, type = merchandise.Product };
         string text = TemplateFormatter.Format(this._settings.events.GetEventString(EventString.Merchandise), new object[] { payload });
-        DeviceModel preset = this._presetStore.FindSpeakerInIds(this._settings.events.Voice, new Guid?[] { this._settings.DefaultVoice });
-        if (preset == null)
+        DeviceModel speaker = this._speakerStore.FindSpeakerInIds(this._settings.events.Voice, new Guid?[] { this._settings.DefaultVoice });
+        if (speaker == null)
         {
             return;
         }
-        VoicePreset voice = preset.GetRandomVoice();
+        VoicePreset voice = speaker.GetRandomVoice();
         if (voice == null)
         {
             return;
         }
-        Guid? deviceId = RandomTokenGenerator.CoalesceGuid(preset.AudioDevice, this._settings.textToSpeech.DeviceGuid);
+        Guid? deviceId = RandomTokenGenerator.CoalesceGuid(speaker.AudioDevice, this._settings.textToSpeech.DeviceGuid);
         EventReport item = new EventReport()
         {
             Message = merchandise.From,
