@@ -50,12 +50,12 @@ public partial class MainForm : Form
     #region General Subscriptions
     public void SubscribeToEvents()
     {
-        socketBridge.Closed += OnErrorRaised;
-        socketBridge.Connecting += OnConnectionChanged;
+        socketBridge.Closed += OnStreamElementsClosed;
+        socketBridge.Connecting += OnStreamElementsConnecting;
         socketBridge.Ready += OnReady;
-        socketBridge.ConnectFailed += OnStatusTextChanged;
-        socketBridge.SessionReady += OnServerDisconnected;
-        socketBridge.LogRaised += OnLogUpdated;
+        socketBridge.ConnectFailed += OnStreamElementsConnectFailed;
+        socketBridge.SessionReady += OnStreamElementsSessionReady;
+        socketBridge.LogRaised += OnStreamElementsLogRaised;
         socketBridge.LogEntryAdded += LogPair;
 
         SetChecked(autoConnectCheckBox, settings.StreamElements.AutoConnect);
@@ -69,21 +69,21 @@ public partial class MainForm : Form
 
     public void UnsubscribeFromEvents()
     {
-        socketBridge.Closed -= OnErrorRaised;
-        socketBridge.Connecting -= OnConnectionChanged;
+        socketBridge.Closed -= OnStreamElementsClosed;
+        socketBridge.Connecting -= OnStreamElementsConnecting;
         socketBridge.Ready -= OnReady;
-        socketBridge.ConnectFailed -= OnStatusTextChanged;
-        socketBridge.SessionReady -= OnServerDisconnected;
-        socketBridge.LogRaised -= OnLogUpdated;
+        socketBridge.ConnectFailed -= OnStreamElementsConnectFailed;
+        socketBridge.SessionReady -= OnStreamElementsSessionReady;
+        socketBridge.LogRaised -= OnStreamElementsLogRaised;
         socketBridge.LogEntryAdded -= LogPair;
     }
 
-    private void OnErrorRaised(object o, EventArgs e)
+    private void OnStreamElementsClosed(object o, EventArgs e)
     {
         BeginInvokeDelegate(this, new Action(ShowErrorAndPause));
     }
 
-    private void OnConnectionChanged(object o, EventArgs e)
+    private void OnStreamElementsConnecting(object o, EventArgs e)
     {
         BeginInvokeDelegate(this, new Action(ShowPausedState));
     }
@@ -93,18 +93,18 @@ public partial class MainForm : Form
         BeginInvokeDelegate(this, new Action(ShowReadyState));
     }
 
-    private void OnStatusTextChanged(object o, EventArgs e)
+    private void OnStreamElementsConnectFailed(object o, EventArgs e)
     {
         BeginInvokeDelegate(this, new Action(ShowStoppedState));
     }
 
-    private void OnServerDisconnected(object o, EventArgs e)
+    private void OnStreamElementsSessionReady(object o, EventArgs e)
     {
         LogInformation("");
         BeginInvokeDelegate(this, new Action(ShowResumedState));
     }
 
-    private void OnLogUpdated(object o, EventArgs e)
+    private void OnStreamElementsLogRaised(object o, EventArgs e)
     {
         BeginInvokeDelegate(this, new Action(ShowSpeakingState));
     }
@@ -214,8 +214,8 @@ public partial class MainForm : Form
     {
         Speaker.bot.Models.OAuthTokens message;
         webSocketClient.Connected += OnConnectedUi;
-        webSocketClient.Closed += OnReconnectingUi;
-        webSocketClient.Connecting += OnDisconnectedUi;
+        webSocketClient.Closed += OnClosedUi;
+        webSocketClient.Connecting += OnConnectingUi;
         webSocketClient.LogEntryAdded += LogPair;
 
         SetChecked(connectAtStartupCheckBox, settings.streamlabs.AutoConnect);
@@ -235,8 +235,8 @@ public partial class MainForm : Form
     public void UnsubscribeFromConnectionEvents()
     {
         webSocketClient.Connected -= OnConnectedUi;
-        webSocketClient.Closed -= OnReconnectingUi;
-        webSocketClient.Connecting -= OnDisconnectedUi;
+        webSocketClient.Closed -= OnClosedUi;
+        webSocketClient.Connecting -= OnConnectingUi;
     }
 
     private void OnConnectedUi(object o, EventArgs e)
@@ -244,12 +244,12 @@ public partial class MainForm : Form
         BeginInvokeDelegate(this, new Action(EnableStartButton));
     }
 
-    private void OnDisconnectedUi(object o, EventArgs e)
+    private void OnConnectingUi(object o, EventArgs e)
     {
         BeginInvokeDelegate(this, new Action(DisableStartButton));
     }
 
-    private void OnReconnectingUi(object o, EventArgs e)
+    private void OnClosedUi(object o, EventArgs e)
     {
         BeginInvokeDelegate(this, new Action(EnableStartAndLockName));
     }
