@@ -48,7 +48,7 @@ public partial class MainForm : Form
     #endregion
 
     #region General Subscriptions
-    public void SubscribeToEvents()
+    public void SubscribeToStreamElementsEvents()
     {
         socketBridge.Closed += OnStreamElementsClosed;
         socketBridge.Connecting += OnStreamElementsConnecting;
@@ -67,7 +67,7 @@ public partial class MainForm : Form
         AddCheckBoxCheckedChanged(autoReconnectCheckBox, AutoReconnectCheckChanged);
     }
 
-    public void UnsubscribeFromEvents()
+    public void UnsubscribeFromStreamElementsEvents()
     {
         socketBridge.Closed -= OnStreamElementsClosed;
         socketBridge.Connecting -= OnStreamElementsConnecting;
@@ -210,7 +210,7 @@ public partial class MainForm : Form
 
     #region Connection
 
-    public void SubscribeToConnectionEvents()
+    public void SubscribeToStreamlabsEvents()
     {
         Speaker.bot.Models.OAuthTokens message;
         webSocketClient.Connected += OnConnectedUi;
@@ -232,7 +232,7 @@ public partial class MainForm : Form
         AddCheckBoxCheckedChanged(reconnectAtStartupCheckBox, ReconnectAtStartupChecked);
     }
 
-    public void UnsubscribeFromConnectionEvents()
+    public void UnsubscribeFromStreamlabsEvents()
     {
         webSocketClient.Connected -= OnConnectedUi;
         webSocketClient.Closed -= OnClosedUi;

@@ -87,8 +87,8 @@ public partial class MainForm : Form
         EventSource.ErrorOccurred += LogMessage;
         EventSource.ConnectEngines();
         InitializeLayout();
-        SubscribeToConnectionEvents();
-        SubscribeToEvents();
+        SubscribeToStreamlabsEvents();
+        SubscribeToStreamElementsEvents();
         SubscribeToViewEvents();
         BindControls3();
         Serilog.Log.Information(Module.t<string>(-1703797245));

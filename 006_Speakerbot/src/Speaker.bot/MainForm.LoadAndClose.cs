@@ -249,8 +249,8 @@ public partial class MainForm : Form
         EventSource.StateChanged -= OnStateChanged;
         EventSource.ErrorOccurred -= LogMessage;
         webSocketClient.LogEntryAdded -= LogPair;
-        UnsubscribeFromConnectionEvents();
-        UnsubscribeFromEvents();
+        UnsubscribeFromStreamlabsEvents();
+        UnsubscribeFromStreamElementsEvents();
         UnsubscribeFromViewEvents();
     }
 }
