@@ -80,12 +80,12 @@ public partial class MainForm : Form
 
     private void OnStreamElementsClosed(object o, EventArgs e)
     {
-        BeginInvokeDelegate(this, new Action(ShowErrorAndPause));
+        BeginInvokeDelegate(this, new Action(ShowConnectError));
     }
 
     private void OnStreamElementsConnecting(object o, EventArgs e)
     {
-        BeginInvokeDelegate(this, new Action(ShowPausedState));
+        BeginInvokeDelegate(this, new Action(ShowConnectingState));
     }
 
     private void OnReady(object o, EventArgs e)
@@ -106,7 +106,7 @@ public partial class MainForm : Form
 
     private void OnStreamElementsLogRaised(object o, EventArgs e)
     {
-        BeginInvokeDelegate(this, new Action(ShowSpeakingState));
+        BeginInvokeDelegate(this, new Action(ShowSessionStartedState));
     }
 
     private void OnStreamElementsLogOutClick(object o, EventArgs e)
@@ -251,7 +251,7 @@ public partial class MainForm : Form
 
     private void OnClosedUi(object o, EventArgs e)
     {
-        BeginInvokeDelegate(this, new Action(EnableStartAndLockName));
+        BeginInvokeDelegate(this, new Action(EnableStartButtonAndUnlockTokenBox));
     }
 
     #endregion

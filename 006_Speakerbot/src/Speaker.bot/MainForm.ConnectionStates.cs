@@ -30,7 +30,7 @@ public partial class MainForm : Form
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void ShowErrorAndPause()
+    private void ShowConnectError()
     {
         Log(Module.p<string>(-2060548710), Module.s<string>(-1969454826), null);
         ShowMessageBox(Module.r<string>(-929684922), Module.t<string>(1486974197), MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -39,7 +39,7 @@ public partial class MainForm : Form
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void ShowPausedState()
+    private void ShowConnectingState()
     {
         Log(Module.p<string>(-2060548710), Module.s<string>(1584049825), null);
         SetText(streamElementsConnectButton, Module.t<string>(1022828569));
@@ -75,7 +75,7 @@ public partial class MainForm : Form
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void ShowSpeakingState()
+    private void ShowSessionStartedState()
     {
         Log(Module.s<string>(97130654), Module.q<string>(-1495313393), null);
         SetText(streamElementsConnectButton, Module.r<string>(1489051975));
@@ -107,7 +107,7 @@ public partial class MainForm : Form
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void EnableStartAndLockName()
+    private void EnableStartButtonAndUnlockTokenBox()
     {
         Log(Module.q<string>(-242167885), Module.q<string>(-1642697344), null);
         SetText(startButton, Module.p<string>(-369904296));
