@@ -123,7 +123,7 @@ public partial class MainForm : Form
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void EnableSaveAndStopTimer()
+    private void EnablePubSubReconnectButton()
     {
         Log(Module.p<string>(1973815686), Module.q<string>(1018700841), null);
         StopPendingTimer();
@@ -140,7 +140,7 @@ public partial class MainForm : Form
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void ResetStopMode()
+    private void DisablePubSubReconnectButton()
     {
         isLoaded = false;
         SetText(pubSubReconnectButton, Module.s<string>(1475037527));
@@ -148,7 +148,7 @@ public partial class MainForm : Form
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void ShowTestMode()
+    private void EnableEventSubReconnectButton()
     {
         Log(Module.q<string>(1676909134), Module.p<string>(692541061), null);
         StopBusyTimer();
@@ -164,7 +164,7 @@ public partial class MainForm : Form
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void ShowSkipMode()
+    private void EnableChatReconnectButton()
     {
         Log(Module.t<string>(-984355406), Module.s<string>(605142838), null);
         StopCountdownTimer();

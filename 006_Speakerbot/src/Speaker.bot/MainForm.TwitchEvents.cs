@@ -170,12 +170,12 @@ public partial class MainForm
 
 	private void OnSelectionCleared(object sender, EventArgs e)
 	{
-		base.BeginInvoke(new Action(this.EnableSaveAndStopTimer));
+		base.BeginInvoke(new Action(this.EnablePubSubReconnectButton));
 	}
 
 	private void OnPreviewClosed(object sender, EventArgs e)
 	{
-		base.BeginInvoke(new Action(this.ResetStopMode));
+		base.BeginInvoke(new Action(this.DisablePubSubReconnectButton));
 	}
 
 	private void OnPubSubClosed(object sender, PageLoader.SpeakerStatus e)
@@ -204,7 +204,7 @@ public partial class MainForm
 
 	private void OnEventSubConnected(object sender, EventArgs e)
 	{
-		base.BeginInvoke(new Action(this.ShowTestMode));
+		base.BeginInvoke(new Action(this.EnableEventSubReconnectButton));
 	}
 
 	private void OnOpenClicked(object sender, EventArgs e)
@@ -238,7 +238,7 @@ public partial class MainForm
 
 	private void OnChatConnected(object sender, EventArgs e)
 	{
-		base.BeginInvoke(new Action(this.ShowSkipMode));
+		base.BeginInvoke(new Action(this.EnableChatReconnectButton));
 	}
 
 	private void OnCloseClicked(object sender, EventArgs e)
