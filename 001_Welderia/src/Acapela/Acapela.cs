@@ -41,8 +41,8 @@ public class AcapelaCloudClient : IDisposable
         try
         {
             var json = new JObject();
-            json["login"] = (JToken)username;
-            json["password"] = (JToken)password;
+            json["login"] = username;
+            json["password"] = password;
             var response = await HttpClientExtensions.PostJsonAsync(HTTP, path, json, null, "login");
             if (response == null)
             {
@@ -54,7 +54,7 @@ public class AcapelaCloudClient : IDisposable
                 if (response.StatusCode == HttpStatusCode.Unauthorized)
                 {
                     var error = (JObject)await JsonResponseExtensions.ReadJsonAsync(response);
-                    throw new ApiStateException(((JToken)error).Value<string>((object)"message"));
+                    throw new ApiStateException(error.Value<string>("message"));
                 }
 
                 var str2 = await response.Content.ReadAsStringAsync();
@@ -67,7 +67,7 @@ public class AcapelaCloudClient : IDisposable
                 return false;
             }
 
-            token = ((JToken)result).Value<string>((object)"token")
+            token = result.Value<string>("token")
                 .Trim();
             HTTP.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("OAuth", token);
             return true;
@@ -93,7 +93,7 @@ public class AcapelaCloudClient : IDisposable
             if (response.StatusCode == HttpStatusCode.Unauthorized)
             {
                 var error = (JObject)await JsonResponseExtensions.ReadJsonAsync(response);
-                throw new ApiException(((JToken)error).Value<string>((object)"message"));
+                throw new ApiException(error.Value<string>("message"));
             }
 
             var content = await response.Content.ReadAsStringAsync();
@@ -122,16 +122,16 @@ public class AcapelaCloudClient : IDisposable
                 var json = (JObject)await JsonResponseExtensions.ReadJsonAsync(response);
                 if (json.ContainsKey("voices"))
                 {
-                    var items = ((JToken)json).Value<JArray>((object)"voices");
+                    var items = json.Value<JArray>("voices");
                     var voices = new List<AcapelaVoice>();
                     foreach (var item in items)
                     {
                         var voice = new AcapelaVoice();
-                        voice.Id = item.Value<string>((object)"name");
+                        voice.Id = item.Value<string>("name");
                         voice.Name = FormatVoiceName(voice.Id);
-                        voice.Gender = item.Value<int>((object)"gender");
-                        voice.Engine = item.Value<string>((object)"engine");
-                        var locale = item.Value<string>((object)"locale");
+                        voice.Gender = item.Value<int>("gender");
+                        voice.Engine = item.Value<string>("engine");
+                        var locale = item.Value<string>("locale");
                         if (localeNames.TryGetValue(locale, out var localeName))
                         {
                             voice.Locale = localeName;
@@ -141,7 +141,7 @@ public class AcapelaCloudClient : IDisposable
                             voice.Locale = locale;
                         }
 
-                        voice.Language = GetLanguageName(item.Value<string>((object)"_language"));
+                        voice.Language = GetLanguageName(item.Value<string>("_language"));
                         voices.Add(voice);
                     }
 
@@ -161,15 +161,15 @@ public class AcapelaCloudClient : IDisposable
     public async Task<MemoryStream> SynthesizeAsync(AcapelaVoice voice, string text, int sampleRate, int bitRate)
     {
         var json = new JObject();
-        json["text"] = (JToken)text;
-        json["voice"] = (JToken)voice.Id;
-        json["audio_codec"] = (JToken)"PCM";
-        json["audio_media"] = (JToken)"WAV";
-        json["output"] = (JToken)"stream";
-        json["audio_sample_rate"] = (JToken)sampleRate;
-        json["audio_bit_rate"] = (JToken)bitRate;
-        json["frequency"] = (JToken)22050;
-        json["bitrate"] = (JToken)32768;
+        json["text"] = text;
+        json["voice"] = voice.Id;
+        json["audio_codec"] = "PCM";
+        json["audio_media"] = "WAV";
+        json["output"] = "stream";
+        json["audio_sample_rate"] = sampleRate;
+        json["audio_bit_rate"] = bitRate;
+        json["frequency"] = 22050;
+        json["bitrate"] = 32768;
         var path = "tts/selection";
         try
         {

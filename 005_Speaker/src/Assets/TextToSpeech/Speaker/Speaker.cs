@@ -111,7 +111,7 @@ public class SpeechEngine
             return false;
         }
 
-        _synthesizers.TryAdd(name, (ISettingsStore)synthesizer);
+        _synthesizers.TryAdd(name, synthesizer);
         try
         {
             var voices = await synthesizer.ListVoicesAsync().ConfigureAwait(false);
