@@ -69,10 +69,10 @@ public class SapiVoiceProvider : WasapiAudioPlayer
         synthesizer.Volume = 100;
 
         System.Text.StringBuilder ssmlBuilder = new System.Text.StringBuilder();
-        _ = ssmlBuilder.Append($"<speak version=\"1.0\" xmlns=\"http://www.w3.org/2001/10/synthesis\" xml:lang=\"{installedVoice.VoiceInfo.Culture}\">");
-        _ = ssmlBuilder.Append($"<voice name=\"{voiceNames[Math.Max(0, Math.Min(voiceNames.Count - 1, (int)query.Rate + 2))]}\">");
-        _ = ssmlBuilder.Append(content.EscapeMarkup());
-        _ = ssmlBuilder.Append("</voice></speak>");
+        ssmlBuilder.Append($"<speak version=\"1.0\" xmlns=\"http://www.w3.org/2001/10/synthesis\" xml:lang=\"{installedVoice.VoiceInfo.Culture}\">");
+        ssmlBuilder.Append($"<voice name=\"{voiceNames[Math.Max(0, Math.Min(voiceNames.Count - 1, (int)query.Rate + 2))]}\">");
+        ssmlBuilder.Append(content.EscapeMarkup());
+        ssmlBuilder.Append("</voice></speak>");
 
         string ssml = ssmlBuilder.ToString();
         query.Annotation = ssmlBuilder.ToString();
