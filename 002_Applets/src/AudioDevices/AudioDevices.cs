@@ -47,8 +47,8 @@ public class DeviceNotifier : IMMNotificationClient
 
 	public DeviceNotifier()
 	{
-		MMDeviceEnumerator value = this.devEnum = new MMDeviceEnumerator();
-		value.RegisterEndpointNotificationCallback(this);
+		this.devEnum = new MMDeviceEnumerator();
+		this.devEnum.RegisterEndpointNotificationCallback(this);
 	}
 
 	public void RefreshDevices()
@@ -78,13 +78,12 @@ public class DeviceNotifier : IMMNotificationClient
 					{
 						'.'
 					})[4]);
-					NamedItem item = new NamedItem
+					this.renderDevices.Add(new NamedItem
 					{
 						Name = mmdevice.FriendlyName,
 						Id = new Guid?(id),
 						SuppressSuffix = (mmdevice.State == DeviceState.Active)
-					};
-					this.renderDevices.Add(item);
+					});
 				}
 				catch (Exception)
 				{
@@ -97,13 +96,12 @@ public class DeviceNotifier : IMMNotificationClient
 	public void RefreshCaptureDevices()
 	{
 		this.captureDevices.Clear();
-		NamedItem item = new NamedItem
+		this.captureDevices.Add(new NamedItem
 		{
 			Name = "<disabled>",
 			Id = new Guid?(Guid.Empty),
 			SuppressSuffix = true
-		};
-		this.captureDevices.Add(item);
+		});
 		using (IEnumerator<MMDevice> enumerator = this.devEnum.EnumerateAudioEndPoints(DataFlow.Capture, DeviceState.All).GetEnumerator())
 		{
 			while (enumerator.MoveNext())
@@ -115,13 +113,12 @@ public class DeviceNotifier : IMMNotificationClient
 					{
 						'.'
 					})[4]);
-					NamedItem item2 = new NamedItem
+					this.captureDevices.Add(new NamedItem
 					{
 						Name = mmdevice.FriendlyName,
 						Id = new Guid?(id),
 						SuppressSuffix = (mmdevice.State == DeviceState.Active)
-					};
-					this.captureDevices.Add(item2);
+					});
 				}
 				catch (Exception)
 				{

@@ -341,9 +341,8 @@ public class SpeechEngine
 
         text = text.Replace("[break ", "<break ");
         text = text.Replace("/]", "/>");
-        var item = new VoiceClip(text, isRandom, voice, pitch, volume, rate, deviceId, context, skipPlayback);
 
-        return EnqueueItem(item);
+        return EnqueueItem(new VoiceClip(text, isRandom, voice, pitch, volume, rate, deviceId, context, skipPlayback));
     }
 
     /// <summary>

@@ -145,7 +145,6 @@ public class WatsonSpeaker : WasapiAudioPlayer
 
     private VoiceInfo GetSpeakerModelFromUniversalVoice(IBM.Watson.TextToSpeech.v1.Model.Voice voice)
     {
-        var speakerModel = new VoiceInfo(voice.Name + " - " + voice.Gender, voice.Language, voice, Registration.Attribute.Id, Registration.Attribute.Name);
-        return speakerModel;
+        return new VoiceInfo(voice.Name + " - " + voice.Gender, voice.Language, voice, Registration.Attribute.Id, Registration.Attribute.Name);
     }
 }

@@ -84,8 +84,7 @@ public class MidemexClient : IDisposable
 
 	public async Task<List<VoiceModel>> ListVoicesAsync()
 	{
-		List<VoiceModel> list = (await FetchVoicesAsync().ConfigureAwait(false)).ToList();
-		return list;
+		return (await FetchVoicesAsync().ConfigureAwait(false)).ToList();
 	}
 
 	private async Task<List<VoiceModel>> FetchVoicesAsync()
