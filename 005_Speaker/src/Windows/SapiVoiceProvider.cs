@@ -76,8 +76,8 @@ public class SapiVoiceProvider : WasapiAudioPlayer
 
         string ssml = ssmlBuilder.ToString();
         query.Annotation = ssmlBuilder.ToString();
-        query.Retries = query.Text.Length;
-        query.Attempts = ssmlBuilder.Length;
+        query.TextLength = query.Text.Length;
+        query.SsmlLength = ssmlBuilder.Length;
 
         using MemoryStream waveStream = new MemoryStream();
         synthesizer.SetOutputToAudioStream(waveStream, new SpeechAudioFormatInfo(44100, AudioBitsPerSample.Sixteen, AudioChannel.Stereo));

@@ -117,8 +117,8 @@ public class AmazonPollyPlugin : WasapiAudioPlayer
         ssml.Append("</speak>");
 
         args.Annotation = ssml.ToString();
-        args.Retries = args.Text.Length;
-        args.Attempts = ssml.Length;
+        args.TextLength = args.Text.Length;
+        args.SsmlLength = ssml.Length;
         request.TextType = TextType.Ssml;
         request.Text = args.Annotation;
 

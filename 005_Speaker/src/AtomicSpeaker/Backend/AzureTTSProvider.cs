@@ -86,8 +86,8 @@ public class AzureVoiceProvider : WasapiAudioPlayer {
 		Params.Append("</speak>");
 
 		clip.Annotation = Params.ToString();
-		clip.Retries = clip.Text.Length;
-		clip.Attempts = Params.Length;
+		clip.TextLength = clip.Text.Length;
+		clip.SsmlLength = Params.Length;
 
 		var Result = await Synthesizer.SpeakSsmlAsync(
 			Params.ToString());

@@ -43,7 +43,7 @@ public class SpeechProvider : WasapiAudioPlayer
     public override async Task SpeakAsync(VoiceClip clip)
     {
         var voice = clip.VoiceData as VoiceSummary;
-        clip.Retries = clip.Text.Length;
+        clip.TextLength = clip.Text.Length;
 
         var memory = await _client.SynthesizeAsync(voice, clip.Text);
 

@@ -25,13 +25,13 @@ public class VoiceClip : AudioSession
 
     private object extra;
 
-    private int retries;
+    private int textLength;
 
-    private int attempts;
+    private int ssmlLength;
 
     private readonly VoiceInfo voice;
 
-    private bool isCached;
+    private bool isCancelled;
 
     private bool skipPlayback;
 
@@ -185,39 +185,39 @@ public class VoiceClip : AudioSession
         }
     }
 
-    public int Retries
+    public int TextLength
     {
         get
         {
-            return retries;
+            return textLength;
         }
         set
         {
-            retries = value;
+            textLength = value;
         }
     }
 
-    public int Attempts
+    public int SsmlLength
     {
         get
         {
-            return attempts;
+            return ssmlLength;
         }
         set
         {
-            attempts = value;
+            ssmlLength = value;
         }
     }
 
-    internal bool IsCached
+    internal bool IsCancelled
     {
         get
         {
-            return isCached;
+            return isCancelled;
         }
         set
         {
-            isCached = value;
+            isCancelled = value;
         }
     }
 

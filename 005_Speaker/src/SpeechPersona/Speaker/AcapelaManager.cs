@@ -99,7 +99,7 @@ public class AcapelaCloudProvider : WasapiAudioPlayer
                 rate = 150d;
         }
 
-        request.Retries = request.Text.Length;
+        request.TextLength = request.Text.Length;
         var stream = await _acapelaClient.SynthesizeAsync(voice, request.Text, (int)pitch, (int)rate);
 
         var audio = stream.ToArray();

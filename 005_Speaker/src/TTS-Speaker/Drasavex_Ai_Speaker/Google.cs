@@ -57,7 +57,7 @@ public class GoogleSpeaker : WasapiAudioPlayer
     {
         var voice = req.VoiceData as Google.Cloud.TextToSpeech.V1.Voice;
         var text = TextNormalizer.TransformWords(req.Text);
-        req.Retries = text.Length;
+        req.TextLength = text.Length;
         text = text.EscapeMarkup();
 
         StringBuilder sb = new StringBuilder();
@@ -106,7 +106,7 @@ public class GoogleSpeaker : WasapiAudioPlayer
         sb.Append("</speak>");
 
         req.Annotation = sb.ToString();
-        req.Attempts = sb.Length;
+        req.SsmlLength = sb.Length;
                    
         var input = new SynthesisInput()
         {

@@ -440,7 +440,7 @@ public class SpeechEngine
         {
             if (!predicate(item)) continue;
 
-            item.IsCached = true;
+            item.IsCancelled = true;
             result.IsVisible = true;
             result.Level++;
         }
@@ -560,7 +560,7 @@ public class SpeechEngine
 
     private async Task SpeakItemAsync(VoiceClip item)
     {
-        if (item.IsCached)
+        if (item.IsCancelled)
         {
             SpeechCancelled?.Invoke(this, item);
             return;

@@ -97,8 +97,8 @@ public class AllaVelVoiceProvider : WasapiAudioPlayer
         builder.Append("</speak>");
 
         clip.Annotation = builder.ToString();
-        clip.Retries = clip.Text.Length;
-        clip.Attempts = builder.Length;
+        clip.TextLength = clip.Text.Length;
+        clip.SsmlLength = builder.Length;
 
         var ms = await _client.SynthesizeAsync(voice, clip.Annotation);
         var audioBytes = ms.ToArray();

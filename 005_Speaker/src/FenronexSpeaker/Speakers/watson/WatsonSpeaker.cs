@@ -108,8 +108,8 @@ public class WatsonSpeaker : WasapiAudioPlayer
         sb.Append(@"</speak>");
 
         request.Annotation = sb.ToString();
-        request.Retries = request.Text.Length;
-        request.Attempts = sb.Length;
+        request.TextLength = request.Text.Length;
+        request.SsmlLength = sb.Length;
 
         var serviceResponse = _service
             .Synthesize(

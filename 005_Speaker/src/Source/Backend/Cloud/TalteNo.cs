@@ -46,7 +46,7 @@ namespace Speaker
         public override async Task SpeakAsync(VoiceClip req)
         {
             TalteNoVoice voice = req.VoiceData as TalteNoVoice;
-            req.Retries = req.Text.Length;
+            req.TextLength = req.Text.Length;
             MemoryStream stream = await tmClient.TextToSpeech(voice, req.Text);
             byte[] buffer = stream.ToArray();
             stream.Seek(0, SeekOrigin.Begin);

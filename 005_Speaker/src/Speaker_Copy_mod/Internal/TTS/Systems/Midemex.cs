@@ -59,7 +59,7 @@ public class MidemexService : WasapiAudioPlayer
         VoiceClip processable)
     {
         var voice = processable.VoiceData as VoiceModel;
-        processable.Retries = processable.Text.Length;
+        processable.TextLength = processable.Text.Length;
 
         var ms = await _client.SynthesizeSpeechAsync(voice, processable.Text);
         if (ms == null) throw new MessageException("" + processable.VoiceName + Environment.NewLine + "Do you use https://api.midemex.ai/speak? Probably, the API was permanently switched." + Registration.Attribute.Name);
