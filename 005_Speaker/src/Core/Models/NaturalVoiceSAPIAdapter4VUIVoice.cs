@@ -1,8 +1,8 @@
 public class VoiceDescriptor
 {
-    private double _width = 1d;
-    private double _height = 1d;
     private double _pitch = 1d;
+    private double _volume = 1d;
+    private double _rate = 1d;
     private readonly VoiceInfo _voice;
 
     public string Name
@@ -10,30 +10,6 @@ public class VoiceDescriptor
         get
         {
             return this._voice.Name;
-        }
-    }
-
-    public double Width
-    {
-        get
-        {
-            return this._width;
-        }
-        set
-        {
-            this._width = value;
-        }
-    }
-
-    public double Height
-    {
-        get
-        {
-            return this._height;
-        }
-        set
-        {
-            this._height = value;
         }
     }
 
@@ -49,11 +25,35 @@ public class VoiceDescriptor
         }
     }
 
-    public VoiceDescriptor(VoiceInfo voice, double width = 1d, double height = 1d, double pitch = 1d)
+    public double Volume
     {
-        this.Width = width;
-        this.Height = height;
+        get
+        {
+            return this._volume;
+        }
+        set
+        {
+            this._volume = value;
+        }
+    }
+
+    public double Rate
+    {
+        get
+        {
+            return this._rate;
+        }
+        set
+        {
+            this._rate = value;
+        }
+    }
+
+    public VoiceDescriptor(VoiceInfo voice, double pitch = 1d, double volume = 1d, double rate = 1d)
+    {
         this.Pitch = pitch;
+        this.Volume = volume;
+        this.Rate = rate;
         this._voice = voice;
     }
 }
