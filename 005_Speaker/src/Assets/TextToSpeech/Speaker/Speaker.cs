@@ -241,14 +241,14 @@ public class SpeechEngine
     }
 
     /// <summary>
-    /// Excludes all voices of a synthesizer from the random selection.
+    /// Excludes all voices of a locale from the random selection.
     /// </summary>
-    /// <param name="synthesizer">The synthesizer.</param>
-    public bool ExcludeSynthesizer(string synthesizer)
+    /// <param name="locale">The locale.</param>
+    public bool ExcludeLocale(string locale)
     {
-        if (string.IsNullOrEmpty(synthesizer)) return false;
+        if (string.IsNullOrEmpty(locale)) return false;
 
-        foreach (var voice in _voices.Where(v => string.Equals(v.Locale, synthesizer, StringComparison.OrdinalIgnoreCase)))
+        foreach (var voice in _voices.Where(v => string.Equals(v.Locale, locale, StringComparison.OrdinalIgnoreCase)))
         {
             voice.ExcludeFromRandom = true;
         }
@@ -257,11 +257,11 @@ public class SpeechEngine
     }
 
     /// <summary>
-    /// Sets the voices and synthesizers that are excluded from the random selection.
+    /// Sets the voices and locales that are excluded from the random selection.
     /// </summary>
     /// <param name="voices">The voices.</param>
-    /// <param name="synthesizers">The synthesizers.</param>
-    public void SetExclusions(List<string> voices, List<string> synthesizers = null)
+    /// <param name="locales">The locales.</param>
+    public void SetExclusions(List<string> voices, List<string> locales = null)
     {
         IncludeAllVoices();
 
@@ -270,11 +270,11 @@ public class SpeechEngine
             ExcludeVoice(voice);
         }
 
-        if (synthesizers == null) return;
+        if (locales == null) return;
 
-        foreach (var synthesizer in synthesizers)
+        foreach (var locale in locales)
         {
-            foreach (var voice in _voices.Where(v => string.Equals(v.Locale, synthesizer, StringComparison.OrdinalIgnoreCase)))
+            foreach (var voice in _voices.Where(v => string.Equals(v.Locale, locale, StringComparison.OrdinalIgnoreCase)))
             {
                 voice.ExcludeFromRandom = true;
             }
