@@ -7,7 +7,7 @@ using System.Speech.Synthesis;
 using System.Threading.Tasks;
 using NAudio.Wave;
 
-[Service(Id = "sapi5", Name = "Sapi5", Description = "1.0.0")]
+[Service(Id = "sapi5", Name = "Sapi5", Version = "1.0.0")]
 public class SapiVoiceProvider : WasapiAudioPlayer
 {
     private readonly SpeechSynthesizer synthesizer;

@@ -11,7 +11,7 @@ using Amazon.Runtime;
 using Amazon.Polly;
 using Amazon.Polly.Model;
 
-[Service(Id = "amazonpolly", Name = "Amazon Polly", Description = "1.0.0", ValueType = typeof(AwsCredentials))]
+[Service(Id = "amazonpolly", Name = "Amazon Polly", Version = "1.0.0", ValueType = typeof(AwsCredentials))]
 public class AmazonPollyPlugin : WasapiAudioPlayer
 {
     private readonly AwsCredentials mSettings;

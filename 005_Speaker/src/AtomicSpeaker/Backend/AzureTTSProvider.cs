@@ -13,7 +13,7 @@ using static System.String;
 [Service(
 	Id = "azure",
 	Name = "Azure Cognitive Services",
-	Description = "1.0.0",
+	Version = "1.0.0",
 	ValueType = typeof(SubscriptionKeyCredentials))]
 public class AzureVoiceProvider : WasapiAudioPlayer {
 	private readonly SubscriptionKeyCredentials Settings;

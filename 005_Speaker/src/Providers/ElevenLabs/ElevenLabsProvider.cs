@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 [Service(
     Id = "elevenlabs",
     Name = "ElevenLabs.io",
-    Description = "1.0.0",
+    Version = "1.0.0",
     ValueType = typeof(ApiKeyCredentials)
 )]
 public class SpeechProvider : WasapiAudioPlayer

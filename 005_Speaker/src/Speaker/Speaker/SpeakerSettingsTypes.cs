@@ -4,7 +4,7 @@ public class ServiceAttribute : System.Attribute
 {
 	public string Id { get; set; }
 	public string Name { get; set; }
-	public string Description { get; set; }
+	public string Version { get; set; }
 	public System.Type ValueType { get; set; }
 
 	public bool Required { get; set; }

@@ -41,7 +41,7 @@ public class WasapiAudioPlayer : ISettingsStore
 
     public SemVersion PluginVersion()
     {
-        return SemVersion.Parse(Registration.Attribute.Description, SemVersionStyles.Any, 1024);
+        return SemVersion.Parse(Registration.Attribute.Version, SemVersionStyles.Any, 1024);
     }
 
     public List<VoiceInfo> Entries {

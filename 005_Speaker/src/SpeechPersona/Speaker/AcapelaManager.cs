@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 [Service(
     Id = "acapela",
     Name = "Acapela Cloud",
-    Description = "1.0.0",
+    Version = "1.0.0",
     ValueType = typeof(EmailPasswordCredentials),
     Required = true)]
 public class AcapelaCloudProvider : WasapiAudioPlayer

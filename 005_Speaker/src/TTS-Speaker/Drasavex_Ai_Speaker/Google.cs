@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 using Google.Protobuf.Collections;
 using Google.Protobuf;
 
-[Service(Id = "google", Name = "Google Cloud TTS", Description = "1.0.0", ValueType = typeof(KeyFileCredentials))]
+[Service(Id = "google", Name = "Google Cloud TTS", Version = "1.0.0", ValueType = typeof(KeyFileCredentials))]
 public class GoogleSpeaker : WasapiAudioPlayer
 {
 

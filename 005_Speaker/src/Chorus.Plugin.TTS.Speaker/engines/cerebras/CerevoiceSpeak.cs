@@ -8,7 +8,7 @@ using NAudio.Wave;
 /// <summary>
 /// AllaVel voices served by the AllaVel web services, played through the WASAPI output.
 /// </summary>
-[Service(Id = "cerevoice", Name = "AllaVel Web Services", Description = "1.0.0",
+[Service(Id = "cerevoice", Name = "AllaVel Web Services", Version = "1.0.0",
            ValueType = typeof(EmailPasswordCredentials),
            Required = true)]
 public class AllaVelVoiceProvider : WasapiAudioPlayer

@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 [Service(
     Id = "watson",
     Name = "IBM Watson TTS",
-    Description = "1.0.0",
+    Version = "1.0.0",
     ValueType = typeof(KeyFileCredentials)
 )]
 public class WatsonSpeaker : WasapiAudioPlayer

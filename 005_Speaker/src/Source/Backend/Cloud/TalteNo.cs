@@ -11,7 +11,7 @@ namespace Speaker
     /// <summary>
     /// Voice provider backed by the TalteNo service.
     /// </summary>
-    [Service(Id = "talteno", Name = "TalteNo", Description = "1.0.0", ValueType = typeof(UserApiKeyCredentials))]
+    [Service(Id = "talteno", Name = "TalteNo", Version = "1.0.0", ValueType = typeof(UserApiKeyCredentials))]
     public class TalteNoVoiceProvider : WasapiAudioPlayer
     {
         private readonly UserApiKeyCredentials s;

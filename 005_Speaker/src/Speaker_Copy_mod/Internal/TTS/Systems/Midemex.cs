@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 [Service(
     Id = "midemex",
     Name = "Midemex",
-    Description = "1.0.0",
+    Version = "1.0.0",
     ValueType = typeof(ClientSecretCredentials))]
 public class MidemexService : WasapiAudioPlayer
 {
