@@ -40,27 +40,27 @@ public partial class ElevenLabsClient
     /// <summary>
     /// Generate audio from text
     /// </summary>
-    public async Task<MemoryStream> SynthesizeAsync(VoiceSummary request, string text)
+    public async Task<MemoryStream> SynthesizeAsync(VoiceSummary voice, string text)
     {
         try
         {
             var body = new JObject();
             body["text"] = text;
-            body["model_id"] = request.ModelId;
+            body["model_id"] = voice.ModelId;
 
             var voiceSettings = new JObject();
-            voiceSettings["stability"] = request.Stability;
-            voiceSettings["similarity_boost"] = request.SimilarityBoost;
-            voiceSettings["style"] = request.Style;
-            voiceSettings["use_speaker_boost"] = request.UseSpeakerBoost;
+            voiceSettings["stability"] = voice.Stability;
+            voiceSettings["similarity_boost"] = voice.SimilarityBoost;
+            voiceSettings["style"] = voice.Style;
+            voiceSettings["use_speaker_boost"] = voice.UseSpeakerBoost;
 
             if (voiceSettings.HasValues)
                 body["voice_settings"] = voiceSettings;
 
             var stopWatch = Stopwatch.StartNew();
-            string models = "text-to-speech/" + request.VoiceId + "?output_format=mp3_44100_192";
+            string url = "text-to-speech/" + voice.VoiceId + "?output_format=mp3_44100_192";
 
-            var response = await HttpClientExtensions.PostJsonAsync(_client, models, body, null, "audio/mpeg");
+            var response = await HttpClientExtensions.PostJsonAsync(_client, url, body, null, "audio/mpeg");
 
             stopWatch.Stop();
             Log.Verbose(string.Format("Text to speech request took {0} ms", stopWatch.Elapsed.TotalMilliseconds));
@@ -127,7 +127,7 @@ public partial class ElevenLabsClient
             var resultJson = await JsonResponseExtensions.ReadJsonAsync(response);
             var voiceList = resultJson.ToObject<VoiceListResponse>();
 
-            var models = await GetCustomVoicesAsync().ConfigureAwait(false);
+            var models = await GetModelsAsync().ConfigureAwait(false);
             _defaultSettings = await GetVoiceSettingsAsync().ConfigureAwait(false) ?? new VoiceSettings();
 
             var modelsById = models.ToDictionary(a => a.ModelId, a => a);
@@ -208,7 +208,7 @@ public partial class ElevenLabsClient
     /// <summary>
     /// Get the models that can speak text
     /// </summary>
-    public async Task<List<ModelInfo>> GetCustomVoicesAsync()
+    public async Task<List<ModelInfo>> GetModelsAsync()
     {
         var response = await HttpClientExtensions.SendWithHeadersAsync(_client, "models", null, "application/json").ConfigureAwait(false);
         if (response == null || !response.IsSuccessStatusCode)
