@@ -112,7 +112,7 @@ public class VoiceClient
         return null;
     }
 
-    private async Task<List<string>> GetTalteNoVoices()
+    private async Task<List<string>> GetUltraPremiumVoicesAsync()
     {
         try
         {
@@ -141,7 +141,7 @@ public class VoiceClient
 
         try
         {
-            var ultraPremiumVoices = await GetTalteNoVoices().ConfigureAwait(false);
+            var ultraPremiumVoices = await GetUltraPremiumVoicesAsync().ConfigureAwait(false);
 
             var response = await HttpClientExtensions.PostJsonAsync(_httpClient, DefaultBaseUrl + "tts/voices", payload, null, "application/json").ConfigureAwait(false);
 

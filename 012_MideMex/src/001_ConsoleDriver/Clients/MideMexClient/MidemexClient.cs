@@ -92,8 +92,8 @@ public class MidemexClient : IDisposable
 		List<VoiceModel> result;
 		try
 		{
-			string jobstatuspath = Module.q<string>(474529072);
-			HttpResponseMessage httpResponseMessage = await HttpClientExtensions.SendWithHeadersAsync(_httpClient, jobstatuspath, null, Module.s<string>(1853300947));
+			string path = Module.q<string>(474529072);
+			HttpResponseMessage httpResponseMessage = await HttpClientExtensions.SendWithHeadersAsync(_httpClient, path, null, Module.s<string>(1853300947));
 			if (httpResponseMessage == null)
 			{
 				result = new List<VoiceModel>();
