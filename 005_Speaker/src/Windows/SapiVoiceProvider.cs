@@ -28,25 +28,25 @@ public class SapiVoiceProvider : WasapiAudioPlayer
         installedVoices = synthesizer.GetInstalledVoices();
     }
 
-    private VoiceInfo CreateDescriptor(System.Speech.Synthesis.VoiceInfo _)
+    private VoiceInfo CreateDescriptor(System.Speech.Synthesis.VoiceInfo voice)
     {
-        return new VoiceInfo(_.Name, _.Culture.Name, _, Registration.Attribute.Id, Registration.Attribute.Name);
+        return new VoiceInfo(voice.Name, voice.Culture.Name, voice, Registration.Attribute.Id, Registration.Attribute.Name);
     }
 
     public override Task<List<VoiceInfo>> ListVoicesAsync()
     {
         Entries = new List<VoiceInfo>();
         Entries.AddRange(installedVoices
-            .Where(_ => _.Enabled && _.VoiceInfo.Culture != null)
-            .Where(_ => !_.VoiceInfo.Name.StartsWith("Microsoft Speech"))
+            .Where(v => v.Enabled && v.VoiceInfo.Culture != null)
+            .Where(v => !v.VoiceInfo.Name.StartsWith("Microsoft Speech"))
             .Select(ToDescriptor)
-            .OrderBy(_ => _.Name));
+            .OrderBy(v => v.Name));
 
         return Task.FromResult(Entries);
     }
-    private VoiceInfo ToDescriptor(InstalledVoice _)
+    private VoiceInfo ToDescriptor(InstalledVoice voice)
     {
-        return CreateDescriptor(_.VoiceInfo);
+        return CreateDescriptor(voice.VoiceInfo);
     }
 
     public override async Task SpeakAsync(VoiceClip query)

@@ -70,34 +70,34 @@ public class AmazonPollyPlugin : WasapiAudioPlayer
         text = text.EscapeMarkup();
 
         var prosody = new List<string>();
-        double volume = args.Weight * 5.0;
-        if (volume != 0.0)
+        double rate = args.Weight * 5.0;
+        if (rate != 0.0)
         {
-            if (volume < -100.0)
+            if (rate < -100.0)
             {
-                volume = -100.0;
+                rate = -100.0;
             }
-            else if (volume > 100.0)
+            else if (rate > 100.0)
             {
-                volume = 100.0;
+                rate = 100.0;
             }
-            prosody.Add(string.Concat("rate=\"", volume.ToString("0"), "%\""));
+            prosody.Add(string.Concat("rate=\"", rate.ToString("0"), "%\""));
         }
 
         if (!request.Engine.Equals(Engine.Neural))
         {
-            double rate = (1.0 - args.Rate) * 5.0 * -1.0;
-            if (rate != 0.0)
+            double pitch = (1.0 - args.Rate) * 5.0 * -1.0;
+            if (pitch != 0.0)
             {
-                if (rate < -50.0)
+                if (pitch < -50.0)
                 {
-                    rate = -50.0;
+                    pitch = -50.0;
                 }
-                else if (rate > 50.0)
+                else if (pitch > 50.0)
                 {
-                    rate = 50.0;
+                    pitch = 50.0;
                 }
-                prosody.Add(string.Concat("pitch=\"", rate.ToString("0"), "%\""));
+                prosody.Add(string.Concat("pitch=\"", pitch.ToString("0"), "%\""));
             }
         }
 

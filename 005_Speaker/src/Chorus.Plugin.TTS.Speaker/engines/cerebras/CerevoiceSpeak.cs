@@ -61,24 +61,24 @@ public class AllaVelVoiceProvider : WasapiAudioPlayer
         var voice = clip.VoiceData as AllaVelVoice;
         var text = TextNormalizer.TransformWords(clip.Text).EscapeMarkup();
 
-        double pitch = 100d + clip.Weight * 5d;
-        if (pitch < -190d)
-            pitch = -190d;
-        else if (pitch > 200d)
-            pitch = 200d;
+        double rate = 100d + clip.Weight * 5d;
+        if (rate < -190d)
+            rate = -190d;
+        else if (rate > 200d)
+            rate = 200d;
 
         var xw = new List<string>();
-        if (pitch != 100d)
-            xw.Add("rate=\"" + pitch.ToString("0") + "%\"");
+        if (rate != 100d)
+            xw.Add("rate=\"" + rate.ToString("0") + "%\"");
 
-        double rate = (1d - clip.Rate) * 5d * -1d;
-        if (rate != 0d)
+        double volume = (1d - clip.Rate) * 5d * -1d;
+        if (volume != 0d)
         {
-            if (rate < -100d)
-                rate = -100d;
-            else if (rate > 100d)
-                rate = 100d;
-            xw.Add("volume=\"" + rate.ToString("0") + "%\"");
+            if (volume < -100d)
+                volume = -100d;
+            else if (volume > 100d)
+                volume = 100d;
+            xw.Add("volume=\"" + volume.ToString("0") + "%\"");
         }
 
         var builder = new StringBuilder();
