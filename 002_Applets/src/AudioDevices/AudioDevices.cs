@@ -130,14 +130,14 @@ public class DeviceNotifier : IMMNotificationClient
 	public void OnDeviceAdded(string deviceId)
 	{
 		MMDevice device = this.devEnum.GetDevice(deviceId);
-		Guid deviceId2 = Guid.Parse(device.ID.Split(new char[]
+		Guid deviceGuid = Guid.Parse(device.ID.Split(new char[]
 		{
 			'.'
 		})[4]);
 		NamedItem audioDevice = new NamedItem
 		{
 			Name = device.FriendlyName,
-			Id = new Guid?(deviceId2),
+			Id = new Guid?(deviceGuid),
 			SuppressSuffix = (device.State == DeviceState.Active)
 		};
 		if (device.DataFlow == DataFlow.Render)
