@@ -4,7 +4,7 @@ public class StreamAlertEventArgs : GoalSnapshotEventArgs
     {
 
     }
-    public StreamAlertEventArgs(RewardMessage b, bool @as) : base(b, @as)
+    public StreamAlertEventArgs(RewardMessage message, bool isTest) : base(message, isTest)
     {
 
     }

@@ -4,7 +4,7 @@ public class StreamUpdateEventArgs : GoalSnapshotEventArgs
     {
 
     }
-    public StreamUpdateEventArgs(RewardMessage b, bool @as) : base(b, @as)
+    public StreamUpdateEventArgs(RewardMessage message, bool isTest) : base(message, isTest)
     {
 
     }
