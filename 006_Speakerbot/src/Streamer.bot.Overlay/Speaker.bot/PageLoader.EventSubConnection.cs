@@ -7,7 +7,7 @@ using System.Timers;
 public partial class PageLoader
 {
   [MethodImpl(MethodImplOptions.NoInlining)]
-  private void OnHeartbeatStarted(object b, EventArgs x)
+  private void OnEventSubConnected(object b, EventArgs x)
   {
     LogInformation(Module.t<string>(361715262));
     this.eventSubReconnectTimer.Interval = TimeSpan.FromSeconds(2.0).TotalMilliseconds;
@@ -20,7 +20,7 @@ public partial class PageLoader
   }
 
   [MethodImpl(MethodImplOptions.NoInlining)]
-  private void OnCloseRequested(object b, WebSocketCloseStatus x)
+  private void OnEventSubClosed(object b, WebSocketCloseStatus x)
   {
     EventHandler<SpeakerStatus> eventHandler = this.closeHandler;
     if (eventHandler != null)

@@ -6,7 +6,7 @@ using Twitch.Common.Enums;
 
 public partial class PageLoader
 {
-	private async void UpdateCheckTimer(object sender, System.Net.WebSockets.WebSocketCloseStatus status)
+	private async void OnChatClosed(object sender, System.Net.WebSockets.WebSocketCloseStatus status)
 	{
 		StatusChanged?.Invoke(this, new SpeakerStatus
 		{

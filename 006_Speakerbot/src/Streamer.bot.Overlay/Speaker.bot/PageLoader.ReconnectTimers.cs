@@ -61,7 +61,7 @@ public partial class PageLoader
 		}
 	}
 
-	private async void OnSessionClosedAsync(object sender, EventArgs e)
+	private async void OnChatConnectedAsync(object sender, EventArgs e)
 	{
 		ChatConnected?.Invoke(this, EventArgs.Empty);
 		await clientSocket.JoinAsync(_account.Name);

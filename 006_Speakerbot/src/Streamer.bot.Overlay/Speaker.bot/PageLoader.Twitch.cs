@@ -270,7 +270,7 @@ public partial class PageLoader
         clientSocket.Url = settings.twitch.ChatUrl;
         if (!await clientSocket.ConnectAsync().ConfigureAwait(false))
         {
-            UpdateCheckTimer(clientSocket, WebSocketCloseStatus.EndpointUnavailable);
+            OnChatClosed(clientSocket, WebSocketCloseStatus.EndpointUnavailable);
         }
     }
 
@@ -286,7 +286,7 @@ public partial class PageLoader
         eventSub.Url = settings.twitch.EventSubUrl;
         if (!await SendSessionParts().ConfigureAwait(false))
         {
-            OnCloseRequested(eventSub, WebSocketCloseStatus.EndpointUnavailable);
+            OnEventSubClosed(eventSub, WebSocketCloseStatus.EndpointUnavailable);
         }
     }
 
@@ -302,7 +302,7 @@ public partial class PageLoader
         pubSub.Url = settings.twitch.PubSubUrl;
         if (!await pubSub.ConnectAsync().ConfigureAwait(false))
         {
-            RaiseStatusChanged(pubSub, WebSocketCloseStatus.EndpointUnavailable);
+            OnPubSubClosed(pubSub, WebSocketCloseStatus.EndpointUnavailable);
         }
     }
 
@@ -313,13 +313,13 @@ public partial class PageLoader
 
     // ---- PubSub (twins: SpeechEventHandler RaiseHeartbeat, RaiseTimeoutWarning, FlushBuffer)
 
-    private void RaiseRefreshRequested(object sender, EventArgs e)
+    private void OnPubSubConnected(object sender, EventArgs e)
     {
         LogInformation("Connected to Twitch PubSub");
         pubSubReconnectTimer.Interval = TimeSpan.FromSeconds(2.0).TotalMilliseconds;
     }
 
-    private void RaiseStatusChanged(object sender, WebSocketCloseStatus status)
+    private void OnPubSubClosed(object sender, WebSocketCloseStatus status)
     {
         PubSubClosed?.Invoke(this, new SpeakerStatus
         {

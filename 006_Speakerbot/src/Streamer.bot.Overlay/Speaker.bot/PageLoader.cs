@@ -141,8 +141,8 @@ public partial class PageLoader
         _api = CreateChatChannel(_clientDefaults.ClientId);
 
         clientSocket = CreateChatRoom(Module.p<string>(-902337663), _api);
-        SubscribeConnected(clientSocket, new EventHandler(OnSessionClosedAsync));
-        SubscribeCloseStatus(clientSocket, new EventHandler<WebSocketCloseStatus>(UpdateCheckTimer));
+        SubscribeConnected(clientSocket, new EventHandler(OnChatConnectedAsync));
+        SubscribeCloseStatus(clientSocket, new EventHandler<WebSocketCloseStatus>(OnChatClosed));
         SubscribeChatMessage(clientSocket, new EventHandler<RaidRequest>(ProcessRaidAsync));
         SubscribeWhisper(clientSocket, new EventHandler<ChatNoticeArgs>(ProcessSubscriptionAsync));
         SubscribeViewersJoined(clientSocket, new EventHandler<List<ChatterEntry>>(OnMessagesReceived));
@@ -154,8 +154,8 @@ public partial class PageLoader
         SubscribeMessageDeleted(clientSocket, new EventHandler<DeliveryInfo>(OnMessageReceived));
 
         pubSub = CreateIrcClient();
-        SubscribePubSubConnected(pubSub, new EventHandler(RaiseRefreshRequested));
-        SubscribePubSubCloseStatus(pubSub, new EventHandler<WebSocketCloseStatus>(RaiseStatusChanged));
+        SubscribePubSubConnected(pubSub, new EventHandler(OnPubSubConnected));
+        SubscribePubSubCloseStatus(pubSub, new EventHandler<WebSocketCloseStatus>(OnPubSubClosed));
         SubscribePubSubListenRequested(pubSub, new EventHandler(SyncSubscriptions));
         SubscribePubSubGoalContribution(pubSub, new EventHandler<ContributorGoalEventArgs>(AnnounceGoalContribution));
         SubscribePubSubGoalCompleted(pubSub, new EventHandler<GoalCompletedEventArgs>(SpeakGoalFinished));
@@ -163,8 +163,8 @@ public partial class PageLoader
         SubscribePubSubTimedOut(pubSub, new EventHandler<TimeoutEventArgs>(OnUserTimedOut));
 
         eventSub = CreateChannelSubscription(_api);
-        SubscribeEventSubConnected(eventSub, new EventHandler(OnHeartbeatStarted));
-        SubscribeEventSubCloseStatus(eventSub, new EventHandler<WebSocketCloseStatus>(OnCloseRequested));
+        SubscribeEventSubConnected(eventSub, new EventHandler(OnEventSubConnected));
+        SubscribeEventSubCloseStatus(eventSub, new EventHandler<WebSocketCloseStatus>(OnEventSubClosed));
         SubscribeEventSubReconnecting(eventSub, new EventHandler(OnReconnectTick));
         SubscribeEventSubFollow(eventSub, new EventHandler<ClearChatArgs>(OnFollow));
         SubscribeEventSubRaid(eventSub, new EventHandler<BanArgs>(OnMessageAsync));
