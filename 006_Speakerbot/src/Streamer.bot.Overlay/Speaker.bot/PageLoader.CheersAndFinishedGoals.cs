@@ -21,13 +21,13 @@ public partial class PageLoader {
         ChannelState cheer = GetRoomStateSource(x);
         int bits = GetRoomStateCount(cheer);
         if (settings.events.CheerMinAmount > 0 && settings.events.CheerMinAmount > bits) {
-            RaisePairReceived(Module.p<string>(1668742177), FormatFourValues(Module.q<string>(-323189050), b != null ? ConcatStrings(Module.q<string>(27908717), b.Display) : string.Empty, bits, settings.events.CheerMinAmount));
+            RaiseMessageLogged(Module.p<string>(1668742177), FormatFourValues(Module.q<string>(-323189050), b != null ? ConcatStrings(Module.q<string>(27908717), b.Display) : string.Empty, bits, settings.events.CheerMinAmount));
             return;
         }
 
         string text = TrimText(GetRoomStateLabel(cheer));
         if (TryFilterBadWords(ref text)) {
-            RaisePairReceived(Module.s<string>(-1816541345), JoinThreeStrings(Module.r<string>(-1492560224), b != null ? ConcatStrings(Module.r<string>(-269374503), b.Display) : string.Empty, Module.p<string>(2072278353)));
+            RaiseMessageLogged(Module.s<string>(-1816541345), JoinThreeStrings(Module.r<string>(-1492560224), b != null ? ConcatStrings(Module.r<string>(-269374503), b.Display) : string.Empty, Module.p<string>(2072278353)));
             text = string.Empty;
         }
         if (!IsTextEmpty(text)) {
@@ -37,20 +37,20 @@ public partial class PageLoader {
             int cutIndex = IndexOfText(text, Module.t<string>(-1958472799));
             if (cutIndex > -1) {
                 if (settings.UrlFilter != ProfanityFilterMode.Strip) {
-                    RaisePairReceived(Module.s<string>(-1816541345), JoinThreeStrings(Module.r<string>(-1531248587), b != null ? ConcatStrings(Module.s<string>(-1045949081), b.Display) : string.Empty, Module.r<string>(-291482139)));
+                    RaiseMessageLogged(Module.s<string>(-1816541345), JoinThreeStrings(Module.r<string>(-1531248587), b != null ? ConcatStrings(Module.s<string>(-1045949081), b.Display) : string.Empty, Module.r<string>(-291482139)));
                     text = string.Empty;
                 } else {
-                    RaisePairReceived(Module.t<string>(-1470644273), JoinThreeStrings(Module.p<string>(-725006427), b != null ? ConcatStrings(Module.p<string>(-2146241751), b.Display) : string.Empty, Module.r<string>(915122855)));
+                    RaiseMessageLogged(Module.t<string>(-1470644273), JoinThreeStrings(Module.p<string>(-725006427), b != null ? ConcatStrings(Module.p<string>(-2146241751), b.Display) : string.Empty, Module.r<string>(915122855)));
                     text = SubstringText(text, 0, cutIndex);
                 }
             }
         }
         if (!IsTextEmpty(text) && ExceedsMaxWords(text, out int wordCount)) {
-            RaisePairReceived(Module.q<string>(-1498402075), FormatFourValues(Module.q<string>(-170403688), b != null ? ConcatStrings(Module.p<string>(-2146241751), b.Display) : string.Empty, wordCount, text));
+            RaiseMessageLogged(Module.q<string>(-1498402075), FormatFourValues(Module.q<string>(-170403688), b != null ? ConcatStrings(Module.p<string>(-2146241751), b.Display) : string.Empty, wordCount, text));
             text = string.Empty;
         }
 
-        RaisePairReceived(Module.t<string>(-984355406), FormatFourValues(Module.p<string>(-1703189261), b == null ? Module.t<string>(2104961762) : b.Display ?? "", bits, text));
+        RaiseMessageLogged(Module.t<string>(-984355406), FormatFourValues(Module.p<string>(-1703189261), b == null ? Module.t<string>(2104961762) : b.Display ?? "", bits, text));
         if (IsRoomActive(cheer)) {
             var anonymous = new BitMessage<int, string>(bits, text);
             text = TemplateFormatter.Format(settings.events.GetEventString(EventString.CheerAnon), new object[] { anonymous });
@@ -78,7 +78,7 @@ public partial class PageLoader {
             speechService.SpeakText(text, voice, deviceGuid, report);
         } catch (SuffixedException) {
             LogDebug(JoinThreeStrings(voice.Name, Module.t<string>(-1609283420), b.Display));
-            RaisePairReceived(Module.t<string>(-1470644273), JoinThreeStrings(voice.Name, Module.t<string>(-1609283420), b.Display));
+            RaiseMessageLogged(Module.t<string>(-1470644273), JoinThreeStrings(voice.Name, Module.t<string>(-1609283420), b.Display));
         }
     }
 
@@ -97,7 +97,7 @@ public partial class PageLoader {
         if (!settings.events.CommunityGoal) {
             return;
         }
-        RaisePairReceived(Module.p<string>(1973815686), FormatPair(Module.t<string>(247839171), GetEventText(goal), GetCount(goal)));
+        RaiseMessageLogged(Module.p<string>(1973815686), FormatPair(Module.t<string>(247839171), GetEventText(goal), GetCount(goal)));
         var record = new CampaignRecord<string, string, int>(GetEventText(x), FormatText(Module.r<string>(-961107544), GetCount(x)), GetIndex(x));
         string text = TemplateFormatter.Format(settings.events.GetEventString(EventString.GoalFinished), new object[] { record });
 
@@ -120,7 +120,7 @@ public partial class PageLoader {
             speechService.SpeakText(text, voice, deviceGuid, report);
         } catch (SuffixedException) {
             LogDebug(ConcatStrings(voice.Name, Module.s<string>(1024630280)));
-            RaisePairReceived(Module.p<string>(1668742177), ConcatStrings(voice.Name, Module.s<string>(1024630280)));
+            RaiseMessageLogged(Module.p<string>(1668742177), ConcatStrings(voice.Name, Module.s<string>(1024630280)));
         }
     }
 }

@@ -30,7 +30,7 @@ public partial class PageLoader
       ToggleState playerQueueItem = this.speechService.CancelViewerMessages(GetText(e), null);
       if (!IsModerator(playerQueueItem) && !IsVip(playerQueueItem))
         return;
-      this.RaisePairReceived(Module.r<string>(1271763692), JoinFourStrings(GetLabel(e), Module.s<string>(-1549967384), IsModerator(playerQueueItem) ? Module.s<string>(629624275) : string.Empty, IsVip(playerQueueItem) ? FormatText(Module.t<string>(1407123083), GetModeratorLevel(playerQueueItem)) : string.Empty));
+      this.RaiseMessageLogged(Module.r<string>(1271763692), JoinFourStrings(GetLabel(e), Module.s<string>(-1549967384), IsModerator(playerQueueItem) ? Module.s<string>(629624275) : string.Empty, IsVip(playerQueueItem) ? FormatText(Module.t<string>(1407123083), GetModeratorLevel(playerQueueItem)) : string.Empty));
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -46,7 +46,7 @@ public partial class PageLoader
       ToggleState playerQueueItem = this.speechService.CancelViewerMessages(GetText(deadline.Timeout), null);
       if (!IsModerator(playerQueueItem) && !IsVip(playerQueueItem))
         return;
-      this.RaisePairReceived(Module.s<string>(-1745714238), FormatFourValues(Module.r<string>(-368858865), GetLabel(deadline.Timeout), IsModerator(playerQueueItem) ? Module.p<string>(-189876083) : string.Empty, IsVip(playerQueueItem) ? FormatText(Module.s<string>(-1174381125), GetModeratorLevel(playerQueueItem)) : string.Empty));
+      this.RaiseMessageLogged(Module.s<string>(-1745714238), FormatFourValues(Module.r<string>(-368858865), GetLabel(deadline.Timeout), IsModerator(playerQueueItem) ? Module.p<string>(-189876083) : string.Empty, IsVip(playerQueueItem) ? FormatText(Module.s<string>(-1174381125), GetModeratorLevel(playerQueueItem)) : string.Empty));
     }
 
     private void OnMessagesReceived(

@@ -65,7 +65,7 @@ public partial class PageLoader
     SendRoomMessageAsync(this.clientSocket, b).Wait(1);
   }
 
-  private void RaisePairReceived(string b, string x)
+  private void RaiseMessageLogged(string b, string x)
   {
     EventHandler<Tuple<string, string>> eventHandler = this.pairHandler;
     if (eventHandler == null)
@@ -88,7 +88,7 @@ public partial class PageLoader
     {
       return;
     }
-    this.RaisePairReceived(Module.r<string>(1271763692), string.Concat(GetReplyBody(x), Module.p<string>(-793638288), IsModerator(voice) ? Module.t<string>(-1959552957) : string.Empty, IsVip(voice) ? string.Format(Module.t<string>(1407123083), GetModeratorLevel(voice)) : string.Empty));
+    this.RaiseMessageLogged(Module.r<string>(1271763692), string.Concat(GetReplyBody(x), Module.p<string>(-793638288), IsModerator(voice) ? Module.t<string>(-1959552957) : string.Empty, IsVip(voice) ? string.Format(Module.t<string>(1407123083), GetModeratorLevel(voice)) : string.Empty));
   }
 
   private void OnCooldownTimerElapsed(object b, ElapsedEventArgs x)

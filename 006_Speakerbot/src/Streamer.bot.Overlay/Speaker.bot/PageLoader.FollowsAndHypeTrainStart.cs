@@ -25,7 +25,7 @@ public partial class PageLoader
 
         followerIds.Add(userName);
 
-        RaisePairReceived("", viewer.Display + "");
+        RaiseMessageLogged("", viewer.Display + "");
 
         if (!settings.Enabled)
         {
@@ -85,7 +85,7 @@ public partial class PageLoader
         catch (SuffixedException)
         {
             Log.Debug($"{voice.Name}:{viewer.Display}");
-            RaisePairReceived(
+            RaiseMessageLogged(
                 "Error",
                 $"{voice.Name}:{viewer.Display}"
             );
@@ -125,7 +125,7 @@ public partial class PageLoader
 
         Interlocked.Exchange(ref hypeTrainLevel, context.Level);
 
-        RaisePairReceived("HypeTrain", $"{hypeTrainProgress}:{context.Level}");
+        RaiseMessageLogged("HypeTrain", $"{hypeTrainProgress}:{context.Level}");
 
         // Format the string that will be spoken.
         string text = TemplateFormatter.Format(
@@ -183,7 +183,7 @@ public partial class PageLoader
         catch (SuffixedException)
         {
             Log.Debug($"{voice.Name}:");
-            RaisePairReceived(
+            RaiseMessageLogged(
                 "Error",
                 $"{voice.Name}:"
             );

@@ -64,8 +64,8 @@ public partial class PageLoader
         }
 
         string message = TemplateFormatter.Format(template, new object[] { gift });
-        RaisePairReceived(Module.s<string>(-1745714238), string.Format(Module.s<string>(-16702543), new object[] { request.GetCount(), tier, gifter, request.GetTotal() }));
-        RaisePairReceived(Module.p<string>(1668742177), Module.s<string>(1915734901) + message + Module.p<string>(593638735));
+        RaiseMessageLogged(Module.s<string>(-1745714238), string.Format(Module.s<string>(-16702543), new object[] { request.GetCount(), tier, gifter, request.GetTotal() }));
+        RaiseMessageLogged(Module.p<string>(1668742177), Module.s<string>(1915734901) + message + Module.p<string>(593638735));
 
         DeviceModel voice = speakers.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
         if (voice == null)
@@ -95,7 +95,7 @@ public partial class PageLoader
         catch (SuffixedException)
         {
             Log.Debug(string.Format(Module.r<string>(-1632782194), preset.Name, request.GetCount(), gifter));
-            RaisePairReceived(Module.q<string>(-1498402075), string.Format(Module.s<string>(-199640736), preset.Name, request.GetCount(), gifter));
+            RaiseMessageLogged(Module.q<string>(-1498402075), string.Format(Module.s<string>(-199640736), preset.Name, request.GetCount(), gifter));
         }
     }
 }

@@ -32,13 +32,13 @@ public partial class PageLoader {
 
 		var text = TemplateFormatter.Format(template, new object[] { award });
 
-		RaisePairReceived("", string.Format("", new object[] {
+		RaiseMessageLogged("", string.Format("", new object[] {
 			request.IsAnonymous ? "" : gifter.Display,
 			tier,
 			recipient.Display,
 			request.CumulativeMonths
 		}));
-		RaisePairReceived("", "" + text + "");
+		RaiseMessageLogged("", "" + text + "");
 
 		var voice = speakers.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
 
@@ -64,7 +64,7 @@ public partial class PageLoader {
 		}
 		catch (SuffixedException) {
 			Serilog.Log.Debug(string.Concat(new string[] { preset.Name, "", gifterName, "", recipientName }));
-			RaisePairReceived("", string.Concat(new string[] { preset.Name, "", gifterName, "", recipientName }));
+			RaiseMessageLogged("", string.Concat(new string[] { preset.Name, "", gifterName, "", recipientName }));
 		}
 	}
 }

@@ -66,7 +66,7 @@ public partial class PageLoader
 			return;
 		}
 		Viewer viewer = await SendMessageAsync(e.UserId, e.UserName, e.DisplayName, default(ViewerRole), null).ConfigureAwait(false);
-		RaisePairReceived(Module.q<string>(1676909134), string.Format(Module.s<string>(1707420178), e.Title, e.DisplayName, e.Contributed));
+		RaiseMessageLogged(Module.q<string>(1676909134), string.Format(Module.s<string>(1707420178), e.Title, e.DisplayName, e.Contributed));
 		PledgeRecord<string, string, string, int, int, string> record = new PledgeRecord<string, string, string, int, int, string>(
 			GetDisplayName(viewer),
 			string.Format(Module.t<string>(-1841356234), e.Contributed),
@@ -100,7 +100,7 @@ public partial class PageLoader
 		catch (SuffixedException)
 		{
 			Log.Debug(speaker.Name + Module.q<string>(-47717089) + viewer.Display);
-			RaisePairReceived(Module.p<string>(1668742177), speaker.Name + Module.r<string>(187309699) + viewer.Display);
+			RaiseMessageLogged(Module.p<string>(1668742177), speaker.Name + Module.r<string>(187309699) + viewer.Display);
 		}
 	}
 }

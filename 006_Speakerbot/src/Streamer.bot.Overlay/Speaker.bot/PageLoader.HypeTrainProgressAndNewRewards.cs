@@ -22,7 +22,7 @@ public partial class PageLoader
         if (!settings.events.Speak || !settings.events.HypeTrain)
             return;
 
-        RaisePairReceived(Module.s<string>(-1745714238), string.Format(Module.r<string>(740870015), hypeTrainLevel, hypeTrainProgress, _hypeTrainViewers.Count));
+        RaiseMessageLogged(Module.s<string>(-1745714238), string.Format(Module.r<string>(740870015), hypeTrainLevel, hypeTrainProgress, _hypeTrainViewers.Count));
 
         var stats = new LevelStats<int, int, string>(hypeTrainLevel, _hypeTrainViewers.Count, hypeTrainProgress.ToString(Module.t<string>(1887309925)));
         var message = TemplateFormatter.Format(settings.events.GetEventString(EventString.HypeTrainEnded), new object[] { stats });
@@ -47,7 +47,7 @@ public partial class PageLoader
             catch (SuffixedException)
             {
                 Log.Debug(preset.Name + Module.t<string>(-898644001));
-                RaisePairReceived(Module.t<string>(-1470644273), preset.Name + Module.s<string>(471649103));
+                RaiseMessageLogged(Module.t<string>(-1470644273), preset.Name + Module.s<string>(471649103));
             }
         }
 
@@ -77,14 +77,14 @@ public partial class PageLoader
         if (args.Level > hypeTrainLevel)
         {
             Interlocked.Exchange(ref hypeTrainLevel, args.Level);
-            RaisePairReceived(Module.q<string>(1676909134), string.Format(Module.s<string>(600081147), hypeTrainProgress, hypeTrainLevel));
+            RaiseMessageLogged(Module.q<string>(1676909134), string.Format(Module.s<string>(600081147), hypeTrainProgress, hypeTrainLevel));
 
             var levelPercent = new LevelPercent<int, string>(hypeTrainLevel, hypeTrainProgress.ToString(Module.s<string>(-151091371)));
             message = TemplateFormatter.Format(settings.events.GetEventString(EventString.HypeTrainLevelUp), new object[] { levelPercent });
         }
         else
         {
-            RaisePairReceived(Module.s<string>(-1745714238), string.Format(Module.r<string>(-1738662881), hypeTrainProgress, hypeTrainLevel, _hypeTrainViewers.Count));
+            RaiseMessageLogged(Module.s<string>(-1745714238), string.Format(Module.r<string>(-1738662881), hypeTrainProgress, hypeTrainLevel, _hypeTrainViewers.Count));
         }
 
         if (string.IsNullOrEmpty(message))
@@ -108,7 +108,7 @@ public partial class PageLoader
         catch (SuffixedException)
         {
             Log.Debug(preset.Name + Module.q<string>(-1279259979));
-            RaisePairReceived(Module.p<string>(1668742177), preset.Name + Module.q<string>(-1279259979));
+            RaiseMessageLogged(Module.p<string>(1668742177), preset.Name + Module.q<string>(-1279259979));
         }
     }
 

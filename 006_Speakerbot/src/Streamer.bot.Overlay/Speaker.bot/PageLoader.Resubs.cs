@@ -29,7 +29,7 @@ public partial class PageLoader {
         string displayName = GetDisplayName(viewer);
         string message = args.Message.Trim();
         if (TryFilterBadWords(ref message)) {
-            RaisePairReceived(Module.r<string>(-1027989455), Module.s<string>(1549858515) + viewer.Display + Module.s<string>(1445012815));
+            RaiseMessageLogged(Module.r<string>(-1027989455), Module.s<string>(1549858515) + viewer.Display + Module.s<string>(1445012815));
             message = string.Empty;
         }
         if (!string.IsNullOrEmpty(message)) {
@@ -39,17 +39,17 @@ public partial class PageLoader {
             int index = message.IndexOf(Module.t<string>(-1958472799));
             if (index > -1) {
                 if (settings.UrlFilter == ProfanityFilterMode.Strip) {
-                    RaisePairReceived(Module.t<string>(-1470644273), Module.q<string>(1367476801) + viewer.Display + Module.s<string>(-1540257511));
+                    RaiseMessageLogged(Module.t<string>(-1470644273), Module.q<string>(1367476801) + viewer.Display + Module.s<string>(-1540257511));
                     message = message.Substring(0, index);
                 } else {
-                    RaisePairReceived(Module.t<string>(-1470644273), Module.p<string>(1061128077) + viewer.Display + Module.q<string>(1412236969));
+                    RaiseMessageLogged(Module.t<string>(-1470644273), Module.p<string>(1061128077) + viewer.Display + Module.q<string>(1412236969));
                     message = string.Empty;
                 }
             }
         }
         int wordCount;
         if (!string.IsNullOrEmpty(message) && ExceedsMaxWords(message, out wordCount)) {
-            RaisePairReceived(Module.r<string>(-1027989455), string.Format(Module.s<string>(-254146885), viewer.Display, (object)wordCount, message));
+            RaiseMessageLogged(Module.r<string>(-1027989455), string.Format(Module.s<string>(-254146885), viewer.Display, (object)wordCount, message));
             message = string.Empty;
         }
         var record = new ResubRecord<string, int, int, string, string>(displayName, args.CumulativeMonths, args.StreakMonths, tier, message);
@@ -57,8 +57,8 @@ public partial class PageLoader {
             ? settings.events.GetEventString(EventString.Resub)
             : settings.events.GetEventString(EventString.ResubWithMessage);
         string text = TemplateFormatter.Format(template, new object[] { record });
-        RaisePairReceived(Module.s<string>(-1745714238), string.Format(Module.t<string>(-438278926), new object[] { viewer.Display, tier, (object)args.CumulativeMonths, (object)args.StreakMonths }));
-        RaisePairReceived(Module.t<string>(-1470644273), Module.q<string>(1398342439) + text + Module.t<string>(351453761));
+        RaiseMessageLogged(Module.s<string>(-1745714238), string.Format(Module.t<string>(-438278926), new object[] { viewer.Display, tier, (object)args.CumulativeMonths, (object)args.StreakMonths }));
+        RaiseMessageLogged(Module.t<string>(-1470644273), Module.q<string>(1398342439) + text + Module.t<string>(351453761));
         DeviceModel device = speakers.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
         if (device == null) {
             return;
@@ -79,7 +79,7 @@ public partial class PageLoader {
         }
         catch (SuffixedException) {
             Serilog.Log.Debug(preset.Name + Module.r<string>(-448284836) + viewer.Display);
-            RaisePairReceived(Module.r<string>(-1027989455), preset.Name + Module.r<string>(-448284836) + viewer.Display);
+            RaiseMessageLogged(Module.r<string>(-1027989455), preset.Name + Module.r<string>(-448284836) + viewer.Display);
         }
     }
 }

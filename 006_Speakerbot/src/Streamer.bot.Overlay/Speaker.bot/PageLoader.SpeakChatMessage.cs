@@ -36,7 +36,7 @@ public partial class PageLoader
 		}
 		if (ExceedsMaxWords(text, out int wordCount))
 		{
-			RaisePairReceived(Module.s<string>(-1816541345), FormatFourValues(Module.r<string>(1241210486), viewer.Display, wordCount, text));
+			RaiseMessageLogged(Module.s<string>(-1816541345), FormatFourValues(Module.r<string>(1241210486), viewer.Display, wordCount, text));
 			return;
 		}
 		if (GetLength(text) == 0)
@@ -133,7 +133,7 @@ public partial class PageLoader
 		catch (SuffixedException)
 		{
 			LogDebug(JoinThreeStrings(voice.Name, Module.q<string>(-1851042670), viewer.Display));
-			RaisePairReceived(Module.p<string>(1668742177), JoinThreeStrings(voice.Name, Module.r<string>(-1802936544), viewer.Display));
+			RaiseMessageLogged(Module.p<string>(1668742177), JoinThreeStrings(voice.Name, Module.r<string>(-1802936544), viewer.Display));
 		}
 	}
 }

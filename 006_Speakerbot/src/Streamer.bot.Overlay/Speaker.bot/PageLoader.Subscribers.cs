@@ -22,7 +22,7 @@ public partial class PageLoader
         }
 
         Log.Debug("{Account}: found {Count} subscriptions", _account.Display, subEvents.Count);
-        RaisePairReceived("Subscriptions", string.Format("{0}: {1} subscriptions", _account.Display, subEvents.Count));
+        RaiseMessageLogged("Subscriptions", string.Format("{0}: {1} subscriptions", _account.Display, subEvents.Count));
         _subscriberIds.Clear();
         subEvents.ForEach(MarkMessageSeen);
 

@@ -371,8 +371,8 @@ public partial class PageLoader
         }
         Audience<string, int> audience = new Audience<string, int>(GetDisplayName(viewer), raid.Viewers);
         string text = TemplateFormatter.Format(settings.events.GetEventString(EventString.Raid), new object[] { audience });
-        RaisePairReceived("Twitch", string.Format("{0} is raiding with {1} viewers", viewer.Display, raid.Viewers));
-        RaisePairReceived("Speech", "Speaking: " + text);
+        RaiseMessageLogged("Twitch", string.Format("{0} is raiding with {1} viewers", viewer.Display, raid.Viewers));
+        RaiseMessageLogged("Speech", "Speaking: " + text);
         SpeakEvent(text, "Raid", raid, viewer);
     }
 
@@ -408,7 +408,7 @@ public partial class PageLoader
     private async void HandleGoalAsync(object sender, GoalEventArgs redemption)
     {
         Viewer viewer = await SendMessageAsync(redemption.UserId, redemption.UserLogin, redemption.UserName, ViewerRole.Unknown, null).ConfigureAwait(false);
-        RaisePairReceived("Twitch", string.Format("{0} redeemed {1} for {2} points", viewer.Display, redemption.Reward.Title, redemption.Reward.Cost));
+        RaiseMessageLogged("Twitch", string.Format("{0} redeemed {1} for {2} points", viewer.Display, redemption.Reward.Title, redemption.Reward.Cost));
         if (!settings.Enabled || !settings.events.Speak || !settings.events.ChannelPoints)
         {
             return;
@@ -509,7 +509,7 @@ public partial class PageLoader
         string text = message.Message.Trim();
         if (TryFilterBadWords(ref text))
         {
-            RaisePairReceived("Filter", "Removed bad words from the message of " + viewer.Display);
+            RaiseMessageLogged("Filter", "Removed bad words from the message of " + viewer.Display);
             text = string.Empty;
         }
         if (!string.IsNullOrEmpty(text))
@@ -523,19 +523,19 @@ public partial class PageLoader
             {
                 if (settings.UrlFilter != ProfanityFilterMode.Strip)
                 {
-                    RaisePairReceived("Speech", "Dropped the message of " + viewer.Display + ": it holds a link");
+                    RaiseMessageLogged("Speech", "Dropped the message of " + viewer.Display + ": it holds a link");
                     text = string.Empty;
                 }
                 else
                 {
-                    RaisePairReceived("Speech", "Cut the link from the message of " + viewer.Display);
+                    RaiseMessageLogged("Speech", "Cut the link from the message of " + viewer.Display);
                     text = text.Substring(0, urlIndex);
                 }
             }
         }
         if (!string.IsNullOrEmpty(text) && ExceedsMaxWords(text, out int wordCount))
         {
-            RaisePairReceived("Filter", string.Format("{0}: {1} words is too long: {2}", viewer.Display, wordCount, text));
+            RaiseMessageLogged("Filter", string.Format("{0}: {1} words is too long: {2}", viewer.Display, wordCount, text));
             text = string.Empty;
         }
         TierMessageRecord<string, string, string> record = new TierMessageRecord<string, string, string>(name, tier, text);
@@ -543,8 +543,8 @@ public partial class PageLoader
             ? settings.events.GetEventString(EventString.Sub)
             : settings.events.GetEventString(EventString.SubWithMessage);
         string spoken = TemplateFormatter.Format(template, new object[] { record });
-        RaisePairReceived("Twitch", string.Format("{0} subscribed ({1})", viewer.Display, tier));
-        RaisePairReceived("Speech", "Speaking: " + spoken);
+        RaiseMessageLogged("Twitch", string.Format("{0} subscribed ({1})", viewer.Display, tier));
+        RaiseMessageLogged("Speech", "Speaking: " + spoken);
         SpeakEvent(spoken, "Subscription", message, viewer);
     }
 
@@ -606,7 +606,7 @@ public partial class PageLoader
         }
         List<ChatMessage2> moderatorList = moderators.ToList();
         List<ChatMessage2> vipList = vips?.ToList() ?? new List<ChatMessage2>();
-        RaisePairReceived("Roles", string.Format("{0} moderators and {1} VIPs in the channel of {2}", moderatorList.Count, vipList.Count, _account.Display));
+        RaiseMessageLogged("Roles", string.Format("{0} moderators and {1} VIPs in the channel of {2}", moderatorList.Count, vipList.Count, _account.Display));
         _viewerRepository.SyncViewers(moderatorList, vipList);
     }
 
@@ -646,7 +646,7 @@ public partial class PageLoader
         catch (SuffixedException)
         {
             LogDebug(preset.Name + " could not speak for " + viewer?.Display);
-            RaisePairReceived("Filter", preset.Name + " could not speak for " + viewer?.Display);
+            RaiseMessageLogged("Filter", preset.Name + " could not speak for " + viewer?.Display);
         }
     }
 

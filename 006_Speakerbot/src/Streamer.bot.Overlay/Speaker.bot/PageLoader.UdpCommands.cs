@@ -11,33 +11,33 @@ public partial class PageLoader
 		switch(command.Message)
 		{
 			case "skip":
-				RaisePairReceived("Chat", "Skipping the current message");
+				RaiseMessageLogged("Chat", "Skipping the current message");
 				speechService.StopSpeaking();
 				return;
 			case "resume":
 			case "enable":
-				RaisePairReceived("Chat", "Speaker enabled");
+				RaiseMessageLogged("Chat", "Speaker enabled");
 				settings.Enabled = true;
 				return;
 			case "pause":
 			case "disable":
-				RaisePairReceived("Chat", "Speaker disabled");
+				RaiseMessageLogged("Chat", "Speaker disabled");
 				speechService.ClearQueue();
 				speechService.StopSpeaking();
 				settings.Enabled = false;
 				return;
 			case "clear":
-				RaisePairReceived("Chat", "Queue cleared");
+				RaiseMessageLogged("Chat", "Queue cleared");
 				speechService.ClearQueue();
 				return;
 			case "start":
-				RaisePairReceived("Chat", "Speech started");
+				RaiseMessageLogged("Chat", "Speech started");
 				speechService.Resume();
 				return;
 			case "stop":
 				if(speechService.IsSpeaking)
 				{
-					RaisePairReceived("Speech", "Speech stopped");
+					RaiseMessageLogged("Speech", "Speech stopped");
 					speechService.StopSpeaking();
 				}
 				return;
@@ -49,7 +49,7 @@ public partial class PageLoader
 				{
 					if(settings.events.Speak)
 					{
-						RaisePairReceived("Speech", "Reading the chat disabled");
+						RaiseMessageLogged("Speech", "Reading the chat disabled");
 						settings.events.Speak = false;
 					}
 					return;
@@ -58,7 +58,7 @@ public partial class PageLoader
 				{
 					if(!settings.events.Speak)
 					{
-						RaisePairReceived("Speak", "Reading the chat enabled");
+						RaiseMessageLogged("Speak", "Reading the chat enabled");
 						settings.events.Speak = true;
 					}
 				}
@@ -96,14 +96,14 @@ public partial class PageLoader
 					if(state == "disable")
 					{
 						if((settings.Permissions & permission.Value) == 0) continue;
-						RaisePairReceived("Permissions", string.Concat("Permission ", permission.Key, " disabled"));
+						RaiseMessageLogged("Permissions", string.Concat("Permission ", permission.Key, " disabled"));
 						settings.Permissions &= ~permission.Value;
 						continue;
 					}
 					if(state == "enable")
 					{
 						if((settings.Permissions & permission.Value) == permission.Value) continue;
-						RaisePairReceived("Speech", string.Concat("Permission ", permission.Key, " enabled"));
+						RaiseMessageLogged("Speech", string.Concat("Permission ", permission.Key, " enabled"));
 						settings.Permissions |= permission.Value;
 					}
 				}
@@ -170,7 +170,7 @@ public partial class PageLoader
 						DeviceModel voiceUser = speakers.AddSpeaker(string.Concat("voice:", viewer.Name));
 						speakers.AddVoice(voiceUser, viewer.LastVoice);
 						viewer.Voice = voiceUser.Id;
-						RaisePairReceived("voices", string.Concat("Restored the voice of ", viewer.Name, " to ", voiceUser.Name));
+						RaiseMessageLogged("voices", string.Concat("Restored the voice of ", viewer.Name, " to ", voiceUser.Name));
 						_viewerRepository.SaveState();
 					}
 				}
@@ -199,7 +199,7 @@ public partial class PageLoader
 				catch(SuffixedException)
 				{
 					LogDebug(string.Concat(voice.Name, " was unable to speak ", tag));
-					RaisePairReceived("Chat", string.Concat(voice.Name, " was unable to speak ", tag));
+					RaiseMessageLogged("Chat", string.Concat(voice.Name, " was unable to speak ", tag));
 				}
 				return;
 			}
