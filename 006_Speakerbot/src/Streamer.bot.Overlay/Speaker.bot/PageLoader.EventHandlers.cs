@@ -87,42 +87,42 @@ public partial class PageLoader
       return this.UpdateViewersRolesAsync(messages, includeHidden);
     }
 
-    private void OnCommandReceived(
+    private void OnGiftBombReceived(
       object sender,
       CommandRequest request)
     {
       this.OnGiftBomb(request);
     }
 
-    private void ReplyAsync(
+    private void OnGiftSubscriptionReceived(
       object sender,
       ReplyRequest request)
     {
       this.OnGiftSubscription(request);
     }
 
-    private void ProcessRaidAsync(
+    private void OnChatMessageReceived(
       object sender,
       RaidRequest request)
     {
       this.ProcessChatMessage(request);
     }
 
-    private void ProcessWhisperAsync(
+    private void OnSubscriptionReceived(
       object sender,
       ClientConnectedEventArgs e)
     {
       this.OnSubscription(e);
     }
 
-    private void ProcessTimeoutAsync(
+    private void OnResubscriptionReceived(
       object sender,
       ClientDisconnectedEventArgs e)
     {
       this.OnResubscription(e);
     }
 
-    private void ProcessSubscriptionAsync(
+    private void OnWhisperReceived(
       object sender,
       ChatNoticeArgs e)
     {

@@ -76,7 +76,7 @@ public partial class PageLoader
   }
 
   [MethodImpl(MethodImplOptions.NoInlining)]
-  private void OnMessageReceived(object b, DeliveryInfo x)
+  private void OnMessageDeleted(object b, DeliveryInfo x)
   {
     ToggleState voice;
     if (!this.settings.StopAndSkipOnMessageDeleted)

@@ -143,15 +143,15 @@ public partial class PageLoader
         clientSocket = CreateChatRoom(Module.p<string>(-902337663), _api);
         SubscribeConnected(clientSocket, new EventHandler(OnChatConnectedAsync));
         SubscribeCloseStatus(clientSocket, new EventHandler<WebSocketCloseStatus>(OnChatClosed));
-        SubscribeChatMessage(clientSocket, new EventHandler<RaidRequest>(ProcessRaidAsync));
-        SubscribeWhisper(clientSocket, new EventHandler<ChatNoticeArgs>(ProcessSubscriptionAsync));
+        SubscribeChatMessage(clientSocket, new EventHandler<RaidRequest>(OnChatMessageReceived));
+        SubscribeWhisper(clientSocket, new EventHandler<ChatNoticeArgs>(OnWhisperReceived));
         SubscribeViewersJoined(clientSocket, new EventHandler<List<ChatterEntry>>(OnMessagesReceived));
         SubscribeViewersLeft(clientSocket, new EventHandler<List<ChatterEntry>>(DispatchMessagesAsync));
-        SubscribeSubscription(clientSocket, new EventHandler<ClientConnectedEventArgs>(ProcessWhisperAsync));
-        SubscribeResubscription(clientSocket, new EventHandler<ClientDisconnectedEventArgs>(ProcessTimeoutAsync));
-        SubscribeGiftSubscription(clientSocket, new EventHandler<ReplyRequest>(ReplyAsync));
-        SubscribeGiftBomb(clientSocket, new EventHandler<CommandRequest>(OnCommandReceived));
-        SubscribeMessageDeleted(clientSocket, new EventHandler<DeliveryInfo>(OnMessageReceived));
+        SubscribeSubscription(clientSocket, new EventHandler<ClientConnectedEventArgs>(OnSubscriptionReceived));
+        SubscribeResubscription(clientSocket, new EventHandler<ClientDisconnectedEventArgs>(OnResubscriptionReceived));
+        SubscribeGiftSubscription(clientSocket, new EventHandler<ReplyRequest>(OnGiftSubscriptionReceived));
+        SubscribeGiftBomb(clientSocket, new EventHandler<CommandRequest>(OnGiftBombReceived));
+        SubscribeMessageDeleted(clientSocket, new EventHandler<DeliveryInfo>(OnMessageDeleted));
 
         pubSub = CreateIrcClient();
         SubscribePubSubConnected(pubSub, new EventHandler(OnPubSubConnected));
