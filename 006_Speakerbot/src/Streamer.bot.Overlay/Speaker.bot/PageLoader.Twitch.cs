@@ -357,7 +357,7 @@ public partial class PageLoader
     }
 
     /// <summary>A raid (twin: SpeechEventHandler OnRaid, the RaidAnnouncement flow).</summary>
-    private async void OnMessageAsync(object sender, BanArgs raid)
+    private async void OnRaidAsync(object sender, BanArgs raid)
     {
         Viewer viewer = await SendMessageAsync(raid.UserId, raid.UserLogin, raid.UserName, default(ViewerRole), null).ConfigureAwait(false);
         if (!settings.Enabled || !settings.events.Speak || !settings.events.Raids)
@@ -377,7 +377,7 @@ public partial class PageLoader
     }
 
     /// <summary>A reward changed (twin: SpeechEventHandler OnRewardChanged, the RewardSubmission flow).</summary>
-    private void HandleCheerAsync(object sender, CheerEventArgs changed)
+    private void OnRewardUpdated(object sender, CheerEventArgs changed)
     {
         Character reward = settings.channelPoints.Rewards.FirstOrDefault(c => c.Id == changed.Id);
         if (reward == null)
@@ -392,7 +392,7 @@ public partial class PageLoader
     }
 
     /// <summary>A reward removed (twin: SpeechEventHandler OnRewardRemoved, the RewardRedemption flow).</summary>
-    private void HandleAnonCheerAsync(object sender, AnonymousCheerEventArgs removed)
+    private void OnRewardRemoved(object sender, AnonymousCheerEventArgs removed)
     {
         Character reward = settings.channelPoints.Rewards.FirstOrDefault(c => c.Id == removed.Id);
         if (reward == null)
@@ -405,7 +405,7 @@ public partial class PageLoader
     }
 
     /// <summary>A channel-point redemption (twin: the ChannelPoints state machine of PageLoader v0.1.1).</summary>
-    private async void HandleGoalAsync(object sender, GoalEventArgs redemption)
+    private async void OnRedemptionAsync(object sender, GoalEventArgs redemption)
     {
         Viewer viewer = await SendMessageAsync(redemption.UserId, redemption.UserLogin, redemption.UserName, ViewerRole.Unknown, null).ConfigureAwait(false);
         RaiseMessageLogged("Twitch", string.Format("{0} redeemed {1} for {2} points", viewer.Display, redemption.Reward.Title, redemption.Reward.Cost));

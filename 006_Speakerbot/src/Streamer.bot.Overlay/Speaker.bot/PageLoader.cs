@@ -167,11 +167,11 @@ public partial class PageLoader
         SubscribeEventSubCloseStatus(eventSub, new EventHandler<WebSocketCloseStatus>(OnEventSubClosed));
         SubscribeEventSubReconnecting(eventSub, new EventHandler(OnReconnectTick));
         SubscribeEventSubFollow(eventSub, new EventHandler<ClearChatArgs>(OnFollow));
-        SubscribeEventSubRaid(eventSub, new EventHandler<BanArgs>(OnMessageAsync));
+        SubscribeEventSubRaid(eventSub, new EventHandler<BanArgs>(OnRaidAsync));
         SubscribeEventSubRewardAdded(eventSub, new EventHandler<HubUnsubscribeEventArgs>(OnRewardAddedHandler));
-        SubscribeEventSubRewardUpdated(eventSub, new EventHandler<CheerEventArgs>(HandleCheerAsync));
-        SubscribeEventSubRewardRemoved(eventSub, new EventHandler<AnonymousCheerEventArgs>(HandleAnonCheerAsync));
-        SubscribeEventSubRedemption(eventSub, new EventHandler<GoalEventArgs>(HandleGoalAsync));
+        SubscribeEventSubRewardUpdated(eventSub, new EventHandler<CheerEventArgs>(OnRewardUpdated));
+        SubscribeEventSubRewardRemoved(eventSub, new EventHandler<AnonymousCheerEventArgs>(OnRewardRemoved));
+        SubscribeEventSubRedemption(eventSub, new EventHandler<GoalEventArgs>(OnRedemptionAsync));
         SubscribeEventSubHypeTrainBegan(eventSub, new EventHandler<EventContext>(OnHypeTrain));
         SubscribeEventSubHypeTrainProgressed(eventSub, new EventHandler<AudioEventArgs>(OnHypeTrainProgressionHandler));
         SubscribeEventSubHypeTrainEnded(eventSub, new EventHandler<HandlerArgs>(OnHypeTrainEndedHandler));
