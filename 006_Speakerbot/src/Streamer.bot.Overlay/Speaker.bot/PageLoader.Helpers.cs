@@ -266,7 +266,7 @@ public partial class PageLoader
         client.MessageDeleted += handler;
     }
 
-    internal static ChannelTransport CreateIrcClient()
+    internal static ChannelTransport CreatePubSubClient()
     {
         return new ChannelTransport();
     }
@@ -391,7 +391,7 @@ public partial class PageLoader
         timer.Start();
     }
 
-    internal static string GetSessionId(OAuthTokens message)
+    internal static string GetAccessToken(OAuthTokens message)
     {
         return message.AccessToken;
     }
@@ -411,7 +411,7 @@ public partial class PageLoader
         timer.Stop();
     }
 
-    internal static long GetSessionTicks(OAuthTokens message)
+    internal static long GetExpiresIn(OAuthTokens message)
     {
         return message.ExpiresIn;
     }

@@ -153,7 +153,7 @@ public partial class PageLoader
         SubscribeGiftBomb(clientSocket, new EventHandler<CommandRequest>(OnGiftBombReceived));
         SubscribeMessageDeleted(clientSocket, new EventHandler<DeliveryInfo>(OnMessageDeleted));
 
-        pubSub = CreateIrcClient();
+        pubSub = CreatePubSubClient();
         SubscribePubSubConnected(pubSub, new EventHandler(OnPubSubConnected));
         SubscribePubSubCloseStatus(pubSub, new EventHandler<WebSocketCloseStatus>(OnPubSubClosed));
         SubscribePubSubListenRequested(pubSub, new EventHandler(SyncSubscriptions));
@@ -203,11 +203,11 @@ public partial class PageLoader
         tokenReceivedTime = DateTime.Now;
 
         tokenStore.Upsert(KnownGuids.SecondId, message);
-        SetSessionToken(_api, GetSessionId(message));
+        SetSessionToken(_api, GetAccessToken(message));
 
         UnsubscribeTimerElapsed(_tokenRefreshTimer, new ElapsedEventHandler(OnPollTimerElapsedAsync));
         StopTimer(_tokenRefreshTimer);
-        SetTimerInterval(_tokenRefreshTimer, (GetSessionTicks(message) - TimeSpan.FromMinutes(10d).TotalSeconds) * 1000d);
+        SetTimerInterval(_tokenRefreshTimer, (GetExpiresIn(message) - TimeSpan.FromMinutes(10d).TotalSeconds) * 1000d);
         SubscribeTimerElapsed(_tokenRefreshTimer, new ElapsedEventHandler(OnPollTimerElapsedAsync));
         StartTimer(_tokenRefreshTimer);
     }
