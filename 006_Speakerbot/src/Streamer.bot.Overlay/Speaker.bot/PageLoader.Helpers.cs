@@ -141,7 +141,7 @@ public partial class PageLoader
         return new object();
     }
 
-    internal static ConnectOptions CreateMessageBuilder()
+    internal static ConnectOptions CreateSignInOptions()
     {
         return new ConnectOptions();
     }
@@ -196,17 +196,17 @@ public partial class PageLoader
         options.UserAgent = value;
     }
 
-    internal static ConnectionOptions CreateBuilderView(ConnectOptions options)
+    internal static ConnectionOptions CreateAuthClient(ConnectOptions options)
     {
         return new ConnectionOptions(options);
     }
 
-    internal static ChatChannel CreateChatChannel(string name)
+    internal static ChatChannel CreateApiClient(string clientId)
     {
-        return new ChatChannel(name);
+        return new ChatChannel(clientId);
     }
 
-    internal static global::ChatClient CreateChatRoom(string name, ChatChannel channel)
+    internal static global::ChatClient CreateChatClient(string name, ChatChannel channel)
     {
         return new global::ChatClient(name, channel);
     }
@@ -306,7 +306,7 @@ public partial class PageLoader
         transport.TimedOut += handler;
     }
 
-    internal static ChannelSubscription CreateChannelSubscription(ChatChannel channel)
+    internal static ChannelSubscription CreateEventSubClient(ChatChannel channel)
     {
         return new ChannelSubscription(channel);
     }

@@ -125,7 +125,7 @@ public partial class PageLoader
         _clientDefaults.ClientSecret = settings.twitch.ClientSecret;
 
         TokenReceived += new EventHandler<OAuthTokens>(OnTokenReceived);
-        ConnectOptions builder = CreateMessageBuilder();
+        ConnectOptions builder = CreateSignInOptions();
         SetName(builder, Module.s<string>(-1159368769));
         SetRedirectUri(builder, settings.twitch.RedirectUri);
         SetListenerPrefix(builder, settings.twitch.RedirectUri);
@@ -136,11 +136,11 @@ public partial class PageLoader
         SetValidateUrl(builder, settings.twitch.AuthUrl + Module.q<string>(1174571859));
         SetRevokeUrl(builder, settings.twitch.AuthUrl + Module.p<string>(901133621));
         SetUserAgent(builder, Module.s<string>(-1525245155));
-        authClient = CreateBuilderView(builder);
+        authClient = CreateAuthClient(builder);
 
-        _api = CreateChatChannel(_clientDefaults.ClientId);
+        _api = CreateApiClient(_clientDefaults.ClientId);
 
-        clientSocket = CreateChatRoom(Module.p<string>(-902337663), _api);
+        clientSocket = CreateChatClient(Module.p<string>(-902337663), _api);
         SubscribeConnected(clientSocket, new EventHandler(OnChatConnectedAsync));
         SubscribeCloseStatus(clientSocket, new EventHandler<WebSocketCloseStatus>(OnChatClosed));
         SubscribeChatMessage(clientSocket, new EventHandler<RaidRequest>(OnChatMessageReceived));
@@ -162,7 +162,7 @@ public partial class PageLoader
         SubscribePubSubBanned(pubSub, new EventHandler<BanEventArgs>(EnforceBanPolicy));
         SubscribePubSubTimedOut(pubSub, new EventHandler<TimeoutEventArgs>(OnUserTimedOut));
 
-        eventSub = CreateChannelSubscription(_api);
+        eventSub = CreateEventSubClient(_api);
         SubscribeEventSubConnected(eventSub, new EventHandler(OnEventSubConnected));
         SubscribeEventSubCloseStatus(eventSub, new EventHandler<WebSocketCloseStatus>(OnEventSubClosed));
         SubscribeEventSubReconnecting(eventSub, new EventHandler(OnReconnectTick));
