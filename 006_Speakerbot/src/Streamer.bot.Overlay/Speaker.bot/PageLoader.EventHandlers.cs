@@ -49,11 +49,11 @@ public partial class PageLoader
       this.RaiseMessageLogged(Module.s<string>(-1745714238), FormatFourValues(Module.r<string>(-368858865), GetLabel(deadline.Timeout), IsModerator(playerQueueItem) ? Module.p<string>(-189876083) : string.Empty, IsVip(playerQueueItem) ? FormatText(Module.s<string>(-1174381125), GetModeratorLevel(playerQueueItem)) : string.Empty));
     }
 
-    private void OnMessagesReceived(
+    private void OnViewersJoined(
       object sender,
-      List<ChatterEntry> messages)
+      List<ChatterEntry> viewers)
     {
-      this.SendQueuedBatch(messages);
+      this.SendQueuedBatch(viewers);
     }
 
     private void LogBanEvent(object sender, string message)
@@ -73,11 +73,11 @@ public partial class PageLoader
       return add;
     }
 
-    private void DispatchMessagesAsync(
+    private void OnViewersLeft(
       object sender,
-      List<ChatterEntry> messages)
+      List<ChatterEntry> viewers)
     {
-      this.SendBatch(messages);
+      this.SendBatch(viewers);
     }
 
     private Task SendBatchAsync(

@@ -351,7 +351,7 @@ public partial class PageLoader
 
     // ---- EventSub
 
-    private void OnReconnectTick(object sender, EventArgs e)
+    private void OnEventSubReconnecting(object sender, EventArgs e)
     {
         LogInformation("Twitch EventSub moves to another address");
     }

@@ -145,8 +145,8 @@ public partial class PageLoader
         SubscribeCloseStatus(clientSocket, new EventHandler<WebSocketCloseStatus>(OnChatClosed));
         SubscribeChatMessage(clientSocket, new EventHandler<RaidRequest>(OnChatMessageReceived));
         SubscribeWhisper(clientSocket, new EventHandler<ChatNoticeArgs>(OnWhisperReceived));
-        SubscribeViewersJoined(clientSocket, new EventHandler<List<ChatterEntry>>(OnMessagesReceived));
-        SubscribeViewersLeft(clientSocket, new EventHandler<List<ChatterEntry>>(DispatchMessagesAsync));
+        SubscribeViewersJoined(clientSocket, new EventHandler<List<ChatterEntry>>(OnViewersJoined));
+        SubscribeViewersLeft(clientSocket, new EventHandler<List<ChatterEntry>>(OnViewersLeft));
         SubscribeSubscription(clientSocket, new EventHandler<ClientConnectedEventArgs>(OnSubscriptionReceived));
         SubscribeResubscription(clientSocket, new EventHandler<ClientDisconnectedEventArgs>(OnResubscriptionReceived));
         SubscribeGiftSubscription(clientSocket, new EventHandler<ReplyRequest>(OnGiftSubscriptionReceived));
@@ -165,7 +165,7 @@ public partial class PageLoader
         eventSub = CreateEventSubClient(_api);
         SubscribeEventSubConnected(eventSub, new EventHandler(OnEventSubConnected));
         SubscribeEventSubCloseStatus(eventSub, new EventHandler<WebSocketCloseStatus>(OnEventSubClosed));
-        SubscribeEventSubReconnecting(eventSub, new EventHandler(OnReconnectTick));
+        SubscribeEventSubReconnecting(eventSub, new EventHandler(OnEventSubReconnecting));
         SubscribeEventSubFollow(eventSub, new EventHandler<ClearChatArgs>(OnFollow));
         SubscribeEventSubRaid(eventSub, new EventHandler<BanArgs>(OnRaidAsync));
         SubscribeEventSubRewardAdded(eventSub, new EventHandler<HubUnsubscribeEventArgs>(OnRewardAddedHandler));
