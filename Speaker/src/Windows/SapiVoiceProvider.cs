@@ -63,14 +63,14 @@ public class SapiVoiceProvider : WasapiAudioPlayer
             throw new ArgumentOutOfRangeException("Invalid voice " + query.VoiceName);
         }
 
-        synthesizer.Rate = (int)query.Weight;
+        synthesizer.Rate = (int)query.Rate;
         string content = TextNormalizer.TransformWords(query.Text);
 
         synthesizer.Volume = 100;
 
         System.Text.StringBuilder ssmlBuilder = new System.Text.StringBuilder();
         ssmlBuilder.Append($"<speak version=\"1.0\" xmlns=\"http://www.w3.org/2001/10/synthesis\" xml:lang=\"{installedVoice.VoiceInfo.Culture}\">");
-        ssmlBuilder.Append($"<voice name=\"{voiceNames[Math.Max(0, Math.Min(voiceNames.Count - 1, (int)query.Rate + 2))]}\">");
+        ssmlBuilder.Append($"<voice name=\"{voiceNames[Math.Max(0, Math.Min(voiceNames.Count - 1, (int)query.Pitch + 2))]}\">");
         ssmlBuilder.Append(content.EscapeMarkup());
         ssmlBuilder.Append("</voice></speak>");
 

@@ -70,7 +70,7 @@ public class AmazonPollyPlugin : WasapiAudioPlayer
         text = text.EscapeMarkup();
 
         var prosody = new List<string>();
-        double rate = args.Weight * 5.0;
+        double rate = args.Rate * 5.0;
         if (rate != 0.0)
         {
             if (rate < -100.0)
@@ -86,7 +86,7 @@ public class AmazonPollyPlugin : WasapiAudioPlayer
 
         if (!request.Engine.Equals(Engine.Neural))
         {
-            double pitch = (1.0 - args.Rate) * 5.0 * -1.0;
+            double pitch = (1.0 - args.Pitch) * 5.0 * -1.0;
             if (pitch != 0.0)
             {
                 if (pitch < -50.0)

@@ -966,7 +966,7 @@ public partial class MainForm : Form
 
     internal static double GetReportItemWidth(AudioSession args)
     {
-        return ((VoiceClip)args).Rate;
+        return ((VoiceClip)args).Pitch;
     }
 
     internal static double GetReportItemHeight(AudioSession args)
@@ -976,7 +976,7 @@ public partial class MainForm : Form
 
     internal static float GetReportItemScale(AudioSession args)
     {
-        return (float)((VoiceClip)args).Weight;
+        return (float)((VoiceClip)args).Rate;
     }
 
     internal static bool IsReportItemVisible(AudioSession args)

@@ -665,9 +665,9 @@ public class SpeechService : IRefreshable
             VoicePreset settings = new VoicePreset
             {
                 Name = item.VoiceName,
-                Pitch = item.Rate,
+                Pitch = item.Pitch,
                 Volume = item.Volume,
-                Rate = item.Weight
+                Rate = item.Rate
             };
             _voiceStore.RecordVoice(context.Unit, settings);
             _viewerStore.SetLastVoiceDevice(context.Unit, settings, item.RequestId);

@@ -59,13 +59,13 @@ public class AzureVoiceProvider : WasapiAudioPlayer {
 
 		var Ssml = TextNormalizer.TransformWords(clip.Text).EscapeMarkup();
 		var Builder = new List<string>();
-		var Rate = clip.Weight * 5d;
+		var Rate = clip.Rate * 5d;
 		if (Rate != 0) {
 			if (Rate < -50) Rate = -50;
 			if (Rate > 100) Rate = 100;
 			Builder.Add("rate=\"" + Rate.ToString("0") + "%\"");
 		}
-		var Pitch = ((1d - clip.Rate) * 5d) * -1;
+		var Pitch = ((1d - clip.Pitch) * 5d) * -1;
 		if (Pitch != 0) {
 			if (Pitch < -50) Pitch = -50;
 			if (Pitch > 50) Pitch = 50;

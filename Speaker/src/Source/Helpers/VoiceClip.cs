@@ -13,11 +13,11 @@ public class VoiceClip : AudioSession
 
     private string annotation;
 
-    private double rate;
+    private double pitch;
 
     private float volume;
 
-    private double weight;
+    private double rate;
 
     private bool isSsml;
 
@@ -113,15 +113,15 @@ public class VoiceClip : AudioSession
 
     internal object VoiceData => voice.Data;
 
-    public double Rate
+    public double Pitch
     {
         get
         {
-            return rate;
+            return pitch;
         }
         set
         {
-            rate = value;
+            pitch = value;
         }
     }
 
@@ -137,15 +137,15 @@ public class VoiceClip : AudioSession
         }
     }
 
-    public double Weight
+    public double Rate
     {
         get
         {
-            return weight;
+            return rate;
         }
         set
         {
-            weight = value;
+            rate = value;
         }
     }
 
@@ -293,7 +293,7 @@ public class VoiceClip : AudioSession
         }
     }
 
-    public VoiceClip(string text, bool isSsml, VoiceInfo voice, double rate = 1.0, float volume = 1f, double weight = 1.0, Guid? requestId = default(Guid?), object extra = null, bool skipPlayback = false)
+    public VoiceClip(string text, bool isSsml, VoiceInfo voice, double pitch = 1.0, float volume = 1f, double rate = 1.0, Guid? requestId = default(Guid?), object extra = null, bool skipPlayback = false)
     {
         CreatedUtc = DateTime.UtcNow;
         Id = Guid.NewGuid();
@@ -301,9 +301,9 @@ public class VoiceClip : AudioSession
         Text = text;
         IsSsml = isSsml;
         this.voice = voice;
-        this.rate = rate;
+        this.pitch = pitch;
         this.volume = volume;
-        this.weight = weight;
+        this.rate = rate;
         this.extra = extra;
         SkipPlayback = skipPlayback;
     }
@@ -316,9 +316,9 @@ public class VoiceClip : AudioSession
         (!IsBlank(Label)) ? "tagged; " : "",
         VoiceName,
         EngineName,
-        Rate,
+        Pitch,
         Volume,
-        Weight,
+        Rate,
         IsSsml ? Module.r<string>(-1904458548) : ""
         });
     }

@@ -81,7 +81,7 @@ public class AcapelaCloudProvider : WasapiAudioPlayer
     {
         var voice = request.VoiceData as AcapelaVoice;
 
-        double pitch = (request.Weight - 1d) * 10d + 100d;
+        double pitch = (request.Rate - 1d) * 10d + 100d;
         if (pitch != 0d)
         {
             if (pitch < 30d)
@@ -90,7 +90,7 @@ public class AcapelaCloudProvider : WasapiAudioPlayer
                 pitch = 300d;
         }
 
-        double rate = request.Rate * 5d + 100d;
+        double rate = request.Pitch * 5d + 100d;
         if (rate != 0d)
         {
             if (rate < 50d)

@@ -64,7 +64,7 @@ public class GoogleSpeaker : WasapiAudioPlayer
         sb.Append("<speak>");
 
         var prosody = new List<string>();
-        double rate = 100 + req.Weight * 5;
+        double rate = 100 + req.Rate * 5;
         if (rate > 200)
         {
             rate = 200;
@@ -78,7 +78,7 @@ public class GoogleSpeaker : WasapiAudioPlayer
             prosody.Add("rate=\"" + rate.ToString("0.##") + "%\"");
         }
 
-        double pitch = (1 - req.Rate) * 5 * -1;
+        double pitch = (1 - req.Pitch) * 5 * -1;
         if (pitch > 100)
         {
             pitch = 100;

@@ -61,7 +61,7 @@ public class AllaVelVoiceProvider : WasapiAudioPlayer
         var voice = clip.VoiceData as AllaVelVoice;
         var text = TextNormalizer.TransformWords(clip.Text).EscapeMarkup();
 
-        double rate = 100d + clip.Weight * 5d;
+        double rate = 100d + clip.Rate * 5d;
         if (rate < -190d)
             rate = -190d;
         else if (rate > 200d)
@@ -71,7 +71,7 @@ public class AllaVelVoiceProvider : WasapiAudioPlayer
         if (rate != 100d)
             xw.Add("rate=\"" + rate.ToString("0") + "%\"");
 
-        double volume = (1d - clip.Rate) * 5d * -1d;
+        double volume = (1d - clip.Pitch) * 5d * -1d;
         if (volume != 0d)
         {
             if (volume < -100d)

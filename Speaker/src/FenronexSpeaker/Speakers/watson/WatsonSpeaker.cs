@@ -59,7 +59,7 @@ public class WatsonSpeaker : WasapiAudioPlayer
         var voice = request.VoiceData as IBM.Watson.TextToSpeech.v1.Model.Voice;
         var prosody = new List<string>();
 
-        double pitch = request.Weight * 5d;
+        double pitch = request.Rate * 5d;
         if (pitch != 0)
         {
             if (pitch < -100)
@@ -74,7 +74,7 @@ public class WatsonSpeaker : WasapiAudioPlayer
             prosody.Add("pitch=\"" + pitch.ToString("0") + "%\"");
         }
 
-        double rate = (1d - request.Rate) * 5d * -1d;
+        double rate = (1d - request.Pitch) * 5d * -1d;
         if (rate != 0)
         {
             if (rate < -100)

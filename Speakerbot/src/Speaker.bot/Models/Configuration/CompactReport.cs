@@ -11,9 +11,9 @@ public class CompactReport : ReportBase
     public string FormatCompact()
     {
         return string.Format(Module.q<string>(1931548378), Measurement.VoiceName,
-            Measurement.Rate,
+            Measurement.Pitch,
             Measurement.Volume,
-            Measurement.Weight,
+            Measurement.Rate,
             Measurement.IsSsml ? Module.r<string>(736522935) : string.Empty,
             Caption,
             Label);

@@ -9,9 +9,9 @@ public class EventReport : ReportBase
     public override string ToString()
     {
         return string.Format(Module.r<string>(111112802), Measurement.VoiceName,
-            Measurement.Rate,
+            Measurement.Pitch,
             Measurement.Volume,
-            Measurement.Weight,
+            Measurement.Rate,
             Measurement.IsSsml ? Module.r<string>(736522935) : string.Empty,
             Message,
             Label);

@@ -13,9 +13,9 @@ public class MeasurementReport : ReportBase
     public string FormatMeasurement()
     {
         return string.Format(Module.r<string>(111112802), Measurement.VoiceName,
-            Measurement.Rate,
+            Measurement.Pitch,
             Measurement.Volume,
-            Measurement.Weight,
+            Measurement.Rate,
             Measurement.IsSsml ? Module.r<string>(736522935) : string.Empty,
             Unit.Display,
             Label);

@@ -11,9 +11,9 @@ public class SummaryReport : ReportBase
     public string FormatSummary()
     {
         return string.Format(Module.s<string>(1366025229), Measurement.VoiceName,
-            Measurement.Rate,
+            Measurement.Pitch,
             Measurement.Volume,
-            Measurement.Weight,
+            Measurement.Rate,
             Measurement.IsSsml ? Module.p<string>(-942405177) : string.Empty,
             Suffix,
             Label);

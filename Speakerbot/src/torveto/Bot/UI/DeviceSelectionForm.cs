@@ -106,7 +106,7 @@ public partial class DeviceSelectionForm : System.Windows.Forms.Form
         if (_historyListBox.SelectedItem is VoiceClip entry)
         {
             _testTextBox.Text = entry.Text.Trim();
-            _rateTextBox.Text = entry.Weight.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            _rateTextBox.Text = entry.Rate.ToString(System.Globalization.CultureInfo.InvariantCulture);
             _volumeTextBox.Text = entry.Volume.ToString(System.Globalization.CultureInfo.InvariantCulture);
             int i = _voiceComboBox.FindString(entry.VoiceName);
             _voiceComboBox.SelectedIndex = i;
