@@ -981,7 +981,7 @@ public partial class MainForm : Form
 
     internal static bool IsReportItemVisible(AudioSession args)
     {
-        return ((VoiceClip)args).IsSsml;
+        return ((VoiceClip)args).IsRandomVoice;
     }
 
     internal static string FormatWithArguments(string format, object[] args)

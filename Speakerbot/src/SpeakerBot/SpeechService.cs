@@ -660,7 +660,7 @@ public class SpeechService : IRefreshable
         }
 
         MeasurementReport context = report as MeasurementReport;
-        if (context != null && item.IsSsml)
+        if (context != null && item.IsRandomVoice)
         {
             VoicePreset settings = new VoicePreset
             {

@@ -19,7 +19,7 @@ public class VoiceClip : AudioSession
 
     private double rate;
 
-    private bool isSsml;
+    private bool isRandomVoice;
 
     private string label;
 
@@ -149,15 +149,15 @@ public class VoiceClip : AudioSession
         }
     }
 
-    public bool IsSsml
+    public bool IsRandomVoice
     {
         get
         {
-            return isSsml;
+            return isRandomVoice;
         }
         set
         {
-            isSsml = value;
+            isRandomVoice = value;
         }
     }
 
@@ -293,13 +293,13 @@ public class VoiceClip : AudioSession
         }
     }
 
-    public VoiceClip(string text, bool isSsml, VoiceInfo voice, double pitch = 1.0, float volume = 1f, double rate = 1.0, Guid? requestId = default(Guid?), object extra = null, bool skipPlayback = false)
+    public VoiceClip(string text, bool isRandomVoice, VoiceInfo voice, double pitch = 1.0, float volume = 1f, double rate = 1.0, Guid? requestId = default(Guid?), object extra = null, bool skipPlayback = false)
     {
         CreatedUtc = DateTime.UtcNow;
         Id = Guid.NewGuid();
         RequestId = requestId;
         Text = text;
-        IsSsml = isSsml;
+        IsRandomVoice = isRandomVoice;
         this.voice = voice;
         this.pitch = pitch;
         this.volume = volume;
@@ -319,7 +319,7 @@ public class VoiceClip : AudioSession
         Pitch,
         Volume,
         Rate,
-        IsSsml ? Module.r<string>(-1904458548) : ""
+        IsRandomVoice ? Module.r<string>(-1904458548) : ""
         });
     }
 

@@ -14,7 +14,7 @@ public class CompactReport : ReportBase
             Measurement.Pitch,
             Measurement.Volume,
             Measurement.Rate,
-            Measurement.IsSsml ? Module.r<string>(736522935) : string.Empty,
+            Measurement.IsRandomVoice ? Module.r<string>(736522935) : string.Empty,
             Caption,
             Label);
     }

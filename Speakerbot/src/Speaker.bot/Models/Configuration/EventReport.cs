@@ -12,7 +12,7 @@ public class EventReport : ReportBase
             Measurement.Pitch,
             Measurement.Volume,
             Measurement.Rate,
-            Measurement.IsSsml ? Module.r<string>(736522935) : string.Empty,
+            Measurement.IsRandomVoice ? Module.r<string>(736522935) : string.Empty,
             Message,
             Label);
     }

@@ -16,7 +16,7 @@ public class MeasurementReport : ReportBase
             Measurement.Pitch,
             Measurement.Volume,
             Measurement.Rate,
-            Measurement.IsSsml ? Module.r<string>(736522935) : string.Empty,
+            Measurement.IsRandomVoice ? Module.r<string>(736522935) : string.Empty,
             Unit.Display,
             Label);
     }

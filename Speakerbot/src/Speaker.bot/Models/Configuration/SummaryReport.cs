@@ -14,7 +14,7 @@ public class SummaryReport : ReportBase
             Measurement.Pitch,
             Measurement.Volume,
             Measurement.Rate,
-            Measurement.IsSsml ? Module.p<string>(-942405177) : string.Empty,
+            Measurement.IsRandomVoice ? Module.p<string>(-942405177) : string.Empty,
             Suffix,
             Label);
     }
