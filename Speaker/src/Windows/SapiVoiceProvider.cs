@@ -99,7 +99,7 @@ public class SapiVoiceProvider : WasapiAudioPlayer
 
         if (!query.SkipPlayback)
         {
-            PlayBuffered(provider, query.RequestId, query.Volume);
+            PlayBuffered(provider, query.DeviceId, query.Volume);
         }
     }
 }

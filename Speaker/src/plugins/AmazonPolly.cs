@@ -140,7 +140,7 @@ public class AmazonPollyPlugin : WasapiAudioPlayer
             {
                 return;
             }
-            PlayBuffered(provider, args.RequestId, args.Volume);
+            PlayBuffered(provider, args.DeviceId, args.Volume);
         }
     }
 }

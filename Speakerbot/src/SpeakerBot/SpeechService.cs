@@ -670,7 +670,7 @@ public class SpeechService : IRefreshable
                 Rate = item.Rate
             };
             _voiceStore.RecordVoice(context.Unit, settings);
-            _viewerStore.SetLastVoiceDevice(context.Unit, settings, item.RequestId);
+            _viewerStore.SetLastVoiceDevice(context.Unit, settings, item.DeviceId);
         }
 
         SpeechRendered?.Invoke(this, item);

@@ -134,7 +134,7 @@ public class AzureVoiceProvider : WasapiAudioPlayer {
 			clip.Length = Buff.BufferDuration;
 
 			if (!clip.SkipPlayback)
-				PlayBuffered(Buff, clip.RequestId, clip.Volume);
+				PlayBuffered(Buff, clip.DeviceId, clip.Volume);
 		}
 	}
 }

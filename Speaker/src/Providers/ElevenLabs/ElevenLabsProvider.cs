@@ -59,7 +59,7 @@ public class SpeechProvider : WasapiAudioPlayer
 
         if (!clip.SkipPlayback)
         {
-            PlayMp3File(mp3, clip.RequestId, clip.Volume);
+            PlayMp3File(mp3, clip.DeviceId, clip.Volume);
             memory.Dispose();
             mp3.Dispose();
         }

@@ -7,7 +7,7 @@ public class VoiceClip : AudioSession
 
     private Guid id;
 
-    private Guid? requestId;
+    private Guid? deviceId;
 
     private string text;
 
@@ -69,15 +69,15 @@ public class VoiceClip : AudioSession
         }
     }
 
-    public Guid? RequestId
+    public Guid? DeviceId
     {
         get
         {
-            return requestId;
+            return deviceId;
         }
         set
         {
-            requestId = value;
+            deviceId = value;
         }
     }
 
@@ -293,11 +293,11 @@ public class VoiceClip : AudioSession
         }
     }
 
-    public VoiceClip(string text, bool isRandomVoice, VoiceInfo voice, double pitch = 1.0, float volume = 1f, double rate = 1.0, Guid? requestId = default(Guid?), object extra = null, bool skipPlayback = false)
+    public VoiceClip(string text, bool isRandomVoice, VoiceInfo voice, double pitch = 1.0, float volume = 1f, double rate = 1.0, Guid? deviceId = default(Guid?), object extra = null, bool skipPlayback = false)
     {
         CreatedUtc = DateTime.UtcNow;
         Id = Guid.NewGuid();
-        RequestId = requestId;
+        DeviceId = deviceId;
         Text = text;
         IsRandomVoice = isRandomVoice;
         this.voice = voice;

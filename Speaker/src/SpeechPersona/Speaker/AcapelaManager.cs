@@ -116,7 +116,7 @@ public class AcapelaCloudProvider : WasapiAudioPlayer
 
         if (!request.SkipPlayback)
         {
-            PlayBuffered(provider, request.RequestId, request.Volume);
+            PlayBuffered(provider, request.DeviceId, request.Volume);
         }
 
         stream.Dispose();

@@ -144,7 +144,7 @@ public class GoogleSpeaker : WasapiAudioPlayer
         OnRendered(Registration.Attribute.Id);
         if (!req.SkipPlayback)
         {
-            PlayBuffered(bf, req.RequestId, req.Volume);
+            PlayBuffered(bf, req.DeviceId, req.Volume);
         }
     }
 

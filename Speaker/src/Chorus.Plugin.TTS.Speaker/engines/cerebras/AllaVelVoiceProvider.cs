@@ -115,7 +115,7 @@ public class AllaVelVoiceProvider : WasapiAudioPlayer
         if (clip.SkipPlayback)
             return;
 
-        PlayBuffered(bwp, clip.RequestId, clip.Volume);
+        PlayBuffered(bwp, clip.DeviceId, clip.Volume);
         ms.Dispose();
     }
 

@@ -139,7 +139,7 @@ public class WatsonSpeaker : WasapiAudioPlayer
 
         if (!request.SkipPlayback)
         {
-            PlayBuffered(bWProvider, request.RequestId, request.Volume);
+            PlayBuffered(bWProvider, request.DeviceId, request.Volume);
         }
     }
 

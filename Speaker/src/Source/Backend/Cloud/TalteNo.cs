@@ -57,7 +57,7 @@ namespace Speaker
             OnRendered(Registration.Attribute.Id);
             if (!req.SkipPlayback)
             {
-                PlayMp3File(mp3, req.RequestId, req.Volume);
+                PlayMp3File(mp3, req.DeviceId, req.Volume);
                 stream.Dispose();
                 mp3.Dispose();
             }

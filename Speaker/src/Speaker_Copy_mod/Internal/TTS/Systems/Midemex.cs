@@ -84,7 +84,7 @@ public class MidemexService : WasapiAudioPlayer
 
         if (processable.SkipPlayback) return;
 
-        PlayBuffered(p, processable.RequestId, processable.Volume);
+        PlayBuffered(p, processable.DeviceId, processable.Volume);
         ms.Dispose();
     }
 
