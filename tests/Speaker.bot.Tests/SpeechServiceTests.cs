@@ -87,8 +87,8 @@ public class SpeechServiceTests
         var speech = Start();
         var spoken = new ConcurrentQueue<string>();
         var cancelled = new ConcurrentQueue<string>();
-        speech.SpeechFinished += (s, clip) => spoken.Enqueue(((ReportBase)clip.Extra).Label);
-        speech.SpeechCancelled += (s, clip) => cancelled.Enqueue(((ReportBase)clip.Extra).Label);
+        speech.SpeechFinished += (s, clip) => spoken.Enqueue(((ReportBase)clip.Context).Label);
+        speech.SpeechCancelled += (s, clip) => cancelled.Enqueue(((ReportBase)clip.Context).Label);
         var ann = new Viewer { Id = "1", Name = "ann" };
         var bob = new Viewer { Id = "2", Name = "bob" };
         var voice = new VoicePreset { Name = Voice, Volume = 1, Rate = 1, Pitch = 1 };

@@ -48,8 +48,8 @@ public class TwitchTests
             Speech.ConnectEngines();
             Assert.True(started.Wait(30000));
             Speech.Pause();
-            Speech.SpeechQueued += (s, clip) => Queued.Enqueue(((ReportBase)clip.Extra).Label);
-            Speech.SpeechCancelled += (s, clip) => Cancelled.Enqueue(((ReportBase)clip.Extra).Label);
+            Speech.SpeechQueued += (s, clip) => Queued.Enqueue(((ReportBase)clip.Context).Label);
+            Speech.SpeechCancelled += (s, clip) => Cancelled.Enqueue(((ReportBase)clip.Context).Label);
             Twitch = new PageLoader(Settings, TokenStore2.Open(), viewers, new RewardRedemptionStore(), speakers, Speech,
                 new UdpDiscoveryListener(Settings));
         }

@@ -956,7 +956,7 @@ public partial class MainForm : Form
 
     internal static object GetReportItemData(AudioSession args)
     {
-        return ((VoiceClip)args).Extra;
+        return ((VoiceClip)args).Context;
     }
 
     internal static string GetReportItemTitle(AudioSession args)

@@ -333,7 +333,7 @@ public partial class MainForm
 
         internal void AddItem()
         {
-            if (((VoiceClip)Item).Extra is ReportBase report)
+            if (((VoiceClip)Item).Context is ReportBase report)
             {
                 Form.presets.Add(report);
             }
@@ -351,7 +351,7 @@ public partial class MainForm
         {
             Form.sessionListBox.ClearSelected();
             Form.channels.Remove(Item);
-            var report = ((VoiceClip)Item).Extra as ReportBase;
+            var report = ((VoiceClip)Item).Context as ReportBase;
             Form.Log("Speak", report?.ToString() ?? ((VoiceClip)Item).Text, report);
             Form.usageTracker.RecordUsage((report as MeasurementReport)?.Unit?.Id ?? string.Empty, Item);
             Form.SaveAudioFile(Item);

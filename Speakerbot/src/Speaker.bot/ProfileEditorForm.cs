@@ -134,7 +134,7 @@ public class ProfileEditorForm : Form
 			BeginInvoke(new Action(delegate
 			{
 				label1.Text = Module.q<string>(1379432806);
-				if (x.Extra is TargetDisplay)
+				if (x.Context is TargetDisplay)
 				{
 					listBox1.Items.Add(x);
 				}
@@ -160,7 +160,7 @@ public class ProfileEditorForm : Form
 		{
 			textBox2.Text = obj.Text.Trim();
 			textBox3.Text = obj.Volume.ToString(CultureInfo.InvariantCulture);
-			VoicePreset target = ((TargetDisplay)obj.Extra).Target;
+			VoicePreset target = ((TargetDisplay)obj.Context).Target;
 			textBox1.Text = target.Pitch.ToString(CultureInfo.InvariantCulture);
 			trackBar1.Value = (int)Math.Round(target.Rate * 100f);
 			comboBox1.SelectedIndex = comboBox1.FindString(obj.VoiceName);

@@ -617,7 +617,7 @@ public class SpeechService : IRefreshable
 
     private void OnEngineSpeechFinished(object sender, VoiceClip item)
     {
-        ReportBase context = item.Extra as ReportBase;
+        ReportBase context = item.Context as ReportBase;
         if (context != null)
         {
             context.Measurement = item;
@@ -628,7 +628,7 @@ public class SpeechService : IRefreshable
 
     private void OnEngineSpeechFailed(object sender, VoiceClip item)
     {
-        ReportBase report = item.Extra as ReportBase;
+        ReportBase report = item.Context as ReportBase;
         if (report != null)
         {
             report.Measurement = item;
@@ -653,7 +653,7 @@ public class SpeechService : IRefreshable
         item.VoiceType = EngineIds.FirstOrDefault(pair => pair.Value == item.EngineId).Key;
         item.CharacterCount = item.Text.Length;
         item.SsmlCharacterCount = item.Annotation?.Length ?? 0;
-        ReportBase report = item.Extra as ReportBase;
+        ReportBase report = item.Context as ReportBase;
         if (report != null)
         {
             report.Measurement = item;
@@ -745,7 +745,7 @@ public class SpeechService : IRefreshable
     {
         return _engine.QueueItems().Any(item =>
         {
-            MeasurementReport context = item?.Extra as MeasurementReport;
+            MeasurementReport context = item?.Context as MeasurementReport;
             if (context == null)
             {
                 return false;
@@ -764,7 +764,7 @@ public class SpeechService : IRefreshable
     {
         return _engine.CancelWhere(item =>
         {
-            MeasurementReport context = item?.Extra as MeasurementReport;
+            MeasurementReport context = item?.Context as MeasurementReport;
             if (context == null)
             {
                 return false;

@@ -23,7 +23,7 @@ public class VoiceClip : AudioSession
 
     private string label;
 
-    private object extra;
+    private object context;
 
     private int textLength;
 
@@ -173,15 +173,15 @@ public class VoiceClip : AudioSession
         }
     }
 
-    public object Extra
+    public object Context
     {
         get
         {
-            return extra;
+            return context;
         }
         set
         {
-            extra = value;
+            context = value;
         }
     }
 
@@ -293,7 +293,7 @@ public class VoiceClip : AudioSession
         }
     }
 
-    public VoiceClip(string text, bool isRandomVoice, VoiceInfo voice, double pitch = 1.0, float volume = 1f, double rate = 1.0, Guid? deviceId = default(Guid?), object extra = null, bool skipPlayback = false)
+    public VoiceClip(string text, bool isRandomVoice, VoiceInfo voice, double pitch = 1.0, float volume = 1f, double rate = 1.0, Guid? deviceId = default(Guid?), object context = null, bool skipPlayback = false)
     {
         CreatedUtc = DateTime.UtcNow;
         Id = Guid.NewGuid();
@@ -304,7 +304,7 @@ public class VoiceClip : AudioSession
         this.pitch = pitch;
         this.volume = volume;
         this.rate = rate;
-        this.extra = extra;
+        this.context = context;
         SkipPlayback = skipPlayback;
     }
 

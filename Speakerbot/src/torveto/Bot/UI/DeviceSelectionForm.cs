@@ -85,7 +85,7 @@ public partial class DeviceSelectionForm : System.Windows.Forms.Form
             BeginInvoke(new System.Action(() =>
             {
                 _statusLabel.Text = Module.s<string>(-1315497973);
-                if (entry.Extra is TargetDisplay)
+                if (entry.Context is TargetDisplay)
                 {
                     _historyListBox.Items.Add(entry);
                 }
