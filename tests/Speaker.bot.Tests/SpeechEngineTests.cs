@@ -97,8 +97,8 @@ public class SpeechEngineTests
         Assert.True(WaitFor(() => started == 1));
 
         var cancelled = engine.CancelWhere(clip => clip?.Text == "Second line.");
-        Assert.Equal(1, cancelled.Level);
-        Assert.False(cancelled.IsEnabled);
+        Assert.Equal(1, cancelled.WaitingCancelledCount);
+        Assert.False(cancelled.CurrentStopped);
         engine.Skip();
 
         Assert.Empty(engine.QueueItems());

@@ -100,8 +100,8 @@ public class SpeechServiceTests
         var banned = speech.CancelViewerMessages("2");
         speech.Resume();
 
-        Assert.Equal((1, false), (deleted.Level, deleted.IsEnabled));
-        Assert.Equal(1, banned.Level);
+        Assert.Equal((1, false), (deleted.WaitingCancelledCount, deleted.CurrentStopped));
+        Assert.Equal(1, banned.WaitingCancelledCount);
         for (var i = 0; i < 300 && (spoken.Count < 1 || cancelled.Count < 2); i++) Thread.Sleep(100);
         Assert.Equal(new[] { "First." }, spoken.ToArray());
         Assert.Equal(new[] { "Second.", "Third." }, cancelled.ToArray());

@@ -1,42 +1,42 @@
 public class ToggleState
 {
-    private bool _isEnabled = false;
-    private bool _isVisible = false;
-    private int _level;
+    private bool _currentStopped = false;
+    private bool _waitingCancelled = false;
+    private int _waitingCancelledCount;
 
-    public bool IsEnabled
+    public bool CurrentStopped
     {
         get
         {
-            return this._isEnabled;
+            return this._currentStopped;
         }
         set
         {
-            this._isEnabled = value;
+            this._currentStopped = value;
         }
     }
 
-    public bool IsVisible
+    public bool WaitingCancelled
     {
         get
         {
-            return this._isVisible;
+            return this._waitingCancelled;
         }
         set
         {
-            this._isVisible = value;
+            this._waitingCancelled = value;
         }
     }
 
-    public int Level
+    public int WaitingCancelledCount
     {
         get
         {
-            return this._level;
+            return this._waitingCancelledCount;
         }
         set
         {
-            this._level = value;
+            this._waitingCancelledCount = value;
         }
     }
 }

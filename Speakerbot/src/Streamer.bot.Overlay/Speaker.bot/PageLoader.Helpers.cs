@@ -488,12 +488,12 @@ public partial class PageLoader
 
     internal static bool IsModerator(ToggleState envelope)
     {
-        return envelope.IsEnabled;
+        return envelope.CurrentStopped;
     }
 
     internal static bool IsVip(ToggleState envelope)
     {
-        return envelope.IsVisible;
+        return envelope.WaitingCancelled;
     }
 
     internal static string GetReplyBody(DeliveryInfo reply)
@@ -503,7 +503,7 @@ public partial class PageLoader
 
     internal static int GetModeratorLevel(ToggleState envelope)
     {
-        return envelope.Level;
+        return envelope.WaitingCancelledCount;
     }
 
     internal static string FormatText(string format, object value)

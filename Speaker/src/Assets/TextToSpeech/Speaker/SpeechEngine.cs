@@ -441,14 +441,14 @@ public class SpeechEngine
             if (!predicate(item)) continue;
 
             item.IsCancelled = true;
-            result.IsVisible = true;
-            result.Level++;
+            result.WaitingCancelled = true;
+            result.WaitingCancelledCount++;
         }
 
         if (predicate(_current))
         {
             Stop();
-            result.IsEnabled = true;
+            result.CurrentStopped = true;
         }
 
         if (!wasPaused)
