@@ -9,7 +9,7 @@ public static class PluginRegistry
 {
     public static List<TypeAttributePair2> Plugins { get; }
 
-    public static Dictionary<string, TypeAttributePair2> PluginsByName { get; }
+    public static Dictionary<string, TypeAttributePair2> PluginsById { get; }
 
     public static Dictionary<Type, TypeAttributePair2> PluginsByType { get; }
 
@@ -23,7 +23,7 @@ public static class PluginRegistry
             orderby plugin.Attribute.Name
             select plugin
         ).ToList();
-        PluginsByName = Plugins.ToDictionary(plugin => plugin.Attribute.Id);
+        PluginsById = Plugins.ToDictionary(plugin => plugin.Attribute.Id);
         PluginsByType = Plugins.ToDictionary(plugin => plugin.Type);
     }
 }

@@ -14,7 +14,7 @@ public partial class JsonEditorForm : Form {
     public JsonEditorForm() { InitializeComponent(); this.m_apply.Enabled = false; }
 
     public JObject ShowEditor(Form owner, String name, JObject json = null) {
-        if (!PluginRegistry.PluginsByName.TryGetValue(name, out var model))
+        if (!PluginRegistry.PluginsById.TryGetValue(name, out var model))
             return null;
 
         var label = model.Attribute;

@@ -86,7 +86,7 @@ public class SpeechEngine
     /// <returns>Task&lt;System.Boolean&gt;.</returns>
     public async Task<bool> AddSynthesizerAsync(string name, JObject fields)
     {
-        if (!PluginRegistry.PluginsByName.TryGetValue(name, out var plugin))
+        if (!PluginRegistry.PluginsById.TryGetValue(name, out var plugin))
         {
             Log.Error("Unable to load synthesizer: " + name);
             return false;
@@ -138,7 +138,7 @@ public class SpeechEngine
     /// <returns>Task.</returns>
     public async Task RemoveSynthesizerAsync(string name)
     {
-        if (!PluginRegistry.PluginsByName.TryGetValue(name, out var plugin))
+        if (!PluginRegistry.PluginsById.TryGetValue(name, out var plugin))
         {
             Log.Error("Unable to remove unknown synthesizer: " + name);
             return;
@@ -499,7 +499,7 @@ public class SpeechEngine
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void HandleSpeechStarted(object sender, string id)
     {
-        if (!PluginRegistry.PluginsByName.TryGetValue(id, out var plugin))
+        if (!PluginRegistry.PluginsById.TryGetValue(id, out var plugin))
         {
             return;
         }
@@ -513,7 +513,7 @@ public class SpeechEngine
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void HandleSpeechFinished(object sender, string id)
     {
-        if (!PluginRegistry.PluginsByName.TryGetValue(id, out var plugin))
+        if (!PluginRegistry.PluginsById.TryGetValue(id, out var plugin))
         {
             return;
         }
@@ -527,7 +527,7 @@ public class SpeechEngine
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void HandleSpeechRendered(object sender, string id)
     {
-        if (!PluginRegistry.PluginsByName.TryGetValue(id, out var plugin))
+        if (!PluginRegistry.PluginsById.TryGetValue(id, out var plugin))
         {
             return;
         }
