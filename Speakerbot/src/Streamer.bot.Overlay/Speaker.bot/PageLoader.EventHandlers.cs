@@ -27,10 +27,10 @@ public partial class PageLoader
     {
       if (!this.settings.StopAndSkipOnBan)
         return;
-      ToggleState playerQueueItem = this.speechService.CancelViewerMessages(GetText(e), null);
-      if (!IsModerator(playerQueueItem) && !IsVip(playerQueueItem))
+      ToggleState cancelled = this.speechService.CancelViewerMessages(GetText(e), null);
+      if (!IsCurrentStopped(cancelled) && !AnyWaitingCancelled(cancelled))
         return;
-      this.RaiseMessageLogged(Module.r<string>(1271763692), JoinFourStrings(GetLabel(e), Module.s<string>(-1549967384), IsModerator(playerQueueItem) ? Module.s<string>(629624275) : string.Empty, IsVip(playerQueueItem) ? FormatText(Module.t<string>(1407123083), GetModeratorLevel(playerQueueItem)) : string.Empty));
+      this.RaiseMessageLogged(Module.r<string>(1271763692), JoinFourStrings(GetLabel(e), Module.s<string>(-1549967384), IsCurrentStopped(cancelled) ? Module.s<string>(629624275) : string.Empty, AnyWaitingCancelled(cancelled) ? FormatText(Module.t<string>(1407123083), GetWaitingCancelledCount(cancelled)) : string.Empty));
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -43,10 +43,10 @@ public partial class PageLoader
         this.cooldowns.AddOrUpdate(userWithappliedTimeOut.Id, DateTime.Now.AddSeconds(GetTicks(deadline.Timeout)), new Func<string, DateTime, DateTime>(deadline.UpdateDeadline));
       if (!this.settings.StopAndSkipOnTimeout)
         return;
-      ToggleState playerQueueItem = this.speechService.CancelViewerMessages(GetText(deadline.Timeout), null);
-      if (!IsModerator(playerQueueItem) && !IsVip(playerQueueItem))
+      ToggleState cancelled = this.speechService.CancelViewerMessages(GetText(deadline.Timeout), null);
+      if (!IsCurrentStopped(cancelled) && !AnyWaitingCancelled(cancelled))
         return;
-      this.RaiseMessageLogged(Module.s<string>(-1745714238), FormatFourValues(Module.r<string>(-368858865), GetLabel(deadline.Timeout), IsModerator(playerQueueItem) ? Module.p<string>(-189876083) : string.Empty, IsVip(playerQueueItem) ? FormatText(Module.s<string>(-1174381125), GetModeratorLevel(playerQueueItem)) : string.Empty));
+      this.RaiseMessageLogged(Module.s<string>(-1745714238), FormatFourValues(Module.r<string>(-368858865), GetLabel(deadline.Timeout), IsCurrentStopped(cancelled) ? Module.p<string>(-189876083) : string.Empty, AnyWaitingCancelled(cancelled) ? FormatText(Module.s<string>(-1174381125), GetWaitingCancelledCount(cancelled)) : string.Empty));
     }
 
     private void OnViewersJoined(

@@ -78,17 +78,17 @@ public partial class PageLoader
   [MethodImpl(MethodImplOptions.NoInlining)]
   private void OnMessageDeleted(object b, DeliveryInfo x)
   {
-    ToggleState voice;
+    ToggleState cancelled;
     if (!this.settings.StopAndSkipOnMessageDeleted)
     {
       return;
     }
-    voice = this.speechService.CancelViewerMessages(x.UserId, GetReplyParentId(x));
-    if (!IsModerator(voice) && !IsVip(voice))
+    cancelled = this.speechService.CancelViewerMessages(x.UserId, GetReplyParentId(x));
+    if (!IsCurrentStopped(cancelled) && !AnyWaitingCancelled(cancelled))
     {
       return;
     }
-    this.RaiseMessageLogged(Module.r<string>(1271763692), string.Concat(GetReplyBody(x), Module.p<string>(-793638288), IsModerator(voice) ? Module.t<string>(-1959552957) : string.Empty, IsVip(voice) ? string.Format(Module.t<string>(1407123083), GetModeratorLevel(voice)) : string.Empty));
+    this.RaiseMessageLogged(Module.r<string>(1271763692), string.Concat(GetReplyBody(x), Module.p<string>(-793638288), IsCurrentStopped(cancelled) ? Module.t<string>(-1959552957) : string.Empty, AnyWaitingCancelled(cancelled) ? string.Format(Module.t<string>(1407123083), GetWaitingCancelledCount(cancelled)) : string.Empty));
   }
 
   private void OnCooldownTimerElapsed(object b, ElapsedEventArgs x)

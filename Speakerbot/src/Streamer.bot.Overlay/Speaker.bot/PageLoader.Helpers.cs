@@ -486,12 +486,12 @@ public partial class PageLoader
         return info.Login;
     }
 
-    internal static bool IsModerator(ToggleState envelope)
+    internal static bool IsCurrentStopped(ToggleState envelope)
     {
         return envelope.CurrentStopped;
     }
 
-    internal static bool IsVip(ToggleState envelope)
+    internal static bool AnyWaitingCancelled(ToggleState envelope)
     {
         return envelope.WaitingCancelled;
     }
@@ -501,7 +501,7 @@ public partial class PageLoader
         return reply.Text;
     }
 
-    internal static int GetModeratorLevel(ToggleState envelope)
+    internal static int GetWaitingCancelledCount(ToggleState envelope)
     {
         return envelope.WaitingCancelledCount;
     }
