@@ -954,32 +954,32 @@ public partial class MainForm : Form
         listBox.ClearSelected();
     }
 
-    internal static object GetReportItemData(AudioSession args)
+    internal static object GetClipContext(AudioSession args)
     {
         return ((VoiceClip)args).Context;
     }
 
-    internal static string GetReportItemTitle(AudioSession args)
+    internal static string GetClipVoiceName(AudioSession args)
     {
         return ((VoiceClip)args).VoiceName;
     }
 
-    internal static double GetReportItemWidth(AudioSession args)
+    internal static double GetClipPitch(AudioSession args)
     {
         return ((VoiceClip)args).Pitch;
     }
 
-    internal static double GetReportItemHeight(AudioSession args)
+    internal static double GetClipVolume(AudioSession args)
     {
         return ((VoiceClip)args).Volume;
     }
 
-    internal static float GetReportItemScale(AudioSession args)
+    internal static float GetClipRate(AudioSession args)
     {
         return (float)((VoiceClip)args).Rate;
     }
 
-    internal static bool IsReportItemVisible(AudioSession args)
+    internal static bool IsClipRandomVoice(AudioSession args)
     {
         return ((VoiceClip)args).IsRandomVoice;
     }
@@ -989,7 +989,7 @@ public partial class MainForm : Form
         return string.Format(format, args);
     }
 
-    internal static string GetReportItemText(AudioSession args)
+    internal static string GetClipText(AudioSession args)
     {
         return ((VoiceClip)args).Text;
     }

@@ -43,7 +43,7 @@ BeginInvoke(new Action(handler.AddItem));
 [MethodImpl(MethodImplOptions.NoInlining)]
 private void LogSelection(object sender, AudioSession session)
 {
-Log("", "" + GetReportItemTitle(session), null);
+Log("", "" + GetClipVoiceName(session), null);
 }
 
 private void ScheduleSpeakerRefresh(object sender, AudioSession session)
@@ -68,7 +68,7 @@ if (!settings.SaveAudio || string.IsNullOrEmpty(settings.AudioFolder))
 return;
 }
 Directory.CreateDirectory(settings.AudioFolder);
-object value = GetReportItemData(session);
+object value = GetClipContext(session);
 string typeName = value == null ? null : ReplaceByRegex(value.GetType().Name, "Report", "").ToLower();
 if (typeName == null)
 {
@@ -78,11 +78,11 @@ string path = Path.Combine(settings.AudioFolder, string.Format("{0}-{1}-{2}-{3}-
 {
 DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss"),
 typeName,
-GetReportItemTitle(session),
-GetReportItemHeight(session),
-GetReportItemWidth(session)
+GetClipVoiceName(session),
+GetClipVolume(session),
+GetClipPitch(session)
 }));
-object data = GetReportItemData(session);
+object data = GetClipContext(session);
 MeasurementReport report = data as MeasurementReport;
 if (report != null)
 {
