@@ -67,7 +67,7 @@ public partial class PageLoader
 
   private void RaiseMessageLogged(string b, string x)
   {
-    EventHandler<Tuple<string, string>> eventHandler = this.pairHandler;
+    EventHandler<Tuple<string, string>> eventHandler = this.messageLoggedHandler;
     if (eventHandler == null)
     {
       return;

@@ -40,7 +40,7 @@ public partial class PageLoader
     private readonly System.Timers.Timer eventSubReconnectTimer;
 
     private EventHandler<Character> rewardUpdatedHandler;
-    private EventHandler<Tuple<string, string>> pairHandler;
+    private EventHandler<Tuple<string, string>> messageLoggedHandler;
     private EventHandler<OAuthTokens> tokenReceivedHandler;
     private EventHandler eventSubConnectedHandler;
     private EventHandler<SpeakerStatus> closeHandler;
@@ -584,14 +584,14 @@ public partial class PageLoader
             payload["state"] = words[1].Trim().ToLowerInvariant();
         }
         EventHandler<Tuple<string, string>> answer = (sender, pair) => { if (reply) EnqueueMessage(pair.Item2); };
-        pairHandler += answer;
+        messageLoggedHandler += answer;
         try
         {
             OnCommandReceived(this, new DiscoveryMessage { Message = (string)payload["event"], Payload = payload });
         }
         finally
         {
-            pairHandler -= answer;
+            messageLoggedHandler -= answer;
         }
     }
 

@@ -39,25 +39,25 @@ public partial class PageLoader
     {
         add
         {
-            EventHandler<Tuple<string, string>> current = pairHandler;
+            EventHandler<Tuple<string, string>> current = messageLoggedHandler;
             EventHandler<Tuple<string, string>> previous;
             do
             {
                 previous = current;
                 var updated = (EventHandler<Tuple<string, string>>)CombineDelegates(previous, value);
-                current = System.Threading.Interlocked.CompareExchange(ref pairHandler, updated, previous);
+                current = System.Threading.Interlocked.CompareExchange(ref messageLoggedHandler, updated, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<Tuple<string, string>> current = pairHandler;
+            EventHandler<Tuple<string, string>> current = messageLoggedHandler;
             EventHandler<Tuple<string, string>> previous;
             do
             {
                 previous = current;
                 var updated = (EventHandler<Tuple<string, string>>)RemoveDelegate(previous, value);
-                current = System.Threading.Interlocked.CompareExchange(ref pairHandler, updated, previous);
+                current = System.Threading.Interlocked.CompareExchange(ref messageLoggedHandler, updated, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
