@@ -18,7 +18,7 @@ public partial class PageLoader
 
         Viewer result = null;
         if (!viewer.IsBroadcaster)
-            result = await SendMessageAsync(viewer.UserId, viewer.Login, viewer.DisplayName, viewer.Role, null).ConfigureAwait(false);
+            result = await AddOrUpdateViewerAsync(viewer.UserId, viewer.Login, viewer.DisplayName, viewer.Role, null).ConfigureAwait(false);
 
         if (viewer.Bits > 0)
         {

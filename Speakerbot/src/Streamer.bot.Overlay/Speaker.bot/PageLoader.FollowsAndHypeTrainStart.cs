@@ -10,7 +10,7 @@ public partial class PageLoader
     {
         string userName = args.UserId;
 
-        Viewer viewer = await SendMessageAsync(
+        Viewer viewer = await AddOrUpdateViewerAsync(
             userName,
             args.UserLogin,
             args.UserName,
@@ -109,7 +109,7 @@ public partial class PageLoader
             return;
         }
 
-        Viewer viewer = await SendMessageAsync(
+        Viewer viewer = await AddOrUpdateViewerAsync(
             context.LastContribution.UserId,
             context.LastContribution.UserLogin,
             context.LastContribution.UserName,

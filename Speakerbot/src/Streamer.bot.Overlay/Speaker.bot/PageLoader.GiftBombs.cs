@@ -24,7 +24,7 @@ public partial class PageLoader
         Viewer viewer = null;
         if (!request.IsAnonymous())
         {
-            viewer = await SendMessageAsync(request.GetUserId(), request.GetLogin(), request.GetDisplayName(), default(ViewerRole), null).ConfigureAwait(false);
+            viewer = await AddOrUpdateViewerAsync(request.GetUserId(), request.GetLogin(), request.GetDisplayName(), default(ViewerRole), null).ConfigureAwait(false);
         }
 
         if (!settings.Enabled)

@@ -6,8 +6,8 @@ public partial class PageLoader {
 	private async void OnGiftSubscription(ReplyRequest request) {
 		_subscriberIds.Add(request.ViewerId);
 
-		var gifter = await SendMessageAsync(request.SenderId, request.SenderLogin, request.SenderDisplayName, default(ViewerRole), null).ConfigureAwait(false);
-		var recipient = await SendMessageAsync(request.ViewerId, request.ViewerLogin, request.ViewerDisplayName, default(ViewerRole), null).ConfigureAwait(false);
+		var gifter = await AddOrUpdateViewerAsync(request.SenderId, request.SenderLogin, request.SenderDisplayName, default(ViewerRole), null).ConfigureAwait(false);
+		var recipient = await AddOrUpdateViewerAsync(request.ViewerId, request.ViewerLogin, request.ViewerDisplayName, default(ViewerRole), null).ConfigureAwait(false);
 
 		if (!settings.Enabled)
 			return;

@@ -65,7 +65,7 @@ public partial class PageLoader
 		{
 			return;
 		}
-		Viewer viewer = await SendMessageAsync(e.UserId, e.UserName, e.DisplayName, default(ViewerRole), null).ConfigureAwait(false);
+		Viewer viewer = await AddOrUpdateViewerAsync(e.UserId, e.UserName, e.DisplayName, default(ViewerRole), null).ConfigureAwait(false);
 		RaiseMessageLogged(Module.q<string>(1676909134), string.Format(Module.s<string>(1707420178), e.Title, e.DisplayName, e.Contributed));
 		PledgeRecord<string, string, string, int, int, string> record = new PledgeRecord<string, string, string, int, int, string>(
 			GetDisplayName(viewer),

@@ -68,7 +68,7 @@ public partial class PageLoader
         if (!settings.events.Speak || !settings.events.HypeTrain)
             return;
 
-        var viewer = await SendMessageAsync(args.LastContribution.UserId, args.LastContribution.UserLogin, args.LastContribution.UserName, default(ViewerRole), null);
+        var viewer = await AddOrUpdateViewerAsync(args.LastContribution.UserId, args.LastContribution.UserLogin, args.LastContribution.UserName, default(ViewerRole), null);
         _hypeTrainViewers.TryAdd(viewer.Id, viewer);
 
         hypeTrainProgress = (double)args.Total / (double)args.Goal;

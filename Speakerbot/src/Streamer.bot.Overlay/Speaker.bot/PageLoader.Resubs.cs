@@ -15,7 +15,7 @@ public partial class PageLoader {
 
     private async void OnResubscription(ClientDisconnectedEventArgs args) {
         _subscriberIds.Add(args.UserId);
-        Viewer viewer = await SendMessageAsync(args.UserId, args.UserLogin, args.UserName, default(ViewerRole), null).ConfigureAwait(false);
+        Viewer viewer = await AddOrUpdateViewerAsync(args.UserId, args.UserLogin, args.UserName, default(ViewerRole), null).ConfigureAwait(false);
         if (!settings.Enabled) {
             return;
         }

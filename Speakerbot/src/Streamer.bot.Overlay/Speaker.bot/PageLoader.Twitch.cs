@@ -359,7 +359,7 @@ public partial class PageLoader
     /// <summary>A raid (twin: SpeechEventHandler OnRaid, the RaidAnnouncement flow).</summary>
     private async void OnRaidAsync(object sender, BanArgs raid)
     {
-        Viewer viewer = await SendMessageAsync(raid.UserId, raid.UserLogin, raid.UserName, default(ViewerRole), null).ConfigureAwait(false);
+        Viewer viewer = await AddOrUpdateViewerAsync(raid.UserId, raid.UserLogin, raid.UserName, default(ViewerRole), null).ConfigureAwait(false);
         if (!settings.Enabled || !settings.events.Speak || !settings.events.Raids)
         {
             return;
@@ -407,7 +407,7 @@ public partial class PageLoader
     /// <summary>A channel-point redemption (twin: the ChannelPoints state machine of PageLoader v0.1.1).</summary>
     private async void OnRedemptionAsync(object sender, GoalEventArgs redemption)
     {
-        Viewer viewer = await SendMessageAsync(redemption.UserId, redemption.UserLogin, redemption.UserName, ViewerRole.Unknown, null).ConfigureAwait(false);
+        Viewer viewer = await AddOrUpdateViewerAsync(redemption.UserId, redemption.UserLogin, redemption.UserName, ViewerRole.Unknown, null).ConfigureAwait(false);
         RaiseMessageLogged("Twitch", string.Format("{0} redeemed {1} for {2} points", viewer.Display, redemption.Reward.Title, redemption.Reward.Cost));
         if (!settings.Enabled || !settings.events.Speak || !settings.events.ChannelPoints)
         {
@@ -499,7 +499,7 @@ public partial class PageLoader
     private async void OnSubscription(ClientConnectedEventArgs message)
     {
         _subscriberIds.Add(message.UserId);
-        Viewer viewer = await SendMessageAsync(message.UserId, message.UserLogin, message.UserName, default(ViewerRole), null).ConfigureAwait(false);
+        Viewer viewer = await AddOrUpdateViewerAsync(message.UserId, message.UserLogin, message.UserName, default(ViewerRole), null).ConfigureAwait(false);
         if (!settings.Enabled || !settings.events.Speak || !settings.events.Subscriptions)
         {
             return;
@@ -555,7 +555,7 @@ public partial class PageLoader
         {
             return;
         }
-        Viewer viewer = await SendMessageAsync(notice.UserId, notice.Login, notice.DisplayName, default(ViewerRole), null).ConfigureAwait(false);
+        Viewer viewer = await AddOrUpdateViewerAsync(notice.UserId, notice.Login, notice.DisplayName, default(ViewerRole), null).ConfigureAwait(false);
         string text = notice.Text.Trim();
         if (text.StartsWith(CommandPrefix, StringComparison.OrdinalIgnoreCase))
         {
@@ -613,7 +613,7 @@ public partial class PageLoader
     // ---- viewers and events
 
     /// <summary>A viewer from an event or chat: the stored one, else a new one (its display name looked up when missing).</summary>
-    private async Task<Viewer> SendMessageAsync(string id, string login, string display, ViewerRole role, string unused)
+    private async Task<Viewer> AddOrUpdateViewerAsync(string id, string login, string display, ViewerRole role, string unused)
     {
         return await LoadViewerAsync(id, display, login, role).ConfigureAwait(false);
     }
