@@ -86,26 +86,26 @@ public partial class PageLoader
 		}
 	}
 
-	private async Task<Viewer> LoadViewerAsync(string login, string name, string title, ViewerRole role)
+	private async Task<Viewer> LoadViewerAsync(string id, string display, string login, ViewerRole role)
 	{
-		if (string.IsNullOrEmpty(login))
+		if (string.IsNullOrEmpty(id))
 		{
 			throw new ArgumentOutOfRangeException(Module.t<string>(257560593));
 		}
 
-		if (string.IsNullOrEmpty(name))
+		if (string.IsNullOrEmpty(display))
 		{
-			var viewer = await ExecuteAsync<ChatMessage2>(() => _api.GetViewerAsync(login)).ConfigureAwait(false);
-			name = viewer?.Display ?? throw new ArgumentNullException(Module.r<string>(-1885840179));
+			var viewer = await ExecuteAsync<ChatMessage2>(() => _api.GetViewerAsync(id)).ConfigureAwait(false);
+			display = viewer?.Display ?? throw new ArgumentNullException(Module.r<string>(-1885840179));
 		}
 
 		var res = new ChatMessage2
 		{
-			Id = login,
-			Name = title,
-			Display = name,
+			Id = id,
+			Name = login,
+			Display = display,
 			Role = role,
-			Subscribed = _subscriberIds.Contains(login.ToString())
+			Subscribed = _subscriberIds.Contains(id.ToString())
 		};
 		return AddViewer(res);
 	}
