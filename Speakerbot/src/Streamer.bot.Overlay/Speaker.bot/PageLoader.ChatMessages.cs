@@ -113,17 +113,17 @@ public partial class PageLoader
         await clientSocket.SendMessageAsync(settings.NotAllowedText).ConfigureAwait(false);
     }
 
-    private async void SendQueuedBatch(List<ChatterEntry> viewers)
+    private async void RefreshJoinedViewers(List<ChatterEntry> viewers)
     {
         if (viewers.Count == 0)
             return;
-        await SendBatchAsync(viewers, true);
+        await RefreshViewerRolesAsync(viewers, true);
     }
 
-    private async void SendPendingBatch(List<ChatterEntry> viewers)
+    private async void RefreshViewers(List<ChatterEntry> viewers)
     {
         if (viewers.Count == 0)
             return;
-        await SendBatchAsync(viewers, true);
+        await RefreshViewerRolesAsync(viewers, true);
     }
 }

@@ -53,7 +53,7 @@ public partial class PageLoader
       object sender,
       List<ChatterEntry> viewers)
     {
-      this.SendQueuedBatch(viewers);
+      this.RefreshJoinedViewers(viewers);
     }
 
     private void LogBanEvent(object sender, string message)
@@ -77,14 +77,14 @@ public partial class PageLoader
       object sender,
       List<ChatterEntry> viewers)
     {
-      this.SendBatch(viewers);
+      this.RefreshLeftViewers(viewers);
     }
 
-    private Task SendBatchAsync(
-      List<ChatterEntry> messages,
+    private Task RefreshViewerRolesAsync(
+      List<ChatterEntry> viewers,
       bool includeHidden)
     {
-      return this.UpdateViewersRolesAsync(messages, includeHidden);
+      return this.UpdateViewersRolesAsync(viewers, includeHidden);
     }
 
     private void OnGiftBombReceived(

@@ -6,11 +6,11 @@ using System.Threading.Tasks;
 using Twitch.Common.Enums;
 
 public partial class PageLoader {
-    private async void SendBatch(List<ChatterEntry> Viewers) {
+    private async void RefreshLeftViewers(List<ChatterEntry> Viewers) {
         if (Viewers.Count == 0) {
             return;
         }
-        await SendBatchAsync(Viewers, false);
+        await RefreshViewerRolesAsync(Viewers, false);
     }
 
     private async void OnResubscription(ClientDisconnectedEventArgs args) {
