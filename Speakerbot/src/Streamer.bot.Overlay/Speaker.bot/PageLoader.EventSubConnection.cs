@@ -43,10 +43,10 @@ public partial class PageLoader
     }
     if (this.eventSubReconnectTimer.Enabled)
     {
-      this.eventSubReconnectTimer.Elapsed -= OnTimerElapsed;
+      this.eventSubReconnectTimer.Elapsed -= OnEventSubReconnectTimerElapsedAsync;
       this.eventSubReconnectTimer.Stop();
     }
-    this.eventSubReconnectTimer.Elapsed += OnTimerElapsed;
+    this.eventSubReconnectTimer.Elapsed += OnEventSubReconnectTimerElapsedAsync;
     this.eventSubReconnectTimer.Start();
   }
 

@@ -24,10 +24,10 @@ public partial class PageLoader
 		}
 		if (chatReconnectTimer.Enabled)
 		{
-			chatReconnectTimer.Elapsed -= OnCheckTimerElapsedAsync;
+			chatReconnectTimer.Elapsed -= OnChatReconnectTimerElapsedAsync;
 			chatReconnectTimer.Stop();
 		}
-		chatReconnectTimer.Elapsed += OnCheckTimerElapsedAsync;
+		chatReconnectTimer.Elapsed += OnChatReconnectTimerElapsedAsync;
 		chatReconnectTimer.Start();
 	}
 

@@ -14,7 +14,7 @@ public partial class PageLoader
         TokenReceived -= OnTokenReceived;
         _remoteControl.MessageReceived -= OnCommandReceived;
         _remoteControl.Stop();
-        UnsubscribeTimerElapsed(_tokenRefreshTimer, OnPollTimerElapsedAsync);
+        UnsubscribeTimerElapsed(_tokenRefreshTimer, OnTokenRefreshTimerElapsedAsync);
         StopTimer(_tokenRefreshTimer);
         UnsubscribeTimerElapsed(_cooldownTimer, OnCooldownTimerElapsed);
         StopTimer(_cooldownTimer);

@@ -4,14 +4,14 @@ using Serilog;
 
 public partial class PageLoader
 {
-	private async void OnCheckTimerElapsedAsync(object sender, ElapsedEventArgs e)
+	private async void OnChatReconnectTimerElapsedAsync(object sender, ElapsedEventArgs e)
 	{
 		if (isChatStopped)
 		{
 			return;
 		}
 		Serilog.Log.Debug(Module.q<string>(-948225028));
-		chatReconnectTimer.Elapsed -= OnCheckTimerElapsedAsync;
+		chatReconnectTimer.Elapsed -= OnChatReconnectTimerElapsedAsync;
 		chatReconnectTimer.Interval *= 2.0;
 		if (chatReconnectTimer.Interval > TimeSpan.FromMinutes(2.0).TotalMilliseconds)
 		{
@@ -20,14 +20,14 @@ public partial class PageLoader
 		await ConnectChatAsync();
 	}
 
-	private async void OnTimerElapsed(object sender, ElapsedEventArgs e)
+	private async void OnEventSubReconnectTimerElapsedAsync(object sender, ElapsedEventArgs e)
 	{
 		if (isChatStopped)
 		{
 			return;
 		}
 		Serilog.Log.Debug(Module.t<string>(-204045796));
-		eventSubReconnectTimer.Elapsed -= OnTimerElapsed;
+		eventSubReconnectTimer.Elapsed -= OnEventSubReconnectTimerElapsedAsync;
 		eventSubReconnectTimer.Interval *= 2.0;
 		if (eventSubReconnectTimer.Interval > TimeSpan.FromMinutes(2.0).TotalMilliseconds)
 		{
@@ -36,14 +36,14 @@ public partial class PageLoader
 		await ConnectEventSubAsync();
 	}
 
-	private async void OnRetryTimerElapsedAsync(object sender, ElapsedEventArgs e)
+	private async void OnPubSubReconnectTimerElapsedAsync(object sender, ElapsedEventArgs e)
 	{
 		if (isChatStopped)
 		{
 			return;
 		}
 		Serilog.Log.Debug(Module.t<string>(608749132));
-		pubSubReconnectTimer.Elapsed -= OnRetryTimerElapsedAsync;
+		pubSubReconnectTimer.Elapsed -= OnPubSubReconnectTimerElapsedAsync;
 		pubSubReconnectTimer.Interval *= 2.0;
 		if (pubSubReconnectTimer.Interval > TimeSpan.FromMinutes(2.0).TotalMilliseconds)
 		{
@@ -52,7 +52,7 @@ public partial class PageLoader
 		await ConnectPubSubAsync();
 	}
 
-	private async void OnPollTimerElapsedAsync(object sender, ElapsedEventArgs e)
+	private async void OnTokenRefreshTimerElapsedAsync(object sender, ElapsedEventArgs e)
 	{
 		if (!await RefreshAsync(true))
 		{

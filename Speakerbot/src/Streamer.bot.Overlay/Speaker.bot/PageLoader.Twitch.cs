@@ -333,10 +333,10 @@ public partial class PageLoader
         }
         if (pubSubReconnectTimer.Enabled)
         {
-            pubSubReconnectTimer.Elapsed -= OnRetryTimerElapsedAsync;
+            pubSubReconnectTimer.Elapsed -= OnPubSubReconnectTimerElapsedAsync;
             pubSubReconnectTimer.Stop();
         }
-        pubSubReconnectTimer.Elapsed += OnRetryTimerElapsedAsync;
+        pubSubReconnectTimer.Elapsed += OnPubSubReconnectTimerElapsedAsync;
         pubSubReconnectTimer.Start();
     }
 

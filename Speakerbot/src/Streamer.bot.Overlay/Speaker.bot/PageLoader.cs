@@ -205,10 +205,10 @@ public partial class PageLoader
         tokenStore.Upsert(KnownGuids.SecondId, message);
         SetSessionToken(_api, GetAccessToken(message));
 
-        UnsubscribeTimerElapsed(_tokenRefreshTimer, new ElapsedEventHandler(OnPollTimerElapsedAsync));
+        UnsubscribeTimerElapsed(_tokenRefreshTimer, new ElapsedEventHandler(OnTokenRefreshTimerElapsedAsync));
         StopTimer(_tokenRefreshTimer);
         SetTimerInterval(_tokenRefreshTimer, (GetExpiresIn(message) - TimeSpan.FromMinutes(10d).TotalSeconds) * 1000d);
-        SubscribeTimerElapsed(_tokenRefreshTimer, new ElapsedEventHandler(OnPollTimerElapsedAsync));
+        SubscribeTimerElapsed(_tokenRefreshTimer, new ElapsedEventHandler(OnTokenRefreshTimerElapsedAsync));
         StartTimer(_tokenRefreshTimer);
     }
 
