@@ -46,19 +46,19 @@ public partial class PageLoader
         return UpdateViewer(viewer);
     }
 
-    private Task<List<ChatMessage2>> GetMessagesAsync()
+    private Task<List<ChatMessage2>> GetChattersAsync()
     {
-        return FetchVoicesAsync(_api, _account);
+        return FetchChattersAsync(_api, _account);
     }
 
     private Task<Account> GetProfileAsync()
     {
-        return FetchSettingsAsync(_api);
+        return FetchCurrentUserAsync(_api);
     }
 
-    private Task<List<ChatMessage2>> GetRecentMessagesAsync()
+    private Task<List<ChatMessage2>> GetSubscribersAsync()
     {
-        return FetchVoicesByNameAsync(_api, GetMessageId(_account));
+        return FetchSubscribersAsync(_api, GetMessageId(_account));
     }
 
     private void MarkMessageSeen(ChatMessage2 message)
@@ -66,24 +66,24 @@ public partial class PageLoader
         _subscriberIds.Add(ToText(GetMessageId(message)));
     }
 
-    private Task<IEnumerable<ChatMessage2>> GetMessageBatchAsync()
+    private Task<IEnumerable<ChatMessage2>> GetModeratorsAsync()
     {
-        return FetchFilteredVoicesAsync(_api, GetMessageId(_account));
+        return FetchModeratorsAsync(_api, GetMessageId(_account));
     }
 
-    private Task<IEnumerable<ChatMessage2>> GetViewerBatchAsync()
+    private Task<IEnumerable<ChatMessage2>> GetVipsAsync()
     {
-        return FetchVoiceIdsAsync(_api, GetMessageId(_account));
+        return FetchVipsAsync(_api, GetMessageId(_account));
     }
 
-    private Task<List<ChatMessage2>> GetAllMessagesAsync()
+    private Task<List<ChatMessage2>> GetAllChattersAsync()
     {
-        return FetchVoicesAsync(_api, _account);
+        return FetchChattersAsync(_api, _account);
     }
 
-    private Task<List<ChatBadge>> GetBadgesAsync()
+    private Task<List<ChatBadge>> GetRewardsAsync()
     {
-        return FetchVoiceListAsync(_api, GetMessageId(_account), true);
+        return FetchCustomRewardsAsync(_api, GetMessageId(_account), true);
     }
 
     private bool IsIgnoredVoice(SpeechProfile profile)

@@ -14,7 +14,7 @@ public partial class PageLoader
         }
 
         Log.Debug("Loading subscriptions for " + _account.Name);
-        var subEvents = await ExecuteAsync<List<ChatMessage2>>(GetRecentMessagesAsync).ConfigureAwait(false);
+        var subEvents = await ExecuteAsync<List<ChatMessage2>>(GetSubscribersAsync).ConfigureAwait(false);
         if (subEvents == null)
         {
             Log.Error("Failed to fetch subs");
@@ -38,7 +38,7 @@ public partial class PageLoader
     private async Task RefreshAsync()
     {
         var syncTime = Stopwatch.StartNew();
-        var eventSubs = await ExecuteAsync<List<ChatMessage2>>(GetAllMessagesAsync).ConfigureAwait(false);
+        var eventSubs = await ExecuteAsync<List<ChatMessage2>>(GetAllChattersAsync).ConfigureAwait(false);
         if (eventSubs == null)
         {
             Log.Error("Failed to fetch subs");

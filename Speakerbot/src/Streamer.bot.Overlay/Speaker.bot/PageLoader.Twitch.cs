@@ -457,7 +457,7 @@ public partial class PageLoader
     /// <summary>Loads the channel's rewards into the settings (twins: the LoadRewards state machine, SpeechEventHandler RefreshRewardsAsync).</summary>
     private async Task LoadRewardsAsync()
     {
-        List<ChatBadge> rewards = await ExecuteAsync<List<ChatBadge>>(GetBadgesAsync).ConfigureAwait(false);
+        List<ChatBadge> rewards = await ExecuteAsync<List<ChatBadge>>(GetRewardsAsync).ConfigureAwait(false);
         if (rewards == null || rewards.Count == 0)
         {
             return;
@@ -598,8 +598,8 @@ public partial class PageLoader
     /// <summary>Moderators and VIPs of the channel into the viewers (twin: SpeechEventHandler RefreshModeratorsAsync).</summary>
     private async Task SyncRolesAsync()
     {
-        IEnumerable<ChatMessage2> moderators = await ExecuteAsync<IEnumerable<ChatMessage2>>(GetMessageBatchAsync).ConfigureAwait(false);
-        IEnumerable<ChatMessage2> vips = await ExecuteAsync<IEnumerable<ChatMessage2>>(GetViewerBatchAsync).ConfigureAwait(false);
+        IEnumerable<ChatMessage2> moderators = await ExecuteAsync<IEnumerable<ChatMessage2>>(GetModeratorsAsync).ConfigureAwait(false);
+        IEnumerable<ChatMessage2> vips = await ExecuteAsync<IEnumerable<ChatMessage2>>(GetVipsAsync).ConfigureAwait(false);
         if (moderators == null)
         {
             return;
@@ -690,32 +690,32 @@ public partial class PageLoader
 
     // ---- one-line helpers (beside those of PageLoader.Helpers.cs)
 
-    internal static Task<List<ChatMessage2>> FetchVoicesAsync(ChatChannel channel, ChatMessage2 account)
+    internal static Task<List<ChatMessage2>> FetchChattersAsync(ChatChannel channel, ChatMessage2 account)
     {
         return channel.GetChattersAsync(account.Id);
     }
 
-    internal static async Task<Account> FetchSettingsAsync(ChatChannel channel)
+    internal static async Task<Account> FetchCurrentUserAsync(ChatChannel channel)
     {
         return await channel.GetCurrentUserAsync().ConfigureAwait(false);
     }
 
-    internal static Task<List<ChatMessage2>> FetchVoicesByNameAsync(ChatChannel channel, string broadcasterId)
+    internal static Task<List<ChatMessage2>> FetchSubscribersAsync(ChatChannel channel, string broadcasterId)
     {
         return channel.GetSubscribersAsync(broadcasterId);
     }
 
-    internal static async Task<IEnumerable<ChatMessage2>> FetchFilteredVoicesAsync(ChatChannel channel, string broadcasterId)
+    internal static async Task<IEnumerable<ChatMessage2>> FetchModeratorsAsync(ChatChannel channel, string broadcasterId)
     {
         return await channel.GetModeratorsAsync(broadcasterId).ConfigureAwait(false);
     }
 
-    internal static async Task<IEnumerable<ChatMessage2>> FetchVoiceIdsAsync(ChatChannel channel, string broadcasterId)
+    internal static async Task<IEnumerable<ChatMessage2>> FetchVipsAsync(ChatChannel channel, string broadcasterId)
     {
         return await channel.GetVipsAsync(broadcasterId).ConfigureAwait(false);
     }
 
-    internal static Task<List<ChatBadge>> FetchVoiceListAsync(ChatChannel channel, string broadcasterId, bool onlyManageable)
+    internal static Task<List<ChatBadge>> FetchCustomRewardsAsync(ChatChannel channel, string broadcasterId, bool onlyManageable)
     {
         return channel.GetCustomRewardsAsync(broadcasterId, onlyManageable);
     }

@@ -66,7 +66,7 @@ public partial class PageLoader
     {
         try
         {
-            var members = await ExecuteAsync<List<ChatMessage2>>(GetMessagesAsync).ConfigureAwait(false);
+            var members = await ExecuteAsync<List<ChatMessage2>>(GetChattersAsync).ConfigureAwait(false);
             if (members != null)
             {
                 Log.Debug("Fetched member role for {Count} viewers", members.Count);
