@@ -83,12 +83,12 @@ public partial class PageLoader
     {
       return;
     }
-    cancelled = this.speechService.CancelViewerMessages(x.UserId, GetReplyParentId(x));
+    cancelled = this.speechService.CancelViewerMessages(x.UserId, GetDeletedMessageId(x));
     if (!IsCurrentStopped(cancelled) && !AnyWaitingCancelled(cancelled))
     {
       return;
     }
-    this.RaiseMessageLogged(Module.r<string>(1271763692), string.Concat(GetReplyBody(x), Module.p<string>(-793638288), IsCurrentStopped(cancelled) ? Module.t<string>(-1959552957) : string.Empty, AnyWaitingCancelled(cancelled) ? string.Format(Module.t<string>(1407123083), GetWaitingCancelledCount(cancelled)) : string.Empty));
+    this.RaiseMessageLogged(Module.r<string>(1271763692), string.Concat(GetDeletedMessageText(x), Module.p<string>(-793638288), IsCurrentStopped(cancelled) ? Module.t<string>(-1959552957) : string.Empty, AnyWaitingCancelled(cancelled) ? string.Format(Module.t<string>(1407123083), GetWaitingCancelledCount(cancelled)) : string.Empty));
   }
 
   private void OnCooldownTimerElapsed(object b, ElapsedEventArgs x)

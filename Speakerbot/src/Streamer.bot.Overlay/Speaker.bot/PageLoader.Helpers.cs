@@ -476,14 +476,14 @@ public partial class PageLoader
         return task.Wait(timeout);
     }
 
-    internal static string GetReplyParentId(DeliveryInfo reply)
+    internal static string GetDeletedMessageId(DeliveryInfo message)
     {
-        return reply.MessageId;
+        return message.MessageId;
     }
 
-    internal static string GetUserDisplayName(DeliveryInfo info)
+    internal static string GetDeletedMessageLogin(DeliveryInfo message)
     {
-        return info.Login;
+        return message.Login;
     }
 
     internal static bool IsCurrentStopped(ToggleState envelope)
@@ -496,9 +496,9 @@ public partial class PageLoader
         return envelope.WaitingCancelled;
     }
 
-    internal static string GetReplyBody(DeliveryInfo reply)
+    internal static string GetDeletedMessageText(DeliveryInfo message)
     {
-        return reply.Text;
+        return message.Text;
     }
 
     internal static int GetWaitingCancelledCount(ToggleState envelope)
