@@ -58,22 +58,22 @@ public partial class PageLoader
 
     private Task<List<ChatMessage2>> GetSubscribersAsync()
     {
-        return FetchSubscribersAsync(_api, GetMessageId(_account));
+        return FetchSubscribersAsync(_api, GetUserId(_account));
     }
 
-    private void MarkMessageSeen(ChatMessage2 message)
+    private void AddSubscriberId(ChatMessage2 subscriber)
     {
-        _subscriberIds.Add(ToText(GetMessageId(message)));
+        _subscriberIds.Add(ToText(GetUserId(subscriber)));
     }
 
     private Task<IEnumerable<ChatMessage2>> GetModeratorsAsync()
     {
-        return FetchModeratorsAsync(_api, GetMessageId(_account));
+        return FetchModeratorsAsync(_api, GetUserId(_account));
     }
 
     private Task<IEnumerable<ChatMessage2>> GetVipsAsync()
     {
-        return FetchVipsAsync(_api, GetMessageId(_account));
+        return FetchVipsAsync(_api, GetUserId(_account));
     }
 
     private Task<List<ChatMessage2>> GetAllChattersAsync()
@@ -83,7 +83,7 @@ public partial class PageLoader
 
     private Task<List<ChatBadge>> GetRewardsAsync()
     {
-        return FetchCustomRewardsAsync(_api, GetMessageId(_account), true);
+        return FetchCustomRewardsAsync(_api, GetUserId(_account), true);
     }
 
     private bool IsIgnoredVoice(SpeechProfile profile)
@@ -121,9 +121,9 @@ public partial class PageLoader
         return Delegate.Remove(source, value);
     }
 
-    internal static string GetMessageText(ChatMessage2 message)
+    internal static string GetUserDisplayName(ChatMessage2 user)
     {
-        return message.Display;
+        return user.Display;
     }
 
     internal static string ConcatStrings(string first, string second)
@@ -436,9 +436,9 @@ public partial class PageLoader
         return timer.Interval;
     }
 
-    internal static string GetMessageId(ChatMessage2 message)
+    internal static string GetUserId(ChatMessage2 user)
     {
-        return message.Id;
+        return user.Id;
     }
 
     internal static void SetPubSubUserId(ChannelTransport transport, string value)

@@ -24,7 +24,7 @@ public partial class PageLoader
         Log.Debug("{Account}: found {Count} subscriptions", _account.Display, subEvents.Count);
         RaiseMessageLogged("Subscriptions", string.Format("{0}: {1} subscriptions", _account.Display, subEvents.Count));
         _subscriberIds.Clear();
-        subEvents.ForEach(MarkMessageSeen);
+        subEvents.ForEach(AddSubscriberId);
 
         var (regular, skip) = _viewerRepository.UpdateSubscribers(subEvents);
         if (skip.Count > 0)

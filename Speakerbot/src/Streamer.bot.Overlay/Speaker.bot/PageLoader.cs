@@ -67,7 +67,7 @@ public partial class PageLoader
     {
         get
         {
-            return ConcatStrings(Module.t<string>(1867488158), GetMessageText(_account));
+            return ConcatStrings(Module.t<string>(1867488158), GetUserDisplayName(_account));
         }
     }
 
