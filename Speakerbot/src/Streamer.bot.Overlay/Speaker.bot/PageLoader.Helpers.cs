@@ -101,12 +101,12 @@ public partial class PageLoader
         return probe.IsOpen();
     }
 
-    internal static bool IsChatOpen(ChannelTransport transport)
+    internal static bool IsPubSubOpen(ChannelTransport transport)
     {
         return transport.IsOpen();
     }
 
-    internal static bool IsSubscribed(ChannelSubscription subscription)
+    internal static bool IsEventSubOpen(ChannelSubscription subscription)
     {
         return subscription.IsOpen();
     }

@@ -178,7 +178,7 @@ public partial class PageLoader
             isPubSubStopped = forced;
             pubSub.Reset();
         }
-        if (IsSubscribed(eventSub))
+        if (IsEventSubOpen(eventSub))
         {
             isEventSubStopped = forced;
             await eventSub.CloseAsync().ConfigureAwait(false);
@@ -277,7 +277,7 @@ public partial class PageLoader
     /// <summary>Connects EventSub (twin: ChatCommandHandler InitializeAsync).</summary>
     private async Task ConnectEventSubAsync()
     {
-        if (IsSubscribed(eventSub))
+        if (IsEventSubOpen(eventSub))
         {
             return;
         }
@@ -293,7 +293,7 @@ public partial class PageLoader
     /// <summary>Connects PubSub (twin: SpeechEventHandler EnsureChannelAsync).</summary>
     private async Task ConnectPubSubAsync()
     {
-        if (IsChatOpen(pubSub))
+        if (IsPubSubOpen(pubSub))
         {
             return;
         }
