@@ -7,7 +7,7 @@ public partial class PageLoader
 {
     private async void ProcessChatMessage(RaidRequest envelope)
     {
-        ChannelState viewer = GetRoomStateSource(envelope);
+        ChannelState viewer = GetChatMessage(envelope);
         if (viewer.IsSubscriber)
             _subscriberIds.Add(viewer.UserId);
         else

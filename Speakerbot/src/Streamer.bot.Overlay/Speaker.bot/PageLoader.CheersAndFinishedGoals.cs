@@ -18,20 +18,20 @@ public partial class PageLoader {
         if (b.Ignored) {
             return;
         }
-        ChannelState cheer = GetRoomStateSource(x);
-        int bits = GetRoomStateCount(cheer);
+        ChannelState cheer = GetChatMessage(x);
+        int bits = GetBits(cheer);
         if (settings.events.CheerMinAmount > 0 && settings.events.CheerMinAmount > bits) {
             RaiseMessageLogged(Module.p<string>(1668742177), FormatFourValues(Module.q<string>(-323189050), b != null ? ConcatStrings(Module.q<string>(27908717), b.Display) : string.Empty, bits, settings.events.CheerMinAmount));
             return;
         }
 
-        string text = TrimText(GetRoomStateLabel(cheer));
+        string text = TrimText(GetChatMessageText(cheer));
         if (TryFilterBadWords(ref text)) {
             RaiseMessageLogged(Module.s<string>(-1816541345), JoinThreeStrings(Module.r<string>(-1492560224), b != null ? ConcatStrings(Module.r<string>(-269374503), b.Display) : string.Empty, Module.p<string>(2072278353)));
             text = string.Empty;
         }
         if (!IsTextEmpty(text)) {
-            ApplyEmoteFilters(GetRoomUsers(cheer), GetRoomBadges(cheer), ref text);
+            ApplyEmoteFilters(GetEmotes(cheer), GetCheerEmotes(cheer), ref text);
         }
         if (!IsTextEmpty(text) && settings.UrlFilter != ProfanityFilterMode.Disabled) {
             int cutIndex = IndexOfText(text, Module.t<string>(-1958472799));
@@ -51,7 +51,7 @@ public partial class PageLoader {
         }
 
         RaiseMessageLogged(Module.t<string>(-984355406), FormatFourValues(Module.p<string>(-1703189261), b == null ? Module.t<string>(2104961762) : b.Display ?? "", bits, text));
-        if (IsRoomActive(cheer)) {
+        if (IsAnonymousCheer(cheer)) {
             var anonymous = new BitMessage<int, string>(bits, text);
             text = TemplateFormatter.Format(settings.events.GetEventString(EventString.CheerAnon), new object[] { anonymous });
         } else {

@@ -526,14 +526,14 @@ public partial class PageLoader
         disposable.Dispose();
     }
 
-    internal static global::ChannelState GetRoomStateSource(RaidRequest request)
+    internal static global::ChannelState GetChatMessage(RaidRequest request)
     {
         return request.Message;
     }
 
-    internal static int GetRoomStateCount(global::ChannelState state)
+    internal static int GetBits(global::ChannelState message)
     {
-        return state.Bits;
+        return message.Bits;
     }
 
     internal static string FormatFourValues(string format, object first, object second, object third)
@@ -541,9 +541,9 @@ public partial class PageLoader
         return string.Format(format, first, second, third);
     }
 
-    internal static string GetRoomStateLabel(global::ChannelState state)
+    internal static string GetChatMessageText(global::ChannelState message)
     {
-        return state.Text;
+        return message.Text;
     }
 
     internal static string TrimText(string text)
@@ -561,14 +561,14 @@ public partial class PageLoader
         return string.IsNullOrEmpty(text);
     }
 
-    internal static List<ChatToken> GetRoomUsers(global::ChannelState state)
+    internal static List<ChatToken> GetEmotes(global::ChannelState message)
     {
-        return state.Emotes;
+        return message.Emotes;
     }
 
-    internal static List<EmoteDefinition> GetRoomBadges(global::ChannelState state)
+    internal static List<EmoteDefinition> GetCheerEmotes(global::ChannelState message)
     {
-        return state.CheerEmotes;
+        return message.CheerEmotes;
     }
 
     internal static int IndexOfText(string text, string value)
@@ -581,9 +581,9 @@ public partial class PageLoader
         return text.Substring(start, length);
     }
 
-    internal static bool IsRoomActive(global::ChannelState state)
+    internal static bool IsAnonymousCheer(global::ChannelState message)
     {
-        return state.IsAnonymous;
+        return message.IsAnonymous;
     }
 
     internal static string GetEventText(GoalCompletedEventArgs args)

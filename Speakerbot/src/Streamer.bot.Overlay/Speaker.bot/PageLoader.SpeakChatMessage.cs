@@ -7,12 +7,12 @@ public partial class PageLoader
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void Announce(ChannelState message, Viewer viewer, string commandText = null, VoicePreset overrideVoice = null, bool skipUserName = true)
 	{
-		string text = TrimText(GetRoomStateLabel(message));
+		string text = TrimText(GetChatMessageText(message));
 		if (TryFilterBadWords(ref text))
 		{
 			return;
 		}
-		ApplyEmoteFilters(GetRoomUsers(message), GetRoomBadges(message), ref text);
+		ApplyEmoteFilters(GetEmotes(message), GetCheerEmotes(message), ref text);
 		if (!IsTextEmpty(commandText))
 		{
 			int prefixLength = GetLength(commandText) + 1;
@@ -92,7 +92,7 @@ public partial class PageLoader
 			voice = viewer.LastVoice;
 			deviceId = RandomTokenGenerator.CoalesceGuid(viewer.LastVoiceDevice, settings.textToSpeech.DeviceGuid);
 		}
-		if (settings.HighlightVoiceOverride && IsEnabled(message))
+		if (settings.HighlightVoiceOverride && IsHighlighted(message))
 		{
 			DeviceModel highlightVoice = speakers.FindSpeakerInIds(settings.HighlightVoice);
 			if (highlightVoice != null)

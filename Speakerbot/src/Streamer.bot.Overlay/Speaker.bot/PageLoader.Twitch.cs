@@ -728,7 +728,7 @@ public partial class PageLoader
 
     internal static bool IsAction(ChannelState message) => message.IsAction;
 
-    internal static bool IsEnabled(ChannelState message) => message.IsHighlighted;
+    internal static bool IsHighlighted(ChannelState message) => message.IsHighlighted;
 
     internal static int GetLength(string text) => text.Length;
 
