@@ -91,9 +91,9 @@ public partial class PageLoader
         return profile.Id == settings.IgnoredVoicesProfile;
     }
 
-    private bool IsNotIgnoredUser(ChatToken token)
+    private bool IsEmoteNotAllowed(ChatToken emote)
     {
-        return !settings.allowedEmotes.Contains(GetClientName(token));
+        return !settings.allowedEmotes.Contains(GetEmoteName(emote));
     }
 
     internal static bool IsSocketOpen(IStatusProbe probe)

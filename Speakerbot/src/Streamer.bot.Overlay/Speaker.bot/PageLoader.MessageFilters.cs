@@ -77,7 +77,7 @@ public partial class PageLoader
 		{
 			list.AddRange(x);
 		}
-		List<ChatToken> list2 = list.OrderByDescending((ChatToken token) => GetSampleRate(token)).ToList();
+		List<ChatToken> list2 = list.OrderByDescending((ChatToken token) => GetEmoteStartIndex(token)).ToList();
 		if (settings.AllowFirstEmote && list2.Count > 0)
 		{
 			list2.Remove(list2.Last());
@@ -88,16 +88,16 @@ public partial class PageLoader
 		}
 		if (settings.allowedEmotes.Count > 0)
 		{
-			list2 = list2.Where(IsNotIgnoredUser).ToList();
+			list2 = list2.Where(IsEmoteNotAllowed).ToList();
 		}
 		foreach (ChatToken item in list2)
 		{
-			int num = GetPriority(item) - GetSampleRate(item) + 1;
-			if (GetPriority(item) + 1 < y.Length)
+			int num = GetEmoteEndIndex(item) - GetEmoteStartIndex(item) + 1;
+			if (GetEmoteEndIndex(item) + 1 < y.Length)
 			{
 				num++;
 			}
-			y = TrimTrailing(RemoveRange(y, GetSampleRate(item), num), new char[0]);
+			y = TrimTrailing(RemoveRange(y, GetEmoteStartIndex(item), num), new char[0]);
 		}
 	}
 

@@ -720,11 +720,11 @@ public partial class PageLoader
         return channel.GetCustomRewardsAsync(broadcasterId, onlyManageable);
     }
 
-    internal static string GetClientName(ChatToken token) => token.Name;
+    internal static string GetEmoteName(ChatToken emote) => emote.Name;
 
-    internal static int GetSampleRate(ChatToken token) => token.StartIndex;
+    internal static int GetEmoteStartIndex(ChatToken emote) => emote.StartIndex;
 
-    internal static int GetPriority(ChatToken token) => token.EndIndex;
+    internal static int GetEmoteEndIndex(ChatToken emote) => emote.EndIndex;
 
     internal static bool IsAction(ChannelState message) => message.IsAction;
 
