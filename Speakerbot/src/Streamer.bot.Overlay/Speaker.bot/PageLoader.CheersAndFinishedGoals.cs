@@ -97,8 +97,8 @@ public partial class PageLoader {
         if (!settings.events.CommunityGoal) {
             return;
         }
-        RaiseMessageLogged(Module.p<string>(1973815686), FormatPair(Module.t<string>(247839171), GetEventText(goal), GetCount(goal)));
-        var record = new CampaignRecord<string, string, int>(GetEventText(x), FormatText(Module.r<string>(-961107544), GetCount(x)), GetIndex(x));
+        RaiseMessageLogged(Module.p<string>(1973815686), FormatPair(Module.t<string>(247839171), GetGoalTitle(goal), GetGoalAmount(goal)));
+        var record = new CampaignRecord<string, string, int>(GetGoalTitle(x), FormatText(Module.r<string>(-961107544), GetGoalAmount(x)), GetGoalContributed(x));
         string text = TemplateFormatter.Format(settings.events.GetEventString(EventString.GoalFinished), new object[] { record });
 
         DeviceModel device = speakers.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
@@ -111,7 +111,7 @@ public partial class PageLoader {
         }
         Guid? deviceGuid = RandomTokenGenerator.CoalesceGuid(device.AudioDevice, settings.textToSpeech.DeviceGuid);
         var report = new EventReport {
-            Message = ConcatStrings(Module.r<string>(228916723), GetEventText(x)),
+            Message = ConcatStrings(Module.r<string>(228916723), GetGoalTitle(x)),
             EventData = x,
             Target = voice,
             Label = text

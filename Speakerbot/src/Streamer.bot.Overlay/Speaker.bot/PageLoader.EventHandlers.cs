@@ -27,10 +27,10 @@ public partial class PageLoader
     {
       if (!this.settings.StopAndSkipOnBan)
         return;
-      ToggleState cancelled = this.speechService.CancelViewerMessages(GetText(e), null);
+      ToggleState cancelled = this.speechService.CancelViewerMessages(GetTargetUserId(e), null);
       if (!IsCurrentStopped(cancelled) && !AnyWaitingCancelled(cancelled))
         return;
-      this.RaiseMessageLogged(Module.r<string>(1271763692), JoinFourStrings(GetLabel(e), Module.s<string>(-1549967384), IsCurrentStopped(cancelled) ? Module.s<string>(629624275) : string.Empty, AnyWaitingCancelled(cancelled) ? FormatText(Module.t<string>(1407123083), GetWaitingCancelledCount(cancelled)) : string.Empty));
+      this.RaiseMessageLogged(Module.r<string>(1271763692), JoinFourStrings(GetTargetUserLogin(e), Module.s<string>(-1549967384), IsCurrentStopped(cancelled) ? Module.s<string>(629624275) : string.Empty, AnyWaitingCancelled(cancelled) ? FormatText(Module.t<string>(1407123083), GetWaitingCancelledCount(cancelled)) : string.Empty));
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -38,15 +38,15 @@ public partial class PageLoader
     {
       PageLoader.DeadlineCalculator deadline = new PageLoader.DeadlineCalculator();
       deadline.Timeout = e;
-      Viewer userWithappliedTimeOut = this._viewerRepository.TimeOutViewerById(GetText(deadline.Timeout));
+      Viewer userWithappliedTimeOut = this._viewerRepository.TimeOutViewerById(GetTargetUserId(deadline.Timeout));
       if (userWithappliedTimeOut != null)
-        this.cooldowns.AddOrUpdate(userWithappliedTimeOut.Id, DateTime.Now.AddSeconds(GetTicks(deadline.Timeout)), new Func<string, DateTime, DateTime>(deadline.UpdateDeadline));
+        this.cooldowns.AddOrUpdate(userWithappliedTimeOut.Id, DateTime.Now.AddSeconds(GetDuration(deadline.Timeout)), new Func<string, DateTime, DateTime>(deadline.UpdateDeadline));
       if (!this.settings.StopAndSkipOnTimeout)
         return;
-      ToggleState cancelled = this.speechService.CancelViewerMessages(GetText(deadline.Timeout), null);
+      ToggleState cancelled = this.speechService.CancelViewerMessages(GetTargetUserId(deadline.Timeout), null);
       if (!IsCurrentStopped(cancelled) && !AnyWaitingCancelled(cancelled))
         return;
-      this.RaiseMessageLogged(Module.s<string>(-1745714238), FormatFourValues(Module.r<string>(-368858865), GetLabel(deadline.Timeout), IsCurrentStopped(cancelled) ? Module.p<string>(-189876083) : string.Empty, AnyWaitingCancelled(cancelled) ? FormatText(Module.s<string>(-1174381125), GetWaitingCancelledCount(cancelled)) : string.Empty));
+      this.RaiseMessageLogged(Module.s<string>(-1745714238), FormatFourValues(Module.r<string>(-368858865), GetTargetUserLogin(deadline.Timeout), IsCurrentStopped(cancelled) ? Module.p<string>(-189876083) : string.Empty, AnyWaitingCancelled(cancelled) ? FormatText(Module.s<string>(-1174381125), GetWaitingCancelledCount(cancelled)) : string.Empty));
     }
 
     private void OnViewersJoined(

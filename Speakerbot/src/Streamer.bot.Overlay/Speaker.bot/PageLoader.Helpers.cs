@@ -586,7 +586,7 @@ public partial class PageLoader
         return message.IsAnonymous;
     }
 
-    internal static string GetEventText(GoalCompletedEventArgs args)
+    internal static string GetGoalTitle(GoalCompletedEventArgs args)
     {
         return args.Title;
     }

@@ -748,17 +748,17 @@ public partial class PageLoader
 
     internal static string RemoveRange(string text, int start, int count) => text.Remove(start, count);
 
-    internal static string GetText(ModerationEventArgs e) => e.TargetUserId;
+    internal static string GetTargetUserId(ModerationEventArgs e) => e.TargetUserId;
 
-    internal static string GetLabel(ModerationEventArgs e) => e.TargetUserLogin;
+    internal static string GetTargetUserLogin(ModerationEventArgs e) => e.TargetUserLogin;
 
-    internal static long GetTicks(ModerationEventArgs e) => e.Duration;
+    internal static long GetDuration(ModerationEventArgs e) => e.Duration;
 
     internal static string FormatPair(string format, object first, object second) => string.Format(format, first, second);
 
-    internal static int GetCount(GoalSnapshotEventArgs goal) => goal.Amount;
+    internal static int GetGoalAmount(GoalSnapshotEventArgs goal) => goal.Amount;
 
-    internal static int GetIndex(GoalSnapshotEventArgs goal) => goal.Contributed;
+    internal static int GetGoalContributed(GoalSnapshotEventArgs goal) => goal.Contributed;
 
     private bool HasFlagSet(UserRoles roles, UserRoles flag) => (roles & flag) == flag;
 
