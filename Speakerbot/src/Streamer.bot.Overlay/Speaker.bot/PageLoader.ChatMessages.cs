@@ -7,29 +7,29 @@ public partial class PageLoader
 {
     private async void ProcessChatMessage(RaidRequest envelope)
     {
-        ChannelState viewer = GetChatMessage(envelope);
-        if (viewer.IsSubscriber)
-            _subscriberIds.Add(viewer.UserId);
+        ChannelState chatMessage = GetChatMessage(envelope);
+        if (chatMessage.IsSubscriber)
+            _subscriberIds.Add(chatMessage.UserId);
         else
-            _subscriberIds.Remove(viewer.UserId);
+            _subscriberIds.Remove(chatMessage.UserId);
 
-        if (viewer.IsBroadcaster)
+        if (chatMessage.IsBroadcaster)
             return;
 
         Viewer result = null;
-        if (!viewer.IsBroadcaster)
-            result = await AddOrUpdateViewerAsync(viewer.UserId, viewer.Login, viewer.DisplayName, viewer.Role, null).ConfigureAwait(false);
+        if (!chatMessage.IsBroadcaster)
+            result = await AddOrUpdateViewerAsync(chatMessage.UserId, chatMessage.Login, chatMessage.DisplayName, chatMessage.Role, null).ConfigureAwait(false);
 
-        if (viewer.Bits > 0)
+        if (chatMessage.Bits > 0)
         {
             SpeakCheerMessage(result, envelope);
             return;
         }
 
-        if (viewer.IsBroadcaster)
+        if (chatMessage.IsBroadcaster)
             return;
 
-        string message = viewer.Text.Trim();
+        string message = chatMessage.Text.Trim();
         if (message.StartsWith(CommandPrefix, StringComparison.OrdinalIgnoreCase))
         {
             HandleCommand(result, message, !settings.SilenceCommandOutput);
@@ -52,7 +52,7 @@ public partial class PageLoader
                     if (!HasPermission(result))
                         return;
                     VoicePreset voice = speakers.FindSpeakerInIds(option.Voice, new Guid?[] { settings.DefaultVoice })?.GetRandomVoice();
-                    Announce(viewer, result, holder.Keyword, voice, true);
+                    Announce(chatMessage, result, holder.Keyword, voice, true);
                     return;
                 }
             }
@@ -66,9 +66,9 @@ public partial class PageLoader
             if (settings.IgnoreExclamation)
             {
                 string firstChar = message.Substring(0, 1);
-                if (!IsTextEmpty(viewer.ReplyParentLogin))
+                if (!IsTextEmpty(chatMessage.ReplyParentLogin))
                 {
-                    string text = viewer.Text.Substring(viewer.ReplyParentLogin.Length + 2);
+                    string text = chatMessage.Text.Substring(chatMessage.ReplyParentLogin.Length + 2);
                     if (string.IsNullOrEmpty(text))
                         return;
                     firstChar = text.Substring(0, 1);
@@ -85,13 +85,13 @@ public partial class PageLoader
                 return;
             }
 
-            Announce(viewer, result, null, null, false);
+            Announce(chatMessage, result, null, null, false);
             return;
         }
 
         if (result.Forced)
         {
-            Announce(viewer, result, null, null, false);
+            Announce(chatMessage, result, null, null, false);
             return;
         }
 
@@ -104,7 +104,7 @@ public partial class PageLoader
 
         if (_viewerRepository.IsPermitted(result))
         {
-            Announce(viewer, result, command, null, false);
+            Announce(chatMessage, result, command, null, false);
             return;
         }
 

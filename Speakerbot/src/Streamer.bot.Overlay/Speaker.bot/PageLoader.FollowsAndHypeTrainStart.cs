@@ -8,22 +8,22 @@ public partial class PageLoader
 {
     private async void OnFollow(object sender, ClearChatArgs args)
     {
-        string userName = args.UserId;
+        string userId = args.UserId;
 
         Viewer viewer = await AddOrUpdateViewerAsync(
-            userName,
+            userId,
             args.UserLogin,
             args.UserName,
             default(ViewerRole),
             null
         ).ConfigureAwait(false);
 
-        if (followerIds.Contains(userName))
+        if (followerIds.Contains(userId))
         {
             return;
         }
 
-        followerIds.Add(userName);
+        followerIds.Add(userId);
 
         RaiseMessageLogged("", viewer.Display + "");
 

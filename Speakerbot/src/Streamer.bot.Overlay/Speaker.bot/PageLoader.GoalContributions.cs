@@ -75,32 +75,32 @@ public partial class PageLoader
 			e.Amount,
 			string.Format(Module.r<string>(300207537), (decimal)e.Contributed / (decimal)e.Amount));
 		string text = TemplateFormatter.Format(settings.events.GetEventString(EventString.GoalContribution), new object[] { record });
-		DeviceModel speaker2 = speakers.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
-		if (speaker2 == null)
+		DeviceModel device = speakers.FindSpeakerInIds(settings.events.Voice, new Guid?[] { settings.DefaultVoice });
+		if (device == null)
 		{
 			return;
 		}
-		VoicePreset speaker = speaker2.GetRandomVoice();
-		if (speaker == null)
+		VoicePreset preset = device.GetRandomVoice();
+		if (preset == null)
 		{
 			return;
 		}
-		Guid? speaking = RandomTokenGenerator.CoalesceGuid(speaker2.AudioDevice, settings.textToSpeech.DeviceGuid);
-		EventReport speakerMessageEventArgs = new EventReport
+		Guid? deviceId = RandomTokenGenerator.CoalesceGuid(device.AudioDevice, settings.textToSpeech.DeviceGuid);
+		EventReport report = new EventReport
 		{
 			Message = Module.r<string>(-1672339973) + e.Title,
 			EventData = e,
-			Target = speaker,
+			Target = preset,
 			Label = text
 		};
 		try
 		{
-			speechService.SpeakText(text, speaker, speaking, speakerMessageEventArgs);
+			speechService.SpeakText(text, preset, deviceId, report);
 		}
 		catch (SuffixedException)
 		{
-			Log.Debug(speaker.Name + Module.q<string>(-47717089) + viewer.Display);
-			RaiseMessageLogged(Module.p<string>(1668742177), speaker.Name + Module.r<string>(187309699) + viewer.Display);
+			Log.Debug(preset.Name + Module.q<string>(-47717089) + viewer.Display);
+			RaiseMessageLogged(Module.p<string>(1668742177), preset.Name + Module.r<string>(187309699) + viewer.Display);
 		}
 	}
 }

@@ -38,11 +38,11 @@ public partial class PageLoader
                 return;
 
             var deviceGuid = RandomTokenGenerator.CoalesceGuid(voice.AudioDevice, settings.textToSpeech.DeviceGuid);
-            var request = new EventReport { Message = Module.t<string>(843602919), EventData = args, Target = preset, Label = message };
+            var report = new EventReport { Message = Module.t<string>(843602919), EventData = args, Target = preset, Label = message };
 
             try
             {
-                speechService.SpeakText(message, preset, deviceGuid, request);
+                speechService.SpeakText(message, preset, deviceGuid, report);
             }
             catch (SuffixedException)
             {
@@ -99,11 +99,11 @@ public partial class PageLoader
             return;
 
         var deviceGuid = RandomTokenGenerator.CoalesceGuid(voice.AudioDevice, settings.textToSpeech.DeviceGuid);
-        var request = new EventReport { Message = Module.q<string>(1230128797), EventData = args, Target = preset, Label = message };
+        var report = new EventReport { Message = Module.q<string>(1230128797), EventData = args, Target = preset, Label = message };
 
         try
         {
-            speechService.SpeakText(message, preset, deviceGuid, request);
+            speechService.SpeakText(message, preset, deviceGuid, report);
         }
         catch (SuffixedException)
         {

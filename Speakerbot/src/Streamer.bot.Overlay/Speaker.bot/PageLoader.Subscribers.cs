@@ -38,19 +38,19 @@ public partial class PageLoader
     private async Task RefreshAsync()
     {
         var syncTime = Stopwatch.StartNew();
-        var eventSubs = await ExecuteAsync<List<ChatMessage2>>(GetAllChattersAsync).ConfigureAwait(false);
-        if (eventSubs == null)
+        var chatters = await ExecuteAsync<List<ChatMessage2>>(GetAllChattersAsync).ConfigureAwait(false);
+        if (chatters == null)
         {
             Log.Error("Failed to fetch subs");
         }
         else
         {
-            Log.Debug("Found {Count}", eventSubs.Count);
+            Log.Debug("Found {Count}", chatters.Count);
 
             var subTime = Stopwatch.StartNew();
-            var (actives, inactives) = _viewerRepository.ComputeViewerDiff(eventSubs);
+            var (actives, inactives) = _viewerRepository.ComputeViewerDiff(chatters);
             subTime.Stop();
-            Log.Debug(string.Format("Sub: {0} total, {1} active, {2} inactive in {3} ms", eventSubs.Count, actives.Count, inactives.Count, subTime.Elapsed.TotalMilliseconds));
+            Log.Debug(string.Format("Sub: {0} total, {1} active, {2} inactive in {3} ms", chatters.Count, actives.Count, inactives.Count, subTime.Elapsed.TotalMilliseconds));
 
             if (inactives.Count > 0)
             {
