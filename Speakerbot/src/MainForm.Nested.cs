@@ -279,18 +279,18 @@ public partial class MainForm : Form
 		public MainForm Form;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal void UpdateStatus()
+		internal void ShowEventSubClosed()
 		{
 			if (Source.WillReconnect)
 			{
-				Form.StopBusyTimer();
-				Form.lastVoiceIndex = Source.ReconnectSeconds;
-				Form.busyPending = true;
-				Form.busyTimer = new System.Windows.Forms.Timer();
-				Form.busyTimer.Interval = 1000;
-				Form.busyTimer.Tick += Form.OnBusyCountChanged;
-				Form.busyTimer.Start();
-				Form.eventSubReconnectButton.Text = string.Format(Module.p<string>(-1175434589), Form.lastVoiceIndex);
+				Form.StopEventSubCountdown();
+				Form.eventSubCountdownSeconds = Source.ReconnectSeconds;
+				Form.eventSubCountdownRunning = true;
+				Form.eventSubCountdownTimer = new System.Windows.Forms.Timer();
+				Form.eventSubCountdownTimer.Interval = 1000;
+				Form.eventSubCountdownTimer.Tick += Form.OnEventSubCountdownTick;
+				Form.eventSubCountdownTimer.Start();
+				Form.eventSubReconnectButton.Text = string.Format(Module.p<string>(-1175434589), Form.eventSubCountdownSeconds);
 			}
 			else
 			{
@@ -307,18 +307,18 @@ public partial class MainForm : Form
 		public MainForm Form;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal void UpdateRefresh()
+		internal void ShowChatClosed()
 		{
 			if (Source.WillReconnect)
 			{
-				Form.StopCountdownTimer();
-				Form.pendingLoads = Source.ReconnectSeconds;
-				Form.countdownActive = true;
-				Form.countdownTimer = new System.Windows.Forms.Timer();
-				Form.countdownTimer.Interval = 1000;
-				Form.countdownTimer.Tick += Form.OnCountdownTick;
-				Form.countdownTimer.Start();
-				Form.chatReconnectButton.Text = string.Format(Module.p<string>(-1175434589), Form.pendingLoads);
+				Form.StopChatCountdown();
+				Form.chatCountdownSeconds = Source.ReconnectSeconds;
+				Form.chatCountdownRunning = true;
+				Form.chatCountdownTimer = new System.Windows.Forms.Timer();
+				Form.chatCountdownTimer.Interval = 1000;
+				Form.chatCountdownTimer.Tick += Form.OnChatCountdownTick;
+				Form.chatCountdownTimer.Start();
+				Form.chatReconnectButton.Text = string.Format(Module.p<string>(-1175434589), Form.chatCountdownSeconds);
 			}
 			else
 			{

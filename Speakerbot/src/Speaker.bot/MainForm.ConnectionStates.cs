@@ -126,23 +126,23 @@ public partial class MainForm : Form
     private void EnablePubSubReconnectButton()
     {
         Log(Module.p<string>(1973815686), Module.q<string>(1018700841), null);
-        StopPendingTimer();
+        StopPubSubCountdown();
         SetText(pubSubReconnectButton, Module.t<string>(-1181323085));
         SetEnabled(pubSubReconnectButton, true);
-        isLoaded = false;
+        pubSubCountdownRunning = false;
 
-        if (pendingTimer != null)
+        if (pubSubCountdownTimer != null)
         {
-            StopTimer(pendingTimer);
-            DisposeComponent(pendingTimer);
-            pendingTimer = null;
+            StopTimer(pubSubCountdownTimer);
+            DisposeComponent(pubSubCountdownTimer);
+            pubSubCountdownTimer = null;
         }
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void DisablePubSubReconnectButton()
     {
-        isLoaded = false;
+        pubSubCountdownRunning = false;
         SetText(pubSubReconnectButton, Module.s<string>(1475037527));
         SetEnabled(pubSubReconnectButton, false);
     }
@@ -151,7 +151,7 @@ public partial class MainForm : Form
     private void EnableEventSubReconnectButton()
     {
         Log(Module.q<string>(1676909134), Module.p<string>(692541061), null);
-        StopBusyTimer();
+        StopEventSubCountdown();
         SetText(eventSubReconnectButton, Module.q<string>(-915037583));
         SetEnabled(eventSubReconnectButton, true);
     }
@@ -167,7 +167,7 @@ public partial class MainForm : Form
     private void EnableChatReconnectButton()
     {
         Log(Module.t<string>(-984355406), Module.s<string>(605142838), null);
-        StopCountdownTimer();
+        StopChatCountdown();
         SetText(chatReconnectButton, Module.t<string>(-1181323085));
         SetEnabled(chatReconnectButton, true);
     }

@@ -30,9 +30,9 @@ public partial class MainForm : Form
            StreamerBotClient   streamerBotClient
     )
     {
-        retryCount = 5;
-        lastVoiceIndex = 5;
-        pendingLoads = 5;
+        pubSubCountdownSeconds = 5;
+        eventSubCountdownSeconds = 5;
+        chatCountdownSeconds = 5;
         dropDownWidth = 5;
         selectedVoice = CreateObject();
         selectedSpeaker = CreateObject();

@@ -34,10 +34,10 @@ public partial class MainForm
     private DataTable viewerTable;
     private DataView filterView;
     private Timer nicknameTimer;
-    private Timer pendingTimer;
-    private Timer busyTimer;
-    private bool busyPending;
-    private bool countdownActive;
+    private Timer pubSubCountdownTimer;
+    private Timer eventSubCountdownTimer;
+    private bool eventSubCountdownRunning;
+    private bool chatCountdownRunning;
     private SpeechProfile selectedProfile;
     private CommandListItem selectedEntry;
     private bool isKeyHeld;

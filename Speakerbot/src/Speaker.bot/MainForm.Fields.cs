@@ -9,9 +9,9 @@ using System.Windows.Forms;
 public partial class MainForm : Form
 {
     private CommandListItem dataSource;
-    private bool isLoaded;
+    private bool pubSubCountdownRunning;
     private string currentPath = "";
-    private Timer countdownTimer;
+    private Timer chatCountdownTimer;
     private bool countdownRunning;
     private Timer pollTimer2;
     private bool pollEnabled;

@@ -14,11 +14,11 @@ using Timer = System.Timers.Timer;
 
 public partial class MainForm : Form
 {
-    private int retryCount;
+    private int pubSubCountdownSeconds;
 
-    private int lastVoiceIndex;
+    private int eventSubCountdownSeconds;
 
-    private int pendingLoads;
+    private int chatCountdownSeconds;
 
     private int dropDownWidth;
 

@@ -8,60 +8,60 @@ using System.Windows.Forms;
 
 public partial class MainForm : Form
 {
-	private void OnStatusChanged(object sender, PageLoader.SpeakerStatus status)
+	private void OnChatClosed(object sender, PageLoader.SpeakerStatus status)
 	{
 		SecondTimerSetup setup = new SecondTimerSetup();
 		setup.Source = status;
 		setup.Form = this;
-		BeginInvoke(new Action(setup.UpdateRefresh));
+		BeginInvoke(new Action(setup.ShowChatClosed));
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	private void OnCountdownTick(object sender, EventArgs e)
+	private void OnChatCountdownTick(object sender, EventArgs e)
 	{
-		if (!countdownActive)
+		if (!chatCountdownRunning)
 			return;
-		pendingLoads--;
-		chatReconnectButton.Text = string.Format(Module.t<string>(2123783949), (object)pendingLoads);
-		if (pendingLoads > 0)
+		chatCountdownSeconds--;
+		chatReconnectButton.Text = string.Format(Module.t<string>(2123783949), (object)chatCountdownSeconds);
+		if (chatCountdownSeconds > 0)
 			return;
-		StopCountdownTimer();
+		StopChatCountdown();
 	}
 
-	private void StopPendingTimer()
+	private void StopPubSubCountdown()
 	{
-		if (pendingTimer != null)
+		if (pubSubCountdownTimer != null)
 		{
-			pendingTimer.Tick -= new EventHandler(OnPendingCountChanged);
-			pendingTimer.Stop();
-			pendingTimer.Dispose();
-			pendingTimer = null;
+			pubSubCountdownTimer.Tick -= new EventHandler(OnPubSubCountdownTick);
+			pubSubCountdownTimer.Stop();
+			pubSubCountdownTimer.Dispose();
+			pubSubCountdownTimer = null;
 		}
-		isLoaded = false;
+		pubSubCountdownRunning = false;
 	}
 
-	private void StopBusyTimer()
+	private void StopEventSubCountdown()
 	{
-		if (busyTimer != null)
+		if (eventSubCountdownTimer != null)
 		{
-			busyTimer.Tick -= new EventHandler(OnBusyCountChanged);
-			busyTimer.Stop();
-			busyTimer.Dispose();
-			busyTimer = null;
+			eventSubCountdownTimer.Tick -= new EventHandler(OnEventSubCountdownTick);
+			eventSubCountdownTimer.Stop();
+			eventSubCountdownTimer.Dispose();
+			eventSubCountdownTimer = null;
 		}
-		busyPending = false;
+		eventSubCountdownRunning = false;
 	}
 
-	private void StopCountdownTimer()
+	private void StopChatCountdown()
 	{
-		if (countdownTimer != null)
+		if (chatCountdownTimer != null)
 		{
-			countdownTimer.Tick -= new EventHandler(OnCountdownTick);
-			countdownTimer.Stop();
-			countdownTimer.Dispose();
-			countdownTimer = null;
+			chatCountdownTimer.Tick -= new EventHandler(OnChatCountdownTick);
+			chatCountdownTimer.Stop();
+			chatCountdownTimer.Dispose();
+			chatCountdownTimer = null;
 		}
-		countdownActive = false;
+		chatCountdownRunning = false;
 	}
 
 	private async void OnTwitchConnectClick(object sender, EventArgs e)
@@ -85,19 +85,19 @@ public partial class MainForm : Form
 
 	private async void OnPubSubReconnectClick(object sender, EventArgs e)
 	{
-		StopPendingTimer();
+		StopPubSubCountdown();
 		await source.ConnectAsync(true);
 	}
 
 	private async void OnEventSubReconnectClick(object sender, EventArgs e)
 	{
-		StopBusyTimer();
+		StopEventSubCountdown();
 		await source.ConnectAsync(true);
 	}
 
 	private async void OnChatReconnectClick(object sender, EventArgs e)
 	{
-		StopCountdownTimer();
+		StopChatCountdown();
 		await source.ConnectAsync(true);
 	}
 

@@ -22,7 +22,7 @@ public partial class MainForm
 		this.twitchConnectButton.Click += this.OnTwitchConnectClick;
 		source.EventSubConnected += this.OnEventSubConnected;
 		this.twitchLogOutButton.Click += this.OnTwitchLogOutClick;
-		source.StatusChanged += this.OnStatusChanged;
+		source.StatusChanged += this.OnChatClosed;
 		source.EventSubClosed += this.OnEventSubClosed;
 		source.PubSubClosed += this.OnPubSubClosed;
 		source.ChatConnected += this.OnChatConnected;
@@ -43,7 +43,7 @@ public partial class MainForm
 		source.RewardRemoved -= this.RemoveThumbnailItem;
 		source.PageLoaded -= this.OnPreviewRequested;
 		source.EventSubConnected -= this.OnEventSubConnected;
-		source.StatusChanged -= this.OnStatusChanged;
+		source.StatusChanged -= this.OnChatClosed;
 		source.EventSubClosed -= this.OnEventSubClosed;
 		source.PubSubClosed -= this.OnPubSubClosed;
 		source.ChatConnected -= this.OnChatConnected;
@@ -168,12 +168,12 @@ public partial class MainForm
 		base.BeginInvoke(new Action(this.EnableTwitchConnectButton));
 	}
 
-	private void OnSelectionCleared(object sender, EventArgs e)
+	private void OnPubSubConnected(object sender, EventArgs e)
 	{
 		base.BeginInvoke(new Action(this.EnablePubSubReconnectButton));
 	}
 
-	private void OnPreviewClosed(object sender, EventArgs e)
+	private void QueueDisablePubSubReconnectButton(object sender, EventArgs e)
 	{
 		base.BeginInvoke(new Action(this.DisablePubSubReconnectButton));
 	}
@@ -183,23 +183,23 @@ public partial class MainForm
 		ProgressState progress = new ProgressState();
 		progress.config = e;
 		progress.owner = this;
-		base.BeginInvoke(new Action(progress.RunStatusSequence));
+		base.BeginInvoke(new Action(progress.ShowPubSubClosed));
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	private void OnPendingCountChanged(object sender, EventArgs e)
+	private void OnPubSubCountdownTick(object sender, EventArgs e)
 	{
-		if (!isLoaded)
+		if (!pubSubCountdownRunning)
 		{
 			return;
 		}
-		this.retryCount--;
-		this.pubSubReconnectButton.Text = String.Format(Module.s<string>(-115591459), this.retryCount);
-		if (this.retryCount > 0)
+		this.pubSubCountdownSeconds--;
+		this.pubSubReconnectButton.Text = String.Format(Module.s<string>(-115591459), this.pubSubCountdownSeconds);
+		if (this.pubSubCountdownSeconds > 0)
 		{
 			return;
 		}
-		this.StopPendingTimer();
+		this.StopPubSubCountdown();
 	}
 
 	private void OnEventSubConnected(object sender, EventArgs e)
@@ -207,7 +207,7 @@ public partial class MainForm
 		base.BeginInvoke(new Action(this.EnableEventSubReconnectButton));
 	}
 
-	private void OnOpenClicked(object sender, EventArgs e)
+	private void QueueDisableEventSubReconnectButton(object sender, EventArgs e)
 	{
 		base.BeginInvoke(new Action(this.DisableEventSubReconnectButton));
 	}
@@ -217,23 +217,23 @@ public partial class MainForm
 		SaveState save = new SaveState();
 		save.Source = e;
 		save.Form = this;
-		base.BeginInvoke(new Action(save.UpdateStatus));
+		base.BeginInvoke(new Action(save.ShowEventSubClosed));
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	private void OnBusyCountChanged(object sender, EventArgs e)
+	private void OnEventSubCountdownTick(object sender, EventArgs e)
 	{
-		if (!busyPending)
+		if (!eventSubCountdownRunning)
 		{
 			return;
 		}
-		this.lastVoiceIndex--;
-		this.eventSubReconnectButton.Text = String.Format(Module.p<string>(-1175434589), this.lastVoiceIndex);
-		if (this.lastVoiceIndex > 0)
+		this.eventSubCountdownSeconds--;
+		this.eventSubReconnectButton.Text = String.Format(Module.p<string>(-1175434589), this.eventSubCountdownSeconds);
+		if (this.eventSubCountdownSeconds > 0)
 		{
 			return;
 		}
-		this.StopBusyTimer();
+		this.StopEventSubCountdown();
 	}
 
 	private void OnChatConnected(object sender, EventArgs e)
@@ -241,7 +241,7 @@ public partial class MainForm
 		base.BeginInvoke(new Action(this.EnableChatReconnectButton));
 	}
 
-	private void OnCloseClicked(object sender, EventArgs e)
+	private void QueueDisableChatReconnectButton(object sender, EventArgs e)
 	{
 		base.BeginInvoke(new Action(this.DisableChatReconnectButton));
 	}

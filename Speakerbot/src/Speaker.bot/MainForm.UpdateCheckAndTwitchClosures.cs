@@ -88,18 +88,18 @@ public partial class MainForm : Form
         public PageLoader.SpeakerStatus config;
         public MainForm owner;
 
-        internal void RunStatusSequence()
+        internal void ShowPubSubClosed()
         {
             if (config.WillReconnect)
             {
-                owner.StopPendingTimer();
-                owner.retryCount = config.ReconnectSeconds;
-                owner.pendingTimer = new Timer();
-                owner.pendingTimer.Interval = 1000;
-                owner.pendingTimer.Tick += owner.OnPendingCountChanged;
-                owner.pendingTimer.Start();
-                owner.isLoaded = true;
-                owner.pubSubReconnectButton.Text = string.Format("", owner.retryCount);
+                owner.StopPubSubCountdown();
+                owner.pubSubCountdownSeconds = config.ReconnectSeconds;
+                owner.pubSubCountdownTimer = new Timer();
+                owner.pubSubCountdownTimer.Interval = 1000;
+                owner.pubSubCountdownTimer.Tick += owner.OnPubSubCountdownTick;
+                owner.pubSubCountdownTimer.Start();
+                owner.pubSubCountdownRunning = true;
+                owner.pubSubReconnectButton.Text = string.Format("", owner.pubSubCountdownSeconds);
             }
             else
             {
