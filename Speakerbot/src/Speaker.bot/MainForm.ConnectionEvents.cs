@@ -50,13 +50,13 @@ public partial class MainForm : Form
     #region General Subscriptions
     public void SubscribeToStreamElementsEvents()
     {
-        socketBridge.Closed += OnStreamElementsClosed;
-        socketBridge.Connecting += OnStreamElementsConnecting;
-        socketBridge.Ready += OnReady;
-        socketBridge.ConnectFailed += OnStreamElementsConnectFailed;
-        socketBridge.SessionReady += OnStreamElementsSessionReady;
-        socketBridge.LogRaised += OnStreamElementsLogRaised;
-        socketBridge.LogEntryAdded += LogPair;
+        streamElementsClient.Closed += OnStreamElementsClosed;
+        streamElementsClient.Connecting += OnStreamElementsConnecting;
+        streamElementsClient.Ready += OnReady;
+        streamElementsClient.ConnectFailed += OnStreamElementsConnectFailed;
+        streamElementsClient.SessionReady += OnStreamElementsSessionReady;
+        streamElementsClient.LogRaised += OnStreamElementsLogRaised;
+        streamElementsClient.LogEntryAdded += LogPair;
 
         SetChecked(autoConnectCheckBox, settings.StreamElements.AutoConnect);
         SetChecked(autoReconnectCheckBox, settings.StreamElements.AutoReconnect);
@@ -69,13 +69,13 @@ public partial class MainForm : Form
 
     public void UnsubscribeFromStreamElementsEvents()
     {
-        socketBridge.Closed -= OnStreamElementsClosed;
-        socketBridge.Connecting -= OnStreamElementsConnecting;
-        socketBridge.Ready -= OnReady;
-        socketBridge.ConnectFailed -= OnStreamElementsConnectFailed;
-        socketBridge.SessionReady -= OnStreamElementsSessionReady;
-        socketBridge.LogRaised -= OnStreamElementsLogRaised;
-        socketBridge.LogEntryAdded -= LogPair;
+        streamElementsClient.Closed -= OnStreamElementsClosed;
+        streamElementsClient.Connecting -= OnStreamElementsConnecting;
+        streamElementsClient.Ready -= OnReady;
+        streamElementsClient.ConnectFailed -= OnStreamElementsConnectFailed;
+        streamElementsClient.SessionReady -= OnStreamElementsSessionReady;
+        streamElementsClient.LogRaised -= OnStreamElementsLogRaised;
+        streamElementsClient.LogEntryAdded -= LogPair;
     }
 
     private void OnStreamElementsClosed(object o, EventArgs e)
@@ -111,12 +111,12 @@ public partial class MainForm : Form
 
     private void OnStreamElementsLogOutClick(object o, EventArgs e)
     {
-        if (!socketBridge.IsConnected)
+        if (!streamElementsClient.IsConnected)
         {
             return;
         }
 
-        socketBridge.LogOut();
+        streamElementsClient.LogOut();
         settings.Save();
     }
 
@@ -135,7 +135,7 @@ public partial class MainForm : Form
 
         if (!settings.StreamElements.AutoReconnect)
         {
-            socketBridge.StopReconnect();
+            streamElementsClient.StopReconnect();
         }
     }
 
@@ -150,7 +150,7 @@ public partial class MainForm : Form
 
         if (!settings.streamlabs.AutoReconnect)
         {
-            webSocketClient.StopReconnect();
+            streamlabsClient.StopReconnect();
         }
     }
 
@@ -213,10 +213,10 @@ public partial class MainForm : Form
     public void SubscribeToStreamlabsEvents()
     {
         Speaker.bot.Models.OAuthTokens message;
-        webSocketClient.Connected += OnConnectedUi;
-        webSocketClient.Closed += OnClosedUi;
-        webSocketClient.Connecting += OnConnectingUi;
-        webSocketClient.LogEntryAdded += LogPair;
+        streamlabsClient.Connected += OnConnectedUi;
+        streamlabsClient.Closed += OnClosedUi;
+        streamlabsClient.Connecting += OnConnectingUi;
+        streamlabsClient.LogEntryAdded += LogPair;
 
         SetChecked(connectAtStartupCheckBox, settings.streamlabs.AutoConnect);
         SetChecked(reconnectAtStartupCheckBox, settings.streamlabs.AutoReconnect);
@@ -234,9 +234,9 @@ public partial class MainForm : Form
 
     public void UnsubscribeFromStreamlabsEvents()
     {
-        webSocketClient.Connected -= OnConnectedUi;
-        webSocketClient.Closed -= OnClosedUi;
-        webSocketClient.Connecting -= OnConnectingUi;
+        streamlabsClient.Connected -= OnConnectedUi;
+        streamlabsClient.Closed -= OnClosedUi;
+        streamlabsClient.Connecting -= OnConnectingUi;
     }
 
     private void OnConnectedUi(object o, EventArgs e)

@@ -22,9 +22,9 @@ public partial class MainForm : Form
             UsageTracker     usageTracker,
              SpeechService    eventSource,
                               PageLoader   source,
-          EventBridge       webSocketClient,
+          EventBridge       streamlabsClient,
          DeviceNotifier   provider,
-          DonationSpeechClient       socketBridge,
+          DonationSpeechClient       streamElementsClient,
       ServiceLocator            controllerFactory,
            BotWebSocketHost   syncClient,
            StreamerBotClient   streamerBotClient
@@ -59,9 +59,9 @@ public partial class MainForm : Form
             this.usageTracker = usageTracker;
             EventSource = eventSource;
             this.source = source;
-            this.webSocketClient = webSocketClient;
+            this.streamlabsClient = streamlabsClient;
             Provider = provider;
-            this.socketBridge = socketBridge;
+            this.streamElementsClient = streamElementsClient;
             this.controllerFactory = controllerFactory;
             this.syncClient = syncClient;
             this.streamerBotClient = streamerBotClient;

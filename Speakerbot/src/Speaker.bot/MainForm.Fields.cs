@@ -37,9 +37,9 @@ public partial class MainForm : Form
     private readonly UsageTracker usageTracker;
     private readonly SpeechService EventSource;
     private readonly PageLoader source;
-    private readonly EventBridge webSocketClient;
+    private readonly EventBridge streamlabsClient;
     private readonly DeviceNotifier Provider;
-    private readonly DonationSpeechClient socketBridge;
+    private readonly DonationSpeechClient streamElementsClient;
     private readonly ServiceLocator controllerFactory;
     private readonly BotWebSocketHost syncClient;
     private static readonly Color activeColor;

@@ -248,7 +248,7 @@ public partial class MainForm : Form
         EventSource.SpeechStarted -= OnItemSelected;
         EventSource.StateChanged -= OnStateChanged;
         EventSource.ErrorOccurred -= LogMessage;
-        webSocketClient.LogEntryAdded -= LogPair;
+        streamlabsClient.LogEntryAdded -= LogPair;
         UnsubscribeFromStreamlabsEvents();
         UnsubscribeFromStreamElementsEvents();
         UnsubscribeFromViewEvents();

@@ -187,11 +187,11 @@ public partial class MainForm
 
     private async void OnStreamElementsConnectClickAsync(object sender, EventArgs e)
     {
-        if (socketBridge.IsConnected)
+        if (streamElementsClient.IsConnected)
         {
             return;
         }
-        await socketBridge.ConnectAsync();
+        await streamElementsClient.ConnectAsync();
         settings.Save();
     }
 
@@ -204,11 +204,11 @@ public partial class MainForm
         }
         startButton.Enabled = false;
         streamlabsTokenTextBox.ReadOnly = true;
-        if (webSocketClient.IsConnected)
+        if (streamlabsClient.IsConnected)
         {
-            webSocketClient.Disconnect(true);
+            streamlabsClient.Disconnect(true);
         }
-        await webSocketClient.ConnectAsync();
+        await streamlabsClient.ConnectAsync();
     }
 
     private void OnStreamlabsTokenChanged(object sender, EventArgs e)
