@@ -158,10 +158,10 @@ public partial class MainForm : Form
 
     #region Voices
 
-    public void SubscribeToViewEvents()
+    public void SubscribeToCloudEvents()
     {
-        streamerBotClient.ConnectionStateChanged += OnStatusChanged;
-        streamerBotClient.LogRaised += OnErrorRaised2;
+        streamerBotClient.ConnectionStateChanged += OnCloudConnectionStateChanged;
+        streamerBotClient.LogRaised += OnCloudErrorRaised;
 
         SetPictureBoxImage(logoPictureBox, AppResources.ImageAsset3);
         RefreshControl(logoPictureBox);
@@ -170,17 +170,17 @@ public partial class MainForm : Form
         AddClickHandler(cloudRefreshButton, OnCloudRefreshClick);
     }
 
-    public void UnsubscribeFromViewEvents()
+    public void UnsubscribeFromCloudEvents()
     {
-        streamerBotClient.ConnectionStateChanged -= OnStatusChanged;
-        streamerBotClient.LogRaised -= OnErrorRaised2;
+        streamerBotClient.ConnectionStateChanged -= OnCloudConnectionStateChanged;
+        streamerBotClient.LogRaised -= OnCloudErrorRaised;
     }
 
-    private void OnErrorRaised2(object o, LogMessage e)
+    private void OnCloudErrorRaised(object o, LogMessage e)
     {
         if (NeedsInvoke())
         {
-            BeginInvokeDelegate(this, new EventHandler<LogMessage>(OnErrorRaised2), o, e);
+            BeginInvokeDelegate(this, new EventHandler<LogMessage>(OnCloudErrorRaised), o, e);
             return;
         }
         LogError(e.Message);
@@ -188,12 +188,12 @@ public partial class MainForm : Form
         BeginInvokeDelegate(this, new Action(EnableCloudLoginButton));
     }
 
-    private void OnStatusChanged(object o, ConnectionStateEventArgs e)
+    private void OnCloudConnectionStateChanged(object o, ConnectionStateEventArgs e)
     {
         var closure = new StatusDisplayClosure();
         closure.Host = this;
         closure.Item = e;
-        BeginInvokeDelegate(this, new Action(closure.ShowVoiceDetails));
+        BeginInvokeDelegate(this, new Action(closure.ShowCloudConnectionState));
     }
 
     private void OnCloudRefreshClick(object o, EventArgs e)

@@ -89,7 +89,7 @@ public partial class MainForm : Form
         InitializeLayout();
         SubscribeToStreamlabsEvents();
         SubscribeToStreamElementsEvents();
-        SubscribeToViewEvents();
+        SubscribeToCloudEvents();
         BindControls3();
         Serilog.Log.Information(Module.t<string>(-1703797245));
         speakerItems.Add(new SelectedSpeakerSettings { SnapshotName = Module.t<string>(153865425), SnapshotAudioDevice = null });

@@ -251,6 +251,6 @@ public partial class MainForm : Form
         streamlabsClient.LogEntryAdded -= LogPair;
         UnsubscribeFromStreamlabsEvents();
         UnsubscribeFromStreamElementsEvents();
-        UnsubscribeFromViewEvents();
+        UnsubscribeFromCloudEvents();
     }
 }

@@ -237,7 +237,7 @@ public partial class MainForm
 
         public ConnectionStateEventArgs Item;
 
-        internal void ShowVoiceDetails()
+        internal void ShowCloudConnectionState()
         {
             Host.Log("Cloud", Item.Reason, null);
             Host.EnableCloudLoginButton();
