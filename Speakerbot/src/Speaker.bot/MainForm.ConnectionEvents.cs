@@ -52,7 +52,7 @@ public partial class MainForm : Form
     {
         streamElementsClient.Closed += OnStreamElementsClosed;
         streamElementsClient.Connecting += OnStreamElementsConnecting;
-        streamElementsClient.Ready += OnReady;
+        streamElementsClient.Ready += OnStreamElementsReady;
         streamElementsClient.ConnectFailed += OnStreamElementsConnectFailed;
         streamElementsClient.SessionReady += OnStreamElementsSessionReady;
         streamElementsClient.LogRaised += OnStreamElementsLogRaised;
@@ -71,7 +71,7 @@ public partial class MainForm : Form
     {
         streamElementsClient.Closed -= OnStreamElementsClosed;
         streamElementsClient.Connecting -= OnStreamElementsConnecting;
-        streamElementsClient.Ready -= OnReady;
+        streamElementsClient.Ready -= OnStreamElementsReady;
         streamElementsClient.ConnectFailed -= OnStreamElementsConnectFailed;
         streamElementsClient.SessionReady -= OnStreamElementsSessionReady;
         streamElementsClient.LogRaised -= OnStreamElementsLogRaised;
@@ -88,7 +88,7 @@ public partial class MainForm : Form
         BeginInvokeDelegate(this, new Action(ShowConnectingState));
     }
 
-    private void OnReady(object o, EventArgs e)
+    private void OnStreamElementsReady(object o, EventArgs e)
     {
         BeginInvokeDelegate(this, new Action(ShowReadyState));
     }
@@ -213,9 +213,9 @@ public partial class MainForm : Form
     public void SubscribeToStreamlabsEvents()
     {
         Speaker.bot.Models.OAuthTokens message;
-        streamlabsClient.Connected += OnConnectedUi;
-        streamlabsClient.Closed += OnClosedUi;
-        streamlabsClient.Connecting += OnConnectingUi;
+        streamlabsClient.Connected += OnStreamlabsConnected;
+        streamlabsClient.Closed += OnStreamlabsClosed;
+        streamlabsClient.Connecting += OnStreamlabsConnecting;
         streamlabsClient.LogEntryAdded += LogPair;
 
         SetChecked(connectAtStartupCheckBox, settings.streamlabs.AutoConnect);
@@ -234,22 +234,22 @@ public partial class MainForm : Form
 
     public void UnsubscribeFromStreamlabsEvents()
     {
-        streamlabsClient.Connected -= OnConnectedUi;
-        streamlabsClient.Closed -= OnClosedUi;
-        streamlabsClient.Connecting -= OnConnectingUi;
+        streamlabsClient.Connected -= OnStreamlabsConnected;
+        streamlabsClient.Closed -= OnStreamlabsClosed;
+        streamlabsClient.Connecting -= OnStreamlabsConnecting;
     }
 
-    private void OnConnectedUi(object o, EventArgs e)
+    private void OnStreamlabsConnected(object o, EventArgs e)
     {
         BeginInvokeDelegate(this, new Action(EnableStartButton));
     }
 
-    private void OnConnectingUi(object o, EventArgs e)
+    private void OnStreamlabsConnecting(object o, EventArgs e)
     {
         BeginInvokeDelegate(this, new Action(DisableStartButton));
     }
 
-    private void OnClosedUi(object o, EventArgs e)
+    private void OnStreamlabsClosed(object o, EventArgs e)
     {
         BeginInvokeDelegate(this, new Action(EnableStartButtonAndUnlockTokenBox));
     }
