@@ -221,9 +221,9 @@ public partial class MainForm : Form
         SetChecked(connectAtStartupCheckBox, settings.streamlabs.AutoConnect);
         SetChecked(reconnectAtStartupCheckBox, settings.streamlabs.AutoReconnect);
 
-        if (tokenStore.TryGetToken(KnownGuids.ThirdId, out message) && !IsTextEmpty(GetAlternateText(message)))
+        if (tokenStore.TryGetToken(KnownGuids.ThirdId, out message) && !IsTextEmpty(GetAccessToken(message)))
         {
-            SetText(streamlabsTokenTextBox, GetAlternateText(message));
+            SetText(streamlabsTokenTextBox, GetAccessToken(message));
         }
 
         AddControlTextChanged(streamlabsTokenTextBox, OnStreamlabsTokenChanged);

@@ -198,17 +198,17 @@ public partial class MainForm : Form
         control.Font = font;
     }
 
-    internal static string GetTextPrimary(StatusEventArgs args)
+    internal static string GetStatusTitle(StatusEventArgs args)
     {
         return args.Title;
     }
 
-    internal static string GetTextSecondary(StatusEventArgs args)
+    internal static string GetStatusMessage(StatusEventArgs args)
     {
         return args.Message;
     }
 
-    internal static string GetAlternateText(Speaker.bot.Models.OAuthTokens source)
+    internal static string GetAccessToken(Speaker.bot.Models.OAuthTokens source)
     {
         return source.AccessToken;
     }
@@ -339,7 +339,7 @@ public partial class MainForm : Form
         graphics.DrawImage(image, destination, sourceX, sourceY, sourceWidth, sourceHeight, unit, attributes);
     }
 
-    internal static bool IsSourceEnabled(StatusEventArgs args)
+    internal static bool IsStatusError(StatusEventArgs args)
     {
         return args.IsError;
     }

@@ -159,12 +159,12 @@ public partial class MainForm
 
 	private void OnTwitchSignInFailed(object sender, StatusEventArgs e)
 	{
-		LogError(GetTextSecondary(e));
-		if (!IsSourceEnabled(e))
+		LogError(GetStatusMessage(e));
+		if (!IsStatusError(e))
 		{
 			return;
 		}
-		MessageBox.Show(GetTextSecondary(e), GetTextPrimary(e), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+		MessageBox.Show(GetStatusMessage(e), GetStatusTitle(e), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 		base.BeginInvoke(new Action(this.EnableTwitchConnectButton));
 	}
 
