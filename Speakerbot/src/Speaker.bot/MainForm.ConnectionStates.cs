@@ -191,7 +191,7 @@ public partial class MainForm : Form
 
     private bool IsSameDevice(NamedItem device)
     {
-        Guid? id = GetProfileId(device);
+        Guid? id = GetDeviceId(device);
         Guid? deviceGuid = settings.textToSpeech.DeviceGuid;
         return id == deviceGuid;
     }

@@ -169,8 +169,8 @@ public partial class MainForm : Form
         };
         LoadVoices(null, EventArgs.Empty);
         voiceList = new BindingList<NamedItem>(sortedVoices);
-        sortedVoices.AddRange(GetProfileRecords(Provider).OrderBy(v => !v.SuppressSuffix).ThenBy(v => v.Name));
-        SubscribeProfilesChanged(Provider, RefreshSortedVoices);
+        sortedVoices.AddRange(GetRenderDevices(Provider).OrderBy(v => !v.SuppressSuffix).ThenBy(v => v.Name));
+        SubscribeDevicesChanged(Provider, RefreshSortedVoices);
         SetComboBoxDataSource(outputDeviceComboBox, voiceList);
         RefreshSortedVoices(null, EventArgs.Empty);
         var ndx = sortedVoices.FindIndex(IsSameDevice);

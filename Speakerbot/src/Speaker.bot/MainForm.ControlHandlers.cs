@@ -192,12 +192,12 @@ public partial class MainForm : Form
     {
         NamedItem device = GetSelectedItem(outputDeviceComboBox) as NamedItem;
         if (device != null)
-            settings.textToSpeech.DeviceGuid = GetProfileId(device);
+            settings.textToSpeech.DeviceGuid = GetDeviceId(device);
     }
 
     private void refreshDevicesButton_Click(object sender, EventArgs e)
     {
-        RefreshProfiles(Provider);
+        RefreshRenderDevices(Provider);
     }
 
     private void addWeightedButton_Click(object sender, EventArgs e)

@@ -599,34 +599,34 @@ public partial class MainForm : Form
         comboBox.DataSource = dataSource;
     }
 
-    internal static NamedItem CreateProfileRecord()
+    internal static NamedItem CreateDeviceItem()
     {
         return new NamedItem();
     }
 
-    internal static void SetProfileName(NamedItem device, string name)
+    internal static void SetDeviceName(NamedItem device, string name)
     {
         device.Name = name;
     }
 
-    internal static void SetProfileId(NamedItem device, Guid? id)
+    internal static void SetDeviceId(NamedItem device, Guid? id)
     {
         device.Id = id;
     }
 
-    internal static void SetProfileActive(NamedItem device, bool active)
+    internal static void SetDeviceActive(NamedItem device, bool active)
     {
         device.SuppressSuffix = active;
     }
 
-    internal static ICollection<NamedItem> GetProfileRecords(DeviceNotifier sorter)
+    internal static ICollection<NamedItem> GetRenderDevices(DeviceNotifier notifier)
     {
-        return sorter.RenderDevices;
+        return notifier.RenderDevices;
     }
 
-    internal static void SubscribeProfilesChanged(DeviceNotifier sorter, EventHandler handler)
+    internal static void SubscribeDevicesChanged(DeviceNotifier notifier, EventHandler handler)
     {
-        sorter.DevicesChanged += handler;
+        notifier.DevicesChanged += handler;
     }
 
     internal static void AddListViewSelectedIndexChanged(ListView listView, EventHandler handler)
@@ -689,7 +689,7 @@ public partial class MainForm : Form
         treeView.ExpandAll();
     }
 
-    internal static Guid? GetProfileId(NamedItem device)
+    internal static Guid? GetDeviceId(NamedItem device)
     {
         return device.Id;
     }
@@ -784,9 +784,9 @@ public partial class MainForm : Form
         comboBox.SelectedItem = item;
     }
 
-    internal static void ReloadProfiles(DeviceNotifier sorter)
+    internal static void RefreshDevices(DeviceNotifier notifier)
     {
-        sorter.RefreshDevices();
+        notifier.RefreshDevices();
     }
 
     internal static void SetTimerAutoReset(System.Timers.Timer timer, bool autoReset)
@@ -1044,9 +1044,9 @@ public partial class MainForm : Form
         return timer.Tag;
     }
 
-    internal static void RefreshProfiles(DeviceNotifier sorter)
+    internal static void RefreshRenderDevices(DeviceNotifier notifier)
     {
-        sorter.RefreshRenderDevices();
+        notifier.RefreshRenderDevices();
     }
 
     internal static string TrimString(string text)

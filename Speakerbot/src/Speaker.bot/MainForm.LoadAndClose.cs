@@ -215,7 +215,7 @@ public partial class MainForm : Form
             return;
         }
         sortedVoices.Clear();
-        sortedVoices.AddRange(((IEnumerable<NamedItem>)GetProfileRecords(Provider)).Where(device => showAllDevicesCheckBox.Checked || device.SuppressSuffix)
+        sortedVoices.AddRange(((IEnumerable<NamedItem>)GetRenderDevices(Provider)).Where(device => showAllDevicesCheckBox.Checked || device.SuppressSuffix)
             .OrderBy(DelegateCache.IsNotDisabledFilter ?? (DelegateCache.IsNotDisabledFilter = new Func<NamedItem, bool>(DelegateCache.Instance.IsDeviceEnabled)))
             .ThenBy(DelegateCache.NameTextSelector ?? (DelegateCache.NameTextSelector = new Func<NamedItem, string>(DelegateCache.Instance.GetDeviceName))));
         voiceList.ResetBindings();

@@ -104,7 +104,7 @@ public partial class MainForm : Form
 		NamedItem audioDevice = speakerDeviceCombo.SelectedItem as NamedItem;
 		if (audioDevice != null)
 		{
-			deviceRegistry.SetSpeakerAudioDevice(item.Device, GetProfileId(audioDevice));
+			deviceRegistry.SetSpeakerAudioDevice(item.Device, GetDeviceId(audioDevice));
 		}
 	}
 

@@ -13,13 +13,13 @@ public partial class MainForm : Form
         ComboItems = new BindingList<object>(statusItems);
         SetComboBoxDataSource(speakerVoiceCombo, ComboItems);
 
-        NamedItem filter = CreateProfileRecord();
-        SetProfileName(filter, "Default");
-        SetProfileId(filter, null);
-        SetProfileActive(filter, true);
+        NamedItem filter = CreateDeviceItem();
+        SetDeviceName(filter, "Default");
+        SetDeviceId(filter, null);
+        SetDeviceActive(filter, true);
         filteredVoices.Add(filter);
 
-        filteredVoices.AddRange(GetProfileRecords(Provider)
+        filteredVoices.AddRange(GetRenderDevices(Provider)
             .OrderBy(x => !x.Id.HasValue)
             .ThenBy(x => x.Id != Guid.Empty)
             .ThenBy(x => !x.SuppressSuffix)
@@ -31,7 +31,7 @@ public partial class MainForm : Form
         AddDropDownHandler(speakerDeviceCombo, new EventHandler(AdjustDropDownWidth));
         AddSelectionChangedHandler(speakerDeviceCombo, new EventHandler(SpeakerDeviceCombo_SelectionChangeCommitted));
 
-        SubscribeProfilesChanged(Provider, new EventHandler(RefreshVoices));
+        SubscribeDevicesChanged(Provider, new EventHandler(RefreshVoices));
 
         ReloadPresets(null, EventArgs.Empty);
         EventSource.VoicesLoaded += new EventHandler(ReloadPresets);
@@ -73,13 +73,13 @@ public partial class MainForm : Form
         }
         filteredVoices.Clear();
 
-        NamedItem filter = CreateProfileRecord();
-        SetProfileName(filter, "Default");
-        SetProfileId(filter, null);
-        SetProfileActive(filter, true);
+        NamedItem filter = CreateDeviceItem();
+        SetDeviceName(filter, "Default");
+        SetDeviceId(filter, null);
+        SetDeviceActive(filter, true);
         filteredVoices.Add(filter);
 
-        filteredVoices.AddRange(GetProfileRecords(Provider)
+        filteredVoices.AddRange(GetRenderDevices(Provider)
             .OrderBy(x => !x.Id.HasValue)
             .ThenBy(x => x.Id != Guid.Empty)
             .ThenBy(x => !x.SuppressSuffix)
