@@ -109,7 +109,7 @@ public partial class MainForm : Form
     internal bool MatchesAudioDevice(NamedItem device)
     {
       bool result;
-      if (GetSelectedVoice(device) == Configuration.Device.AudioDevice)
+      if (GetDeviceId(device) == Configuration.Device.AudioDevice)
       {
         result = true;
       }
@@ -121,7 +121,7 @@ public partial class MainForm : Form
       return result;
     }
 
-    internal static Guid? GetSelectedVoice(NamedItem device)
+    internal static Guid? GetDeviceId(NamedItem device)
     {
       return device.Id;
     }
@@ -145,7 +145,7 @@ public partial class MainForm : Form
   {
     public MainForm Owner;
     public ActionEntry Entry;
-    internal void ApplySettings()
+    internal void ShowChangelog()
     {
       UpdateForm.ChangelogForm markdownViewerForm = new();
       markdownViewerForm.ShowChangelog(this.Owner, this.Entry);
@@ -388,7 +388,7 @@ public partial class MainForm : Form
     public MainForm Owner;
     public object Sender;
     public EventArgs Args;
-    internal void RaiseEvent()
+    internal void RefreshSpeakers()
     {
       this.Owner.RefreshSpeakers(this.Sender, this.Args);
     }
@@ -399,7 +399,7 @@ public partial class MainForm : Form
     public MainForm Owner;
     public object Sender;
     public AudioSession Args;
-    internal void RaisePageAdded()
+    internal void ScheduleSpeakerRefresh()
     {
       this.Owner.ScheduleSpeakerRefresh(this.Sender, this.Args);
     }
