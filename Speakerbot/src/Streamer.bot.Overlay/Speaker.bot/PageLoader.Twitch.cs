@@ -762,7 +762,7 @@ public partial class PageLoader
 
     private bool HasFlagSet(UserRoles roles, UserRoles flag) => (roles & flag) == flag;
 
-    private static string ReadJsonString(Newtonsoft.Json.Linq.JToken token) => token is Newtonsoft.Json.Linq.JContainer ? token.ToString(Newtonsoft.Json.Formatting.None) : (string)token;
+    private static string ReadJsonString(Newtonsoft.Json.Linq.JToken token) => UdpDiscoveryListener.ToStringValue(token);
 
     private static bool HasKey(Newtonsoft.Json.Linq.JObject json, string key) => json != null && json.ContainsKey(key);
 
