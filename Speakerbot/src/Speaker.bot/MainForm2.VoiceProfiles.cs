@@ -45,10 +45,10 @@ public partial class MainForm2 : Form {
 		excludedList.Enabled = holder.Profile.Id != null;
 		editButton.Enabled = holder.Profile.Id != null;
 
+		_vlZAVyvSrEpbuHmiba9Tyms0v1e = settings.ignoredVoicesProfiles.FirstOrDefault(holder.MatchesProfileId);
 		RebuildLists();
 		catalog2._qdFfyRXH8XgxqxlzOQNFFwZO2Pf(_vlZAVyvSrEpbuHmiba9Tyms0v1e);
 
-		_vlZAVyvSrEpbuHmiba9Tyms0v1e = settings.ignoredVoicesProfiles.FirstOrDefault(holder.MatchesProfileId);
 		selectedList.Enabled = holder.Profile.Id != null;
 		candidateList.Enabled = holder.Profile.Id != null;
 	}
