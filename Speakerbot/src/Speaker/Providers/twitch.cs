@@ -84,8 +84,8 @@ public partial class PageLoader
 
         ChatUser viewer = await GetViewerAsync(profile.GetViewer().GetDisplayName(), profile.GetViewer().GetLogin(), profile.GetViewer().GetAvatarUrl(), default(ViewerRole), null);
 
-        hypeTrainViewers.TryAdd(viewer.Id, viewer);
         hypeTrainViewers.Clear();
+        hypeTrainViewers.TryAdd(viewer.Id, viewer);
 
         hypeTrainPercent = (double)profile.GetProgress() / (double)profile.GetGoal();
         Interlocked.Exchange(ref hypeTrainLevel, profile.GetLevel());

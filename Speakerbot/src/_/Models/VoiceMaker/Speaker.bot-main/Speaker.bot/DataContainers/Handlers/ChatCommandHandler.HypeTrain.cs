@@ -18,8 +18,8 @@ public partial class ChatCommandHandler
         var user    = e.GetUser();
         var chatter = await SpeakAsync(user.GetName(), user.GetLogin(), user.GetDisplayName(), default, null, true);
 
-        hypeTrainContributors.TryAdd(chatter.Id, chatter);
         hypeTrainContributors.Clear();
+        hypeTrainContributors.TryAdd(chatter.Id, chatter);
 
         Interlocked.Exchange(ref retryCount, e.GetLevel());
 
