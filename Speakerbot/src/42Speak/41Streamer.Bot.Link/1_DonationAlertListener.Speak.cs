@@ -109,8 +109,8 @@ public class DonationAlertListener : IRefreshable
             PingTimer.Stop();
         }
 
-        if (!WebSocketClient.IsConnected)
-            WebSocketClient.Connect();
+        if (WebSocketClient.IsConnected)
+            WebSocketClient.Disconnect();
     }
 
     public void SendMessage(string s)
